@@ -1,0 +1,13 @@
+namespace QuaviTix.DynamicDataPOCOs
+{
+    /// <summary>
+    /// Implicit values from 0 with None first; reordering changes stored numbers.
+    /// </summary>
+    public enum PassageType
+    {
+        None,
+        Informational,
+        CCFiction,
+        CCNonfiction
+    }
+}

@@ -1,0 +1,12 @@
+namespace QuaviTix.Support
+{
+    /// <summary>
+    /// Immersion is 0, so an unset option means Immersion.
+    /// </summary>
+    public enum LanguageSupportOptions
+    {
+        Immersion,
+        AutotranslateFade,
+        L1Fade
+    }
+}

@@ -1,0 +1,9 @@
+namespace Assets.Source.Framework.Components.CommonData
+{
+    /// <summary>
+    /// This is a Question in a multiple-choice AssessmentComponent
+    /// </summary>
+    public class AssessmentItemQuestionPOCO : AssessmentItemPOCO
+    {
+    }
+}

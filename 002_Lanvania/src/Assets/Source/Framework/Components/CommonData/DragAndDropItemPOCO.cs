@@ -1,0 +1,16 @@
+using QuaviTix;
+
+namespace Assets.Source.Framework.Components.CommonData
+{
+    /// <summary>
+    /// This doesn't correspond to 2011 product features. It is its own thing and not meant be used in the selectable table.
+    /// This will be used by falling items, sentence builder, and drag and drop items.
+    /// </summary>
+    public class DragAndDropItemPOCO : AssessmentItemPOCO
+    {
+        /// <summary>
+        /// Counterpart of DragAndDropItemData.StartLocation, with a default Point until set.
+        /// </summary>
+        public Point StartLocation { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using Lanvania.Mercury.Camera_System;
+
+namespace Lanvania.Mercury
+{
+	/// <summary>
+	/// Exposes the coaster camera's current state.
+	/// </summary>
+	public interface ICameraManager
+	{
+		MazelCoasterCameraState CameraState { get; }
+	}
+}

@@ -1,0 +1,10 @@
+namespace Lanvania.Mercury
+{
+    /// <summary>
+    /// Builds the sand sculpture.
+    /// </summary>
+    public interface ISandSculptureFactory
+    {
+        void Create();
+    }
+}

@@ -1,0 +1,11 @@
+namespace Lanvania.Mercury
+{
+    /// <summary>
+    /// Starts and stops a shader pulse.
+    /// </summary>
+    public interface IShaderPulse
+    {
+        void Play();
+        void Stop();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lanvania.Mercury
+{
+    /// <summary>
+    /// Opens or closes the store on each call.
+    /// </summary>
+    public interface IStoreMenuController
+    {
+        void ToggleStoreOpen();
+    }
+}

@@ -1,0 +1,12 @@
+namespace Lanvania.Mercury
+{
+    /// <summary>
+    /// Members take values 0 to 2 in order.
+    /// </summary>
+    public enum PantsType
+    {
+        Leggings,
+        Shorts,
+        Pants
+    }
+}

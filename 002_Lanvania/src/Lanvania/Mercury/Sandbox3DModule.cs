@@ -1,0 +1,22 @@
+using Lanvania.Automation.Espanol;
+using Lanvania.Espanol3D;
+using Lanvania.Espanol3D.UI;
+using ValneRex.Primitives;
+using Lanvania.Services.RequestsAndResponses;
+using Lanvania.Services.RequestsAndResponses.Unity;
+using Lanvania.Unity3D.Test;
+using UnityEngine;
+using Zenject;
+
+namespace Lanvania.Mercury
+{
+    public class Sandbox3DModule : MonoInstaller
+    {
+        public override void InstallBindings()
+        {
+            // Same scene wiring as the end-of-session module, without session data bindings.
+            Container.Install<ILFrameworkModule>();
+            Container.Install<AvatarModule>();
+        }
+    }
+}

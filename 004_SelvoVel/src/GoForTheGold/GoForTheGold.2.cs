@@ -1,0 +1,24 @@
+namespace SelvoVel.GoForTheGold
+{
+    /// <summary>
+    /// Which button raised the fire event.
+    /// </summary>
+    public enum FireEvent 
+    {
+        PlayButton,
+        WordButton
+    }
+
+    /// <summary>
+    /// Member names are lower camel case.
+    /// </summary>
+    public enum MonsterName 
+    {
+        blueMonster,
+        catapillar,
+        greenMonster,
+        mummy,
+        orangeThing,
+        redDevil
+    }
+}

@@ -1,0 +1,22 @@
+namespace SelvoVel.PreAndPlacementTest
+{
+    using Common;
+    /// <summary>
+    /// This is the class representing the GrammarText question type
+    /// </summary>
+    internal class GrammarTextPlayer : GrammarQuestionPlayer
+    {
+        public GrammarTextPlayer(QuestionPlayerDependencies dependencies)
+            : base(dependencies)
+        {
+        }
+
+        public override void Play()
+        {
+            base.Play();
+
+            // Non-interruptable, so the question audio plays through and cannot be cut off.
+            AudioManager.PlayInstruction(QuestionAudio, interruptable: false); 
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using ValneRex.Attributes;
+using ValneRex.Database;
+using ValneRex.Factory;
+using ValneRex.Framework;
+using ValneRex.Primitives;
+using ValneRex.Services;
+using ValneRex.Input;
+using ValneRex.Assets;
+using ValneRex.Event;
+using ValneRex.Enum;
+
+namespace SelvoVel.TestSequence__Cloud
+
+{
+    /// <summary>
+    /// Registered as its own test activity with the same behaviour as TestSequence. The constructor
+    /// only passes the dependencies to the base.
+    /// </summary>
+    [AutomationActivityTest]
+    [ProductFeature(Product.Cornerstone)]
+    public class TestSequence__Cloud: Activities.TestSequence.TestSequence
+
+    {
+        public TestSequence__Cloud(ActivityDependencies dependencies, Automation.IAutomation auto, IDateTime dateTime, IPreferences preferences, Framework.ServerCommunication.IServerCommunication serverCommunication, global::IActivityLoader activityLoader) : 
+                base(dependencies, auto, dateTime, preferences, serverCommunication, activityLoader)
+        {
+			
+        }
+        
+
+    }
+}

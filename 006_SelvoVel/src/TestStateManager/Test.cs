@@ -1,0 +1,18 @@
+using UnityEngine;
+
+using ValneRex;
+using ValneRex.Mediator;
+
+namespace SelvoVel.TestStateManager {
+	/// <summary>
+	/// Plain mutable record; both flags start false until the step is run.
+	/// </summary>
+	public class Test {
+		public string name;
+		public int startState;
+		public int index;
+		public bool executed  = false;
+		public bool passed = false;
+	}
+
+}

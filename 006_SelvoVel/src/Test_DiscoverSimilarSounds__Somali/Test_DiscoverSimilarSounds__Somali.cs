@@ -1,0 +1,24 @@
+using ValneRex.Attributes;
+using Lanvania.Automation;
+using QuaviTix;
+using ValneRex.Primitives;
+using SelvoVel.TestInterface;
+
+namespace SelvoVel.Test_DiscoverSimilarSounds__Somali
+{
+  /// <summary>
+  /// Only the lang value differs from the other language tests; every test step comes from the base
+  /// class.
+  /// </summary>
+  [AutomationActivityTest]
+  [AutomationMode(mode: TestModes.Small, lang: Language.Somali, isStupidMode: true)]
+  class Test_DiscoverSimilarSounds__Somali : Test_DiscoverSimilarSounds.Test_DiscoverSimilarSounds
+  {
+    /// <summary>
+    /// Forwards all dependencies to the base unchanged.
+    /// </summary>
+    public Test_DiscoverSimilarSounds__Somali(ActivityDependencies dependencies, IAutomation auto, IDateTime dateTime)
+      : base(dependencies, auto, dateTime)
+    {}
+  }
+}

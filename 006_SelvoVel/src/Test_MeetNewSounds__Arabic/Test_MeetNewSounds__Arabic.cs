@@ -1,0 +1,20 @@
+namespace SelvoVel.Test_MeetNewSounds__Arabic
+{
+    using Lanvania.Automation;
+    using ValneRex.Attributes;
+    using ValneRex.Primitives;
+    using QuaviTix;
+
+    /// <summary>
+    /// Runs the inherited test in FirstPlaythroughS4R mode for Arabic only; true turns on the
+    /// mode's extra flag.
+    /// </summary>
+    [AutomationActivityTest]
+    [AutomationModeAttribute(TestModes.FirstPlaythroughS4R, Language.Arabic, true)]
+    internal class Test_MeetNewSounds__Arabic : Test_MeetNewSounds.Test_MeetNewSounds
+    {
+        public Test_MeetNewSounds__Arabic(ActivityDependencies dependencies, IAutomation auto, IDateTime dateTime) : base(dependencies, auto, dateTime)
+        {
+        }
+    }
+}

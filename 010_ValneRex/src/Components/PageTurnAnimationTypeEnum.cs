@@ -1,0 +1,57 @@
+using System;
+
+namespace ValneRex.Components
+{
+    /// <summary>
+    /// Types of page turn animations.
+    /// </summary>
+    public enum PageTurnAnimationType
+    {
+        /// <summary>
+        /// No page turn animation
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// The back cover of the BookContainer is animated to the left, back into view
+        /// </summary>
+        Flip,
+        
+        /// <summary>
+        /// Turns the pages of the book, flipping from the side
+        /// </summary>
+        Turn,
+    }
+    
+    /// <summary>
+    /// Specifies which pages are visible on a bookshelf.
+    /// </summary>
+    [Flags]
+    public enum PageVisibilityOptions
+    {
+        /// <summary>
+        /// No pages are visible.
+        /// </summary>
+        None = 0x01,
+        
+        /// <summary>
+        /// All added pages are visible.
+        /// </summary>
+        AllPages = 0x02,
+        
+        /// <summary>
+        /// Only the cover is visible of a book shelf.
+        /// </summary>
+        Cover = 0x04,
+        
+        /// <summary>
+        /// Only the current, next, and previous pages are visible.
+        /// </summary>
+        CurrNextPrev = 0x08,
+
+		/// <summary>
+        /// Covers cover and all pages.
+        /// </summary>
+        CoverAllPages = Cover | AllPages
+    }
+}

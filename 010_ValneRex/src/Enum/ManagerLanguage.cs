@@ -1,0 +1,19 @@
+namespace ValneRex.Enum
+{
+    public enum ManagerLanguage
+    {
+        /// <summary>
+        /// Values 9 and 10 are skipped, so Vietnamese is 11.
+        /// </summary>
+        English = 0,
+        Japanese = 1,
+        Spanish = 2,
+        ChineseTraditional = 3,
+        ChineseSimplified = 4,
+        Korean = 5,
+        PortugueseBrazil = 6,
+        French = 7,
+        HaitianCreole = 8,
+        Vietnamese = 11,
+    }
+}

@@ -1,0 +1,10 @@
+namespace ValneRex.Enum
+{
+    public enum UnityScene
+    {
+        /// <summary>
+        /// The only scene.
+        /// </summary>
+        ILE = 0,
+    }
+}

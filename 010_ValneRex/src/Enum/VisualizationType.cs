@@ -1,0 +1,12 @@
+namespace ValneRex.Enum
+{
+    public enum VisualizationType
+    {
+        /// <summary>
+        /// Scaling is the default value of zero.
+        /// </summary>
+        Scaling = 0,
+        Bar = 1,
+        HorizontalScaling = 2
+    }
+}

@@ -1,0 +1,9 @@
+using ValneRex.Components;
+
+namespace ValneRex.Factory
+{
+    public interface IGameKeyboardComponentFactory
+    {
+        IGameKeyboardComponent Create();
+    }
+}

@@ -1,0 +1,12 @@
+using ValneRex.Sprites;
+
+namespace ValneRex.Factory
+{
+    public interface ITextAreaFactory
+    {
+        /// <summary>
+        /// Builds an empty text area.
+        /// </summary>
+        ITextArea Create();
+    }
+}

@@ -1,0 +1,9 @@
+namespace ValneRex.Framework
+{
+    /// <summary>
+    /// Enables all user input for the app
+    /// </summary>
+    public class EnableUserInput : InstructionAction
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ValneRex.Framework
+{
+    /// <summary>
+    /// Hides the graphic from the screen
+    /// </summary>
+    public class HideGraphic : InstructionAction
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ValneRex.Framework
+{
+    /// <summary>
+    /// Hides the text from the screen
+    /// </summary>
+    public class HideText : InstructionAction
+    {
+    }
+}

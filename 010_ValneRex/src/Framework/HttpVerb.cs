@@ -1,0 +1,13 @@
+namespace ValneRex.Framework
+{
+    /// <summary>
+    /// Values are set by hand; keep them stable.
+    /// </summary>
+    public enum HttpVerb
+    {
+        Get = 0,
+        Put = 1,
+        Post = 2,
+        Delete = 3
+    }
+}

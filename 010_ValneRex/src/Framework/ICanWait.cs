@@ -1,0 +1,10 @@
+namespace ValneRex.Framework
+{
+    public interface ICanWait
+    {
+        /// <summary>
+        /// Read-only wait state.
+        /// </summary>
+        WaitState WaitState { get; }
+    }
+}

@@ -1,0 +1,12 @@
+using QuaviTix.Tasks;
+
+namespace ValneRex.Framework
+{
+    public interface IDataFileRetriever
+	{
+		/// <summary>
+		/// The file name must include its extension.
+		/// </summary>
+		Task<string> RetrievePreviewData(string filenameWithExtension);
+	}
+}

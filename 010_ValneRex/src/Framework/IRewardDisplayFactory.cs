@@ -1,0 +1,12 @@
+using ValneRex.Framework.Data;
+
+namespace ValneRex.Framework
+{
+    /// <summary>
+    /// Creates a new reward screen on each call.
+    /// </summary>
+    public interface IRewardDisplayFactory
+    {
+        IRewardScreen CreateRewardScreen();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lanvania.Framework
+{
+    /// <summary>
+    /// Chooses between the cloud and local server paths.
+    /// </summary>
+    public interface ICloudDetector
+    {
+        bool UseCloud { get; }
+    }
+}

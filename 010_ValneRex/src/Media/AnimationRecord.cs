@@ -1,0 +1,12 @@
+namespace ValneRex.Media
+{
+	public class AnimationRecord : MediaRecord
+	{
+		public override MediaType MediaType { get { return MediaType.Animation; } }
+
+		/// <summary>
+		/// Width and height are optional and default to null.
+		/// </summary>
+		public AnimationRecord(int priority, string name, string md5, int fileSize, int? width = null, int? height = null) : base(priority, name, md5, fileSize, width, height) { }
+	}
+}

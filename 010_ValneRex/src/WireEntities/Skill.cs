@@ -1,0 +1,12 @@
+namespace ValneRex.WireEntities
+{
+    /// <summary>
+    /// One skill with its id, description and skill type.
+    /// </summary>
+    public class Skill
+    {
+        public string SkillId { get; set; }
+        public string SkillDescription { get; set; }
+        public SkillType SkillType { get; set; }
+    }
+}

@@ -1,0 +1,114 @@
+namespace Lanvania.Services.RequestsAndResponses
+{
+    using Agatha.Common.Attributes;
+
+    /// <summary>
+    /// A request for UI Metadata
+    /// </summary>
+    [DataContract]
+    public class GetInstitutionUiMetaDataRequest : LanvaniaSecureRequest
+    {
+        /// <summary>
+        /// The item identifier field.
+        /// </summary>
+        private long ItemIdField;
+
+        /// <summary>
+        /// The item parent group identifier field.
+        /// </summary>
+        private long ItemParentGroupIdField;
+
+        /// <summary>
+        /// The item lex change user identifier field.
+        /// </summary>
+        private long? ItemLexChangeUserIdField;
+
+        /// <summary>
+        /// The item lex change institution identifier field.
+        /// </summary>
+        private long? ItemLexChangeInstitutionIdField;
+
+        /// <summary>
+        /// Gets or sets the item identifier.
+        /// </summary>
+        /// <value>
+        /// The item identifier.
+        /// </value>
+        public long ItemId
+        {
+            // This has the same fields as GetStudentUiMetaDataForEditRequest, but the two types
+            // are separate, so a change to one is not mirrored in the other.
+            get
+            {
+                return ItemIdField;
+            }
+
+            set
+            {
+                ItemIdField = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the item parent group identifier.
+        /// </summary>
+        /// <value>
+        /// The item parent group identifier.
+        /// </value>
+        public long ItemParentGroupId
+        {
+            get
+            {
+                // This is a plain long, so an unset value is sent as 0.
+                return ItemParentGroupIdField;
+            }
+
+            set
+            {
+                ItemParentGroupIdField = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the item lex change user identifier.
+        /// </summary>
+        /// <value>
+        /// The item lex change user identifier.
+        /// </value>
+        public long? ItemLexChangeUserId
+        {
+            get
+            {
+                // Unlike ItemId and ItemParentGroupId, this may be null, and null is distinct from
+                // 0.
+                return ItemLexChangeUserIdField;
+            }
+
+            set
+            {
+                ItemLexChangeUserIdField = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the item lex change institution identifier.
+        /// </summary>
+        /// <value>
+        /// The item lex change institution identifier.
+        /// </value>
+        public long? ItemLexChangeInstitutionId
+        {
+            get
+            {
+                // This is nullable and independent of ItemLexChangeUserId. Either one may be set
+                // alone.
+                return ItemLexChangeInstitutionIdField;
+            }
+
+            set
+            {
+                ItemLexChangeInstitutionIdField = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using QuaviTix;
+using ValneRex.Framework;
+
+using ValneRex.Primitives;
+
+namespace Uniject
+{
+    /// <summary>
+    /// Creates a UnityKeyboardController per call with the shared object factory, tweener and
+    /// logger; each result is a separate instance.
+    /// </summary>
+    public class UnityKeyboardControllerFactory : IKeyboardControllerFactory
+    {
+        protected readonly IGameObjectFactory GameObjectFactory;
+        protected readonly ITweener Tween;
+        protected readonly ILogger Logger;
+
+        public UnityKeyboardControllerFactory(IGameObjectFactory gameObjectFactory, ITweener tween, ILogger logger)
+        {
+            GameObjectFactory = gameObjectFactory;
+            Tween = tween;
+            Logger = logger;
+        }
+
+        public IKeyboardController Create()
+        {
+            return new UnityKeyboardController(GameObjectFactory, Tween, Logger);
+        }
+    }
+}
