@@ -15,6 +15,11 @@ namespace QuaviTix.DynamicDataPOCOs
         Verb_Phrase=7,
         Idiom=8,
         Interjection=9,
-        None=10
+        None=10,
+        Article=11,
+        Pronoun=12,
+        Preposition=13,
+        Conjunction=14,
+        Phrase=15
     }
 }

@@ -7,6 +7,8 @@ namespace QuaviTix.Support
     {
         Immersion,
         AutotranslateFade,
-        L1Fade
+        L1Fade,
+        AllOn,
+        English
     }
 }

@@ -12,6 +12,21 @@ namespace QuaviTix.Tasks
         /// <summary>
         /// Same value as the library's ExecuteSynchronously, so casts between them agree.
         /// </summary>
-        ExecuteSynchronously = 0x80000
+        ExecuteSynchronously = 0x80000,
+
+        /// <summary>
+        /// Same value as the library's OnlyOnRanToCompletion.
+        /// </summary>
+        OnlyOnRanToCompletion = 0x60000,
+
+        /// <summary>
+        /// Same value as the library's AttachedToParent.
+        /// </summary>
+        AttachedToParent = 0x4,
+
+        /// <summary>
+        /// Same value as the library's NotOnFaulted.
+        /// </summary>
+        NotOnFaulted = 0x20000
     }
 }

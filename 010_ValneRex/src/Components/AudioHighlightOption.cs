@@ -8,6 +8,14 @@ namespace ValneRex.Components
         /// </summary>
         NoHighlight,
         HighlightEntireLine,
-        SyncHighlightEachWord
+        SyncHighlightEachWord,
+        HighlightAndWait,
+        BoldedText,
+        SentenceWordAndNarration,
+        Synchronized,
+        AudioOnly,
+        HighlightTextAndSprites,
+        None,
+        Sound
     }
 }

@@ -10,6 +10,11 @@ namespace ValneRex.Components
         Readable,
         Invalid,
         ListenToAStory,
-        CuentameUnCuento
+        CuentameUnCuento,
+        ExtendedGlossary,
+        SemiColon,
+        Stage3,
+        Reader,
+        Story
     }
 }

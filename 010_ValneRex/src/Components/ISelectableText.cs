@@ -12,6 +12,12 @@ namespace ValneRex.Components
     /// </summary>
     public interface ISelectableText: IDisposable, IVisibleComponent
     {
+        double X { get; set; }
+
+        double Y { get; set; }
+
+        double Height { get; set; }
+
         /// <summary>
         /// (Option) log.
         /// </summary>

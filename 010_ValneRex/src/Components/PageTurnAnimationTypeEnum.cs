@@ -52,6 +52,17 @@ namespace ValneRex.Components
 		/// <summary>
         /// Covers cover and all pages.
         /// </summary>
-        CoverAllPages = Cover | AllPages
+        CoverAllPages = Cover | AllPages,
+        Pager = 0x10,
+        Single = 0x20,
+        Double = 0x40,
+        BufferEnabled = 0x80,
+        Default = 0x100,
+        Enabled = 0x200,
+        LeftPage = 0x400,
+        OnlyCurrentAndNext = 0x800,
+        RightPage = 0x1000,
+        ShowLeftRightBorders = 0x2000,
+        VisiblePages = 0x4000
     }
 }

@@ -26,7 +26,7 @@ namespace ValneRex.Components
         /// </summary>
         public bool IsCorrect { get { return this.CurrentValue == this.CorrectValue; } }
 
-        public Rect Rect = null;
+        public Rect Rect;
 
         public bool ShowingContextWords = false;
 

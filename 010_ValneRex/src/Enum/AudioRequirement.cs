@@ -18,6 +18,42 @@ namespace ValneRex.Enum
         /// <summary>
         /// Play L1 if available, otherwise play L2.
         /// </summary>
-        AB
+        AB,
+        Mandatory,
+        Automatic,
+        Recommended,
+        ReadWrite,
+        None,
+        RequiredForActivity,
+        NotRequiredPreloadable,
+        OneMustExist,
+        NotRequired,
+        AudioRequired,
+        Demand,
+        Lesson,
+        Skippable,
+        Low,
+        Yes,
+        Primary,
+        Replayable,
+        Negotiable,
+        AnyLanguage,
+        Additional,
+        LogicalRequired,
+        NonGerman,
+        Necessary,
+        Disabled,
+        NonBlocking,
+        OnlyOneMandatory,
+        Prerequisite,
+        RequiredSequence,
+        Sequential,
+        All,
+        Essential,
+        Good,
+        OnDemand,
+        Select,
+        REQUIRED = Required,
+        OPTIONAL = Optional
     }
 }

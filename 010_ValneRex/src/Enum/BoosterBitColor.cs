@@ -34,6 +34,39 @@ namespace ValneRex.Enum
         /// <summary>
         /// Denotes a Silver %Booster Bit.
         /// </summary>
-        Silver
+        Silver,
+        Gold,
+        White,
+        Bronze,
+        Gray,
+        Hint,
+        None,
+        Grey,
+        PerfectScore,
+        Action,
+        Amber,
+        Black,
+        CLEAR,
+        Diplomat,
+        GreenScreen,
+        Listen,
+        MotorMistake,
+        NoGet,
+        NoMistake,
+        One,
+        OrangeScreen,
+        Pink,
+        Read,
+        Shopping,
+        Two,
+        Violet,
+        Vocab,
+        Words,
+        YELLOW_2,
+        RED = Red,
+        YELLOW = Yellow,
+        GREEN = Green,
+        BLUE = Blue,
+        NONE = None
     }
 }

@@ -21,6 +21,9 @@ namespace ValneRex.Enum
         /// this list will be updated to point at the latest server
         /// files.
         /// </summary>
-        PreCache
+        PreCache,
+        Smart,
+        PreCacheAll,
+        Stream
     }
 }

@@ -23,6 +23,7 @@ namespace ValneRex.Enum
         /// Further language levels come after this value.
         /// </summary>
         Spanish = 4,
+        Partial
 
         // Correlate with L1 and L2 (when new languages are added, they are ordered after Spanish)
     }

@@ -10,6 +10,10 @@ namespace ValneRex.Enum
         INFO,  // Less detailed than verbose, a good choice for a deployed system.
         NOTICE, // Indicates normal but significant conditions
         WARN,   // Warnings that something might be going wrong
-        FATAL   // Serious problems (Limitation: serious problems are written to screen regardless of enabled status of logging module.)
+        FATAL,   // Serious problems (Limitation: serious problems are written to screen regardless of enabled status of logging module.)
+        Error,
+        Info = INFO,
+        Debug = DEBUG,
+        Warning = WARN
     };
 }

@@ -15,6 +15,12 @@ namespace ValneRex.Enum
         /// </summary>
         Unknown = 0,
         Student = 1 << 0,
-        Teacher = 1 << 1 // REMAX-1783 - Teacher report login
+        Teacher = 1 << 1, // REMAX-1783 - Teacher report login
+        None = 0,
+        Name = 1 << 2,
+        StudentOrTeacher = Student | Teacher,
+        Both = Student | Teacher,
+        Demo = 1 << 3,
+        StudentAccountName = 1 << 4
     }
 }

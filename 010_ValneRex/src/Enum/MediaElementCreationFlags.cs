@@ -15,6 +15,9 @@ namespace ValneRex.Enum
         /// <summary>
         /// Value 2, which can be combined with Embedded to give 3.
         /// </summary>
-        ReadableTexture = 1 << 1 // Should the content of the resulting texture be readable via this systems texture calls?  
+        ReadableTexture = 1 << 1, // Should the content of the resulting texture be readable via this systems texture calls?  
+        CreateCulture = 1 << 2,
+        RequestBundle = 1 << 3,
+        TexturePixelReadAccess = 1 << 4
     }
 }

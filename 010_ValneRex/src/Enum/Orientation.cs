@@ -6,6 +6,8 @@ namespace ValneRex.Enum
         /// Values start at 1, so zero is not a valid orientation.
         /// </summary>
         Horizontal = 1,
-        Vertical = 2
+        Vertical = 2,
+        PORTRAIT,
+        LANDSCAPE
     }
 }

@@ -14,5 +14,13 @@ namespace ValneRex.Enum
         DebugStatus = 6,
         ToggleOnScreenLog = 7,
         ReplayActivity = 8,
+        Activate,
+        ActivitySkip,
+        DebugMode,
+        LogOnScreen,
+        Replay,
+        Skip,
+        TabletPreferencesMenu,
+        TimeoutResponder
     }
 }

@@ -7,6 +7,8 @@ namespace ValneRex.Enum
         /// </summary>
         None = 0,
         RadioButton = 1,
-        Checkbox = 2
+        Checkbox = 2,
+        Check,
+        Radio
     }
 }

@@ -12,6 +12,9 @@ namespace ValneRex.Enum
         ShiftSkipped = 2,
         SimulatedSkipped = 3,
         SimulatedShiftSkipped = 4,
-        SimulatedNormal = 5
+        SimulatedNormal = 5,
+        CompletedActivity,
+        CorrectAnswer,
+        ThisActivity
     }
 }

@@ -40,6 +40,11 @@ namespace ValneRex.Enum
         AvatarPurchases,
 
         /// <summary>DataKey object's value for mazel cannon track </summary>
-        MazelCannonData
+        MazelCannonData,
+        AvatarItems,
+        Avatar,
+        MazelCoaster,
+        Track,
+        TutorialState
     }
 }

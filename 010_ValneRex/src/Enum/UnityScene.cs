@@ -6,5 +6,6 @@ namespace ValneRex.Enum
         /// The only scene.
         /// </summary>
         ILE = 0,
+        None
     }
 }

@@ -7,6 +7,11 @@ namespace ValneRex.Enum
         /// </summary>
         Scaling = 0,
         Bar = 1,
-        HorizontalScaling = 2
+        HorizontalScaling = 2,
+        CENTERLINEBITSPEAK,
+        SoundBar,
+        Spectrum,
+        VerticalLinesWavefront,
+        WaveForm
     }
 }

@@ -1,14 +1,6 @@
 using System;
 using ValneRex.Factory;
 
-namespace ValneRex.Factory
-{
-    /// <summary>
-    /// Handler with no arguments, raised when an activity timer fires.
-    /// </summary>
-    public delegate void ActivityTimerEventHandler();
-}
-
 namespace ValneRex.Framework
 {
     public interface IActivityTimer : IPausable, IDisposable

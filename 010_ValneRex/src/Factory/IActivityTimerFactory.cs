@@ -9,6 +9,6 @@ namespace ValneRex.Factory
         /// <summary>
         /// When repeats is false the timer fires only once.
         /// </summary>
-        IActivityTimer Create(int interval, ActivityTimerEventHandler activityTimerEventHandler, bool repeats);
+        IActivityTimer Create(int interval, ActivityTimerEventHandler activityTimerEventHandler, bool repeats = false);
     }
 }

@@ -17,6 +17,12 @@ namespace ValneRex.Framework
         GoogleBlanks = 9,
         MicrosoftNCSIs = 10,
         Apples = 11,
-        Ubuntus = 12
+        Ubuntus = 12,
+        CustomMethod,
+        AppleHTTPS,
+        Google,
+        HalfOpenTcp,
+        Microsoft,
+        MicrosoftHTTPS
     }
 }

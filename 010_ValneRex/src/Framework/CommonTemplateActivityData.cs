@@ -23,7 +23,12 @@ namespace ValneRex.Framework {
 			, Feedback2
 			, Feedback3
 			, Reward
-			, PostActivity
+			, PostActivity,
+			ActivityInstructions,
+			Background,
+			Backup,
+			Literal,
+			TimeOut
 		};
 
 		public enum KnownAudioBundleIDs
@@ -34,7 +39,11 @@ namespace ValneRex.Framework {
 			, Incorrect
 			, Intro
 			, Outro
-			, PreQuestionAudio
+			, PreQuestionAudio,
+			QuestionCorrect,
+			BackgroundMusic,
+			PreQuestion,
+			QuestionIncorrect
 		}
 
 		public enum ResolveAudioTo     

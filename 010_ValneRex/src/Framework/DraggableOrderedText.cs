@@ -7,7 +7,6 @@ using ValneRex.Factory;
 using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;
-using ValneRex.TypeHelpers;
 
 namespace ValneRex.Framework
 {

@@ -8,6 +8,9 @@ namespace ValneRex.Framework
         Get = 0,
         Put = 1,
         Post = 2,
-        Delete = 3
+        Delete = 3,
+        GET = Get,
+        PUT = Put,
+        POST = Post
     }
 }

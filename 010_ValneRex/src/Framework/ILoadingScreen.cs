@@ -11,14 +11,23 @@ namespace ValneRex.Framework
         Spanish,
         AvatarCustomization,
         JungleHabitat,
-        MazelCoaster
+        MazelCoaster,
+        Connecting,
+        GoingToMuseumShakeReward,
+        GoingToMuseumStackReward,
+        GoingToMuseumTapReward,
+        NoBikes_Snail
     }
 
     public enum WaitState
     {
         Interacting,
         Loading,
-        InteractionBlocked
+        InteractionBlocked,
+        ExpectingWait,
+        Impatient,
+        Inactive,
+        PreferWaiting
     }
 
     /// <summary>

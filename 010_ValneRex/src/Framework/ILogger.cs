@@ -15,7 +15,10 @@ namespace ValneRex.Framework
         Info,
         Verbose,
         Debug,
-        All
+        All,
+        Trace,
+        Warning = Warn,
+        ERROR = Error
     }
 
     /// <summary>

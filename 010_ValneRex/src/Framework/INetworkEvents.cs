@@ -3,7 +3,9 @@ namespace ValneRex.Framework
     public enum NetworkFetchType
     {
         Media,
-        API
+        API,
+        GetWww,
+        Standard
     }
 
     /// <summary>

@@ -11,7 +11,12 @@ namespace ValneRex.Framework
         PendingVerification,
         Error,
         Mismatch,
-        NetVerified
+        NetVerified,
+        Down,
+        Up,
+        OK,
+        RESTRICTED,
+        Unknown
     }
 
     public delegate void StatusChangedDelegate(NetStatus newStatus);
@@ -29,7 +34,11 @@ namespace ValneRex.Framework
         ILEngine,
         ILCloud,
         ILMedia,
-        ThirdParty
+        ThirdParty,
+        BusinessLogic,
+        Logging,
+        MediaServer,
+        Syncronization
     }
 
     /// <summary>

@@ -5,7 +5,6 @@ using QuaviTix;
 using ValneRex.Components;
 using ValneRex.Enum;
 using ValneRex.Event;
-using ValneRex.Framework.IML;
 using ValneRex.Manager;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
@@ -16,8 +15,12 @@ namespace ValneRex.Framework
     /// A book page that is downloadable, visible and scalable, and that routes text, highlight and
     /// audio calls to its text boxes.
     /// </summary>
-    public interface IPage : IDownloadable, IVisibleComponent, IScalable
+    public interface IPage : IDownloadable, IVisibleComponent, IScalable, IDisposable
     {
+        double Width { get; }
+
+        double Height { get; }
+
         int PageNumber { get; }
 
         Common.Color PageNumberColor { get; }

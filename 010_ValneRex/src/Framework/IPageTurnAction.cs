@@ -7,7 +7,8 @@ namespace ValneRex.Framework
     public enum PageTurnDirection
     {
         Forward,
-        Backward
+        Backward,
+        Back
     }
 
     public enum TurnType

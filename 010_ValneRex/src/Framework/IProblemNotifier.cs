@@ -4,7 +4,11 @@ namespace ValneRex.Framework
     {
         None,
         NetworkLoading,
-        NetworkBad
+        NetworkBad,
+        Loading,
+        ProgramStop,
+        Bad,
+        IFX
     }
 
     public interface ITroubleshootingInfo

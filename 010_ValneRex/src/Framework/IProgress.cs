@@ -14,7 +14,25 @@ namespace ValneRex.Framework
         DownloadingAudio,
         DownloadingImages,
         DownloadingVideo,
-        DownloadingBundle
+        DownloadingBundle,
+        Empty,
+        Connecting,
+        Loading,
+        ClientVersion,
+        ConnectingToCloudServer,
+        Delayed_connecting,
+        Download_audio,
+        Download_data,
+        Download_images,
+        Download_media,
+        Download_video,
+        DownloadingContent,
+        DownloadingImage,
+        DownloadingMedia,
+        Encrypted,
+        LoadingInformation,
+        Pause_Version,
+        Version
     }
 
     /// <summary>

@@ -1,4 +1,3 @@
-using ValneRex.Framework.Data;
 
 namespace ValneRex.Framework
 {

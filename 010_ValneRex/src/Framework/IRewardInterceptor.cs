@@ -6,7 +6,16 @@ namespace ValneRex.Framework
         JungleHabitat,
         MouseTutorial,
         MazelCannon,
-        MazelCoaster
+        MazelCoaster,
+        Aquarium,
+        FishTank,
+        Ist,
+        NoReward,
+        Rocket,
+        Shake,
+        Stack,
+        StarField,
+        Tap
     }
 
     /// <summary>

@@ -12,7 +12,7 @@ namespace ValneRex.Framework
     /// <summary>
     /// A page's text box with word lookup, selection, highlight, bold and line audio.
     /// </summary>
-    public interface ITextBox : IDownloadable, IVisibleComponent
+    public interface ITextBox : IDownloadable, IVisibleComponent, IDisposable
     {
         /// <summary>
         /// instance chooses between repeated appearances of the same word.

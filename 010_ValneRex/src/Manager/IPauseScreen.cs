@@ -8,7 +8,9 @@ namespace ValneRex.Manager
     public enum PauseScreenMode
     {
         Pause,
-        Retry
+        Retry,
+        Activity,
+        Error
     }
 
     /// <summary>

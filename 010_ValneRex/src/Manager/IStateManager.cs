@@ -54,6 +54,16 @@ namespace ValneRex.Manager
 
         void RepeatInteraction();
 
+        /// <summary>
+        /// The interaction that runs next, once any waits have finished.
+        /// </summary>
+        void SetNextInteraction(int interaction);
+
+        /// <summary>
+        /// Starts the current state again at interaction 0.
+        /// </summary>
+        void RepeatState();
+
         void GoToState(int state);
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace ValneRex.Media
 		public string Name;
 		public Language? Language;
 		
-		public AudioLookup(string name, Language? firstLanguage)
+		public AudioLookup(string name, Language? firstLanguage = null)
 		{
 			Name = name;
 			Language = firstLanguage;

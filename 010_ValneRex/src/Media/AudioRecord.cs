@@ -11,6 +11,6 @@ namespace ValneRex.Media
 		/// <summary>
 		/// Audio has no width or height, so both are passed as null.
 		/// </summary>
-		public AudioRecord(int priority, string name, string md5, int fileSize, Language? oralLanguage) : base(priority, name, md5, fileSize, null, null) { OralLanguage = oralLanguage; }
+		public AudioRecord(int priority, string name, string md5, int fileSize, Language? oralLanguage = null) : base(priority, name, md5, fileSize, null, null) { OralLanguage = oralLanguage; }
 	}
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ValneRex.Assets;
 using ValneRex.Enum;
 using ValneRex.Sprites;
 

@@ -1,5 +1,4 @@
 using QuaviTix.Extensions;
-using ValneRex.Primitives.Components;
 using System;
 using System.Collections.Generic;
 using System.Linq;

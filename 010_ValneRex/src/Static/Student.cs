@@ -1,5 +1,6 @@
 using QuaviTix;
 using QuaviTix.Support;
+using WrittenLanguage = Lanvania.Data.Runtime.WrittenLanguage;
 
 namespace ValneRex.Static
 {

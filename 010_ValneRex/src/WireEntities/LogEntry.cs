@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Lanvania.WordGen.Utilities;
+using Platform = QuaviTix.Platform;
 
 namespace ValneRex.WireEntities
 {

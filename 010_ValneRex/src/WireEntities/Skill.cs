@@ -1,3 +1,5 @@
+using Lanvania.Data.Runtime;
+
 namespace ValneRex.WireEntities
 {
     /// <summary>

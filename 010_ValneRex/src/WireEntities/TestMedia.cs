@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Lanvania.Data.Static;
 
 namespace ValneRex.WireEntities
 {

@@ -156,7 +156,7 @@ namespace Lanvania.BuildTools
         {
             // This uses System.IO.File directly, not the injected IFile.
             using (var binaryReader = new BinaryReader(File.OpenRead(srcFileName)))
-            using (var binaryWriter = new BinaryWriter(File.OpenWrite(destFileName)))
+            using (var binaryWriter = new BinaryWriter(File.Create(destFileName)))
             {
                 // The filter is lazy and is enumerated by Write while both streams are still open.
                 var medias = CommonMediaFile.Read(binaryReader).Where(record => types.Contains(record.CompressionType));

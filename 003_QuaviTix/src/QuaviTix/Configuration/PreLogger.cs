@@ -1,5 +1,6 @@
 using System;
 using QuaviTix.Logging;
+using LogLevel = ValneRex.Framework.LogLevel;
 
 namespace QuaviTix.Configuration
 {

@@ -4,6 +4,7 @@ using System.Xml.Serialization;
 using QuaviTix.Attributes;
 using QuaviTix.Diagnostics;
 using QuaviTix.Util;
+using LogLevel = ValneRex.Framework.LogLevel;
 
 namespace QuaviTix.Logging
 {

@@ -111,7 +111,7 @@ namespace ValneRex.Components.CommonData
 		/// </summary>
 		WaitEvent SelectAnswer(string targetID, string answerID);
 
-		IAssessmentItem GetTarget(string targetId, int id);
+		IAssessmentItem GetTarget(string targetId, int id = -1);
 
 		/// <summary>
 		/// With useLastSelectedAnswer set, the most recently selected answer may be returned

@@ -8,7 +8,8 @@ namespace ValneRex.Components.MovingClickableObjectsComponent
 	public enum AttachedSpriteFrequency
 	{
 		Never,
-		FirstTimeOnly
+		FirstTimeOnly,
+		FirstOnly
 	}
 
 	/// <summary>

@@ -17,7 +17,7 @@ namespace Lanvania.Framework
         public object[] MessageArgs;
         public byte[] Token;
 
-        public LoginResult(bool success, LoginType loginType, string messageId, object[] messageArgs, byte[] token)
+        public LoginResult(bool success, LoginType loginType, string messageId, object[] messageArgs = null, byte[] token = null)
         {
             this.Success = success;
             this.LoginType = loginType;

@@ -1,5 +1,4 @@
 using System;
-using QuaviTix.CloudServices.JsonSerialization;
 
 namespace ValneRex.WireEntities.ActivityCompleted
 {

@@ -1,6 +1,7 @@
 using QuaviTix.Attributes;
 using QuaviTix.Settings;
 using Lanvania.Data.Runtime;
+using RunningState = ValneRex.Enum.RunningState;
 
 namespace QuaviTix.Configuration.Sections
 {

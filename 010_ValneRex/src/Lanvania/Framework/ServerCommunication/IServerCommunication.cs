@@ -21,7 +21,17 @@ namespace Lanvania.Framework.ServerCommunication
     {
         SessionTimeNearlyExpired,
         SessionTimeOverGracePeriod,
-        ForcedExit
+        ForcedExit,
+        AppCrashed,
+        Cancel,
+        Completed,
+        GoToTimeOutScreen,
+        PauseExitToLogin,
+        SwitchedUser,
+        UserInactive,
+        Normal,
+        Forced,
+        UserForced
     }
 
     public interface IServerCommunication

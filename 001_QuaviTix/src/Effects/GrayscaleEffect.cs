@@ -1,0 +1,9 @@
+namespace QuaviTix.Effects
+{
+    /// <summary>
+    /// Draws the image in shades of gray, as a grayed-out sprite.
+    /// </summary>
+    public class GrayscaleEffect : IEffect
+    {
+    }
+}

@@ -1,0 +1,134 @@
+namespace QuaviTix
+{
+    /// <summary>
+    /// A rectangle on the stage: X and Y are its top-left corner, y pointing down.
+    /// </summary>
+    public struct Rect
+    {
+        /// <summary>
+        /// The whole 800x600 stage.
+        /// </summary>
+        public static readonly Rect FullScreen = new Rect(0, 0, 800, 600);
+
+        public Rect(double x, double y, double width, double height)
+            : this()
+        {
+            X = x;
+            Y = y;
+            Width = width;
+            Height = height;
+        }
+
+        public Rect(Point location, Size size)
+            : this(location.X, location.Y, size.Width, size.Height)
+        {
+        }
+
+        public double X { get; set; }
+
+        public double Y { get; set; }
+
+        public double Width { get; set; }
+
+        public double Height { get; set; }
+
+        public double Left
+        {
+            get { return X; }
+        }
+
+        public double Top
+        {
+            get { return Y; }
+        }
+
+        public double Right
+        {
+            get { return X + Width; }
+        }
+
+        public double Bottom
+        {
+            get { return Y + Height; }
+        }
+
+        public double XMax
+        {
+            get { return X + Width; }
+        }
+
+        public double YMax
+        {
+            get { return Y + Height; }
+        }
+
+        public Point TopLeft
+        {
+            get { return new Point(X, Y); }
+        }
+
+        public Point TopRight
+        {
+            get { return new Point(X + Width, Y); }
+        }
+
+        public Point BottomLeft
+        {
+            get { return new Point(X, Y + Height); }
+        }
+
+        public Point BottomRight
+        {
+            get { return new Point(X + Width, Y + Height); }
+        }
+
+        /// <summary>
+        /// The centre on the stage.
+        /// </summary>
+        public Point Center
+        {
+            get { return new Point(X + Width / 2, Y + Height / 2); }
+        }
+
+        /// <summary>
+        /// The centre measured from the rectangle's own top-left corner.
+        /// </summary>
+        public Point RelativeCenter
+        {
+            get { return new Point(Width / 2, Height / 2); }
+        }
+
+        /// <summary>
+        /// Edges are inclusive.
+        /// </summary>
+        public bool Contains(Point point)
+        {
+            return point.X >= X && point.X <= X + Width && point.Y >= Y && point.Y <= Y + Height;
+        }
+
+        public static bool operator ==(Rect a, Rect b)
+        {
+            return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height;
+        }
+
+        public static bool operator !=(Rect a, Rect b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Rect && this == (Rect)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Width.GetHashCode() * 17) ^ (Height.GetHashCode() * 31);
+        }
+
+        public override string ToString()
+        {
+            return string.Format("({0}, {1}, {2}, {3})", X, Y, Width, Height);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace ValneRex.Automation
+{
+    /// <summary>
+    /// Mouse buttons by the number Unity's Input gives them: left 0, right 1.
+    /// </summary>
+    public enum MouseButton
+    {
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,9 @@
+namespace ValneRex.Components.MovingClickableObjectsComponent
+{
+    /// <summary>
+    /// Where moving objects travel; the horizontal and vertical distributions say how.
+    /// </summary>
+    public interface IMovementDistribution
+    {
+    }
+}

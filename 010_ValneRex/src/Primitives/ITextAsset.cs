@@ -1,0 +1,12 @@
+namespace ValneRex.Primitives
+{
+    /// <summary>
+    /// A text or binary asset.
+    /// </summary>
+    public interface ITextAsset
+    {
+        byte[] Bytes { get; }
+
+        string Text { get; }
+    }
+}

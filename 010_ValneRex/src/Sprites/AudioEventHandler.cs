@@ -1,0 +1,4 @@
+namespace ValneRex.Sprites
+{
+    public delegate void AudioEventHandler(object sender, AudioEventArgs e);
+}

@@ -1,0 +1,9 @@
+namespace ValneRex.Sprites
+{
+    /// <summary>
+    /// A bar showing a level, made by ILevelBarFactory.
+    /// </summary>
+    public interface ILevelBar
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using QuaviTix;
+using ValneRex.Event;
+using ValneRex.Framework;
+
+namespace ValneRex.Sprites
+{
+    /// <summary>
+    /// A pointer graphic that runs along sequences of paths, as when showing how to trace a
+    /// letter.
+    /// </summary>
+    public interface IPointer : IGraphic, IPausable
+    {
+        PathInfo[] LastPathRan { get; }
+
+        PointerWaitEvent ReplayLastSequence();
+    }
+}
