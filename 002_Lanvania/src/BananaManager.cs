@@ -47,7 +47,7 @@ public class BananaManager : MonoBehaviour
     private void ModeChange()
     {
         // Only pauses the meter when leaving Playing mode.
-        if (_game.Mode != MonkeyRushGame.GameMode.Playing)
+        if (_game.Mode != GameMode.Playing)
         {
             _reloadMeter.Pause();
         }

@@ -17,9 +17,25 @@ public class NoopRewardScreen : IDisposable, IRewardScreen, ISpritesUsed
 
     public bool RewardsPresented { get; private set; }
 
-    public void AddReward(int count, BoosterBit boosterBit)
+    public void AddReward(int count, IBoosterBit boosterBit)
     {
         
+    }
+
+    public void RewardScreenState()
+    {
+    }
+
+    public void DoRewardPresentation(List<BoosterBitAwardSet> awardSets)
+    {
+    }
+
+    public void ShowMuseumMenu()
+    {
+    }
+
+    public void Dispose()
+    {
     }
 
     public int ZIndex { get; set; }

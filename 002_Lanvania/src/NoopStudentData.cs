@@ -1,6 +1,5 @@
 using System;
 using Lanvania.Business.Model;
-using ValneRex.Activities;
 
 /// <summary>
 /// Student progress with no backing data: numbers read 0, BitsAssignedFromTeacher is null, and
@@ -60,6 +59,10 @@ public class NoopStudentData : IStudentData
     public void OverwriteBoosterBitsAndXP(int boosterBits, int xp)
     {
         // no data.
+    }
+
+    public void TeacherBitsAwarded()
+    {
     }
 
     public void SaveChanges()

@@ -74,4 +74,29 @@ public class TweenableTransformPosition : MonoBehaviour, ITweenable
                                                     "ignoretimescale", true));
         }
     }
+
+    public void StartTweenLoop()
+    {
+        StartTweenLoop(TweenTime);
+    }
+
+    /// <summary>
+    /// Slides from From to To and back until StopTween.
+    /// </summary>
+    public void StartTweenLoop(float time)
+    {
+        _trans.localPosition = From;
+        iTween.MoveTo(gameObject, iTween.Hash("position", To,
+                                                "islocal", true,
+                                                "time", time,
+                                                "easetype", EaseType,
+                                                "looptype", "pingpong",
+                                                "ignoretimescale", true));
+    }
+
+    public void StopTween()
+    {
+        _trans.localPosition = From;
+        iTween.Stop(gameObject);
+    }
 }

@@ -15,6 +15,8 @@ using ValneRex.Sprites;
 using ValneRex.Static;
 using UnityEngine;
 using Rect = QuaviTix.Rect;
+using AudioType = ValneRex.Enum.AudioType;
+using Color = UnityEngine.Color;
 
 namespace SelvoVel.SilabasRepaso
 {

@@ -33,6 +33,11 @@ namespace UnityEngine
         public float depth { get; set; }
 
         /// <summary>
+        /// The part of the screen the camera draws to, in viewport coordinates (0 to 1).
+        /// </summary>
+        public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+
+        /// <summary>
         /// The camera covers the whole screen.
         /// </summary>
         public int pixelWidth

@@ -31,6 +31,11 @@ namespace UnityEngine
             get { return new Color(0f, 0f, 1f, 1f); }
         }
 
+        public static Color gray
+        {
+            get { return new Color(0.5f, 0.5f, 0.5f, 1f); }
+        }
+
         /// <summary>
         /// Linear interpolation of each channel, t clamped to [0, 1].
         /// </summary>

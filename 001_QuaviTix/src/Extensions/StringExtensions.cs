@@ -333,5 +333,19 @@ namespace QuaviTix.Extensions {
 			// The value is added without escaping.
 			return url + queryIndicator + parameter + "=" + value;
 		}
+
+		/// <summary>
+		/// The colour of the first color tag in the text, "&lt;color=#RRGGBB&gt;" or "#RRGGBBAA";
+		/// the default colour when there is none.
+		/// </summary>
+		public static Color GetColorFromText(this string s) {
+			var match = Regex.Match(s, "<color=#([0-9a-fA-F]{6})([0-9a-fA-F]{2})?>");
+			if (!match.Success) {
+				return default(Color);
+			}
+			var hex = match.Groups[1].Value + (match.Groups[2].Success ? match.Groups[2].Value : "FF");
+			return new Color(Convert.ToInt32(hex.Substring(0, 2), 16), Convert.ToInt32(hex.Substring(2, 2), 16),
+				Convert.ToInt32(hex.Substring(4, 2), 16), Convert.ToInt32(hex.Substring(6, 2), 16));
+		}
 	}
 }

@@ -1,8 +1,6 @@
 using Assets.Source.Framework;
 using SelvoVel.Helpers;
-using SelvoVel.Interfaces;
 using SelvoVel.Media;
-using SelvoVel.Statistics;
 using QuaviTix;
 using QuaviTix.Tasks;
 using Lanvania.Framework;

@@ -1,4 +1,3 @@
-using SelvoVel.Statistics;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Primitives;
@@ -31,7 +30,7 @@ namespace SelvoVel
         /// Unlike the parameterless overload, this one supplies an interval, handler and repeat
         /// flag at construction. The pause manager is passed last here.
         /// </summary>
-        public IActivityTimer Create(int interval, ActivityTimerEventHandler activityTimerEventHandler, bool repeats)
+        public IActivityTimer Create(int interval, ActivityTimerEventHandler activityTimerEventHandler, bool repeats = false)
         {
             var timer = new ActivityTimer(_dateTime, _stateManager, interval, activityTimerEventHandler, repeats, _pauseManager);
             return timer;

@@ -40,7 +40,7 @@ namespace SelvoVel
 			_preferences = preferences;
 			// Each product keeps its own stored media version, so the two products never read or
 			// overwrite each other's value.
-			_mediaVersionKey = productFeatureInfo.ProductFeature == ProductFeature.Lanvania ? "MediaVersion" : "MediaVersionSpanish";
+			_mediaVersionKey = productFeatureInfo.ProductFeature == ValneRex.Enum.Product.Lanvania ? "MediaVersion" : "MediaVersionSpanish";
 		}
 		
 		public override Common.Tasks.Task Start()

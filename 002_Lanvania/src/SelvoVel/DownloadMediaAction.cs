@@ -11,7 +11,6 @@ using ValneRex.Framework;
 using ValneRex.Primitives;
 using Lanvania.Services.RequestsAndResponses;
 using QuaviTix.Enums;
-using Lanvania.Services.Interfaces;
 
 namespace SelvoVel
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Source.Unity;
 using QuaviTix;
 using QuaviTix.Tasks;
 using ValneRex.Framework;

@@ -1,6 +1,5 @@
 using SelvoVel.Media;
 using SelvoVel.Sprites;
-using Lanvania.Framework.Sprites.Factories;
 using ValneRex.Factory;
 using ValneRex.Primitives;
 using System;

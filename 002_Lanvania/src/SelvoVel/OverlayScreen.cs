@@ -4,8 +4,6 @@ using Uniject.Impl;
 using System;
 using ValneRex.Sprites;
 
-using Logger = Uniject.Impl.Logger;
-
 namespace SelvoVel
 {
     /// <summary>

@@ -226,7 +226,7 @@ namespace SelvoVel
                 _recordingAudioClips[_currentRecordingName] = _microphone.Recording;
             }
 
-            _mediaElementLoaderFactory.CreateRecording(audioRecord, _microphone.Recording?.ConvertToUnityAudioClip());
+            _mediaElementLoaderFactory.CreateRecording(audioRecord, _microphone.Recording?.ConvertToAUnityAudioClip());
 
             // An entry already stored under this name is kept, so the first AudioRecord for a name
             // stays in the media set.

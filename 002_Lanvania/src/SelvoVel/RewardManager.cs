@@ -27,7 +27,7 @@ namespace SelvoVel
         private IBoosterBit _orangeBoosterBit;
         bool _rewardsStarted;
 
-        public List<BoosterBit> EarnedBits { get; set; }
+        public List<IBoosterBit> EarnedBits { get; set; }
         
         public bool RewardsPresented { get; set; }
         

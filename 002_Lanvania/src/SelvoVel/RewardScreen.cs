@@ -3,7 +3,6 @@ using Assets.Source.Framework.RewardScreen;
 using SelvoVel.Framework;
 using Lanvania.Automation;
 using QuaviTix;
-using QuaviTix.AudioClass;
 using QuaviTix.Tasks;
 using ValneRex;
 using ValneRex.Event;
@@ -718,7 +717,7 @@ namespace SelvoVel
         {
             _boosterBitsAppearedIndex++;
 
-            _audioManager.PlaySfx(_boosterBitAppearance, 0.5f, repInfEachLoc: false, respectMute: false);
+            _audioManager.PlaySfx(_boosterBitAppearance, 0.5f, false, false);
             _logger.Debug("Next BoosterBit");
         }
 
@@ -746,11 +745,11 @@ namespace SelvoVel
             {
                 if (e.BoosterBit.CollectionColor == BoosterBitColor.Purple)
                 {
-                    _audioManager.Play(_boosterBitPurpleCollection, respectMute: false);
+                    _audioManager.Play(_boosterBitPurpleCollection, false);
                 }
                 else
                 {
-                    _audioManager.Play(_boosterBitCollection, respectMute: false);
+                    _audioManager.Play(_boosterBitCollection, false);
                 }
             }
 

@@ -1,8 +1,6 @@
 using Assets.Source.Framework.RewardScreen;
-using Assets.Source.Manager;
 using SelvoVel.Framework;
 using QuaviTix;
-using QuaviTix.AudioClass;
 using QuaviTix.Tasks;
 using ValneRex;
 using ValneRex.Event;

@@ -1,5 +1,4 @@
 using System;
-using Lanvania.Espanol;
 using QuaviTix;
 using ValneRex.Event;
 using ValneRex.Factory;
@@ -8,7 +7,6 @@ using ValneRex.Manager;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using ValneRex.Static;
-using Lanvania.Services.RequestsAndResponses.Unity;
 using ValneRex;
 
 namespace SelvoVel

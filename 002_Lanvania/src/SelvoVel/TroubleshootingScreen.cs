@@ -1,6 +1,7 @@
 using System;
 using QuaviTix;
 using QuaviTix.Extensions;
+using QuaviTix.Web.Util;
 using Lanvania.Framework.ServerCommunication;
 using ValneRex.Event;
 using ValneRex.Factory;

@@ -208,7 +208,7 @@ namespace SelvoVel.ActivityMenu
 		/// </summary>
 		public override void Gray()
 		{
-			((Background as IGraphic).Gray());
+			(Background as IGraphic).Gray();
 		}
 
 

@@ -14,7 +14,6 @@ using System.IO;
 using System.Xml.Linq;
 using ValneRex.Media;
 using QuaviTix.Extensions;
-using QuaviTix.Services;
 
 namespace SelvoVel.ActivityTemplates
 {

@@ -1,14 +1,11 @@
 using ValneRex.Enum;
-using ValneRex.Exceptions;
 using ValneRex.Media;
 using ValneRex.Primitives;
-using ValneRex.Content;
 using ValneRex.Framework;
 using ValneRex.Event;
 using ValneRex.Sprites;
 using ValneRex.Components;
 using ValneRex.Manager;
-using ValneRex.Event.EventArgs;
 using QuaviTix;
 using ValneRex.Components.SentenceBuilderComponent;
 using ValneRex.Factory;

@@ -1,10 +1,8 @@
 using ValneRex.Components.SentenceBuilderComponent;
 using ValneRex.Enum;
-using ValneRex.Exceptions;
 using ValneRex.Event;
 using ValneRex.Media;
 using ValneRex.Primitives;
-using ValneRex.Content;
 using ValneRex.Framework;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System;
-using SelvoVel.CompoundWorld;
 using QuaviTix;
 using ValneRex;
 using ValneRex.Attributes;
@@ -18,7 +17,7 @@ namespace SelvoVel.CongratulationsScreen
     /// </summary>
     [ActivityVisibility(ReleaseLevel.Unpublished, ReleaseVisibility.Internal)]
     [ProductFeature(Product.All)]
-    public class CongratulationsScreen : Interface.Sprites.Activity
+    public class CongratulationsScreen : Activity
     {
         #region Constructor
 

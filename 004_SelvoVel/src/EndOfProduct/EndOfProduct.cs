@@ -4,7 +4,6 @@ using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Sprites;
 using ValneRex.Static;
-using ValneRex.Support;
 
 namespace SelvoVel.EndOfProduct
 {

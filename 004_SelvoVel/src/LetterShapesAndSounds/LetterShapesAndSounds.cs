@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QuaviTix;
-using QuaviTix.Telemetry;
-using ValneRex.Assessment;
-using ValneRex.Assessment.Events;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Event;
@@ -12,7 +9,6 @@ using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;
 using QuaviTix.Effects;
-using QuaviTix.Xml;
 using SelvoVel.Extensions;
 
 namespace SelvoVel.LetterShapesAndSounds
@@ -81,6 +77,11 @@ namespace SelvoVel.LetterShapesAndSounds
         private IGraphic _startDot;
         private int _errors;
         protected int _timesTraced;
+
+        // The points of the current stroke, relative to the letter: its start, the letter's
+        // additional cross points and its end; _tracePointsReached counts those passed in order.
+        private List<Point> _tracePoints;
+        private int _tracePointsReached;
 
         private IVideo _vIntro;
 
@@ -320,8 +321,6 @@ namespace SelvoVel.LetterShapesAndSounds
                     _gLetter.Visible = true;
                     break;
                 case 4:
-                    // TRACE_LETTER has no handler in this class, so the tracing step that follows
-                    // must come from a subclass or the base activity.
                     StateManager.GoToState(TRACE_LETTER);
                     break;
                 default:
@@ -360,6 +359,109 @@ namespace SelvoVel.LetterShapesAndSounds
 
             _aLSAS_20.Started += OnShowReplay2Button;
             _aLSAS_20.Stopped += OnHideReplay2Button;
+        }
+
+        /// <summary>
+        /// The letter is traced stroke by stroke: the arrow shows a stroke (7), its start and end
+        /// dots are placed (8), and the state waits at interaction -1 while the child traces it
+        /// (9). After the last stroke the trace is counted (12) and play again or move on is
+        /// offered; play again comes back in at interaction 2.
+        /// </summary>
+        [State(TRACE_LETTER)]
+        public void TraceLetter()
+        {
+            switch (StateManager.Interaction)
+            {
+                case 0:
+                    InitializeCommonTracingMedia();
+                    InitializeEndOfTracingMedia();
+                    _playAgainOrMoveOn = new AudioSequence(_aLSAS_19, _aLSAS_20);
+                    break;
+                case 1:
+                    // The paths are shifted by the letter's location when set, so the letter must
+                    // already be in place.
+                    _arrow.SetPathSequence(_dataProvider.GetTracingPathForLetter(_targetLetter).ToArray());
+                    _drawingArea.ZIndex = TRACING_LETTER_Z;
+                    _arrow.ZIndex = TRACING_ARROW_Z;
+                    _startDot.ZIndex = TRACING_START_DOT_Z;
+                    _endDot.ZIndex = TRACING_END_DOT_Z;
+                    _startDot.Visible = _endDot.Visible = false;
+                    _drawingArea.BrushColor = DrawingAndTrailColor;
+                    _drawingArea.PressBegan += OnTracePressBegan;
+                    _drawingArea.PressMoved += OnTracePressMoved;
+                    _drawingArea.PressEnded += OnTracePressEnded;
+                    _letterSoundTimer = InitializeActivityTimer(LETTER_SOUND_TIMER_DELAY, ActivityTimerEventHandler);
+                    // LETTER_DRAWING_TOLERANCE is in seconds; the timer restarts whenever a stroke
+                    // is begun at its start and moves on to the next state when it runs out.
+                    _drawingStartTimer = InitializeActivityTimer(LETTER_DRAWING_TOLERANCE * 1000, OnStartTimerEnded, false);
+                    break;
+                case 2:
+                    // Play again comes in here, so the buttons offered after the last trace go.
+                    NavBar.DisableButton(NavBarButton.REPLAY, true);
+                    NavBar.DisableButton(NavBarButton.REPLAY_2, true);
+                    break;
+                case 3:
+                    _drawingArea.Erase();
+                    _arrow.ResetToFirstSequence();
+                    StateManager.GoToInteraction(6);
+                    break;
+                case 6:
+                    StateManager.WaitFor(AudioManager.PlayInstruction(_aLSAS_10));
+                    break;
+                case 7:
+                    StateManager.WaitFor(_arrow.PlayNextSequence());
+                    break;
+                case 8:
+                    var paths = _arrow.LastPathRan;
+                    _tracePoints = new List<Point> { paths[0].StartPoint };
+                    _tracePoints.AddRange(_dataProvider.GetAdditionalCrossPoints(_targetLetter, _arrow.CurrentIndex));
+                    _tracePoints.Add(paths[paths.Length - 1].EndPoint);
+                    _tracePointsReached = 0;
+                    _startDot.Location = paths[0].StartPoint - new Point(_startDot.Width * 0.5, _startDot.Height * 0.5);
+                    _endDot.Location = paths[paths.Length - 1].EndPoint - new Point(_endDot.Width * 0.5, _endDot.Height * 0.5);
+                    _startDot.Visible = _endDot.Visible = true;
+                    break;
+                case 9:
+                    _drawingArea.Enable();
+                    AudioManager.AudioSequenceStarted += AudioOnStart;
+                    AudioManager.AudioSequenceStopped += AudioOnEnd;
+                    _letterSoundTimer.Start();
+                    EnableUserInput(15000, false);
+                    StateManager.GoToInteraction(-1);
+                    break;
+                case -1:
+                    // Repeats every frame while the child traces; the press handlers count the
+                    // points reached.
+                    if (_tracePoints != null && _tracePointsReached == _tracePoints.Count) StateManager.GoToInteraction(10);
+                    else StateManager.RepeatInteraction();
+                    break;
+                case 10:
+                    _drawingArea.Disable();
+                    _tracePoints = null;
+                    _letterSoundTimer.Stop();
+                    AudioManager.AudioSequenceStarted -= AudioOnStart;
+                    AudioManager.AudioSequenceStopped -= AudioOnEnd;
+                    break;
+                case 11:
+                    // The next stroke is shown and traced until every stroke of the letter is done.
+                    if (!_arrow.AllSequencesPlayed) StateManager.GoToInteraction(7);
+                    break;
+                case 12:
+                    _timesTraced++;
+                    break;
+                case 13:
+                    // LSAS_19 and LSAS_20 highlight the two buttons while they name them.
+                    NavBar.EnableButton(NavBarButton.REPLAY);
+                    NavBar.EnableButton(NavBarButton.REPLAY_2);
+                    StateManager.WaitFor(AudioManager.PlayInstruction(_playAgainOrMoveOn));
+                    break;
+                case 14:
+                    EnableUserInput(15000, false);
+                    break;
+                default:
+                    StateManager.RepeatInteraction();
+                    break;
+            }
         }
 
         [State(SELECT_FIRST_LETTER_OF_WORD)]
@@ -961,6 +1063,35 @@ namespace SelvoVel.LetterShapesAndSounds
         private void OnStartReached(object sender, EventArgs args)
         {
             _drawingStartTimer.Restart();
+        }
+
+        /// <summary>
+        /// A stroke is traced when a press begins within DistanceStartEndTolerance of its start and
+        /// then passes its cross points and its end in order; a press that ends short of that is
+        /// a failed trace.
+        /// </summary>
+        private void OnTracePressBegan(object sender, PressEventArgs args)
+        {
+            _tracePointsReached = 0;
+            if (ReachTracePoint(args.Point)) OnStartReached(sender, args);
+        }
+
+        private void OnTracePressMoved(object sender, PressEventArgs args)
+        {
+            if (_tracePointsReached > 0) ReachTracePoint(args.Point);
+        }
+
+        private void OnTracePressEnded(object sender, PressEventArgs args)
+        {
+            if (_tracePoints != null && _tracePointsReached < _tracePoints.Count) HandleFailedTrace(sender, args);
+        }
+
+        private bool ReachTracePoint(Point pressPoint)
+        {
+            if (_tracePoints == null || _tracePointsReached >= _tracePoints.Count) return false;
+            if ((pressPoint - _gLetter.ScreenLocation).DistanceFrom(_tracePoints[_tracePointsReached]) > DistanceStartEndTolerance) return false;
+            _tracePointsReached++;
+            return true;
         }
 
         /// <summary>

@@ -6,33 +6,13 @@ using ValneRex;
 using QuaviTix;
 using ValneRex.Sprites;
 using ValneRex.Event;
-using QuaviTix.Highlight;
-using System.Runtime.Remoting.Messaging;
-using SelvoVel.ActivityDataProvider;
-using QuaviTix.Constants;
 using SelvoVel.LetterShapesAndSounds;
 using ValneRex.Manager;
-using ValneRex.Zone;
 using ValneRex.Media;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 
-using ValneRex.Data;
-using QuaviTix.Client;
-using QuaviTix.Latch;
-using SelvoVel.ActivityDataProvider.DataModels;
-
-using QuaviTix.Fonts;
 using QuaviTix.Effects;
-using QuaviTix.Spelling;
-using ValneRex.Util.Logging;
-using SelvoVel.LetterLocationMatch;
-using ValneRex.Media.Util;
-using SelvoVel.HelperClasses;
-using ValneRex.Node;
-using ValneRex.Control;
-using ValneRex.Zone.State;
-using QuaviTix.Shapes;
 
 namespace SelvoVel.LasLetrasYSusSonidos
 {

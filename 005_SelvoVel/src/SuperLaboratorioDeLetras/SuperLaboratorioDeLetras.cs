@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using SelvoVel.BuildAMonster;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
-using QuaviTix.Sprites;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Media;
 using ValneRex.Sprites;
 using ValneRex.Framework;
-using ValneRex.Presets;
 using ValneRex.Static;
 
 namespace SelvoVel.SuperLaboratorioDeLetras

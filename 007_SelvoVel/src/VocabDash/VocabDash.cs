@@ -13,12 +13,12 @@ using ValneRex.Media;
 using ValneRex.Sprites;
 using ValneRex.Enum;
 using QuaviTix.DynamicDataPOCOs;
-using Spritesheet=ValneRex.Sprites.Spritesheet;
 using Uniject;
 using UnityEngine;
 using Input=UnityEngine.Input;
 using Object=UnityEngine.Object;
 using KeyCode=QuaviTix.KeyCode;
+using AudioType=ValneRex.Enum.AudioType;
 
 
 namespace SelvoVel.VocabDash {
@@ -289,7 +289,7 @@ namespace SelvoVel.VocabDash {
                 DoorSfx = InitializeAudio("Door_SFX", AudioType.Sfx, AudioRequirement.Mandatory);
                 BackgroundSong = InitializeAudio("BackgroundSong", AudioType.Sfx, AudioRequirement.Mandatory);
 
-                ProgressBar = ProgressDotsFactory.Create(NumOfQuestions, ProgressDotColor.White);
+                ProgressBar = ProgressDotsFactory.Create(NumOfQuestions);
                 StateManager.WaitFor(ProgressBar.Download());
                 break;
             case 4:

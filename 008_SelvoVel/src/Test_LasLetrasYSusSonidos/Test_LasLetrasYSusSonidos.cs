@@ -1,4 +1,3 @@
-using Lanvania.Espanol.Snowboard;
 using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Manager;
@@ -10,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using QuaviTix;
-using ValneRex.Input;
 using Lanvania.Automation;
 using SelvoVel.LasLetrasYSusSonidos;
 

@@ -9,7 +9,7 @@ namespace ValneRex.Sprites
     /// An image sprite from a media set. It can be highlighted, grayed and blinked, either by an
     /// effect or by an overlay sprite shown over it.
     /// </summary>
-    public interface IGraphic : ISprite, IHighlightable, IGrayable, IBlinkable, IDownloadable
+    public interface IGraphic : ISprite, IHighlightable, IGrayable, IBlinkable, IDownloadable, ISpriteShell
     {
         /// <summary>
         /// Overlay shown while highlighted, in place of HighlightEffect.

@@ -12,6 +12,16 @@ namespace ValneRex.Sprites
     {
         PathInfo[] LastPathRan { get; }
 
+        int CurrentIndex { get; }
+
+        bool AllSequencesPlayed { get; }
+
+        void SetPathSequence(params PathInfo[] pathsInfo);
+
+        void ResetToFirstSequence();
+
+        PointerWaitEvent PlayNextSequence();
+
         PointerWaitEvent ReplayLastSequence();
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using QuaviTix;
-using QuaviTix.Data;
 using System;
 
 namespace SelnoBex

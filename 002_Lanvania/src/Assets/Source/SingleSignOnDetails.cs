@@ -2,7 +2,6 @@ using System;
 using Agatha.Common;
 using SelvoVel;
 using QuaviTix.Tasks;
-using Lanvania.Espanol3D;
 using Lanvania.Framework;
 using ValneRex.Enum;
 using ValneRex.Framework;

@@ -6,11 +6,9 @@ using SelvoVel;
 using Lanvania.Services.RequestsAndResponses;
 using ValneRex;
 using ValneRex.Attributes;
-using ValneRex.Business;
 using ValneRex.Enum;
 using ValneRex.Framework;
 using Lanvania.Framework.ServerCommunication;
-using ValneRex.Service;
 
 namespace Lanvania.Framework
 {
@@ -201,7 +199,7 @@ namespace Lanvania.Framework
         {
             List<ActivityMetaData> activities = GetAllActivitiesInAssembly(typeof(Activities.SuperLaboratorioDeLetras.SuperLaboratorioDeLetras));
 
-            activities.AddRange(GetAllActivitiesInAssembly(typeof(Activities.VocabularioDeLecturaPractica.VocabularioDeLecturaPractica)));
+            activities.AddRange(GetAllActivitiesInAssembly(typeof(Activities.SilabasRepaso.SilabasRepaso)));
                                                                                 
             if (includeTemplatedActivities)
             {

@@ -10,6 +10,7 @@ using ValneRex.Framework;
 using ValneRex.Primitives;
 using ValneRex.Static;
 using ValneRex.WireEntities;
+using WrittenLanguage = Lanvania.Data.Runtime.WrittenLanguage;
 
 namespace Lanvania.Framework
 {
@@ -143,7 +144,7 @@ namespace Lanvania.Framework
         }
 
         private void SetStudentDetails(string response) {
-            Dictionary<string, object> studentData = _dynamicDataProvider.ToDictionary<object>(response);
+            Dictionary<string, object> studentData = _dynamicDataProvider.ToDictionary(response);
             global::ValneRex.Static.Student.L1 = (Language)Enum.Parse(typeof(Language), studentData["firstLanguage"].ToString());
             global::ValneRex.Static.Student.WrittenLanguage = (WrittenLanguage)Enum.Parse(typeof(WrittenLanguage), studentData["writtenLanguage"].ToString());
             if (studentData.ContainsKey("sessionTime") && studentData["sessionTime"] is long)
@@ -151,7 +152,7 @@ namespace Lanvania.Framework
             else
                 _sessionTimes.SessionPrescribedTime = TimeSpan.MaxValue;
 
-            _sessionTimes.SessionStarted(clearPrefs: true, syncDuringLogin: true);
+            _sessionTimes.SessionStarted(shouldSendHeartbeat: true);
         }
 
         private Product GetProductFromPrefs() {

@@ -5,6 +5,7 @@ using ValneRex;
 using ValneRex.Framework;
 using ValneRex.Primitives;
 using ValneRex.WireEntities;
+using Lanvania.Framework.ServerCommunication;
 
 namespace Lanvania.Framework
 {

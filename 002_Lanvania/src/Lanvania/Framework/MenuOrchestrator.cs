@@ -5,10 +5,8 @@ using ValneRex;
 using ValneRex.Enum;
 using ValneRex.Framework;
 using ValneRex.Manager;
-using ValneRex.Payload;
 using ValneRex.Primitives;
 using ValneRex.Static;
-using ValneRex.StudentLoad.Messages;
 using QuaviTix.Extensions;
 
 namespace Lanvania.Framework

@@ -5,6 +5,7 @@ using Assets.Source.Framework.ServerCommunication;
 using QuaviTix;
 using QuaviTix.Tasks;
 using Lanvania.Framework.ServerCommunication;
+using Lanvania.WordGen.Utilities;
 using ValneRex.Enum;
 using ValneRex.Factory;
 using ValneRex.Framework;

@@ -60,7 +60,7 @@ namespace Lanvania.Mercury
 			_audioSources.Add(new AudioSourceInfo(audioSource, audioSource.time, false));
 			// A later source of the same type replaces the stored reference, but earlier ones stay
 			// in the list.
-			if(type == AudioSourceType.Dialog)
+			if(type == AudioSourceType.InfoDialog)
 			{
 				_dialog = audioSource;
 			}

@@ -1,6 +1,4 @@
 using System.Linq;
-using Lanvania.Services.Networking.Protocol;
-using Lanvania.UI;
 using Uniject.Impl;
 using UnityEngine;
 using UnityEngine.UI;

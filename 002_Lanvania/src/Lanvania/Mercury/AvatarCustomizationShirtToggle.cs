@@ -1,4 +1,3 @@
-using Lanvania.UI;
 using UnityEngine.UI;
 
 namespace Lanvania.Mercury

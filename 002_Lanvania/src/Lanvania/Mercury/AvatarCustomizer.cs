@@ -347,14 +347,14 @@ namespace Lanvania.Mercury
             var random = 
                 new AvatarDataSerializable()
                 {
-                    SkinColor = Colors.Random,
-                    HairColor = Colors.Random,
-                    EyeColor = Colors.Random,
-                    ShirtColor = Colors.Random,
-                    ShirtColor2 = Colors.Random,
+                    SkinColor = QuaviTix.Colors.Random,
+                    HairColor = QuaviTix.Colors.Random,
+                    EyeColor = QuaviTix.Colors.Random,
+                    ShirtColor = QuaviTix.Colors.Random,
+                    ShirtColor2 = QuaviTix.Colors.Random,
                     ShirtPattern = GetRandomShirtPattern(),
-                    PantsColor = Colors.Random,
-                    PantsColor2 = Colors.Random,
+                    PantsColor = QuaviTix.Colors.Random,
+                    PantsColor2 = QuaviTix.Colors.Random,
                     PantsPattern = GetRandomPantsPattern(),
                     BodyThickness = (float)_randomFactory.NextDouble(),
                     ShirtType = _shirtItemManager.FetchRandomData().ID,
@@ -362,9 +362,9 @@ namespace Lanvania.Mercury
                     Hair = GetRandomHair(),
                     Glasses = GetRandomGlasses(),
                     Logo = GetRandomLogo(),
-                    ShoeColor = Colors.Random,
-                    HatColor = Colors.Random,
-                    HatColor2 = Colors.Random,
+                    ShoeColor = QuaviTix.Colors.Random,
+                    HatColor = QuaviTix.Colors.Random,
+                    HatColor2 = QuaviTix.Colors.Random,
                     PantsThickness = (float)_randomFactory.NextDouble()
                 };
 

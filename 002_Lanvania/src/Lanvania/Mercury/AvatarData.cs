@@ -3,7 +3,6 @@ using QuaviTix;
 using QuaviTix.Extensions;
 using ValneRex.Enum;
 using ValneRex.Framework;
-using ValneRex.Mercury;
 using Lanvania.Mercury.Utility;
 using Newtonsoft.Json;
 using Uniject.Impl;
@@ -50,12 +49,12 @@ namespace Lanvania.Mercury
         private readonly AvatarDataSerializable _defaults = new AvatarDataSerializable()
         {
             SkinColor = new Color(123, 100, 78),
-            HairColor = Colors.White,
+            HairColor = QuaviTix.Colors.White,
             EyeColor = new Color(120, 124, 125),
-            ShirtColor = Colors.White,
-            ShirtColor2 = Colors.Black,
-            PantsColor = Colors.White,
-            PantsColor2 = Colors.Black,
+            ShirtColor = QuaviTix.Colors.White,
+            ShirtColor2 = QuaviTix.Colors.Black,
+            PantsColor = QuaviTix.Colors.White,
+            PantsColor2 = QuaviTix.Colors.Black,
             BodyThickness = 0.5f,
             ShirtType = (int)ShirtType.SSlimS,
             ShirtPattern = 13,
@@ -64,9 +63,9 @@ namespace Lanvania.Mercury
             Hair = 1,
             Glasses = 1,
             Logo = 74,
-            ShoeColor = Colors.Black,
-            HatColor = Colors.White,
-            HatColor2 = Colors.Black,
+            ShoeColor = QuaviTix.Colors.Black,
+            HatColor = QuaviTix.Colors.White,
+            HatColor2 = QuaviTix.Colors.Black,
             PantsThickness = 1
         };
 

@@ -1,10 +1,8 @@
 using System;
 using QuaviTix.Extensions;
-using Lanvania.Espanol.Profiles;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using Lanvania.Espanol.Customizing;
 using Uniject.Impl;
 
 namespace Lanvania.Mercury

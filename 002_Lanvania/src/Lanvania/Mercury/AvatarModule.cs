@@ -1,13 +1,6 @@
 using Zenject;
 using UnityEngine;
-using Lanvania.Automation.Espanol;
-using Lanvania.Espanol3D.Avatar;
-using Lanvania.Espanol3D;
-using Lanvania.Unity3D.Test;
-using Lanvania.Unity;
 using Lanvania.Automation;
-using Lanvania.Espanol;
-using Lanvania.Espanol3D.UI;
 
 namespace Lanvania.Mercury
 {

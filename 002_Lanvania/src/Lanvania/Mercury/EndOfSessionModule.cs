@@ -1,7 +1,5 @@
-using GalteLin.Settings;
 using Zenject;
 using Lanvania.Framework.ServerCommunication;
-using Lanvania.Client.Common;
 using ValneRex.Framework;
 using UnityEngine;
 using Lanvania.Framework;

@@ -1,4 +1,3 @@
-using Lanvania.Mercury.Camera_System;
 
 namespace Lanvania.Mercury
 {

@@ -1,12 +1,5 @@
-using Lanvania.Automation.Espanol;
-using QuaviTix.Unity.Manager;
-using Lanvania.Espanol3D;
-using Lanvania.Espanol3D.Avatar;
-using Lanvania.Espanol3D.UI;
 using ValneRex.Primitives;
 using Lanvania.Services.RequestsAndResponses;
-using Lanvania.Services.RequestsAndResponses.Unity;
-using Lanvania.Unity3D.Test;
 using UnityEngine;
 using Uniject;
 using Zenject;

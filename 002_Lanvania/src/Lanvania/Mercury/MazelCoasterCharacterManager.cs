@@ -1,6 +1,5 @@
 using System.Linq;
 using SelvoVel.Extensions;
-using Lanvania.Automation.Events;
 using QuaviTix;
 using QuaviTix.Extensions;
 using ValneRex;

@@ -4,9 +4,7 @@ using ValneRex;
 using ValneRex.Manager;
 using ValneRex.Media;
 using QuaviTix.Tasks;
-using QuaviTix.Unity.SlotMachine;
 using SelvoVel;
-using SelvoVel.Automation;
 using QuaviTix;
 
 namespace Lanvania.Mercury

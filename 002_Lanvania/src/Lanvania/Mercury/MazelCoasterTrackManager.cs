@@ -2,13 +2,11 @@ using System.Collections;
 using System.Collections.Generic;
 using SelvoVel;
 using SelvoVel.Extensions;
-using Lanvania.Automation.Events;
 using QuaviTix.Extensions;
 using ValneRex;
 using ValneRex.Framework;
 using Zenject;
 using UnityEngine;
-using ObjectExtensions = ValneRex.Extensions.ObjectExtensions;
 using ValneRex.Enum;
 
 namespace Lanvania.Mercury

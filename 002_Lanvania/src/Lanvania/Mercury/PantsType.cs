@@ -1,12 +1,13 @@
 namespace Lanvania.Mercury
 {
     /// <summary>
-    /// Members take values 0 to 2 in order.
+    /// Members take values 0 to 3 in order.
     /// </summary>
     public enum PantsType
     {
         Leggings,
         Shorts,
-        Pants
+        Pants,
+        Slimmish
     }
 }

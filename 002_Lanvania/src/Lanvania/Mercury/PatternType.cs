@@ -6,6 +6,7 @@ namespace Lanvania.Mercury
     public enum PatternType
     {
         Shirt,
-        Pants
+        Pants,
+        Top = Shirt
     }
 }

@@ -1,10 +1,5 @@
-using Lanvania.Automation.Espanol;
-using Lanvania.Espanol3D;
-using Lanvania.Espanol3D.UI;
 using ValneRex.Primitives;
 using Lanvania.Services.RequestsAndResponses;
-using Lanvania.Services.RequestsAndResponses.Unity;
-using Lanvania.Unity3D.Test;
 using UnityEngine;
 using Zenject;
 

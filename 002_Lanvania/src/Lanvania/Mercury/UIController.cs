@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Uniject;
 using ValneRex.Framework;
-using Lanvania.Mercury.Models;
 using ValneRex.Primitives;
 using Zenject;
 

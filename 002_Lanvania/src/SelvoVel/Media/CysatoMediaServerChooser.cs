@@ -1,7 +1,5 @@
-using Lanvania.Exceptions;
 using ValneRex.Framework;
 using ValneRex.Media;
-using ValneRex.Payload;
 using ValneRex.Primitives;
 using System;
 using System.Collections.Generic;

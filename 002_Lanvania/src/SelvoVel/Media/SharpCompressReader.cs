@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using QuaviTix;
 using SharpCompress.Common;
-using SharpCompress.Reader;
+using SharpCompress.Readers;
 
 namespace SelvoVel.Media
 {
@@ -13,9 +13,9 @@ namespace SelvoVel.Media
     public class SharpCompressReader : IReader
     {
         private readonly string _localMediaDirectory;
-        private readonly SharpCompress.Reader.IReader _reader;
+        private readonly SharpCompress.Readers.IReader _reader;
 
-        public SharpCompressReader(string localMediaDirectory, SharpCompress.Reader.IReader reader, IFile file, IDirectory directory)
+        public SharpCompressReader(string localMediaDirectory, SharpCompress.Readers.IReader reader, IFile file, IDirectory directory)
         {
             _localMediaDirectory = localMediaDirectory;
             _reader = reader;
@@ -45,7 +45,7 @@ namespace SelvoVel.Media
 
             // Existing files are overwritten, and the entry's folder structure is recreated under
             // the media directory.
-            _reader.WriteEntryToDirectory(_localMediaDirectory, ExtractOptions.Overwrite | ExtractOptions.ExtractFullPath);
+            _reader.WriteEntryToDirectory(_localMediaDirectory, new ExtractionOptions { Overwrite = true, ExtractFullPath = true });
         }
 
         private bool IsInsideMediaDirectory(string entryKey)

@@ -1,7 +1,7 @@
 using System.IO;
 using QuaviTix;
 using SharpCompress.Common;
-using SharpCompress.Reader;
+using SharpCompress.Readers;
 
 namespace SelvoVel.Media
 {
@@ -20,9 +20,9 @@ namespace SelvoVel.Media
 
         public IReader Create(Stream archive)
         {
-            // KeepStreamsOpen leaves the archive stream open when the reader is done. The caller
+            // LeaveStreamOpen leaves the archive stream open when the reader is done. The caller
             // that opened the stream must close it.
-            return new SharpCompressReader(_localMediaDirectory, ReaderFactory.Open(archive, Options.KeepStreamsOpen), _file, _directory);
+            return new SharpCompressReader(_localMediaDirectory, ReaderFactory.Open(archive, new ReaderOptions { LeaveStreamOpen = true }), _file, _directory);
         }
     }
 }

@@ -6,7 +6,6 @@ using QuaviTix;
 using ValneRex.Primitives;
 using Uniject;
 using UnityEngine;
-using Lanvania.Espanol;
 using Rect = QuaviTix.Rect;
 using Lanvania.Business.Model;
 using ValneRex.Manager;

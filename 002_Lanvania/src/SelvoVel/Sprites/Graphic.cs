@@ -1,9 +1,6 @@
-using CallbackWrapper;
-using SelvoVel.Animation;
 using SelvoVel.Media;
 using QuaviTix;
 using QuaviTix.Effects;
-using ValneRex.Device;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Factory;

@@ -6,6 +6,7 @@ namespace SelvoVel.Sprites
 	public enum PressEventRegionType
 	{
 		BoundingBox,
-		OpaquePixels //More expensive, but excludes transparent pixels
+		OpaquePixels, //More expensive, but excludes transparent pixels
+		WholeSprite
 	}
 }

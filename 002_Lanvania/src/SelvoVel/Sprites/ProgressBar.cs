@@ -5,7 +5,6 @@ using QuaviTix;
 using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Factory;
-using SelvoVel.Factory;
 using ValneRex.Enum;
 
 

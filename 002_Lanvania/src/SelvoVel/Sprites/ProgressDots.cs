@@ -8,7 +8,6 @@ using QuaviTix;
 using SelvoVel.Media;
 using ValneRex.Media;
 using ValneRex.Factory;
-using SelvoVel.Factory;
 using ValneRex.Event;
 
 namespace SelvoVel.Sprites

@@ -1,5 +1,3 @@
-using CallbackWrapper;
-using SelvoVel.Animation;
 using QuaviTix;
 using Uniject;
 using ValneRex.Factory;

@@ -1,4 +1,3 @@
-using SelvoVel.Animation;
 using SelvoVel.Media;
 using QuaviTix;
 using Uniject;

@@ -1,7 +1,4 @@
-using Assets.Source.Framework.Components.CommonData.Factories;
 using Assets.Source.Framework.Components.Factory;
-using Assets.Source.Framework.Components.Factory.BlurSliderComponent;
-using Assets.Source.Framework.Components.Factory.CommonData;
 using Assets.Source.Framework.Components.Factory.MovingClickableObjectsComponent;
 using Assets.Source.Framework.Components.Factory.MultipleChoiceComponent;
 using Assets.Source.Framework.Components.Factory.DragAndDropComponent;
@@ -11,7 +8,6 @@ using SelvoVel.Media;
 using SelvoVel.Sprites;
 using Lanvania.Automation.Interface;
 using Lanvania.Framework.Components.Factory;
-using Lanvania.Framework.Sprites.Factories;
 using ValneRex.Components;
 using ValneRex.Factory;
 using ValneRex.Factory.DragAndDropComponent;
@@ -19,7 +15,6 @@ using ValneRex.Factory.MovingClickableObjectsComponent;
 using ValneRex.Factory.MultipleChoiceComponent;
 using ValneRex.Factory.SentenceBuilderComponent;
 using ValneRex.Framework;
-using Assets.Source.Framework.Components.Factory.HiddenObjectComponent;
 using Zenject;
 
 namespace Uniject.Impl

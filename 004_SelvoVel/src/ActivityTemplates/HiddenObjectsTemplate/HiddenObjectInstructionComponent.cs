@@ -48,7 +48,7 @@ namespace SelvoVel.ActivityTemplates.HiddenObjectsTemplate
         /// </summary>
         public void ShowReviewObjects()
         {
-            var data = _currentInstruction as HiddenObjectsComponent.ShowReviewObjects;
+            var data = _currentInstruction as ValneRex.Components.HiddenObjectsComponent.ShowReviewObjects;
             if (data == null)
             {
                 CompleteAction();

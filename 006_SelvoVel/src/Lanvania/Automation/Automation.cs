@@ -6,8 +6,6 @@ using System.Xml.Serialization;
 
 using QuaviTix;
 using SelvoVel;
-using SelvoVel.Timers;
-using SelvoVel.Logic;
 using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Enum;
@@ -132,7 +130,7 @@ namespace Lanvania.Automation
         /// The screenshot arrives through the callback as bytes, so callers must not expect it on
         /// return; a null rect or camera lets the implementation pick defaults.
         /// </summary>
-        void TakeScreenshot(System.Action<byte[]> completeAction, Rect? rect = null, ICamera camera = null);
+        void TakeScreenshot(System.Action<byte[]> completeAction, UnityEngine.Rect? rect = null, ICamera camera = null);
         void SnapshotMemory();
         string[] GetAutomation();
         void GetMachineName(string platform);

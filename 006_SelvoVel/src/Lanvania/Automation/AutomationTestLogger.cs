@@ -18,7 +18,7 @@ namespace Lanvania.Automation
         private readonly ILogger _logger;
         private readonly IRestClientFactory _restClientFactory;
 
-        private Interface.Primitives.IDateTime _dateTime;
+        private IDateTime _dateTime;
 
         private string _logFileName = string.Empty;
         private string _protocal = "http://";
@@ -40,7 +40,7 @@ namespace Lanvania.Automation
         /// </summary>
         public DateTime _knownPoint = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
 
-        public AutomationTestLogger(ILogger logger, IRestClientFactory restClientFactory, Interface.Primitives.IDateTime dateTime,IApplication app)
+        public AutomationTestLogger(ILogger logger, IRestClientFactory restClientFactory, IDateTime dateTime,IApplication app)
         {
             _logger = logger;
             _dateTime = dateTime;

@@ -499,11 +499,11 @@ namespace Uniject.Impl
         {
             // Z is fixed at -2000. Only touch slot 0 follows the pointer, so multi-finger
             // positions cannot be set through this method.
-            MousePosition = new Vector3(position.X, position.Y, -2000);
+            MousePosition = new Vector3((float)position.X, (float)position.Y, -2000);
 
             //Set single touch position
             var touch = _touches[0];
-            touch.Position = new Vector2(position.X, position.Y);
+            touch.Position = new Vector2((float)position.X, (float)position.Y);
         }
 
         public void PressMouseButton(int button)

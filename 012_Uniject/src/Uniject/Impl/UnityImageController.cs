@@ -1,5 +1,4 @@
 using System;
-using SelvoVel.Implementation;
 using QuaviTix;
 using QuaviTix.Effects;
 using ValneRex.Framework;
@@ -7,6 +6,7 @@ using ValneRex.Primitives;
 using Uniject;
 using Uniject.ActivityFramework;
 using UnityEngine;
+using UnitySpriteUtilities = Uniject.Impl.IGameObjectUtilities;
 
 
 namespace Uniject.Impl {

@@ -1,4 +1,3 @@
-using SelvoVel.Implementation;
 using QuaviTix.Effects;
 using ValneRex.Framework;
 using Uniject;

@@ -1,4 +1,3 @@
-using SelvoVel.Implementation;
 using ValneRex.Framework;
 using Uniject;
 using Uniject.ActivityFramework;

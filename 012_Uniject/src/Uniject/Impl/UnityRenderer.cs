@@ -1,3 +1,4 @@
+using Assets.Plugins.Uniject.Primitives;
 using ValneRex.Primitives;
 using UnityEngine;
 
@@ -6,7 +7,7 @@ namespace Uniject.Impl
 	/// <summary>
 	/// Every member looks up the Renderer component again on each access.
 	/// </summary>
-	public class UnityRenderer : ComponentBase, IRenderer
+	public class UnityRenderer : ComponentBase, IRenderer, IMeshRenderer
 	{
 		private readonly GameObject _gameObject;
 

@@ -2,8 +2,8 @@ using System.IO;
 using System.Text;
 using QuaviTix.Tasks;
 using ValneRex.Primitives;
-using SharpCompress.Archive;
-using SharpCompress.Archive.Tar;
+using SharpCompress.Archives;
+using SharpCompress.Archives.Tar;
 using SharpCompress.Common;
 using UnityEngine;
 

@@ -31,7 +31,7 @@ namespace Uniject.Impl
             _logger.Debug("Using LoadFromCacheOrDownload");
             // Bundle clients always use the standard timeout, are recreated on timeout, and are
             // not self-cleaning.
-            return new UnityWebClient(_gameObjectFactory.Create(false), WWW.LoadFromCacheOrDownload(url, version), recreateOnTimeout: true, timeout: timeout, selfCleanup: false);
+            return new UnityWebClient(_gameObjectFactory.Create(false), WWW.LoadFromCacheOrDownload(url, version), isAssetBundleClient: true, timeout: timeout, selfCleanup: false);
         }
 
         public override IWebClient CreateClient(string url, byte[] postData, Dictionary<string, string> headers, float timeout, bool selfCleanup)

@@ -1,6 +1,7 @@
 using System.Linq;
 using Lanvania.Business.Model;
 using ValneRex.Framework;
+using ActivitySavedData = ValneRex.WireEntities.ActivityCompleted.ActivitySavedData;
 
 namespace Lanvania.Framework.ServerCommunication
 {

@@ -77,7 +77,7 @@ namespace Lanvania.Framework.ServerCommunication
                     if (_authenticationInfo.LoggedInUser != null || _authenticationInfo.IsStudentLoggedIn)
                     {
                         _logger.Debug("User is logged in logging out.");
-                        _serverCommunication.TerminateSession(Interface.Enum.SessionEndingStatus.SwitchedUser)
+                        _serverCommunication.TerminateSession(SessionEndingStatus.SwitchedUser)
                             .ContinueWith(task =>
                             {
                                 _logger.Debug("logout successful.");

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Zenject;
-using Lanvania.Events;
 using UnityEngine;
 using ValneRex.Manager;
 using ValneRex.Framework;

@@ -1,4 +1,4 @@
-namespace Lanvania.Mercury.MazelCannon
+namespace Lanvania.Mercury
 {
     /// <summary>
     /// Something with a price that can be sold. Sold is the notification that a sale happened.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Lanvania.Mercury.MazelCannon
+namespace Lanvania.Mercury
 {
     /// <summary>
     /// Pays back part of an item's value when it is sold.

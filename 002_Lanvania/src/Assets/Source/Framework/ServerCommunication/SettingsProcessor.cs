@@ -50,7 +50,7 @@ namespace Assets.Source.Framework.ServerCommunication
             _sessionData = sessionData;
             _dynamicDataProvider = dynamicDataProvider;
             // English uses client_settings.json. Every other feature uses the Spanish file name.
-            _settingsFileName = productFeatureInfo.ProductFeature == ProductFeature.English ? "client_settings.json" : "client_settings_espanol.json";
+            _settingsFileName = productFeatureInfo.ProductFeature == Product.English ? "client_settings.json" : "client_settings_espanol.json";
         }
 
         /// <summary>

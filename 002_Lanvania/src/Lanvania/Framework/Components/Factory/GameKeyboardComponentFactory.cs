@@ -1,7 +1,6 @@
 namespace Lanvania.Framework.Components.Factory
 {
     using Lanvania.Framework.Components.Implementation;
-    using Lanvania.Framework.Models.Game;
     using ValneRex.Components;
     using ValneRex.Factory;
     using Uniject;

@@ -2,13 +2,11 @@ namespace Lanvania.Framework.Components.Factory
 {
     using System;
     using System.Collections.Generic;
-    using Lanvania.Framework.Primitives;
     using Lanvania.Framework.Components.Implementation;
     using ValneRex.Components;
     using ValneRex.Components.MovingClickableObjectsComponent;
     using ValneRex.Framework;
     using ValneRex.Media;
-    using Models.Widget;
     using ValneRex.Factory;
     using ValneRex.Primitives;
     using ValneRex.Sprites;

@@ -1,4 +1,3 @@
-using SelvoVel.Factory;
 using ValneRex.Components;
 using ValneRex.Framework;
 using Lanvania.Framework.Components.Implementation;

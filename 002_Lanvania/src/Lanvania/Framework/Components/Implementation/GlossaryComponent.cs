@@ -9,7 +9,6 @@ using ValneRex.Components;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Factory;
-using ValneRex.Log;
 using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Primitives;

@@ -46,7 +46,7 @@ namespace Lanvania.Framework.Components.Implementation
 			{
 				foreach (KeyValuePair<string, string> additionalAudio in data.AdditionalAudio)
 				{
-					AdditionalAudio[additionalAudio.Key] = audioFactory.Create(mediaSet, additionalAudio.Value, AudioType.EffectAudio, AudioRequirement.OnDemand);
+					AdditionalAudio[additionalAudio.Key] = audioFactory.Create(mediaSet, additionalAudio.Value, ValneRex.Enum.AudioType.EffectAudio, AudioRequirement.OnDemand);
 				}
 			}
 			Container.Location = data.Location;

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using QuaviTix.Extensions;
-using QuaviTix.Primitives;
 using QuaviTix.Tasks;
 using ValneRex.Framework;
 using ValneRex.Primitives;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using QuaviTix.Api;
-using QuaviTix.Concurrency;
 using QuaviTix.Extensions;
 using QuaviTix.Tasks;
 using ValneRex.Framework;

@@ -9,6 +9,7 @@ using ValneRex.Framework;
 using ValneRex.Media;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
+using HiddenObjectsTemplate = SelvoVel.ActivityTemplates.HiddenObjectsTemplate;
 
 namespace Assets.Source.Framework.Components.Factory
 {

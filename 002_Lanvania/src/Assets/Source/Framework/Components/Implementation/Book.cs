@@ -542,7 +542,7 @@ namespace Assets.Source.Framework.Components.Implementation
         {
             if (_enableGlossaryWords && _glossaryComponent != null && _findWordMode == false)
             {
-                var glossaryWordsAndWordCount = new List<QuaviTix.Tuple<string, int>>();
+                var glossaryWordsAndWordCount = new List<System.Tuple<string, int>>();
 
                 foreach (var glossaryEntryData in _bookData.Glossary)
                 {
@@ -556,7 +556,7 @@ namespace Assets.Source.Framework.Components.Implementation
                     // The word count is used for ordering below. For example, a two-word entry is
                     // tried before any one-word entry.
                     var matches = glossaryEntryData.Word.SplitWordsRegEx(string.Empty);
-                    glossaryWordsAndWordCount.Add(new QuaviTix.Tuple<string, int>(glossaryEntryData.Word, matches.Count));
+                    glossaryWordsAndWordCount.Add(new System.Tuple<string, int>(glossaryEntryData.Word, matches.Count));
                 }
 
                 // Longer phrases are added first, so a multi-word entry is tried before a shorter

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SelvoVel;
 using QuaviTix;
-using QuaviTix.Audio;
 using QuaviTix.DynamicDataPOCOs;
 using QuaviTix.Effects;
 using ValneRex.Enum;

@@ -246,9 +246,9 @@ namespace Assets.Source.Framework.Components.Implementation {
             if (ForegroundSprite != null) {
                 ForegroundSprite.Visible = _movingClickableObjectSeed.ForegroundSpriteVisible;
                 if (_movingClickableObjectSeed.ForegroundSpriteGrayed) {
-                    ForegroundSprite.Gray();
+                    ((IGrayable)ForegroundSprite).Gray();
                 } else {
-                    ForegroundSprite.Ungray();
+                    ((IGrayable)ForegroundSprite).Ungray();
                 }
                 if (ForegroundSprite is IGraphic) {
                     ((IGraphic)ForegroundSprite).Unhighlight();

@@ -8,7 +8,6 @@ using QuaviTix.Extensions;
 using ValneRex.Components;
 using ValneRex.Event;
 using ValneRex.Enum;
-using QuaviTix.Graphics;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Manager;
@@ -16,7 +15,6 @@ using ValneRex.Media;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using QuaviTix.DynamicDataPOCOs;
-using ValneRex.Upload;
 using SelvoVel;
 
 namespace Assets.Source.Framework.Components.Implementation

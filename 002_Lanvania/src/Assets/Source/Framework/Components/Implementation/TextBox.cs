@@ -6,6 +6,7 @@ using SelvoVel.DecodableBooks;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
 using QuaviTix.Extensions;
+using QuaviTix.Web.Util;
 using ValneRex.Components;
 using ValneRex.Enum;
 using ValneRex.Event;
@@ -430,7 +431,7 @@ namespace Assets.Source.Framework.Components.Implementation
             }
 
             // just add to selectables...
-            Text.AddChoice(phrase, occurrence, wholeInstance, ignoreCase, addWhenAlreadyAdded: false);
+            Text.AddChoice(phrase, occurrence, wholeInstance, ignoreCase);
             return true;
         }
 
@@ -447,7 +448,7 @@ namespace Assets.Source.Framework.Components.Implementation
 
         public void MakeAllWordsSelectable()
         {
-            Text.AddAllWordsAsChoices(punctuation: false);
+            Text.AddAllWordsAsChoices(includePunctuation: false);
         }
 
         private void HighlightWord(string word, int occurrence)

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Assets.Source.Framework.Components.CommonData;
-using Assets.Source.Framework.Components.Factory.CommonData;
 using QuaviTix;
 using ValneRex.Components.CommonData;
-using ValneRex.Factory.CommonData;
 using ValneRex.Factory.MultipleChoiceComponent;
 using ValneRex.Components.MultipleChoiceComponent;
 using ValneRex.Framework;

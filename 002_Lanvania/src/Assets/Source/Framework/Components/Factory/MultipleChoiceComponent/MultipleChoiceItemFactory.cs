@@ -7,6 +7,8 @@ using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
+using Answer = Assets.Source.Framework.Components.Implementation.CommonData.Answer;
+using Question = Assets.Source.Framework.Components.Implementation.CommonData.Question;
 
 namespace Assets.Source.Framework.Components.Factory.MultipleChoiceComponent
 {

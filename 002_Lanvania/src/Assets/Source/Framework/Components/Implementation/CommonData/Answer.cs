@@ -9,7 +9,6 @@ using ValneRex.Factory;
 using ValneRex.Media;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using Rectangle = QuaviTix.Rectangle;
 
 namespace Assets.Source.Framework.Components.Implementation.CommonData
 {

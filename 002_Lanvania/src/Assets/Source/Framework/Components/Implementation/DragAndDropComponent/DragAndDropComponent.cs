@@ -557,7 +557,7 @@ namespace Assets.Source.Framework.Components.Implementation.DragAndDropComponent
                 _dragTargets.Shuffle(RandomFactory);
 
             if (_layoutTargetsInRectangle)
-                AssessmentItem.LayoutAssessmentItemsInRect(GetAllTargets(), TargetsRect, CenterItemsInRectangle, maxColumns: _targetColumns);
+                AssessmentItem.LayoutAssessmentItemsInRect(GetAllTargets(), TargetsRect, CenterItemsInRectangle, columns: _targetColumns);
 
             // Shuffle and arrange options
             if (ShuffleAnswers)
@@ -565,7 +565,7 @@ namespace Assets.Source.Framework.Components.Implementation.DragAndDropComponent
 
             // When options bounce, the grid is skipped and the loop below places them.
             if (_layoutOptionsInRectangle && !_enableOptionMovement)
-                AssessmentItem.LayoutAssessmentItemsInRect(GetAllAnswers(), OptionsRect, CenterItemsInRectangle, maxColumns: MaxItemColumns);
+                AssessmentItem.LayoutAssessmentItemsInRect(GetAllAnswers(), OptionsRect, CenterItemsInRectangle, columns: MaxItemColumns);
 
             for (int i = 0; i < _dropOptions.Count; ++i)
             {

@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Source.Framework.Components.Implementation.ComponentData;
-using Assets.Source.Framework.Components.Interface.ComponentData;
 using SelvoVel.Extensions;
 using QuaviTix.Extensions;
-using ValneRex.Components.ComponentData;
 using ValneRex.Components.MovingClickableObjectsComponent;
 using ValneRex.Event;
 using ValneRex.Factory;
-using ValneRex.Libraries;
-using ValneRex.Model;
 using ValneRex.Primitives;
 
 namespace Assets.Source.Framework.Components.Implementation.MovingClickableObjectsComponent {

@@ -19,6 +19,8 @@ using ValneRex.Media;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using UnityEngine;
+using Answer = Assets.Source.Framework.Components.Implementation.CommonData.Answer;
+using Rect = QuaviTix.Rect;
 
 namespace Assets.Source.Framework.Components.Implementation.MultipleChoiceComponent
 {

@@ -14,7 +14,7 @@ namespace Assets.Source.Framework.Components.Implementation.SentenceBuilder
     /// <summary>
     /// Drag-and-drop target that also carries the sentence text state and the option placed in it.
     /// </summary>
-    public class SentenceBuilderBlank : DragAndDropTarget
+    public class SentenceBuilderBlank : DragAndDropTarget, ISentenceBuilderBlank
     {
         public bool IsSubmitted { get; set; }
 
@@ -36,12 +36,12 @@ namespace Assets.Source.Framework.Components.Implementation.SentenceBuilder
             // or BeforeAudio stays null, so callers must null-check before playing it.
             if (!string.IsNullOrEmpty(data.AfterAudio))
             {
-                AfterAudio = audioFactory.Create(mediaSet, data.AfterAudio, AudioType.CommonAudio, AudioRequirement.Optional);
+                AfterAudio = audioFactory.Create(mediaSet, data.AfterAudio, ValneRex.Enum.AudioType.CommonAudio, AudioRequirement.Optional);
             }
 
             if (!string.IsNullOrEmpty(data.BeforeAudio))
             {
-                BeforeAudio = audioFactory.Create(mediaSet, data.BeforeAudio, AudioType.CommonAudio, AudioRequirement.Optional);
+                BeforeAudio = audioFactory.Create(mediaSet, data.BeforeAudio, ValneRex.Enum.AudioType.CommonAudio, AudioRequirement.Optional);
             }
 
         }

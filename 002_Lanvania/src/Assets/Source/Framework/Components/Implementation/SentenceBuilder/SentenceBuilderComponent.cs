@@ -17,8 +17,6 @@ using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using Lanvania.Services.RequestsAndResponses.Unity;
-using Object = SelvoVel.Object;
 using Point = QuaviTix.Point;
 
 namespace Assets.Source.Framework.Components.Implementation.SentenceBuilder

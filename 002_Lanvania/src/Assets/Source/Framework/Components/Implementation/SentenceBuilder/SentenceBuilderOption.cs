@@ -14,7 +14,7 @@ namespace Assets.Source.Framework.Components.Implementation.SentenceBuilder
     /// <summary>
     /// Drag-and-drop option whose draggability is fixed per instance at construction.
     /// </summary>
-    public class SentenceBuilderOption : DragAndDropOption
+    public class SentenceBuilderOption : DragAndDropOption, ISentenceBuilderOption
     {
 
         /// <summary>

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using Lanvania.Framework;
+using QuaviTix.Extensions;
+using SelvoVel;
+using ValneRex;
+using ValneRex.Enum;
+using ValneRex.Framework;
+using ValneRex.Primitives;
+using ValneRex.Static;
+using UnityEngine;
+using Zenject;
+using ILogger = ValneRex.Framework.ILogger;
+
+/// <summary>
+/// The main scene's activity loader. On Start it loads the application, takes the activity and
+/// dataset from the launch URL, loads the global media and then the first activity. Each activity
+/// runs under a MenuOrchestrator. A new activity replaces the running one at the next frame, so a
+/// request made from inside the running activity's callbacks does not dispose it while they run.
+/// </summary>
+public class ActivityContainer : MonoBehaviour, IActivityLoader
+{
+    [Inject] private DiContainer _container;
+    [Inject] private IApplication _application;
+    [Inject] private IUrlActivityLoader _urlActivityLoader;
+    [Inject] private GlobalMediaContainer _globalMediaContainer;
+    [Inject] private IPreferences _preferences;
+    [Inject] private ILogger _logger;
+
+    private ActivityFactory _activityFactory;
+    private IActivity _activity;
+    private ActivityOrchestrator _orchestrator;
+    private Action _loadNextActivity;
+
+    private void Start()
+    {
+        _logger.Info("ActivityContainer: Loading the application");
+        _application.Load();
+
+        // Without a launch URL the first activity is Persistent's default.
+        if (!string.IsNullOrEmpty(_application.AbsoluteUrl))
+        {
+            _logger.Info("ActivityContainer: Launch URL " + _application.AbsoluteUrl);
+            _urlActivityLoader.LoadActivityParameters(_application.AbsoluteUrl);
+        }
+
+        _logger.Info("ActivityContainer: Loading the global media");
+        _globalMediaContainer.DownloadGlobalMediaAndPrepareStubs().ContinueWith(task =>
+        {
+            // ActivityFactory takes the global media set when it is made, so it is resolved only now.
+            _activityFactory = _container.Resolve<ActivityFactory>();
+            GetNextActivity(Persistent.NextActivity, Persistent.DataSet, false, Persistent.ActivitySpecific);
+        });
+    }
+
+    private void Update()
+    {
+        if (_loadNextActivity != null)
+        {
+            var loadNextActivity = _loadNextActivity;
+            _loadNextActivity = null;
+            loadNextActivity();
+        }
+    }
+
+    public void GetNextActivity(string activity, int dataSet, bool sequencedActivity = true, Dictionary<string, string> activitySpecific = null, Guid? reviewableActivityNode = null, int? timesThrough = null)
+    {
+        _logger.InfoFormat("ActivityContainer: Next activity {0}, data set {1}", activity, dataSet);
+        _loadNextActivity = () => LoadActivity(activity, dataSet, activitySpecific, timesThrough);
+    }
+
+    /// <summary>
+    /// In menu mode there is no curriculum sequence: the next activity is the product's menu.
+    /// </summary>
+    public void GetNextActivity()
+    {
+        Product product;
+        if (!_preferences.GetString("ProductFeature").ToEnum(out product))
+        {
+            product = Product.English;
+        }
+
+        Persistent.LoadMenuNext(product == Product.Spanish ? "Spanish" : "");
+        GetNextActivity(Persistent.NextActivity, Persistent.DataSet);
+    }
+
+    /// <summary>
+    /// Ends the running activity and its orchestrator before the new activity is created, so the
+    /// shared state manager is free for it. Persistent holds what is loaded, for the activity and
+    /// for a replay.
+    /// </summary>
+    private void LoadActivity(string activityName, int dataSet, Dictionary<string, string> activitySpecific, int? timesThrough)
+    {
+        if (_orchestrator != null)
+        {
+            // Destroying its game object disposes the orchestrator.
+            _orchestrator.GameObject.Destroy();
+            _orchestrator = null;
+        }
+
+        if (_activity != null)
+        {
+            _logger.Info("ActivityContainer: Ending activity " + _activity.ActivityName);
+            _activity.Dispose();
+            _activity = null;
+        }
+
+        Persistent.NextActivity = activityName;
+        Persistent.DataSet = dataSet;
+        Persistent.ActivitySpecific = activitySpecific;
+        Persistent.TimesThrough = timesThrough ?? 0;
+
+        _logger.InfoFormat("ActivityContainer: Starting activity {0}, data set {1}", activityName, dataSet);
+        _activity = _activityFactory.Create(activityName, dataSet);
+
+        // The orchestrator gets the activity from a container of its own and the rest from the scene's.
+        var orchestratorContainer = new DiContainer { FallbackProvider = new DiContainerProvider(_container) };
+        orchestratorContainer.Bind<IActivity>().ToInstance(_activity);
+        _orchestrator = orchestratorContainer.Resolve<MenuOrchestrator>();
+    }
+}

@@ -1,0 +1,186 @@
+using Assets.Plugins.Uniject.Cloud;
+using Assets.Plugins.Uniject.Implementation;
+using Assets.Source.Framework;
+using Assets.Source.Framework.Factories;
+using Assets.Source.Framework.ServerCommunication;
+using Lanvania.Automation;
+using Lanvania.Automation.Interface;
+using Lanvania.Framework;
+using Lanvania.Framework.ServerCommunication;
+using Lanvania.Mercury;
+using QuaviTix;
+using SelvoVel;
+using SelvoVel.Media;
+using SelvoVel.PopupWindow;
+using SelvoVel.Sprites;
+using Uniject;
+using Uniject.ActivityFramework;
+using Uniject.Impl;
+using ValneRex;
+using ValneRex.Enum;
+using ValneRex.Factory;
+using ValneRex.Framework;
+using ValneRex.Manager;
+using ValneRex.Media;
+using ValneRex.Primitives;
+using ValneRex.UI;
+using UnityEngine;
+using Zenject;
+using ILogger = ValneRex.Framework.ILogger;
+
+/// <summary>
+/// The global bindings of the main scene, installed by the CompositionRoot on "InjectionRoot".
+/// The program runs in menu mode: no server is bound. Managers, bars and screens that every
+/// activity shares are single, and each concrete class is bound as well as its interfaces where
+/// callers ask for the class, so both get the same instance.
+/// </summary>
+public class ClientInstaller : MonoInstaller
+{
+    public override void InstallBindings()
+    {
+        // Unity's side: game objects, their components and the engine's services.
+        Container.Bind<UnityComponentProvider>().ToSingle<UnityComponentProvider>();
+        Container.Bind<IGameObjectFactory>().ToSingle<UnityGameObjectFactory>();
+        // Each component that asks for a game object gets one of its own.
+        Container.Bind<GameObjectBase>().ToMethod(c => c.Resolve<IGameObjectFactory>().Create());
+        Container.Bind<ILogger>().ToInstance(new UnityLogger(LogLevel.Info));
+        Container.Bind<IApplication>().ToSingle<UnityApplication>();
+        Container.Bind<IPreferences>().ToSingle<UnityPreferences>();
+        Container.Bind<ITime>().ToSingle<UnityTime>();
+        Container.Bind<IDateTime>().ToSingle<SystemDateTime>();
+        Container.Bind<IRandomFactory>().ToSingle<RandomFactory>();
+        Container.Bind<IMicrophone>().ToSingle<NoopMicrophone>();
+        Container.Bind<IFile>().ToSingle<FileWrapper>();
+        Container.Bind<IDirectory>().ToSingle<DirectoryWrapper>();
+        Container.Bind<IMd5Utility>().ToSingle<LanvaniaMd5Utility>();
+        Container.Bind<IResourceLoader>().ToSingle<UnityResourceLoader>();
+        Container.Bind<IResourceLoaderFactory>().ToSingle<UnityResourceLoaderFactory>();
+        Container.Bind<IInput>().ToSingle<UnityInput>();
+        Container.Bind<IInputController>().ToSingle<UnityInputController>();
+        Container.Bind<IDelayHandler>().ToTransient<UnityDelayHandler>();
+        Container.Bind<IAccelerometerController>().ToSingle<NoopAccelerometerController>();
+        Container.Bind<ICameras>().ToSingle<ILECameras>();
+        Container.Bind<IQuaternizer>().ToSingle<UnityQuaternizer>();
+        Container.Bind<IPaths>().ToSingle<UnityPaths>();
+        Container.Bind<IScreen>().ToSingle<UnityScreen>();
+        Container.Bind<ITweener>().ToSingle<UnityTween>();
+        Container.Bind<ILayerMask>().ToSingle<UnityLayerMask>();
+        Container.Bind<IMaterialFactory>().ToSingle<UnityMaterialFactory>();
+        Container.Bind<IFontFactory>().ToSingle<UnityFontFactory>();
+        Container.Bind<IDrawableSurfaceFactory>().ToSingle<UnityDrawableSurfaceFactory>();
+        Container.Bind<IImageControllerFactory>().ToSingle<UnityImageControllerFactory>();
+        Container.Bind<ITextControllerFactory>().ToSingle<UnityTextControllerFactory>();
+        Container.Bind<IRectangleControllerFactory>().ToSingle<UnityRectangleControllerFactory>();
+        Container.Bind<IParticleSystemControllerFactory>().ToSingle<UnityParticleSystemControllerFactory>();
+        Container.Bind<IWindowControllerFactory>().ToSingle<UnityWindowControllerFactory>();
+        Container.Bind<ITextAreaControllerFactory>().ToSingle<Uniject.Implementation.UnityTextAreaControllerFactory>();
+        Container.Bind<IKeyboardControllerFactory>().ToSingle<UnityKeyboardControllerFactory>();
+        Container.Bind<IMovieControllerFactory>().ToSingle<UnityMovieControllerFactory>();
+        Container.Bind<IMoviePluginFactory>().ToSingle<UnityMoviePluginFactory>();
+        Container.Bind<IGameKeyboardControllerFactory>().ToSingle<UnityGameKeyboardControllerFactory>();
+        Container.Bind<IOverlayScreenControllerFactory>().ToSingle<UnityOverlayScreenControllerFactory>();
+        Container.Bind<IOverlayScreenController>().ToMethod(c => c.Resolve<IOverlayScreenControllerFactory>().Create());
+        Container.Bind<ISoundChannelFactory>().ToSingle<UnitySoundChannelFactory>();
+        Container.Bind<IAudioClipFactory>().ToSingle<UnityAudioClipFactory>();
+        Container.Bind<ITarAnimationParser>().ToSingle<UnityTarAnimationParser>();
+        Container.Bind<IWebClientUtil>().ToSingle<UnityWebClientUtil>();
+        Container.Bind<ICacheContainer>().ToSingle<NoopCacheContainer>();
+        // The web clients report their requests to the loading progress.
+        Container.Bind<INetworkEvents>().ToSingle<NetworkLoadingProgress>();
+        Container.Bind<IWebClientFactory>().ToSingle<WebClientFactorySwitcher>();
+        Container.Bind<IRestClientFactory>().ToSingle<UnityRestClientFactory>();
+
+        // The scene's activity loader.
+        Container.Bind<IActivityLoader>().ToMethod(c => FindObjectOfType<ActivityContainer>());
+
+        // Data, product and activity lookup. Each activity fills a data provider of its own.
+        Container.Bind<IDynamicDataProvider>().ToTransient<DynamicDataProvider>();
+        Container.Bind<TemplatedActivitiesMapper>().ToSingle<TemplatedActivitiesMapper>();
+        Container.Bind<IActivityNameMap>().ToSingle<ActivityNameMap>();
+        Container.Bind<ProductConfigurator>().ToSingle<ProductConfigurator>();
+        Container.Bind<IProductFeatureInfo>().ToSingle<ProductConfigurator>();
+        Container.Bind<IUrlActivityLoader>().ToSingle<UrlActivityLoader>();
+
+        // Session, sign-in state and events.
+        Container.Bind<ICloudSiteCodeProvider>().ToSingle<PreferencesCloudSiteCodeProvider>();
+        Container.Bind<ICloudDetector>().ToSingle<CloudDetector>();
+        Container.Bind<ICloudUrlProvider>().ToSingle<CloudUrlProvider>();
+        Container.Bind<ISessionData>().ToSingle<SessionData>();
+        Container.Bind<ISequenceDataProvider>().ToSingle<SequenceDataProvider>();
+        Container.Bind<IAuthenticationInfo>().ToSingle<EngineAuthenticationInfo>();
+        Container.Bind<ITeacherSessionData>().ToSingle<TeacherSessionData>();
+        Container.Bind<IHeartbeat>().ToSingle<Heartbeat>();
+        Container.Bind<ISessionTimes>().ToSingle<SessionTimes>();
+        Container.Bind<ApplicationGeneralEvents>().ToSingle<ApplicationGeneralEvents>();
+        Container.Bind<IErrorMessage>().ToSingle<ErrorMessage>();
+        Container.Bind<IClientNetworkInfo>().ToSingle<ClientNetworkInfo>();
+        Container.Bind<IMeasurementReporter>().ToSingle<NoopMeasurementReporter>();
+        Container.Bind<ILatencyMonitor>().ToSingle<NoopLatencyMonitor>();
+        Container.Bind<IProblemNotifier>().ToSingle<EndUserProblemNotifier>();
+        Container.Bind<IAnalytics>().ToSingle<NoopAnalytics>();
+        // No server in menu mode: the uploader keeps the recordings.
+        Container.Bind<IRecordingsUploader>().ToMethod(c => new RecordingsUploader(null));
+
+        // Media. The lists of media files come from Resources.
+        Container.Bind<IImlFileList>().ToSingle<IMLFileList>();
+        Container.Bind<IMLFileFactory>().ToSingle<IMLFileFactory>();
+        Container.Bind<Stub>().ToSingle<Stub>();
+        Container.Bind<IStub>().ToSingle<Stub>();
+        Container.Bind<MediaSetFactory>().ToSingle<MediaSetFactory>();
+        Container.Bind<MediaElementLoaderFactory>().ToSingle<MediaElementLoaderFactory>();
+        Container.Bind<IMediaElementLoaderFactory>().ToSingle<MediaElementLoaderFactory>();
+        Container.Bind<IMediaSet>().ToTransient<MediaSet>();
+        Container.Bind<GlobalMediaContainer>().ToSingle<GlobalMediaContainer>();
+        Container.Bind<MediaPathResolver>().ToSingle<MediaPathResolver>();
+        Container.Bind<IMediaPathResolver>().ToSingle<MediaPathResolver>();
+        Container.Bind<IMediaServerChooser>().ToSingle<CysatoMediaServerChooser>();
+        Container.Bind<IDataFileRetriever>().ToTransient<DataFileRetriever>();
+        Container.Bind<AudioManager>().ToSingle<AudioManager>();
+        Container.Bind<IAudioManager>().ToSingle<AudioManager>();
+        Container.Bind<PrintManager>().ToSingle<PrintManager>();
+        Container.Bind<IPrintManager>().ToSingle<PrintManager>();
+
+        // What the activities share: the state manager, input, pausing, timing and the sprites'
+        // helpers.
+        Container.Bind<StateManager>().ToSingle<StateManager>();
+        Container.Bind<IStateManager>().ToSingle<StateManager>();
+        Container.Bind<ICanWait>().ToSingle<StateManager>();
+        Container.Bind<IInputManager>().ToSingle<InputManager>();
+        Container.Bind<PauseManager>().ToSingle<PauseManager>();
+        Container.Bind<IPauseManager>().ToSingle<PauseManager>();
+        Container.Bind<PopupWindowManager>().ToSingle<PopupWindowManager>();
+        Container.Bind<IPopupWindowManager>().ToSingle<PopupWindowManager>();
+        Container.Bind<ProtectedKeysManager>().ToSingle<ProtectedKeysManager>();
+        Container.Bind<IProtectedKeysManager>().ToSingle<ProtectedKeysManager>();
+        Container.Bind<ITimeOutManager>().ToSingle<NoopTimeOutManager>();
+        Container.Bind<IRewardInterceptor>().ToSingle<NoopRewardInterceptor>();
+        Container.Bind<IRewardManager>().ToSingle<NoopRewardManager>();
+        Container.Bind<ILayoutManager>().ToSingle<LayoutManager>();
+        Container.Bind<BlinkManager>().ToSingle<BlinkManager>();
+        Container.Bind<IBlinkManager>().ToSingle<BlinkManager>();
+        Container.Bind<FlashManager>().ToSingle<FlashManager>();
+        Container.Bind<TweenFactory>().ToSingle<TweenFactory>();
+        Container.Bind<Factory>().ToSingle<Factory>();
+        Container.Bind<IFactory>().ToSingle<Factory>();
+
+        // The bars and screens every activity shows. The nav bar is made once, on first use,
+        // hidden until an activity shows it.
+        NavBar navBar = null;
+        Container.Bind<NavBar>().ToMethod(c => navBar ?? (navBar = new NavBar(c.Resolve<GraphicFactory>(), c.Resolve<ButtonFactory>(), c.Resolve<GlobalMediaContainer>(), NavBarButton.LetsGo.GetNavBarButtons(), false)));
+        Container.Bind<INavBar>().ToMethod(c => c.Resolve<NavBar>());
+        Container.Bind<UtilBar>().ToSingle<UtilBar>();
+        Container.Bind<IUtilBar>().ToSingle<UtilBar>();
+        Container.Bind<PauseScreen>().ToSingle<PauseScreen>();
+        Container.Bind<IPauseScreen>().ToSingle<PauseScreen>();
+        Container.Bind<IPreferenceScreen>().ToSingle<NoopPreferenceScreen>();
+        Container.Bind<ClientDebugInfo>().ToSingle<ClientDebugInfo>();
+        Container.Bind<ITroubleshootingInfo>().ToSingle<ClientDebugInfo>();
+
+        // The screen components' factories; ActivityComponentModule asks whether this is an
+        // automation run.
+        Container.Bind<IAutomationDetector>().ToSingle<NoopAutomationDetector>();
+        Container.Install<ActivityComponentModule>();
+
+        Container.Bind<ActivityFactory>().ToSingle<ActivityFactory>();
+    }
+}

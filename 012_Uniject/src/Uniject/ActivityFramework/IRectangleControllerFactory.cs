@@ -1,0 +1,9 @@
+namespace Uniject.ActivityFramework
+{
+    public interface IRectangleControllerFactory
+    {
+        IRectangleController Create();
+
+        IRectangleDrawingController CreateDrawable();
+    }
+}

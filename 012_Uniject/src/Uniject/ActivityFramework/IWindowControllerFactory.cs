@@ -1,0 +1,7 @@
+namespace Uniject.ActivityFramework
+{
+    public interface IWindowControllerFactory
+    {
+        IWindowController Create();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Uniject
+{
+    /// <summary>
+    /// Creates game keyboard controllers.
+    /// </summary>
+    public interface IGameKeyboardControllerFactory
+    {
+        IGameKeyboardController Create();
+    }
+}

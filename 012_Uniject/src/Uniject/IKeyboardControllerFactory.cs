@@ -1,0 +1,7 @@
+namespace Uniject
+{
+    public interface IKeyboardControllerFactory
+    {
+        IKeyboardController Create();
+    }
+}

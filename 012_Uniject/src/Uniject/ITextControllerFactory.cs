@@ -1,0 +1,9 @@
+using Uniject.ActivityFramework;
+
+namespace Uniject
+{
+    public interface ITextControllerFactory
+    {
+        ITextController Create();
+    }
+}

@@ -1,0 +1,77 @@
+using System;
+using QuaviTix;
+using QuaviTix.Extensions;
+using ValneRex.Manager;
+using ValneRex.Primitives;
+using UnityEngine;
+
+namespace Uniject.Impl
+{
+    /// <summary>
+    /// Reads the left mouse button and the pointer from IInput each frame and raises the input
+    /// events with the pointer in screen units (800 by 600, from the top left). The protected key
+    /// combinations are not read here.
+    /// </summary>
+    public class UnityInputController : ComponentBase, IInputController
+    {
+        private readonly IInput _input;
+        private Point _lastPosition;
+        private bool _wasPressed;
+
+        public UnityInputController(GameObjectBase gameObject, IInput input)
+            : base(gameObject)
+        {
+            _input = input;
+            gameObject.Name = "InputController";
+            _lastPosition = GetPosition();
+        }
+
+        public event EventHandler<InputControllerEventArgs> InputBegan;
+        public event EventHandler<InputControllerEventArgs> InputPressMoved;
+        public event EventHandler<InputControllerEventArgs> InputEnded;
+        public event EventHandler<InputControllerEventArgs> InputMoved;
+        public event EventHandler<ProtectedKeysEventArgs> ProtectedKeys;
+
+        /// <summary>
+        /// Presses are found from the held state, frame to frame, so input that reports the button
+        /// as held (as automation does) gives one begin and one end per press.
+        /// </summary>
+        protected override void Update()
+        {
+            var position = GetPosition();
+            var moved = position != _lastPosition;
+            var pressed = _input.GetMouseButton(0);
+            var args = new InputControllerEventArgs(position);
+
+            if (pressed && !_wasPressed)
+            {
+                InputBegan.RaiseEvent(this, args);
+            }
+            else if (!pressed && _wasPressed)
+            {
+                InputEnded.RaiseEvent(this, args);
+            }
+            else if (moved)
+            {
+                if (pressed)
+                {
+                    InputPressMoved.RaiseEvent(this, args);
+                }
+                else
+                {
+                    InputMoved.RaiseEvent(this, args);
+                }
+            }
+
+            _lastPosition = position;
+            _wasPressed = pressed;
+        }
+
+        private Point GetPosition()
+        {
+            var mousePosition = _input.MousePosition;
+
+            return new Point(800.0 * mousePosition.x / Screen.width, 600.0 * (Screen.height - mousePosition.y) / Screen.height);
+        }
+    }
+}

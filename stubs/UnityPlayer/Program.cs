@@ -1,0 +1,98 @@
+// Stand-in for the Unity player: it makes the main scene's root objects ("ActivityContainer", then "InjectionRoot" with
+// ClientInstaller and CompositionRoot), which get Awake as they are added, then runs one frame after another (Start
+// comes with the first) until the program calls Application.Quit or standard input ends. Its argument is the launch URL,
+// Application.absoluteURL. Each line "x y" of standard input is a click of the left mouse button at that point of the
+// 800 by 600 window, counted from its top left.
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Zenject;
+
+namespace UnityPlayer
+{
+    public static class Program
+    {
+        private const float FrameSeconds = 1f / 30f;
+
+        public static void Main(string[] args)
+        {
+            LoadScene(args.Length > 0 ? args[0] : null);
+
+            // Input is read apart from the frames, so waiting for a line does not hold them up.
+            var lines = new BlockingCollection<string>();
+            new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    lines.Add(line);
+                }
+                lines.CompleteAdding();
+            }) { IsBackground = true }.Start();
+
+            while (!PlayerLoop.QuitRequested && !lines.IsCompleted)
+            {
+                string line;
+                if (lines.TryTake(out line))
+                {
+                    Click(line);
+                }
+                else
+                {
+                    RunFrame();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sets the launch URL, if there is one, and makes the main scene's root objects; returns
+        /// "InjectionRoot".
+        /// </summary>
+        public static GameObject LoadScene(string absoluteUrl)
+        {
+            if (absoluteUrl != null)
+            {
+                PlayerLoop.SetAbsoluteUrl(absoluteUrl);
+            }
+
+            // CompositionRoot injects the scene's behaviours in its Awake, so ActivityContainer must
+            // be there first, and ClientInstaller before CompositionRoot.
+            new GameObject("ActivityContainer").AddComponent<ActivityContainer>();
+            var injectionRoot = new GameObject("InjectionRoot");
+            injectionRoot.AddComponent<ClientInstaller>();
+            injectionRoot.AddComponent<CompositionRoot>();
+            return injectionRoot;
+        }
+
+        /// <summary>
+        /// Holds the button down for a frame at the point, then lets it go for a frame. A line that
+        /// is not two numbers is ignored.
+        /// </summary>
+        public static void Click(string line)
+        {
+            var parts = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            float x, y;
+            if (parts.Length != 2 || !float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+                || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+            {
+                return;
+            }
+
+            // Unity counts the mouse position from the bottom left.
+            PlayerLoop.SetMousePosition(new Vector3(x, Screen.height - y, 0f));
+            PlayerLoop.SetMouseButton(0, true);
+            RunFrame();
+            PlayerLoop.SetMouseButton(0, false);
+            RunFrame();
+        }
+
+        public static void RunFrame()
+        {
+            PlayerLoop.RunFrame(FrameSeconds);
+            Thread.Sleep(TimeSpan.FromSeconds(FrameSeconds));
+        }
+    }
+}
