@@ -58,11 +58,12 @@ namespace SelvoVel
         private bool _timingInitialLoad;
         private float _initialLoadStart;
 
-        public StateManager(GameObjectBase gameObject, ILogger logger, ITime time) : base(gameObject)
+        public StateManager(GameObjectBase gameObject, ILogger logger, ITime time, IPauseManager pauseManager) : base(gameObject)
         {
             _logger = logger;
             Time = time;
             InitialDownloadingTime = -1;
+            pauseManager.Add(this);
         }
 
         #region Events

@@ -1,0 +1,94 @@
+using System;
+using System.Reflection;
+using QuaviTix;
+using UnityEngine;
+using UnityEngine.StandIn;
+using ValneRex.Static;
+using Zenject;
+
+namespace SelvoVel.Tests
+{
+    /// <summary>
+    /// The program as the player builds it: the "InjectionRoot" scene object with the
+    /// ClientInstaller, the global media loaded, then activities made by ActivityFactory and run
+    /// one Unity frame at a time. One host serves all the framework tests, as one scene serves the
+    /// program; each test disposes its activity, as ActivityContainer does, and the host leaves an
+    /// empty scene.
+    /// </summary>
+    public class ActivityHost : IDisposable
+    {
+        public const float FrameSeconds = 0.05f;
+
+        private ActivityFactory _activityFactory;
+
+        public ActivityHost()
+        {
+            var root = new GameObject("InjectionRoot");
+            root.AddComponent<ClientInstaller>();
+            var container = root.AddComponent<CompositionRoot>().Container;
+            // As in ActivityContainer: ActivityFactory takes the global media set when it is made,
+            // so it is resolved once that media has loaded.
+            container.Resolve<GlobalMediaContainer>().DownloadGlobalMediaAndPrepareStubs()
+                .ContinueWith(task => _activityFactory = container.Resolve<ActivityFactory>());
+        }
+
+        /// <summary>
+        /// Creates the activity as ActivityContainer does and starts it as its orchestrator does.
+        /// </summary>
+        public Activity Start(string activityName)
+        {
+            Persistent.NextActivity = activityName;
+            Persistent.DataSet = 0;
+            var activity = _activityFactory.Create(activityName, 0);
+            activity.StartActivityProcessing();
+            return activity;
+        }
+
+        /// <summary>
+        /// A test activity, given the dependencies ActivityFactory builds for EndOfProduct.
+        /// </summary>
+        public T Start<T>(Func<ActivityDependencies, T> create) where T : Activity
+        {
+            Persistent.NextActivity = "EndOfProduct";
+            var made = _activityFactory.Create("EndOfProduct", 0);
+            var dependencies = (ActivityDependencies)typeof(Activity).GetField("_dependencies", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(made);
+            var activity = create(dependencies);
+            activity.StartActivityProcessing();
+            return activity;
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                PlayerLoop.RunFrame(FrameSeconds);
+            }
+        }
+
+        /// <summary>
+        /// A left click at a stage point (800 by 600 from the top left) through the stand-in's mouse.
+        /// </summary>
+        public void Click(Point point)
+        {
+            PlayerLoop.SetMousePosition(new Vector3((float)(point.X * Screen.width / 800), (float)(Screen.height - point.Y * Screen.height / 600), 0));
+            PlayerLoop.SetMouseButton(0, true);
+            Frames(1);
+            PlayerLoop.SetMouseButton(0, false);
+            Frames(1);
+        }
+
+        /// <summary>
+        /// Leaves an empty scene: destroys every root object the program made.
+        /// </summary>
+        public void Dispose()
+        {
+            foreach (var transform in UnityEngine.Object.FindObjectsOfType<Transform>())
+            {
+                if (transform != null && transform.parent == null)
+                {
+                    UnityEngine.Object.DestroyImmediate(transform.gameObject);
+                }
+            }
+        }
+    }
+}

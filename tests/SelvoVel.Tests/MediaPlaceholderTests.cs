@@ -1,0 +1,32 @@
+using Xunit;
+
+namespace SelvoVel.Tests
+{
+    [Collection("ActivityHost")]
+    public class MediaPlaceholderTests
+    {
+        private readonly ActivityHost _host;
+
+        public MediaPlaceholderTests(ActivityHost host)
+        {
+            _host = host;
+        }
+
+        [Fact]
+        public void AMissingMediaNameLoadsAsAPlaceholder()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                _host.Frames(2);
+
+                // No media set names "background": its record is the stub, and the wait of the
+                // first step for its download has ended.
+                Assert.True(activity.MediaSet.LookupGraphic("background").IsStubbed);
+                Assert.Equal(2, activity.StateManager.Interaction);
+                var graphic = activity.InitializeGraphic("background");
+                Assert.True(graphic.IsDownloaded);
+                Assert.True(graphic.Width > 0 && graphic.Height > 0);
+            }
+        }
+    }
+}

@@ -1,0 +1,98 @@
+using System;
+using System.Globalization;
+using System.IO;
+using SelvoVel;
+using UnityEngine;
+using UnityPlayer;
+using ValneRex.Enum;
+using ValneRex.Manager;
+using ValneRex.Static;
+using Xunit;
+using Zenject;
+
+namespace SelvoVel.Tests
+{
+    /// <summary>
+    /// The program as the player starts it: the main scene from the launch URL, then frames. Each
+    /// test leaves an empty scene.
+    /// </summary>
+    public class PlayerStartTests : IDisposable
+    {
+        /// <summary>
+        /// Ten seconds of frames.
+        /// </summary>
+        private const int MaxFrames = 300;
+
+        [Fact]
+        public void EndOfProductRunsStateOneAndItsCheckButtonLoadsTheMenu()
+        {
+            var container = Program.LoadScene("http://localhost/?activity=EndOfProduct&dataset=0").GetComponent<CompositionRoot>().Container;
+            var stateManager = container.Resolve<IStateManager>();
+
+            RunUntil(() => IsRunning(stateManager, "EndOfProduct") && stateManager.State == 1);
+            // The nav bar is made once the global media has loaded.
+            var navBar = container.Resolve<NavBar>();
+            RunUntil(() => navBar.IsButtonEnabled(NavBarButton.Check));
+            var ended = 0;
+            stateManager.Activity.Ended += (s, e) => ended++;
+
+            var check = navBar.GetButtonSprite(NavBarButton.Check).ScreenRect;
+            Program.Click(string.Format(CultureInfo.InvariantCulture, "{0} {1}", check.X + check.Width / 2, check.Y + check.Height / 2));
+            RunUntil(() => IsRunning(stateManager, "ActivityMenu"));
+
+            Assert.Equal(1, ended);
+            Assert.Equal("ActivityMenu", Persistent.NextActivity);
+        }
+
+        [Fact]
+        public void AnUnknownActivityInTheUrlFailsInActivityFactory()
+        {
+            var errors = new StringWriter();
+            var standardError = Console.Error;
+            Console.SetError(errors);
+            try
+            {
+                Program.LoadScene("http://localhost/?activity=NoSuchActivity&dataset=0");
+                RunUntil(() => errors.ToString().Contains("ArgumentException"));
+            }
+            finally
+            {
+                Console.SetError(standardError);
+            }
+
+            Assert.Contains("System.ArgumentException: Could not find activity 'NoSuchActivity' in activity list. It must be invalid", errors.ToString());
+            Assert.Contains("SelvoVel.ActivityFactory.", errors.ToString());
+        }
+
+        /// <summary>
+        /// Destroys every root object the program made.
+        /// </summary>
+        public void Dispose()
+        {
+            foreach (var transform in UnityEngine.Object.FindObjectsOfType<Transform>())
+            {
+                if (transform != null && transform.parent == null)
+                {
+                    UnityEngine.Object.DestroyImmediate(transform.gameObject);
+                }
+            }
+        }
+
+        private static bool IsRunning(IStateManager stateManager, string activityName)
+        {
+            return stateManager.Activity != null && stateManager.Activity.ActivityName == activityName;
+        }
+
+        /// <summary>
+        /// Runs the player's frames until the condition holds.
+        /// </summary>
+        private static void RunUntil(Func<bool> condition)
+        {
+            for (var frame = 0; !condition(); frame++)
+            {
+                Assert.True(frame < MaxFrames, "The condition did not hold within " + MaxFrames + " frames");
+                Program.RunFrame();
+            }
+        }
+    }
+}
