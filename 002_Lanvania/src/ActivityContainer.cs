@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Lanvania.Automation.Interface;
 using Lanvania.Framework;
 using QuaviTix.Extensions;
 using SelvoVel;
@@ -26,6 +27,7 @@ public class ActivityContainer : MonoBehaviour, IActivityLoader
     [Inject] private GlobalMediaContainer _globalMediaContainer;
     [Inject] private IPreferences _preferences;
     [Inject] private ILogger _logger;
+    [Inject] private IAutomationDetector _automationDetector;
 
     private ActivityFactory _activityFactory;
     private IActivity _activity;
@@ -70,10 +72,18 @@ public class ActivityContainer : MonoBehaviour, IActivityLoader
     }
 
     /// <summary>
-    /// In menu mode there is no curriculum sequence: the next activity is the product's menu.
+    /// In menu mode there is no curriculum sequence: the next activity is the product's menu, or
+    /// the automation client menu in an automation run.
     /// </summary>
     public void GetNextActivity()
     {
+        if (_automationDetector.IsAutomation)
+        {
+            Persistent.LoadAutomationClientMenu();
+            GetNextActivity(Persistent.NextActivity, Persistent.DataSet);
+            return;
+        }
+
         Product product;
         if (!_preferences.GetString("ProductFeature").ToEnum(out product))
         {

@@ -5,6 +5,7 @@ using Assets.Source.Framework.Factories;
 using Assets.Source.Framework.ServerCommunication;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
+using Lanvania.Automation.TestAutomation;
 using Lanvania.Framework;
 using Lanvania.Framework.ServerCommunication;
 using Lanvania.Mercury;
@@ -106,6 +107,7 @@ public class ClientInstaller : MonoInstaller
         Container.Bind<ICloudDetector>().ToSingle<CloudDetector>();
         Container.Bind<ICloudUrlProvider>().ToSingle<CloudUrlProvider>();
         Container.Bind<ISessionData>().ToSingle<SessionData>();
+        Container.Bind<ISettingsProcessor>().ToSingle<SettingsProcessor>();
         Container.Bind<ISequenceDataProvider>().ToSingle<SequenceDataProvider>();
         Container.Bind<IAuthenticationInfo>().ToSingle<EngineAuthenticationInfo>();
         Container.Bind<ITeacherSessionData>().ToSingle<TeacherSessionData>();
@@ -177,8 +179,21 @@ public class ClientInstaller : MonoInstaller
         Container.Bind<ITroubleshootingInfo>().ToSingle<ClientDebugInfo>();
 
         // The screen components' factories; ActivityComponentModule asks whether this is an
-        // automation run.
-        Container.Bind<IAutomationDetector>().ToSingle<NoopAutomationDetector>();
+        // automation run. The lab client and the tests it runs drive the program through scripted
+        // input and keyboard, and one automation run serves all their activities. There is no
+        // server here, so the client menu ends no session.
+        var automationDetector = new AutomationDetector(Container.Resolve<IApplication>());
+        Container.Bind<IAutomationDetector>().ToInstance(automationDetector);
+        if (automationDetector.IsAutomation)
+        {
+            var input = new AutomationInput(Container.Resolve<IInput>(), Container.Resolve<ILogger>());
+            Container.Rebind<IInput>().ToInstance(input);
+            Container.Bind<IKeyboard>().ToSingle<AutomationKeyboard>();
+            Container.Bind<IAutomationControl>().ToSingle<AutomationControl>();
+            Container.Bind<AutomationTestLogger>().ToSingle<AutomationTestLogger>();
+            Container.Bind<IAutomation>().ToSingle<Automation>();
+            Container.Bind<IServerCommunication>().ToInstance(null);
+        }
         Container.Install<ActivityComponentModule>();
 
         Container.Bind<ActivityFactory>().ToSingle<ActivityFactory>();

@@ -125,7 +125,7 @@ namespace SelvoVel.AutomationClientMenu
 			_automation.GetHistory.Clear();
 
 			//used to stage the client launch
-			_jobDelaySec = Random(5, 10);
+			_jobDelaySec = RandomFactory.Next(5, 10);
 
 			Product product;
 			_pref.GetString("ProductFeature").ToEnum(out product);

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using ValneRex;
-using ValneRex.Mediator;
 
 namespace SelvoVel.TestStateManager {
 	/// <summary>

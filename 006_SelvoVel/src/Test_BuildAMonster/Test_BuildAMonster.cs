@@ -2,6 +2,7 @@ using System;
 using QuaviTix;
 using ValneRex.Attributes;
 using Lanvania.Automation;
+using Automation = Lanvania.Automation;
 using ValneRex.Framework;
 using ValneRex.Sprites;
 
@@ -37,7 +38,7 @@ namespace SelvoVel.Test_BuildAMonster
       _automation = auto;
       _logger = dependencies.Logger;
 
-      _automation.SetupAutomation(this, bAutoMode: true);
+      _automation.SetupAutomation(this, true);
       _automation.Flow.Add(String.Format("{0}.0", 1), false);
       _automation.Flow.Add(String.Format("{0}.0", 2), false);
       _automation.Flow.Add(String.Format("{0}.0", 3), false);
@@ -90,7 +91,7 @@ namespace SelvoVel.Test_BuildAMonster
                 _automation.State++;
                 break;
               case (int)Automation.Automation.InteractionState.ReleaseMouseButton:
-                _automation.Controller.ReleaseMouseButton(controllerID: 0, shouldUpdate: false);
+                _automation.Controller.ReleaseMouseButton(0, false);
                 break;
             }
             break;
@@ -168,7 +169,7 @@ namespace SelvoVel.Test_BuildAMonster
                       _automation.State++;
                       break;
                     case (int)Automation.Automation.InteractionState.ReleaseMouseButton:
-                      _automation.Controller.ReleaseMouseButton(controllerID: 0, shouldUpdate: false);
+                      _automation.Controller.ReleaseMouseButton(0, false);
                       break;
                   }
                 else
@@ -179,7 +180,7 @@ namespace SelvoVel.Test_BuildAMonster
                       _automation.State++;
                       break;
                     case (int)Automation.Automation.InteractionState.ReleaseMouseButton:
-                      _automation.Controller.ReleaseMouseButton(controllerID: 0, shouldUpdate: false);
+                      _automation.Controller.ReleaseMouseButton(0, false);
                       break;
                   }
               }
@@ -251,7 +252,7 @@ namespace SelvoVel.Test_BuildAMonster
                       _automation.State++;
                       break;
                     case (int)Automation.Automation.InteractionState.ReleaseMouseButton:
-                      _automation.Controller.ReleaseMouseButton(controllerID: 0, shouldUpdate: false);
+                      _automation.Controller.ReleaseMouseButton(0, false);
                       break;
                   }
                 else
@@ -262,7 +263,7 @@ namespace SelvoVel.Test_BuildAMonster
                       _automation.State++;
                       break;
                     case (int)Automation.Automation.InteractionState.ReleaseMouseButton:
-                      _automation.Controller.ReleaseMouseButton(controllerID: 0, shouldUpdate: false);
+                      _automation.Controller.ReleaseMouseButton(0, false);
                       break;
                   }
               }
@@ -348,7 +349,7 @@ namespace SelvoVel.Test_BuildAMonster
                     _automation.State++;
                     break;
                   case (int)Automation.Automation.InteractionState.ReleaseMouseButton:
-                    _automation.Controller.ReleaseMouseButton(controllerID: 0, shouldUpdate: false);
+                    _automation.Controller.ReleaseMouseButton(0, false);
                     break;
                 }
               }
@@ -445,7 +446,7 @@ namespace SelvoVel.Test_BuildAMonster
                   PartHolderHotSpots[partIndex].Y + PartHolderHotSpots[partIndex].Height / 2.0);
                 if (_automation.Controller.WalkToPoint(ref _startingIconPoint, _dropPoint, Speed))
                 {
-                  _automation.Controller.ReleaseMouseButton(controllerID: 0, shouldUpdate: false);
+                  _automation.Controller.ReleaseMouseButton(0, false);
                   _questionNumber++;
                 }
                 break;

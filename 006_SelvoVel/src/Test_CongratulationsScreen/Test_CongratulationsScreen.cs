@@ -12,7 +12,7 @@ namespace SelvoVel.Test_CongratulationsScreen {
 	/// Test_CongratulationsScreen:CongratulationsScreen
 	/// </summary>
 	[AutomationActivityTest]
-    public class Test_CongratulationsScreen : CongratulationsScreen
+    public class Test_CongratulationsScreen : CongratulationsScreen.CongratulationsScreen
     {
 		private readonly Lanvania.Automation.IAutomation _automation;
 		private readonly ILogger _logger;

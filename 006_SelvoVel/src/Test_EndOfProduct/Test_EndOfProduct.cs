@@ -1,5 +1,4 @@
 using SelvoVel.EndOfProduct;
-using SelvoVel.Infrastructure;
 using Lanvania.Automation;
 using ValneRex.Attributes;
 using ValneRex.Framework;

@@ -35,16 +35,16 @@ namespace SelvoVel.Test_LetterShapesAndSounds
             _logger = dependencies.Logger;
 
             _automation.SetupAutomation(this, true);
-            _automation.Flow.Add($"{1}.0");
-            _automation.Flow.Add($"{2}.0");
-            _automation.Flow.Add($"{3}.0");
-            _automation.Flow.Add($"{4}.0");
-            _automation.Flow.Add($"{5}.0");
-            _automation.Flow.Add($"{31}.0");
+            _automation.Flow.Add($"{1}.0", false);
+            _automation.Flow.Add($"{2}.0", false);
+            _automation.Flow.Add($"{3}.0", false);
+            _automation.Flow.Add($"{4}.0", false);
+            _automation.Flow.Add($"{5}.0", false);
+            _automation.Flow.Add($"{31}.0", false);
             // Only odd datasets click an incorrect letter, so only they pass through the Incorrect
             // state 32.
             if (DataSet % 2 != 0)
-                _automation.Flow.Add($"{32}.0");
+                _automation.Flow.Add($"{32}.0", false);
         }
 
         #endregion Constructor(s)

@@ -9,7 +9,6 @@ using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Event;
 using ValneRex.Framework;
-using ValneRex.Runtime;
 using ValneRex.Sprites;
 using ValneRex.Static;
 using ValneRex.UI;
@@ -118,9 +117,9 @@ namespace SelvoVel.Test_SuperLaboratorioDeLetras
                     case 0:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
-                        // A script is used only outside conversion runs. The bitwise check allows
+                        // A script is used only outside sequence runs. The bitwise check allows
                         // TestType to carry several flags at once.
-                        if (_automation.Script != null && (_automation.TestType & TestType.Conversion) != TestType.Conversion)
+                        if (_automation.Script != null && (_automation.TestType & TestTypes.Sequence) != TestTypes.Sequence)
                         {
                             _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
                             _listScriptString = _automation.Script;

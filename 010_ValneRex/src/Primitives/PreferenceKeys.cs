@@ -33,6 +33,7 @@ namespace ValneRex.Primitives
                                                                               {OnScreenLog, false},
                                                                               {AlternateProduct, ""},
                                                                               {AutomationId, ""},
+                                                                              {AutomationLab, "qa-automation1.qa-lab.example"},
                                                                               {DebugSetDate, ""},
                                                                               {CloudSiteCode, ""}, 
                                                                               {DemoActivated, false},
@@ -97,6 +98,10 @@ namespace ValneRex.Primitives
         public const string DemoActivated = "DemoActivated";
 
         public const string AutomationId = "AutomationID";
+        /// <summary>
+        /// The automation lab's host (and port), which the lab client and its logger call.
+        /// </summary>
+        public const string AutomationLab = "AutomationLab";
         public const string MediaServerString = "MediaServers";
         
         /// <summary>

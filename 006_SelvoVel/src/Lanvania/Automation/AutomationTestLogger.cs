@@ -17,6 +17,7 @@ namespace Lanvania.Automation
     {
         private readonly ILogger _logger;
         private readonly IRestClientFactory _restClientFactory;
+        private readonly IPreferences _preferences;
 
         private IDateTime _dateTime;
 
@@ -40,9 +41,10 @@ namespace Lanvania.Automation
         /// </summary>
         public DateTime _knownPoint = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
 
-        public AutomationTestLogger(ILogger logger, IRestClientFactory restClientFactory, IDateTime dateTime,IApplication app)
+        public AutomationTestLogger(ILogger logger, IRestClientFactory restClientFactory, IDateTime dateTime,IApplication app, IPreferences preferences)
         {
             _logger = logger;
+            _preferences = preferences;
             _dateTime = dateTime;
 
             HttpCount = 0;
@@ -73,15 +75,14 @@ namespace Lanvania.Automation
         {
             get
             {
-                var localHostName = ".qa-lab.example";
                 // Once this runs on that platform, _protocal stays https for the life of the
                 // logger.
                 if (Application.platform == RuntimePlatform.MetroPlayerX64)
                     _protocal = "https://";
 
-                return string.Format("{0}qa-automation1{1}/api",
+                return string.Format("{0}{1}/api",
                                      _protocal,
-                                     localHostName);
+                                     _preferences.GetString(PreferenceKeys.AutomationLab));
             }
         }
 
