@@ -58,7 +58,8 @@ namespace UnityEngine
             var height = 2f * orthographicSize;
             var width = height * Screen.width / Screen.height;
             var local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            return new Vector3((local.x / width + 0.5f) * pixelWidth, (local.y / height + 0.5f) * pixelHeight, local.z);
+            // Multiplied before divided, so whole units give whole pixels.
+            return new Vector3((local.x + width / 2f) * pixelWidth / width, (local.y + height / 2f) * pixelHeight / height, local.z);
         }
 
         /// <summary>

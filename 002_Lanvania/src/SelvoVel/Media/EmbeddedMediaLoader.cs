@@ -14,10 +14,13 @@ namespace SelvoVel.Media
     /// </summary>
     public class EmbeddedMediaLoader : IMediaElementLoader
     {
-        private const int PlaceholderSize = 2;
+        /// <summary>
+        /// A blank image has the size of an icon, so that it can be pressed, dragged and dropped on.
+        /// </summary>
+        private const int PlaceholderSize = 64;
         private const int PlaceholderFrequency = 44100;
         private const string PlaceholderAnimationJson =
-            "{\"FrameRate\":1,\"Width\":2,\"Height\":2,\"Instances\":[],\"SpriteAtlases\":[],\"Sounds\":[],\"Frames\":[{\"Instances\":[]}]}";
+            "{\"FrameRate\":1,\"Width\":64,\"Height\":64,\"Instances\":[],\"SpriteAtlases\":[],\"Sounds\":[],\"Frames\":[{\"Instances\":[]}]}";
 
         private readonly MediaRecord _record;
 

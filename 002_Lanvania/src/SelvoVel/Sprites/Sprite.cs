@@ -277,9 +277,15 @@ namespace SelvoVel.Sprites
             }
         }
 
+        /// <summary>
+        /// Scales the sprite to scaleFactor times its natural size (1 is full size); a sprite
+        /// without a natural size scales the size it has.
+        /// </summary>
         public void Resize(double scaleFactor, bool resizeChildren = true)
         {
-            Resize(Width * scaleFactor, Height * scaleFactor, false, false, resizeChildren);
+            var width = NaturalWidth > 0 ? NaturalWidth : Width;
+            var height = NaturalHeight > 0 ? NaturalHeight : Height;
+            Resize(width * scaleFactor, height * scaleFactor, false, false, resizeChildren);
         }
 
         public void Rotate(double degrees, bool relative = true, Axis axis = Axis.Z)
@@ -535,6 +541,10 @@ namespace SelvoVel.Sprites
         {
             _pressStart = e.Point;
             _pressInside = true;
+            if (IsJiggable)
+            {
+                StartJig();
+            }
             ((Dragging)Dragging).BeginDrag();
             FirePressBegan(this, e);
         }
@@ -577,6 +587,10 @@ namespace SelvoVel.Sprites
         public virtual void OnPressEnded(PressEventArgs e)
         {
             e.PressIsInside = HitTest(e.Point);
+            if (IsJiggable)
+            {
+                StopJig();
+            }
             FirePressEnded(this, e);
 
             if (e.PressIsInside && IsClickable && !Dragging.WasDraggedTooFarToFirePressedEvent)
@@ -797,32 +811,10 @@ namespace SelvoVel.Sprites
 
         #region Jig
 
-        private bool _isJiggable;
-
         /// <summary>
-        /// A jiggable sprite wiggles to draw attention until it is set back to false.
+        /// A jiggable sprite wiggles while a press on it lasts.
         /// </summary>
-        public bool IsJiggable
-        {
-            get { return _isJiggable; }
-            set
-            {
-                if (_isJiggable == value)
-                {
-                    return;
-                }
-
-                _isJiggable = value;
-                if (_isJiggable)
-                {
-                    StartJig();
-                }
-                else
-                {
-                    StopJig();
-                }
-            }
-        }
+        public bool IsJiggable { get; set; }
 
         /// <summary>
         /// Starts the attention-getting wiggle.

@@ -8,8 +8,8 @@ namespace Lanvania.Automation
 {
     /// <summary>
     /// Reports automation when the program was launched as the lab client (AutomationClientMenu)
-    /// or on a test activity (Test_...), or when the running activity was launched as an automated
-    /// one. Nothing is shown to a person, so the GUI mode is off unless set.
+    /// or on a test activity (Test_...), or while a test activity runs. Nothing is shown to a
+    /// person, so the GUI mode is off unless set.
     /// </summary>
     public class AutomationDetector : IAutomationDetector
     {
@@ -25,7 +25,7 @@ namespace Lanvania.Automation
 
         public bool IsAutomation
         {
-            get { return IsAutomationActivity(_launchActivity) || IsTest || ActivitySpecificIs("Automated"); }
+            get { return IsAutomationActivity(_launchActivity) || IsTest; }
         }
 
         public bool IsTest
@@ -37,7 +37,11 @@ namespace Lanvania.Automation
 
         public bool IsFastMode
         {
-            get { return ActivitySpecificIs("Auto-FastMode"); }
+            get
+            {
+                string value;
+                return Persistent.ActivitySpecific != null && Persistent.ActivitySpecific.TryGetValue("Auto-FastMode", out value) && value == "true";
+            }
         }
 
         private static bool IsAutomationActivity(string activityName)
@@ -48,12 +52,6 @@ namespace Lanvania.Automation
         private static bool IsTestActivity(string activityName)
         {
             return activityName != null && activityName.StartsWith("Test_", StringComparison.Ordinal);
-        }
-
-        private static bool ActivitySpecificIs(string key)
-        {
-            string value;
-            return Persistent.ActivitySpecific != null && Persistent.ActivitySpecific.TryGetValue(key, out value) && value == "true";
         }
     }
 }

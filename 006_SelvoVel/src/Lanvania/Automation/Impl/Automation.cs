@@ -320,7 +320,8 @@ namespace Lanvania.Automation
 
         /// <summary>
         /// Starts a run for the activity: a fresh flow, verdict and clock. With setupTimeOutEvent
-        /// the activity is ended once ActivityTimeout minutes have passed.
+        /// the activity is ended once ActivityTimeout minutes have passed. TimedOut stays until the
+        /// client menu has cleaned up after the test that timed out.
         /// </summary>
         public void SetupAutomation(Activity activity, bool setupTimeOutEvent = true)
         {
@@ -332,7 +333,6 @@ namespace Lanvania.Automation
             _unreached.Clear();
             Passed = true;
             EndTest = false;
-            TimedOut = false;
             IsActive = true;
             TestStarted = _dateTime.Now;
 
@@ -428,10 +428,9 @@ namespace Lanvania.Automation
         /// </summary>
         public bool CheckToEndActivity()
         {
-            if (!TimedOut && IsActive && _dateTime.Now - TestStarted >= TimeSpan.FromMinutes(ActivityTimeout))
+            if (_dateTime.Now - TestStarted >= TimeSpan.FromMinutes(ActivityTimeout))
             {
-                TimedOut = true;
-                LogError(string.Format("{0} timed out after {1} minutes", CurrentTestName, ActivityTimeout));
+                TimeOut();
             }
             return EndTest || TimedOut;
         }
@@ -663,17 +662,33 @@ namespace Lanvania.Automation
         }
 
         /// <summary>
-        /// The run took longer than ActivityTimeout: the test is ended, and the client menu posts
-        /// its failure (CleanUpPreviousTest).
+        /// The run took longer than ActivityTimeout: the test is ended and fails.
         /// </summary>
         private void ActivityTimedOut(object sender, ActivityTimerEventArgs e)
         {
             var activity = _activity;
-            CheckToEndActivity();
-            TimedOut = true;
             if (activity != null && activity.ActivityName != ClientMenu)
             {
+                TimeOut();
                 LetsGo(activity);
+            }
+        }
+
+        /// <summary>
+        /// The test ran out of time: it fails, and its failure is posted at once.
+        /// </summary>
+        private void TimeOut()
+        {
+            if (TimedOut || _activity == null || _activity.ActivityName == ClientMenu)
+            {
+                return;
+            }
+
+            TimedOut = true;
+            LogError(string.Format("{0} timed out after {1} minutes", CurrentTestName, ActivityTimeout));
+            if (HaveJob && !_posted)
+            {
+                PostFinalResult(false);
             }
         }
 

@@ -1,0 +1,140 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using LabServer;
+using Program = UnityPlayer.Program;
+using Lanvania.Automation;
+using UnityEngine;
+using UnityPlayer;
+using ValneRex.Manager;
+using ValneRex.Static;
+using Xunit;
+using Zenject;
+
+namespace SelvoVel.Tests
+{
+    /// <summary>
+    /// The activities' own tests run as the lab runs them: the lab server stand-in on loopback
+    /// hands its job to the player started on AutomationClientMenu, which registers, takes the job,
+    /// runs the Test_ activity and posts its result. Each run leaves an empty scene.
+    /// </summary>
+    public class LabRunTests : IDisposable
+    {
+        /// <summary>
+        /// Five minutes of the player's frames.
+        /// </summary>
+        private const int MaxFrames = 9000;
+
+        private IStateManager _stateManager;
+        private IAutomation _automation;
+
+        [Theory]
+        // The activities built with the start (issue 7). BuildAMonster's and LetterShapesAndSounds'
+        // datasets count from 1.
+        [InlineData("Test_EndOfProduct", 0)]
+        [InlineData("Test_CongratulationsScreen", 0)]
+        [InlineData("Test_BuildAMonster", 1)]
+        public void TheActivityPassesItsTestInDefaultMode(string test, int dataset)
+        {
+            var result = Run(new LabJob(test, dataset));
+
+            Assert.True(result.Passed, result.ToString());
+        }
+
+        [Fact]
+        public void ACheckpointNeverReachedFailsTheRunAndIsNamedInTheResult()
+        {
+            var result = Run(new LabJob("Test_EndOfProduct"), activity =>
+            {
+                if (!_automation.Flow.ContainsKey("7.0"))
+                {
+                    _automation.Flow.Add("7.0", false);
+                }
+            });
+
+            Assert.False(result.Passed);
+            Assert.Equal(new[] { "7.0" }, result.Unreached);
+        }
+
+        [Fact]
+        public void AnExceptionInTheActivityFailsTheRun()
+        {
+            // The congratulations video is gone when the activity comes to play it.
+            var video = typeof(CongratulationsScreen.CongratulationsScreen).GetField("_congratsVideo", BindingFlags.Instance | BindingFlags.NonPublic);
+            var result = Run(new LabJob("Test_CongratulationsScreen"), activity =>
+            {
+                if (_stateManager.Interaction == 1)
+                {
+                    video.SetValue(activity, null);
+                }
+            });
+
+            Assert.False(result.Passed);
+            Assert.Contains("NullReferenceException", result.Errors);
+            Assert.Empty(result.Unreached);
+        }
+
+        [Fact]
+        public void TheTimeOutEndsTheTestAndFailsIt()
+        {
+            var result = Run(new LabJob("Test_EndOfProduct"), timeoutMinutes: 0);
+
+            Assert.False(result.Passed);
+            Assert.True(result.TimedOut);
+            RunUntil(() => _stateManager.Activity != null && _stateManager.Activity.ActivityName == "AutomationClientMenu");
+        }
+
+        /// <summary>
+        /// Destroys every root object the program made.
+        /// </summary>
+        public void Dispose()
+        {
+            foreach (var transform in UnityEngine.Object.FindObjectsOfType<Transform>())
+            {
+                if (transform != null && transform.parent == null)
+                {
+                    UnityEngine.Object.DestroyImmediate(transform.gameObject);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs the job through the lab and the player and returns its result. While the job's
+        /// test activity runs, duringTest is given it once a frame.
+        /// </summary>
+        private LabResult Run(LabJob job, Action<Activity> duringTest = null, int timeoutMinutes = 2)
+        {
+            using (var lab = new Lab(new[] { job }, timeoutMinutes))
+            {
+                lab.Start();
+                lab.WriteClientSettings(Application.persistentDataPath);
+                var container = Program.LoadScene("http://localhost/?activity=AutomationClientMenu&dataset=0").GetComponent<CompositionRoot>().Container;
+                _stateManager = container.Resolve<IStateManager>();
+                _automation = container.Resolve<IAutomation>();
+
+                RunUntil(() =>
+                {
+                    var activity = _stateManager.Activity as Activity;
+                    if (duringTest != null && activity != null && activity.ActivityName == job.Test && _stateManager.State > 0)
+                    {
+                        duringTest(activity);
+                    }
+                    return lab.Done;
+                });
+                return lab.Results.Single();
+            }
+        }
+
+        /// <summary>
+        /// Runs the player's frames until the condition holds.
+        /// </summary>
+        private static void RunUntil(Func<bool> condition)
+        {
+            for (var frame = 0; !condition(); frame++)
+            {
+                Assert.True(frame < MaxFrames, "The condition did not hold within " + MaxFrames + " frames");
+                Program.RunFrame();
+            }
+        }
+    }
+}

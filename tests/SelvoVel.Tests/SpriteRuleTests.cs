@@ -1,0 +1,50 @@
+using QuaviTix;
+using Xunit;
+
+namespace SelvoVel.Tests
+{
+    /// <summary>
+    /// The sprite rules that dragging a part onto its place rests on (BuildAMonster, the stamps).
+    /// </summary>
+    [Collection("ActivityHost")]
+    public class SpriteRuleTests
+    {
+        private readonly ActivityHost _host;
+
+        public SpriteRuleTests(ActivityHost host)
+        {
+            _host = host;
+        }
+
+        [Fact]
+        public void AScaleFactorIsOfTheNaturalSizeNotOfTheSizeReached()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var graphic = activity.InitializeGraphic("background");
+
+                graphic.Resize(0.5, true);
+                graphic.Resize(0.5, true);
+                Assert.Equal(graphic.NaturalWidth * 0.5, graphic.Width);
+                graphic.Resize(1.0, true);
+                Assert.Equal(graphic.NaturalWidth, graphic.Width);
+            }
+        }
+
+        [Fact]
+        public void AJiggableSpriteStillEndsItsMove()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var text = activity.InitializeText("a");
+                text.IsJiggable = true;
+
+                var move = text.MoveTo(new Point(100, 100), 100);
+                _host.Frames(10);
+
+                Assert.True(move.IsFinished);
+                Assert.Equal(new Point(100, 100), text.Location);
+            }
+        }
+    }
+}
