@@ -38,6 +38,19 @@ namespace SelvoVel.SilabasRepaso
         protected const int CorrectState = 4;
         protected const int InCorrectState = 5;
         protected const int LetsGoState = 6;
+
+        /// <summary>
+        /// The same states under the names the automated test gives them.
+        /// </summary>
+        protected enum States
+        {
+            Intro = IntroState,
+            PullBack = PullBackState,
+            Fired = FiredState,
+            Correct = CorrectState,
+            Incorrect = InCorrectState,
+            LetsGo = LetsGoState
+        }
         #endregion
 
         #region Private Member Variables

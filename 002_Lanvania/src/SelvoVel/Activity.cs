@@ -270,6 +270,14 @@ namespace SelvoVel
             return TrackDownload(Factory.GraphicFactory.Create(MediaSet, mediaName, parent, readable), waitForDownload);
         }
 
+        /// <summary>
+        /// A graphic of another media set than the activity's own, such as one LoadMediaSet gave.
+        /// </summary>
+        public IGraphic InitializeGraphic(IMediaSet mediaSet, string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true)
+        {
+            return TrackDownload(Factory.GraphicFactory.Create(mediaSet, mediaName, parent, readable), waitForDownload);
+        }
+
         public IVideo InitializeVideo(string videoName, ISprite parent = null, bool waitForDownload = true)
         {
             return TrackDownload(Factory.VideoFactory.Create(AudioManager, MediaSet, videoName, parent), waitForDownload);

@@ -26,7 +26,7 @@ namespace SelvoVel
     /// Each value is compared as an int with IStateManager.Interaction. Jumps target these numbers
     /// directly, so renumbering changes every jump.
     /// </summary>
-    enum RewardScreenInteractions
+    public enum RewardScreenInteractions
     {
         // Start
         Begin = 0,
@@ -46,6 +46,8 @@ namespace SelvoVel
         MuseumMenu = 50,
         ClickLetsGoAudio = 51,
         StartTimeout = 52,
+        // The screen waits here for Let's Go or the time-out.
+        Finished = 53,
         TransitionToMuseum = 100,
         ShowMuseumMenu = 101,
     }

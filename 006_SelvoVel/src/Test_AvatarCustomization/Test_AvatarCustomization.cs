@@ -1,15 +1,12 @@
 using SelvoVel.AvatarCustomization;
 using Lanvania.Automation;
-using Lanvania.Automation.Common;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex;
 using ValneRex.Attributes;
-using ValneRex.Debugging;
 using ValneRex.Enum;
 using ValneRex.Framework;
 using ValneRex.Primitives;
-using ValneRex.Scenes;
 using ValneRex.Sprites;
 using System;
 

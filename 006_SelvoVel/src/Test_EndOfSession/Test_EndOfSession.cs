@@ -1,7 +1,7 @@
 using UnityEngine;
+using Rect = UnityEngine.Rect;
 using System;
 using System.Collections.Generic;
-using SelvoVel.Infrastructure;
 using Lanvania.Framework.ServerCommunication;
 using ValneRex;
 using ValneRex.Attributes;
@@ -11,7 +11,6 @@ using QuaviTix;
 using ValneRex.Enum;
 using ValneRex.Primitives;
 using Lanvania.Automation;
-using ValneRex.Manager.SessionManager;
 using SelvoVel.EndOfSession;
 
 namespace SelvoVel.Test_EndOfSession

@@ -2,15 +2,9 @@ using System;
 using ValneRex;
 using UnityEngine;
 using QuaviTix;
-using QuaviTix.KeyboardMouseManager;
-using Lanvania.Extension.Unity;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Media;
-using ValneRex.Report;
-using Lanvania.Extension.Unity.Extensions ;
-using Lanvania.Extension.Unity.Objects;
-using Lanvania.Extension.Unity.Objects.Collision;
 using SelvoVel;
 
 namespace SelvoVel.Test_JungleHabitat

@@ -13,7 +13,6 @@ using ValneRex.Framework;
 using ValneRex.Primitives;
 using ValneRex.Factory;
 using QuaviTix;
-using QuaviTix.XML;
 using SelvoVel;
 using Xml = System.Xml;
 

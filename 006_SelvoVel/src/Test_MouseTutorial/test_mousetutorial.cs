@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using QuaviTix;
-using QuaviTix.Framework;
 using ValneRex;
 using ValneRex.Framework;
-using ValneRex.Fonts;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using ValneRex.Attributes;
@@ -71,6 +69,34 @@ namespace SelvoVel.Test_MouseTutorial
 			Lime = 2,
 			Pomegranate = 3,
 			Bananas = 4
+		}
+
+		// The interactions the states below act on: each state's step 0, where its flow is
+		// verified, the intro's wait for the first pointer move, and the won game's wait for the
+		// blender click.
+		private enum InitializationStates
+		{
+			Delay = 0
+		}
+
+		private enum Delay
+		{
+			Delay = 0
+		}
+
+		private enum Exit
+		{
+			Interaction = 15
+		}
+
+		private enum CloseGame
+		{
+			Delay = 0
+		}
+
+		private enum WaitForMouse
+		{
+			WaitForInput = 1
 		}
 
 		#endregion

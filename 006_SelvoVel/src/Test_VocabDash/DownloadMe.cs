@@ -1,10 +1,7 @@
 using System.Diagnostics;
 
-using Lanvania.Activities3D;
 using SelvoVel;
 using SelvoVel.VocabDash;
-using SelvoVel.Timers;
-using SelvoVel.EventArgs;
 
 using ValneRex;
 using QuaviTix;

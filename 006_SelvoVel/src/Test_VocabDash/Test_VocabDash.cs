@@ -1,7 +1,6 @@
 namespace SelvoVel.Test_VocabDash {
     using SelvoVel.VocabDash;
     using Lanvania.Automation;
-    using Lanvania.Automation.AutomatedData;
     using QuaviTix;
     using ValneRex;
     using ValneRex.Attributes;
@@ -19,7 +18,7 @@ namespace SelvoVel.Test_VocabDash {
     [AutomationMode(TestModes.WinEveryInteraction, true)]
     [AutomationMode(TestModes.LoseEveryInteraction, true)]
     [AutomationMode(TestModes.WinFirstTime, true)]
-    public class Test_VocabDash : VocabDash.VocabDash {
+    public class Test_VocabDash : SelvoVel.VocabDash.VocabDash {
         private const double OffsetY = 200d;
         private const double SwipeDistance = 5d;
         private const float TimeBuffer = 0.5f;

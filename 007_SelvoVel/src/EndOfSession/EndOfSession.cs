@@ -3,7 +3,6 @@ using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Framework;
-using ValneRex.Logging;
 using ValneRex.Manager;
 
 namespace SelvoVel.EndOfSession

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelvoVel.LegacySignalManagement;
-using SelvoVel.RewardManagement;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
 using QuaviTix.Extensions;
@@ -159,10 +157,109 @@ namespace SelvoVel.ListeningWithAPurpose {
 		private const int TYPE_BTN_HEIGHT = 557;
 		private const int TYPE_BTN_MARGIN = 15;
 		private const int NAVBAR_HEIGHT = 46;
+		// The screen's size.
+		private const int WIDTH = 800;
+		private const int HEIGHT = 600;
 		private const int AUDIOPLAYER_BTN_INDEX = 1;
 		private const string KEY_ANSCORRECT = "ANS_CORRECT";
 		private const string KEY_AUDIOINDEX = "AUDIO_INDEX";
 		private const string KEY_ANSWERTEXT = "ANSWER_TEXT";
+
+		/// <summary>
+		/// The states under the names the automated test gives them, and the interactions at which it
+		/// acts.
+		/// </summary>
+		protected enum States {
+			STATE_INTRO = ListeningWithAPurpose.STATE_INTRO,
+			STATE_CLICKTYPES = ListeningWithAPurpose.STATE_CLICK_TYPES,
+			STATE_PLAYEXPLAIN = ListeningWithAPurpose.STATE_PLAY_TYPE,
+			STATE_PLAYICONFIRSTTIME = ListeningWithAPurpose.STATE_AUDIOPLAYER_INTRO,
+			STATE_TUTORIALPLAYPAUSE = ListeningWithAPurpose.STATE_TUTORIAL_PLAYPAUSE,
+			STATE_TUTORIALSLIDER = ListeningWithAPurpose.STATE_TUTORIAL_SLIDER,
+			STATE_TUTORIALCORRECT = ListeningWithAPurpose.STATE_TUTORIAL_CORRECT,
+			STATE_TUTORIALINCORRECT = ListeningWithAPurpose.STATE_TUTORIAL_INCORRECT,
+			STATE_TUTORIALFORCECORRECT = ListeningWithAPurpose.STATE_TUTORIAL_FORCECORRECT,
+			STATE_MAINIDEAINTRO = ListeningWithAPurpose.STATE_MAIN_IDEA_INTRO,
+			STATE_MAINIDEAPASSAGE = ListeningWithAPurpose.STATE_MAIN_IDEA_PASSAGE,
+			STATE_QUESTIONONE = ListeningWithAPurpose.STATE_QUESTION_ONE,
+			STATE_Q1INCORRECT = ListeningWithAPurpose.STATE_Q1_INCORRECT,
+			STATE_Q1CORRECT = ListeningWithAPurpose.STATE_Q1_CORRECT,
+			STATE_Q1FORECCORRECT = ListeningWithAPurpose.STATE_Q1_FORCECORRECT,
+			STATE_FIRSTREWARD = ListeningWithAPurpose.STATE_FIRST_REWARD,
+			STATE_QUESTIONWORD = ListeningWithAPurpose.STATE_QUESTION_WORD,
+			STATE_QWORDINCORRECT = ListeningWithAPurpose.STATE_QWORD_INCORRECT,
+			STATE_QWORDCORRECT = ListeningWithAPurpose.STATE_QWORD_CORRECT,
+			STATE_QWORDFORCECORRECT = ListeningWithAPurpose.STATE_QWORD_FORCECORRECT,
+			STATE_KEYWORDS = ListeningWithAPurpose.STATE_KEY_WORDS,
+			STATE_KEYWORDSINCORRECT = ListeningWithAPurpose.STATE_KEY_INCORRECT,
+			STATE_KEYWORDSCORRECT = ListeningWithAPurpose.STATE_KEY_CORRECT,
+			STATE_QUESTIONTWO = ListeningWithAPurpose.STATE_QUESTION_TWO,
+			STATE_Q2INCORRECT = ListeningWithAPurpose.STATE_Q2_INCORRECT,
+			STATE_Q2CORRECT = ListeningWithAPurpose.STATE_Q2_CORRECT,
+			STATE_Q2FORECCORRECT = ListeningWithAPurpose.STATE_Q2_FORCECORRECT,
+			STATE_SECONDREWARD = ListeningWithAPurpose.STATE_SECOND_REWARD,
+			STATE_OUTRO = ListeningWithAPurpose.STATE_OUTRO,
+			// The intro waits on its first audio.
+			INTERACTION_WAIT0 = 1,
+			// The type tiles wait for a click.
+			INTERACTION_KEYTILE = 2,
+			// After a type is played, the tiles wait again.
+			INTERACTION_KEYDRAG = 4,
+			// The audio player waits for play and pause.
+			INTERACTION_DRAG = 8,
+			// After the correct sound.
+			INTERACTION_AFTERCELEBRATE = 2,
+			// After a wrong answer, the answers wait again.
+			INTERACTION_CLICK = 3,
+			// The main idea and important words buttons wait.
+			INTERACTION_MAINIDEAVISITED = 6,
+			// The passage waits to be played and answered.
+			INTERACTION_PLAYAUDIO = 9,
+			// A question waits for its answer.
+			INTERACTION_INTROENTER = 3,
+			// The correct sound.
+			INTERACTION_CELEBTEXT = 1,
+			// The correct answer is shown.
+			INTERACTION_FORECORRECTREVEAL = 2,
+			// The correct answer is shown.
+			INTERACTION_FORCECORRECTREVEAL = 2,
+			// The reward moves in.
+			INTERACTION_CELEBTEXT2 = 2,
+			// After a wrong word, the words wait again.
+			INTERACTION_INCORRECTCLICK = 3,
+			// After a right important word, the words wait for the next.
+			INTERACTION_KEYWORDSCORRECTREVEAL = 4,
+			// The outro waits on the nav bar.
+			INTERACTION_ELEMENTSEXIT = 5
+		}
+
+		/// <summary>
+		/// The question of the dataset that asks for its question word and important words.
+		/// </summary>
+		protected enum Questions {
+			WORD = 2
+		}
+
+		/// <summary>
+		/// The reward screen's state.
+		/// </summary>
+		protected enum DefaultStates {
+			STATE_REWARD = -9999
+		}
+
+		/// <summary>
+		/// Every state begins at interaction 0.
+		/// </summary>
+		protected enum DefaultStateInteractions {
+			INTERACTION_STATEENTER = 0
+		}
+
+		/// <summary>
+		/// The reward screen's interaction once its last voice has played.
+		/// </summary>
+		protected enum ReinforcementModels {
+			INTERACTION_VOICECOMPLETED = 53
+		}
 
 		private readonly Point[] TYPE_BTN_LOCS = {
 			new Point(30, 15),

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
-using QuaviTix.Helpers;
 using ValneRex.Framework;
 
 namespace SelvoVel.ListeningWithAPurpose

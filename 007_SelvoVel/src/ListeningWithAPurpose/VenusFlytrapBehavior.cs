@@ -1,4 +1,3 @@
-using QuaviTix.Helpers;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Framework;

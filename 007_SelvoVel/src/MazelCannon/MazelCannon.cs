@@ -1,4 +1,3 @@
-using QuaviTix.Framework;
 using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Enum;

@@ -1283,8 +1283,8 @@ namespace SelvoVel.MouseTutorial
 			_game = GameObject.Find("Game").GetComponent<IMouseTutorialGameManager>();
 			_simpleCircle = GameObject.Find("SimpleCircle").GetComponent<IMercurySprite>();
 			_simpleCircle.Location = _offscreenLocation;
-			_camera = FindObjectOfType<CameraController>();
-			_mouseTamer = FindObjectOfType<MouseTamer>();
+			_camera = GameObject.FindObjectOfType<CameraController>();
+			_mouseTamer = GameObject.FindObjectOfType<MouseTamer>();
 			_bananapult = GameObject.Find("Bananapult").GetComponent<IMercurySprite>();
 			_bananapultDrag = GameObject.Find("BananapultDrag").GetComponent<IEnable>();
 			_bananapultDrag.Enable(false);

@@ -1,5 +1,3 @@
-using QuaviTix.Framework;
-using QuaviTix.Helpers;
 using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Enum;

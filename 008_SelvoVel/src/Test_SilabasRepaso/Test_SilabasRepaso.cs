@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using SelvoVel.SilabasRepaso;
 using Lanvania.Automation;
-using Lanvania.Automation.Attributes;
-using Lanvania.Automation.Controller;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex;
@@ -30,7 +28,7 @@ namespace SelvoVel.Test_SilabasRepaso
     
     Test_SilabasRepaso
         :
-        SilabasRepaso
+        SilabasRepaso.SilabasRepaso
     {
         /// <summary>
         /// The _automation
@@ -60,6 +58,44 @@ namespace SelvoVel.Test_SilabasRepaso
         private List<int> _listIncorrectBoxes = new List<int>();
         private int boxToShoot = 0;
         private bool _passed = true;
+
+        // The interactions of each state that the checks below act on: the step where each state
+        // is entered, the slingshot round's start and play, the re-instruction after misses, and
+        // the end state's wait for Let's Go.
+        private enum IntroState
+        {
+            Wait = 0
+        }
+
+        private enum PullBackState
+        {
+            Wait = 0,
+            All_Incorrect = 4,
+            Start = 5,
+            Playing = 6
+        }
+
+        private enum FiredState
+        {
+            SlingShotDisabled = 0
+        }
+
+        private enum CorrectState
+        {
+            Firework = 0
+        }
+
+        private enum IncorrectState
+        {
+            Firework = 0,
+            Playing = 2
+        }
+
+        private enum LetsGoState
+        {
+            AutomationStop = 0,
+            End = 2
+        }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Test_SilabasRepaso" /> class.
