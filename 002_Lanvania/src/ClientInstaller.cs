@@ -57,6 +57,7 @@ public class ClientInstaller : MonoInstaller
         Container.Bind<IResourceLoaderFactory>().ToSingle<UnityResourceLoaderFactory>();
         Container.Bind<IInput>().ToSingle<UnityInput>();
         Container.Bind<IInputController>().ToSingle<UnityInputController>();
+        Container.Bind<IKeyboard>().ToSingle<UnityKeyboard>();
         Container.Bind<IDelayHandler>().ToTransient<UnityDelayHandler>();
         Container.Bind<IAccelerometerController>().ToSingle<NoopAccelerometerController>();
         Container.Bind<ICameras>().ToSingle<ILECameras>();

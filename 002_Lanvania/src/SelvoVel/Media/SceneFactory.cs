@@ -26,7 +26,9 @@ namespace SelvoVel.Media
 
         public IScene Create(IMediaSet mediaSet, string mediaName)
         {
-            var assetBundle = mediaSet.LookupAssetBundle(mediaName);
+            // A bundle the media set has no record of has nothing to download: its level then loads
+            // at once, and empty.
+            var assetBundle = mediaSet.LookupAssetBundle(mediaName) ?? new AssetBundleRecord(0, mediaName, string.Empty, 0) { IsStubbed = true };
             return new StreamedScene(mediaName, _mediaElementLoaderFactory.Create(assetBundle), _stateManager, _logger, this);
         }
 
