@@ -548,133 +548,10 @@ namespace SelvoVel.VocabDash {
                 }
                 break;
             case 4:
-                if(!MyPlayer._needVocab) {
-                    if(MyPlayer._vocabHit)
-                    {
-                        MyPlayer._vocabHit = false;
-                    }
-                }
-                if(!PlayingBgSong) {
-                    this.AudioManager.PlaySfx(BackgroundSong, .6f, true);
-                    PlayingBgSong = true;
-                } else {
-                    this.AudioManager.ResumeSfx(BackgroundSong);
-                }
-                MySpawner._startGame = true;
-                MyPlayer._answeringQuestion = false;
-                if(!Paused) {
-                    // MyTimer stops advancing while paused, so a pause does not shorten the run.
-                    MyTimer += Time.deltaTime;
-                }
-                if(TimesThru != 0) {
-                    // The bar drains by BarDropRate units per second. Example: after a green
-                    // answer it starts at 300 and falls 16 a second for 15 seconds, ending near
-                    // 60. Yellow gives 205 − 15×10 = 55, and red gives 110 − 12×5 = 50.
-                    TimerBar.Height -= BarDropRate * Time.deltaTime;
-                    if(TimerBar.Height <= 0.0) {
-                        // The bar is clamped at 0.1 instead of 0, so the Height never reaches zero
-                        // or goes negative.
-                        TimerBar.Height = 0.1;
-                        
-                    }
-                }
-                if(MyPlayer._needPickUp) {
-                    AudioManager.PlaySfx(GrabbedFruitAudio);
-                    MyPlayer._needPickUp = false;
-                }
-                if(MyPlayer._needVocab) {
-                    AudioManager.PlaySfx(GrabbedVocabAudio);
-                    MyPlayer._needVocab = false;
-                }
-                if(MyPlayer._areHit) {
-                        AudioManager.PlaySfx(HitObjectAudio);
-                        if(!MyPlayer._isFlashing) {
-                            MyPlayer._isFlashing = true;
-                        }
-
-                        // The count shown on screen decides whether a hit costs fruit. If the text
-                        // cannot be parsed, fruits is 0 and nothing is lost.
-                        int fruits;
-                        int.TryParse(FruitCnt.GetText(), out fruits);
-                        if(fruits > 0) {
-                            MyPlayer.LoseFruit();
-                        }
-                    
-                        MyPlayer._areHit = false;
-                }
-                FruitCnt.SetText(MyPlayer._fruit.ToString());
-                // Counts of three or more digits are moved left so they still fit inside the
-                // counter graphic.
-                if (FruitCnt.GetText().Length > 2)
-                {
-                    FruitCnt.Location = new Point(70, 15);
-                }
-                // Step 5 is reached only after RunTime seconds of unpaused running.
-                if(MyTimer < RunTime) {
-                    StateManager.RepeatInteraction();
-                }
+                RunStep();
                 break;
             case 5:	//Question answer check
-                if(!MyPlayer._needVocab) {
-                    if(MyPlayer._vocabHit)
-                    {
-                        MyPlayer._vocabHit = false;
-                    }
-                }
-                if(MyPlayer._needPickUp) {
-                    AudioManager.PlaySfx(GrabbedFruitAudio);
-                    MyPlayer._needPickUp = false;
-                }
-                if(MyPlayer._needVocab) {
-                    AudioManager.PlaySfx(GrabbedVocabAudio);
-                    MyPlayer._needVocab = false;
-                }
-                if(MyPlayer._areHit) {
-                        AudioManager.PlaySfx(HitObjectAudio);
-                        if(!MyPlayer._isFlashing) {
-                            MyPlayer._isFlashing = true;
-                        }
-
-                        int fruits;
-                        int.TryParse(FruitCnt.GetText(), out fruits);
-                        if(fruits > 0) {
-                            MyPlayer.LoseFruit();
-                        }
-                    
-                        MyPlayer._areHit = false;
-                }
-                FruitCnt.SetText (MyPlayer._fruit.ToString());
-                if (FruitCnt.GetText().Length > 2)
-                {
-                    FruitCnt.Location = new Point(70, 15);
-                }
-                if(MyPlayer._answeringQuestion) {
-                    if(!Application.IsTouchScreen) {
-                        this.Keyboard.Disable();
-                    }
-
-                    TimerBar.Height = 0.1;
-                    MySpawner._startGame = false;
-                    if(TimesThru < NumOfQuestions) {
-                        QuestionBg.Visible = true;
-                        FruitCounter.Visible = false;
-                    }
-
-                    MyTimer = 0;
-                    // TimesThru has already been raised by CheckState for the question just
-                    // finished. Once it equals NumOfQuestions the game ends instead of asking
-                    // again.
-                    StateManager.GoToState((TimesThru < NumOfQuestions) ? QuestionState : FinState);
-                }
-                else {	//continue checking...
-                    if(TimesThru != 0) {
-                        TimerBar.Height -= BarDropRate * Time.deltaTime;
-                        if(TimerBar.Height <= 0.0) {
-                            TimerBar.Height = 0.1;
-                        }
-                    }
-                    StateManager.RepeatInteraction();
-                }
+                RunToQuestionStep();
                 break;
             default:
                 StateManager.RepeatInteraction();
@@ -868,6 +745,146 @@ namespace SelvoVel.VocabDash {
                 break;
             }
         }
+
+        /// <summary>
+        /// The run itself: fruit, vocab and hits are counted while the timer runs; the step repeats
+        /// until RunTime seconds have passed.
+        /// </summary>
+        protected void RunStep() {
+            if(!MyPlayer._needVocab) {
+                if(MyPlayer._vocabHit)
+                {
+                    MyPlayer._vocabHit = false;
+                }
+            }
+            if(!PlayingBgSong) {
+                this.AudioManager.PlaySfx(BackgroundSong, .6f, true);
+                PlayingBgSong = true;
+            } else {
+                this.AudioManager.ResumeSfx(BackgroundSong);
+            }
+            MySpawner._startGame = true;
+            MyPlayer._answeringQuestion = false;
+            if(!Paused) {
+                // MyTimer stops advancing while paused, so a pause does not shorten the run.
+                MyTimer += Time.deltaTime;
+            }
+            if(TimesThru != 0) {
+                // The bar drains by BarDropRate units per second. Example: after a green
+                // answer it starts at 300 and falls 16 a second for 15 seconds, ending near
+                // 60. Yellow gives 205 − 15×10 = 55, and red gives 110 − 12×5 = 50.
+                TimerBar.Height -= BarDropRate * Time.deltaTime;
+                if(TimerBar.Height <= 0.0) {
+                    // The bar is clamped at 0.1 instead of 0, so the Height never reaches zero
+                    // or goes negative.
+                    TimerBar.Height = 0.1;
+                    
+                }
+            }
+            if(MyPlayer._needPickUp) {
+                AudioManager.PlaySfx(GrabbedFruitAudio);
+                MyPlayer._needPickUp = false;
+            }
+            if(MyPlayer._needVocab) {
+                AudioManager.PlaySfx(GrabbedVocabAudio);
+                MyPlayer._needVocab = false;
+            }
+            if(MyPlayer._areHit) {
+                    AudioManager.PlaySfx(HitObjectAudio);
+                    if(!MyPlayer._isFlashing) {
+                        MyPlayer._isFlashing = true;
+                    }
+
+                    // The count shown on screen decides whether a hit costs fruit. If the text
+                    // cannot be parsed, fruits is 0 and nothing is lost.
+                    int fruits;
+                    int.TryParse(FruitCnt.GetText(), out fruits);
+                    if(fruits > 0) {
+                        MyPlayer.LoseFruit();
+                    }
+                
+                    MyPlayer._areHit = false;
+            }
+            FruitCnt.SetText(MyPlayer._fruit.ToString());
+            // Counts of three or more digits are moved left so they still fit inside the
+            // counter graphic.
+            if (FruitCnt.GetText().Length > 2)
+            {
+                FruitCnt.Location = new Point(70, 15);
+            }
+            // Step 5 is reached only after RunTime seconds of unpaused running.
+            if(MyTimer < RunTime) {
+                StateManager.RepeatInteraction();
+            }
+        }
+
+        /// <summary>
+        /// After the timer, the run goes on until the runner reaches the question, then moves to
+        /// QuestionState, or to FinState once every question is used.
+        /// </summary>
+        protected void RunToQuestionStep() {
+            if(!MyPlayer._needVocab) {
+                if(MyPlayer._vocabHit)
+                {
+                    MyPlayer._vocabHit = false;
+                }
+            }
+            if(MyPlayer._needPickUp) {
+                AudioManager.PlaySfx(GrabbedFruitAudio);
+                MyPlayer._needPickUp = false;
+            }
+            if(MyPlayer._needVocab) {
+                AudioManager.PlaySfx(GrabbedVocabAudio);
+                MyPlayer._needVocab = false;
+            }
+            if(MyPlayer._areHit) {
+                    AudioManager.PlaySfx(HitObjectAudio);
+                    if(!MyPlayer._isFlashing) {
+                        MyPlayer._isFlashing = true;
+                    }
+
+                    int fruits;
+                    int.TryParse(FruitCnt.GetText(), out fruits);
+                    if(fruits > 0) {
+                        MyPlayer.LoseFruit();
+                    }
+                
+                    MyPlayer._areHit = false;
+            }
+            FruitCnt.SetText (MyPlayer._fruit.ToString());
+            if (FruitCnt.GetText().Length > 2)
+            {
+                FruitCnt.Location = new Point(70, 15);
+            }
+            if(MyPlayer._answeringQuestion) {
+                if(!Application.IsTouchScreen) {
+                    this.Keyboard.Disable();
+                }
+
+                TimerBar.Height = 0.1;
+                MySpawner._startGame = false;
+                if(TimesThru < NumOfQuestions) {
+                    QuestionBg.Visible = true;
+                    FruitCounter.Visible = false;
+                }
+
+                MyTimer = 0;
+                // TimesThru has already been raised by CheckState for the question just
+                // finished. Once it equals NumOfQuestions the game ends instead of asking
+                // again.
+                StateManager.GoToState((TimesThru < NumOfQuestions) ? QuestionState : FinState);
+            }
+            else {	//continue checking...
+                if(TimesThru != 0) {
+                    TimerBar.Height -= BarDropRate * Time.deltaTime;
+                    if(TimerBar.Height <= 0.0) {
+                        TimerBar.Height = 0.1;
+                    }
+                }
+                StateManager.RepeatInteraction();
+            }
+        }
+
         #endregion
 
         #region Virtual Methods

@@ -199,7 +199,7 @@ namespace Lanvania.Framework
         {
             List<ActivityMetaData> activities = GetAllActivitiesInAssembly(typeof(Activities.SuperLaboratorioDeLetras.SuperLaboratorioDeLetras));
 
-            activities.AddRange(GetAllActivitiesInAssembly(typeof(Activities.SilabasRepaso.SilabasRepaso)));
+            activities.AddRange(GetAllActivitiesInAssembly(typeof(Activities.VocabularioDeLecturaPractica.VocabularioDeLecturaPractica)));
                                                                                 
             if (includeTemplatedActivities)
             {
