@@ -192,7 +192,7 @@ public class ClientInstaller : MonoInstaller
         {
             var input = new AutomationInput(Container.Resolve<IInput>(), Container.Resolve<ILogger>());
             Container.Rebind<IInput>().ToInstance(input);
-            Container.Bind<IKeyboard>().ToSingle<AutomationKeyboard>();
+            Container.Rebind<IKeyboard>().ToSingle<AutomationKeyboard>();
             Container.Bind<IAutomationControl>().ToSingle<AutomationControl>();
             Container.Bind<AutomationTestLogger>().ToSingle<AutomationTestLogger>();
             Container.Bind<IAutomation>().ToSingle<Automation>();
