@@ -663,14 +663,16 @@ namespace Lanvania.Automation
         }
 
         /// <summary>
-        /// The run took longer than ActivityTimeout: the test is ended, and the client menu posts
-        /// its failure (CleanUpPreviousTest).
+        /// The run took longer than ActivityTimeout: its failure is posted and the test is ended.
+        /// (The client menu's own clean-up of a timed-out test never runs: it clears TestCaseID
+        /// as it starts.)
         /// </summary>
         private void ActivityTimedOut(object sender, ActivityTimerEventArgs e)
         {
             var activity = _activity;
             CheckToEndActivity();
             TimedOut = true;
+            CleanUpPreviousTest(false);
             if (activity != null && activity.ActivityName != ClientMenu)
             {
                 LetsGo(activity);
