@@ -58,6 +58,7 @@ public class ClientInstaller : MonoInstaller
         Container.Bind<IResourceLoaderFactory>().ToSingle<UnityResourceLoaderFactory>();
         Container.Bind<IInput>().ToSingle<UnityInput>();
         Container.Bind<IInputController>().ToSingle<UnityInputController>();
+        Container.Bind<IKeyboard>().ToSingle<UnityKeyboard>();
         Container.Bind<IDelayHandler>().ToTransient<UnityDelayHandler>();
         Container.Bind<IAccelerometerController>().ToSingle<NoopAccelerometerController>();
         Container.Bind<ICameras>().ToSingle<ILECameras>();
@@ -113,6 +114,9 @@ public class ClientInstaller : MonoInstaller
         Container.Bind<ITeacherSessionData>().ToSingle<TeacherSessionData>();
         Container.Bind<IHeartbeat>().ToSingle<Heartbeat>();
         Container.Bind<ISessionTimes>().ToSingle<SessionTimes>();
+        // What one activity leaves for the next; the static store is the one the scenes' own
+        // installers (DeloreanInstaller) bind, so both see the same data.
+        Container.Bind<IPreviousActivityData>().ToSingle<StaticPreviousActivityData>();
         Container.Bind<ApplicationGeneralEvents>().ToSingle<ApplicationGeneralEvents>();
         Container.Bind<IErrorMessage>().ToSingle<ErrorMessage>();
         Container.Bind<IClientNetworkInfo>().ToSingle<ClientNetworkInfo>();
@@ -188,7 +192,7 @@ public class ClientInstaller : MonoInstaller
         {
             var input = new AutomationInput(Container.Resolve<IInput>(), Container.Resolve<ILogger>());
             Container.Rebind<IInput>().ToInstance(input);
-            Container.Bind<IKeyboard>().ToSingle<AutomationKeyboard>();
+            Container.Rebind<IKeyboard>().ToSingle<AutomationKeyboard>();
             Container.Bind<IAutomationControl>().ToSingle<AutomationControl>();
             Container.Bind<AutomationTestLogger>().ToSingle<AutomationTestLogger>();
             Container.Bind<IAutomation>().ToSingle<Automation>();
