@@ -9,6 +9,7 @@ namespace SelvoVel.DiscoverSimilarSounds
     using ValneRex.Attributes;
     using ValneRex.Enum;
     using ValneRex.Event;
+    using ValneRex.Framework;
     using ValneRex.Media;
     using ValneRex.Sprites;
 

@@ -7,8 +7,6 @@ using ValneRex.Event;
 using ValneRex.Media;
 using ValneRex.Sprites;
 using ValneRex.Static;
-using ValneRex.Support;
-using ValneRex.Util;
 
 namespace SelvoVel.DiscoverSimilarSounds
 {
