@@ -356,6 +356,24 @@ namespace SelvoVel
             return drawableRectangle;
         }
 
+        /// <summary>
+        /// A graphic that can be drawn on. With addToList it is disposed with the activity's other
+        /// sprites; otherwise its caller disposes it.
+        /// </summary>
+        public IDrawableGraphic InitializeDrawableGraphic(string mediaName, ISprite parent = null, bool addToList = false, bool waitForDownload = true)
+        {
+            var graphic = Factory.GraphicFactory.CreateDrawable(MediaSet, mediaName, false, Point.Origin, parent);
+            if (addToList)
+            {
+                Track(graphic);
+            }
+            if (waitForDownload)
+            {
+                StateManager.WaitFor(graphic.Download());
+            }
+            return graphic;
+        }
+
         public IPointer InitializePointer(string mediaName, ISprite parent = null, bool waitForDownload = true)
         {
             return TrackDownload(Factory.GraphicFactory.CreatePointer(MediaSet, mediaName, parent), waitForDownload);

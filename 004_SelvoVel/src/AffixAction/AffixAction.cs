@@ -4,7 +4,6 @@ using System.Linq;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
 using QuaviTix.Effects;
-using QuaviTix.Stream;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Event;

@@ -108,7 +108,7 @@ namespace SelvoVel.AlphabetBlackout {
 
           _firstTimeThroughDataset = true;
 
-          _gameBoard = new TileGameBoard(this, RandomFactory, NumTiles);
+          _gameBoard = new TileGameBoard(this, RandomFactory, NumTiles, 3, 4);
           // Tile graphics come from every distinct letter in the distractor lists, so those lists
           // must include each target letter for its tile to exist.
           _gameBoard.InitializeGameBoard(6, 6, GetAlphabetDatasetGraphics(), _datasetData.ColorPattern);

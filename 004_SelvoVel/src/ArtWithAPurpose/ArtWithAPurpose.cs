@@ -1,7 +1,6 @@
 using Lanvania;
 using QuaviTix;
 using QuaviTix.Effects;
-using QuaviTix.Sprites.Database.Entity;
 using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Enum;
@@ -10,7 +9,6 @@ using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Manager;
 using ValneRex.Media;
-using ValneRex.Menu;
 using ValneRex.Sprites;
 using System;
 using System.Collections.Generic;
@@ -743,7 +741,7 @@ namespace SelvoVel.ArtWithAPurpose {
                         AudioManager.PlaySfx(_picSelectionSfx, .5f);
                         AudioManager.PlaySfx(_music, .5f, true, false);
                         NavBar.LegacyShow(false, false);
-                        Static.UserInput.Enable();
+                        ValneRex.Static.UserInput.Enable();
                         // Sets the registration point of both cursor sprites to the crayon tip, so
                         // drawing happens at the tip.
                         _crayonCursor.RegPoint = new Point(7, 3);

@@ -26,6 +26,21 @@ namespace SelvoVel.BeARecordingArtist
 		/// bars line up under the visualizer's lines at a 20 pixel step.
 		/// </summary>
 		private const int NUM_VOLUME_LINES = 16;
+
+		/// <summary>
+		/// The state ids, in the order the activity runs them.
+		/// </summary>
+		protected enum States
+		{
+			Initialize = 1,
+			PlaySong,
+			PrepareToRecord,
+			Record,
+			EndRecord,
+			RecordingPlays,
+			Reward
+		}
+
 		private IGraphic _karaokeScreen;
 		private IGraphic _movieStill;
 		private IGraphic _karaokeRoom;

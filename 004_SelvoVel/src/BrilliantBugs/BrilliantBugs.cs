@@ -1071,8 +1071,8 @@ namespace SelvoVel.BrilliantBugs
 		protected virtual void CreateProgressDots()
 		{
 	        // Each word uses two dots, one for spelling and one for finding it in the sentence. So
-	        // 6 words give 12 dots, each with up to 5 attempts.
-	        _progressDots = _progressDotsFactory.Create(_numWords*2, attempts: 5);
+	        // 6 words give 12 dots, 5 apart.
+	        _progressDots = _progressDotsFactory.Create(_numWords*2, dotGap: 5);
 		}
 		
 		/// <summary>

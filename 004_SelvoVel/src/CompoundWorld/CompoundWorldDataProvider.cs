@@ -1,7 +1,6 @@
 using System;
 using QuaviTix.DynamicDataPOCOs.English;
 using ValneRex;
-using ValneRex.Storage;
 using ValneRex.Framework;
 
 namespace SelvoVel.CompoundWorld

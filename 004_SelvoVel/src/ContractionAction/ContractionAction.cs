@@ -1,6 +1,5 @@
 using QuaviTix;
 using ValneRex.Attributes;
-using ValneRex.Collision;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Sprites;

@@ -2,12 +2,10 @@ using System;
 using System.Linq;
 
 using QuaviTix;
-using ValneRex.Activity;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Framework;
-using ValneRex.Location;
 using ValneRex.Sprites;
 using ValneRex.Manager;
 using ValneRex.Media;

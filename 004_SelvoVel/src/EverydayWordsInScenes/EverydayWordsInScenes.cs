@@ -5,17 +5,12 @@ using System.Xml.Linq;
 using QuaviTix;
 using QuaviTix.Effects;
 using ValneRex.Attributes;
-using ValneRex.Effects;
 using ValneRex.Event;
 using ValneRex.Enum;
 using ValneRex.Manager;
 using ValneRex.Media;
-using ValneRex.Module;
-using ValneRex.Progress;
 using ValneRex.Sprites;
-using ValneRex.Xml;
 using ValneRex.Static;
-using ValneRex.Patterns;
 
 namespace SelvoVel.EverydayWordsInScenes
 {

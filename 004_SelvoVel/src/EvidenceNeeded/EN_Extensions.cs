@@ -1,8 +1,5 @@
 using ValneRex.Framework;
-using ValneRex.Interactivity;
 using ValneRex.Sprites;
-using ValneRex.Graphics;
-using ValneRex.Managers;
 using QuaviTix.DynamicDataPOCOs;
 
 namespace SelvoVel.EvidenceNeeded

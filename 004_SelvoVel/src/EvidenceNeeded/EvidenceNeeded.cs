@@ -1,17 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelvoVel.Activities.EvidenceNeeded;
 using SelvoVel.Helpers;
-using SelvoVel.Helpers.SelectableText;
-using SelvoVel.Managers;
 using QuaviTix;
 using QuaviTix.Extensions;
 using QuaviTix.DynamicDataPOCOs;
 using ValneRex.Attributes;
 using ValneRex.Components;
 using ValneRex.Event;
-using ValneRex.Exceptions;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Media;

@@ -4,14 +4,10 @@ using ValneRex;
 using QuaviTix;
 using ValneRex.Sprites;
 using ValneRex.Enum;
-using ValneRex.Utils;
-using Lanvania.Localization;
 using ValneRex.Attributes;
 using ValneRex.Event;
-using ValneRex.EngineComponents;
 using ValneRex.Media;
 using ValneRex.Manager;
-using ValneRex.Themes;
 
 namespace SelvoVel.FigurativelySpeaking
 {

@@ -2,20 +2,16 @@ namespace SelvoVel.FigurativelySpeaking
 {
     using SelvoVel;
     using QuaviTix;
-    using QuaviTix.DynamicData;
     using QuaviTix.DynamicDataPOCOs;
     using ValneRex;
     using ValneRex.Attributes;
     using ValneRex.Components;
-    using ValneRex.Constants;
     using ValneRex.Enum;
     using ValneRex.Event;
     using ValneRex.Factory;
     using ValneRex.Manager;
     using ValneRex.Media;
     using ValneRex.Sprites;
-    using ValneRex.Utility;
-    using Lanvania.Utility;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -9,10 +9,7 @@ using ValneRex.Manager;
 using ValneRex.Sprites;
 using ValneRex.Static;
 using ValneRex.Factory;
-using ValneRex.Storage;
-using ValneRex.Reporting;
 using ValneRex.Media;
-using ValneRex.Analytics;
 using ValneRex.Framework;
 
 namespace SelvoVel.FreeTheAliens
@@ -24,6 +21,17 @@ namespace SelvoVel.FreeTheAliens
         protected const int NUMBER_OF_TICKS = 24;
         protected const int NUMBER_OF_TALLIES = 33;
         private const int TICK_TIME_IN_MS = 2500;
+
+        /// <summary>
+        /// The state ids: the introduction, the game's rounds and the end.
+        /// </summary>
+        protected enum States
+        {
+            Introduction = 1,
+            GameLoop,
+            End
+        }
+
 		#region Media Names
 
         private static readonly string[] REWARD_MEDIA_NAMES = new string[] {"baubletoes_reward_anim", "littlegreen_reward_anim", "crab_reward_anim", "tentacles_reward_anim", "springy_reward_anim",

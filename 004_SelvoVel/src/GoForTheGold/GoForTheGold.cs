@@ -14,7 +14,6 @@ using ValneRex.Media;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using QuaviTix;
-using QuaviTix.Enum;
 using ValneRex;
 using System.Globalization;
 

@@ -1,4 +1,3 @@
-using SelvoVel.Framework.Data;
 
 namespace SelvoVel.HiddenObjectsTemplate
 {

@@ -5,7 +5,6 @@ using SelvoVel.Extensions;
 using QuaviTix;
 using QuaviTix.Effects;
 using ValneRex.Attributes;
-using ValneRex.Debug;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Factory;

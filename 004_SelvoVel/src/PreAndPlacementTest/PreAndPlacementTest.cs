@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using SelvoVel.Activities.PreAndPlacementTest;
 using QuaviTix;
 using ValneRex;
 using ValneRex.Attributes;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using SelvoVel.Activities.UnderstandWhatIRead;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
 using QuaviTix.Logger;

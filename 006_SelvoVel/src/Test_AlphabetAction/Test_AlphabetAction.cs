@@ -8,7 +8,6 @@ using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Framework;
 using ValneRex.Primitives;
-using Logger = ValneRex.Logger;
 
 namespace SelvoVel.Test_AlphabetAction
 {
@@ -48,21 +47,21 @@ namespace SelvoVel.Test_AlphabetAction
             _automation.SetupAutomation(this, true);
             _automation.State = 0;
             //Set the state in here
-            _automation.Flow.Add(string.Format("{0}.0", (int) StateManager.States.Prompt), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int) StateManager.States.Question), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int) StateManager.States.Draw), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int) StateManager.States.ItemSelect), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int) StateManager.States.Results), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int) StateManager.States.RewardScreen), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int) StateManager.States.ActivityComplete), false);
+            _automation.Flow.Add(string.Format("{0}.0", (int) STATE_INTRO), false);
+            _automation.Flow.Add(string.Format("{0}.0", (int) STATE_CORRECT), false);
+            _automation.Flow.Add(string.Format("{0}.0", (int) STATE_CLICKARROW), false);
+            _automation.Flow.Add(string.Format("{0}.0", (int) STATE_FINDLETTERS), false);
+            _automation.Flow.Add(string.Format("{0}.0", (int) STATE_TRACELETTER), false);
+            _automation.Flow.Add(string.Format("{0}.0", (int) STATE_VIEWLETTER), false);
+            _automation.Flow.Add(string.Format("{0}.0", (int) STATE_FINISH), false);
 
             // Highlight is only expected in InCorrectMode, because only that mode picks a wrong
             // tile on purpose.
             if (_automation.TestMode == TestModes.InCorrectMode)
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateManager.States.Highlight), false); 
+                _automation.Flow.Add(string.Format("{0}.0", (int)STATE_INCORRECT), false); 
         }
 
-        [State((int) StateManager.States.Prompt)]
+        [State((int) STATE_INTRO)]
         public void State1()
         {
             // Every state handler first checks whether the run should end early, and if so skips
@@ -122,7 +121,7 @@ namespace SelvoVel.Test_AlphabetAction
             }
         }
 
-        [State((int) StateManager.States.Question)]
+        [State((int) STATE_CORRECT)]
         public void State2()
         {
             if (_automation.CheckToEndActivity())
@@ -175,7 +174,7 @@ namespace SelvoVel.Test_AlphabetAction
             }
         }
 
-        [State((int) StateManager.States.Highlight)]
+        [State((int) STATE_INCORRECT)]
         public void State3()
         {
             if (_automation.CheckToEndActivity())
@@ -249,7 +248,7 @@ namespace SelvoVel.Test_AlphabetAction
             }
         }
 
-        [State((int) StateManager.States.Draw)]
+        [State((int) STATE_CLICKARROW)]
         public void State4()
         {
             if (_automation.CheckToEndActivity())
@@ -300,7 +299,7 @@ namespace SelvoVel.Test_AlphabetAction
         }
 
 
-        [State((int) StateManager.States.ItemSelect)]
+        [State((int) STATE_FINDLETTERS)]
         public void State5()
         {
             if (_automation.CheckToEndActivity())
@@ -404,7 +403,7 @@ namespace SelvoVel.Test_AlphabetAction
             }
         }
 
-        [State((int) StateManager.States.Results)]
+        [State((int) STATE_TRACELETTER)]
         public void State6()
         {
             if (_automation.CheckToEndActivity())
@@ -478,13 +477,13 @@ namespace SelvoVel.Test_AlphabetAction
             }
         }
 
-        [State((int) StateManager.States.RewardScreen)]
+        [State((int) STATE_VIEWLETTER)]
         public void State7()
         {
             _automation.EmptyAutomationState(base.State7, StateManager.State, StateManager.Interaction);
         }
 
-        [State((int) StateManager.States.ActivityComplete)]
+        [State((int) STATE_FINISH)]
         public void State8()
         {
             if (_automation.CheckToEndActivity())

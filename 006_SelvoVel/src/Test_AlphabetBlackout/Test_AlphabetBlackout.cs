@@ -7,7 +7,6 @@ using QuaviTix;
 using ValneRex.Attributes;
 using ValneRex.Framework;
 using ValneRex.Primitives;
-using Logger = ValneRex.Logger;
 
 namespace SelvoVel.Test_AlphabetBlackout
 {
@@ -47,31 +46,31 @@ namespace SelvoVel.Test_AlphabetBlackout
 
             detractorLetter = new List<int>();
             //Set the state in here
-            _automation.Flow.Add(string.Format("{0}.0", (int) StateManager.States.Prompt), false);
+            _automation.Flow.Add(string.Format("{0}.0", 1), false);
             // Prompt, Start and ActivityComplete are expected in both modes. The win states and
             // the wrong-answer states are each expected in only one mode.
-            _automation.Flow.Add(string.Format("{0}.0", (int) StateManager.States.Start), false); 
-            _automation.Flow.Add(string.Format("{0}.0", (int) StateManager.States.ActivityComplete), false); 
+            _automation.Flow.Add(string.Format("{0}.0", 2), false); 
+            _automation.Flow.Add(string.Format("{0}.0", ActivityCompleteState), false); 
 
             if (_automation.TestMode == TestModes.DefaultMode)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int) StateManager.States.WinState), false); 
-                _automation.Flow.Add(string.Format("{0}.0", (int) StateManager.States.UserSelectsCorrectAnswer), false); 
+                _automation.Flow.Add(string.Format("{0}.0", 3), false); 
+                _automation.Flow.Add(string.Format("{0}.0", 5), false); 
             }
 
             if (_automation.TestMode == TestModes.InCorrectMode)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int) StateManager.States.UserSelectsWrongAnswer), false); 
-                _automation.Flow.Add(string.Format("{0}.0", (int) StateManager.States.UserSelectsWrongAnswerMode1), false); 
+                _automation.Flow.Add(string.Format("{0}.0", 4), false); 
+                _automation.Flow.Add(string.Format("{0}.0", 6), false); 
             }
         }
 
-        [State((int) StateManager.States.Prompt)]
+        [State(1)]
         public void State1()
         {
             _automation.EmptyAutomationState(base.State1, StateManager.State, StateManager.Interaction);
         }
-        [State((int) StateManager.States.Start)]
+        [State(2)]
         public void State2()
         {
             if (_automation.CheckToEndActivity())
@@ -163,7 +162,7 @@ namespace SelvoVel.Test_AlphabetBlackout
             }
         }
 
-        [State((int) StateManager.States.WinState)]
+        [State(3)]
         public void State3()
         {
                 if(_automation.CheckToEndActivity())
@@ -212,7 +211,7 @@ namespace SelvoVel.Test_AlphabetBlackout
                 }
         }
 
-        [State((int) StateManager.States.UserSelectsWrongAnswer)]
+        [State(4)]
         public void State4()
         {
             if(_automation.CheckToEndActivity())
@@ -264,19 +263,19 @@ namespace SelvoVel.Test_AlphabetBlackout
             }
         }
 
-        [State((int) StateManager.States.UserSelectsCorrectAnswer)]
+        [State(5)]
         public void State5()
         {
             _automation.EmptyAutomationState(base.State5, StateManager.State, StateManager.Interaction);
         }
 
-        [State((int) StateManager.States.UserSelectsWrongAnswerMode1)]
+        [State(6)]
         public void State6()
         {
             _automation.EmptyAutomationState(base.State6, StateManager.State, StateManager.Interaction);
         }
 
-        [State((int) StateManager.States.RewardScreen)]
+        [State(-9999)]
         public void RewardScreenState()
         {
             if(_automation.CheckToEndActivity())
@@ -313,7 +312,7 @@ namespace SelvoVel.Test_AlphabetBlackout
             }
         }
 
-        [State((int) StateManager.States.ActivityComplete)]
+        [State(ActivityCompleteState)]
         public void ActivityComplete()
         {
             if(_automation.CheckToEndActivity())

@@ -4,7 +4,6 @@ using ValneRex.Attributes;
 using System;
 using System.Linq;
 using ValneRex.Framework;
-using SelvoVel.AlphabetQuiz.Data.Interfaces;
 using ValneRex.Primitives;
 using ValneRex.Manager;
 using Lanvania.Automation;
@@ -191,7 +190,7 @@ namespace SelvoVel.Test_AlphabetQuiz
                                 }
                                 else
                                 {
-                                    _automation.Controller.ClickOnSprite(test_rowLetterTiles[currentAnswerSelection], true, mouseButton: 0);
+                                    _automation.Controller.ClickOnSprite(test_rowLetterTiles[currentAnswerSelection], true, buttonid: 0);
                                 }
                             break;
                     }

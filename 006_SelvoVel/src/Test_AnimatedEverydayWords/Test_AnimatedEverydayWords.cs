@@ -117,14 +117,14 @@ namespace SelvoVel.Test_AnimatedEverydayWords
                                 if (DataSet == 17)
                                 {
                                     offsetY = (float)(_Icons[3].Mask.Height * 0.25);
-                                    _automation.Controller.ClickOnSprite(_Icons[3].Mask, true, offsetY: offsetY);
+                                    _automation.Controller.ClickOnSprite(_Icons[3].Mask, true, yoffset: offsetY);
                                 }
                                 //Click on the upper left of the hotspot for the grape.
                                 else if (DataSet == 12)
                                 {
                                     float offsetX = (float)(_Icons[3].Mask.Width * 0.1);
                                     offsetY = (float)(_Icons[3].Mask.Height * 0.1);
-                                    _automation.Controller.ClickOnSprite(_Icons[3].Mask, false, offsetX: offsetX, offsetY: offsetY);
+                                    _automation.Controller.ClickOnSprite(_Icons[3].Mask, false, xoffset: offsetX, yoffset: offsetY);
                                 }
                                 else
                                     _automation.Controller.ClickOnSprite(_Icons[3].Mask, true);
@@ -192,7 +192,7 @@ namespace SelvoVel.Test_AnimatedEverydayWords
                                 if (DataSet == 7)
                                 {
                                     y = (float)(_Icons[1].Mask.Height * 0.25);
-                                    _automation.Controller.ClickOnSprite(_Icons[1].Mask, true, offsetY: y);
+                                    _automation.Controller.ClickOnSprite(_Icons[1].Mask, true, yoffset: y);
                                 }
                                 else
                                     _automation.Controller.ClickOnSprite(_Icons[1].Mask, true);
@@ -320,17 +320,17 @@ namespace SelvoVel.Test_AnimatedEverydayWords
                                         if (DataSet == 17 && _iconIndex == 1)
                                             y = 0f;
 
-                                        _automation.Controller.ClickOnSprite(_Icons[_iconIndex].Mask, true, offsetY: y);
+                                        _automation.Controller.ClickOnSprite(_Icons[_iconIndex].Mask, true, yoffset: y);
                                     }
                                     else if (DataSet == 19 && _iconIndex == 2)
                                     {
                                         var negativeY = (float)(_Icons[_iconIndex].Mask.Height * 0.2 * -1);
-                                        _automation.Controller.ClickOnSprite(_Icons[_iconIndex].Mask, true, offsetY: negativeY);
+                                        _automation.Controller.ClickOnSprite(_Icons[_iconIndex].Mask, true, yoffset: negativeY);
                                     }
                                     else if (DataSet == 25 && _iconIndex == 0)
                                     {
                                         var negativeX = (float)(_Icons[_iconIndex].Mask.Width * 0.25 * -1);
-                                        _automation.Controller.ClickOnSprite(_Icons[_iconIndex].Mask, true, offsetX: negativeX);
+                                        _automation.Controller.ClickOnSprite(_Icons[_iconIndex].Mask, true, xoffset: negativeX);
                                     }
                                     else if (DataSet == 12 || DataSet == 24)
                                     {

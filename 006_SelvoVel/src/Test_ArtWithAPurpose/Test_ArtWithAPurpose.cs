@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SelvoVel.ArtWithAPurpose;
-using SelvoVel.Util;
 using ValneRex.Attributes;
 using Lanvania.Automation;
 using QuaviTix;
@@ -90,11 +89,11 @@ namespace SelvoVel.Test_ArtWithAPurpose
             _swatchGraphic = new Dictionary<string, IGraphic>();
             // The expected flow covers only interaction 0 of each state. VerifyFlow records those,
             // and VerifyFlowAtEnd checks them.
-            _automation.Flow.Add(string.Format("{0}.0", (int)State.Initialization), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)State.GameLoop), false);
+            _automation.Flow.Add(string.Format("{0}.0", 1), false);
+            _automation.Flow.Add(string.Format("{0}.0", 2), false);
         }
 
-        [State((int)State.Initialization)]
+        [State(1)]
         public new void State1_InitializationAndTutorial()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -129,7 +128,7 @@ namespace SelvoVel.Test_ArtWithAPurpose
             }
         }
 
-        [State((int)State.GameLoop)]
+        [State(2)]
         public new void State2_GameLoop()
         {
             if (_automation.CheckToEndActivity()) LetsGo();

@@ -1,6 +1,5 @@
 using SelvoVel.BeARecordingArtist;
 using Lanvania.Automation;
-using Lanvania.Automation.Common;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex.Attributes;

@@ -1,6 +1,5 @@
 using SelvoVel.Blaster;
 using Lanvania.Automation;
-using Lanvania.Automation.Common;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex.Attributes;
@@ -9,7 +8,6 @@ using ValneRex.Framework;
 using ValneRex.Manager;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using ValneRex.Sprites.Controls;
 using System;
 
 namespace SelvoVel.Test_Blaster

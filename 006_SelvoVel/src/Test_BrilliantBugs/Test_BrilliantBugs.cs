@@ -19,7 +19,7 @@ namespace SelvoVel.Test_BrilliantBugs
 	[AutomationActivityTest]
 	[AutomationMode(TestModes.ForcedCorrect, true)]
 	[AutomationMode(TestModes.ForcedIncorrect, true)]
-	public class Test_BrilliantBugs : BrilliantBugs
+	public class Test_BrilliantBugs : BrilliantBugs.BrilliantBugs
 	{
 		#region Variables
 

@@ -22,6 +22,22 @@ namespace SelvoVel.Test_DiscoverSimilarSounds
 	{
 		#region Member Variables
 
+		/// <summary>
+		/// The interactions of the activity's states that the test acts on: each is the step that
+		/// opens input, or the step repeated while input is open.
+		/// </summary>
+		private enum DiscoverSimilarSoundsInteractionIndex
+		{
+			DiscoverSimilarSounds_Instruction = 204,
+			DiscoverSimilarSounds_Instruction_Pics_Click = 205,
+			DiscoverSimilarSounds_Exploration = 200,
+			DiscoverSimilarSounds_Exploration_Item_Clicked = 201,
+			DiscoverSimilarSounds_Correct_Answer__Post_VO = 4,
+			DiscoverSimilarSounds_InCorrect_Answer__Post_VO = 2,
+			DiscoverSimilarSounds_Reward__Post_VO = 2,
+			DiscoverSimilarSounds_ONLY_Letsgo_Button_Active = 3
+		}
+
 		protected readonly IAutomation _automation;
 		private ILogger _logger;
 		private bool _passed = true;
@@ -60,19 +76,19 @@ namespace SelvoVel.Test_DiscoverSimilarSounds
 			_logger.Info("             @@@@@@@@@@@@@@@  Language = (" + Student.L1 + "), TestMode = (" + _automation.TestMode + ")  @@@@@@@@@@@@@@");
 			_dateTime = dateTime;
 
-			_automation.Flow.Add(string.Format("{0}.0", (int) DiscoverSimilarSoundsStates.Introduction), false);
-			_automation.Flow.Add(string.Format("{0}.0", (int) DiscoverSimilarSoundsStates.Instruction), false);
-			_automation.Flow.Add(string.Format("{0}.0", (int) DiscoverSimilarSoundsStates.SayItWithMeListen), false);
-			_automation.Flow.Add(string.Format("{0}.0", (int) DiscoverSimilarSoundsStates.SayItWithMeTouch), false);
-			_automation.Flow.Add(string.Format("{0}.0", (int) DiscoverSimilarSoundsStates.Exploration), false);
-			_automation.Flow.Add(string.Format("{0}.0", (int) DiscoverSimilarSoundsStates.CorrectAnswer), false);
-			_automation.Flow.Add(string.Format("{0}.0", (int) DiscoverSimilarSoundsStates.Reward), false);
+			_automation.Flow.Add(string.Format("{0}.0", Introduction), false);
+			_automation.Flow.Add(string.Format("{0}.0", Instruction), false);
+			_automation.Flow.Add(string.Format("{0}.0", HearAgain), false);
+			_automation.Flow.Add(string.Format("{0}.0", SayItWithMe), false);
+			_automation.Flow.Add(string.Format("{0}.0", Exploration), false);
+			_automation.Flow.Add(string.Format("{0}.0", Correct), false);
+			_automation.Flow.Add(string.Format("{0}.0", Reward), false);
 
 			// The IncorrectAnswer state is only reached when wrong answers are clicked, so Correct
 			// mode leaves it out of the flow.
 			if (_automation.TestMode != TestModes.Correct)
 			{
-				_automation.Flow.Add(string.Format("{0}.0", (int) DiscoverSimilarSoundsStates.IncorrectAnswer), false);
+				_automation.Flow.Add(string.Format("{0}.0", Incorrect), false);
 			}
 
 			// Limits scoring to AnswersHalf.
@@ -88,7 +104,7 @@ namespace SelvoVel.Test_DiscoverSimilarSounds
 		/// <summary>
 		/// Validate all state/interaction pairs
 		/// </summary>
-		[State((int) DiscoverSimilarSoundsStates.Introduction)]
+		[State(Introduction)]
 		public void State1_Introduction()
 		{
 			if (_automation.CheckToEndActivity())
@@ -139,7 +155,7 @@ namespace SelvoVel.Test_DiscoverSimilarSounds
 		/// <summary>
 		/// Handle State 2, Instruction graphic clicking
 		/// </summary>
-		[State((int) DiscoverSimilarSoundsStates.Instruction)]
+		[State(Instruction)]
 		public void State2_Instruction()
 		{
 			if (_automation.CheckToEndActivity())
@@ -197,7 +213,7 @@ namespace SelvoVel.Test_DiscoverSimilarSounds
 		/// <summary>
 		/// Handle State 3, Playing of audio for instruction pics.
 		/// </summary>
-		[State((int) DiscoverSimilarSoundsStates.SayItWithMeListen)]
+		[State(HearAgain)]
 		public void State3_HearAgain()
 		{
 			if (_automation.CheckToEndActivity())
@@ -236,7 +252,7 @@ namespace SelvoVel.Test_DiscoverSimilarSounds
 		/// <summary>
 		/// Handle State 4, Audio collection for SayItWithMe states.
 		/// </summary>
-		[State((int) DiscoverSimilarSoundsStates.SayItWithMeTouch)]
+		[State(SayItWithMe)]
 		public void State4_SayItWithMe()
 		{
 			_automation.EmptyAutomationState(delegate
@@ -252,7 +268,7 @@ namespace SelvoVel.Test_DiscoverSimilarSounds
 		/// <summary>
 		/// Handles State 5, exploring of the new sounds.
 		/// </summary>
-		[State((int) DiscoverSimilarSoundsStates.Exploration)]
+		[State(Exploration)]
 		public void State5_Exploration()
 		{
 
@@ -312,7 +328,7 @@ namespace SelvoVel.Test_DiscoverSimilarSounds
 		/// <summary>
 		/// Handles State 6, Indicating that a correct answer has been selected.
 		/// </summary>
-		[State((int) DiscoverSimilarSoundsStates.CorrectAnswer)]
+		[State(Correct)]
 		public void State6_Correct()
 		{
 			if (_automation.CheckToEndActivity())
@@ -364,7 +380,7 @@ namespace SelvoVel.Test_DiscoverSimilarSounds
 		/// <summary>
 		/// Handles State 7, Indicating that an incorrect answer has been selected.
 		/// </summary>
-		[State((int) DiscoverSimilarSoundsStates.IncorrectAnswer)]
+		[State(Incorrect)]
 		public void State7_Incorrect()
 		{
 			if (_automation.CheckToEndActivity())
@@ -409,7 +425,7 @@ namespace SelvoVel.Test_DiscoverSimilarSounds
 		/// <summary>
 		/// State 8, Let's Go, end of activity and final result reported
 		/// </summary>
-		[State((int) DiscoverSimilarSoundsStates.Reward)]
+		[State(Reward)]
 		public void State8_Reward()
 		{
 			if (_automation.CheckToEndActivity())

@@ -2,9 +2,6 @@ using Lanvania.Automation;
 using QuaviTix;
 using ValneRex;
 using ValneRex.Attributes;
-using ValneRex.Inspector;
-using ValneRex.Interfaces;
-using ValneRex.Metrics;
 using ValneRex.Primitives;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using ValneRex.Attributes;
 using Lanvania.Automation;
 using QuaviTix;
 using ValneRex.Primitives;
-using SelvoVel.TestInterface;
 
 namespace SelvoVel.Test_DiscoverSimilarSounds__Marshallese
 {

@@ -20,7 +20,8 @@ namespace ValneRex.Factory
 			IMediaSet mediaSet, 
 			string mediaName, 
 			ISprite parent = null,
-			bool readable = false
+			bool readable = false,
+			bool visible = true
         );
 
         IDrawableGraphic CreateDrawable(

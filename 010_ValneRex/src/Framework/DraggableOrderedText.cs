@@ -434,7 +434,7 @@ namespace ValneRex.Framework
         /// Flipping y about 600 is its own inverse: (10,100) gives (10,500), and applying it again
         /// gives back (10,100).
         /// </summary>
-        public static Point ConvertILCoordinatesToCartesian(Point point)
+        public static Point ConvertILCoordinatesToCartesian(this Point point)
         {
             return ConvertCartesianCoordinatesToIL(point);
         }

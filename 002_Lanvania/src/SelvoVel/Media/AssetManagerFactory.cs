@@ -1,4 +1,5 @@
 using ValneRex.Factory;
+using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;
 
@@ -13,14 +14,18 @@ namespace SelvoVel.Media
         private readonly IGraphicFactory _graphicFactory;
         private readonly IAnimationFactory _animationFactory;
         private readonly IButtonFactory _buttonFactory;
+        private readonly IVideoFactory _videoFactory;
+        private readonly IAudioManager _audioManager;
         private readonly StateManager _stateManager;
 
-        public AssetManagerFactory(IAudioFactory audioFactory, IGraphicFactory graphicFactory, IAnimationFactory animationFactory, IButtonFactory buttonFactory, StateManager stateManager)
+        public AssetManagerFactory(IAudioFactory audioFactory, IGraphicFactory graphicFactory, IAnimationFactory animationFactory, IButtonFactory buttonFactory, IVideoFactory videoFactory, IAudioManager audioManager, StateManager stateManager)
         {
             _audioFactory = audioFactory;
             _graphicFactory = graphicFactory;
             _animationFactory = animationFactory;
             _buttonFactory = buttonFactory;
+            _videoFactory = videoFactory;
+            _audioManager = audioManager;
             _stateManager = stateManager;
         }
 
@@ -31,7 +36,7 @@ namespace SelvoVel.Media
 
         public ISpriteAssetManager<T> CreateSpriteManager<T>(IMediaSet mediaSet) where T : class, ISprite
         {
-            return new SpriteAssetManager<T>(mediaSet, _graphicFactory, _animationFactory, _buttonFactory, _stateManager);
+            return new SpriteAssetManager<T>(mediaSet, _graphicFactory, _animationFactory, _buttonFactory, _videoFactory, _audioManager, _stateManager);
         }
     }
 }

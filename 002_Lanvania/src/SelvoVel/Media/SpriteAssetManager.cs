@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ValneRex.Factory;
+using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;
 
@@ -8,7 +9,7 @@ namespace SelvoVel.Media
 {
     /// <summary>
     /// Sprites of a media set by key (the media name unless another key is given), made by the
-    /// factory of their kind: graphics, animations or buttons. Waiting for the download holds the
+    /// factory of their kind: graphics, animations, buttons or videos. Waiting for the download holds the
     /// activity's next step until the sprite is there.
     /// </summary>
     public class SpriteAssetManager<T> : Dictionary<string, T>, ISpriteAssetManager<T> where T : class, ISprite
@@ -17,14 +18,18 @@ namespace SelvoVel.Media
         private readonly IGraphicFactory _graphicFactory;
         private readonly IAnimationFactory _animationFactory;
         private readonly IButtonFactory _buttonFactory;
+        private readonly IVideoFactory _videoFactory;
+        private readonly IAudioManager _audioManager;
         private readonly StateManager _stateManager;
 
-        public SpriteAssetManager(IMediaSet mediaSet, IGraphicFactory graphicFactory, IAnimationFactory animationFactory, IButtonFactory buttonFactory, StateManager stateManager)
+        public SpriteAssetManager(IMediaSet mediaSet, IGraphicFactory graphicFactory, IAnimationFactory animationFactory, IButtonFactory buttonFactory, IVideoFactory videoFactory, IAudioManager audioManager, StateManager stateManager)
         {
             _mediaSet = mediaSet;
             _graphicFactory = graphicFactory;
             _animationFactory = animationFactory;
             _buttonFactory = buttonFactory;
+            _videoFactory = videoFactory;
+            _audioManager = audioManager;
             _stateManager = stateManager;
         }
 
@@ -53,6 +58,10 @@ namespace SelvoVel.Media
             else if (typeof(T) == typeof(IButtonSprite))
             {
                 sprite = _buttonFactory.Create(mediaSet, mediaName, null, null, parent);
+            }
+            else if (typeof(T) == typeof(IVideo))
+            {
+                sprite = _videoFactory.Create(_audioManager, mediaSet, mediaName, parent);
             }
             else
             {

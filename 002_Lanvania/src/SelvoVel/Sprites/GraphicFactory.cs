@@ -32,11 +32,17 @@ namespace SelvoVel.Sprites
         }
 
         /// <summary>
-        /// Readable graphics take presses on their opaque pixels only.
+        /// Readable graphics take presses on their opaque pixels only; visible false makes the
+        /// graphic hidden from the start.
         /// </summary>
-        public IGraphic Create(IMediaSet mediaSet, string mediaName, ISprite parent = null, bool readable = false)
+        public IGraphic Create(IMediaSet mediaSet, string mediaName, ISprite parent = null, bool readable = false, bool visible = true)
         {
-            return CreateGraphic(mediaSet, mediaName, _imageControllerFactory.Create(), readable, parent);
+            var graphic = CreateGraphic(mediaSet, mediaName, _imageControllerFactory.Create(), readable, parent);
+            if (!visible)
+            {
+                graphic.Visible = false;
+            }
+            return graphic;
         }
 
         /// <summary>

@@ -1,18 +1,11 @@
 using System;
 using System.Linq;
-using ValneRex.Stages;
 using ValneRex.Framework;
-using ValneRex.Interactivity;
 using ValneRex.Sprites;
-using ValneRex.Graphics;
-using ValneRex.Sounds;
-using ValneRex.Effects;
-using ValneRex.Managers;
 using QuaviTix;
-using QuaviTix.Graphics;
 using QuaviTix.DynamicDataPOCOs;
 
-namespace SelvoVel.Activities.EvidenceNeeded
+namespace SelvoVel.EvidenceNeeded
 {
     /// <summary>
     /// Turns one dataset's lesson data into an EvidenceNeededData, checking that each nested text

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using SelvoVel.PreAndPlacementTest;
 using ValneRex.WireEntities;
 
-namespace SelvoVel.Activities.PreAndPlacementTest
+namespace SelvoVel.PreAndPlacementTest
 {
     public static class InstructionalQuestions
     {

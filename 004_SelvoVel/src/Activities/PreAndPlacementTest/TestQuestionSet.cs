@@ -1,6 +1,6 @@
 using ValneRex.WireEntities;
 
-namespace SelvoVel.Activities.PreAndPlacementTest
+namespace SelvoVel.PreAndPlacementTest
 {
 	/// <summary>
 	/// Holds the questions passed in; the array is stored as given.

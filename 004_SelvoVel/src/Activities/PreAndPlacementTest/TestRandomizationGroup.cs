@@ -2,7 +2,7 @@ using SelvoVel.PreAndPlacementTest;
 using ValneRex.WireEntities;
 using System.Collections.Generic;
 
-namespace SelvoVel.Activities.PreAndPlacementTest
+namespace SelvoVel.PreAndPlacementTest
 {
     public class TestRandomizationGroup
     {

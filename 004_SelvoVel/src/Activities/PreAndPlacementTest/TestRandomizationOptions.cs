@@ -3,7 +3,7 @@ using ValneRex.WireEntities;
 using System;
 using System.Collections.Generic;
 
-namespace SelvoVel.Activities.PreAndPlacementTest
+namespace SelvoVel.PreAndPlacementTest
 {
     public class TestRandomizationOptions
     {

@@ -6,7 +6,7 @@ using SelvoVel.PreAndPlacementTest;
 using ValneRex.Factory;
 using ValneRex.WireEntities;
 
-namespace SelvoVel.Activities.PreAndPlacementTest
+namespace SelvoVel.PreAndPlacementTest
 {
     public class TestRandomizer
     {

@@ -10,7 +10,7 @@ using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;
 
-namespace SelvoVel.Activities.UnderstandWhatIRead
+namespace SelvoVel.UnderstandWhatIRead
 {
     public class UnderstandWhatIReadQuestion : IDisposable
     {
