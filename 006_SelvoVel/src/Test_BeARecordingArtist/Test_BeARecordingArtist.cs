@@ -58,16 +58,16 @@ namespace SelvoVel.Test_BeARecordingArtist
 
             _dateTime = dateTime;
             //Can pass a boolean for Extra vs Core flow.
-            _automation.Flow.Add(string.Format("{0}.{1}", 1, 0));
+            _automation.Flow.Add(string.Format("{0}.{1}", 1, 0), false);
             // The expected route is "state.interaction" strings, one entry per state from 1 to 7
             // at interaction 0. VerifyFlow and VerifyFlowAtEnd check against this list, so a new
             // or removed state needs a matching entry here.
-            _automation.Flow.Add(string.Format("{0}.{1}", 2, 0));
-            _automation.Flow.Add(string.Format("{0}.{1}", 3, 0));
-            _automation.Flow.Add(string.Format("{0}.{1}", 4, 0));
-            _automation.Flow.Add(string.Format("{0}.{1}", 5, 0));
-            _automation.Flow.Add(string.Format("{0}.{1}", 6, 0));
-            _automation.Flow.Add(string.Format("{0}.{1}", 7, 0));
+            _automation.Flow.Add(string.Format("{0}.{1}", 2, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", 3, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", 4, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", 5, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", 6, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", 7, 0), false);
         }
 
         #region StateMachine

@@ -59,14 +59,14 @@ namespace SelvoVel.Test_Blaster
             _automation.SetupAutomation(this, true);
 
             //Can pass a boolean for Extra vs Core flow.
-            _automation.Flow.Add(string.Format("{0}.{1}", 1, 0));
+            _automation.Flow.Add(string.Format("{0}.{1}", 1, 0), false);
             // The expected route covers states 1 to 6 at interaction 0, checked by VerifyFlow and
             // VerifyFlowAtEnd.
-            _automation.Flow.Add(string.Format("{0}.{1}", 2, 0));
-            _automation.Flow.Add(string.Format("{0}.{1}", 3, 0));
-            _automation.Flow.Add(string.Format("{0}.{1}", 4, 0));
-            _automation.Flow.Add(string.Format("{0}.{1}", 5, 0));
-            _automation.Flow.Add(string.Format("{0}.{1}", 6, 0));
+            _automation.Flow.Add(string.Format("{0}.{1}", 2, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", 3, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", 4, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", 5, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", 6, 0), false);
         }
         
         #region StateMachine
