@@ -234,6 +234,15 @@ namespace SelvoVel
         }
 
         /// <summary>
+        /// The level of the activity's content, which the teacher time-out screen shows; the
+        /// program has one level.
+        /// </summary>
+        public ContentLevel ContentLevel
+        {
+            get { return ContentLevel.Level1; }
+        }
+
+        /// <summary>
         /// True when a student, rather than a staff user or nobody, is logged in.
         /// </summary>
         public bool IsStudentMode
@@ -520,6 +529,22 @@ namespace SelvoVel
         }
 
         /// <summary>
+        /// A random number from 0 up to, but not including, max.
+        /// </summary>
+        protected int Random(int max)
+        {
+            return RandomFactory.Next(max);
+        }
+
+        /// <summary>
+        /// A random number from min up to, but not including, max.
+        /// </summary>
+        protected int Random(int min, int max)
+        {
+            return RandomFactory.Next(min, max);
+        }
+
+        /// <summary>
         /// Plays the audios one after another and holds the next interaction until they end.
         /// </summary>
         public void WaitForAudio(params IAudio[] audios)
@@ -784,7 +809,7 @@ namespace SelvoVel
             else
             {
                 PauseManager.Pause();
-                TimeOutManager.ShowTeacherTimeOutScreen(ContentLevel.Level1);
+                TimeOutManager.ShowTeacherTimeOutScreen(ContentLevel);
             }
         }
 

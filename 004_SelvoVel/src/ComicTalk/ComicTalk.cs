@@ -485,8 +485,7 @@ namespace SelvoVel.ComicTalk
 				
 				_soundMeterLine = InitializeGraphic("line");
 				
-				_visualizer = Factory.MicVisualizerFactory.Create(createSprite: _soundMeterLine,mediaSet: MediaSet,source:_soundMeterLine.MediaName
-				                                                 ,type: VisualizationType.CENTERLINEBITSPEAK,samples:16,mu: 10, threshold:0);
+				_visualizer = Factory.MicVisualizerFactory.Create(_soundMeterLine, MediaSet, _soundMeterLine.MediaName, VisualizationType.CENTERLINEBITSPEAK, 16);
 				
 				// The meter sits 128 pixels right of the stop button; the fill and the visualizer
 				// are placed from the meter's position, and the meter is drawn on top of both.
@@ -659,7 +658,7 @@ namespace SelvoVel.ComicTalk
 				_recordedText.Highlight();                
 				// A Chinese-L1 student hears the target audio before the instruction on the first
 				// pass; everyone else hears the instruction first.
-				if(Static.Student.L1 == Language.CHINESE && TimesThrough == 0)
+				if(ValneRex.Static.Student.L1 == Language.CHINESE && TimesThrough == 0)
 					StateManager.WaitFor(AudioManager.PlayInstruction(new AudioSequence(_recordingTargetAudio, _ct9Lily)));
 				else                       
 					StateManager.WaitFor(AudioManager.PlayInstruction(new AudioSequence(_ct9Lily,_recordingTargetAudio)));

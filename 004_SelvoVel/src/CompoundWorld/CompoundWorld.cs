@@ -21,6 +21,9 @@ namespace SelvoVel.CompoundWorld
     [ActivityVisibility(ReleaseLevel.Acceptance, ReleaseVisibility.Public)] 
     public class CompoundWorld : Activity 
     {
+        private const int GameWidth = 800;
+        private const int GameHeight = 600;
+
         // TEST properties for use by the unit test framework
 
         #region TEST PROPERTIES
@@ -382,7 +385,7 @@ namespace SelvoVel.CompoundWorld
                     // loops.
                     if (_currentQuestion == 1)
                     {
-                        AudioManager.PlaySfx(_backgroundMusic, 1.5f, looping:true);
+                        AudioManager.PlaySfx(_backgroundMusic, 1.5f, loop:true);
                     }
 
                     EnableUserInput(15000);
@@ -1690,7 +1693,7 @@ namespace SelvoVel.CompoundWorld
         {
             // Hum plays on the single-channel sfx slot so InterruptSingleChannelSfx in the release
             // handler can stop it.
-            AudioManager.PlaySfx(_laserHumSfx, 0.5f, looping:true, isSingleChannelSfx:true);
+            AudioManager.PlaySfx(_laserHumSfx, 0.5f, loop:true, singleChannel:true);
             _backgroundMusic.Pause();
         }
 

@@ -4,7 +4,6 @@ using SelvoVel.ClozePassage;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
 using QuaviTix;
-using ValneRex.Activities;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Factory;
@@ -21,7 +20,7 @@ namespace SelvoVel.Test_ClozePassage
     [AutomationMode(TestModes.INCORRECT, true)]
     [AutomationActivityTest]
     [AutomationMode(TestModes.CORRECT, true)]
-    public class Test_ClozePassage : ClozePassage
+    public class Test_ClozePassage : ClozePassage.ClozePassage
     {
         /// <summary>
         /// Create an instance of Lanvania.Automation.IAutomation interface, class Automation
@@ -1027,11 +1026,11 @@ namespace SelvoVel.Test_ClozePassage
 
             // Each entry takes the form "state.interaction", for example "1.0". The order must
             // follow the order in which states 1 to 5 reach interaction 0.
-            _automation.Flow.Add((1 + "." + 0).ToString());
-            _automation.Flow.Add((2 + "." + 0).ToString());
-            _automation.Flow.Add((3 + "." + 0).ToString());
-            _automation.Flow.Add((4 + "." + 0).ToString());
-            _automation.Flow.Add((5 + "." + 0).ToString());
+            _automation.Flow.Add((1 + "." + 0).ToString(), false);
+            _automation.Flow.Add((2 + "." + 0).ToString(), false);
+            _automation.Flow.Add((3 + "." + 0).ToString(), false);
+            _automation.Flow.Add((4 + "." + 0).ToString(), false);
+            _automation.Flow.Add((5 + "." + 0).ToString(), false);
         }
     }
 }

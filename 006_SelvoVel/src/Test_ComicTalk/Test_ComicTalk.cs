@@ -119,26 +119,26 @@ namespace SelvoVel.Test_ComicTalk
                         // other runs use the activity's normal loading.
                         if (!_automationDetector.IsGUIMode && DataSet == 1)
                         {
-                            InitializeGraphic("neutral_set_s4", null, start: false, loop: true);
-                            InitializeGraphic("neutral_set_s5", null, start: false, loop: true);
-                            InitializeGraphic("neutral_set_s6", null, start: false, loop: true);
-                            InitializeGraphic("neutral_set_s7", null, start: false, loop: true);
-                            InitializeGraphic("neutral_set_s8", null, start: false, loop: true);
-                            InitializeGraphic("neutral_set_s9", null, start: false, loop: true);
-                            InitializeGraphic("neutral_set_s10", null, start: false, loop: true);
-                            InitializeGraphic("neutral_set_s11", null, start: false, loop: true);
-                            InitializeGraphic("neutral_set_s12", null, start: false, loop: true);
-                            InitializeGraphic("neutral_set_s13", null, start: false, loop: true);
-                            InitializeGraphic("neutral_set_s14", null, start: false, loop: true);
-                            InitializeGraphic("pointing_prop_set_f1", null, start: false, loop: true);
-                            InitializeGraphic("pointing_prop_set_f2", null, start: false, loop: true);
-                            InitializeGraphic("pointing_prop_set_f3", null, start: false, loop: true);
-                            InitializeGraphic("pointing_prop_set_m1", null, start: false, loop: true);
-                            InitializeGraphic("pointing_prop_set_m2", null, start: false, loop: true);
-                            InitializeGraphic("pointing_prop_set_m3", null, start: false, loop: true);
-                            InitializeGraphic("pointing_prop_set_s1", null, start: false, loop: true);
-                            InitializeGraphic("pointing_prop_set_s2", null, start: false, loop: true);
-                            InitializeGraphic("pointing_prop_set_s3", null, start: false, loop: true);
+                            InitializeGraphic("neutral_set_s4", null);
+                            InitializeGraphic("neutral_set_s5", null);
+                            InitializeGraphic("neutral_set_s6", null);
+                            InitializeGraphic("neutral_set_s7", null);
+                            InitializeGraphic("neutral_set_s8", null);
+                            InitializeGraphic("neutral_set_s9", null);
+                            InitializeGraphic("neutral_set_s10", null);
+                            InitializeGraphic("neutral_set_s11", null);
+                            InitializeGraphic("neutral_set_s12", null);
+                            InitializeGraphic("neutral_set_s13", null);
+                            InitializeGraphic("neutral_set_s14", null);
+                            InitializeGraphic("pointing_prop_set_f1", null);
+                            InitializeGraphic("pointing_prop_set_f2", null);
+                            InitializeGraphic("pointing_prop_set_f3", null);
+                            InitializeGraphic("pointing_prop_set_m1", null);
+                            InitializeGraphic("pointing_prop_set_m2", null);
+                            InitializeGraphic("pointing_prop_set_m3", null);
+                            InitializeGraphic("pointing_prop_set_s1", null);
+                            InitializeGraphic("pointing_prop_set_s2", null);
+                            InitializeGraphic("pointing_prop_set_s3", null);
                         }
 
                         break;

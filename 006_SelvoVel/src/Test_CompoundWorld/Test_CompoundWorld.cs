@@ -243,7 +243,7 @@ namespace SelvoVel.Test_CompoundWorld
 								// wrong-divider screen, so the key is added here only if it is
 								// missing. Adding it twice would throw, since Flow keys must be
 								// unique.
-								if(!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)State.DividerMovedIncorrect))) _automation.Flow.Add(string.Format("{0}.0", (int)State.DividerMovedIncorrect), false);
+								if(!_automation.Flow.ContainsKey(string.Format("{0}.0", DividerMovedIncorrectState))) _automation.Flow.Add(string.Format("{0}.0", DividerMovedIncorrectState), false);
 							}
 
 							//If questionAnswering - If Incorrect ContinueTE = False. CheckPhasePassFail() = False
@@ -759,54 +759,54 @@ namespace SelvoVel.Test_CompoundWorld
         {
             // Every key starts false and is expected to be set as its state is reached. Intro and
             // RunOff happen in every mode, so they are added before the mode-specific lists.
-            _automation.Flow.Add(string.Format("{0}.0", (int)State.Intro), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)State.RunOff), false);
+            _automation.Flow.Add(string.Format("{0}.0", IntroState), false);
+            _automation.Flow.Add(string.Format("{0}.0", RunOffState), false);
 
             // Each mode lists only the states its wrong or right choices should lead to;
             // VerifyFlowAtEnd checks against this set. A step added to a mode's path needs its key
             // here too.
             if (_automation.TestMode == TestModes.TestClicks)
             {
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.SelectCompoundWord), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.ClickCheckmark), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.SelectCompoundWordCorrect), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.DivideWord), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.DividerMovedCorrect), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.WordDivided), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.WhatDoesTheWordMean), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.WhatDoesTheWordMeanCorrect), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.TargetIs), false);
+				_automation.Flow.Add(string.Format("{0}.0", SelectCompoundWordState), false);
+				_automation.Flow.Add(string.Format("{0}.0", ClickCheckmarkState), false);
+				_automation.Flow.Add(string.Format("{0}.0", SelectCompoundWordCorrectState), false);
+				_automation.Flow.Add(string.Format("{0}.0", DivideWordState), false);
+				_automation.Flow.Add(string.Format("{0}.0", DividerMovedCorrectState), false);
+				_automation.Flow.Add(string.Format("{0}.0", WordDividedState), false);
+				_automation.Flow.Add(string.Format("{0}.0", WhatDoesTheWordMeanState), false);
+				_automation.Flow.Add(string.Format("{0}.0", WhatDoesTheWordMeanCorrectState), false);
+				_automation.Flow.Add(string.Format("{0}.0", TargetIsState), false);
 			}
 
             if (_automation.TestMode == TestModes.FullCourse)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)State.DivideWord), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)State.SelectCompoundWord), false);              
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.ClickCheckmark), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.SelectCompoundWordCorrect), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.SelectCompoundWordIncorrect), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)State.DividerMovedIncorrect), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.WhatDoesTheWordMeanIncorrect), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.WordDivided), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.WhatDoesTheWordMean), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.WhatDoesTheWordMeanCorrect), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.TargetIs), false);
+                _automation.Flow.Add(string.Format("{0}.0", DivideWordState), false);
+                _automation.Flow.Add(string.Format("{0}.0", SelectCompoundWordState), false);              
+				_automation.Flow.Add(string.Format("{0}.0", ClickCheckmarkState), false);
+				_automation.Flow.Add(string.Format("{0}.0", SelectCompoundWordCorrectState), false);
+				_automation.Flow.Add(string.Format("{0}.0", SelectCompoundWordIncorrectState), false);
+                _automation.Flow.Add(string.Format("{0}.0", DividerMovedIncorrectState), false);
+				_automation.Flow.Add(string.Format("{0}.0", WhatDoesTheWordMeanIncorrectState), false);
+				_automation.Flow.Add(string.Format("{0}.0", WordDividedState), false);
+				_automation.Flow.Add(string.Format("{0}.0", WhatDoesTheWordMeanState), false);
+				_automation.Flow.Add(string.Format("{0}.0", WhatDoesTheWordMeanCorrectState), false);
+				_automation.Flow.Add(string.Format("{0}.0", TargetIsState), false);
             }
 
             if (_automation.TestMode == TestModes.Regression)
             {              
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.SelectCompoundWord), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.ClickCheckmark), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.SelectCompoundWordCorrect), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.SelectCompoundWordIncorrect), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.DivideWord), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.DividerMovedCorrect), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)State.DividerMovedIncorrect), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)State.WordDivided), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.WhatDoesTheWordMean), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.WhatDoesTheWordMeanCorrect), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.TargetIs), false);
-				_automation.Flow.Add(string.Format("{0}.0", (int)State.WhatDoesTheWordMeanIncorrect), false);
+				_automation.Flow.Add(string.Format("{0}.0", SelectCompoundWordState), false);
+				_automation.Flow.Add(string.Format("{0}.0", ClickCheckmarkState), false);
+				_automation.Flow.Add(string.Format("{0}.0", SelectCompoundWordCorrectState), false);
+				_automation.Flow.Add(string.Format("{0}.0", SelectCompoundWordIncorrectState), false);
+				_automation.Flow.Add(string.Format("{0}.0", DivideWordState), false);
+				_automation.Flow.Add(string.Format("{0}.0", DividerMovedCorrectState), false);
+                _automation.Flow.Add(string.Format("{0}.0", DividerMovedIncorrectState), false);
+                _automation.Flow.Add(string.Format("{0}.0", WordDividedState), false);
+				_automation.Flow.Add(string.Format("{0}.0", WhatDoesTheWordMeanState), false);
+				_automation.Flow.Add(string.Format("{0}.0", WhatDoesTheWordMeanCorrectState), false);
+				_automation.Flow.Add(string.Format("{0}.0", TargetIsState), false);
+				_automation.Flow.Add(string.Format("{0}.0", WhatDoesTheWordMeanIncorrectState), false);
             }
 		}
 

@@ -149,9 +149,9 @@ namespace SelvoVel.Test_ContextClues
                             // Flow.Add throws on a key that is already there, so the ContainsKey
                             // guard lets this interaction run more than once. The guard only tests
                             // the shark key and then adds both keys.
-                            if (!_automation.Flow.ContainsKey(String.Format("{0}.0", STATE_SHARK)))
+                            if (!_automation.Flow.ContainsKey(String.Format("{0}.0", STATE_SHARKEXAMPLE)))
                             {
-                                _automation.Flow.Add(String.Format("{0}.0", STATE_SHARK), false);
+                                _automation.Flow.Add(String.Format("{0}.0", STATE_SHARKEXAMPLE), false);
                                 _automation.Flow.Add(String.Format("{0}.0", STATE_STRATEGIES), false);
 
                             }
@@ -689,7 +689,7 @@ namespace SelvoVel.Test_ContextClues
         //--------------------------------------------------
         // Reward screen state
         //--------------------------------------------------
-        [State(STATE_REWARD_SCREEN)]
+        [State(-9999)]
         public void RewardScreenState()
         {
             if (_automation.CheckToEndActivity())
@@ -1030,9 +1030,9 @@ namespace SelvoVel.Test_ContextClues
 
             _logger.Info(String.Format(">>>>>>>>>>>>>>>>>>>>>>>> Set Flow, Dataset: ({0}), Mode: ({1}) <<<<<<<<<<<<<<<<<<<<<<<<<<", DataSet, _automation.TestMode.ToString()));
 
-            _automation.Flow.Add(string.Format("{0}.0", STATE_INTRO), false);
+            _automation.Flow.Add(string.Format("{0}.0", STATE_TITLE), false);
             _automation.Flow.Add(string.Format("{0}.0", STATE_TRANSITION), false);
-            _automation.Flow.Add(string.Format("{0}.0", STATE_NEW_QUESTION), false);
+            _automation.Flow.Add(string.Format("{0}.0", STATE_NEWQUESTION), false);
             _automation.Flow.Add(string.Format("{0}.0", STATE_OUTRO), false);
 
             // Every mode other than correct expects STATE_INCORRECT, including the random mode,

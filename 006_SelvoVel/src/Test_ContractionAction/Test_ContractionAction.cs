@@ -1,5 +1,3 @@
-using SelvoVel.AutomationActivities_Common;
-using SelvoVel.Common;
 using SelvoVel.ContractionAction;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
@@ -147,7 +145,7 @@ namespace SelvoVel.Test_ContractionAction
     {
       // Registers "1.0", the state and interaction pair that VerifyFlow records at interaction 0
       // and VerifyFlowAtEnd compares against.
-      _automation.Flow.Add(string.Format("{0}.0", 1));
+      _automation.Flow.Add(string.Format("{0}.0", 1), false);
     }
   }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using SelvoVel.ContractionCreation;
-using Lanvania.Activities3D;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
 using ValneRex.Attributes;

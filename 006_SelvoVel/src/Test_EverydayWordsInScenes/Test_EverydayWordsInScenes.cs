@@ -64,13 +64,13 @@ namespace SelvoVel.Test_EverydayWordsInScenes
             
             // The expected flow lists interaction 0 of states 1 to 7 in order, and each state
             // checks it with VerifyFlow on its interaction 0.
-            _automation.Flow.Add("{0}.0".Fmt(1));
-            _automation.Flow.Add("{0}.0".Fmt(2));
-            _automation.Flow.Add("{0}.0".Fmt(3));
-            _automation.Flow.Add("{0}.0".Fmt(4));
-            _automation.Flow.Add("{0}.0".Fmt(5));
-            _automation.Flow.Add("{0}.0".Fmt(6));
-            _automation.Flow.Add("{0}.0".Fmt(7));
+            _automation.Flow.Add(string.Format("{0}.0", 1), false);
+            _automation.Flow.Add(string.Format("{0}.0", 2), false);
+            _automation.Flow.Add(string.Format("{0}.0", 3), false);
+            _automation.Flow.Add(string.Format("{0}.0", 4), false);
+            _automation.Flow.Add(string.Format("{0}.0", 5), false);
+            _automation.Flow.Add(string.Format("{0}.0", 6), false);
+            _automation.Flow.Add(string.Format("{0}.0", 7), false);
         }
 
 
@@ -145,7 +145,7 @@ namespace SelvoVel.Test_EverydayWordsInScenes
         private void ScreenshotDone(byte[] image)
         {
             ImageBeingCompared = DataSet + "-EWIS_StartingPage.png";
-            _automation.CompareImage(image, new List<string> { "EWIS_StartingPage" }, "EverydayWordsInScenes", DataSet, ImageCompareDone, 15.0f, 1.0f);
+            _automation.CompareImage(image, new List<string> { "EWIS_StartingPage" }, "EverydayWordsInScenes", DataSet, ImageCompareDone, 15, 1.0f);
         }
 
 
@@ -472,7 +472,7 @@ namespace SelvoVel.Test_EverydayWordsInScenes
                         if (!posted)
                         {
                             posted = true;
-                            _logger.Info("Automation LetsGo - _passed = ({0})".Fmt(_passed));
+                            _logger.Info(string.Format("Automation LetsGo - _passed = ({0})", _passed));
                             _automation.PostFinalResult(_passed);
                         }
                         else
@@ -501,11 +501,11 @@ namespace SelvoVel.Test_EverydayWordsInScenes
             // compared here, unlike in VerifySpriteNotMoved.
             if (Math.Abs(startingOpacity - endingOpacity) <= 0)
             {
-                _logger.Error("*AUTOMATION TEST FAILED* - Sprite Opacity Before Move = ({0}) Sprite Opacity After Move = ({1}), they are supposed to be different.".Fmt(startingOpacity, endingOpacity));
+                _logger.Error(string.Format("*AUTOMATION TEST FAILED* - Sprite Opacity Before Move = ({0}) Sprite Opacity After Move = ({1}), they are supposed to be different.", startingOpacity, endingOpacity));
                 ret = false;
             }
             else
-                _logger.Info("*AUTOMATION TEST PASSED* - Sprite Opacity Before Move = ({0}) Sprite Opacity After Move = ({1}), they are different.".Fmt(endingOpacity, startingOpacity));
+                _logger.Info(string.Format("*AUTOMATION TEST PASSED* - Sprite Opacity Before Move = ({0}) Sprite Opacity After Move = ({1}), they are different.", endingOpacity, startingOpacity));
 
             return ret;
         }

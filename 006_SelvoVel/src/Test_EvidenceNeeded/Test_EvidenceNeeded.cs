@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelvoVel.Core.Model;
 using SelvoVel.EvidenceNeeded;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
 using QuaviTix.DynamicDataPOCOs;
 using ValneRex.Attributes;
-using ValneRex.Config;
+using ValneRex.Automation;
 using SelvoVel;
 using ValneRex.Sprites;
 using ValneRex.Framework;
@@ -94,7 +93,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 1 : Intro
 
-        [StateAttribute((int)StatesMain.IntroState)]
+        [StateAttribute(STATE_INTRO)]
         public void IntroState()
         {
             if (_automation.CheckToEndActivity())
@@ -167,7 +166,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 2 :  ReadArticle
 
-        [StateAttribute((int)StatesMain.ReadArticleState)]
+        [StateAttribute(STATE_READARTICLE)]
         public void ReadArticleState()
         {
             if (_automation.CheckToEndActivity())
@@ -227,7 +226,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 3 :  MainPoint
 
-        [StateAttribute((int)StatesMain.MainPointState)]
+        [StateAttribute(STATE_MAINPOINT)]
         public void MainPointState()
         {
             if (_automation.CheckToEndActivity())
@@ -287,7 +286,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 4  :  CorrectPoints
 
-        [StateAttribute((int)StatesMain.CorrectPointState)]
+        [StateAttribute(STATE_CORRECTPOINT)]
         public void CorrectPointState()
         {
             _automation.EmptyAutomationState(
@@ -302,7 +301,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 5 : HasEvidenceState
 
-        [StateAttribute((int)StatesMain.HasEvidenceState)]
+        [StateAttribute(STATE_HASEVIDENCE)]
         public void HasEvidenceState()
         {
             if (_automation.CheckToEndActivity())
@@ -356,7 +355,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 6  :  CorrectNoEvidenceState
 
-        [StateAttribute((int)StatesMain.CorrectNoEvidenceState)]
+        [StateAttribute(STATE_CORRECT_NOEVIDENCE)]
         public void CorrectNoEvidenceState()
         {
             if (_automation.CheckToEndActivity())
@@ -410,7 +409,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 7 : CorrectHasEvidenceState
 
-        [StateAttribute((int)StatesMain.CorrectHasEvidenceState)]
+        [StateAttribute(STATE_CORRECT_HASEVIDENCE)]
         public void CorrectHasEvidenceState()
         {
             if (_automation.CheckToEndActivity())
@@ -470,7 +469,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 8  :  FindEvidenceState
 
-        [StateAttribute((int)StatesMain.FindEvidenceState)]
+        [StateAttribute(STATE_FINDEVIDENCE)]
         public void FindEvidenceState()
         {
             if (_automation.CheckToEndActivity())
@@ -537,7 +536,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 9  :   TypeOfEvidenceState
 
-        [StateAttribute((int)StatesMain.TypeOfEvidenceState)]
+        [StateAttribute(STATE_TYPEOFEVIDENCE)]
         public void TypeOfEvidenceState()
         {
             if (_automation.CheckToEndActivity())
@@ -606,7 +605,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 10  :   CorrectTypeState
 
-        [StateAttribute((int)StatesMain.CorrectTypeState)]
+        [StateAttribute(STATE_CORRECT_TYPE)]
         public void CorrectTypeState()
         {
             if (_automation.CheckToEndActivity())
@@ -656,7 +655,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 11  :   IncorrectTypeState
 
-        [StateAttribute((int)StatesMain.IncorrectTypeState)]
+        [StateAttribute(STATE_INCORRECT_TYPE)]
         public void IncorrectTypeState()
         {
             if (_automation.CheckToEndActivity())
@@ -743,7 +742,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 12 : ForceCorrectTypeState
 
-        [StateAttribute((int)StatesMain.ForceCorrectTypeState)]
+        [StateAttribute(STATE_FORCECORRECT_TYPE)]
         public void ForceCorrectTypeState()
         {
             if (_automation.CheckToEndActivity())
@@ -796,7 +795,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 13  :   FindAnotherState
 
-        [StateAttribute((int)StatesMain.FindAnotherState)]
+        [StateAttribute(STATE_FINDANOTHER)]
         public void FindAnotherState()
         {
             if (_automation.CheckToEndActivity())
@@ -859,7 +858,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 14  :   IncorrectEvidenceState
 
-        [StateAttribute((int)StatesMain.IncorrectEvidenceState)]
+        [StateAttribute(STATE_INCORRECT_EVIDENCE)]
         public void IncorrectEvidenceState()
         {
             if (_automation.CheckToEndActivity())
@@ -915,7 +914,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 15  :   SectionHasEvidenceState
 
-        [StateAttribute((int)StatesMain.SectionHasEvidenceState)]
+        [StateAttribute(STATE_SECTIONHASEVIDENCE)]
         public void SectionHasEvidenceState()
         {
             if (_automation.CheckToEndActivity())
@@ -972,7 +971,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 16 :   CorrectSectionState
 
-        [StateAttribute((int)StatesMain.CorrectSectionState)]
+        [StateAttribute(STATE_CORRECT_SECTION)]
         public void CorrectSectionState()
         {
             _automation.EmptyAutomationState(
@@ -988,7 +987,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 17  :   IncorrectSectionState
 
-        [StateAttribute((int)StatesMain.IncorrectSectionState)]
+        [StateAttribute(STATE_INCORRECT_SECTION)]
         public void IncorrectSectionState()
         {
             if (_automation.CheckToEndActivity())
@@ -1044,7 +1043,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 18 : ApprovArticleState
 
-        [StateAttribute((int)StatesMain.ApprovArticleState)]
+        [StateAttribute(STATE_APPROVEARTICLE)]
         public void ApprovArticleState()
         {
             if (_automation.CheckToEndActivity())
@@ -1096,7 +1095,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 19  :   CorrectApprovalState
 
-        [StateAttribute((int)StatesMain.CorrectApprovalState)]
+        [StateAttribute(STATE_CORRECT_APPROVAL)]
         public void CorrectApprovalState()
         {
             _automation.EmptyAutomationState(
@@ -1112,7 +1111,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 20  :  IncorrectApprovalState
 
-        [StateAttribute((int)StatesMain.IncorrectApprovalState)]
+        [StateAttribute(STATE_INCORRECT_APPROVAL)]
         public void IncorrectApprovalState()
         {
             if (_automation.CheckToEndActivity())
@@ -1164,7 +1163,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 21:  HintButtonState
 
-        [StateAttribute((int)StatesMain.HintButtonState)]
+        [StateAttribute(STATE_HINTBUTTON)]
         public void HintButtonState()
         {
             if (_automation.CheckToEndActivity())
@@ -1232,7 +1231,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 23 : Stamp State
 
-        [StateAttribute((int)StatesMain.StampState)]
+        [StateAttribute(STATE_STAMP)]
         public void StampState()
         {
             _automation.EmptyAutomationState(
@@ -1246,7 +1245,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 22  :  OutroState
 
-        [StateAttribute((int)StatesMain.OutroState)]
+        [StateAttribute(STATE_OUTRO)]
         public void OutroState()
         {
             _automation.EmptyAutomationState(
@@ -1260,7 +1259,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State 24 : LetsGo State
 
-        [StateAttribute((int)StatesMain.LetsGoState)]
+        [StateAttribute(STATE_LETSGO)]
         public void LetsGoState()
         {
             if (_automation.CheckToEndActivity())
@@ -1336,7 +1335,7 @@ namespace SelvoVel.Test_EvidenceNeeded
 
         #region Automation State (Negative) -9999 :  RewardScreen State
 
-        [StateAttribute((int)StatesEnd.RewardScreenState)]
+        [StateAttribute(-9999)]
         public void RewardScreenState()
         {
             if (_automation.CheckToEndActivity())
@@ -1383,60 +1382,60 @@ namespace SelvoVel.Test_EvidenceNeeded
         {
             _logger.Info(string.Format(">>>>>>>>>>>>>>>>>>>>>>>> Set Flow, Dataset: ({0}), Mode: ({1}) <<<<<<<<<<<<<<<<<<<<<<<<<<", this.DataSet, _automation.TestMode.ToString()));
 
-            _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.IntroState ));
-            _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.ReadArticleState));
-            _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.MainPointState));
-            _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.CorrectPointState));
-            _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.HasEvidenceState));
-            _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.StampState));
-            _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.LetsGoState));
+            _automation.Flow.Add(string.Format("{0}.0", STATE_INTRO ), false);
+            _automation.Flow.Add(string.Format("{0}.0", STATE_READARTICLE), false);
+            _automation.Flow.Add(string.Format("{0}.0", STATE_MAINPOINT), false);
+            _automation.Flow.Add(string.Format("{0}.0", STATE_CORRECTPOINT), false);
+            _automation.Flow.Add(string.Format("{0}.0", STATE_HASEVIDENCE), false);
+            _automation.Flow.Add(string.Format("{0}.0", STATE_STAMP), false);
+            _automation.Flow.Add(string.Format("{0}.0", STATE_LETSGO), false);
             // The expected state flow depends on mode and data set. Data sets 3, 8 and 10 take the
             // no-evidence path, so the evidence-finding and type states are excluded for them.
             if (_automation.TestMode == TestModes.Controller)
             {
                 if ((base.DataSet != 3) && (base.DataSet != 8) && (base.DataSet != 10) )
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.CorrectHasEvidenceState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.FindEvidenceState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.TypeOfEvidenceState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.CorrectTypeState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.FindAnotherState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.CorrectApprovalState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.OutroState));
+                    _automation.Flow.Add(string.Format("{0}.0", STATE_CORRECT_HASEVIDENCE), false);
+                    _automation.Flow.Add(string.Format("{0}.0", STATE_FINDEVIDENCE), false);
+                    _automation.Flow.Add(string.Format("{0}.0", STATE_TYPEOFEVIDENCE), false);
+                    _automation.Flow.Add(string.Format("{0}.0", STATE_CORRECT_TYPE), false);
+                    _automation.Flow.Add(string.Format("{0}.0", STATE_FINDANOTHER), false);
+                    _automation.Flow.Add(string.Format("{0}.0", STATE_CORRECT_APPROVAL), false);
+                    _automation.Flow.Add(string.Format("{0}.0", STATE_OUTRO), false);
                 }
 
                 if ((base.DataSet == 3) || (base.DataSet == 8) || (base.DataSet == 10)  )
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.CorrectNoEvidenceState));
+                    _automation.Flow.Add(string.Format("{0}.0", STATE_CORRECT_NOEVIDENCE), false);
                 }
             }
             if (_automation.TestMode == TestModes.Sequence)
             {
                 if ((base.DataSet != 3) && (base.DataSet != 8) && (base.DataSet != 10))
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.IncorrectTypeState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.ForceCorrectTypeState));
+                    _automation.Flow.Add(string.Format("{0}.0", STATE_INCORRECT_TYPE), false);
+                    _automation.Flow.Add(string.Format("{0}.0", STATE_FORCECORRECT_TYPE), false);
                 }
 
                 // Data sets 11 and 5 are not expected to reach IncorrectApprovalState in Sequence
                 // mode.
                 if ( (base.DataSet != 11) && (base.DataSet !=5 ))
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.IncorrectApprovalState));
+                    _automation.Flow.Add(string.Format("{0}.0", STATE_INCORRECT_APPROVAL), false);
                 }
 
                 if ((base.DataSet != 3) && (base.DataSet != 8) && (base.DataSet != 10) )
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.TypeOfEvidenceState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.OutroState));
+                    _automation.Flow.Add(string.Format("{0}.0", STATE_TYPEOFEVIDENCE), false);
+                    _automation.Flow.Add(string.Format("{0}.0", STATE_OUTRO), false);
                 }
-                _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.IncorrectEvidenceState));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.SectionHasEvidenceState));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.CorrectSectionState));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.IncorrectSectionState));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.ApprovArticleState));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.CorrectApprovalState));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StatesMain.HintButtonState));
+                _automation.Flow.Add(string.Format("{0}.0", STATE_INCORRECT_EVIDENCE), false);
+                _automation.Flow.Add(string.Format("{0}.0", STATE_SECTIONHASEVIDENCE), false);
+                _automation.Flow.Add(string.Format("{0}.0", STATE_CORRECT_SECTION), false);
+                _automation.Flow.Add(string.Format("{0}.0", STATE_INCORRECT_SECTION), false);
+                _automation.Flow.Add(string.Format("{0}.0", STATE_APPROVEARTICLE), false);
+                _automation.Flow.Add(string.Format("{0}.0", STATE_CORRECT_APPROVAL), false);
+                _automation.Flow.Add(string.Format("{0}.0", STATE_HINTBUTTON), false);
             }
         }
 

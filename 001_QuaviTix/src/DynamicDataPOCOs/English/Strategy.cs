@@ -11,6 +11,9 @@ namespace QuaviTix.DynamicDataPOCOs.English
         Restatement,
         Example,
         Comparison,
-        CauseEffect
+        CauseEffect,
+        Sentence,
+        Restatement_Definition,
+        Cause_effect
     }
 }
