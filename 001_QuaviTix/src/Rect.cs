@@ -106,6 +106,23 @@ namespace QuaviTix
             return point.X >= X && point.X <= X + Width && point.Y >= Y && point.Y <= Y + Height;
         }
 
+        /// <summary>
+        /// True when the two rectangles overlap; touching edges count.
+        /// </summary>
+        public bool IntersectsWith(Rect other)
+        {
+            return other.X <= X + Width && X <= other.X + other.Width && other.Y <= Y + Height && Y <= other.Y + other.Height;
+        }
+
+        /// <summary>
+        /// The rectangle scaled by the factor about its centre: 0.5 gives one of half the width and
+        /// height with the same centre.
+        /// </summary>
+        public Rect ScaleAboutCenter(double factor)
+        {
+            return new Rect(X + Width * (1 - factor) / 2, Y + Height * (1 - factor) / 2, Width * factor, Height * factor);
+        }
+
         public static bool operator ==(Rect a, Rect b)
         {
             return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height;

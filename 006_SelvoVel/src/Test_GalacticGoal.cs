@@ -5,29 +5,17 @@ using System.Collections.Generic;
 
 using SelvoVel.GalacticGoal;
 using Lanvania.Automation;
-using Lanvania.Automation.Core;
 using Lanvania.Automation.Interface;
 using QuaviTix.Extensions;
-using Lanvania.Exceptions;
 using ValneRex.Attributes;
-using ValneRex.Collections;
 using ValneRex.Components;
-using ValneRex.Components.MediaPlayer;
 using ValneRex.Enum;
 using ValneRex.Enum.Automation;
-using ValneRex.Enum.StateManagement;
 using ValneRex.Factory;
 using ValneRex.Framework;
-using ValneRex.Model.RuleSet;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using ValneRex.StateManagement;
-using ValneRex.Transitions;
-using ValneRex.Utilities;
-using ValneRex.View;
 using ValneRex;
-using Lanvania.Model;
-using QuaviTix.Activity;
 
 #endregion Using Directives
 

@@ -9,12 +9,13 @@ using ValneRex.Framework;
 using ValneRex.Manager;
 using ValneRex.Sprites;
 using ValneRex.Static;
-using Sprites = ValneRex.Sprites;
 using Manager = ValneRex.Manager;
 using TextAlignment = QuaviTix.TextAlignment;
 
 namespace SelvoVel.FireBall
 {
+    using Sprites = ValneRex.Sprites;
+
     [ProductFeature(Product.Level1)]
     [ActivityVisibility(ReleaseLevel.Development, ReleaseVisibility.InternalOnly)]
     public class FireBall : Activity

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QuaviTix;
+using QuaviTix.Effects;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Event;

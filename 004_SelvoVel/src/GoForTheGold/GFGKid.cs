@@ -88,7 +88,7 @@ namespace SelvoVel.GoForTheGold
             return _currentAnimation.ScreenRect.ScaleAboutCenter(.6);
         }
 
-        public Rect GetBottomCollisionArea(Point delta)
+        public Rect GetBottomCollisionArea(Point delta = default(Point))
         {
             var screenRect = _animationSet["front"].ScreenRect;
             // Bottom strip is 8 tall, starting 20 above the rect's bottom, inset 4 on the left and

@@ -10,7 +10,7 @@ namespace SelvoVel.GoForTheGold
     }
 
     /// <summary>
-    /// Member names are lower camel case.
+    /// Member names are lower camel case; none is a map place with no monster.
     /// </summary>
     public enum MonsterName 
     {
@@ -19,6 +19,7 @@ namespace SelvoVel.GoForTheGold
         greenMonster,
         mummy,
         orangeThing,
-        redDevil
+        redDevil,
+        none
     }
 }

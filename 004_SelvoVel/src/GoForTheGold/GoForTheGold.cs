@@ -169,12 +169,12 @@ namespace SelvoVel.GoForTheGold
                     if (DataSet % 10 == 1)
                     {
                         _introVid = InitializeVideo("IntroVideo");
-                        _introVidAudio = InitializeAudio("IntroVideoAudio", AudioType.Sfx, AudioRequirement.Optional, download:true);
+                        _introVidAudio = InitializeAudio("IntroVideoAudio", AudioType.Sfx, AudioRequirement.Optional, waitForDownload:true);
                     }
                     else
                         _introVid = InitializeVideo("IntroVideoQuick");
 
-                    _bgMusicChannel = InitializeAudio("BackgroundMusic", AudioType.Sfx, AudioRequirement.Optional, download:true);
+                    _bgMusicChannel = InitializeAudio("BackgroundMusic", AudioType.Sfx, AudioRequirement.Optional, waitForDownload:true);
                     StartInit();
                     break;
                 case 1:
@@ -330,13 +330,13 @@ namespace SelvoVel.GoForTheGold
                     break;
                 case 2:
                     _kidChoiceScreen.Location = new Point(-800, 200);
-                    AudioManager.PlayInstruction(_instructions[1], asap: false);
+                    AudioManager.PlayInstruction(_instructions[1]);
                     AudioManager.PlaySfx(_slideOnsfx, 0.5f);
                     StateManager.WaitFor(_kidChoiceScreen.SlideTo(new Point(1, 200), 1500, 0));
                     _kidChoiceScreen.MoveCompleted += OnKidChoiceScreenOnMoveCompleted;
                     break;
                 case 3:
-                    EnableUserInput(15000, debugDisableTimerAndDataPulls: false);
+                    EnableUserInput(15000);
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -475,7 +475,7 @@ namespace SelvoVel.GoForTheGold
                     _kid.ShowOnScreen();
                     break;
                 case 4:
-                    EnableUserInput(15000, debugDisableTimerAndDataPulls: false);
+                    EnableUserInput(15000);
                     break;
                 case 5:
                     MoveMonsters();
@@ -815,7 +815,7 @@ namespace SelvoVel.GoForTheGold
                 case 4:
                     StateManager.WaitFor(AudioManager.PlayInstruction(_letsGo));
                     NavBar.LegacyShow(false, false);
-                    EnableUserInput(15000, debugDisableTimerAndDataPulls: false);
+                    EnableUserInput(15000);
 
                     break;
                 default:
@@ -1485,7 +1485,7 @@ namespace SelvoVel.GoForTheGold
                     _playVideoAgain.Enable();
                     break;
                 case 12:
-                    EnableUserInput(15000, debugDisableTimerAndDataPulls: false);
+                    EnableUserInput(15000);
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -1534,7 +1534,7 @@ namespace SelvoVel.GoForTheGold
                     {
                         _firstWrongAnswer = true;
                     }
-                    EnableUserInput(15000, debugDisableTimerAndDataPulls: false);
+                    EnableUserInput(15000);
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -1560,7 +1560,7 @@ namespace SelvoVel.GoForTheGold
                     StateManager.WaitFor(AudioManager.PlayInstruction(_instructions[(int)SelectCharacter]));
                     break;
                 case 3:
-                    EnableUserInput(15000, debugDisableTimerAndDataPulls: false);
+                    EnableUserInput(15000);
 
                     break;
                 default:
@@ -1721,7 +1721,7 @@ namespace SelvoVel.GoForTheGold
                     break;
                 case 4:
                     _playVideoAgain.Visible = true;
-                    EnableUserInput(15000, debugDisableTimerAndDataPulls: false);
+                    EnableUserInput(15000);
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -1768,7 +1768,7 @@ namespace SelvoVel.GoForTheGold
                     break;
                 case 12:
                     _playVideoAgain.Visible = true;
-                    EnableUserInput(15000, debugDisableTimerAndDataPulls: false);
+                    EnableUserInput(15000);
                     break;
                 default:
                     StateManager.RepeatInteraction();

@@ -303,7 +303,7 @@ namespace SelvoVel.IdentifyRhymingWords
 					// The wrong picture is grayed so it cannot be chosen again for this word.
 					var sprite = _connectingLine.ChosenSprite as IGrayable;
 					if(sprite != null)
-						sprite.Disable(onlyGrayIfVisible: true);
+						sprite.Disable(true);
 
 					_connectingLine.CleanUpLine();
 

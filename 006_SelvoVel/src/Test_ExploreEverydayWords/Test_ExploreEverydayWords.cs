@@ -42,10 +42,10 @@ namespace SelvoVel.Test_ExploreEverydayWords
 			_automation.SetupAutomation(this, true); //this needs to be included to enable automation
 
 			// Identify activity specific flow
-			_automation.Flow.Add($"{GameState.Introduction}.0", /*optional*/false);
-			_automation.Flow.Add($"{GameState.ForcePlaceItems}.0", /*optional*/false);
-			_automation.Flow.Add($"{GameState.FreePlay}.0", /*optional*/false);
-			_automation.Flow.Add($"{GameState.Finish}.0", /*optional*/false);
+			_automation.Flow.Add($"{Introduction}.0", /*optional*/false);
+			_automation.Flow.Add($"{ForcePlaceItems}.0", /*optional*/false);
+			_automation.Flow.Add($"{FreePlay}.0", /*optional*/false);
+			_automation.Flow.Add($"{Finish}.0", /*optional*/false);
 			// End Flow
 		}
 
@@ -183,7 +183,7 @@ namespace SelvoVel.Test_ExploreEverydayWords
 										// WalkToPoint moves _BeginPoint toward _EndPoint in steps
 										// of 20 and returns true once it arrives; only then is the
 										// button released.
-										if (_automation.Controller.WalkToPoint(ref _BeginPoint, _EndPoint, 20f, inGroup: true))
+										if (_automation.Controller.WalkToPoint(ref _BeginPoint, _EndPoint, 20f))
 										{
 											_automation.Controller.ReleaseMouseButton(); //release held mouse button
 											_timesThrough++;
@@ -269,7 +269,7 @@ namespace SelvoVel.Test_ExploreEverydayWords
 										if (test_eraser.Visible && !eraseTestDone)
 										{
 											_logger.Info("@@@@ DEBUG @@@@ - PRESSING ERASER!!!!!!!!!!");
-											_automation.Controller.ClickOnSprite(test_eraser, inGroup: true); //press eraser
+											_automation.Controller.ClickOnSprite(test_eraser); //press eraser
 											eraseTestClick = true;
 											_movingStampNum = 1;//set front item
 											_stampGroupIndex = 0;
@@ -325,7 +325,7 @@ namespace SelvoVel.Test_ExploreEverydayWords
 									}
 									else
 									{
-										if (_automation.Controller.WalkToPoint(ref _BeginPoint, _EndPoint, 20f, inGroup: true))
+										if (_automation.Controller.WalkToPoint(ref _BeginPoint, _EndPoint, 20f))
 										{
 											_automation.Controller.ReleaseMouseButton(); //release held mouse button
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SelvoVel;
 using SelvoVel.FreeTheAliens;
-using Lanvania.Activities3D;
-using SelvoVel.Common;
 using Lanvania.Automation;
 using QuaviTix;
 using ValneRex.Attributes;
@@ -61,9 +59,9 @@ namespace SelvoVel.Test_FreeTheAliens
 
             // Expected flow entries in "state.interaction" format, which VerifyFlow compares
             // against as the states run.
-            _automation.Flow.Add(string.Format("{0}.0", 1));
-            _automation.Flow.Add(string.Format("{0}.0", 2));
-            _automation.Flow.Add(string.Format("{0}.0", 3)); // Finish
+            _automation.Flow.Add(string.Format("{0}.0", 1), false);
+            _automation.Flow.Add(string.Format("{0}.0", 2), false);
+            _automation.Flow.Add(string.Format("{0}.0", 3), false); // Finish
 
         }
 
@@ -179,7 +177,7 @@ namespace SelvoVel.Test_FreeTheAliens
                                         {
                                             _logger.Info("Click on correct alien, door: " + d.Index);
                                             nextClickCorrect = true;
-                                            _automation.Controller.ClickOnSprite(d.Alien, ignoreHitArea: true);
+                                            _automation.Controller.ClickOnSprite(d.Alien);
                                             break; // foreach loop for doors
                                         }
                                     }
@@ -189,7 +187,7 @@ namespace SelvoVel.Test_FreeTheAliens
                                         {
                                             _logger.Info("Click on WRONG alien");
                                             nextClickCorrect = false;
-                                            _automation.Controller.ClickOnSprite(d.Alien, ignoreHitArea: true);
+                                            _automation.Controller.ClickOnSprite(d.Alien);
                                             break;
                                         }
                                     }

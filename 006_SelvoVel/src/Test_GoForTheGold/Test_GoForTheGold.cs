@@ -1,20 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Lanvania.Activities3D;
 using QuaviTix;
 using Lanvania.Data;
-using Lanvania.Factory;
 using ValneRex;
 using ValneRex.Attributes;
-using ValneRex.Data;
 using ValneRex.Factory;
-using ValneRex.Items;
 using ValneRex.Primitives;
-using ValneRex.Primitives.Math;
 using ValneRex.Sprites;
 using ValneRex.UI;
-using Lanvania.QuestionData;
-using Lanvania.Sandbox;
 using UnityEngine;
 using SelvoVel.GoForTheGold;
 using Lanvania.Automation;
@@ -166,27 +159,27 @@ namespace SelvoVel.Test_GoForTheGold
 
             // Each entry is an expected state keyed "state.0" and set to false; VerifyFlow marks
             // it when reached and VerifyFlowAtEnd fails the run if any stays false.
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.IntroVideo_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.InitializeQuestions_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.Questions_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.ReplayCloze_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.Correct_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.IntroToGameMechanics_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.SelectCharacter_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.FinishSelectCharacter_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.InitializeCharacter_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.GameLoop_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.GameOver_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.FinishActivity_State), false);
+            _automation.Flow.Add(string.Format("{0}.0", IntroVideo), false);
+            _automation.Flow.Add(string.Format("{0}.0", InitializeQuestions), false);
+            _automation.Flow.Add(string.Format("{0}.0", Questions), false);
+            _automation.Flow.Add(string.Format("{0}.0", ReplayCloze), false);
+            _automation.Flow.Add(string.Format("{0}.0", Correct), false);
+            _automation.Flow.Add(string.Format("{0}.0", CharacterSelectionDecision), false);
+            _automation.Flow.Add(string.Format("{0}.0", SelectCharacter), false);
+            _automation.Flow.Add(string.Format("{0}.0", FinishSelectCharacter), false);
+            _automation.Flow.Add(string.Format("{0}.0", InitializeCharacter), false);
+            _automation.Flow.Add(string.Format("{0}.0", GameLoop), false);
+            _automation.Flow.Add(string.Format("{0}.0", GameOver), false);
+            _automation.Flow.Add(string.Format("{0}.0", FinishActivity), false);
 
             // Incorrect mode must pass through the wrong-answer and video states, so they are
             // expected in the flow from the start; Random mode adds them only when a wrong answer
             // is drawn.
             if (_automation.TestMode == TestModes.Incorrect)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)States.Incorrect_State), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)States.SecondIncorrect_State), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)States.VideoQuestion_State), false);
+                _automation.Flow.Add(string.Format("{0}.0", Incorrect), false);
+                _automation.Flow.Add(string.Format("{0}.0", SecondIncorrect), false);
+                _automation.Flow.Add(string.Format("{0}.0", VideoQuestion), false);
             }
 
             setupScripting();
@@ -195,7 +188,7 @@ namespace SelvoVel.Test_GoForTheGold
         #endregion
 
         #region  State Processing
-        [State((int)States.IntroVideo_State)]
+        [State(IntroVideo)]
         public void IntroVideo_State()
         {
             // Every state first asks whether the run should end; if so the activity exits instead
@@ -248,7 +241,7 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.InitializeQuestions_State)]
+        [State(InitializeQuestions)]
         public void InitializeQuestions_State()
         {
             // States the test does not drive run the base state through the automation wrapper,
@@ -256,7 +249,7 @@ namespace SelvoVel.Test_GoForTheGold
             _automation.EmptyAutomationState(base.InitializeQuestions_State, StateManager.State, StateManager.Interaction);
         }
 
-        [State((int)States.Questions_State)]
+        [State(Questions)]
         public void Questions_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -298,9 +291,9 @@ namespace SelvoVel.Test_GoForTheGold
                             {
                                 if (!_automation.GetAnswer(_questionIndex.ToString()))
                                 {
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)States.Incorrect_State))) _automation.Flow.Add(string.Format("{0}.0", (int)States.Incorrect_State), false);
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)States.SecondIncorrect_State))) _automation.Flow.Add(string.Format("{0}.0", (int)States.SecondIncorrect_State), false);
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)States.VideoQuestion_State))) _automation.Flow.Add(string.Format("{0}.0", (int)States.VideoQuestion_State), false);
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", Incorrect))) _automation.Flow.Add(string.Format("{0}.0", Incorrect), false);
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", SecondIncorrect))) _automation.Flow.Add(string.Format("{0}.0", SecondIncorrect), false);
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", VideoQuestion))) _automation.Flow.Add(string.Format("{0}.0", VideoQuestion), false);
                                     answerCorrect = false;
                                 }
                                 else
@@ -343,7 +336,7 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.Incorrect_State)]
+        [State(Incorrect)]
         public void Incorrect_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -402,7 +395,7 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.SecondIncorrect_State)]
+        [State(SecondIncorrect)]
         public void SecondIncorrect_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -457,7 +450,7 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.VideoQuestion_State)]
+        [State(VideoQuestion)]
         public void VideoQuestion_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -503,7 +496,7 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.ReplayCloze_State)]
+        [State(ReplayCloze)]
         public void ReplayCloze_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -556,7 +549,7 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.Correct_State)]
+        [State(Correct)]
         public void Correct_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -610,14 +603,14 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.IntroToGameMechanics_State)]
+        [State(CharacterSelectionDecision)]
         public void IntroToGameMechanics_State()
         {
             _automation.EmptyAutomationState(base.IntroToGameMechanics_State, StateManager.State, StateManager.Interaction);
         }
 
         //Select the character in the SelectCharacter Screen
-        [State((int)States.SelectCharacter_State)]
+        [State(SelectCharacter)]
         public void SelectCharacter_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -677,19 +670,19 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.FinishSelectCharacter_State)]
+        [State(FinishSelectCharacter)]
         public void FinishSelectCharacter_State()
         {
             _automation.EmptyAutomationState(base.FinishSelectCharacter_State, StateManager.State, StateManager.Interaction);
         }
 
-        [State((int)States.InitializeCharacter_State)]
+        [State(InitializeCharacter)]
         public void InitializeCharacter_State()
         {
             _automation.EmptyAutomationState(base.InitializeCharacter_State, StateManager.State, StateManager.Interaction);
         }
 
-        [State((int)States.GameLoop_State)]
+        [State(GameLoop)]
         public void GameLoop_State()
         {
 
@@ -743,10 +736,10 @@ namespace SelvoVel.Test_GoForTheGold
                             if (base.test_characterDeathCount != _previousCharacterDeathCount)
                             {
                                 _previousCharacterDeathCount = base.test_characterDeathCount;
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)States.Death_State)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", Death)))
                                 {
                                     _logger.Info("             ###############  Adding Death Flow State  ################");
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)States.Death_State), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", Death), false);
                                 }
                             }
                             if (base.test_mapChangeCount != _previousMapChangeCount)
@@ -757,10 +750,10 @@ namespace SelvoVel.Test_GoForTheGold
                                 // MapTransition_State, 23 does not.
                                 if ((base.test_collectedGold % 10) == 0)
                                 {
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)States.MapTransition_State)))
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", MapTransition)))
                                     {
                                         _logger.Info("             ###############  Adding MapTransition Flow State  ################");
-                                        _automation.Flow.Add(string.Format("{0}.0", (int)States.MapTransition_State), false);
+                                        _automation.Flow.Add(string.Format("{0}.0", MapTransition), false);
                                     }
                                 }
                             }
@@ -784,7 +777,7 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.Portal_State)]
+        [State(Portal)]
         public void Portal_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -807,7 +800,7 @@ namespace SelvoVel.Test_GoForTheGold
                         case (int)States_Portal.PortalEntry:
                             // Portal_State is optional in the flow, so it is added on first entry
                             // before VerifyFlow checks it.
-                            if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)States.Portal_State))) _automation.Flow.Add(string.Format("{0}.0", (int)States.Portal_State), false);
+                            if (!_automation.Flow.ContainsKey(string.Format("{0}.0", Portal))) _automation.Flow.Add(string.Format("{0}.0", Portal), false);
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
                             break;
@@ -823,7 +816,7 @@ namespace SelvoVel.Test_GoForTheGold
             }
         }
 
-        [State((int)States.Death_State)]
+        [State(Death)]
         public void Death_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -874,19 +867,19 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.GameOver_State)]
+        [State(GameOver)]
         public void GameOver_State()
         {
             _automation.EmptyAutomationState(base.GameOver_State, StateManager.State, StateManager.Interaction);
         }
 
-        [State((int)States.MapTransition_State)]
+        [State(MapTransition)]
         public void MapTransition_State()
         {
             _automation.EmptyAutomationState(base.MapTransition_State, StateManager.State, StateManager.Interaction);
         }
 
-        [State((int)States.FinishActivity_State)]
+        [State(FinishActivity)]
         public void FinishActivity_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();

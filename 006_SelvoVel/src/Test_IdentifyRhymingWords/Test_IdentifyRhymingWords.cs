@@ -198,7 +198,7 @@ namespace SelvoVel.Test_IdentifyRhymingWords
                         {
                             if (_automation.Controller.WalkToPoint(ref _BeginPoint, _EndPoint))
                             {
-                                _automation.Controller.ReleaseMouseButton(MouseButton.Left, true);
+                                _automation.Controller.ReleaseMouseButton(0, true);
                             }
                         }
                         #endregion
@@ -440,12 +440,12 @@ namespace SelvoVel.Test_IdentifyRhymingWords
             
             // Every run must see the introduction, the game and a correct answer. Only Testing
             // mode also expects the wrong-answer state.
-            _automation.Flow.Add($"{1}.0");
-            _automation.Flow.Add($"{2}.0");
-            _automation.Flow.Add($"{4}.0");
+            _automation.Flow.Add($"{1}.0", false);
+            _automation.Flow.Add($"{2}.0", false);
+            _automation.Flow.Add($"{4}.0", false);
             if (_automation.TestMode == TestModes.Testing)
             {
-                _automation.Flow.Add($"{3}.0");
+                _automation.Flow.Add($"{3}.0", false);
             }
         }
 
