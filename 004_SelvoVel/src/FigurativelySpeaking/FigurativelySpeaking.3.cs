@@ -1,6 +1,8 @@
 namespace SelvoVel.FigurativelySpeaking
 {
     using System;
+    using System.Collections.Generic;
+    using System.Linq;
     using ValneRex;
     using ValneRex.Manager;
     using ValneRex.Sprites;
@@ -105,17 +107,20 @@ namespace SelvoVel.FigurativelySpeaking
                         // children of all six buttons are hidden (alpha 0). They are shown again
                         // when it stops. The handlers are stored in started and stopped, but those
                         // locals are not used again here.
+                        var hiddenChildren = new List<ISprite>();
                         this._itemOneAudio.Started += started = (s, e) =>
                         {
-                            foreach (var visibleComponent in graphic.VisibleChildComponents)
+                            hiddenChildren.AddRange(graphic.Children.Where(child => child.Visible));
+                            foreach (var visibleComponent in hiddenChildren)
                             {
-                                visibleComponent.Alpha = 0;
+                                visibleComponent.Visible = false;
                             }
                         };
                         this._itemOneAudio.Stopped += stopped = (s, e) =>
                         {
-                            foreach (var visibleComponent in graphic.VisibleChildComponents)
-                                visibleComponent.Alpha = 1;
+                            foreach (var visibleComponent in hiddenChildren)
+                                visibleComponent.Visible = true;
+                            hiddenChildren.Clear();
                         };
                         // All six option buttons share one press handler, BannerChoiceclicked.
                         graphic.Pressed += new EventHandler<PressEventArgs>(BannerChoiceclicked);
@@ -135,17 +140,20 @@ namespace SelvoVel.FigurativelySpeaking
                         // The right-hand column attaches the same hide and show handlers to
                         // _itemOneAudio, not _itemTwoAudio. Its buttons therefore also hide only
                         // during the first item's narration.
+                        var hiddenChildren = new List<ISprite>();
                         this._itemOneAudio.Started += started = (s, e) =>
                         {
-                            foreach (var visibleComponent in graphic.VisibleChildComponents)
+                            hiddenChildren.AddRange(graphic.Children.Where(child => child.Visible));
+                            foreach (var visibleComponent in hiddenChildren)
                             {
-                                visibleComponent.Alpha = 0;
+                                visibleComponent.Visible = false;
                             }
                         };
                         this._itemOneAudio.Stopped += stopped = (s, e) =>
                         {
-                            foreach (var visibleComponent in graphic.VisibleChildComponents)
-                                visibleComponent.Alpha = 1;
+                            foreach (var visibleComponent in hiddenChildren)
+                                visibleComponent.Visible = true;
+                            hiddenChildren.Clear();
                         };
                         graphic.Pressed += new EventHandler<PressEventArgs>(BannerChoiceclicked);
                         graphic.Enable();

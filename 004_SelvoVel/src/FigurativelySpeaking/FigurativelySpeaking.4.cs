@@ -187,6 +187,29 @@ namespace SelvoVel.FigurativelySpeaking
             }
         }
 
+        // The passage clips highlight the sentence they read, in the order the choices were
+        // added: the first wrong sentence, the right one, then the other two wrong ones.
+        private void PassageAudio1Started(object sender, AudioEventArgs e) { _readPassageText.TextObject.HighlightText(_data["PassageIncorrect1"]); }
+
+        private void PassageAudio1Stopped(object sender, AudioEventArgs e) { _readPassageText.TextObject.UnHighlightText(_data["PassageIncorrect1"]); }
+
+        private void PassageAudio2Started(object sender, AudioEventArgs e) { _readPassageText.TextObject.HighlightText(_data["PassageCorrect"]); }
+
+        private void PassageAudio2Stopped(object sender, AudioEventArgs e) { _readPassageText.TextObject.UnHighlightText(_data["PassageCorrect"]); }
+
+        private void PassageAudio3Started(object sender, AudioEventArgs e) { _readPassageText.TextObject.HighlightText(_data["PassageIncorrect2"]); }
+
+        private void PassageAudio3Stopped(object sender, AudioEventArgs e) { _readPassageText.TextObject.UnHighlightText(_data["PassageIncorrect2"]); }
+
+        private void PassageAudio4Started(object sender, AudioEventArgs e) { _readPassageText.TextObject.HighlightText(_data["PassageIncorrect3"]); }
+
+        private void PassageAudio4Stopped(object sender, AudioEventArgs e) { _readPassageText.TextObject.UnHighlightText(_data["PassageIncorrect3"]); }
+
+        /// <summary>
+        /// The word "metaphor" lights up while the learner is asked to select it.
+        /// </summary>
+        private void SelectMetaphorAudioStarted(object sender, AudioEventArgs e) { _metaphorText.Highlight(); }
+
         [State(211)]
         public void SimileMetaphorActivityCorrect()
         {

@@ -338,7 +338,7 @@ namespace SelvoVel.FigurativelySpeaking
                     if (this._dataSet == 2)
                     {
                         this._whatDoesThisMeanText.Dispose();
-                        StateManager.GoToState(this.EndState);
+                        StateManager.GoToState(EndState);
                     }
                     else if (this._dataSet == 4)
                     {
@@ -346,7 +346,7 @@ namespace SelvoVel.FigurativelySpeaking
                         this._scrollGraphic.Dispose();
                         // The scroll is disposed here because the next state creates a new scroll
                         // graphic.
-                        StateManager.GoToState(this.TwoKindsOfFigurativeLanguageState);
+                        StateManager.GoToState(TwoKindsOfFigurativeLanguageState);
                     }
                     break;
             }
@@ -502,10 +502,10 @@ namespace SelvoVel.FigurativelySpeaking
                     verbAre.Stopped += (a, b) => this._isText.Unhighlight();
                     // Each verb is marked when its own clip starts, so the highlight follows the
                     // narration word by word.
-                    am.Started += (a, b) => metaphorWords[0].HighlightSubstring(0, metaphorWords[0].Text.Length - 1);
-                    are.Started += (a, b) => metaphorWords[1].HighlightSubstring(0, metaphorWords[1].Text.Length - 1);
-                    wasA.Started += (a, b) => metaphorWords[2].HighlightSubstring(0, metaphorWords[2].Text.Length - 1);
-                    wereA.Started += (a, b) => metaphorWords[3].HighlightSubstring(0, metaphorWords[3].Text.Length - 1);
+                    am.Started += (a, b) => metaphorWords[0].HighlightSubstring(0, metaphorWords[0].GetText().Length - 1);
+                    are.Started += (a, b) => metaphorWords[1].HighlightSubstring(0, metaphorWords[1].GetText().Length - 1);
+                    wasA.Started += (a, b) => metaphorWords[2].HighlightSubstring(0, metaphorWords[2].GetText().Length - 1);
+                    wereA.Started += (a, b) => metaphorWords[3].HighlightSubstring(0, metaphorWords[3].GetText().Length - 1);
                     anyOfThese.Started += (a, b) => this._isText.Highlight();
 
                     // The click effect plays before the narration, so the sequence starts with
@@ -519,7 +519,7 @@ namespace SelvoVel.FigurativelySpeaking
                 // No case 1 is shown, so after case 0 the flow continues by whatever the state
                 // manager does with a missing interaction.
                 case 2:
-                    StateManager.WaitFor(this.Delay(this.EndState));
+                    StateManager.WaitFor(this.Delay(EndState));
                     break;
                 case 3:
                     IAudio metaphor = this.InitializeAudio("Metaphor");
@@ -534,7 +534,7 @@ namespace SelvoVel.FigurativelySpeaking
                     break;
                 case 4:
                     // The lesson ends here whichever path reached this state.
-                    StateManager.GoToState(this.EndState);
+                    StateManager.GoToState(EndState);
                     break;
             }
         }

@@ -73,13 +73,13 @@ namespace SelvoVel.FigurativelySpeaking
                         _likeText.Location = new Point(350, 228);
                         _asText.Location = new Point(350, 290);
 
-                        _simileText.UnhighlightText("Similes");
+                        _simileText.UnHighlightText("Similes");
                     };
 
                     similesUseLikeAudio.CuePointReached += (sender, args) =>
                     {
-                        _likeText.UnhighlightText("like.");
-                        _isText.UnhighlightText("is.");
+                        _likeText.UnHighlightText("like.");
+                        _isText.UnHighlightText("is.");
                     };
 
 

@@ -167,7 +167,7 @@ namespace SelvoVel.FigurativelySpeaking
 		{
 			foreach (var s in _incorrectSentencesList)
 			{
-				_readPassageText.TextObject.GrayText(s, numberOfPartsToGray: 1);
+				_readPassageText.TextObject.GrayText(s, 1);
 			}
 			if (_readPassageText.GetSelectedChoices().Any())
 			{
@@ -207,9 +207,9 @@ namespace SelvoVel.FigurativelySpeaking
 					{
 						if (_readPassageText.GetSelectedChoices().Contains(s))
 						{
-							_readPassageText.RemoveChoice(s, numberOfLines: 1);
+							_readPassageText.RemoveChoice(s, 1);
 							_incorrectSentencesList.Add(s);
-							_readPassageText.TextObject.GrayText(s, numberOfPartsToGray: 1);
+							_readPassageText.TextObject.GrayText(s, 1);
 						}
 					}
 					StateManager.GoToState(SimileMetaphorActivityIncorrect1State);
@@ -217,9 +217,9 @@ namespace SelvoVel.FigurativelySpeaking
 				else
 				{
 					_readPassageText.TextObject.Unhighlight();
-					_readPassageText.TextObject.GrayText(_data["PassageIncorrect1"], numberOfPartsToGray: 1);
-					_readPassageText.TextObject.GrayText(_data["PassageIncorrect2"], numberOfPartsToGray: 1);
-					_readPassageText.TextObject.GrayText(_data["PassageIncorrect3"], numberOfPartsToGray: 1);
+					_readPassageText.TextObject.GrayText(_data["PassageIncorrect1"], 1);
+					_readPassageText.TextObject.GrayText(_data["PassageIncorrect2"], 1);
+					_readPassageText.TextObject.GrayText(_data["PassageIncorrect3"], 1);
 					_readPassageText.RemoveAllChoices();
 					StateManager.GoToState(SimileMetaphorActivityIncorrect2State);
 				}
@@ -234,21 +234,21 @@ namespace SelvoVel.FigurativelySpeaking
 			StateManager.GoToState(QuizState);
 		}
 		void HighlightMarysLambChoice(object sender, AudioEventArgs args) =>
-			_maryHadALambText.TextObject.HighlightText(_data["MarysLambChoice"], numberOfPartsToHighlight: 1, shouldEndInDimMode: false);
+			_maryHadALambText.TextObject.HighlightText(_data["MarysLambChoice"], 1);
 		void HighlightPassageIncorrect1(object sender, AudioEventArgs args) =>
-			_readPassageText.TextObject.HighlightText(_data["PassageIncorrect1"], numberOfPartsToHighlight: 1, shouldEndInDimMode: false);
+			_readPassageText.TextObject.HighlightText(_data["PassageIncorrect1"], 1);
 		void UnhighlightPassageAfterIncorrect1(object sender, AudioEventArgs args) =>
 			_readPassageText.TextObject.Unhighlight();
 		void HighlightPassageCorrect(object sender, AudioEventArgs args) =>
-			_readPassageText.TextObject.HighlightText(_data["PassageCorrect"], numberOfPartsToHighlight: 1, shouldEndInDimMode: false);
+			_readPassageText.TextObject.HighlightText(_data["PassageCorrect"], 1);
 		void UnhighlightPassageAfterCorrect(object sender, AudioEventArgs args) =>
 			_readPassageText.TextObject.Unhighlight();
 		void HighlightPassageIncorrect2(object sender, AudioEventArgs args) =>
-			_readPassageText.TextObject.HighlightText(_data["PassageIncorrect2"], numberOfPartsToHighlight: 1, shouldEndInDimMode: false);
+			_readPassageText.TextObject.HighlightText(_data["PassageIncorrect2"], 1);
 		void UnhighlightPassageAfterIncorrect2(object sender, AudioEventArgs args) =>
 			_readPassageText.TextObject.Unhighlight();
 		void HighlightPassageIncorrect3(object sender, AudioEventArgs args) =>
-			_readPassageText.TextObject.HighlightText(_data["PassageIncorrect3"], numberOfPartsToHighlight: 1, shouldEndInDimMode: false);
+			_readPassageText.TextObject.HighlightText(_data["PassageIncorrect3"], 1);
 		void UnhighlightPassageAfterIncorrect3(object sender, AudioEventArgs args) =>
 			_readPassageText.TextObject.Unhighlight();
 		void FlashMetaphor(object sender, AudioEventArgs args) =>

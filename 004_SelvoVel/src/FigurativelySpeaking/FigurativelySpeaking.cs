@@ -204,8 +204,8 @@ namespace SelvoVel.FigurativelySpeaking
                     _selectHereAudio = InitializeAudio("SelectHere");
 
                     // Initialize Static Graphics
-                    _backgroundGraphic = InitializeGraphic("Background", isStatic: true);
-                    _scrollGraphic = InitializeGraphic("Scroll", isStatic: true);
+                    _backgroundGraphic = InitializeGraphic("Background");
+                    _scrollGraphic = InitializeGraphic("Scroll");
 
                     // Initialize Video
                     _video = InitializeVideo("SplashScreen");
@@ -252,7 +252,7 @@ namespace SelvoVel.FigurativelySpeaking
                 case 0: // Initialize Video
                     // The intro video name comes from the content set rather than being fixed, so
                     // each set can play its own clip.
-                    _video = InitializeVideo(_data["Video"], isStatic: true);
+                    _video = InitializeVideo(_data["Video"]);
                     StateManager.WaitFor(_video.Download());
                     break;
 
@@ -298,7 +298,7 @@ namespace SelvoVel.FigurativelySpeaking
                     break;
 
                 case 4: // Fade in Lamb Graphic and Text
-                    _lambGraphic = InitializeGraphic("Lamb", parentSprite: _scrollGraphic, isStatic: true);
+                    _lambGraphic = InitializeGraphic("Lamb", parent: _scrollGraphic);
                     // The lamb starts transparent so both fades in the next call begin from zero
                     // together.
                     _lambGraphic.Opacity = 0;
@@ -323,7 +323,7 @@ namespace SelvoVel.FigurativelySpeaking
                     _maryHadALambText.TextObject.SetHighlightColor(_defaultHighlightColor);
                     // This handler is added on every pass through Interaction 6 and is never
                     // removed, so repeating the step plays the click more than once.
-                    _selectHereAudio.Started += (_, __) => _tempAudio = AudioManager.Play(_clickSfxAudio);
+                    _selectHereAudio.Started += (_, __) => AudioManager.Play(_clickSfxAudio);
                     StateManager.WaitFor(AudioManager.PlayInstruction(_selectHereAudio));
                     break;
 
@@ -359,7 +359,7 @@ namespace SelvoVel.FigurativelySpeaking
             {
                 // User Selected Text Choice, Play SFX and bring in highlighted word
                 case 0: StateManager.WaitFor(AudioManager.Play(_clickSfxAudio));
-                    _lambWhiteGraphic = InitializeGraphic("WhiteLamb", parentSprite: _scrollGraphic, isStatic: true);
+                    _lambWhiteGraphic = InitializeGraphic("WhiteLamb", parent: _scrollGraphic);
                     break;
 
                 // Move Lamb on top of White Lamb Graphic, Play Audio

@@ -510,7 +510,7 @@ namespace SelvoVel.Test_FigurativelySpeaking
         [State(162)]
         public void DoneCreateSimilePictureState162()
         {
-            _automation.EmptyAutomationState(DoneCreateAPicture);
+            _automation.EmptyAutomationState(DoneCreateAPicture, StateManager.State, StateManager.Interaction);
         }
 
         [State(170)]
@@ -624,7 +624,7 @@ namespace SelvoVel.Test_FigurativelySpeaking
         [State(174)]
         public void WhichSentence2Results174()
         {
-            _automation.EmptyAutomationState(WhichSentence2Results);
+            _automation.EmptyAutomationState(WhichSentence2Results, StateManager.State, StateManager.Interaction);
         }
 
         [State(200)]
@@ -724,7 +724,7 @@ namespace SelvoVel.Test_FigurativelySpeaking
         [State(211)]
         public void SimileMetaphorActivityCorrect211()
         {
-            _automation.EmptyAutomationState(SimileMetaphorActivityCorrect);
+            _automation.EmptyAutomationState(SimileMetaphorActivityCorrect, StateManager.State, StateManager.Interaction);
         }
 
         [State(212)]
@@ -947,7 +947,7 @@ namespace SelvoVel.Test_FigurativelySpeaking
         [State(231)]
         public void QuizCorrectState231()
         {
-            _automation.EmptyAutomationState(QuizCorrect);
+            _automation.EmptyAutomationState(QuizCorrect, StateManager.State, StateManager.Interaction);
         }
 
         [State(232)]
@@ -1080,7 +1080,7 @@ namespace SelvoVel.Test_FigurativelySpeaking
         [State(240)]
         public void SimileMetaphorWrapUp240()
         {
-            _automation.EmptyAutomationState(SimileMetaphorWrapUp);
+            _automation.EmptyAutomationState(SimileMetaphorWrapUp, StateManager.State, StateManager.Interaction);
         }
 
         [State(300)]
@@ -1368,7 +1368,7 @@ namespace SelvoVel.Test_FigurativelySpeaking
         [State(460)]
         public void MetaphorsOtherForms460()
         {
-            _automation.EmptyAutomationState(MetaphorsOtherForms);
+            _automation.EmptyAutomationState(MetaphorsOtherForms, StateManager.State, StateManager.Interaction);
         }
 
         [State(500)]
@@ -1505,7 +1505,7 @@ namespace SelvoVel.Test_FigurativelySpeaking
         [State(520)]
         public void MetaphorDragAndDropEnd520()
         {
-            _automation.EmptyAutomationState(MetaphorDragAndDropEnd);
+            _automation.EmptyAutomationState(MetaphorDragAndDropEnd, StateManager.State, StateManager.Interaction);
         }
 
         [State(1000)]

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using SelvoVel;
 using SelvoVel.FixItUp;
-using SelvoVel.FluentReader;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
 using QuaviTix;

@@ -214,7 +214,7 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_IntroVideo.AllowNavigation:
+                        case 0: // IntroVideo.AllowNavigation
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
                             // The utility bar is hidden before any clicks so it cannot cover the
@@ -272,14 +272,14 @@ namespace SelvoVel.Test_GoForTheGold
                     {
                         // Per-question video bookkeeping is reset here so each question plays its
                         // help videos from the first button.
-                        case (int)States_Questions.Initialize:
+                        case 0: // Questions.Initialize
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             _playedAllVideos = false;
                             _videoPlayedIndex = 0;
                             _replayedIntroVideo = false;
                             break;
 
-                        case (int)States_Questions.ShowExitCurrentActivityPopup:
+                        case 1: // Questions.ShowExitCurrentActivityPopup
                             // The question counter is bumped before the lookup, so the first
                             // question is keyed "1".
                             _questionIndex++;
@@ -314,7 +314,7 @@ namespace SelvoVel.Test_GoForTheGold
                                 _automation.State = 0;
                             }
                             break;
-                        case (int)States_Questions.PlayCloze:
+                        case 13: // Questions.PlayCloze
                             // The intro video is replayed once per question; _replayedIntroVideo
                             // is cleared in the Initialize case and set in ReplayCloze_State.
                             if (!_replayedIntroVideo)
@@ -356,11 +356,11 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_Incorrect.StartTimer:
+                        case 0: // Incorrect.StartTimer
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             previousTimerCount = base.test_timerCounter.Number; break;
 
-                        case (int)States_Incorrect.ShowFunFacts:
+                        case 1: // Incorrect.ShowFunFacts
                             if (correctAnswerExpected)
                             {
                                 _logger.Error("**AUTOMATION TEST FAILED** - In First InCorrectAnswer State when correct answer was given!");
@@ -378,7 +378,7 @@ namespace SelvoVel.Test_GoForTheGold
                             _automation.State = 1;
                             break;
 
-                        case (int)States_Incorrect.CloseFunFactsPopup:
+                        case 8: // Incorrect.CloseFunFactsPopup
                             if (_playedAllVideos) ClickAnAnswer();
                             else ClickVideo();
                             break;
@@ -415,11 +415,11 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_SecondIncorrect.StartTimer:
+                        case 0: // SecondIncorrect.StartTimer
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             previousTimerCount = base.test_timerCounter.Number; break;
 
-                        case (int)States_SecondIncorrect.ShowRetryPopup:
+                        case 1: // SecondIncorrect.ShowRetryPopup
                             if (correctAnswerExpected)
                             {
                                 _logger.Error("**AUTOMATION TEST FAILED** - In Second InCorrectAnswer State when correct answer was given!");
@@ -434,7 +434,7 @@ namespace SelvoVel.Test_GoForTheGold
                             _automation.State = 2;
                             break;
 
-                        case (int)States_SecondIncorrect.CloseSecondRetryPopup:
+                        case 4: // SecondIncorrect.CloseSecondRetryPopup
                             ClickAnAnswer();
                             break;
 
@@ -470,15 +470,15 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_VideoQuestion.PlayVideo:
+                        case 0: // VideoQuestion.PlayVideo
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             break;
 
-                        case (int)States_VideoQuestion.StopVideo:
+                        case 1: // VideoQuestion.StopVideo
                             _automation.State = 1;
                             break;
 
-                        case (int)States_VideoQuestion.ShowRetryPopup:
+                        case 5: // VideoQuestion.ShowRetryPopup
                             // A nonzero video index means the help videos are part way through, so
                             // the next one is played before answering again.
                             if (_videoPlayedIndex > 0) ClickVideo(); else ClickAnAnswer();
@@ -516,11 +516,11 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_ReplayCloze.Initialize:
+                        case 0: // ReplayCloze.Initialize
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             break;
 
-                        case (int)States_ReplayCloze.EndVideosRevealCorrectWords:
+                        case 13: // ReplayCloze.EndVideosRevealCorrectWords
                             _replayedIntroVideo = true;
                             // After a wrong answer with help videos part way through, the replay
                             // is followed by the next video rather than an answer.
@@ -569,7 +569,7 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_Correct.StartTimer:
+                        case 0: // Correct.StartTimer
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             previousTimerCount = base.test_timerCounter.Number;
                             if (!correctAnswerExpected)
@@ -579,7 +579,7 @@ namespace SelvoVel.Test_GoForTheGold
                             }
                             break;
 
-                        case (int)States_Correct.EndFunFactsPopup:
+                        case 9: // Correct.EndFunFactsPopup
                             if (answerCorrect)
                             {
                                 // A correct answer must add exactly 5 to the timer; for example a
@@ -630,11 +630,11 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_SelectCharacter.AllowNavigation:
+                        case 0: // SelectCharacter.AllowNavigation
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             break;
 
-                        case (int)States_SelectCharacter.Initialize:
+                        case 1: // SelectCharacter.Initialize
                             // The data set number picks the character: 1 to 6 gives 0, 7 to 12
                             // gives 1, 13 to 18 gives 2, 19 to 24 gives 3, 25 to 29 gives 4, and
                             // 30 or more gives 5. The value indexes test_kidHighlights, which must
@@ -649,7 +649,7 @@ namespace SelvoVel.Test_GoForTheGold
 
                             break;
 
-                        case (int)States_SelectCharacter.AdvanceFrame:
+                        case 4: // SelectCharacter.AdvanceFrame
                             // _kidPicked becomes true only when ClickPic reports the release, so
                             // the character is clicked exactly once across frames.
                             if (!_kidPicked)
@@ -703,11 +703,11 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_GameLoop.StartGame:
+                        case 0: // GameLoop.StartGame
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             break;
 
-                        case (int)States_GameLoop.Play:
+                        case 4: // GameLoop.Play
                             // Snapshots location, map-change count and death count at the start of
                             // play so DoWhileLoopControl can detect changes against them.
                             _gameKidPreviousLocation = base.test_kid.Location;
@@ -729,7 +729,7 @@ namespace SelvoVel.Test_GoForTheGold
                             break;
 
 
-                        case (int)States_GameLoop.DoWhileLoopControl:
+                        case 5: // GameLoop.DoWhileLoopControl
                             // A change in the death count means a death happened, so Death_State
                             // is added to the expected flow once; the flow entry is only added if
                             // absent because Flow.Add on an existing key would throw.
@@ -797,7 +797,7 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_Portal.PortalEntry:
+                        case 0: // Portal.PortalEntry
                             // Portal_State is optional in the flow, so it is added on first entry
                             // before VerifyFlow checks it.
                             if (!_automation.Flow.ContainsKey(string.Format("{0}.0", Portal))) _automation.Flow.Add(string.Format("{0}.0", Portal), false);
@@ -836,7 +836,7 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_Death.Initialize:
+                        case 0: // Death.Initialize
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
                             // Each death restarts the route from its first point. After two
@@ -899,11 +899,11 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_FinishActivity.AllowNavigation:
+                        case 0: // FinishActivity.AllowNavigation
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
                             break;
-                        case (int)States_FinishActivity.ActivityMarkedAsFinished:
+                        case 5: // FinishActivity.ActivityMarkedAsFinished
 
                             //--------------------- Automation Passed/Failed Result Post ---------------------
                             if (!_posted)
