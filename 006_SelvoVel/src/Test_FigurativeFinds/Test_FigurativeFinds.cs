@@ -3,8 +3,8 @@ namespace SelvoVel.Test_FigurativeFinds
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Automation;
-    using Automation.Interface;
+    using Lanvania.Automation;
+    using Lanvania.Automation.Interface;
     using Common;
     using FigurativeFinds;
     using Interface.Attributes;
@@ -25,7 +25,7 @@ namespace SelvoVel.Test_FigurativeFinds
     [AutomationMode(TestModes.FirstAttempt, allowed: true)]
     [AutomationMode(TestModes.SharedAttempt, allowed: true)]
     [AutomationMode(TestModes.FirstCorrectSecondRandom, allowed: true)]
-    public class Test_FigurativeFinds : FigurativeFinds.FigurativeFinds
+    public class Test_FigurativeFinds : FigurativeFinds
     {
         /// <summary>
         /// Milliseconds a press may be held before it is released even though the expected UI
@@ -89,7 +89,7 @@ namespace SelvoVel.Test_FigurativeFinds
             _logger = dependencies.Logger;
             // SetupAutomation is given this instance before SetFlow runs. SetFlow switches on
             // _automation.TestMode, so the mode has to be known when the expected flow is built.
-            _automation.SetupAutomation(this, debug: true);
+            _automation.SetupAutomation(this, true);
             _dateTime = dateTime;
             // The expected flow is built once, at construction. Changing the test mode afterwards
             // does not rebuild it.
@@ -856,21 +856,21 @@ namespace SelvoVel.Test_FigurativeFinds
         /// </summary>
         private void SetFlow()
         {
-            _automation.Flow.Add($"{States.IntroState1}.0");
-            _automation.Flow.Add($"{States.FindSentenceState}.0");
-            _automation.Flow.Add($"{States.SelectMeaningState}.0");
-            _automation.Flow.Add($"{States.CorrectState}.0");
-            _automation.Flow.Add($"{States.RevealPicState}.0");
-            _automation.Flow.Add($"{States.FinishState}.0");
+            _automation.Flow.Add($"{States.IntroState1}.0", false);
+            _automation.Flow.Add($"{States.FindSentenceState}.0", false);
+            _automation.Flow.Add($"{States.SelectMeaningState}.0", false);
+            _automation.Flow.Add($"{States.CorrectState}.0", false);
+            _automation.Flow.Add($"{States.RevealPicState}.0", false);
+            _automation.Flow.Add($"{States.FinishState}.0", false);
             switch (_automation.TestMode)
             {
                 case TestModes.FirstAttempt:
-                    _automation.Flow.Add($"{States.ReadPassageState}.0");
+                    _automation.Flow.Add($"{States.ReadPassageState}.0", false);
                     break;
                 case TestModes.SharedAttempt:
                 case TestModes.FirstCorrectSecondRandom:
                 case TestModes.FirstCorrectSecondIncorrect:
-                    _automation.Flow.Add($"{States.IncorrectState}.0");
+                    _automation.Flow.Add($"{States.IncorrectState}.0", false);
                     break;
             }
         }
