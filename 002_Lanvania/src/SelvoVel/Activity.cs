@@ -234,6 +234,15 @@ namespace SelvoVel
         }
 
         /// <summary>
+        /// The level of the activity's content, which the teacher time-out screen shows; the
+        /// program has one level.
+        /// </summary>
+        public ContentLevel ContentLevel
+        {
+            get { return ContentLevel.Level1; }
+        }
+
+        /// <summary>
         /// True when a student, rather than a staff user or nobody, is logged in.
         /// </summary>
         public bool IsStudentMode
@@ -362,6 +371,24 @@ namespace SelvoVel
             drawableRectangle.Width = width;
             drawableRectangle.Height = height;
             return drawableRectangle;
+        }
+
+        /// <summary>
+        /// A graphic that can be drawn on. With addToList it is disposed with the activity's other
+        /// sprites; otherwise its caller disposes it.
+        /// </summary>
+        public IDrawableGraphic InitializeDrawableGraphic(string mediaName, ISprite parent = null, bool addToList = false, bool waitForDownload = true)
+        {
+            var graphic = Factory.GraphicFactory.CreateDrawable(MediaSet, mediaName, false, Point.Origin, parent);
+            if (addToList)
+            {
+                Track(graphic);
+            }
+            if (waitForDownload)
+            {
+                StateManager.WaitFor(graphic.Download());
+            }
+            return graphic;
         }
 
         public IPointer InitializePointer(string mediaName, ISprite parent = null, bool waitForDownload = true)
@@ -507,6 +534,22 @@ namespace SelvoVel
         public TimerWaitEvent Delay(int milliseconds, bool interruptible = true)
         {
             return new TimerWaitEvent(Factory.ActivityTimerFactory, milliseconds, interruptible);
+        }
+
+        /// <summary>
+        /// A random number from 0 up to, but not including, max.
+        /// </summary>
+        protected int Random(int max)
+        {
+            return RandomFactory.Next(max);
+        }
+
+        /// <summary>
+        /// A random number from min up to, but not including, max.
+        /// </summary>
+        protected int Random(int min, int max)
+        {
+            return RandomFactory.Next(min, max);
         }
 
         /// <summary>
@@ -774,7 +817,7 @@ namespace SelvoVel
             else
             {
                 PauseManager.Pause();
-                TimeOutManager.ShowTeacherTimeOutScreen(ContentLevel.Level1);
+                TimeOutManager.ShowTeacherTimeOutScreen(ContentLevel);
             }
         }
 

@@ -4,14 +4,10 @@ using ValneRex;
 using QuaviTix;
 using ValneRex.Sprites;
 using ValneRex.Enum;
-using ValneRex.Utils;
-using Lanvania.Localization;
 using ValneRex.Attributes;
 using ValneRex.Event;
-using ValneRex.EngineComponents;
 using ValneRex.Media;
 using ValneRex.Manager;
-using ValneRex.Themes;
 
 namespace SelvoVel.FigurativelySpeaking
 {
@@ -77,13 +73,13 @@ namespace SelvoVel.FigurativelySpeaking
                         _likeText.Location = new Point(350, 228);
                         _asText.Location = new Point(350, 290);
 
-                        _simileText.UnhighlightText("Similes");
+                        _simileText.UnHighlightText("Similes");
                     };
 
                     similesUseLikeAudio.CuePointReached += (sender, args) =>
                     {
-                        _likeText.UnhighlightText("like.");
-                        _isText.UnhighlightText("is.");
+                        _likeText.UnHighlightText("like.");
+                        _isText.UnHighlightText("is.");
                     };
 
 

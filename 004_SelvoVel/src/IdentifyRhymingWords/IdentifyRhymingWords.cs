@@ -5,7 +5,6 @@ using SelvoVel.Extensions;
 using QuaviTix;
 using QuaviTix.Effects;
 using ValneRex.Attributes;
-using ValneRex.Debug;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Factory;
@@ -304,7 +303,7 @@ namespace SelvoVel.IdentifyRhymingWords
 					// The wrong picture is grayed so it cannot be chosen again for this word.
 					var sprite = _connectingLine.ChosenSprite as IGrayable;
 					if(sprite != null)
-						sprite.Disable(onlyGrayIfVisible: true);
+						sprite.Disable(true);
 
 					_connectingLine.CleanUpLine();
 

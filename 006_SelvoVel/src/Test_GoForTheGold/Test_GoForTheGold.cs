@@ -1,20 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Lanvania.Activities3D;
 using QuaviTix;
 using Lanvania.Data;
-using Lanvania.Factory;
 using ValneRex;
 using ValneRex.Attributes;
-using ValneRex.Data;
 using ValneRex.Factory;
-using ValneRex.Items;
 using ValneRex.Primitives;
-using ValneRex.Primitives.Math;
 using ValneRex.Sprites;
 using ValneRex.UI;
-using Lanvania.QuestionData;
-using Lanvania.Sandbox;
 using UnityEngine;
 using SelvoVel.GoForTheGold;
 using Lanvania.Automation;
@@ -166,27 +159,27 @@ namespace SelvoVel.Test_GoForTheGold
 
             // Each entry is an expected state keyed "state.0" and set to false; VerifyFlow marks
             // it when reached and VerifyFlowAtEnd fails the run if any stays false.
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.IntroVideo_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.InitializeQuestions_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.Questions_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.ReplayCloze_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.Correct_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.IntroToGameMechanics_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.SelectCharacter_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.FinishSelectCharacter_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.InitializeCharacter_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.GameLoop_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.GameOver_State), false);
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.FinishActivity_State), false);
+            _automation.Flow.Add(string.Format("{0}.0", IntroVideo), false);
+            _automation.Flow.Add(string.Format("{0}.0", InitializeQuestions), false);
+            _automation.Flow.Add(string.Format("{0}.0", Questions), false);
+            _automation.Flow.Add(string.Format("{0}.0", ReplayCloze), false);
+            _automation.Flow.Add(string.Format("{0}.0", Correct), false);
+            _automation.Flow.Add(string.Format("{0}.0", CharacterSelectionDecision), false);
+            _automation.Flow.Add(string.Format("{0}.0", SelectCharacter), false);
+            _automation.Flow.Add(string.Format("{0}.0", FinishSelectCharacter), false);
+            _automation.Flow.Add(string.Format("{0}.0", InitializeCharacter), false);
+            _automation.Flow.Add(string.Format("{0}.0", GameLoop), false);
+            _automation.Flow.Add(string.Format("{0}.0", GameOver), false);
+            _automation.Flow.Add(string.Format("{0}.0", FinishActivity), false);
 
             // Incorrect mode must pass through the wrong-answer and video states, so they are
             // expected in the flow from the start; Random mode adds them only when a wrong answer
             // is drawn.
             if (_automation.TestMode == TestModes.Incorrect)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)States.Incorrect_State), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)States.SecondIncorrect_State), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)States.VideoQuestion_State), false);
+                _automation.Flow.Add(string.Format("{0}.0", Incorrect), false);
+                _automation.Flow.Add(string.Format("{0}.0", SecondIncorrect), false);
+                _automation.Flow.Add(string.Format("{0}.0", VideoQuestion), false);
             }
 
             setupScripting();
@@ -195,7 +188,7 @@ namespace SelvoVel.Test_GoForTheGold
         #endregion
 
         #region  State Processing
-        [State((int)States.IntroVideo_State)]
+        [State(IntroVideo)]
         public void IntroVideo_State()
         {
             // Every state first asks whether the run should end; if so the activity exits instead
@@ -221,7 +214,7 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_IntroVideo.AllowNavigation:
+                        case 0: // IntroVideo.AllowNavigation
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
                             // The utility bar is hidden before any clicks so it cannot cover the
@@ -248,7 +241,7 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.InitializeQuestions_State)]
+        [State(InitializeQuestions)]
         public void InitializeQuestions_State()
         {
             // States the test does not drive run the base state through the automation wrapper,
@@ -256,7 +249,7 @@ namespace SelvoVel.Test_GoForTheGold
             _automation.EmptyAutomationState(base.InitializeQuestions_State, StateManager.State, StateManager.Interaction);
         }
 
-        [State((int)States.Questions_State)]
+        [State(Questions)]
         public void Questions_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -279,14 +272,14 @@ namespace SelvoVel.Test_GoForTheGold
                     {
                         // Per-question video bookkeeping is reset here so each question plays its
                         // help videos from the first button.
-                        case (int)States_Questions.Initialize:
+                        case 0: // Questions.Initialize
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             _playedAllVideos = false;
                             _videoPlayedIndex = 0;
                             _replayedIntroVideo = false;
                             break;
 
-                        case (int)States_Questions.ShowExitCurrentActivityPopup:
+                        case 1: // Questions.ShowExitCurrentActivityPopup
                             // The question counter is bumped before the lookup, so the first
                             // question is keyed "1".
                             _questionIndex++;
@@ -298,9 +291,9 @@ namespace SelvoVel.Test_GoForTheGold
                             {
                                 if (!_automation.GetAnswer(_questionIndex.ToString()))
                                 {
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)States.Incorrect_State))) _automation.Flow.Add(string.Format("{0}.0", (int)States.Incorrect_State), false);
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)States.SecondIncorrect_State))) _automation.Flow.Add(string.Format("{0}.0", (int)States.SecondIncorrect_State), false);
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)States.VideoQuestion_State))) _automation.Flow.Add(string.Format("{0}.0", (int)States.VideoQuestion_State), false);
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", Incorrect))) _automation.Flow.Add(string.Format("{0}.0", Incorrect), false);
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", SecondIncorrect))) _automation.Flow.Add(string.Format("{0}.0", SecondIncorrect), false);
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", VideoQuestion))) _automation.Flow.Add(string.Format("{0}.0", VideoQuestion), false);
                                     answerCorrect = false;
                                 }
                                 else
@@ -321,7 +314,7 @@ namespace SelvoVel.Test_GoForTheGold
                                 _automation.State = 0;
                             }
                             break;
-                        case (int)States_Questions.PlayCloze:
+                        case 13: // Questions.PlayCloze
                             // The intro video is replayed once per question; _replayedIntroVideo
                             // is cleared in the Initialize case and set in ReplayCloze_State.
                             if (!_replayedIntroVideo)
@@ -343,7 +336,7 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.Incorrect_State)]
+        [State(Incorrect)]
         public void Incorrect_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -363,11 +356,11 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_Incorrect.StartTimer:
+                        case 0: // Incorrect.StartTimer
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             previousTimerCount = base.test_timerCounter.Number; break;
 
-                        case (int)States_Incorrect.ShowFunFacts:
+                        case 1: // Incorrect.ShowFunFacts
                             if (correctAnswerExpected)
                             {
                                 _logger.Error("**AUTOMATION TEST FAILED** - In First InCorrectAnswer State when correct answer was given!");
@@ -385,7 +378,7 @@ namespace SelvoVel.Test_GoForTheGold
                             _automation.State = 1;
                             break;
 
-                        case (int)States_Incorrect.CloseFunFactsPopup:
+                        case 8: // Incorrect.CloseFunFactsPopup
                             if (_playedAllVideos) ClickAnAnswer();
                             else ClickVideo();
                             break;
@@ -402,7 +395,7 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.SecondIncorrect_State)]
+        [State(SecondIncorrect)]
         public void SecondIncorrect_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -422,11 +415,11 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_SecondIncorrect.StartTimer:
+                        case 0: // SecondIncorrect.StartTimer
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             previousTimerCount = base.test_timerCounter.Number; break;
 
-                        case (int)States_SecondIncorrect.ShowRetryPopup:
+                        case 1: // SecondIncorrect.ShowRetryPopup
                             if (correctAnswerExpected)
                             {
                                 _logger.Error("**AUTOMATION TEST FAILED** - In Second InCorrectAnswer State when correct answer was given!");
@@ -441,7 +434,7 @@ namespace SelvoVel.Test_GoForTheGold
                             _automation.State = 2;
                             break;
 
-                        case (int)States_SecondIncorrect.CloseSecondRetryPopup:
+                        case 4: // SecondIncorrect.CloseSecondRetryPopup
                             ClickAnAnswer();
                             break;
 
@@ -457,7 +450,7 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.VideoQuestion_State)]
+        [State(VideoQuestion)]
         public void VideoQuestion_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -477,15 +470,15 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_VideoQuestion.PlayVideo:
+                        case 0: // VideoQuestion.PlayVideo
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             break;
 
-                        case (int)States_VideoQuestion.StopVideo:
+                        case 1: // VideoQuestion.StopVideo
                             _automation.State = 1;
                             break;
 
-                        case (int)States_VideoQuestion.ShowRetryPopup:
+                        case 5: // VideoQuestion.ShowRetryPopup
                             // A nonzero video index means the help videos are part way through, so
                             // the next one is played before answering again.
                             if (_videoPlayedIndex > 0) ClickVideo(); else ClickAnAnswer();
@@ -503,7 +496,7 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.ReplayCloze_State)]
+        [State(ReplayCloze)]
         public void ReplayCloze_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -523,11 +516,11 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_ReplayCloze.Initialize:
+                        case 0: // ReplayCloze.Initialize
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             break;
 
-                        case (int)States_ReplayCloze.EndVideosRevealCorrectWords:
+                        case 13: // ReplayCloze.EndVideosRevealCorrectWords
                             _replayedIntroVideo = true;
                             // After a wrong answer with help videos part way through, the replay
                             // is followed by the next video rather than an answer.
@@ -556,7 +549,7 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.Correct_State)]
+        [State(Correct)]
         public void Correct_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -576,7 +569,7 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_Correct.StartTimer:
+                        case 0: // Correct.StartTimer
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             previousTimerCount = base.test_timerCounter.Number;
                             if (!correctAnswerExpected)
@@ -586,7 +579,7 @@ namespace SelvoVel.Test_GoForTheGold
                             }
                             break;
 
-                        case (int)States_Correct.EndFunFactsPopup:
+                        case 9: // Correct.EndFunFactsPopup
                             if (answerCorrect)
                             {
                                 // A correct answer must add exactly 5 to the timer; for example a
@@ -610,14 +603,14 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.IntroToGameMechanics_State)]
+        [State(CharacterSelectionDecision)]
         public void IntroToGameMechanics_State()
         {
             _automation.EmptyAutomationState(base.IntroToGameMechanics_State, StateManager.State, StateManager.Interaction);
         }
 
         //Select the character in the SelectCharacter Screen
-        [State((int)States.SelectCharacter_State)]
+        [State(SelectCharacter)]
         public void SelectCharacter_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -637,11 +630,11 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_SelectCharacter.AllowNavigation:
+                        case 0: // SelectCharacter.AllowNavigation
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             break;
 
-                        case (int)States_SelectCharacter.Initialize:
+                        case 1: // SelectCharacter.Initialize
                             // The data set number picks the character: 1 to 6 gives 0, 7 to 12
                             // gives 1, 13 to 18 gives 2, 19 to 24 gives 3, 25 to 29 gives 4, and
                             // 30 or more gives 5. The value indexes test_kidHighlights, which must
@@ -656,7 +649,7 @@ namespace SelvoVel.Test_GoForTheGold
 
                             break;
 
-                        case (int)States_SelectCharacter.AdvanceFrame:
+                        case 4: // SelectCharacter.AdvanceFrame
                             // _kidPicked becomes true only when ClickPic reports the release, so
                             // the character is clicked exactly once across frames.
                             if (!_kidPicked)
@@ -677,19 +670,19 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.FinishSelectCharacter_State)]
+        [State(FinishSelectCharacter)]
         public void FinishSelectCharacter_State()
         {
             _automation.EmptyAutomationState(base.FinishSelectCharacter_State, StateManager.State, StateManager.Interaction);
         }
 
-        [State((int)States.InitializeCharacter_State)]
+        [State(InitializeCharacter)]
         public void InitializeCharacter_State()
         {
             _automation.EmptyAutomationState(base.InitializeCharacter_State, StateManager.State, StateManager.Interaction);
         }
 
-        [State((int)States.GameLoop_State)]
+        [State(GameLoop)]
         public void GameLoop_State()
         {
 
@@ -710,11 +703,11 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_GameLoop.StartGame:
+                        case 0: // GameLoop.StartGame
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             break;
 
-                        case (int)States_GameLoop.Play:
+                        case 4: // GameLoop.Play
                             // Snapshots location, map-change count and death count at the start of
                             // play so DoWhileLoopControl can detect changes against them.
                             _gameKidPreviousLocation = base.test_kid.Location;
@@ -736,17 +729,17 @@ namespace SelvoVel.Test_GoForTheGold
                             break;
 
 
-                        case (int)States_GameLoop.DoWhileLoopControl:
+                        case 5: // GameLoop.DoWhileLoopControl
                             // A change in the death count means a death happened, so Death_State
                             // is added to the expected flow once; the flow entry is only added if
                             // absent because Flow.Add on an existing key would throw.
                             if (base.test_characterDeathCount != _previousCharacterDeathCount)
                             {
                                 _previousCharacterDeathCount = base.test_characterDeathCount;
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)States.Death_State)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", Death)))
                                 {
                                     _logger.Info("             ###############  Adding Death Flow State  ################");
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)States.Death_State), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", Death), false);
                                 }
                             }
                             if (base.test_mapChangeCount != _previousMapChangeCount)
@@ -757,10 +750,10 @@ namespace SelvoVel.Test_GoForTheGold
                                 // MapTransition_State, 23 does not.
                                 if ((base.test_collectedGold % 10) == 0)
                                 {
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)States.MapTransition_State)))
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", MapTransition)))
                                     {
                                         _logger.Info("             ###############  Adding MapTransition Flow State  ################");
-                                        _automation.Flow.Add(string.Format("{0}.0", (int)States.MapTransition_State), false);
+                                        _automation.Flow.Add(string.Format("{0}.0", MapTransition), false);
                                     }
                                 }
                             }
@@ -784,7 +777,7 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.Portal_State)]
+        [State(Portal)]
         public void Portal_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -804,10 +797,10 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_Portal.PortalEntry:
+                        case 0: // Portal.PortalEntry
                             // Portal_State is optional in the flow, so it is added on first entry
                             // before VerifyFlow checks it.
-                            if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)States.Portal_State))) _automation.Flow.Add(string.Format("{0}.0", (int)States.Portal_State), false);
+                            if (!_automation.Flow.ContainsKey(string.Format("{0}.0", Portal))) _automation.Flow.Add(string.Format("{0}.0", Portal), false);
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
                             break;
@@ -823,7 +816,7 @@ namespace SelvoVel.Test_GoForTheGold
             }
         }
 
-        [State((int)States.Death_State)]
+        [State(Death)]
         public void Death_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -843,7 +836,7 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_Death.Initialize:
+                        case 0: // Death.Initialize
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
                             // Each death restarts the route from its first point. After two
@@ -874,19 +867,19 @@ namespace SelvoVel.Test_GoForTheGold
 
         }
 
-        [State((int)States.GameOver_State)]
+        [State(GameOver)]
         public void GameOver_State()
         {
             _automation.EmptyAutomationState(base.GameOver_State, StateManager.State, StateManager.Interaction);
         }
 
-        [State((int)States.MapTransition_State)]
+        [State(MapTransition)]
         public void MapTransition_State()
         {
             _automation.EmptyAutomationState(base.MapTransition_State, StateManager.State, StateManager.Interaction);
         }
 
-        [State((int)States.FinishActivity_State)]
+        [State(FinishActivity)]
         public void FinishActivity_State()
         {
             if (_automation.CheckToEndActivity()) LetsGo();
@@ -906,11 +899,11 @@ namespace SelvoVel.Test_GoForTheGold
 
                     switch (_currentInteraction)
                     {
-                        case (int)States_FinishActivity.AllowNavigation:
+                        case 0: // FinishActivity.AllowNavigation
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
                             break;
-                        case (int)States_FinishActivity.ActivityMarkedAsFinished:
+                        case 5: // FinishActivity.ActivityMarkedAsFinished
 
                             //--------------------- Automation Passed/Failed Result Post ---------------------
                             if (!_posted)
