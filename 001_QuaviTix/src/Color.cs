@@ -33,13 +33,13 @@ namespace QuaviTix
                 : 255;
         }
 
-        public int R { get; private set; }
+        public int R { get; set; }
 
-        public int G { get; private set; }
+        public int G { get; set; }
 
-        public int B { get; private set; }
+        public int B { get; set; }
 
-        public int A { get; private set; }
+        public int A { get; set; }
 
         /// <summary>
         /// The form that rich text takes in a color tag: "#RRGGBBAA".

@@ -5,7 +5,6 @@ using SelvoVel.Extensions;
 using QuaviTix;
 using QuaviTix.Extensions;
 using QuaviTix.DynamicDataPOCOs;
-using QuaviTix.GameMechanics;
 using ValneRex.Attributes;
 using ValneRex.Event;
 using ValneRex.Enum;
@@ -72,7 +71,7 @@ namespace SelvoVel.LetsBounce
 				_allAnimations.Add(_incorrectAnimation);
 
 				// The audio name comes from the skill name with SKILL_SUFFIX removed.
-				Sound = factory.AudioFactory.Create(mediaSet, AUDIO_PREFIX + soundSkill.Replace(SKILL_SUFFIX, ""));
+				Sound = factory.AudioFactory.Create(mediaSet, AUDIO_PREFIX + soundSkill.Replace(SKILL_SUFFIX, ""), AudioType.L2);
 			    SkillName = soundSkill;
 		    }
 

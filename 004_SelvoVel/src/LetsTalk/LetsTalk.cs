@@ -1,4 +1,3 @@
-using ValneRex.Activity;
 using ValneRex.Event;
 using ValneRex.Sprites;
 using QuaviTix;
