@@ -20,6 +20,11 @@ namespace QuaviTix.DynamicDataPOCOs
 
         public bool IsReadable { get; set; }
 
+        /// <summary>
+        /// Phrases of the story that an activity shows and reads after the book.
+        /// </summary>
+        public List<string> Phrases { get; set; }
+
         public List<string> StretchWords { get; set; }
         public List<string> SightWords { get; set; }
 

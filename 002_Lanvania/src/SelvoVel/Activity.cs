@@ -260,14 +260,30 @@ namespace SelvoVel
             return TrackDownload(Factory.AudioFactory.Create(MediaSet, audioName, audioType, requirement), waitForDownload);
         }
 
+        /// <summary>
+        /// An audio of another media set than the activity's own.
+        /// </summary>
+        public IAudio InitializeAudio(IMediaSet mediaSet, string audioName, AudioType audioType = AudioType.L2, AudioRequirement requirement = AudioRequirement.Required, bool waitForDownload = true)
+        {
+            return TrackDownload(Factory.AudioFactory.Create(mediaSet, audioName, audioType, requirement), waitForDownload);
+        }
+
         public IAudio InitializeSfx(string audioName)
         {
             return InitializeAudio(audioName, AudioType.Sfx);
         }
 
-        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true)
+        /// <summary>
+        /// The graphic starts hidden when visible is false or startHidden is true.
+        /// </summary>
+        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool visible = true, bool startHidden = false)
         {
-            return TrackDownload(Factory.GraphicFactory.Create(MediaSet, mediaName, parent, readable), waitForDownload);
+            var graphic = TrackDownload(Factory.GraphicFactory.Create(MediaSet, mediaName, parent, readable), waitForDownload);
+            if (!visible || startHidden)
+            {
+                graphic.Visible = false;
+            }
+            return graphic;
         }
 
         public IVideo InitializeVideo(string videoName, ISprite parent = null, bool waitForDownload = true)
@@ -275,9 +291,17 @@ namespace SelvoVel
             return TrackDownload(Factory.VideoFactory.Create(AudioManager, MediaSet, videoName, parent), waitForDownload);
         }
 
-        public IAnimation InitializeAnimation(string mediaName, ISprite parent = null, bool waitForDownload = true)
+        /// <summary>
+        /// The animation starts hidden when visible is false or startHidden is true.
+        /// </summary>
+        public IAnimation InitializeAnimation(string mediaName, ISprite parent = null, bool waitForDownload = true, bool visible = true, bool startHidden = false)
         {
-            return TrackDownload(Factory.AnimationFactory.Create(MediaSet, mediaName, parent), waitForDownload);
+            var animation = TrackDownload(Factory.AnimationFactory.Create(MediaSet, mediaName, parent), waitForDownload);
+            if (!visible || startHidden)
+            {
+                animation.Visible = false;
+            }
+            return animation;
         }
 
         /// <summary>
@@ -674,6 +698,30 @@ namespace SelvoVel
         public void StoreRecordings(params RecordingInfo[] recordings)
         {
             _dependencies.RecordingsUploader.QueueRecording(recordings);
+        }
+
+        /// <summary>
+        /// The keys of the activity specific values; none when there are none.
+        /// </summary>
+        public IEnumerable<string> GetActivitySpecificKeys()
+        {
+            return ActivitySpecific != null ? ActivitySpecific.Keys : Enumerable.Empty<string>();
+        }
+
+        /// <summary>
+        /// A random integer below max.
+        /// </summary>
+        public int Random(int max)
+        {
+            return RandomFactory.Next(max);
+        }
+
+        /// <summary>
+        /// A random integer from min up to max (max not included).
+        /// </summary>
+        public int Random(int min, int max)
+        {
+            return RandomFactory.Next(min, max);
         }
 
         /// <summary>

@@ -2,20 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QuaviTix;
-using QuaviTix.Components;
 using QuaviTix.DynamicDataPOCOs;
 using ValneRex.Attributes;
 using ValneRex.Components;
 using ValneRex.Enum;
 using ValneRex.Event;
-using ValneRex.Exceptions;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Media;
 using ValneRex.Sprites;
-using ValneRex.XmlDefinition;
 using SelvoVel.Extensions;
-using Lanvania.Debug.Logging;
 using ValneRex.Manager;
 
 namespace SelvoVel.LightItUp

@@ -602,7 +602,7 @@ namespace SelvoVel.ListenToAStory
                         bookOperations |= BookOperations.IconicModeToggle;
                         bookOperations |= BookOperations.WordHighlight;
 
-                        _book = _bookFactory.Create(_bookNumber, bookOperations, PageVisibilityOptions.OnlyCurrentAndNext, BookSegment.Interactive, dynamicData: BookData, mediaSet: MediaSet, bookType: BookType);
+                        _book = _bookFactory.Create(_bookNumber, bookOperations, PageVisibilityOptions.OnlyCurrentAndNext, BookSegment.Interactive, displayPageNumbers: true, bookData: BookData, mediaSet: MediaSet, bookType: BookType);
                         StateManager.WaitFor(_book.CreateBook());
                     }
                     else if (_timesBookPlayed > 0)

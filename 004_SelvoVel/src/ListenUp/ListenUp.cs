@@ -84,6 +84,10 @@ namespace SelvoVel.ListenUp
         private const int NumberOfDatasets = 9;
         private const int Datasets7To9SlowSentenceInteraction = 7;
         private const int Datasets7To9SkipSlowSentenceInteraction = 9;
+        /// <summary>
+        /// The width of the room (the screen) in pixels; its thirds are 267 wide.
+        /// </summary>
+        private const int RoomWidth = 800;
         private const int NumberOfIcons = 3;
         private const int IconYpos = 372;
         private const int TextYpos = 357;

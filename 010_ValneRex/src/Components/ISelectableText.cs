@@ -145,7 +145,7 @@ namespace ValneRex.Components
         /// </summary>
         /// <param name="choice">Choice.</param>
         /// <param name="instance">Instance.</param>
-        void RemoveChoice(string choice, int instance, bool ignoreCase = false);
+        void RemoveChoice(string choice, int instance = 1, bool ignoreCase = false);
 
         /// <summary>
         /// Remove all choices.
@@ -183,7 +183,7 @@ namespace ValneRex.Components
         /// Highlight the specified choice (programmatically) -- e.g. if part of the
         /// configuration code, during the drawing of the activity, etc.
         /// </summary>
-        void HighlightChoice(string word, int occurrence);
+        void HighlightChoice(string word, int occurrence = 1);
 
         /// <summary>
         /// Programmatically remove highlight on the specified choice.
