@@ -255,9 +255,12 @@ namespace SelvoVel
 
         #region Creating sprites and audio
 
-        public IAudio InitializeAudio(string audioName, AudioType audioType = AudioType.L2, AudioRequirement requirement = AudioRequirement.Required, bool waitForDownload = true)
+        /// <summary>
+        /// The activity waits for the download unless waitForDownload or loadImmediately is false.
+        /// </summary>
+        public IAudio InitializeAudio(string audioName, AudioType audioType = AudioType.L2, AudioRequirement requirement = AudioRequirement.Required, bool waitForDownload = true, bool loadImmediately = true)
         {
-            return TrackDownload(Factory.AudioFactory.Create(MediaSet, audioName, audioType, requirement), waitForDownload);
+            return TrackDownload(Factory.AudioFactory.Create(MediaSet, audioName, audioType, requirement), waitForDownload && loadImmediately);
         }
 
         /// <summary>
@@ -274,14 +277,19 @@ namespace SelvoVel
         }
 
         /// <summary>
-        /// The graphic starts hidden when visible is false or startHidden is true.
+        /// The graphic starts hidden when visible or isVisible is false or startHidden is true, and
+        /// grayed when gray is true.
         /// </summary>
-        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool visible = true, bool startHidden = false)
+        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool visible = true, bool startHidden = false, bool isVisible = true, bool gray = false)
         {
             var graphic = TrackDownload(Factory.GraphicFactory.Create(MediaSet, mediaName, parent, readable), waitForDownload);
-            if (!visible || startHidden)
+            if (!visible || startHidden || !isVisible)
             {
                 graphic.Visible = false;
+            }
+            if (gray)
+            {
+                graphic.Gray();
             }
             return graphic;
         }
@@ -433,9 +441,17 @@ namespace SelvoVel
         /// <summary>
         /// The timer is created stopped; repeats makes it fire every interval rather than once.
         /// </summary>
-        public IActivityTimer InitializeActivityTimer(int intervalMs, ActivityTimerEventHandler handler, bool repeats = true)
+        /// <summary>
+        /// The timer is started at once when shouldStartTimer is true.
+        /// </summary>
+        public IActivityTimer InitializeActivityTimer(int intervalMs, ActivityTimerEventHandler handler, bool repeats = true, bool shouldStartTimer = false)
         {
-            return Track(Factory.ActivityTimerFactory.Create(intervalMs, handler, repeats));
+            var timer = Track(Factory.ActivityTimerFactory.Create(intervalMs, handler, repeats));
+            if (shouldStartTimer)
+            {
+                timer.Start();
+            }
+            return timer;
         }
 
         /// <summary>

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using SelvoVel.Common;
 using ValneRex;
-using ValneRex.Activity;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Event;
+using ValneRex.Framework;
 using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;
@@ -18,7 +17,7 @@ namespace SelvoVel.MonitorYourProgress
 {
     [ProductFeature(Product.SpellRead)]
     [ActivityVisibility(ReleaseLevel.InDevelopment, ReleaseVisibility.Everyone)]
-    public class MonitorYourProgress : ValneRex.Activity.Activity
+    public class MonitorYourProgress : Activity
     {
         /// <summary>
         /// The offset required to have the activity panel on the right of the screen.

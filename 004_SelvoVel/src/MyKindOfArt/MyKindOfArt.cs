@@ -262,8 +262,8 @@ namespace SelvoVel.MyKindOfArt
             switch (StateManager.Interaction)
             {
                 case 0:
-                    _introAnimation = InitializeVideo("MKOA_intro_video", loop: true);
-                    _introAudio = InitializeAudio("MKOA_intro_anim", AudioType.OneShot, AudioRequirement.NotRequired, loop: true);
+                    _introAnimation = InitializeVideo("MKOA_intro_video");
+                    _introAudio = InitializeAudio("MKOA_intro_anim", AudioType.OneShot, AudioRequirement.NotRequired);
                     break;
                 case 1:
                     _introAnimation.Location = _letterBoxedVideoLocation;
@@ -291,7 +291,7 @@ namespace SelvoVel.MyKindOfArt
             switch (StateManager.Interaction)
             {
                 case 0:
-                    _introVideo           = InitializeVideo(DataSet == 1 ? "MKOA_video_paintsculpt" : "MKOA_video_paintsculpt_short", loop: true);
+                    _introVideo           = InitializeVideo(DataSet == 1 ? "MKOA_video_paintsculpt" : "MKOA_video_paintsculpt_short");
                     _moveOn               = InitializeAudio("MKOA_move_on", AudioType.OneShot, AudioRequirement.NotRequired, true);
                     _introVideoStill      = InitializeGraphic("MKOA_video_still_paintsculpt");
                     _readBold             = InitializeAudio("MKOA_readbold", AudioType.Feedback);

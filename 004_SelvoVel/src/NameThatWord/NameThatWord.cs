@@ -335,7 +335,7 @@ namespace SelvoVel.NameThatWord
 							
 							AudioManager.Play(_wordAudios[index]);
 
-							var checkAudio = InitializeAudioSequence(false);
+							var checkAudio = InitializeAudioSequence();
 							checkAudio.Audios.Add(_wordAudios[index]);
 							if (_timesThrough == 0)
 							{
@@ -596,7 +596,7 @@ namespace SelvoVel.NameThatWord
 					break;
 				case 3:
 					_screenStill.StopFlashing();
-					var seq = InitializeAudioSequence(false);
+					var seq = InitializeAudioSequence();
 					if (_timesThrough == 0)
 					{
 						seq.Audios.Add(_tryToGetItRight);
