@@ -320,6 +320,14 @@ namespace SelvoVel
             return TrackDownload(Factory.ButtonFactory.Create(MediaSet, normalName, highlightName, depressedName, parent), waitForDownload);
         }
 
+        /// <summary>
+        /// A button of another media set than the activity's own.
+        /// </summary>
+        public IButtonSprite InitializeButtonSprite(IMediaSet mediaSet, string normalName, string highlightName = null, string depressedName = null, ISprite parent = null, bool waitForDownload = true)
+        {
+            return TrackDownload(Factory.ButtonFactory.Create(mediaSet, normalName, highlightName, depressedName, parent), waitForDownload);
+        }
+
         public IText InitializeText(string text = "")
         {
             return Track(Factory.TextFactory.Create(text));

@@ -76,6 +76,21 @@ namespace SelvoVel.MegaMazels
 		protected const int LevelUpState = 12;
 
 		protected const int LetsGoState = 13;
+		/// <summary>
+		/// The size of the activity's screen.
+		/// </summary>
+		protected const int AppWidth = 800;
+		protected const int AppHeight = 600;
+
+		/// <summary>
+		/// State numbers by the names that activities built on this one give them.
+		/// </summary>
+		protected static class StateNames
+		{
+			public const int State13_Finish = LetsGoState;
+			public const int State32_CorrectHighlightSyllables = HighlightSyllablesState;
+			public const int State33_IncorrectHighlightSyllable = IncorrectHighlightSyllableState;
+		}
 
 		protected readonly Color _orangeHighlightColor = new Color(236, 104, 0);
 		protected readonly Point _targetPoint = new Point(400, 280);
