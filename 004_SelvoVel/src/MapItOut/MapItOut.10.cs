@@ -208,7 +208,7 @@ namespace SelvoVel.MapItOut
         }
 
         /// <summary> Displays TTC items necessary for question screen </summary> 
-        private void ShowQuestionScreenTTC(bool includeDecisionButton)
+        private void ShowQuestionScreenTTC(bool includeDecisionButton = false)
         {
             Show(_questionBox);
             Show(_questionText);

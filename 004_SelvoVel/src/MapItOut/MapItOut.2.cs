@@ -3,14 +3,10 @@ using System.Runtime.CompilerServices;
 using QuaviTix;
 using ValneRex;
 using ValneRex.Attributes;
-using ValneRex.Collections;
 using ValneRex.Enum;
 using ValneRex.Event;
-using ValneRex.Extensions;
-using ValneRex.Flair;
 using ValneRex.Manager;
 using ValneRex.Sprites;
-using ValneRex.Utility;
 
 namespace SelvoVel.MapItOut
 {

@@ -10,7 +10,7 @@ namespace SelvoVel.MapItOut
 	using ValneRex.Sprites;
 	using ValneRex.Manager;
 
-	public partial class MapItOut : ValneRex.Activities.Activity
+	public partial class MapItOut : SelvoVel.Activity
 	{
 		#region ISMQ3 States
 

@@ -1,17 +1,12 @@
 using ValneRex.Attributes;
 using System;
-using ValneRex.Activities;
 using System.Linq;
-using ValneRex.Attribute;
 using ValneRex.Manager;
 using ValneRex.Primitives;
 using ValneRex.Enum;
 using ValneRex.Sprites;
-using ValneRex.ActivityStateManager;
-using ValneRex.DataStorage;
 using ValneRex;
 using ValneRex.Event;
-using ValneRex.Layout;
 using QuaviTix;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using ValneRex.Activity;
 using ValneRex.Sprites;
 using ValneRex.Attributes;
 using ValneRex.Enum;

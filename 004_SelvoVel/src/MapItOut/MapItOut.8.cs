@@ -3,14 +3,9 @@ namespace SelvoVel.MapItOut
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
-	using SelvoVel.Enum;
-	using SelvoVel.EventArgs;
-	using SelvoVel.Interfaces;
 	using QuaviTix;
-	using QuaviTix.Resources;
 	using ValneRex.Attributes;
 	using ValneRex.Enum;
-	using ValneRex.Events;
 	using ValneRex;
 	using ValneRex.Media;
 	using ValneRex.Primitives;
@@ -533,7 +528,7 @@ namespace SelvoVel.MapItOut
 						case 8:
 							return _ismqAudios[TTC_E];
 						default:
-							return _ismqAudios[TTC_CORRECT];
+							return _ismqAudios[TTC_CORRECT_AUDIO];
 					}
 
 				// Any TTC_AUDIO value not named above falls back to the click-the-circle prompt,
@@ -632,7 +627,7 @@ namespace SelvoVel.MapItOut
 		/// order, so match them to clips by value and not by position.
 		/// </summary>
 		private const int TTC_SHOW_ANSWER = 64;
-		private const int TTC_CORRECT = 66;
+		private const int TTC_CORRECT_AUDIO = 66;
 		private const int TTC_CLICK_THE_CIRCLE = 63;
 
 		// TTC 4

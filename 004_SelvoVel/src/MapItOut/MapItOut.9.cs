@@ -1,12 +1,9 @@
 using System;
 using ValneRex.Attributes;
 using ValneRex.Enum;
-using ValneRex.Helper;
 using QuaviTix;
-using ValneRex.Debug;
 using ValneRex.Sprites;
 using ValneRex.Primitives;
-using SelvoVel.Utils;
 using ValneRex.Manager;
 using ValneRex.Event;
 using System.Linq;
@@ -189,11 +186,11 @@ namespace SelvoVel.MapItOut
 			};
 			this._ttc = new MapItOutBook(
 				activity: this,
-				location: new Point (39.0, 15.0), 
-				width: 739, 
-				height: 579, 
+				Location: new Point (39.0, 15.0), 
+				Width: 739, 
+				Height: 579, 
 				pages: smallPages,
-				soundIndex: 100
+				Zindex: 100
 			);
 
 			// Cue points in each page's narration drive the word highlighting as the audio plays.

@@ -147,7 +147,7 @@ namespace SelvoVel.MapItOut
         private const int MINI_SLIDE_TIME = 400;
         private const int MINI_SLIDE_DISTANCE = 225;
 
-        private readonly Color BLUE = new Color(62, 62, 175);
+        private static readonly Color BLUE = new Color(62, 62, 175);
         /// <summary>
         /// Each per-piece array, here and below, holds five entries indexed by piece.
         /// _selectedIndex must stay in 0..4 or the lookups go out of range.

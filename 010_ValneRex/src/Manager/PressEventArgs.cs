@@ -17,5 +17,10 @@ namespace ValneRex.Manager
         public bool PressLeft { get; set; }
 
         public bool PressEntered { get; set; }
+
+        /// <summary>
+        /// Set false by a handler that has dealt with the press.
+        /// </summary>
+        public bool Continue { get; set; }
     }
 }
