@@ -1,4 +1,4 @@
-// Stand-in for the Unity player: it makes the main scene's root objects ("ActivityContainer", then "InjectionRoot" with
+// Stand-in for the Unity player: it makes the main scene's root objects ("2D Camera", "ActivityContainer", then "InjectionRoot" with
 // ClientInstaller and CompositionRoot), which get Awake as they are added, then runs one frame after another (Start
 // comes with the first) until the program calls Application.Quit or standard input ends. Its argument is the launch URL,
 // Application.absoluteURL. Each line "x y" of standard input is a click of the left mouse button at that point of the
@@ -57,6 +57,10 @@ namespace UnityPlayer
             {
                 PlayerLoop.SetAbsoluteUrl(absoluteUrl);
             }
+
+            // The scene's 2D camera shows the 800 by 600 screen one world unit to a pixel, as the
+            // sprites are placed (half the screen's height is its orthographic size).
+            new GameObject("2D Camera").AddComponent<Camera>().orthographicSize = Screen.height / 2f;
 
             // CompositionRoot injects the scene's behaviours in its Awake, so ActivityContainer must
             // be there first, and ClientInstaller before CompositionRoot.

@@ -61,7 +61,7 @@ namespace SelvoVel.Test_IntroToFablesAndFolktales
             _automation.SetupAutomation(this, true);
             // The state machine must be set before SetFlow, which reads TestMode to choose which
             // stages are expected.
-            _automation.State = StateMachines.INTRO_INTRO;
+            _automation.State = 0;
             SetFlow();
         }
 

@@ -13,8 +13,6 @@ namespace SelvoVel.Test_IntroToInferentialQuestions
     using ValneRex.Framework;
     using ValneRex.Primitives;
     using ValneRex.Sprites;
-    using ValneRex.Surfaces;
-    using StateManager;
 
     /// <summary>
     /// The test runs in two modes. Correct mode clicks the right answer to every question. Debug

@@ -15,6 +15,18 @@ namespace SelvoVel.Test_IntroToLiteralQuestions
     [AutomationMode(TestModes.FailOnFirstAccepted)]
     public class Test_IntroToLiteralQuestions : IntroToLiteralQuestions.IntroToLiteralQuestions
     {
+        /// <summary>
+        /// IntroToLiteralQuestions' state numbers, by the names this test gives them.
+        /// </summary>
+        private static class State
+        {
+            public const int Intro = 1;
+            public const int LetsStart = 2;
+            public const int ChooseAnswer = 4;
+            public const int IncorrectAnswer = 5;
+            public const int CorrectAnswer = 6;
+        }
+
         #region Fields
         readonly IAutomation _automation;
         readonly ILogger _logger;

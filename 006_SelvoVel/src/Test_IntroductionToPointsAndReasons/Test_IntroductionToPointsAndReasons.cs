@@ -4,7 +4,6 @@ using SelvoVel.Framework;
 using Lanvania.Automation;
 using ValneRex.Attributes;
 using QuaviTix;
-using StateManager = SelvoVel.Framework.StateManager;
 using ValneRex.Framework;
 
 namespace SelvoVel.Test_IntroductionToPointsAndReasons
@@ -18,6 +17,27 @@ namespace SelvoVel.Test_IntroductionToPointsAndReasons
     [AutomationActivityTest]
     public class Test_IntroductionToPointsAndReasons : IntroductionToPointsAndReasons.IntroductionToPointsAndReasons
     {
+        /// <summary>
+        /// The activity's state numbers, by the names this test gives them.
+        /// </summary>
+        private static class States
+        {
+            public const int Introduction = IntroductionState;
+            public const int GuidedPlay = NonGuidedPlayState;
+            public const int CorrectAnswer = CorrectAnswerState;
+            public const int InCorrectAnswer = IncorrectAnswerState;
+        }
+
+        // The interactions this test acts on: the introduction's first and its last (repeated)
+        // one, non-guided play's first and its repeated one where the picture is dragged, and
+        // the first of each answer state.
+        private const int Intro1 = 0;
+        private const int IntroFinish = 8;
+        private const int ClickCatGraphicState = 0;
+        private const int DragCatGraphicBehindSpeachBubbleState = 2;
+        private const int CorrectInteraction = 0;
+        private const int IncorrectInteraction = 0;
+
         private readonly IAutomation _automation;
         private readonly ILogger _logger;
 
@@ -77,7 +97,7 @@ namespace SelvoVel.Test_IntroductionToPointsAndReasons
 
                 switch (_currentInteraction)
                 {
-                    case Interactions.Intro.Intro.Intro1:
+                    case Intro1:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         // The script is kept only for non-sequence runs that have one.
                         if (_automation.Script != null && (_automation.TestType & TestTypes.Sequence) != TestTypes.Sequence)
@@ -90,7 +110,7 @@ namespace SelvoVel.Test_IntroductionToPointsAndReasons
                             _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script IS NULL");
                         }
                         break;
-                    case Interactions.Intro.Intro.IntroFinish:
+                    case IntroFinish:
                         // The final result is posted once. Later ticks on IntroFinish release any
                         // held click first, then let the activity move on.
                         if (!_posted)
@@ -104,7 +124,7 @@ namespace SelvoVel.Test_IntroductionToPointsAndReasons
                         {
                             if(_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(block: true);
+                                _automation.Controller.ReleaseMouseButton(0, true);
                             }
                             else
                             {
@@ -145,7 +165,7 @@ namespace SelvoVel.Test_IntroductionToPointsAndReasons
 
                 switch (_currentInteraction)
                 {
-                    case Interactions.PointsAndReasonsIntro.NonGuidedPointsAndReasonsPlay.ClickCatGraphicState:
+                    case ClickCatGraphicState:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
 						// Resets the drag state each time the cat screen is entered, so each new
 						// drag starts from sub-step 0.
@@ -154,7 +174,7 @@ namespace SelvoVel.Test_IntroductionToPointsAndReasons
 						_switchDragCatDog = 0;
 						break;
 
-					case Interactions.PointsAndReasonsIntro.NonGuidedPointsAndReasonsPlay.DragCatGraphicBehindSpeachBubbleState:
+					case DragCatGraphicBehindSpeachBubbleState:
 						switch (_automation.TestMode)
 						{
 							case TestModes.AllPictures:
@@ -197,15 +217,15 @@ namespace SelvoVel.Test_IntroductionToPointsAndReasons
             switch (_automation.TestMode)
             {
                 case TestModes.AllPictures:
-                    _automation.Flow.Add($"{(int)States.Introduction}.{(int)Interactions.Intro.Intro.Intro1}");
-                    _automation.Flow.Add($"{(int)States.GuidedPlay}.{(int)Interactions.PointsAndReasonsIntro.NonGuidedPointsAndReasonsPlay.ClickCatGraphicState}");
-                    _automation.Flow.Add($"{(int)States.CorrectAnswer}.{(int)Interactions.PointsAndReasonsIntro.GuidedPointsAndReasonsPlay.CorrectAnswer.CorrectInteraction}");
+                    _automation.Flow.Add($"{(int)States.Introduction}.{(int)Intro1}");
+                    _automation.Flow.Add($"{(int)States.GuidedPlay}.{(int)ClickCatGraphicState}");
+                    _automation.Flow.Add($"{(int)States.CorrectAnswer}.{(int)CorrectInteraction}");
                     break;
                 case TestModes.FirstSetOfPictures:
-                    _automation.Flow.Add($"{(int)States.Introduction}.{(int)Interactions.Intro.Intro.Intro1}");
-                    _automation.Flow.Add($"{(int)States.GuidedPlay}.{(int)Interactions.PointsAndReasonsIntro.NonGuidedPointsAndReasonsPlay.ClickCatGraphicState}");
-                    _automation.Flow.Add($"{(int)States.InCorrectAnswer}.{(int)Interactions.PointsAndReasonsIntro.GuidedPointsAndReasonsPlay.IncorrectAnswer.IncorrectInteraction}");
-                    _automation.Flow.Add($"{(int)States.CorrectAnswer}.{(int)Interactions.PointsAndReasonsIntro.GuidedPointsAndReasonsPlay.CorrectAnswer.CorrectInteraction}");
+                    _automation.Flow.Add($"{(int)States.Introduction}.{(int)Intro1}");
+                    _automation.Flow.Add($"{(int)States.GuidedPlay}.{(int)ClickCatGraphicState}");
+                    _automation.Flow.Add($"{(int)States.InCorrectAnswer}.{(int)IncorrectInteraction}");
+                    _automation.Flow.Add($"{(int)States.CorrectAnswer}.{(int)CorrectInteraction}");
                     break;
                 case TestModes.OnlyODisplayCharts:
                     break;
@@ -236,7 +256,7 @@ namespace SelvoVel.Test_IntroductionToPointsAndReasons
                             _mousePressed = false;
                             // Releases the mouse only after WalkToPoint reports arrival, so the
                             // drop happens on the speech bubble.
-                            _automation.Controller.ReleaseMouseButton(block: true);
+                            _automation.Controller.ReleaseMouseButton(0, true);
                             _switchDragCatDog = 0;
                             if (_incorrectCatDogPictureDone == false && _automation.TestMode == TestModes.FirstSetOfPictures)
                             {

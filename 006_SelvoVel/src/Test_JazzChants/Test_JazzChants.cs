@@ -11,6 +11,29 @@ namespace SelvoVel.Test_JazzChants
     public partial class Test_JazzChants : JazzChants.JazzChants
     {
         /// <summary>
+        /// The interactions of JazzChants' states that this test acts on: each state's first, the
+        /// setup's wait for the play button, the chant's end and the replay-or-go wait.
+        /// </summary>
+        private static class Interaction
+        {
+            public const int Init = 0;
+            public const int Click_Think_Button = 8;
+            public const int Enable_Listen_Again_Button = 3;
+            public const int Show_Play_Again_Or_LetsGo_Buttons = 3;
+        }
+
+        /// <summary>
+        /// JazzChants' state numbers, by the names this test gives them.
+        /// </summary>
+        private static class State
+        {
+            public const int Setup = 1;
+            public const int Play_Chant = 2;
+            public const int Again_Or_LetsGo = 3;
+            public const int Standalone = 10;
+        }
+
+        /// <summary>
         /// Tolerance in milliseconds on each side of the chant's duration. With a 90000 ms chant, a
         /// measured play time between 78000 and 102000 ms passes.
         /// </summary>

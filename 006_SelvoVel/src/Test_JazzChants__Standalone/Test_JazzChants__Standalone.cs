@@ -10,6 +10,29 @@ namespace SelvoVel.Test_JazzChants__Standalone
     [AutomationActivityTest]
     public partial class Test_JazzChants__Standalone : JazzChants.JazzChants
     {
+        /// <summary>
+        /// The interactions of the standalone state that this test acts on: its first, the start and
+        /// the end of the chant, and the wait for Next.
+        /// </summary>
+        private static class Interaction
+        {
+            public const int Init = 0;
+            public const int Get_Test_Time = 2;
+            public const int Verify_Play_Time = 3;
+            public const int Lets_Go = 6;
+        }
+
+        /// <summary>
+        /// JazzChants' state numbers, by the names this test gives them.
+        /// </summary>
+        private static class State
+        {
+            public const int Setup = 1;
+            public const int Play_Chant = 2;
+            public const int Again_Or_LetsGo = 3;
+            public const int Standalone = 10;
+        }
+
         private readonly IAutomation _automation;
         private readonly ValneRex.Framework.ILogger _logger;
         private IDateTime _dateTime;

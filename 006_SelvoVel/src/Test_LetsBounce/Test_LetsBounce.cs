@@ -12,6 +12,36 @@ namespace SelvoVel.Test_LetsBounce
     [AutomationMode(TestModes.Blends, true)]
     public partial class Test_LetsBounce : Activities.LetsBounce.LetsBounce
     {
+        /// <summary>
+        /// The interactions of LetsBounce's states that this test acts on: each state's first, the
+        /// step that enables the cards and the wait after it, the outro's wait and the reward
+        /// screen's exit.
+        /// </summary>
+        private static class Interaction
+        {
+            public const int Init = 0;
+            public const int Show_Sound_Buttons = 2;
+            public const int Get_Response = 3;
+            public const int Continue = 2;
+            public const int Automation_LetsGo = 53;
+        }
+
+        /// <summary>
+        /// LetsBounce's state numbers, by the names this test gives them; Reward is the
+        /// framework's reward screen state.
+        /// </summary>
+        private static class State
+        {
+            public const int Splash = SPLASH_STATE;
+            public const int Word = WORD_STATE;
+            public const int Sound = SOUND_STATE;
+            public const int Correct = CORRECT_STATE;
+            public const int Incorrect = INCORRECT_STATE;
+            public const int Blend = BLEND_STATE;
+            public const int Outro = OUTRO_STATE;
+            public const int Reward = -9999;
+        }
+
         private readonly IAutomation _automation;
         private readonly ValneRex.Framework.ILogger _logger;
         private int _currentInteraction = -1;

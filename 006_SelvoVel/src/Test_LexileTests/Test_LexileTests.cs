@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Lanvania.Automation;
-using Lanvania.Automation.Activity;
 using Lanvania.Automation.Interface;
 using ValneRex.Attributes;
-using ValneRex.Content;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Primitives;

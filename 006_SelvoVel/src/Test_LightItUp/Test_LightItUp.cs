@@ -17,6 +17,20 @@ namespace SelvoVel.Test_LightItUp {
   [AutomationModeAttribute(TestModes.Extra_Credit, true)]	// comment out if no Extra_Credit automation mode is defined
   [AutomationActivityTestAttribute]
   public class Test_LightItUp : LightItUp.LightItUp {
+    /// <summary>
+    /// LightItUp's state numbers, by the names this test gives them; RewardScreen is the
+    /// framework's reward screen state.
+    /// </summary>
+    private static class Interaction
+    {
+        public const int State1 = IntroState;
+        public const int Play = PlayState;
+        public const int Correct = CorrectState;
+        public const int Incorrect = IncorrectState;
+        public const int Finished = FinState;
+        public const int RewardScreen = -9999;
+    }
+
     #region Private fields.
     // Automation Engine
     private readonly IAutomation _automation;
@@ -48,6 +62,11 @@ namespace SelvoVel.Test_LightItUp {
     /// Together with _mouseWalkDone this decides, on each call of a drag step, whether to press the
     /// mouse or keep walking.
     /// </summary>
+    private const int ZERO = 0;
+    private const int ONE = 1;
+    private const int TWO = 2;
+    private const int FOUR = 4;
+
     private bool _mousePressed = false;
     private bool _mouseWalkDone = false;
     private Point beginPoint;

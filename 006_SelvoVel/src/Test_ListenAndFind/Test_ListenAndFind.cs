@@ -139,7 +139,7 @@ namespace SelvoVel.Test_ListenAndFind
                                 //incorrect item for the specific location
                                 if (itemToSelect < test_ItemSprites.Count)
                                 {
-                                    IVisibleComponent itemSprite = test_ItemSprites[itemToSelect];
+                                    ISprite itemSprite = test_ItemSprites[itemToSelect];
                                     if (!_automation.Controller.IsProcessingClick)
                                         _automation.Controller.ClickOnSprite(itemSprite);
                                     else
@@ -210,7 +210,7 @@ namespace SelvoVel.Test_ListenAndFind
                                     //incorrect item for the specific location
                                     if (itemToSelect < test_ItemSprites.Count)
                                     {
-                                        IVisibleComponent itemSprite = test_ItemSprites[itemToSelect];
+                                        ISprite itemSprite = test_ItemSprites[itemToSelect];
                                         if (!_automation.Controller.IsProcessingClick)
                                             _automation.Controller.ClickOnSprite(itemSprite);
                                         else

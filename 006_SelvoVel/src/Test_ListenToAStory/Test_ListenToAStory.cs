@@ -1,14 +1,13 @@
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
-using Lanvania.Automation.Testing.Interaction;
 using QuaviTix;
 using QuaviTix.Extensions;
 using ValneRex.Attributes;
+using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Primitives;
-using ValneRex.Progress;
 using ValneRex.UI;
 using System;
 using System.Collections.Generic;
@@ -19,6 +18,34 @@ namespace SelvoVel.Test_ListenToAStory
     [AutomationActivityTest]
     public class Test_ListenToAStory : ListenToAStory.ListenToAStory
     {
+        /// <summary>
+        /// ListenToAStory's state numbers, by the names this test gives them.
+        /// </summary>
+        private static class InteractionStates
+        {
+            public const int Initial = IntroState;
+            public const int TargetWords = PresentTargetWordsState;
+            public const int LookForWords = LookForWordsState;
+            public const int PlayStoryAnimation = PlayStoryAnimationState;
+            public const int SetupFirstPage = SetupBookState;
+            public const int ReadPage = ReadPageState;
+            public const int LetsGo = LetsGoState;
+        }
+
+        /// <summary>
+        /// The steps of the automation's own page walk, in the order it goes through them.
+        /// </summary>
+        private enum AutomationState
+        {
+            StartInput,
+            GatherInput,
+            PerformInteraction,
+            ProcessInput,
+            DoNotHandle,
+            TurnThePage,
+            HandleResult
+        }
+
         private readonly IAutomation _automation;
         private readonly ILogger _logger;
         private Point walkingPoint;
@@ -59,7 +86,7 @@ namespace SelvoVel.Test_ListenToAStory
             _automation = auto;
             _logger = dependencies.Logger;
 
-            _automation.SetupAutomation(this, immediateStart: true);
+            _automation.SetupAutomation(this, true);
 
 
             _automation.Flow.Add(string.Format("{0}.0", (int)InteractionStates.Initial));
@@ -113,7 +140,7 @@ namespace SelvoVel.Test_ListenToAStory
                 }
                 switch (_currentInteraction)
                 {
-                    case (int)Initial.NoGreen0:
+                    case 0:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         // Without a GUI, waits use 99 ms instead of 3000 ms because nothing has to
                         // render before a screenshot.
@@ -181,10 +208,10 @@ namespace SelvoVel.Test_ListenToAStory
                 }
                 switch (_currentInteraction)
                 {
-                    case (int)Initial.NoGreen0:
+                    case 0:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         break;
-                    case (int)TargetWords.TargetWordDone_15:
+                    case 15:
                         {
                             var state = ((INavBar)UtilBar).IsShowing;
                             // Checking HasValue after GetValueOrDefault gives the same result as
@@ -199,7 +226,7 @@ namespace SelvoVel.Test_ListenToAStory
                             snapshotDone = false;
                         }
                         break;
-                    case (int)TargetWords.LetsGoDone_16:
+                    case 16:
                         // The intro screenshot is taken once: the state is advanced right after
                         // it, so later ticks in this interaction skip it.
                         if (_automation.State == (int)AutomationState.StartInput)
@@ -214,7 +241,7 @@ namespace SelvoVel.Test_ListenToAStory
                             _automation.State += 1;
                         }
                         break;
-                    case (int)TargetWords.EnableUserInput_17:
+                    case 17:
                         {
                             var state = NavBar.IsShowing;
                             if (state.GetValueOrDefault() && state.HasValue)
@@ -280,13 +307,13 @@ namespace SelvoVel.Test_ListenToAStory
                 }
                 switch (_currentInteraction)
                 {
-                    case (int)ListenToAStory.PlayStoryAnimation.NoGreen0:
+                    case 0:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         break;
-                    case (int)ListenToAStory.PlayStoryAnimation.MovieStarted_4:
+                    case 4:
                         _startTime = _autoDateTime.Now;
                         break;
-                    case (int)ListenToAStory.PlayStoryAnimation.NavBarEnabled_5:
+                    case 5:
                         {
                             // Move On can become enabled before the movie finishes, so the script
                             // waits at least 1 s after MovieStarted before pressing it.
@@ -351,10 +378,10 @@ namespace SelvoVel.Test_ListenToAStory
                 }
                 switch (_currentInteraction)
                 {
-                    case (int)ListenToAStory.SetupFirstPage.NoGreen0:
+                    case 0:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         break;
-                    case (int)ListenToAStory.SetupFirstPage.BookTurnedCalled_6:
+                    case 6:
                         {
                             var state = ((INavBar)UtilBar).IsShowing;
                             if (state.GetValueOrDefault() && state.HasValue) ((INavBar)UtilBar).LegacyHide(true);
@@ -364,10 +391,10 @@ namespace SelvoVel.Test_ListenToAStory
                             // after waitTime.
                             _automation.State = -3;
                             snapshotDone = false;
-                            if (_automation.Controller.IsProcessingClick) _automation.Controller.ReleaseMouseButton(MouseButton.Left, true);
+                            if (_automation.Controller.IsProcessingClick) _automation.Controller.ReleaseMouseButton(0, true);
                         }
                         break;
-                    case (int)ListenToAStory.SetupFirstPage.Pg1ScreeenShotDone_7:
+                    case 7:
                         if (!snapshotDone)
                         {
                             if ((_autoDateTime.Now - _startTime).TotalMilliseconds > waitTime)
@@ -450,10 +477,10 @@ namespace SelvoVel.Test_ListenToAStory
                 }
                 switch (_currentInteraction)
                 {
-                    case (int)ListenToAStory.ReadPage.NoGreen0:
+                    case 0:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         break;
-                    case (int)ListenToAStory.ReadPage.Pg2ReadyDone_1:
+                    case 1:
                         var state = ((INavBar)UtilBar).IsShowing;
                         if (state.GetValueOrDefault() && state.HasValue) ((INavBar)UtilBar).LegacyHide(true);
                         _startTime = _autoDateTime.Now;
@@ -476,9 +503,9 @@ namespace SelvoVel.Test_ListenToAStory
                         // is taken first.
                         _automation.State = PlayAgainDone ? (int)AutomationState.PerformInteraction : (int)AutomationState.StartInput;
                         break;
-                    case (int)ListenToAStory.ReadPage.Pg2ScreenShotDone_2:
-                    case (int)ListenToAStory.ReadPage.WordsClickedDone_3:
-                    case (int)ListenToAStory.ReadPage.PageTurnDone_4:
+                    case 2:
+                    case 3:
+                    case 4:
                         ProcessPageTurnsAndWordClicks();
                         break;
                 }
@@ -507,7 +534,7 @@ namespace SelvoVel.Test_ListenToAStory
                 case -5:
                     if (_automation.Controller.IsProcessingClick)
                     {
-                        _automation.Controller.ReleaseMouseButton(MouseButton.Left, false);
+                        _automation.Controller.ReleaseMouseButton(0, false);
                     }
                     if ((_autoDateTime.Now - _startTime).TotalMilliseconds > 1000)
                     {
@@ -517,7 +544,7 @@ namespace SelvoVel.Test_ListenToAStory
                 case -4:
                     if (_automation.Controller.IsProcessingClick)
                     {
-                        _automation.Controller.ReleaseMouseButton(MouseButton.Left, true);
+                        _automation.Controller.ReleaseMouseButton(0, true);
                     }
                     if ((_autoDateTime.Now - _startTime).TotalMilliseconds > 1000)
                     {
@@ -531,7 +558,7 @@ namespace SelvoVel.Test_ListenToAStory
                 case -3:
                     if (_automation.Controller.IsProcessingClick)
                     {
-                        _automation.Controller.ReleaseMouseButton(MouseButton.Left, true);
+                        _automation.Controller.ReleaseMouseButton(0, true);
                     }
                     if ((_autoDateTime.Now - _startTime).TotalMilliseconds > 750) _automation.PreviousState();
                     break;
@@ -552,7 +579,7 @@ namespace SelvoVel.Test_ListenToAStory
                     _automation.State += 1;
                     break;
                 case (int)AutomationState.GatherInput: // take screen snapshot
-                    if (_automation.Controller.IsProcessingClick) _automation.Controller.ReleaseMouseButton(MouseButton.Left, false);
+                    if (_automation.Controller.IsProcessingClick) _automation.Controller.ReleaseMouseButton(0, false);
                     // PageNum is post-incremented, so the first page screenshot is "Page-1", the
                     // next "Page-2", and so on. It is never reset, so replay pages would continue
                     // the count, but replay skips this state.
@@ -689,7 +716,7 @@ namespace SelvoVel.Test_ListenToAStory
             Book.PageTurned -= (Book_PageTurned);
             if (_automation.Controller.IsProcessingClick)
             {
-                _automation.Controller.ReleaseMouseButton(MouseButton.Left, true);
+                _automation.Controller.ReleaseMouseButton(0, true);
             }
             _automation.State = (int)AutomationState.PerformInteraction;
         }
@@ -832,7 +859,7 @@ namespace SelvoVel.Test_ListenToAStory
                 if (_automation.Controller.WalkToPoint(ref walkingPoint, dropSpot, 20, true))
                 {
                     // on the toy, we released the mouse from the slide gesture, much like the bookshelf state machine is doing next...
-                    _automation.Controller.ReleaseMouseButton(MouseButton.Left);
+                    _automation.Controller.ReleaseMouseButton(0);
                 }
                 else
                 {
@@ -850,7 +877,7 @@ namespace SelvoVel.Test_ListenToAStory
                     return false;
                 }
                 // now release it, again click may or may not be here
-                _automation.Controller.ReleaseMouseButton(MouseButton.Left);
+                _automation.Controller.ReleaseMouseButton(0);
             }
             return true;
         }

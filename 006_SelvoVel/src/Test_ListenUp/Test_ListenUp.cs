@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using QuaviTix;
 using ValneRex.Factory;
-using ValneRex.Fullscreen;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using ValneRex.Framework;
@@ -18,7 +17,7 @@ namespace SelvoVel.Test_ListenUp
     //designate test mode for every state of this activity
     [AutomationModeAttribute(TestModes.Correct, true)]
     [AutomationModeAttribute( TestModes.Incorrect, true )]
-    public class Test_ListenUp : ListenUp
+    public class Test_ListenUp : ListenUp.ListenUp
     {
         //define constants used in this activity
         private const int TWO = 2;

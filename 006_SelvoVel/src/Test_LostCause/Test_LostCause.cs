@@ -16,6 +16,24 @@ namespace SelvoVel.Test_LostCause
     [AutomationModeAttribute(TestModes.EnhanceableTest, true)]
     public class Test_LostCause : LostCause.LostCause
     {
+        /// <summary>
+        /// LostCause's state numbers, by the names this test gives them (OUTRO_DONE is the
+        /// framework's reward screen state); Idle is the automation's own starting step.
+        /// </summary>
+        private static class State
+        {
+            public const int Idle = 0;
+            public const int SPLASH = SPLASH_STATE;
+            public const int INTRO = INTRO_STATE;
+            public const int REVIEW_1 = REVIEW_1_STATE;
+            public const int REVIEW_2 = REVIEW_2_STATE;
+            public const int QUESTION_EFFECT = QUESTION_EFFECT_STATE;
+            public const int QUESTION = QUESTION_CAUSE_STATE;
+            public const int QUESTION_SIGNAL = QUESTION_SIGNAL_STATE;
+            public const int OUTRO = OUTRO_STATE;
+            public const int OUTRO_DONE = -9999;
+        }
+
         #region declarations
 
         private Random rnd = new Random();
@@ -376,7 +394,7 @@ namespace SelvoVel.Test_LostCause
                                 switch (_grade4SwitchCount_1)
                                 {
                                     case 0:
-                                        if (_automation.Controller.IsMouseButtonPressed(MouseButtonType.LeftButton))
+                                        if (_automation.Controller.IsMouseButtonPressed(0))
                                         {
                                             releaseMouse();
 
@@ -439,7 +457,7 @@ namespace SelvoVel.Test_LostCause
                                         break;
                                     case 2:
                                         // Release mouse from clicking on audio button
-                                        if (_automation.Controller.IsMouseButtonPressed(MouseButtonType.LeftButton))
+                                        if (_automation.Controller.IsMouseButtonPressed(0))
                                         {
                                             releaseMouse();
                                             _grade4SwitchCount_1 = 3;
@@ -466,7 +484,7 @@ namespace SelvoVel.Test_LostCause
 
                                         if (!_runComplete)
                                         {
-                                            if (_automation.Controller.IsMouseButtonPressed(MouseButtonType.LeftButton))
+                                            if (_automation.Controller.IsMouseButtonPressed(0))
                                             {
                                                 // The drag only starts while the button is still
                                                 // held from the sentence click; WalkToPoint moves
@@ -496,7 +514,7 @@ namespace SelvoVel.Test_LostCause
                                                 // throws into the outer catch.
                                                 Box effectBox = base.Test_effectBoxes.FirstOrDefault(x => string.IsNullOrEmpty(x.GetText()));
                                                 // make start point the center of the Draggable Box
-                                                _beginPoint = _automation.Controller.ClickOnSprite(base.Test_draggable.ContainerSprite, clickMouseButton: false, whichButton: MouseButtonType.LeftButton, whichButtonWidthRatio: (float)(base.Test_draggable.Width * 0.5), whichButtonHeightRatio: (float)(base.Test_draggable.Height * 0.9), maxAttemptsToClick: 10);
+                                                _beginPoint = _automation.Controller.ClickOnSprite(base.Test_draggable.ContainerSprite, false, 0, (float)(base.Test_draggable.Width * 0.5), (float)(base.Test_draggable.Height * 0.9), 10);
 
                                                 // Drop point: the horizontal centre of the box, a
                                                 // fixed offset below its top. For example, a box at
@@ -706,7 +724,7 @@ namespace SelvoVel.Test_LostCause
                                     switch (_grade4SwitchCount_1)
                                     {
                                         case 0:
-                                            if (_automation.Controller.IsMouseButtonPressed(MouseButtonType.LeftButton))
+                                            if (_automation.Controller.IsMouseButtonPressed(0))
                                             {
                                                 releaseMouse();
 
@@ -743,7 +761,7 @@ namespace SelvoVel.Test_LostCause
                                             break;
                                         case 2:
                                             // Release mouse from clicking on audio button
-                                            if (_automation.Controller.IsMouseButtonPressed(MouseButtonType.LeftButton))
+                                            if (_automation.Controller.IsMouseButtonPressed(0))
                                             {
                                                 releaseMouse();
 
@@ -770,7 +788,7 @@ namespace SelvoVel.Test_LostCause
 
                                             if (!_runComplete)
                                             {
-                                                if (_automation.Controller.IsMouseButtonPressed(MouseButtonType.LeftButton))
+                                                if (_automation.Controller.IsMouseButtonPressed(0))
                                                 {
                                                     if (_automation.Controller.WalkToPoint(ref _beginPoint, _endPoint, _walkSpeed, true))
                                                     {
@@ -795,7 +813,7 @@ namespace SelvoVel.Test_LostCause
                                                     // throws into the outer catch.
                                                     Box causeBox = base.Test_causeBoxes.FirstOrDefault(x => string.IsNullOrEmpty(x.GetText()));
                                                     // make start point the center of the Draggable Box
-                                                    _beginPoint = _automation.Controller.ClickOnSprite(base.Test_draggable.ContainerSprite, clickMouseButton: false, whichButton: MouseButtonType.LeftButton, whichButtonWidthRatio: (float)(base.Test_draggable.Width * 0.5), whichButtonHeightRatio: (float)(base.Test_draggable.Height * 0.9), maxAttemptsToClick: 10);
+                                                    _beginPoint = _automation.Controller.ClickOnSprite(base.Test_draggable.ContainerSprite, false, 0, (float)(base.Test_draggable.Width * 0.5), (float)(base.Test_draggable.Height * 0.9), 10);
 
                                                     _endPoint = new QuaviTix.Point(causeBox.Location.X + causeBox.Width / 2, causeBox.Location.Y + _endPointDropLocationModifier);
 
@@ -951,7 +969,7 @@ namespace SelvoVel.Test_LostCause
                             switch (_grade4SwitchCount_1)
                             {
                                 case 0:
-                                    if (_automation.Controller.IsMouseButtonPressed(MouseButtonType.LeftButton))
+                                    if (_automation.Controller.IsMouseButtonPressed(0))
                                     {
                                         releaseMouse();
 
@@ -1150,12 +1168,12 @@ namespace SelvoVel.Test_LostCause
         /// </summary>
         private void clickOnASprite(ValneRex.Sprites.ISprite btnToClick)
         {
-            if (_automation.Controller.IsMouseButtonPressed(MouseButtonType.LeftButton))
+            if (_automation.Controller.IsMouseButtonPressed(0))
             {
                 // release the mouse
                 if (printDebug) _logger.Warning(" clickOnASprite #=#=#=#=#=#=#=# Release the click for the Sprite #=#=#=#=#=#=#=#\t");
 
-                _automation.Controller.ReleaseMouseButton(MouseButtonType.LeftButton);
+                _automation.Controller.ReleaseMouseButton(0);
                 _startTime = _dateTime.Now;
 
             }
@@ -1184,7 +1202,7 @@ namespace SelvoVel.Test_LostCause
             if (_automation.Controller.IsProcessingClick)
             {
                 if (printDebug) _logger.Warning("releaseMouse ============ Release mouse click for click on point \t");
-                _automation.Controller.ReleaseMouseButton(MouseButtonType.LeftButton, false);
+                _automation.Controller.ReleaseMouseButton(0, false);
             }
         }
         /// <summary>
@@ -1193,10 +1211,10 @@ namespace SelvoVel.Test_LostCause
         /// </summary>
         private void helpButton()
         {
-            if (_automation.Controller.IsMouseButtonPressed(MouseButtonType.LeftButton))
+            if (_automation.Controller.IsMouseButtonPressed(0))
             {
                 // release the mouse
-                _automation.Controller.ReleaseMouseButton(MouseButtonType.LeftButton);
+                _automation.Controller.ReleaseMouseButton(0);
                 _startTime = _dateTime.Now;
                 _runOnce = false;
             }

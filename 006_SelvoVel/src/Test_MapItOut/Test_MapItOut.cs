@@ -16,14 +16,10 @@ using ValneRex.Framework;
 using ValneRex.UI;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using ValneRex.Configuration;
-using ValneRex.Analytics;
-using ValneRex.Entity.Analytics;
 
 using QuaviTix.Attributes;
 
 using SelvoVel;
-using SelvoVel.MobileWidgets;
 using SelvoVel.MapItOut;
 
 

@@ -6,17 +6,11 @@ using SelvoVel.MatchItUp;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Static;
-using QuaviTix.Data;
-using Lanvania.Sprites;
 using SelvoVel;
 using ValneRex.Sprites;
-using QuaviTix.Utility;
 using ValneRex.Framework;
 using ValneRex.Primitives;
 using ValneRex.UI;
-using ValneRex.Utility;
-using Lanvania.Activities3D.Framework;
-using ValneRex.Three_Dimension;
 
 namespace SelvoVel.Test_MatchItUp
 {
@@ -31,6 +25,22 @@ namespace SelvoVel.Test_MatchItUp
     [AutomationActivityTest]
     public class Test_MatchItUp : SelvoVel.MatchItUp.MatchItUp
     {
+        /// <summary>
+        /// MatchItUp's state numbers, by the names this test gives them; RewardScreen is the
+        /// framework's reward screen state.
+        /// </summary>
+        private static class ActivityState
+        {
+            public const int Intro = IntroStateNum;
+            public const int HearDefinition = HearDefinitionStateNum;
+            public const int Instruction = GameInstructionStateNum;
+            public const int ShowExample = ShowExampleStateNum;
+            public const int WordPicked = WordPickedStateNum;
+            public const int DoubleWrong = DoubleWrongReviewStateNum;
+            public const int End = EndStateNum;
+            public const int RewardScreen = -9999;
+        }
+
 
         private readonly IAutomation _automation;
         private readonly ILogger _logger;

@@ -3,21 +3,14 @@
 using System;
 using System.Collections.Generic;
 using SelvoVel.MegaMazels;
-using SelvoVel.States;
 using Lanvania.Automation;
-using Lanvania.Automation.Framework;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex.Attributes;
-using ValneRex.Encryption;
 using ValneRex.Framework;
-using ValneRex.Native;
-using ValneRex.Monitor;
 using ValneRex.Factory;
-using ValneRex.ActivityTests;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using Lanvania.Primitives;
 
 #endregion
 
@@ -32,6 +25,16 @@ namespace SelvoVel.Test_MegaMazels
 	[AutomationMode(TestModes.AllIncorrect, true)]
 	public class Test_MegaMazels : MegaMazels.MegaMazels
 	{		
+		/// <summary>
+		/// MegaMazels' state numbers, by the names this test gives them.
+		/// </summary>
+		private static class StateEnum
+		{
+		    public const int Correct = CorrectState;
+		    public const int FirstIncorrect = FirstIncorrectState;
+		    public const int SecondIncorrect = SecondIncorrectState;
+		}
+
 		#region Data Members
 
 		/// <summary>
@@ -1040,7 +1043,7 @@ namespace SelvoVel.Test_MegaMazels
 				/// §3.9.2.1.6 Release a pending click first
 				/// <seealso cref="TapMazel"/>
 				if (_automation.Controller.IsProcessingClick)
-					_automation.Controller.ReleaseMouseButton(MouseButtons.Left, false);
+					_automation.Controller.ReleaseMouseButton(0, false);
 
 				//Start and end points of the walk.
 				fromPoint = new Point(mazel.X + (mazel.Width / 2), mazel.Y + (mazel.Height / 2));

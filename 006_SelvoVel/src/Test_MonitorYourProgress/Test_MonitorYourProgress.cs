@@ -1,39 +1,14 @@
 using System;
 
 
-using SelvoVel.BaseActivity.Activity;
-using SelvoVel.BaseActivity.Activity.Download.Tasks;
-using SelvoVel.Countries;
-using SelvoVel.LanvaniaFramework.Common;
-using SelvoVel.LanvaniaFramework.Common.Download;
-using SelvoVel.LanvaniaFramework.Common.Download.Interface;
-using SelvoVel.LanvaniaFramework.Common.Download.Tasks;
-using SelvoVel.LanvaniaFramework.Common.Interface;
-using SelvoVel.LanvaniaFramework.SchoolHouse.Avatar.Base;
-using SelvoVel.LanvaniaFramework.SchoolHouse.InfoBoard;
-using SelvoVel.LanvaniaFramework.SchoolHouse.Rewards.Base;
-using SelvoVel.LanvaniaFramework.Tasks;
-using SelvoVel.LanvaniaFramework.Tasks.Download;
-using SelvoVel.LanvaniaFramework.UI;
-using SelvoVel.LanvaniaFramework.Utilities.Audio;
-using Lanvania.Activities3D.Common.Signals;
-using SelvoVel.BaseActivity;
-using SelvoVel.BaseActivity.Activity.Base;
-using SelvoVel.BaseActivity.Activity.Base.Core;
-using SelvoVel.BaseActivity.Activity.Base.Download.Interface;
-using SelvoVel.Util;
-using SelvoVel.Util.Download;
-using SelvoVel.Util.Tasks;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex.Attributes;
-using ValneRex.Config;
 using ValneRex.Enum;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Primitives;
-using ValneRex.Screen.Display;
 using ValneRex.Sprites;
 
 
@@ -404,7 +379,7 @@ namespace SelvoVel.Test_MonitorYourProgress
                     return false;
                 }
 
-                _automation.Controller.ReleaseMouseButton(MouseButton.Left, true);
+                _automation.Controller.ReleaseMouseButton(0, true);
                 _startTime = _dateTime.Now;
                 return true;
 

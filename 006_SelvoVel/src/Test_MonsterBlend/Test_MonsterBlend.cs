@@ -1,40 +1,14 @@
 using System;
 
 
-using SelvoVel.BaseActivity.Activity;
-using SelvoVel.BaseActivity.Activity.Download.Tasks;
-using SelvoVel.Countries;
-using SelvoVel.LanvaniaFramework.Common;
-using SelvoVel.LanvaniaFramework.Common.Download;
-using SelvoVel.LanvaniaFramework.Common.Download.Interface;
-using SelvoVel.LanvaniaFramework.Common.Download.Tasks;
-using SelvoVel.LanvaniaFramework.Common.Interface;
-using SelvoVel.LanvaniaFramework.SchoolHouse.Avatar.Base;
-using SelvoVel.LanvaniaFramework.SchoolHouse.InfoBoard;
-using SelvoVel.LanvaniaFramework.SchoolHouse.Rewards.Base;
-using SelvoVel.LanvaniaFramework.Tasks;
-using SelvoVel.LanvaniaFramework.Tasks.Download;
-using SelvoVel.LanvaniaFramework.UI;
-using SelvoVel.LanvaniaFramework.Utilities.Audio;
-using Lanvania.Activities3D.Common.Signals;
-using SelvoVel.BaseActivity;
-using SelvoVel.BaseActivity.Activity.Base;
-using SelvoVel.BaseActivity.Activity.Base.Core;
-using SelvoVel.BaseActivity.Activity.Base.Download.Interface;
-using SelvoVel.Util;
-using SelvoVel.Util.Download;
-using SelvoVel.Util.Tasks;
 using Lanvania.Automation;
 using QuaviTix;
 using ValneRex.Attributes;
-using ValneRex.Config;
 using ValneRex.Enum;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Primitives;
-using ValneRex.Screen.Display;
 using ValneRex.Sprites;
-using ValneRex.GameItem;
 
 namespace SelvoVel.Test_MonsterBlend
 {
@@ -49,6 +23,31 @@ namespace SelvoVel.Test_MonsterBlend
     
     public class Test_MonsterBlend : MonsterBlend.MonsterBlend
     {
+        /// <summary>
+        /// MonsterBlend's state numbers, by the names this test gives them; RewardScreenState is
+        /// the framework's reward screen state.
+        /// </summary>
+        private static class StateId
+        {
+            public const int CommercialState = COMMERCIAL_STATE;
+            public const int SetupState = SETUP_STATE;
+            public const int SetupIntroState = SETUP_INTRO_STATE;
+            public const int IntroWordsState = INTRO_WORDS_STATE;
+            public const int TapMonsterState = TAP_MONSTER_STATE;
+            public const int DragItemState = DRAG_ITEM_STATE;
+            public const int CorrectDragState = CORRECT_DRAG_STATE;
+            public const int FirstIncorrectState = FIRST_INCORRECT_DRAG_STATE;
+            public const int SecondIncorrectState = SECOND_INCORRECT_DRAG_STATE;
+            public const int MoveMonsterState = MOVE_MONSTER_STATE;
+            public const int JumpState = JUMP_STATE;
+            public const int RockState = ROCK_STATE;
+            public const int PlateState = PLATE_STATE;
+            public const int ForceMoveMonsterState = FORCE_MOVE_MONSTER_STATE;
+            public const int MoveStageState = MOVE_STAGE_STATE;
+            public const int EndState = END_STATE;
+            public const int RewardScreenState = -9999;
+        }
+
         private readonly IAutomation _automation;
         private readonly ILogger _logger;
 
@@ -143,9 +142,9 @@ namespace SelvoVel.Test_MonsterBlend
                         _automation.State = 0;
                         // If a press is still held, it is released first; a new click on the
                         // monster is made only when the button is up.
-                        if (_automation.Controller.IsMouseButtonPressed(MouseButton.Left))
+                        if (_automation.Controller.IsMouseButtonPressed(0))
                         {
-                            _automation.Controller.ReleaseMouseButton(MouseButton.Left);
+                            _automation.Controller.ReleaseMouseButton(0);
                         }
                         else
                         {
@@ -322,7 +321,7 @@ namespace SelvoVel.Test_MonsterBlend
                     case 3:
                         if (_automation.Controller.IsProcessingClick)
                         {
-                            _automation.Controller.ReleaseMouseButton(MouseButton.Left);
+                            _automation.Controller.ReleaseMouseButton(0);
                         }
                         else
                         {
@@ -599,7 +598,7 @@ namespace SelvoVel.Test_MonsterBlend
                     break;
                 case 2:
                     _automation.State++;
-                    _automation.Controller.ReleaseMouseButton(MouseButton.Left);
+                    _automation.Controller.ReleaseMouseButton(0);
 
                     break;
             }

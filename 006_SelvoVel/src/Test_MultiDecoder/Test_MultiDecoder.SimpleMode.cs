@@ -22,6 +22,32 @@ namespace SelvoVel.Test_MultiDecoder
     [AutomationModeAttribute(TestModes.Simple_Chosen_Mazel_Is_Incorrect, true)]
     public class Test_MultiDecoder : MultiDecoder.MultiDecoder
     {
+        /// <summary>
+        /// The state numbers of MultiDecoder (its MegaMazels states), by the names this test gives
+        /// them; RewardScreen is the framework's reward screen state.
+        /// </summary>
+        private static class StateTitles
+        {
+            public const int Intro = IntroductionState;
+            public const int Blending = BlendingState;
+            public const int SelectionMazels = ChooseTheMazelState;
+            public const int TutorialWordSelectMazel = FullTutorialState;
+            public const int PartialTutorialWordSelectMazel = PartialTutorialState;
+            public const int TutorialSyllableSelection = HighlightSyllablesState;
+            public const int TutorialNubResponse = IncorrectHighlightSyllableState;
+            public const int CorrectResponse = CorrectState;
+            public const int WrapUpQuestion = WrapUpQuestionState;
+            public const int IncorrectResponse1 = FirstIncorrectState;
+            public const int IncorrectResponse2 = SecondIncorrectState;
+            public const int ReviewWords = ReviewWordsState;
+            public const int Translation = TranslationButtonState;
+            public const int MazelShelf = MazelShelfState;
+            public const int MazelScroll = AnimateNewMazelsState;
+            public const int LevelQuestion = LevelUpState;
+            public const int LetsGo = LetsGoState;
+            public const int RewardScreen = -9999;
+        }
+
         private readonly IAutomation _automation;
         private readonly ILogger _logger;
         DateTime _startTime;
@@ -884,7 +910,7 @@ namespace SelvoVel.Test_MultiDecoder
                 // Both points are sprite centres. For example, a tile at X 100 with Width 60 gives
                 // a start X of 130.
                 fromPoint = new Point(mazel.X + mazel.Width / 2, mazel.Y + mazel.Height / 2);
-                toPoint = new Point(((Interface.Sprites.IVisibleComponent)dropZone).X + dropZone.Width / 2, ((Interface.Sprites.IVisibleComponent)dropZone).Y + dropZone.Height / 2);
+                toPoint = new Point(((Interface.Sprites.ISprite)dropZone).X + dropZone.Width / 2, ((Interface.Sprites.ISprite)dropZone).Y + dropZone.Height / 2);
                 _automation.Controller.ClickOnSprite(mazel, true);
                 mousePressed = true;
             }

@@ -1,4 +1,5 @@
 using System;
+using Automation = Lanvania.Automation;
 using ValneRex.Sprites;
 using ValneRex.Manager;
 using ValneRex.Primitives;

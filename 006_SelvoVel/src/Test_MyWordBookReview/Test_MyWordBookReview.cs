@@ -1,4 +1,5 @@
 using System;
+using Automation = Lanvania.Automation;
 using ValneRex.Framework;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
@@ -97,7 +98,7 @@ namespace SelvoVel.Test_MyWordBookReview
                             // Hides the utility bar while the test plays.
                             if (UtilBar.IsShowing == true)
                             {
-                                _logger.Info("**** DEBUG **** -- Disable the UtilBar!", consoleOnly: false);
+                                _logger.Info("**** DEBUG **** -- Disable the UtilBar!", false);
                                 UtilBar.Disable();
                             }
 
@@ -198,7 +199,7 @@ namespace SelvoVel.Test_MyWordBookReview
                                         // object's centre X.
                                         centerPoint.Y = correctObject.Bubble.Location.Y + correctObject.Bubble.Height - 10;
 
-                                        _logger.Info($"####### CLICK OBJECT _currentAnswer = ({correctObject.Correct}:{correctObject.MediaName}) ####### {centerPoint}", consoleOnly: false);
+                                        _logger.Info($"####### CLICK OBJECT _currentAnswer = ({correctObject.Correct}:{correctObject.MediaName}) ####### {centerPoint}", false);
 
                                         // Fires the press event directly with a synthetic point
                                         // instead of moving the pointer.

@@ -878,7 +878,7 @@ namespace SelvoVel.Test_NameThatWord
                 }
             }
             else
-                _automation.Controller.ReleaseMouseButton(wait: true);
+                _automation.Controller.ReleaseMouseButton(0, true);
         }
 
         void CheckAnswer(int comingFromState)
@@ -899,7 +899,7 @@ namespace SelvoVel.Test_NameThatWord
                     _automation.Controller.ClickOnPoint(pt);
                 }
                 else
-                    _automation.Controller.ReleaseMouseButton(wait: true);
+                    _automation.Controller.ReleaseMouseButton(0, true);
             }
         }
 
