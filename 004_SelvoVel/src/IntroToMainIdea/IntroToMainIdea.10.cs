@@ -11,75 +11,8 @@ using ValneRex.Primitives;
 
 namespace SelvoVel.IntroToMainIdea
 {
-	//This attribute describes when this activity will be included in the build.
-	//Build will determine if this Activity should be delivered to the Student. 
-	[ActivityVisibility(ReleaseLevel.NxtPortfolio, ReleaseVisibility.DeliveredToStudents)]
-
-	//This attribute describes which Products this activity will be included in the build.
-	[ProductFeature(Product.Nxt)]
-	public class IntroToMainIdea : Activity
+	public partial class IntroToMainIdea : Activity
 	{
-		IAudio _imiq33;
-		IAudio _imiq47;
-		IAudio _imiq51;
-		IAudio _imiq52;
-		IAudio _imiq53;
-		IAudio _imiq54;
-		IAudio _imiq55;
-		IAudio _imiq56;
-		IAudio _imiq57;
-		IAudio _imiq58;
-		IAudio _imiq59;
-		IAudio _imiq60;
-		IAudio _imiq61;
-		IAudio _imiq62;
-		IAudio _imiq63;
-		IAudio _imiq64;
-		IAudio _imiq65;
-		IAudio _imiq66;
-		IAudio _imiq67;
-		IAudio _imiq68;
-		IAudio _imiqAnim14;
-		IAudio _fillingMiBox;
-		IAudio _wordsFallIntoQuestion;
-		IAudio _bloopbloopbloopbloop;
-
-		IGraphic _answerBox1;
-		IGraphic _answerBox2;
-		
-
-		IGraphic _animTextBox;
-		IGraphic _authorsPurpose;
-		IGraphic _authorsPurposeText;
-
-		IAnimation _imiqAnim15;
-
-		IText _questionText;
-		IText _answerText1;
-		IText _answerText2;
-		IText _anim5Text;
-
-		IGraphic _background;
-		IGraphic _sorryTextBox;
-
-		IVideo _imiqAnim2;
-
-		IAudio _imiq93;
-		IAudio _imiq117;
-		IAudio _imiq119;
-		IAudio _imiq120;
-		IAudio _imiq121;
-
-		IGraphic _sharkMapMainEmpty;
-		IGraphic _sharkMapMainText;
-		IGraphic _sharkMapDetail1Empty;
-		IGraphic _sharkMapDetail1Text;
-		IGraphic _sharkMapDetail2Full;
-		IGraphic _sharkMapDetail3Full;
-		IGraphic _sharkIcon;
-
-
-
 [State(406)]
 		public void State406()
 		{

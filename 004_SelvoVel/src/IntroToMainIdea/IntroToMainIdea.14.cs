@@ -5,7 +5,6 @@ using ValneRex.Manager;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using QuaviTix;
-using ValneRex.Types;
 using ValneRex.Static;
 
 namespace SelvoVel.IntroToMainIdea
@@ -421,27 +420,27 @@ namespace SelvoVel.IntroToMainIdea
 
 		#region Events
 
-		private void OnTextMainIdea_Pressed(object sender, PressEventArgs e)
+		private void TextMainIdea_PressBegan(object sender, PressEventArgs e)
 		{
 			_textMainIdea.Highlight();
 		}
 
-		private void OnTextMainIdea_Unpressed(object sender, PressEventArgs e)
+		private void TextMainIdea_PressEnded(object sender, PressEventArgs e)
 		{
 			_textMainIdea.Unhighlight();
 		}
 
-		private void _iideHintButton_Click(object sender, PressEventArgs e)
+		private void TextMainIdea_Pressed(object sender, PressEventArgs e)
 		{
 			StateManager.GoToState(2);
 		}
 
-		private void Instruction_started(object sender, AudioEventArgs e)
+		private void Imiq1_Started(object sender, AudioEventArgs e)
 		{
 			_textMainIdea.Highlight();
 		}
 
-		private void Instruction_stopped(object sender, AudioEventArgs e)
+		private void Imiq1_Stopped(object sender, AudioEventArgs e)
 		{
 			_textMainIdea.Unhighlight();
 		}

@@ -1,17 +1,11 @@
-using Lanvania.Activity.Support;
-using Lanvania.Activity.Support.Attributes;
 using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Enum;
-using ValneRex.Enum.HintEnum;
 using ValneRex.Sprites;
 using ValneRex.Event;
 using QuaviTix;
 using ValneRex.Factory;
 using ValneRex.Manager;
-using ValneRex.ResourceManager;
-using ValneRex.Manager.DynamicOrdering;
-using ValneRex.Extension;
 
 namespace SelvoVel.IntroToMainIdea
 {

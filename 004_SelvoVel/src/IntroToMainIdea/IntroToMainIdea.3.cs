@@ -1,4 +1,3 @@
-using SelvoVel.Common;
 using QuaviTix;
 using ValneRex.Attributes;
 using ValneRex.Enum;

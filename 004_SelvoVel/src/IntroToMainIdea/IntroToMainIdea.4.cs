@@ -1,22 +1,13 @@
 using System;
 using Lanvania;
-using Lanvania.Models.XmlHelpers;
 using Lanvania.Services;
 using QuaviTix;
-using QuaviTix.Interface;
-using QuaviTix.Enum;
-using QuaviTix.Event;
-using QuaviTix.Primitives;
-using Lanvania.Content;
-using Lanvania.StateMachines;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Manager;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using ValneRex.Static;
-using Lanvania.Managers;
-using Lanvania.Services.PedagogicalService;
 using Point = QuaviTix.Point;
 
 namespace SelvoVel.IntroToMainIdea

@@ -1,17 +1,12 @@
 using System;
-using IMMS = ValneRex.Manager.StateManager;
 using ValneRex.Manager;
 using ValneRex.Sprites;
 using QuaviTix;
 using QuaviTix.Extensions;
-using ValneRex.AnimatedAssessment.Model;
 using ValneRex.Attributes;
-using ValneRex.CAI;
 using ValneRex.Enum;
 using ValneRex.Event;
-using ValneRex.SAM;
 using ValneRex.Static;
-using QuaviTix.Xml;
 namespace SelvoVel.IntroToMainIdea
 {
     public partial class IntroToMainIdea : Activity

@@ -2,7 +2,6 @@ using QuaviTix;
 using ValneRex.Event;
 using ValneRex.Manager;
 using ValneRex.Sprites;
-using ValneRex.Sprites.Events;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 

@@ -6,12 +6,9 @@ using ValneRex.Manager;
 using ValneRex.Primitives;
 using ValneRex.Event;
 using ValneRex.Media;
-using ValneRex.Primitives.Effects;
 using ValneRex.Sprites;
-using ValneRex.Helpers;
 using ValneRex.Static;
 using QuaviTix;
-using ValneRex.Execution;
 
 namespace SelvoVel.IntroToMainIdea
 {

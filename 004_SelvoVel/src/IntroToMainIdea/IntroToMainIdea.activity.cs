@@ -1,17 +1,12 @@
 using QuaviTix;
-using QuaviTix.Utilities;
 using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Event;
-using ValneRex.Exceptions;
 using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;
 using ValneRex.Static;
-using SelvoVel.Encoder;
-using SelvoVel.FoundationsActivityImplementation;
-using SelvoVel.GSAController;
 
 namespace SelvoVel.IntroToMainIdea
 {
@@ -20,39 +15,7 @@ namespace SelvoVel.IntroToMainIdea
 	/// </summary>
     public partial class IntroToMainIdea : Activity
     {
-        //GENERIC ASSETS
-        private IGraphic _textMainIdea;
-        private IGraphic _sorryTextBox;
-        private IGraphic _sorryIcon;
-        private IGraphic _topicBubble1;
-        private IGraphic _sorry1Box1, _sorry1Box2, _sorry1Box3;
-        private IButtonSprite _checkButton;
-        private IGraphic _circleTopic;
-        private IAudio _imiq2;
-        private IAudio _imiq3, _imiq4;
-        private IAudio _circleTopicEff;
-        private IAudio _imiq5;
-        private IAudio _imiq6, _imiq6b;
-        private IAudio _imiq8, _imiq9, _imiq10;
-        private IAudio _imiq11;
-        private IAudio _imiq12;
-        private IAudio _imiq13, _imiq14;
-        private IAudio _imiq15;
-        private IAudio _imiq16, _imiq16b;
-        private IAudio _imiq17;
-        private IAudio _imiq18, _imiq19, _imiq19b;
-        private IAudio _imiq20;
-        private IAudio _imiq22, _imiq23;
-        private IAudio _imiq24;
-        private IAudio _imiq25;
-        private IAudio _imiq26;
-        private IAudio _imiq27;
-        private IAudio _imiq29;
-        private IAudio _imiq90, _imiq91;
-        private IHighlightableWordsText _storyTitle, _storyLine1, _storyLine2, _storyLine3, _storyLine4, _storyLine5;
-        private IVisibleComponent _storyBullet1, _storyBullet2, _storyBullet3, _storyBullet4;
-        private IAudio _imiqSorryTitle, _imiqSorryLine1, _imiqSorryLine2, _imiqSorryLine3, _imiqSorryLine4, _imiqSorryLine5;
-        private IAudio _incorrect;
+        private IVisibleComponent _storyBullet1;
 
 		/// <summary>
 		/// Handle State 2.  Initialize Assets for State 3

@@ -5,8 +5,6 @@ using ValneRex.Attributes;
 using QuaviTix;
 using ValneRex.Sprites;
 using ValneRex.Enum;
-using ValneRex.EventHandler;
-using ValneRex.StateEngine;
 using ValneRex.Event;
 using ValneRex.Manager;
 
@@ -33,6 +31,9 @@ namespace SelvoVel.IntroToMainIdea
         private IAudio _imiq11;
         private IAudio _imiq18;
         private IAudio _imiq33;
+        /// <summary>
+        /// IMIQ_44 is the closing line played in State 9 once all three notes are opened.
+        /// </summary>
         private IAudio _imiq44;
         private IAudio _imiq47;
         private IAudio _imiq51;
@@ -429,6 +430,10 @@ namespace SelvoVel.IntroToMainIdea
         private IAudio _imiqSorryLine3;
         private IAudio _imiqSorryLine4;
         private IAudio _imiqSorryLine5;
+        /// <summary>
+        /// Holds the narration for the note that was just pressed. It is set in the note press
+        /// handler and read in State 9, interaction 0, so it is null until a note is pressed.
+        /// </summary>
         private IAudio _state9Audio;
         private IButtonSprite _checkButton;
         private IGraphic _background;
@@ -445,6 +450,10 @@ namespace SelvoVel.IntroToMainIdea
         private IGraphic _topicBubble2;
         private IGraphic _sorry2Box1;
         private IGraphic _sorry2Box2;
+        /// <summary>
+        /// Each note has three images: the empty box shown first, the yellow note the child taps,
+        /// and the full box shown after it is opened.
+        /// </summary>
         private IGraphic _sorryMapMain;
         private IGraphic _sorryMapBox1Empty;
         private IGraphic _sorryMapBox2Empty;

@@ -2,10 +2,8 @@ using System;
 using QuaviTix;
 using ValneRex;
 using ValneRex.Event;
-using ValneRex.Extension;
 using ValneRex.Factory;
 using ValneRex.Manager;
-using ValneRex.ResourceManager;
 using ValneRex.Sprites;
 
 namespace SelvoVel.IntroToMainIdea

@@ -57,12 +57,13 @@ namespace SelvoVel.Test_IntroToLiteralQuestions
 
             // Expected order of visits, each written as "State.Interaction". VerifyFlow at
             // interaction 0 of each state checks against this list, so the entries must follow the
-            // order in which the states are entered. The IncorrectAnswer entry is listed even in
-            // LetsGo mode, where no wrong answer is clicked.
+            // order in which the states are entered. The IncorrectAnswer entry is listed only in
+            // FailOnFirstAccepted mode, the one mode that clicks a wrong answer.
             _automation.Flow.Add(string.Format("{0}.{1}", State.Intro, 0));
             _automation.Flow.Add(string.Format("{0}.{1}", State.LetsStart, 0));
             _automation.Flow.Add(string.Format("{0}.{1}", State.ChooseAnswer, 0));
-            _automation.Flow.Add(string.Format("{0}.{1}", State.IncorrectAnswer, 0));
+            if (_automation.TestMode == TestModes.FailOnFirstAccepted)
+                _automation.Flow.Add(string.Format("{0}.{1}", State.IncorrectAnswer, 0));
             _automation.Flow.Add(string.Format("{0}.{1}", State.CorrectAnswer, 0));
 
         }
