@@ -264,9 +264,20 @@ namespace SelvoVel
 
         #region Creating sprites and audio
 
-        public IAudio InitializeAudio(string audioName, AudioType audioType = AudioType.L2, AudioRequirement requirement = AudioRequirement.Required, bool waitForDownload = true)
+        /// <summary>
+        /// The activity waits for the download unless waitForDownload or loadImmediately is false.
+        /// </summary>
+        public IAudio InitializeAudio(string audioName, AudioType audioType = AudioType.L2, AudioRequirement requirement = AudioRequirement.Required, bool waitForDownload = true, bool loadImmediately = true)
         {
-            return TrackDownload(Factory.AudioFactory.Create(MediaSet, audioName, audioType, requirement), waitForDownload);
+            return TrackDownload(Factory.AudioFactory.Create(MediaSet, audioName, audioType, requirement), waitForDownload && loadImmediately);
+        }
+
+        /// <summary>
+        /// An audio of another media set than the activity's own.
+        /// </summary>
+        public IAudio InitializeAudio(IMediaSet mediaSet, string audioName, AudioType audioType = AudioType.L2, AudioRequirement requirement = AudioRequirement.Required, bool waitForDownload = true)
+        {
+            return TrackDownload(Factory.AudioFactory.Create(mediaSet, audioName, audioType, requirement), waitForDownload);
         }
 
         public IAudio InitializeSfx(string audioName)
@@ -274,9 +285,22 @@ namespace SelvoVel
             return InitializeAudio(audioName, AudioType.Sfx);
         }
 
-        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true)
+        /// <summary>
+        /// The graphic starts hidden when visible or isVisible is false or startHidden is true, and
+        /// grayed when gray is true.
+        /// </summary>
+        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool visible = true, bool startHidden = false, bool isVisible = true, bool gray = false)
         {
-            return TrackDownload(Factory.GraphicFactory.Create(MediaSet, mediaName, parent, readable), waitForDownload);
+            var graphic = TrackDownload(Factory.GraphicFactory.Create(MediaSet, mediaName, parent, readable), waitForDownload);
+            if (!visible || startHidden || !isVisible)
+            {
+                graphic.Visible = false;
+            }
+            if (gray)
+            {
+                graphic.Gray();
+            }
+            return graphic;
         }
 
         /// <summary>
@@ -292,9 +316,17 @@ namespace SelvoVel
             return TrackDownload(Factory.VideoFactory.Create(AudioManager, MediaSet, videoName, parent), waitForDownload);
         }
 
-        public IAnimation InitializeAnimation(string mediaName, ISprite parent = null, bool waitForDownload = true)
+        /// <summary>
+        /// The animation starts hidden when visible is false or startHidden is true.
+        /// </summary>
+        public IAnimation InitializeAnimation(string mediaName, ISprite parent = null, bool waitForDownload = true, bool visible = true, bool startHidden = false)
         {
-            return TrackDownload(Factory.AnimationFactory.Create(MediaSet, mediaName, parent), waitForDownload);
+            var animation = TrackDownload(Factory.AnimationFactory.Create(MediaSet, mediaName, parent), waitForDownload);
+            if (!visible || startHidden)
+            {
+                animation.Visible = false;
+            }
+            return animation;
         }
 
         /// <summary>
@@ -303,6 +335,14 @@ namespace SelvoVel
         public IButtonSprite InitializeButtonSprite(string normalName, string highlightName = null, string depressedName = null, ISprite parent = null, bool waitForDownload = true)
         {
             return TrackDownload(Factory.ButtonFactory.Create(MediaSet, normalName, highlightName, depressedName, parent), waitForDownload);
+        }
+
+        /// <summary>
+        /// A button of another media set than the activity's own.
+        /// </summary>
+        public IButtonSprite InitializeButtonSprite(IMediaSet mediaSet, string normalName, string highlightName = null, string depressedName = null, ISprite parent = null, bool waitForDownload = true)
+        {
+            return TrackDownload(Factory.ButtonFactory.Create(mediaSet, normalName, highlightName, depressedName, parent), waitForDownload);
         }
 
         public IText InitializeText(string text = "")
@@ -444,9 +484,17 @@ namespace SelvoVel
         /// <summary>
         /// The timer is created stopped; repeats makes it fire every interval rather than once.
         /// </summary>
-        public IActivityTimer InitializeActivityTimer(int intervalMs, ActivityTimerEventHandler handler, bool repeats = true)
+        /// <summary>
+        /// The timer is started at once when shouldStartTimer is true.
+        /// </summary>
+        public IActivityTimer InitializeActivityTimer(int intervalMs, ActivityTimerEventHandler handler, bool repeats = true, bool shouldStartTimer = false)
         {
-            return Track(Factory.ActivityTimerFactory.Create(intervalMs, handler, repeats));
+            var timer = Track(Factory.ActivityTimerFactory.Create(intervalMs, handler, repeats));
+            if (shouldStartTimer)
+            {
+                timer.Start();
+            }
+            return timer;
         }
 
         /// <summary>
@@ -534,22 +582,6 @@ namespace SelvoVel
         public TimerWaitEvent Delay(int milliseconds, bool interruptible = true)
         {
             return new TimerWaitEvent(Factory.ActivityTimerFactory, milliseconds, interruptible);
-        }
-
-        /// <summary>
-        /// A random number from 0 up to, but not including, max.
-        /// </summary>
-        protected int Random(int max)
-        {
-            return RandomFactory.Next(max);
-        }
-
-        /// <summary>
-        /// A random number from min up to, but not including, max.
-        /// </summary>
-        protected int Random(int min, int max)
-        {
-            return RandomFactory.Next(min, max);
         }
 
         /// <summary>
@@ -725,6 +757,30 @@ namespace SelvoVel
         public void StoreRecordings(params RecordingInfo[] recordings)
         {
             _dependencies.RecordingsUploader.QueueRecording(recordings);
+        }
+
+        /// <summary>
+        /// The keys of the activity specific values; none when there are none.
+        /// </summary>
+        public IEnumerable<string> GetActivitySpecificKeys()
+        {
+            return ActivitySpecific != null ? ActivitySpecific.Keys : Enumerable.Empty<string>();
+        }
+
+        /// <summary>
+        /// A random integer below max.
+        /// </summary>
+        public int Random(int max)
+        {
+            return RandomFactory.Next(max);
+        }
+
+        /// <summary>
+        /// A random integer from min up to max (max not included).
+        /// </summary>
+        public int Random(int min, int max)
+        {
+            return RandomFactory.Next(min, max);
         }
 
         /// <summary>
