@@ -488,6 +488,14 @@ namespace SelvoVel
             });
         }
 
+        /// <summary>
+        /// A random index from 0 to max - 1, from the activity's random factory.
+        /// </summary>
+        protected int Random(int max)
+        {
+            return RandomFactory.Next(max);
+        }
+
         #endregion
 
         #region Waiting

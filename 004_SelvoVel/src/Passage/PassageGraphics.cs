@@ -2,7 +2,6 @@ using QuaviTix;
 using ValneRex;
 using ValneRex.Manager;
 using ValneRex.Sprites;
-using ValneRex.Factories;
 
 namespace SelvoVel.Passage
 {

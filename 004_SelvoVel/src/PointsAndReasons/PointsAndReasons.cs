@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Lanvania.Assets.PointsAndReasons;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
 using ValneRex.Attributes;

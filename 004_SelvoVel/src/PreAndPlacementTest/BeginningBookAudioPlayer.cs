@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using SelvoVel.Framework;
-using ValneRex.Assets;
-using ValneRex.Data;
 using ValneRex.Event;
-using ValneRex.Services;
 using ValneRex.Sprites;
 using ValneRex.WireEntities;
 

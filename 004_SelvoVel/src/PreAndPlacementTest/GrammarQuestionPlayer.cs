@@ -2,10 +2,7 @@ using System;
 using System.Linq;
 using SelvoVel.Framework;
 using QuaviTix;
-using ValneRex.Assets;
-using ValneRex.Data;
 using ValneRex.Event;
-using ValneRex.Services;
 using ValneRex.Sprites;
 using ValneRex.WireEntities;
 

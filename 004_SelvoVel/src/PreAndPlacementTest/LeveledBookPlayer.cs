@@ -1,9 +1,6 @@
 using System.Linq;
 using SelvoVel.Framework;
-using ValneRex.Assets;
-using ValneRex.Data;
 using ValneRex.Event;
-using ValneRex.Services;
 using ValneRex.Sprites;
 using ValneRex.WireEntities;
 

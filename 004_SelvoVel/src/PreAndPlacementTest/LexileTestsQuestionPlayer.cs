@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using SelvoVel.Extensions;
 using QuaviTix;
-using ValneRex.Activity;
 using ValneRex.Components;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Manager;
-using QuaviTix.Animation;
-using QuaviTix.Sprites;
 
 using ValneRex.Sprites;
 

@@ -1,14 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using SelvoVel.Activities.PreAndPlacementTest;
 using QuaviTix;
 using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Components;
 using ValneRex.Enum;
 using ValneRex.Framework;
-using ValneRex.Framework.TestConfig;
 using ValneRex.Manager;
 using ValneRex.Primitives;
 using ValneRex.Sprites;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SelvoVel.Framework;
 using QuaviTix;
-using QuaviTix.Helpers;
-using QuaviTix.ImageHandlers;
 using ValneRex.Event;
 using ValneRex.Media;
 using ValneRex.Sprites;

@@ -3,7 +3,6 @@ using System.Linq;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Media;
-using ValneRex.Named;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using QuaviTix;
-using ValneRex.Content;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Manager;

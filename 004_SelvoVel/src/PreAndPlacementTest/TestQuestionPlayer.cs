@@ -16,7 +16,6 @@ using ValneRex.Enum;
 using ValneRex.Static;
 using ValneRex.UI;
 using ValneRex.WireEntities;
-using ValneRex.Extensions;
 
 namespace SelvoVel.PreAndPlacementTest
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QuaviTix;
-using ValneRex.Content;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Manager;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using QuaviTix;
-using ValneRex.Content;
 using ValneRex.Event;
 using ValneRex.Manager;
 using ValneRex.Sprites;

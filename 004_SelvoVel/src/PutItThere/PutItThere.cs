@@ -11,7 +11,6 @@ using ValneRex.Manager;
 using ValneRex.Media; 
 using ValneRex.Primitives; 
 using ValneRex.Sprites; 
-using ValneRex.StandardObjects; 
 using QuaviTix; 
 using System.Runtime.InteropServices; 
 

@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using QuaviTix;
 using ValneRex;
 using ValneRex.Sprites;
-using ValneRex.MouseActions;
 
 using IImage = ValneRex.Sprites.IGraphic;
 #endregion

@@ -6,7 +6,6 @@ using ValneRex.Sprites;
 using ValneRex.Event;
 using ValneRex.Manager;
 using ValneRex.Media;
-using ValneRex.Data;
 using ValneRex.Attributes;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;

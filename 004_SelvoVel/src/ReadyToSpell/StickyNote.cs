@@ -3,7 +3,6 @@
 using QuaviTix;
 using ValneRex;
 using ValneRex.Sprites;
-using ValneRex.MouseActions;
 
 using IImage = ValneRex.Sprites.IGraphic;
 #endregion

@@ -11,7 +11,6 @@ using ValneRex.Attributes;
 using ValneRex.Framework;
 using ValneRex.Factory;
 using ValneRex.Media;
-using ValneRex.Service;
 using QuaviTix.DynamicDataPOCOs;
 using QuaviTix;
 

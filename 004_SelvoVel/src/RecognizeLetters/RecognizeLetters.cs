@@ -139,7 +139,7 @@ namespace SelvoVel.RecognizeLetters
                     _instruct2 = InitializeAudio("Instruct2");
 
                     // One progress dot per target letter in the chosen set.
-                    _progressDots = _progressDotsFactory.Create(_correctLetters.Count, dotSize: 5);
+                    _progressDots = _progressDotsFactory.Create(_correctLetters.Count, dotGap: 5);
 
                     StateManager.WaitFor(_progressDots.Download());
                     break;

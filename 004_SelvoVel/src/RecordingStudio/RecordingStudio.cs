@@ -9,7 +9,6 @@ using ValneRex.Enum;
 using ValneRex.Attributes;
 using ValneRex.Factory;
 using QuaviTix;
-using ValneRex.Log;
 using ValneRex.Framework;
 
 namespace SelvoVel.RecordingStudio

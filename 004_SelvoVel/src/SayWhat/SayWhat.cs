@@ -5,8 +5,6 @@ using System.Text;
 using SelvoVel.Extensions;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
-using QuaviTix.Enum;
-using QuaviTix.POCO;
 using QuaviTix.Util;
 using ValneRex;
 using ValneRex.Attributes;

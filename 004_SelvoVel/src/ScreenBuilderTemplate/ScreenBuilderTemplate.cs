@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using SelvoVel.ActivityTemplates;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
-using QuaviTix.DynamicDataPOCOs.ScreenActivityData;
+using static QuaviTix.DynamicDataPOCOs.ScreenActivityData;
 using ValneRex.Attributes;
 using ValneRex.Components;
 using ValneRex.Components.CommonData;
@@ -395,7 +395,7 @@ namespace SelvoVel.ScreenBuilderTemplate
             {
                 // A screen without a background keeps the previous one on show.
                 if (_background != null) _background.Dispose();
-                _background = InitializeGraphic(_currentScreenData.Background, null, useCaching: true);
+                _background = InitializeGraphic(_currentScreenData.Background);
                 _background.Location = Point.Origin;
             }
 
@@ -485,6 +485,7 @@ namespace SelvoVel.ScreenBuilderTemplate
         {
             if (instructionSet != null)
             {
+                // The template keeps no score, so the components get a percent correct of 0.
                 // The component type follows the screen type; DragAndDrop and MultipleChoice share
                 // the assessment instruction component.
                 switch (screenType)
@@ -493,38 +494,38 @@ namespace SelvoVel.ScreenBuilderTemplate
                         InstructionComponent =
                             _commonTemplateItemsFactory.CreateInstructionComponent(
                             MediaSet,
-                            instructionSet
-                            ) as IInstructionComponent;
+                            instructionSet,
+                            0) as IInstructionComponent;
                         break;
 
                     case ScreenType.DragAndDrop:
                         InstructionComponent =
                             _commonTemplateItemsFactory.CreateAssessmentInstructionComponent(
                             MediaSet,
-                            instructionSet
-                            ) as IAssessmentInstructionComponent;
+                            instructionSet,
+                            0) as IAssessmentInstructionComponent;
                         break;
 
                     case ScreenType.MultipleChoice:
                         InstructionComponent =
                             _commonTemplateItemsFactory.CreateAssessmentInstructionComponent(
                             MediaSet,
-                            instructionSet
-                            ) as IAssessmentInstructionComponent;
+                            instructionSet,
+                            0) as IAssessmentInstructionComponent;
                         break;
                     case ScreenType.SentenceBuilder:
                         InstructionComponent =
                             _commonTemplateItemsFactory.CreateSentenceBuilderInstructionComponent(
                             MediaSet,
-                            instructionSet
-                            ) as ISentenceBuilderInstructionComponent;
+                            instructionSet,
+                            0) as ISentenceBuilderInstructionComponent;
                         break;
                     default:
                         InstructionComponent =
                             _commonTemplateItemsFactory.CreateInstructionComponent(
                             MediaSet,
-                            instructionSet
-                            ) as IInstructionComponent;
+                            instructionSet,
+                            0) as IInstructionComponent;
                         break;
                 }
                 

@@ -2,7 +2,6 @@ using QuaviTix;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Sprites;
-using ValneRex.Sprites.SpriteTypes;
 
 namespace SelvoVel.SetTheStageScenes
 {
@@ -47,7 +46,7 @@ namespace SelvoVel.SetTheStageScenes
         {
             switch (StateManager.Interaction)
             {
-                case KickOffInteraction:
+                case FirstInteraction:
                     // Loading happens on kickoff so the video exists before Interaction1 plays it.
                     _stageToPlay = InitializeVideo("animation", null, true);
                     break;

@@ -1,6 +1,5 @@
 using QuaviTix;
 using ValneRex.Attributes;
-using ValneRex.Composite;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Media;
@@ -116,7 +115,7 @@ namespace SelvoVel.SingAndChant
                     // before reaching here.
                     _gBackground = InitializeGraphic("karaoke_screen");
 
-                    _instruct2 = InitializeAudio("instruct2_nar", playDownloaded: true);
+                    _instruct2 = InitializeAudio("instruct2_nar", waitForDownload: true);
 
                     _vMikeIntro = InitializeVideo(_sMikeIntro);
 

@@ -1,4 +1,3 @@
-using ValneRex.Common;
 using ValneRex.Enum;
 using ValneRex.Framework;
 using System;

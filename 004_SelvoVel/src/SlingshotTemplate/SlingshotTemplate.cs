@@ -10,7 +10,6 @@ using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Media;
 using ValneRex.Sprites;
-using SelvoVel.Common;
 using QuaviTix;
 using QuaviTix.Extensions;
 using ValneRex.Event;

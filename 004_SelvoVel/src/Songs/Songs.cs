@@ -156,7 +156,7 @@ namespace SelvoVel.Songs
                     if (_standalone)
                     {
                         AudioManager.PlayInstruction(_instruct5);
-                        NavBar.EnableButton();
+                        NavBar.EnableButton(NavBarButton.LetsGo);
                     }
                     else
                     {
@@ -209,7 +209,7 @@ namespace SelvoVel.Songs
                             AudioManager.PlayInstruction(_instruct2);
                             break;
                         case 7:
-                            NavBar.EnableButton();
+                            NavBar.EnableButton(NavBarButton.LetsGo);
                             NavBar.LegacyShow(false, false);
                             AudioManager.PlayInstruction(_instruct3);
                             break;
@@ -298,14 +298,14 @@ namespace SelvoVel.Songs
                     break;
                 case 4:
                     TimeOutManager.Start(15000);
-                    ((IGrayable)_letterSelected).Disable();
+                    ((IGrayable)_letterSelected).Disable(true);
                     switch (_lettersClicked)
                     {
                         case 1:
                             AudioManager.PlayInstruction(_instruct2);
                             break;
                         case 7:
-                            NavBar.EnableButton();
+                            NavBar.EnableButton(NavBarButton.LetsGo);
                             NavBar.LegacyShow(false, false);
                             AudioManager.PlayInstruction(_instruct3);
                             break;
@@ -590,7 +590,7 @@ namespace SelvoVel.Songs
             {
                 UserInput.Disable();
                 TimeOutManager.Stop();
-                NavBar.Unhighlight();
+                NavBar.Unhighlight(NavBarButton.LetsGo);
                 _lettersClicked++;
                 _letterSelected = letter;
                 switch (_letterType)
@@ -599,12 +599,12 @@ namespace SelvoVel.Songs
                         var animation = letter as IAnimation;
                         // The animated letter greys out only when its animation completes, not at
                         // the moment of the tap.
-                        animation.Completed += delegate(object s, EventArgs e) { ((IGrayable)s).Disable(); };
+                        animation.Completed += delegate(object s, EventArgs e) { ((IGrayable)s).Disable(true); };
                         animation.Play(true);
                         StateManager.GoToState(2);
                         break;
                     case LetterType.IGraphic:
-                        ((IGrayable)letter).Disable();
+                        ((IGrayable)letter).Disable(true);
                         StateManager.GoToState(2);
                         break;
                     // No greying here; PlayLetterVideo hides the graphic, plays the animation over
@@ -628,12 +628,12 @@ namespace SelvoVel.Songs
         /// </summary>
         public override void AudioManager_AudioStopped(object sender, AudioEventArgs e)
         {
-            if (e.AudioRecord.Name == "letsgo" || e.AudioRecord.Name == "Instruct5") NavBar.Unhighlight();
+            if (e.AudioRecord.Name == "letsgo" || e.AudioRecord.Name == "Instruct5") NavBar.Unhighlight(NavBarButton.LetsGo);
         }
 
         public override void AudioManager_AudioStarted(object sender, AudioEventArgs e)
         {
-            if (e.AudioRecord.Name == "letsgo" || e.AudioRecord.Name == "Instruct5") NavBar.Highlight();
+            if (e.AudioRecord.Name == "letsgo" || e.AudioRecord.Name == "Instruct5") NavBar.Highlight(NavBarButton.LetsGo);
         }
     }
 }

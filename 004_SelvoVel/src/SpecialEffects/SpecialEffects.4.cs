@@ -8,7 +8,6 @@ using ValneRex.Components;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Framework;
-using ValneRex.Input;
 using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;

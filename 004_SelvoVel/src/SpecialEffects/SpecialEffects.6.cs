@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using SelvoVel.Extensions;
-using SelvoVel.Properties;
 using QuaviTix;
 using QuaviTix.Extensions;
 using ValneRex;
@@ -14,8 +13,6 @@ using ValneRex.Framework;
 using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;
-using ValneRex.User;
-using XmlExtensions = QuaviTix.Extensions.XmlExtensions;
 
 namespace SelvoVel.SpecialEffects
 {

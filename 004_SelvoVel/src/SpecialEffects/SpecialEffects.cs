@@ -3,18 +3,14 @@ using System.Linq;
 using System.Collections.Generic;
 using SelvoVel.Extensions;
 using QuaviTix.Extensions;
-using ValneRex.Activity;
 using ValneRex.Attributes;
 using ValneRex.Components;
 using ValneRex.Enum;
 using ValneRex.Event;
-using ValneRex.Extensions;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Media;
 using ValneRex.Sprites;
-using ValneRex.Extensions.ActivityExtensions;
-using ValneRex.Helpers;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SelvoVel.Extensions;
 using QuaviTix;
-using ValneRex.Assets.Sprites;
 using ValneRex.Components;
 using ValneRex.Event;
 using ValneRex.Factory;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelvoVel.ReadingAce.SlideManagers;
 using QuaviTix;
 using QuaviTix.Extensions;
 using ValneRex.Components;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using SelvoVel.ReadingAce.SlideManagers;
 using QuaviTix;
 using ValneRex.Components;
 using ValneRex.Event;

@@ -1,0 +1,18 @@
+namespace SelvoVel
+{
+    /// <summary>
+    /// Interaction numbers within a state, for the activities that name them rather than write
+    /// the number: StateManager.Interaction counts 0, 1, 2, ... from the state's first interaction.
+    /// </summary>
+    public static class Interactions
+    {
+        public const int Interaction0 = 0;
+        public const int Interaction1 = 1;
+        public const int Interaction2 = 2;
+        public const int Interaction3 = 3;
+        public const int Interaction4 = 4;
+        public const int Interaction5 = 5;
+        public const int Interaction6 = 6;
+        public const int Interaction7 = 7;
+    }
+}
