@@ -339,7 +339,7 @@ namespace SelvoVel.SpellBall
 
                TimeOutManager.Start(15000);
 
-               NavBar.LegacyShow(visible: false, animate: false);
+               NavBar.LegacyShow(false, false);
 
                ShowLetters(randomize: true);
 
@@ -630,7 +630,7 @@ namespace SelvoVel.SpellBall
          {
             case 0:
 					NavBar.EnableButton(NavBarButton.Finish, false);
-               NavBar.LegacyShow(visible: false, animate: false);
+               NavBar.LegacyShow(false, false);
                UserInput.Enable();
 
                break;
@@ -1354,7 +1354,7 @@ namespace SelvoVel.SpellBall
 
 					TimeOutManager.Start(15000);
 
-               NavBar.LegacyShow(visible: false, animate: false);
+               NavBar.LegacyShow(false, false);
 
 					// First() throws if no ball carries the letter; the fixed tutorial letters
 					// always include "d" and "a".
