@@ -106,6 +106,14 @@ namespace QuaviTix
             return point.X >= X && point.X <= X + Width && point.Y >= Y && point.Y <= Y + Height;
         }
 
+        /// <summary>
+        /// True when the whole of rect lies inside this one; edges are inclusive.
+        /// </summary>
+        public bool Contains(Rect rect)
+        {
+            return Contains(rect.TopLeft) && Contains(rect.BottomRight);
+        }
+
         public static bool operator ==(Rect a, Rect b)
         {
             return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height;

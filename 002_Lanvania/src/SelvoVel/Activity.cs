@@ -270,6 +270,17 @@ namespace SelvoVel
             return TrackDownload(Factory.GraphicFactory.Create(MediaSet, mediaName, parent, readable), waitForDownload);
         }
 
+        /// <summary>
+        /// A graphic that can be drawn on. It is disposed with the activity only when addToList is
+        /// set; otherwise the caller disposes it.
+        /// </summary>
+        public IDrawableGraphic InitializeDrawableGraphic(string mediaName, bool addToList = false)
+        {
+            var graphic = Factory.GraphicFactory.CreateDrawable(MediaSet, mediaName, false, Point.Origin);
+            StateManager.WaitFor(graphic.Download());
+            return addToList ? Track(graphic) : graphic;
+        }
+
         public IVideo InitializeVideo(string videoName, ISprite parent = null, bool waitForDownload = true)
         {
             return TrackDownload(Factory.VideoFactory.Create(AudioManager, MediaSet, videoName, parent), waitForDownload);

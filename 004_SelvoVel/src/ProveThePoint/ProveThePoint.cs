@@ -260,7 +260,7 @@ namespace SelvoVel.ProveThePoint
                     _instructionText.WordWrap = true;
                     _instructionText.FontSize = 18;
                     _instructionText.FontFamily = FontFamily.ArialBold;
-                    _readyButton = _readyButton ?? InitializeButtonSprite("ready", imageName: "ready_highlight");
+                    _readyButton = _readyButton ?? InitializeButtonSprite("ready", depressedName: "ready_highlight");
                     _readyButton.Enable();
                     // Removing the handler before adding it keeps one subscription when this state
                     // runs again for the next passage.
@@ -349,7 +349,7 @@ namespace SelvoVel.ProveThePoint
                     _instruct4Audio = _instruct4Audio ?? InitializeAudio("instruct4", AudioType.OptionSpeech);
                     _instructionText.SetText(
                         "What is the main point of this text? Click on the main point to highlight it. Then click the \"Ready\" button.");
-                    _hintButton = _hintButton ?? InitializeButtonSprite("hint", imageName: "hint_highlight");
+                    _hintButton = _hintButton ?? InitializeButtonSprite("hint", depressedName: "hint_highlight");
                     _hintButton.Enable();
                     _hintButton.Pressed -= HintButtonOnPressed;
                     _hintButton.Pressed += HintButtonOnPressed;

@@ -35,6 +35,29 @@ namespace SelvoVel.ReadAlongComprehension
 
         #endregion State Constants
 
+        #region Interaction Constants
+
+        /// <summary>
+        /// The interactions of a state, in order; the later ones are named after the idle time
+        /// that has passed when they run, each earlier one waiting on an audio or a delay.
+        /// </summary>
+        protected const int PRIMARY_USER_INTERACTION = 0;
+        protected const int SECONDARY_USER_INTERACTION = 1;
+        protected const int THREE_TO_FIVE_SEC_IDLE_INTERACTION = 2;
+        protected const int SIX_TO_EIGHT_SEC_IDLE_INTERACTION = 3;
+        protected const int EIGHT_PLUS_SEC_IDLE_INTERACTION = 4;
+        protected const int EIGHT_TO_TEN_SEC_IDLE_INTERACTION = 4;
+        protected const int TEN_TO_TWELVE_SEC_IDLE_INTERACTION = 5;
+        protected const int TWELVE_TO_FOURTEEN_SEC_IDLE_INTERACTION = 6;
+        protected const int FOURTEEN_PLUS_SEC_IDLE_INTERACTION = 7;
+
+        /// <summary>
+        /// The time-out interval once input is enabled, in milliseconds.
+        /// </summary>
+        protected const int MINIMUM_IDLE_TIMEOUT = TimeOutManagerConstants.DEFAULT_TIMEOUT_INTERVAL_MS;
+
+        #endregion Interaction Constants
+
         #region Constants
 
         private const int _answerTextWidth = 185;

@@ -388,7 +388,7 @@ namespace SelvoVel.SayWhat
                     _replayButton.Enable();
                     // Buttons and the check mark are enabled only now, after the video and prompt,
                     // so input cannot arrive during playback.
-                    EnableUserInput(15000.0, false);
+                    EnableUserInput(15000, false);
                     break;
 
                 default:
@@ -438,7 +438,7 @@ namespace SelvoVel.SayWhat
                     break;
                 case 3:
                     _missingTargetPhraseVideo.Dispose();
-                    EnableUserInput(15000.0, false);
+                    EnableUserInput(15000, false);
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -477,7 +477,7 @@ namespace SelvoVel.SayWhat
                     AudioManager.PlayInstruction(_clickToHearCorrect);
                     _phraseButtons[0].StartFlashing();
                     _close.Dispose();
-                    EnableUserInput(15000.0, false);
+                    EnableUserInput(15000, false);
                     break;
 
                 default:
@@ -614,7 +614,7 @@ namespace SelvoVel.SayWhat
 
                     break;
                 case 3:
-                    EnableUserInput(15000.0);
+                    EnableUserInput(15000);
                     NavBar.Highlight(NavBarButton.March);
 
                     StateManager.WaitFor(AudioManager.PlayInstruction(_clickLetsGo));

@@ -33,10 +33,10 @@ namespace SelvoVel.SillyAnimals
 					// graphic and play the narration instead. Both are handled as an ISprite so
 					// the later steps need no branching until playback.
 					_introSprite = !IsFirstTimeEver
-						? (ISprite) InitializeGraphic("introBackground", notify: false, cache: true)
-						: InitializeVideo("introVideo", autoDispose: true);
-					_sillyAnimals = InitializeAudio("MG_52", AudioType.Narrator, cache: true);
-					_background = InitializeGraphic("background", notify: false, cache: true);
+						? (ISprite) InitializeGraphic("introBackground", waitForDownload: false)
+						: InitializeVideo("introVideo");
+					_sillyAnimals = InitializeAudio("MG_52", AudioType.Narrator);
+					_background = InitializeGraphic("background", waitForDownload: false);
 					break;
 				case 1:
 					_introSprite.Location = Point.Origin;
@@ -97,10 +97,10 @@ namespace SelvoVel.SillyAnimals
 					// reused for every later one.
 					if (_isFirstQuestion)
 					{
-						_matchEachPictureToTheWords = InitializeAudio("MG_30", AudioType.Narrator, cache: true);
-                        _twoOfThesePicturesMatch = InitializeAudio("MG_54", AudioType.Narrator, cache: true);
-						_movethePicturesThatMatch = InitializeAudio("MG_31", AudioType.Narrator, cache: true);
-						_here = InitializeAudio("MG_32", AudioType.Narrator, cache: true);
+						_matchEachPictureToTheWords = InitializeAudio("MG_30", AudioType.Narrator);
+                        _twoOfThesePicturesMatch = InitializeAudio("MG_54", AudioType.Narrator);
+						_movethePicturesThatMatch = InitializeAudio("MG_31", AudioType.Narrator);
+						_here = InitializeAudio("MG_32", AudioType.Narrator);
 						_progressDots = _progressDotsFactory.Create(_datasetData.Questions.Count, 5);
 						StateManager.WaitFor(_progressDots.Download());
 					}
@@ -125,8 +125,8 @@ namespace SelvoVel.SillyAnimals
 					_emptyOptionBoxes = new List<IGraphic>();
 					for (int k = 0; k < NumTargets; k++)
 					{
-						var emptyOptionBox = InitializeGraphic("box", notify: false, cache: true);
-						var emptyOptionBoxHighlight = InitializeGraphic("boxHi", notify: false, cache: true);
+						var emptyOptionBox = InitializeGraphic("box", waitForDownload: false);
+						var emptyOptionBoxHighlight = InitializeGraphic("boxHi", waitForDownload: false);
 						emptyOptionBox.HighlightSprite = emptyOptionBoxHighlight;
 						emptyOptionBoxHighlight.ChangeParentTo(emptyOptionBox, false);
 						_emptyOptionBoxes.Add(emptyOptionBox);
@@ -366,7 +366,7 @@ namespace SelvoVel.SillyAnimals
 
         // Options and Helper functions
 		private OptionBox MakeOptionBox(int questionNum, int boxNum, bool isCorrectWord,
-			PartOfSpeech partOfSpeech)
+			WordType partOfSpeech)
 		{
 			OptionBoxData optionBoxData = new OptionBoxData {
 				BoxRect = new Rect(0, 0, OptionBoxSide, OptionBoxSide),
@@ -381,7 +381,7 @@ namespace SelvoVel.SillyAnimals
 
 			// Nouns get a still picture. Every other part of speech gets an animated box, which is
 			// played in AskQuestion and stopped when it is picked wrongly.
-			if(partOfSpeech != PartOfSpeech.Noun)
+			if(partOfSpeech != WordType.Noun)
 				optionBox = new AnimationOptionBox(MediaSet, Factory.RectangleFactory, Factory.GraphicFactory, Factory.AnimationFactory, Factory.AudioFactory, Factory.ActivityTimerFactory, optionBoxData);
 			else
 				optionBox = new GraphicOptionBox (MediaSet, Factory.RectangleFactory, Factory.GraphicFactory, Factory.AudioFactory, Factory.ActivityTimerFactory, optionBoxData);
@@ -569,9 +569,9 @@ namespace SelvoVel.SillyAnimals
 					_pickedBlank.Visible = false;
 					break;
 				case 1:
-					_correctSound = InitializeAudio("MG_correct", AudioType.Sound, cache: true);
-					_putTheOther = InitializeAudio("MG_33", AudioType.Narrator, cache: true);
-					_correctNarratorFeedback = InitializeAudio(RandomFeedbackAudioName(RandomFactory), AudioType.Feedback, cache: true);
+					_correctSound = InitializeAudio("MG_correct", AudioType.Sound);
+					_putTheOther = InitializeAudio("MG_33", AudioType.Narrator);
+					_correctNarratorFeedback = InitializeAudio(RandomFeedbackAudioName(RandomFactory), AudioType.Feedback);
 					_answerCorrectFeedbackAudioSequence = InitializeAudioSequence(
 						_correctSound,
 						_correctNarratorFeedback,
@@ -619,9 +619,9 @@ namespace SelvoVel.SillyAnimals
 					_progressDots.SetStatus(ProgressStatus.NeedsHelpGetting, _questionIndex);
 					break;
 				case 1:
-					_incorrectSound = InitializeAudio("MG_incorrect", AudioType.Sound, cache: true);
-					_moveThisOne = InitializeAudio("MG_35", AudioType.Narrator, cache: true);
-					_inThisPicture = InitializeAudio("MG_26", AudioType.Narrator, cache: true);
+					_incorrectSound = InitializeAudio("MG_incorrect", AudioType.Sound);
+					_moveThisOne = InitializeAudio("MG_35", AudioType.Narrator);
+					_inThisPicture = InitializeAudio("MG_26", AudioType.Narrator);
 
 					_inThisPictureAudioSequence = InitializeAudioSequence(_inThisPicture, _pickedOption.BoxAudio);
 					break;
@@ -729,13 +729,13 @@ namespace SelvoVel.SillyAnimals
 				case 1:
 					// The audio differs for earning exactly one sticker versus several.
 					string earnStickerAudioName = _totalQuestionsCorrect == 1 ? "MG_59" : "MG_58";
-					_sillyAnimalEarnedAudio = InitializeAudio(earnStickerAudioName, AudioType.Narrator, cache: true);
+					_sillyAnimalEarnedAudio = InitializeAudio(earnStickerAudioName, AudioType.Narrator);
 
-					_animalsBackground = InitializeGraphic("chooseOneBackground", notify: false, cache: true);
+					_animalsBackground = InitializeGraphic("chooseOneBackground", waitForDownload: false);
 
 					if (_totalQuestionsCorrect > 1)
 					{
-						_chooseOneText = InitializeGraphic("chooseOneText", notify: false, cache: true);
+						_chooseOneText = InitializeGraphic("chooseOneText", waitForDownload: false);
 					}
 					
 					_animalsToChooseFrom = new List<IGraphic>();
@@ -750,7 +750,7 @@ namespace SelvoVel.SillyAnimals
 					for (int i = 0; i < _totalQuestionsCorrect; ++i)
 					{
 						string animalName = AnimalMediaName((Animal)animalSpan[i], variantSpan[i]);
-						IGraphic animal = InitializeGraphic(animalName, notify: false, cache: true);
+						IGraphic animal = InitializeGraphic(animalName, waitForDownload: false);
 						_animalsToChooseFrom.Add(animal);
 					}
 
@@ -860,9 +860,9 @@ namespace SelvoVel.SillyAnimals
 			switch (StateManager.Interaction)
 			{
 				case 0:
-					_moveAnimalsOnTheScreen = InitializeAudio("MG_61", AudioType.Narrator, cache: true);
-					_whenYoureFinished = InitializeAudio("MG_62", AudioType.Narrator, cache: true);
-					_clickLetsGo = InitializeAudio("MG_25", AudioType.Narrator, cache: true);
+					_moveAnimalsOnTheScreen = InitializeAudio("MG_61", AudioType.Narrator);
+					_whenYoureFinished = InitializeAudio("MG_62", AudioType.Narrator);
+					_clickLetsGo = InitializeAudio("MG_25", AudioType.Narrator);
 
 					_savedAnimals = new List<IGraphic>();
 					// The three saved lists are parallel: entry i of each describes the same
@@ -882,14 +882,14 @@ namespace SelvoVel.SillyAnimals
 
 					for (int i = 0; i < animals.Count; ++i)
 					{
-						IGraphic animal = InitializeGraphic(AnimalMediaName(animals[i], variants[i]), notify: false, cache: true);
+						IGraphic animal = InitializeGraphic(AnimalMediaName(animals[i], variants[i]), waitForDownload: false);
 						animal.Location = points[i];
 						_savedAnimals.Add(animal);
 					}
 
 					_animalSceneBackground = InitializeGraphic(
 						AnimalSceneBackgroundName(numScenesCompleted + 1),
-						notify: false, cache: true);
+						waitForDownload: false);
 					break;
 				case 1:
 					_clickLetsGo.Started += ClickLetsGoStarted;
@@ -944,7 +944,7 @@ namespace SelvoVel.SillyAnimals
 							new Point (_pickedAnimal.Width/2.0, _pickedAnimal.Height/2.0);
 						
 						StateManager.WaitFor(_pickedAnimal.SlideTo(_pickedAnimalPoint, StandardTweenDuration));
-						StateManager.WaitFor(_pickedAnimal.ResizeTo(AnimalScaleFactor, StandardTweenDuration, notify: true));
+						StateManager.WaitFor(_pickedAnimal.ResizeTo(AnimalScaleFactor, StandardTweenDuration));
 					}
 					break;
 				case 4:
@@ -1092,7 +1092,7 @@ namespace SelvoVel.SillyAnimals
 							_savedAnimals[i].Disable ();
 						}
 						AudioManager.PlayInstruction(_clickLetsGo);
-					}, oneShot: false);
+					}, repeats: true);
 					_someCorrectTimer.Start();
 					break;
 				default:
@@ -1109,7 +1109,7 @@ namespace SelvoVel.SillyAnimals
 			switch (StateManager.Interaction)
 			{
 				case 0:
-					_niceTryKeepPracticing = InitializeAudio("MG_60", AudioType.Narrator, cache: true);
+					_niceTryKeepPracticing = InitializeAudio("MG_60", AudioType.Narrator);
 					break;
 				case 1:
 					StateManager.WaitFor(AudioManager.Play(_niceTryKeepPracticing));

@@ -41,9 +41,9 @@ namespace SelvoVel.SillyAnimals
                                 {
                                     // A TargetWord entry that is not a string makes this cast
                                     // throw; TargetWordType is read as an int and cast to
-                                    // PartOfSpeech without a range check.
+                                    // WordType without a range check.
                                     TargetWord = (string)question["TargetWord"],
-                                    TargetWordType = (PartOfSpeech)Convert.ToInt32(question["TargetWordType"])
+                                    TargetWordType = (WordType)Convert.ToInt32(question["TargetWordType"])
                                 }).ToList()
                    };
         }
