@@ -107,6 +107,26 @@ namespace QuaviTix
         }
 
         /// <summary>
+        /// Width times height.
+        /// </summary>
+        public double Area
+        {
+            get { return Width * Height; }
+        }
+
+        /// <summary>
+        /// The overlap of this rect and rect; an empty Rect (0, 0, 0, 0) when they do not overlap.
+        /// </summary>
+        public Rect Intersection(Rect rect)
+        {
+            var left = System.Math.Max(Left, rect.Left);
+            var top = System.Math.Max(Top, rect.Top);
+            var right = System.Math.Min(Right, rect.Right);
+            var bottom = System.Math.Min(Bottom, rect.Bottom);
+            return right > left && bottom > top ? new Rect(left, top, right - left, bottom - top) : new Rect(0, 0, 0, 0);
+        }
+
+        /// <summary>
         /// True when the whole of rect lies inside this one; edges are inclusive.
         /// </summary>
         public bool Contains(Rect rect)

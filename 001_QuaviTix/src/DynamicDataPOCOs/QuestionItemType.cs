@@ -12,6 +12,8 @@ namespace QuaviTix.DynamicDataPOCOs
         Scaffolding,
         Unknown,
         SkillName,
-        DatasetName
+        DatasetName,
+        TargetWord,
+        Stem
     }
 }

@@ -507,6 +507,14 @@ namespace SelvoVel
             return RandomFactory.Next(max);
         }
 
+        /// <summary>
+        /// A random integer from min to max - 1, from the activity's random factory.
+        /// </summary>
+        protected int Random(int min, int max)
+        {
+            return RandomFactory.Next(min, max);
+        }
+
         #endregion
 
         #region Waiting

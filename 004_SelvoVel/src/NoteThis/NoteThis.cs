@@ -479,7 +479,7 @@ namespace SelvoVel.NoteThis
             switch (StateManager.Interaction)
             {
                 case 0:
-                    _introVid = InitializeVideo(IsFirstTimeEver ? "long_intro" : "short_intro", removeOnStateChange: true);
+                    _introVid = InitializeVideo(IsFirstTimeEver ? "long_intro" : "short_intro");
                     break;
                 case 1:
                     _introVid.Location = Origin;
@@ -498,7 +498,7 @@ namespace SelvoVel.NoteThis
                     break;
                 case 4:
                     _introVid.Dispose();
-                    _pageTurn = InitializeVideo("pageTurn", removeOnStateChange: true);
+                    _pageTurn = InitializeVideo("pageTurn");
                     break;
                 case 5:
                     StateManager.GoToState(WordModelingState);
@@ -521,14 +521,14 @@ namespace SelvoVel.NoteThis
                     _pageTurn.Location = Origin;
                     _pageTurn.ZIndex = NewpageZ;
                     _pageTurn.Visible = false;
-                    _notebookOpen = InitializeGraphic("notebook_open", removeOnStateChange: false, visible: true);
+                    _notebookOpen = InitializeGraphic("notebook_open");
                     _desktop = InitializeGraphic("desktop");
 
                     InitializeCards();
 
                     InitializeInstruct1And2();
-                    _correctSfx = InitializeAudio("correctSfx", type: AudioType.SoundEffect);
-                    _incorrectSfx = InitializeAudio("incorrectSfx", type: AudioType.SoundEffect);
+                    _correctSfx = InitializeAudio("correctSfx", audioType: AudioType.SoundEffect);
+                    _incorrectSfx = InitializeAudio("incorrectSfx", audioType: AudioType.SoundEffect);
                     break;
 
                 case 1: // sets highlights of cards
@@ -640,7 +640,8 @@ namespace SelvoVel.NoteThis
                     EnableStickies();
                     break;
                 case 9:
-                    EnableUserInput(remindAfterDefaultReminderTime: false);
+                    EnableUserInput();
+                    TimeOutManager.Stop();
                     break;
                 case 10:
                     AudioManager.PlayInstruction(new AudioSequence(_instruction2, _words[_wordNum - 1]));
@@ -767,7 +768,8 @@ namespace SelvoVel.NoteThis
                 case 4:
                     _arrow.FadeOut(1000);
                     _grabbedSticky.StopFlashing();
-                    EnableUserInput(remindAfterDefaultReminderTime: false);
+                    EnableUserInput();
+                    TimeOutManager.Stop();
                     foreach (IGraphic s in _stickyNotes)
                     {
                         s.Disable();
@@ -797,7 +799,7 @@ namespace SelvoVel.NoteThis
                     }
                     if (_letterSlideSfx == null)
                     {
-                        _letterSlideSfx = InitializeAudio("letterSlide", type: AudioType.SoundEffect);
+                        _letterSlideSfx = InitializeAudio("letterSlide", audioType: AudioType.SoundEffect);
                     }
                     break;
                 case 1:
@@ -893,7 +895,8 @@ namespace SelvoVel.NoteThis
                     _recordNormal.Enable();
                     break;
                 case 4:
-                    EnableUserInput(remindAfterDefaultReminderTime: false);
+                    EnableUserInput();
+                    TimeOutManager.Stop();
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -1089,7 +1092,8 @@ namespace SelvoVel.NoteThis
                     break;
                 case 5:
                     // User Input States
-                    EnableUserInput(remindAfterDefaultReminderTime: false);
+                    EnableUserInput();
+                    TimeOutManager.Stop();
                     break;
 
                 default:
@@ -1280,7 +1284,8 @@ namespace SelvoVel.NoteThis
                     break;
                 case 3:
                     AudioManager.Play(_instruction14);
-                    EnableUserInput(remindAfterDefaultReminderTime: false);
+                    EnableUserInput();
+                    TimeOutManager.Stop();
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -1360,7 +1365,8 @@ namespace SelvoVel.NoteThis
                     StateManager.WaitFor(AudioManager.PlayInstruction(new AudioSequence(_instruction4, _words[_wordNum - 1])));
                     break;
                 case 3:
-                    EnableUserInput(remindAfterDefaultReminderTime: false);
+                    EnableUserInput();
+                    TimeOutManager.Stop();
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -1386,7 +1392,7 @@ namespace SelvoVel.NoteThis
                     _stickersheet.ZIndex = OverPageZ;
                     for (int i = 1; i <= StickerCount; i++)
                     {
-                        _stickers.Add(InitializeGraphic("sticker_" + _savedBiome.ToString().ToLower() + "_" + i, removeOnStateChange: true));
+                        _stickers.Add(InitializeGraphic("sticker_" + _savedBiome.ToString().ToLower() + "_" + i));
                         IGraphic sticker = _stickers[i - 1];
                         sticker.Location = StickersheetStart;
                         sticker.ZIndex = OverPageZ;
@@ -1446,7 +1452,8 @@ namespace SelvoVel.NoteThis
                     SlideStickersAndSheet();
                     break;
                 case 3:
-                    EnableUserInput(remindAfterDefaultReminderTime: false);
+                    EnableUserInput();
+                    TimeOutManager.Stop();
                     AudioManager.PlayInstruction(_instruction15);
                     break;
                 default:
@@ -1505,7 +1512,8 @@ namespace SelvoVel.NoteThis
                     if (_letsGoClicked)
                         LetsGo();
                     else
-                        EnableUserInput(remindAfterDefaultReminderTime: false);
+                        EnableUserInput();
+                        TimeOutManager.Stop();
                     break;
                 default:
                     StateManager.RepeatInteraction();

@@ -1170,7 +1170,7 @@ namespace SelvoVel.PutItThere {
         }
 
         private void _rotateSpiral() {
-            _UISpiral.Rotate(_UISpiral.Rotation + 10, new Point(555, 514));
+            _UISpiral.Rotate(_UISpiral.Rotation + 10, false);
         }
 
         private int getSceneType() {

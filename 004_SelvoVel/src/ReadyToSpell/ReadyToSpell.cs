@@ -20,6 +20,7 @@ namespace SelvoVel.ReadyToSpell
     {
         #region Constants
         private const int TEXT_SIZE = 60;
+        private const int DEFAULT_USER_TIMEOUT_15_SECONDS = TimeOutManagerConstants.DEFAULT_TIMEOUT_INTERVAL_MS;
         private const int CORRECT_TEXT_SIZE = 40;
         private const int NUM_STICKYNOTES = 8;
         private const int NUM_DASHES = 6;

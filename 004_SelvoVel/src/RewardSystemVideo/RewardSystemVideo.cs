@@ -12,15 +12,6 @@ namespace SelvoVel.RewardSystemVideo
   [ActivityVisibility(ReleaseLevel.Debug, ReleaseVisibility.Prominent)]
   public class RewardSystemVideo : Activity
   {
-    /// <summary>
-    /// The activity's states; the state manager starts at 1.
-    /// </summary>
-    private enum State
-    {
-      WaitForMediaSet = 1,
-      PlayVideo
-    }
-
     private readonly IVideoFactory _videoFactory;
     private IMediaSet mediaSet;
     private IVideo _video;
