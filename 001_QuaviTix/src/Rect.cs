@@ -52,6 +52,16 @@ namespace QuaviTix
             get { return Y + Height; }
         }
 
+        public double XMin
+        {
+            get { return X; }
+        }
+
+        public double YMin
+        {
+            get { return Y; }
+        }
+
         public double XMax
         {
             get { return X + Width; }

@@ -911,7 +911,7 @@ namespace SelvoVel.SlingshotTemplate
             // tracers and a span of (200, -400), each step is (50, -100).
             var size = clamped - start;
             //divide into equal segments
-            size /= _tracers.Count;
+            size = size.Scale(1.0 / _tracers.Count);
 
             //position tracers accordingly
             _tracers.First().Location = start + size;

@@ -431,7 +431,7 @@ namespace SelvoVel.SoundPlay
                     _instruct2.Stopped += (param0, param1) => _screen.Unhighlight();
                     
                     //Sound check splitting up the word
-                    _wordSounds = InitializeAudioSequence(false);
+                    _wordSounds = InitializeAudioSequence();
                     // The _data array is zero-based while words are numbered from 1, so word n
                     // reads entry n - 1. The number of sound clips loaded follows NumberOfSounds
                     // for that word.

@@ -28,7 +28,12 @@ namespace ValneRex.Framework {
 			Background,
 			Backup,
 			Literal,
-			TimeOut
+			TimeOut,
+			FirstTime,
+			GetReady,
+			Normal,
+			Outro,
+			ProgressNormal
 		};
 
 		public enum KnownAudioBundleIDs
@@ -51,6 +56,9 @@ namespace ValneRex.Framework {
 			None
 			, SkillName
 			, TargetAudio
+			, CorrectAnswerAudio
+			, MediaName
+			, One
 		}
 
 		public enum Conditions
@@ -69,6 +77,9 @@ namespace ValneRex.Framework {
 			, Sequence
 			, Map
 			, Random
+			, PlayAllSequentially
+			, PlayOnePerSceneInOrder
+			, PlayOneRandomly
 		}
 		#endregion
 		#region Fields
