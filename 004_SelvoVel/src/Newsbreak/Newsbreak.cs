@@ -246,7 +246,7 @@ namespace SelvoVel.Newsbreak
                     // On resume the article page is never built, so the image is neither loaded
                     // nor laid out. SetupScrollPane is the only user of _articleImage.
                     if (!_skipFirstRead)
-                        _articleImage = InitializeGraphic(MediaSet, "ArticleImage" + DataSet);
+                        _articleImage = InitializeGraphic("ArticleImage" + DataSet);
                     _browserHeader.Resize(ACTIVITY_WIDTH, _browserHeader.Height);
                     _browserHeader.Location = Point.Origin;
                     _browserHeader.ZIndex = 100;
@@ -264,7 +264,7 @@ namespace SelvoVel.Newsbreak
 
                 case 3:
                     _splashScreen.Dispose();
-                    InitializeRectangleSprite(new Rect(0, 0, ACTIVITY_WIDTH, ACTIVITY_HEIGHT), Colors.White);
+                    InitializeRectangleSprite(new Rect(0, 0, ACTIVITY_WIDTH, ACTIVITY_HEIGHT)).SetColor(Colors.White);
                     // A resumed session goes to the question, which then forwards to the
                     // first-incorrect narration.
                     StateManager.GoToState(_skipFirstRead ? MainIdeaQuestionState : ReadArticleState);

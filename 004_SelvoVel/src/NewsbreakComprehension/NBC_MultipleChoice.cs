@@ -17,7 +17,7 @@ namespace SelvoVel.NewsbreakComprehension
         {
             // With a main idea this type is reported as SUPPORT_IDEA rather than a main-idea
             // multiple choice.
-            ComprehensionQuestionType = mainIdea == null ? NewsbreakComprehensionQuestionType.MULTIPLE_CHOICE : NewsbreakComprehensionQuestionType.SUPPORT_IDEA;
+            ComprehensionQuestionType = mainIdea == null ? NewsbreakComprehensionQuestionType.MultipleChoice : NewsbreakComprehensionQuestionType.SupportingDetail;
         }
 
         protected override void SelectAnswer(int index)

@@ -27,14 +27,14 @@ namespace SelvoVel.NewsbreakComprehension
         public NBC_MultipleCorrect(NbComprehensionQuestionData questionData, IMediaSet mediaSet, IFactory componentFactory, uint questionWidth, IMultipleCorrectFactory multipleCorrectFactory, string mainIdea=null)
             : base(questionData, componentFactory, questionWidth, mainIdea)
         {
-            ComprehensionQuestionType = mainIdea == null ? NewsbreakComprehensionQuestionType.MULTIPLE_CORRECT : NewsbreakComprehensionQuestionType.MULTIPLE_CORRECT_MAINIDEA;
+            ComprehensionQuestionType = mainIdea == null ? NewsbreakComprehensionQuestionType.MultipleCorrect : NewsbreakComprehensionQuestionType.SupportingDetails;
             _questionWidth = questionWidth;
             var correctAnswers = questionData.CorrectAnswers;
             // An answer is marked correct by matching its text, so two answers with identical text
             // would both be treated as correct.
             var answers = questionData.Answers.Select(answer => new Answer(correctAnswers.Contains(answer), answer)).ToList();
 
-            var data = new MultCorrectData(new Question(questionData.QuestionText), answers)
+            var data = new MultCorrectData(new Dictionary<string, Question> { { "Text", new Question(questionData.QuestionText) } }, answers)
             {
                 MediaSet = mediaSet,
                 Width = questionWidth,
@@ -67,7 +67,7 @@ namespace SelvoVel.NewsbreakComprehension
                 box.Pressed += (sender, args) =>
                 {
                     SelectAnswer(index);
-                    _answerSelected.RaiseEvent(this);
+                    _answerSelected.RaiseEvent<AnswerSelectedEventArgs>(this, null);
                 };
                 AnswerBoxes.Add(box);
             }

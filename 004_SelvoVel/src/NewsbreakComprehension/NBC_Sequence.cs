@@ -52,7 +52,7 @@ namespace SelvoVel.NewsbreakComprehension
 
         public override List<ISprite> AllAnswers
         {
-            get { return _dragToOrderComponent.TextList().OrderBy(x => x.CorrectIndex).Select(x => x.CorrectMarkGraphic).ToList(); }
+            get { return _dragToOrderComponent.TextList().OrderBy(x => x.CorrectIndex).Select(x => (ISprite)x.CorrectMarkGraphic).ToList(); }
         }
 
         public override List<int> CorrectAnswers
@@ -71,12 +71,12 @@ namespace SelvoVel.NewsbreakComprehension
         {
             // Marks are sorted by correct index so that entry i belongs to the statement whose
             // expected position is i.
-            get { return _dragToOrderComponent.TextList().OrderBy(x => x.CorrectIndex).Select(x => x.CorrectMarkGraphic).ToList(); }
+            get { return _dragToOrderComponent.TextList().OrderBy(x => x.CorrectIndex).Select(x => (ISprite)x.CorrectMarkGraphic).ToList(); }
         }
 
         public override List<ISprite> IncorrectMarks
         {
-            get { return _dragToOrderComponent.TextList().OrderBy(x => x.CorrectIndex).Select(x => x.IncorrectMarkGraphic).ToList(); }
+            get { return _dragToOrderComponent.TextList().OrderBy(x => x.CorrectIndex).Select(x => (ISprite)x.IncorrectMarkGraphic).ToList(); }
         }
 
         public override int GetRemainingResponses()

@@ -557,8 +557,7 @@ namespace SelvoVel.NewsbreakComprehension
                 ARTICLE_BODY_WIDTH, // Width
                 ACTIVITY_HEIGHT - _browserHeader.Height - TOP_MARGIN * 2 - 30, // Height
                 _upButton, // Up button
-                _downButton, // Down button
-                isWidthIncludeScrollBar: true); // Ignore width of scroll bar
+                _downButton); // Down button
             // The pane sits 30 pixels below the header, which matches the 30 taken from its
             // height.
             _questionScrollPane.Location = new Point(TOP_MARGIN, _browserHeader.Height + 30); // instead of the 10 pixels in the LAYOUT_BUFFER constant to make it more readable

@@ -147,16 +147,16 @@ namespace SelvoVel.ReadingAce
 
                     // Videos and audio are created only when absent, so re-entering a state reuses
                     // them.
-                    _splashVideo = _splashVideo ?? InitializeVideo("splash", centerOnScreen: true);
+                    _splashVideo = _splashVideo ?? InitializeVideo("splash");
 
                     break;
                 case 1:
                     _splashVideo.Location = new Point(0, 0);
                     StateManager.WaitFor(_splashVideo.Play());
 
-                    _clickSfx = InitializeAudio("clickSFX", type: AudioType.Sfx, centerOnScreen: true);
-                    _correctSfx = InitializeAudio("correctSFX", type: AudioType.Sfx, centerOnScreen: true);
-                    _incorrectSfx = InitializeAudio("incorrectSFX", type: AudioType.Sfx, centerOnScreen: true);
+                    _clickSfx = InitializeAudio("clickSFX", audioType: AudioType.Sfx);
+                    _correctSfx = InitializeAudio("correctSFX", audioType: AudioType.Sfx);
+                    _incorrectSfx = InitializeAudio("incorrectSFX", audioType: AudioType.Sfx);
 
                     break;
                 case 2:
@@ -182,7 +182,7 @@ namespace SelvoVel.ReadingAce
                     _splashVideo.SafeDispose();
                     _splashVideo = null;
 
-                    _introVideo = _introVideo ?? InitializeVideo("intro", centerOnScreen: true);
+                    _introVideo = _introVideo ?? InitializeVideo("intro");
 
                     break;
                 case 1:
@@ -237,7 +237,7 @@ namespace SelvoVel.ReadingAce
                     // Layout waits until every question's media has downloaded.
                     StateManager.WaitFor(_questions.SelectMany(q => q.Download()).ToArray());
 
-                    _readyButton = _readyButton ?? InitializeButtonSprite("ready", highlightSpriteName: "ready_highlight");
+                    _readyButton = _readyButton ?? InitializeButtonSprite("ready", highlightName: "ready_highlight");
                     _readyButton.Enable();
                     // Removing before adding keeps one handler attached even though this state
                     // runs once per group with the same button.
@@ -658,7 +658,7 @@ namespace SelvoVel.ReadingAce
             // pop-up 600 by 400 and text 400 wide gives x 100.
             _popUpText.Location = new Point(_popUp.Width/2, _popUp.Height/2) - new Point(_popUpText.Width/2, _popUpText.Height/2);
 
-            _popUpButton = _popUpButton ?? InitializeButtonSprite("ready", highlightSpriteName: "ready_highlight", parent: _popUp);
+            _popUpButton = _popUpButton ?? InitializeButtonSprite("ready", highlightName: "ready_highlight", parent: _popUp);
             _popUpButton.Enable();
             _popUpButton.Pressed -= OnPopUpPressed;
             _popUpButton.Pressed += OnPopUpPressed;

@@ -15,6 +15,14 @@ namespace ValneRex.Components
 		/// Width of the area that shows content, which can differ from the pane width once a
 		/// scrollbar is shown.
 		/// </summary>
+		double X { get; }
+
+		double Y { get; }
+
+		double Width { get; }
+
+		double Height { get; }
+
 		double VisibleWidth { get; }
 		
 		/// <summary>

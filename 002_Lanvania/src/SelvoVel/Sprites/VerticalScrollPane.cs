@@ -85,6 +85,29 @@ namespace SelvoVel.Sprites
             }
         }
 
+        public double X
+        {
+            get { return _pane.Location.X; }
+        }
+
+        public double Y
+        {
+            get { return _pane.Location.Y; }
+        }
+
+        /// <summary>
+        /// The whole pane's size, scroll bar included.
+        /// </summary>
+        public double Width
+        {
+            get { return _pane.Width; }
+        }
+
+        public double Height
+        {
+            get { return _pane.Height; }
+        }
+
         public bool Visible
         {
             get { return _pane.Visible; }

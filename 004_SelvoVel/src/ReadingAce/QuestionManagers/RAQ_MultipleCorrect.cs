@@ -23,6 +23,88 @@ namespace SelvoVel.ReadingAce.QuestionManagers
 		protected readonly IMultipleCorrect _subComponent = null;
 		private readonly List<IRectangleSprite> _fakeHighlights = null;
 
+		/// <summary>
+		/// The question text sits at the top; the answers, each a box and its text, are listed
+		/// below it by the multiple-correct component in a random order, the ones in
+		/// correctAnswers being right. Each answer has a tinted box behind it, shown by
+		/// FakeHighlightBox.
+		/// </summary>
+		public RAQ_MultipleCorrect(IMediaSet mediaSet, IFactory componentFactory, IMultipleCorrectFactory multipleCorrectFactory, string question, IEnumerable<string> answers, IEnumerable<string> correctAnswers, IAudioManager audioManager = null)
+			: base(mediaSet, componentFactory, audioManager)
+		{
+			// Set up question.
+			Question = componentFactory.TextFactory.Create(question, ContainerSprite);
+			Question.FontFamily = FontFamily.OpenSans;
+			Question.FontSize = 20;
+			Question.Location = new Point(0, 0);
+			Question.Width = 285;
+
+			// Set up answers; the component's own question area stays blank.
+			var correct = correctAnswers.ToList();
+			var data = new MultCorrectData(
+				new Dictionary<string, Question> { { DICT_STRING, new Question(string.Empty) } },
+				answers.Select(answer => new Answer(correct.Contains(answer), answer)).ToList())
+			{
+				MediaSet = mediaSet,
+				Width = 315,
+				QuestionAreaWidth = 315,
+				AnswerAreaWidth = 315,
+				TextFontSize = 20,
+				Orientation = ValneRex.Enum.Orientation.Vertical,
+				QuestionBoxName = BLANK_SPRITE,
+				QuestionBoxHighlightName = BLANK_SPRITE,
+				QuestionBoxDimName = BLANK_SPRITE,
+				AnswerBoxName = GetBoxMark(),
+				AnswerBoxDimName = GetBoxMark(),
+				AnswerBoxHighlightName = GetBoxSelectedMark(),
+				CorrectBoxName = CORRECT_MARK,
+				IncorrectBoxName = INCORRECT_MARK,
+				Randomize = true
+			};
+			_subComponent = multipleCorrectFactory.CreateWithMediaset(data);
+			_subComponent.ChangeParentTo(ContainerSprite);
+			_subComponent.AnswerSelected += OnAnswerSelected;
+			foreach (var text in _subComponent.AnswerTexts)
+			{
+				text.Pressed += OnAnswerTextSelected;
+			}
+
+			_fakeHighlights = new List<IRectangleSprite>();
+			foreach (var answer in _subComponent.Answers())
+			{
+				var highlight = componentFactory.RectangleFactory.Create(new Rect(0, 0, 315, 30), ContainerSprite);
+				highlight.SetColor(FILL_HIGHLIGHT_COLOR);
+				highlight.ZIndex = -1;
+				highlight.Visible = false;
+				_fakeHighlights.Add(highlight);
+			}
+			Question.SetHighlightColor(TEXT_HIGHLIGHT_COLOR);
+		}
+
+		/// <summary>
+		/// Lists the answers below the question, one a row, each tinted box behind its row.
+		/// </summary>
+		public override void Layout()
+		{
+			_subComponent.Location = new Point(0, Question.Height + 10);
+			_subComponent.LayoutQuestionAndAnswers();
+			var y = 0.0;
+			for (var i = 0; i < _subComponent.Answers().Count; i++)
+			{
+				var box = _subComponent.Answers()[i];
+				var text = _subComponent.GetAnswerText(i);
+				box.Location = new Point(0, y);
+				text.Location = new Point(box.Width + 10, y);
+				text.Width = 315 - box.Width - 10;
+				var rowHeight = System.Math.Max(box.Height, text.Height);
+				_fakeHighlights[i].Location = new Point(0, _subComponent.Location.Y + y);
+				_fakeHighlights[i].Height = rowHeight;
+				y += rowHeight + 10;
+			}
+			ContainerSprite.Height = _subComponent.Location.Y + y;
+			base.Layout();
+		}
+
 		public override List<ISprite> AllAnswers
 		{
 			get { return new List<ISprite>(_subComponent.Answers()); }

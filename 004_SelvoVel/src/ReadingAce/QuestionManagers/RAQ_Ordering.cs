@@ -47,7 +47,7 @@ namespace SelvoVel.ReadingAce.QuestionManagers
 
 		public override List<ISprite> AllAnswers
 		{
-			get { return _subComponent.TextList().OrderBy(x => x.CorrectIndex).Select(x => x.CorrectMarkGraphic).ToList(); }
+			get { return _subComponent.TextList().OrderBy(x => x.CorrectIndex).Select(x => (ISprite)x.CorrectMarkGraphic).ToList(); }
 		}
 		public override List<int> CorrectAnswers
 		{
@@ -63,14 +63,14 @@ namespace SelvoVel.ReadingAce.QuestionManagers
 		{
 			get
 			{
-				return _subComponent.TextList().OrderBy(x => x.CorrectIndex).Select(x => x.CorrectMarkGraphic).ToList();
+				return _subComponent.TextList().OrderBy(x => x.CorrectIndex).Select(x => (ISprite)x.CorrectMarkGraphic).ToList();
 			}
 		}
 		public override List<ISprite> IncorrectMarks
 		{
 			get
 			{
-				return _subComponent.TextList().OrderBy(x => x.CorrectIndex).Select(x => x.IncorrectMarkGraphic).ToList();
+				return _subComponent.TextList().OrderBy(x => x.CorrectIndex).Select(x => (ISprite)x.IncorrectMarkGraphic).ToList();
 			}
 		}
 

@@ -53,7 +53,7 @@ namespace SelvoVel.ReadingAce.QuestionManagers {
             Question.SetHighlightColor(TEXT_HIGHLIGHT_COLOR);
         }
 
-        public sealed override List<ISprite> AllAnswers { get { return _subComponent.SelectableCells.Select(c => c.Checkbox).ToList(); } }
+        public sealed override List<ISprite> AllAnswers { get { return _subComponent.SelectableCells.Select(c => (ISprite)c.Checkbox).ToList(); } }
         /// <summary>
         /// Indices of true entries in the key; e.g. {false, true, true} gives {1, 2}. The key is
         /// assumed to have one entry per selectable cell.
@@ -74,8 +74,8 @@ namespace SelvoVel.ReadingAce.QuestionManagers {
         /// These mark lists are rebuilt from the cells on each read, so they stay parallel to
         /// SelectableCells and ResponseAnswers.
         /// </summary>
-        public sealed override List<ISprite> CorrectMarks { get { return _subComponent.SelectableCells.Select(c => c.CorrectMark).ToList(); } }
-        public sealed override List<ISprite> IncorrectMarks { get { return _subComponent.SelectableCells.Select(c => c.IncorrectMark).ToList(); } }
+        public sealed override List<ISprite> CorrectMarks { get { return _subComponent.SelectableCells.Select(c => (ISprite)c.CorrectMark).ToList(); } }
+        public sealed override List<ISprite> IncorrectMarks { get { return _subComponent.SelectableCells.Select(c => (ISprite)c.IncorrectMark).ToList(); } }
 
         public sealed override bool IsAnswered() {
             return _subComponent.SelectableCells.Any(i => i.IsSelected());

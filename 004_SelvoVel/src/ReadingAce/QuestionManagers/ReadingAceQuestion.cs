@@ -99,27 +99,27 @@ namespace SelvoVel.ReadingAce.QuestionManagers
         /// <summary>
         /// The list of all answers for the question.
         /// </summary>
-        public virtual List<ISprite> AllAnswers { get; private set; }
+        public virtual List<ISprite> AllAnswers { get; protected set; }
 
         /// <summary>
         /// The list of all the answers deemed correct.
         /// </summary>
-        public virtual List<int> CorrectAnswers { get; private set; }
+        public virtual List<int> CorrectAnswers { get; protected set; }
 
         /// <summary>
         /// The list of all the answers selected.
         /// </summary>
-        public virtual List<int> ResponseAnswers { get; private set; }
+        public virtual List<int> ResponseAnswers { get; protected set; }
 
         /// <summary>
         /// The list of correct marks.
         /// </summary>
-        public virtual List<ISprite> CorrectMarks { get; private set; }
+        public virtual List<ISprite> CorrectMarks { get; protected set; }
 
         /// <summary>
         /// The list of incorrect marks.
         /// </summary>
-        public virtual List<ISprite> IncorrectMarks { get; private set; }
+        public virtual List<ISprite> IncorrectMarks { get; protected set; }
 
         /// <summary>
         /// The display used to signal intent to move to the next question.
