@@ -795,7 +795,7 @@ namespace SelvoVel.ResponseToText
             _autoSave = InitializeActivityTimer(AUTOSAVE_INCREMENT, AutoSave);
             // The timer is not single-tick, so it fires every _totalTime ms. The first tick ends
             // the activity.
-            _timer = InitializeActivityTimer(_totalTime, EndGame, singleTick: false);
+            _timer = InitializeActivityTimer(_totalTime, EndGame, repeats: true);
             _decrementTimeLeft.Start();
             _autoSave.Start();
             _timer.Start();

@@ -171,7 +171,7 @@ namespace SelvoVel.SolveIt
 					StateManager.WaitFor(_progressDots.Download());
 					if (_activityData.Passages[0].ShouldShowIntro)
 					{
-						_animation = InitializeVideo("IntroAnim", download: true);
+						_animation = InitializeVideo("IntroAnim", waitForDownload: true);
 					}
 					else
 					{
@@ -261,7 +261,7 @@ namespace SelvoVel.SolveIt
 					_activityAudio["I8"].Started += (sender, args) => NavBar.Highlight(NavBarButton.Next);
 					_activityAudio["I8"].Stopped += (sender, args) => NavBar.Unhighlight(NavBarButton.Next);
 					TimeOutManager.TimedOut += PassageTimeout;
-					EnableUserInput(15000, showUserArrow: false);
+					EnableUserInput(15000);
 					NavBar.EnableButton(NavBarButton.Next, false);
 					NavBar.LegacyShow(false);
 
@@ -401,7 +401,7 @@ namespace SelvoVel.SolveIt
 					break;
 				case disableHighlighterState:
 					_highlighter.SafeDispose();
-					EnableUserInput(15000, showUserArrow: false);
+					EnableUserInput(15000);
 					break;
 				default:
 					StateManager.RepeatInteraction();
@@ -497,7 +497,7 @@ namespace SelvoVel.SolveIt
 					_textDragAndDrop.EnableClickOnText();
 					TimeOutManager.TimedOut += ProblemTimeout;
 					NavBar.ListenButtonPressed += ProblemStateListenButtonPressed;
-					EnableUserInput(15000, showUserArrow: false);
+					EnableUserInput(15000);
 					break;
 
 				default:
@@ -541,7 +541,7 @@ namespace SelvoVel.SolveIt
 					break;
 				case 1:
 					_textDragAndDrop.DropOnAreaTwo += DropOnAreaTwo;
-					EnableUserInput(15000, showUserArrow: false);
+					EnableUserInput(15000);
 					break;
 				default:
 					StateManager.RepeatInteraction();
@@ -563,7 +563,7 @@ namespace SelvoVel.SolveIt
 					StateManager.WaitFor(_textDragAndDrop.Downloads);
 					break;
 				case showPopUpState:
-					EnableUserInput(15000, showUserArrow: false);
+					EnableUserInput(15000);
 					_textDragAndDrop.Downloads = null;
 					// Help narration plays once per activity, and only for data set 1. Later
 					// popups get only the sound effect.
@@ -725,7 +725,7 @@ namespace SelvoVel.SolveIt
 				{
 					var audioSequence = new AudioSequence(_correctSfx, audioList[4]);
 					AudioManager.PlayInstruction(audioSequence);
-					EnableUserInput(15000, showUserArrow: false);
+					EnableUserInput(15000);
 				}
 				_textDragAndDrop.PopupPlaced();
 			}
@@ -804,14 +804,14 @@ namespace SelvoVel.SolveIt
 
 		private void AudioStopped(object sender, AudioSequenceEventArgs e)
 		{
-			EnableUserInput(15000, showUserArrow: false);
+			EnableUserInput(15000);
 			_textDragAndDrop.RemovePopup();
 			AudioManager.AudioSequenceStopped -= AudioStopped;
 		}
 
 		private void SfxStopped(object sender, AudioSequenceEventArgs audioSequenceEventArgs)
 		{
-			EnableUserInput(15000, showUserArrow: false);
+			EnableUserInput(15000);
 			AudioManager.AudioSequenceStopped -= SfxStopped;
 			_textDragAndDrop.ShowCorrectAnswer();
 			AudioManager.PlayInstruction(_incorrectAudioSequence);
@@ -853,7 +853,7 @@ namespace SelvoVel.SolveIt
 					_listenButton.Dispose();
 					_progressDots.Dispose();
 
-					_animation = InitializeVideo("Conclusion", download: true);
+					_animation = InitializeVideo("Conclusion", waitForDownload: true);
 					break;
 				case 2:
 					_animation.Location = Point.Origin;

@@ -145,7 +145,7 @@ namespace ValneRex.Components
         /// </summary>
         /// <param name="choice">Choice.</param>
         /// <param name="instance">Instance.</param>
-        void RemoveChoice(string choice, int instance, bool ignoreCase = false);
+        void RemoveChoice(string choice, int instance = 1, bool ignoreCase = false);
 
         /// <summary>
         /// Remove all choices.
@@ -188,7 +188,7 @@ namespace ValneRex.Components
         /// <summary>
         /// Programmatically remove highlight on the specified choice.
         /// </summary>
-        void UnHighlightChoice(string word, int occurrence);
+        void UnHighlightChoice(string word, int occurrence = 1);
 
         /// <summary>
         /// Highlight all choices which have been picked.

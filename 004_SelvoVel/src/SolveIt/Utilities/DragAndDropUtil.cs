@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QuaviTix;
-using QuaviTix.DynamicDataPOCOs.English.ProblemSolutionData;
 using ValneRex.Sprites;
 
 namespace SelvoVel.SolveIt.Utilities

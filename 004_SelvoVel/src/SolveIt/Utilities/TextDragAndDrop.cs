@@ -8,7 +8,6 @@ using Color = QuaviTix.Color;
 using ValneRex.Sprites;
 using ValneRex.Media;
 using ValneRex.Components;
-using QuaviTix.DynamicDataPOCOs.English.ProblemSolutionData;
 using Point = QuaviTix.Point;
 using QuaviTix.Extensions;
 using QuaviTix;
@@ -16,14 +15,6 @@ using ValneRex.Enum;
 
 namespace SelvoVel.SolveIt.Utilities
 {
-    public delegate void SentenceSelected(object sender, SentenceSelectedArgs args);
-
-    public delegate void DropOnArea(object sender, DropOnAreaArgs args);
-
-    public delegate void PopupRemoved(object sender, PopupRemovedArgs args);
-
-    public delegate void AnimationFinished(object sender, AnimationFinishedArgs args);
-
     public class TextDragAndDrop : ITextDragAndDrop, IDisposable
     {
         public event DropOnArea DropOnAreaOne;
@@ -76,7 +67,7 @@ namespace SelvoVel.SolveIt.Utilities
             get { return _canDropAreaOne; }
         }
 
-        private Passage _passage;
+        private QuaviTix.DynamicDataPOCOs.English.ProblemSolutionData.Passage _passage;
 
         private ISprite _areaTwoBackground;
 
@@ -178,7 +169,7 @@ namespace SelvoVel.SolveIt.Utilities
 
         public void Create(ISprite textAreaBackground, ISprite areaOneBackgournd, ISprite areaTwoBackground,
             ISprite arrow, ISprite listenButton, string popupMediaName, string exitMediaName,
-            List<string> areaOneAnimationNames, List<string> areaTwoAnimationNames, Passage passage,
+            List<string> areaOneAnimationNames, List<string> areaTwoAnimationNames, QuaviTix.DynamicDataPOCOs.English.ProblemSolutionData.Passage passage,
             Color HighlightColor, FontFamily defaultFont)
         {
             // Centres the text area horizontally on an 800 pixel wide stage, 20 pixels from the

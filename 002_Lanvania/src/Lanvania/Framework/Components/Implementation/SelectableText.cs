@@ -489,7 +489,7 @@ namespace Lanvania.Framework.Components.Implementation
         /// instance of "I".</param>
         /// <param name="ignoreCase">Whether to ignore case when checking for the
         /// instance of a word.</param>
-        public void RemoveChoice(string choice, int instance, bool ignoreCase = false)
+        public void RemoveChoice(string choice, int instance = 1, bool ignoreCase = false)
         {
             // Only the first match is removed. The break is required because removing from the
             // list while the Where query still enumerates it would throw on the next step.
@@ -573,7 +573,7 @@ namespace Lanvania.Framework.Components.Implementation
         /// </summary>
         /// <param name="word">The word to highlight.</param>
         /// <param name="occurrence">The occurrence of the choice to that is highlighted.</param>
-        public void UnHighlightChoice(string word, int occurrence)
+        public void UnHighlightChoice(string word, int occurrence = 1)
         {
             _text.UnHighlightText(word, occurrence);
         }
