@@ -51,7 +51,7 @@ namespace SelvoVel.SpecialEffects
 					_selectCauseEffectText_3.ChangeParentTo (_textBackdropGraphic_3, false);
 					foreach (string choice in _data["CarWindowPart"])
 					{
-						_selectCauseEffectText_3.AddChoice (choice, 1, resetChoices: true, highlightable: false, readAloud: false, triggerable: true);
+						_selectCauseEffectText_3.AddChoice (choice, 1);
 					}
 					_selectCauseEffectText_3.Enable ();
 					_selectCauseEffectText_3.ChoicePressed += OnSelectEffectChoicePressed_3;
@@ -82,7 +82,7 @@ namespace SelvoVel.SpecialEffects
 					_effectBox_3.Highlight ();
 					break;
 				case 4:
-					EnableUserInput (15000, complete_when_audio_done: false);
+					EnableUserInput (15000);
 					break;
 
 				default:
@@ -126,7 +126,7 @@ namespace SelvoVel.SpecialEffects
 					_effectBox_3.Unhighlight ();
 					// Input is disabled with requeued set before the praise audio starts, so
 					// further drags or presses cannot fire while the transition is pending.
-					DisableUserInput (requeued: true);
+					DisableUserInput ();
 					AudioManager.Play (new AudioSequence (_correctSfx, _yesEffectIsAudio_3, _backpackWetAudio_3));
 					// The handler is attached to the last clip of the sequence, so the state
 					// advances only after the whole praise has played; it detaches itself before
@@ -198,7 +198,7 @@ namespace SelvoVel.SpecialEffects
 					// enabled in the same step, so the learner can act while it plays.
 					AudioManager.Play (_carBackpackPassageAudio_3);
 					AudioManager.SetLastInstruction (_selectCauseTimeoutAudio_3);
-					EnableUserInput (15000, complete_when_audio_done: false);
+					EnableUserInput (15000);
 					break;
 
 				default:
@@ -228,7 +228,7 @@ namespace SelvoVel.SpecialEffects
 				{
 					_causeBox_3.SetText (_draggable_3.GetText ());
 					_causeBox_3.Unhighlight ();
-					DisableUserInput (requeued: true);
+					DisableUserInput ();
 					AudioManager.Play (new AudioSequence (_correctSfx, _yesCauseIsAudio_3, _carWindowOpenAudio_3));
 					_carWindowOpenAudio_3.Stopped += OnCarWindowOpenAudioStopped_3;
 				}
@@ -298,7 +298,7 @@ namespace SelvoVel.SpecialEffects
 					AudioManager.SetLastInstruction (_clickSignalTimeoutAudio_3);
 					break;
 				case 2:
-					EnableUserInput (15000, complete_when_audio_done: false);
+					EnableUserInput (15000);
 					break;
 
 				default:
@@ -310,12 +310,12 @@ namespace SelvoVel.SpecialEffects
 		void OnSelectSignalChoicePressed_3 (object sender, ChoicePressEventArgs e)
 		{
 			// Each pressed word is removed as a choice, so a wrong word cannot be pressed twice.
-			_selectCauseEffectText_3.RemoveChoice (e.ChoicePressed, e.ChoiceOccurrence, cloned: false);
+			_selectCauseEffectText_3.RemoveChoice (e.ChoicePressed, e.ChoiceOccurrence);
 			_signalWordAttempts_3++;
 
 			if (e.ChoicePressed == "so")
 			{
-				DisableUserInput (requeued: true);
+				DisableUserInput ();
 				// Detached at once so any later press cannot replay the praise or start a second
 				// state change.
 				_selectCauseEffectText_3.ChoicePressed -= OnSelectSignalChoicePressed_3;
@@ -336,7 +336,7 @@ namespace SelvoVel.SpecialEffects
 				{
 					_selectCauseEffectText_3.ClearSelections ();
 					_selectCauseEffectText_3.RemoveAllChoices ();
-					_selectCauseEffectText_3.AddChoice ("so", 1, resetChoices: true, highlightable: false, readAloud: false, triggerable: true);
+					_selectCauseEffectText_3.AddChoice ("so", 1);
 					_selectCauseEffectText_3.HighlightChoice ("so", 1);
 					AudioManager.Play (new AudioSequence (_incorrectSfx, _clickHereAudio_3));
 				}
@@ -457,7 +457,7 @@ namespace SelvoVel.SpecialEffects
 					_textBackdropGraphic_3.Highlight ();
 					break;
 				case 4:
-					EnableUserInput (15000, complete_when_audio_done: false);
+					EnableUserInput (15000);
 					break;
 
 				default:

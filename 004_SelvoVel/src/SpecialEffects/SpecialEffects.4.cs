@@ -567,9 +567,9 @@ namespace SelvoVel.SpecialEffects {
                     for (int i = 0; i < _soccerBalls_4.Count(); i++) {
                         // All four per-ball arrays use the same index, so each must be at least as
                         // long as _soccerBalls_4, and the data lists too.
-                        _soccerBalls_4[i] = InitializeGraphic("soccerBall", addCollision: false);
-                        _soccerBalls_4[i].HighlightSprite = InitializeGraphic("soccerBall_hi", _soccerBalls_4[i], addCollision: false);
-                        _soccerPlates_4[i] = InitializeGraphic("soccerPlate", _soccerBalls_4[i], addCollision: false);
+                        _soccerBalls_4[i] = InitializeGraphic("soccerBall");
+                        _soccerBalls_4[i].HighlightSprite = InitializeGraphic("soccerBall_hi", _soccerBalls_4[i]);
+                        _soccerPlates_4[i] = InitializeGraphic("soccerPlate", _soccerBalls_4[i]);
                         _soccerLabels_4[i] = InitializeText(_data["SoccerLabels"][i], _soccerBalls_4[i]);
                         _signalTexts_4[i] = InitializeText(_data["SoccerBlanks"][i]);
                         _soccerSentences_4[i] = InitializeAudio("soccerSentence" + (i + 1));

@@ -270,7 +270,7 @@ namespace SelvoVel.SpecialEffects
                     foreach (var choice in SELECTABLES_4[_questionNumber_4])
                     {
                         // Each choice is added with pressable: false.
-                        _passageText_4.AddChoice(choice, 1, true, pressable: false);
+                        _passageText_4.AddChoice(choice, 1, true);
                     }
                     _passageText_4.Enable();
                     _passageText_4.ChoicePressed += OnChoicePressedFromEffect_4;
@@ -377,7 +377,7 @@ namespace SelvoVel.SpecialEffects
         {
             _draggable_4.Location = _passageBackdrop_4.GetMidPoint() - new Point(_draggable_4.Width / 2, _draggable_4.Height / 2);
             // The draggable shows the corrected form of the chosen passage text.
-            _draggable_4.SetText(_selectablesPairs_4.Single(x => x.Key == e.ChoiceText).Value);
+            _draggable_4.SetText(_selectablesPairs_4.Single(x => x.Key == e.ChoicePressed).Value);
             // The passage stays disabled until the draggable is dealt with.
             _passageText_4.Disable();
             AudioManager.PlaySfx(_clickSfx, 0.5f);

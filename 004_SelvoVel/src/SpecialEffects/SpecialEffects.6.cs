@@ -351,7 +351,7 @@ namespace SelvoVel.SpecialEffects
         void OnChoicePressedFromCause_4(object sender, ChoicePressEventArgs e)
         {
             _draggable_4.Location = _passageBackdrop_4.GetMidPoint() - new Point(_draggable_4.Width / 2, _draggable_4.Height / 2);
-            _draggable_4.SetText(_selectablesPairs_4.Single(x => x.Key == e.Text && x.Value.Length == e.Text.Length).Value);
+            _draggable_4.SetText(_selectablesPairs_4.Single(x => x.Key == e.ChoicePressed && x.Value.Length == e.ChoicePressed.Length).Value);
 
             _passageText_4.Disable();
 

@@ -178,7 +178,7 @@ namespace SelvoVel.SpecialEffects
 		{
 			switch (StateManager.Interaction)
 			{
-				case StateInteraction.First:
+				case Interactions.Interaction0:
 					// Attempts reset per question, since scoring and dots depend on whether this
 					// is the first tap.
 					_signalAttempts_4 = 0;
@@ -211,20 +211,20 @@ namespace SelvoVel.SpecialEffects
 						// The occurrence number counts earlier copies of the same word already
 						// added, so repeated signal words in a passage each get their own choice
 						// (1, 2, 3...).
-						_passageText_4.AddChoice(choice, _passageText_4.GetChoices().Count(x => x == choice) + 1, hideOnSelect: true);
+						_passageText_4.AddChoice(choice, _passageText_4.GetChoices().Count(x => x == choice) + 1);
 					}
 
 					_passageText_4.Toggle = true;
 
 					break;
 
-				case StateInteraction.Second:
+				case Interactions.Interaction1:
 					WaitForAudio(_instructSignalAudio_4);
 
 					AudioManager.SetLastInstruction(_signalTimeoutAudio_4);
 
 					break;
-				case StateInteraction.Third:
+				case Interactions.Interaction2:
 					// Input times out after 15000 ms; the last instruction set above is replayed
 					// on timeout.
 					EnableUserInput(15000, false);
@@ -312,7 +312,7 @@ namespace SelvoVel.SpecialEffects
 
 					foreach (string choice in SELECTABLES_SIGNALS_CORRECT_4[_questionNumber_4])
 					{
-						_passageText_4.AddChoice(choice, 1, hideOnSelect: true);
+						_passageText_4.AddChoice(choice, 1);
 						_passageText_4.HighlightChoice(choice, 1);
 					}
 				}
@@ -341,7 +341,7 @@ namespace SelvoVel.SpecialEffects
 		{
 			switch (StateManager.Interaction)
 			{
-				case StateInteraction.First:
+				case Interactions.Interaction0:
 					_outroVideo_4 = InitializeVideo("outro", null, true);
 
 					_clickLetsGoAudio_4 = InitializeAudio("clickLetsGo", AudioType.Instruction);
@@ -352,18 +352,18 @@ namespace SelvoVel.SpecialEffects
 					SetPercentageScoresData(_scores_4);
 
 					break;
-				case StateInteraction.Second:
+				case Interactions.Interaction1:
 					_progressDots_4.Hide();
 
 					_outroVideo_4.Location = new Point(0, 0);
 					FadeInElements();
 
 					break;
-				case StateInteraction.Third:
+				case Interactions.Interaction2:
 					StateManager.WaitFor(_outroVideo_4.Play());
 
 					break;
-				case StateInteraction.Fourth:
+				case Interactions.Interaction3:
 					FadeOutElements();
 
 					EnableUserInput(15000, false);

@@ -23,7 +23,7 @@ namespace SelvoVel.SpecialEffects {
 				case 0:
 					_textBackdropGraphic_3 = InitializeGraphic("textBackdrop");
 					_comic1Animation_3 = InitializeAnimation("comic1");
-					_clickHereButton_3 = InitializeButtonSprite("clickHereButton", highlight: "clickHereButton_hi");
+					_clickHereButton_3 = InitializeButtonSprite("clickHereButton", highlightName: "clickHereButton_hi");
 					_causeEffectText_3 = InitializeText(_data["KickedBall"][0], _textBackdropGraphic_3);
 					_causeSoccerAudio_3 = InitializeAudio("causeSoccer");
 					_clickHereAudio_3 = InitializeAudio("clickHere");
@@ -79,7 +79,7 @@ namespace SelvoVel.SpecialEffects {
 
 		// ReSharper disable once InconsistentNaming
 		private void OnClickHerePressed_3(object sender, PressEventArgs e) {
-			AudioManager.PlaySfx(_clickSfx, effectFade: false);
+			AudioManager.PlaySfx(_clickSfx);
 			_clickHereButton_3.Visible = false;
 			_clickHereButton_3.Pressed -= OnClickHerePressed_3;
 
@@ -178,8 +178,8 @@ namespace SelvoVel.SpecialEffects {
 					_comic1Animation_3.Rewind();
 					_comic2Animation_3.Rewind();
 
-					_causeLabelGraphic_3 = InitializeButtonSprite("causeLabel", highlight: "causeLabel_hi");
-					_effectLabelGraphic_3 = InitializeButtonSprite("effectLabel", highlight: "effectLabel_hi");
+					_causeLabelGraphic_3 = InitializeButtonSprite("causeLabel", highlightName: "causeLabel_hi");
+					_effectLabelGraphic_3 = InitializeButtonSprite("effectLabel", highlightName: "effectLabel_hi");
 					_explainCauseAudio_3 = InitializeAudio("explainCause");
 					_clickCauseAudio_3 = InitializeAudio("clickCause");
 
@@ -218,7 +218,7 @@ namespace SelvoVel.SpecialEffects {
 
 		// ReSharper disable once InconsistentNaming
 		private void OnCauseLabelPressed_3(object sender, PressEventArgs e) {
-			AudioManager.PlaySfx(_clickSfx, effectFade: false);
+			AudioManager.PlaySfx(_clickSfx);
 			_causeLabelGraphic_3.Disable();
 			_causeLabelGraphic_3.Pressed -= OnCauseLabelPressed_3;
 
@@ -260,7 +260,7 @@ namespace SelvoVel.SpecialEffects {
 
 		// ReSharper disable once InconsistentNaming
 		private void OnEffectLabelPressed_3(object sender, PressEventArgs e) {
-			AudioManager.PlaySfx(_clickSfx, effectFade: false);
+			AudioManager.PlaySfx(_clickSfx);
 			_effectLabelGraphic_3.Disable();
 			_effectLabelGraphic_3.Pressed -= OnEffectLabelPressed_3;
 
@@ -427,7 +427,7 @@ namespace SelvoVel.SpecialEffects {
 
 		// ReSharper disable once InconsistentNaming
 		private void OnSoccerBallPressed_3(object sender, PressEventArgs e) {
-			AudioManager.PlaySfx(_clickSfx, effectFade: false);
+			AudioManager.PlaySfx(_clickSfx);
 
 			// Clearing every sentence's highlight means only the sentence just completed shows its
 			// signal words.
@@ -481,7 +481,7 @@ namespace SelvoVel.SpecialEffects {
 			if (index > -1) {
 				// The Stopped handler is attached right after Play. It is removed again when the
 				// clip stops, so each clip advances the state at most once.
-				AudioManager.Play(_soccerSentences_3[index], restart: false);
+				AudioManager.Play(_soccerSentences_3[index]);
 				_soccerSentences_3[index].Stopped += OnSoccerAudioStopped_3;
 
 				var ball = _soccerBalls_3[index];

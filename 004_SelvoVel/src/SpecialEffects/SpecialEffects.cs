@@ -311,12 +311,12 @@ namespace SelvoVel.SpecialEffects
                 case 0: // Load sprites
                     _splashVideo = InitializeVideo( "splash", null, true );
 
-                    _backgroundGraphic = InitializeGraphic( "background", null, interactive: true );
+                    _backgroundGraphic = InitializeGraphic( "background", null );
 
                     // This is a second instance of the background art, used only as the fade
                     // cover. It is not the same sprite as the background, so the two can have
                     // different z-order and opacity.
-                    _fadeGraphic = InitializeGraphic( "background", null, interactive: true );
+                    _fadeGraphic = InitializeGraphic( "background", null );
 
                     _clickSfx = InitializeAudio( "clickSFX" );
 
