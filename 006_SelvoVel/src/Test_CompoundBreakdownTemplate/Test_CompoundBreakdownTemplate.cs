@@ -1,18 +1,10 @@
 using System;
-using SelvoVel.CompoundBreakdownTemplate;
-using SelvoVel.CompoundBreakdownTemplate.Component;
-using SelvoVel.Component.CommonItem;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex.Attributes;
 using ValneRex.Components.CommonData;
-using ValneRex.Events;
-using ValneRex.Events.CommonTemplateItemEvents;
-using ValneRex.Events.DragAndDrop;
-using ValneRex.Events.MultipleChoice;
 using ValneRex.Framework;
-using ValneRex.Graphics;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using ValneRex.Factory;
@@ -332,7 +324,7 @@ namespace SelvoVel.Test_CompoundBreakdownTemplate
             // The graphic is loaded with force only when not in GUI mode.
             if (!_automationDetector.IsGUIMode)
             {
-                InitializeGraphic("fnl_targetbox_hi", null, force: true);
+                InitializeGraphic("fnl_targetbox_hi", null, false, true);
             }
         }
 

@@ -3,22 +3,13 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using SelvoVel.GameUI;
-using Lanvania.Activities3D;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
-using Lanvania.Automation.SimpleJSON;
 using QuaviTix;
-using QuaviTix.Audio.EventManagement;
-using ValneRex.Animation;
 using ValneRex.Attributes;
 using ValneRex.Factory;
 using ValneRex.Framework;
-using ValneRex.Input;
-using ValneRex.PathFinder;
 using ValneRex.Sprites;
-using ValneRex.Sprites3D;
-using ValneRex.StateManagement;
 using Point = QuaviTix.Point;
 
 #endregion

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using ValneRex.Framework;
 using ValneRex.Attributes;
-using ValneRex.Extensions;
 using ValneRex.Factory;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using SelvoVel.NewsbreakComprehension;
-using Lanvania.Animations;
 using Lanvania.Automation;
 using QuaviTix;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SelvoVel.ProveThePoint;
 using Lanvania.Automation;
-using ValneRex.Layout;
 using ValneRex.Attributes;
 using ValneRex.Factory;
 using ValneRex.Primitives;
@@ -10,7 +9,6 @@ using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex.Framework;
 using ValneRex.Sprites;
-using ValneRex.Text;
 using SelvoVel;
 using ValneRex;
 using ValneRex.Enum;
@@ -107,7 +105,7 @@ namespace SelvoVel.Test_ProveThePoint
         }
 
 
-        [State((int)RootStates.Splash)]
+        [State((int)SPLASH_STATE)]
         public void SplashState()
         {
             // Every state handler checks this first. Once the run is ending, no further input is
@@ -185,7 +183,7 @@ namespace SelvoVel.Test_ProveThePoint
         }
 
 
-        [State((int)RootStates.ReadParagraph)]
+        [State((int)READ_PARAGRAPH_STATE)]
         public void ReadParagraphState()
         {
             if (_automation.CheckToEndActivity())
@@ -305,7 +303,7 @@ namespace SelvoVel.Test_ProveThePoint
 
 
 
-        [State((int)RootStates.Highlight)]
+        [State((int)HIGHLIGHT_STATE)]
         public void HighlightState()
         {
             if (_automation.CheckToEndActivity())
@@ -365,7 +363,7 @@ namespace SelvoVel.Test_ProveThePoint
         }
 
 
-        [State((int)RootStates.CorrectHighlight)]
+        [State((int)CORRECT_HIGHLIGHT_STATE)]
         public void CorrectHighlightState()
         {
             if (_automation.CheckToEndActivity())
@@ -407,7 +405,7 @@ namespace SelvoVel.Test_ProveThePoint
             }
         }
 
-        [State((int)RootStates.IncorrectHighlight)]
+        [State((int)INCORRECT_HIGHLIGHT_STATE)]
         public void IncorrectHighlightState()
         {
             if (_automation.CheckToEndActivity())
@@ -446,7 +444,7 @@ namespace SelvoVel.Test_ProveThePoint
             }
         }
 
-        [State((int)RootStates.TooManyIncorrectHighlight)]
+        [State((int)TOO_MANY_INCORRECT_HIGHLIGHT_STATE)]
         public void TooManyIncorrectHighlightState()
         {
             if (_automation.CheckToEndActivity())
@@ -489,7 +487,7 @@ namespace SelvoVel.Test_ProveThePoint
         }
 
 
-        [State((int)RootStates.AddReason)]
+        [State((int)ADD_REASON_STATE)]
         public void AddReasonState()
         {
             if (_automation.CheckToEndActivity())
@@ -553,7 +551,7 @@ namespace SelvoVel.Test_ProveThePoint
         }
 
 
-        [State((int)RootStates.CorrectAddReason)]
+        [State((int)CORRECT_ADD_REASON_STATE)]
         public void CorrectAddReasonState()
         {
             if (_automation.CheckToEndActivity())
@@ -596,7 +594,7 @@ namespace SelvoVel.Test_ProveThePoint
             }
         }
 
-        [State((int)RootStates.IncorrectAddReason)]
+        [State((int)INCORRECT_ADD_REASON_STATE)]
         public void IncorrectAddReasonState()
         {
             if (_automation.CheckToEndActivity())
@@ -647,7 +645,7 @@ namespace SelvoVel.Test_ProveThePoint
         }
 
 
-        [State((int)RootStates.TooManyIncorrectAddReason)]
+        [State((int)TOO_MANY_INCORRECT_ADD_REASON_STATE)]
         public void TooManyIncorrectAddReasonState()
         {
             if (_automation.CheckToEndActivity())
@@ -707,7 +705,7 @@ namespace SelvoVel.Test_ProveThePoint
         }
 
 
-        [State((int)RootStates.Outro)]
+        [State((int)OUTRO_STATE)]
         public void OutroState()
         {
             if (_automation.CheckToEndActivity())

@@ -89,7 +89,7 @@ namespace SelvoVel.Test_PutItTogether
 
         #region States
 
-        [State((int)States.Intro)]
+        [State((int)Intro)]
         public void State1_Intro()
         {
             if (_automation.CheckToEndActivity())
@@ -118,7 +118,7 @@ namespace SelvoVel.Test_PutItTogether
 			            // the expected order. A state visited more often than listed indexes past
 			            // the array, and the error is caught and logged as an automation error.
 			            case 1:
-                            _automation.State = ((int)States.Intro);
+                            _automation.State = ((int)Intro);
                             _stateIndex++;
                             if (StateArrays[DataSet][_stateIndex] != _automation.State)
                             {
@@ -135,7 +135,7 @@ namespace SelvoVel.Test_PutItTogether
             }
         }
 
-        [State((int)States.ScrambledPuzzle)]
+        [State((int)ScrambledPuzzle)]
         public void State2_ScrambledPuzzle()
         {
             if (_automation.CheckToEndActivity())
@@ -161,7 +161,7 @@ namespace SelvoVel.Test_PutItTogether
                             _automation.VerifyFlow(base.StateManager.State, _currentInteraction);
                             break;
                         case 3:
-                            _automation.State = ((int)States.ScrambledPuzzle);
+                            _automation.State = ((int)ScrambledPuzzle);
                             _stateIndex++;
                             if (StateArrays[DataSet][_stateIndex] != _automation.State)
                             {
@@ -201,7 +201,7 @@ namespace SelvoVel.Test_PutItTogether
             }
         }
 
-        [State((int)States.TeachStrategy)]
+        [State((int)TeachStrategy)]
         public void State3_TeachStrategy()
         {
             if (_automation.CheckToEndActivity())
@@ -227,7 +227,7 @@ namespace SelvoVel.Test_PutItTogether
                             _automation.VerifyFlow(base.StateManager.State, _currentInteraction);
                             break;
                         case 11:
-                            _automation.State = ((int)States.TeachStrategy);
+                            _automation.State = ((int)TeachStrategy);
                             _stateIndex++;
                             if (StateArrays[DataSet][_stateIndex] != _automation.State)
                             {
@@ -256,7 +256,7 @@ namespace SelvoVel.Test_PutItTogether
             }
         }
 
-        [State((int)States.StrategyReminder)]
+        [State((int)StrategyReminder)]
         public void State4_StrategyReminder()
         {
             if (_automation.CheckToEndActivity())
@@ -282,7 +282,7 @@ namespace SelvoVel.Test_PutItTogether
                             _automation.VerifyFlow(base.StateManager.State, _currentInteraction);
                             break;
                         case 9:
-                            _automation.State = ((int)States.StrategyReminder);
+                            _automation.State = ((int)StrategyReminder);
                             _stateIndex++;
                             if (StateArrays[DataSet][_stateIndex] != _automation.State)
                             {
@@ -318,7 +318,7 @@ namespace SelvoVel.Test_PutItTogether
             }
         }
 
-        [State((int)States.ImportantPiecesNouns)]
+        [State((int)ImportantPiecesNouns)]
         public void State5_ImportantPiecesNouns()
         {
             if (_automation.CheckToEndActivity())
@@ -344,7 +344,7 @@ namespace SelvoVel.Test_PutItTogether
                             _automation.VerifyFlow(base.StateManager.State, _currentInteraction);
                             break;
                         case 6:
-                            _automation.State = ((int)States.ImportantPiecesNouns);
+                            _automation.State = ((int)ImportantPiecesNouns);
                             _stateIndex++;
                             // Each important-pieces state belongs to exactly one dataset: nouns 1,
                             // verbs 2, adjectives 3. It is logged as a separate error besides the
@@ -374,7 +374,7 @@ namespace SelvoVel.Test_PutItTogether
             }
         }
 
-        [State((int)States.ImportantPiecesVerbs)]
+        [State((int)ImportantPiecesVerbs)]
         public void State6_ImportantPiecesVerbs()
         {
             if (_automation.CheckToEndActivity())
@@ -400,7 +400,7 @@ namespace SelvoVel.Test_PutItTogether
                             _automation.VerifyFlow(base.StateManager.State, _currentInteraction);
                             break;
                         case 6:
-                            _automation.State = ((int)States.ImportantPiecesVerbs);
+                            _automation.State = ((int)ImportantPiecesVerbs);
                             _stateIndex++;
                             if (DataSet!=2)
                             {
@@ -425,7 +425,7 @@ namespace SelvoVel.Test_PutItTogether
             }
         }
 
-        [State((int)States.ImportantPiecesAdjectives)]
+        [State((int)ImportantPiecesAdjectives)]
         public void State7_ImportantPiecesAdjectives()
         {
             if (_automation.CheckToEndActivity())
@@ -451,7 +451,7 @@ namespace SelvoVel.Test_PutItTogether
                             _automation.VerifyFlow(base.StateManager.State, _currentInteraction);
                             break;
                         case 6:
-                            _automation.State = ((int)States.ImportantPiecesAdjectives);
+                            _automation.State = ((int)ImportantPiecesAdjectives);
                             _stateIndex++;
                             if (DataSet!=3)
                             {

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using SelvoVel.AddProperties;
-using SelvoVel.FlashCards;
 using SelvoVel.ReadingAce;
 using Lanvania.Automation;
-using Lanvania.Automation.Extensions;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex;
@@ -215,7 +212,7 @@ namespace SelvoVel.Test_ReadingAce
         }
 
 
-        [State(StateName.Splash)]
+        [State(SPLASH_STATE)]
         public void SplashState()
         {
             // Once the automation decides the run is over, the state logic is skipped and the
@@ -272,7 +269,7 @@ namespace SelvoVel.Test_ReadingAce
             }
         }
 
-        [State(StateName.Intro)]
+        [State(INTRO_STATE)]
         public void IntroState()
         {
             // The intro needs no driver action; the wrapper only runs the base state and records
@@ -280,7 +277,7 @@ namespace SelvoVel.Test_ReadingAce
             _automation.EmptyAutomationState(base.IntroState, StateManager.State, StateManager.Interaction);
         }
 
-        [State(StateName.Question)]
+        [State(QUESTION_STATE)]
         public void QuestionState()
         {
             if (_automation.CheckToEndActivity())
@@ -340,7 +337,7 @@ namespace SelvoVel.Test_ReadingAce
             }
         }
 
-        [State(StateName.Correct)]
+        [State(CORRECT_STATE)]
         public void CorrectState()
         {
             if (_automation.CheckToEndActivity())
@@ -442,7 +439,7 @@ namespace SelvoVel.Test_ReadingAce
             }
         }
 
-        [State(StateName.Incorrect)]
+        [State(INCORRECT_STATE)]
         public void IncorrectState()
         {
             if (_automation.CheckToEndActivity())
@@ -523,7 +520,7 @@ namespace SelvoVel.Test_ReadingAce
             }
         }
 
-        [State(StateName.TooManyIncorrect)]
+        [State(TOO_MANY_INCORRECT_STATE)]
         public void TooManyIncorrectState()
         {
             if (_automation.CheckToEndActivity())
@@ -599,7 +596,7 @@ namespace SelvoVel.Test_ReadingAce
             }
         }
 
-        [State(StateName.Outro)]
+        [State(OUTRO_STATE)]
         public void OutroState()
         {
             if (_automation.CheckToEndActivity())
@@ -665,7 +662,7 @@ namespace SelvoVel.Test_ReadingAce
             }
         }
 
-        [State(StateName.RewardScreen)]
+        [State(-9999)]
         public void RewardScreenState()
         {
             if (_automation.CheckToEndActivity())

@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using SelvoVel.ReadyToSpell;
 using ValneRex.Attributes;
 using Lanvania.Data;
-using ValneRex.Controls;
-using ValneRex.Events;
 using ValneRex.Sprites;
 using UnityEngine;
-using Lanvania.Helpers;
-using ValneRex.Input;
 using ValneRex.Manager;
 using Int = System.Int32;
 using Lanvania.Automation;
@@ -59,7 +55,7 @@ namespace SelvoVel.Test_ReadyToSpell
         /// <summary>
         /// A fixed seed keeps any random choices the same on every run.
         /// </summary>
-        readonly Random _randGen = new Random(12345);
+        readonly System.Random _randGen = new System.Random(12345);
         Int _questionNumber = 0;
         #endregion
         /// <summary>

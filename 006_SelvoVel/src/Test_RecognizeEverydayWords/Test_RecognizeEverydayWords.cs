@@ -237,7 +237,7 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                         // expected flow. The keys follow the "state.0" format that SetFlow uses.
                         // ContainsKey guards each Add because this runs once per question and the
                         // key is often already present.
-                        if (test_gameSelector == (int) GameSelector.BEANBAG)
+                        if (test_gameSelector == 0)
                         {
                             // Bean bag adds no expectations in at-a-glance mode. In all-items mode
                             // they are added only for questions GetAnswer marks as answered
@@ -248,30 +248,30 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                                 {
                                     if (_automation.GetAnswer(_questionNum.ToString()))
                                     {
-                                        if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.BEANBAG_CORRECT)))
+                                        if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 11)))
                                         {
-                                            _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.BEANBAG_CORRECT), false);
+                                            _automation.Flow.Add(string.Format("{0}.0", 11), false);
                                         }
-                                        if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.BEANBAG_INSTRUCT)))
+                                        if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 10)))
                                         {
-                                            _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.BEANBAG_INSTRUCT), false);
+                                            _automation.Flow.Add(string.Format("{0}.0", 10), false);
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.BEANBAG_CORRECT)))
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 11)))
                                     {
-                                        _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.BEANBAG_CORRECT), false);
+                                        _automation.Flow.Add(string.Format("{0}.0", 11), false);
                                     }
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.BEANBAG_INSTRUCT)))
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 10)))
                                     {
-                                        _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.BEANBAG_INSTRUCT), false);
+                                        _automation.Flow.Add(string.Format("{0}.0", 10), false);
                                     }
                                 }
                             }
                         }
-                        else if (test_gameSelector == (int)GameSelector.CRANES)
+                        else if (test_gameSelector == 1)
                         {
                             // Crane, balloon, milking and whack-a-mole follow one pattern. The
                             // keys are always expected in Automation and missed-items modes. In
@@ -279,52 +279,52 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                             // this question. At-a-glance adds nothing for them.
                             if (_automation.TestMode == TestModes.Automation)
                             {
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.CRANE_CORRECT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 21)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.CRANE_CORRECT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 21), false);
                                 }
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.CRANE_INSTRUCT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 20)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.CRANE_INSTRUCT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 20), false);
                                 }
                             }
                             if (_automation.TestMode == TestModes.AutomationAllItems)
                             {
                                 if (_automation.GetAnswer(_questionNum.ToString()))
                                 {
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.CRANE_CORRECT)))
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 21)))
                                     {
-                                        _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.CRANE_CORRECT), false);
+                                        _automation.Flow.Add(string.Format("{0}.0", 21), false);
                                     }
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.CRANE_INSTRUCT)))
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 20)))
                                     {
-                                        _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.CRANE_INSTRUCT), false);
+                                        _automation.Flow.Add(string.Format("{0}.0", 20), false);
                                     }
                                 }
                             }
                             if (_automation.TestMode == TestModes.AutomationMissedItems)
                             {
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.CRANE_CORRECT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 21)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.CRANE_CORRECT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 21), false);
                                 }
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.CRANE_INSTRUCT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 20)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.CRANE_INSTRUCT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 20), false);
                                 }
                             }
                         }
-                        else if (test_gameSelector == (int)GameSelector.POPTHEBALLOON)
+                        else if (test_gameSelector == 2)
                         {
                             if (_automation.TestMode == TestModes.Automation)
                             {
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.POP_BALLOON_CORRECT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 31)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.POP_BALLOON_CORRECT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 31), false);
                                 }
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.POP_BALLOON_INSTRUCT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 30)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.POP_BALLOON_INSTRUCT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 30), false);
                                 }
                             }
                             if (_automation.TestMode == TestModes.AutomationAllItems)
@@ -332,104 +332,104 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                                 if (_automation.GetAnswer(_questionNum.ToString()))
                                 {
                                     //Balloon Pop Tests
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.POP_BALLOON_CORRECT)))
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 31)))
                                     {
-                                        _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.POP_BALLOON_CORRECT), false);
+                                        _automation.Flow.Add(string.Format("{0}.0", 31), false);
                                     }
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.POP_BALLOON_INSTRUCT)))
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 30)))
                                     {
-                                        _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.POP_BALLOON_INSTRUCT), false);
+                                        _automation.Flow.Add(string.Format("{0}.0", 30), false);
                                     }
                                 }
                             }
                             if (_automation.TestMode == TestModes.AutomationMissedItems)
                             {
                                 //Balloon Pop Tests
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.POP_BALLOON_CORRECT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 31)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.POP_BALLOON_CORRECT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 31), false);
                                 }
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.POP_BALLOON_INSTRUCT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 30)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.POP_BALLOON_INSTRUCT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 30), false);
                                 }
                             }
                         }
-                        else if (test_gameSelector == (int)GameSelector.MILKING)
+                        else if (test_gameSelector == 3)
                         {
                             if (_automation.TestMode == TestModes.Automation)
                             {
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.MILK_CORRECT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 41)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.MILK_CORRECT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 41), false);
                                 }
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.MILK_INSTRUCT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 40)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.MILK_INSTRUCT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 40), false);
                                 }
                             }
                             if (_automation.TestMode == TestModes.AutomationAllItems)
                             {
                                 if (_automation.GetAnswer(_questionNum.ToString()))
                                 {
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.MILK_CORRECT)))
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 41)))
                                     {
-                                        _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.MILK_CORRECT), false);
+                                        _automation.Flow.Add(string.Format("{0}.0", 41), false);
                                     }
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.MILK_INSTRUCT)))
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 40)))
                                     {
-                                        _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.MILK_INSTRUCT), false);
+                                        _automation.Flow.Add(string.Format("{0}.0", 40), false);
                                     }
                                 }
                             }
                             if (_automation.TestMode == TestModes.AutomationMissedItems)
                             {
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.MILK_CORRECT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 41)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.MILK_CORRECT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 41), false);
                                 }
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.MILK_INSTRUCT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 40)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.MILK_INSTRUCT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 40), false);
                                 }
                             }
                         }
-                        else if (test_gameSelector == (int)GameSelector.WHACKAMOLE)
+                        else if (test_gameSelector == 4)
                         {
                             if (_automation.TestMode == TestModes.Automation)
                             {
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.MOLE_CORRECT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 51)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.MOLE_CORRECT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 51), false);
                                 }
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.MOLE_INSTRUCT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 50)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.MOLE_INSTRUCT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 50), false);
                                 }
                             }
                             if (_automation.TestMode == TestModes.AutomationAllItems)
                             {
                                 if (_automation.GetAnswer(_questionNum.ToString()))
                                 {
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.MOLE_CORRECT)))
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 51)))
                                     {
-                                        _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.MOLE_CORRECT), false);
+                                        _automation.Flow.Add(string.Format("{0}.0", 51), false);
                                     }
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.MOLE_INSTRUCT)))
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 50)))
                                     {
-                                        _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.MOLE_INSTRUCT), false);
+                                        _automation.Flow.Add(string.Format("{0}.0", 50), false);
                                     }
                                 }
                             }
                             if (_automation.TestMode == TestModes.AutomationMissedItems)
                             {
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.MOLE_CORRECT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 51)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.MOLE_CORRECT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 51), false);
                                 }
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.MOLE_INSTRUCT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 50)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.MOLE_INSTRUCT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 50), false);
                                 }
                             }
                         }
@@ -475,13 +475,13 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                                     mixedCurrentCorrectCount++;
                                     earnedTries++;
                                 }
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.TRIANGLE_CORRECT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 4)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.TRIANGLE_CORRECT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 4), false);
                                 }
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.TRIANGLE_NOTCORRECT)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 5)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.TRIANGLE_NOTCORRECT), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", 5), false);
                                 }
                             }
                         }
@@ -493,9 +493,9 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                         // A click takes two ticks. If the left button is still down from the
                         // previous click, this tick only releases it. Without the release the next
                         // press would not register as a new click.
-                        if (_automation.Controller.IsMouseButtonPressed((int) VirtualMouse.BUTTON_LEFT))
+                        if (_automation.Controller.IsMouseButtonPressed(0))
                         {
-                            _automation.Controller.ReleaseMouseButton((int) VirtualMouse.BUTTON_LEFT);
+                            _automation.Controller.ReleaseMouseButton(0);
                             break;
                         }
                         _logger.Info("@@@@ DEBUG @@@@ - answerIndex = (" + answerIndex + "), test_masterdWords = (" + test_masteredWords + "), State 3" , false);
@@ -548,9 +548,9 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                         break;
 
                     case 3:
-                        if (_automation.Controller.IsMouseButtonPressed((int) VirtualMouse.BUTTON_LEFT))
+                        if (_automation.Controller.IsMouseButtonPressed(0))
                         {
-                            _automation.Controller.ReleaseMouseButton((int) VirtualMouse.BUTTON_LEFT);
+                            _automation.Controller.ReleaseMouseButton(0);
                             break;
                         }
                         _logger.Info("@@@@ DEBUG @@@@ - answerIndex = (" + answerIndex + "), test_masterdWords = (" + test_masteredWords + "), State 4" , false);
@@ -597,7 +597,7 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                         answerIndex = 0;
                         break;
                     case 5:
-                        if (_automation.Controller.IsMouseButtonPressed((int) VirtualMouse.BUTTON_LEFT)) _automation.Controller.ReleaseMouseButton((int) VirtualMouse.BUTTON_LEFT);
+                        if (_automation.Controller.IsMouseButtonPressed(0)) _automation.Controller.ReleaseMouseButton(0);
                         else
                         {
                             _logger.Info("@@@@ DEBUG @@@@ - answerIndex = (" + answerIndex + "), test_masterdWords = (" + test_masteredWords + "), State 5" , false);
@@ -767,9 +767,9 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         break;
                     case 2:
-                        if (_automation.Controller.IsMouseButtonPressed((int) VirtualMouse.BUTTON_LEFT))
+                        if (_automation.Controller.IsMouseButtonPressed(0))
                         {
-                            _automation.Controller.ReleaseMouseButton((int) VirtualMouse.BUTTON_LEFT);
+                            _automation.Controller.ReleaseMouseButton(0);
                             break;
                         }
 
@@ -839,9 +839,9 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         break;
                     case 2:
-                        if (_automation.Controller.IsMouseButtonPressed((int) VirtualMouse.BUTTON_LEFT))
+                        if (_automation.Controller.IsMouseButtonPressed(0))
                         {
-                            _automation.Controller.ReleaseMouseButton((int) VirtualMouse.BUTTON_LEFT);
+                            _automation.Controller.ReleaseMouseButton(0);
                             break;
                         }
                         // Clicks the first crane item whose X is above 0, one per click cycle. If
@@ -876,9 +876,9 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                         //Check if game should exit
                         if(test_itemsHit >= 5 && test_numTries < test_masteredWords)
                         {
-                            if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.CRANE_INCOMPLETE)))
+                            if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 22)))
                             {
-                                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.CRANE_INCOMPLETE), false);
+                                _automation.Flow.Add(string.Format("{0}.0", 22), false);
                             }
                         }
                         break;
@@ -930,9 +930,9 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         break;
                     case 2:
-                        if (_automation.Controller.IsMouseButtonPressed((int) VirtualMouse.BUTTON_LEFT))
+                        if (_automation.Controller.IsMouseButtonPressed(0))
                         {
-                            _automation.Controller.ReleaseMouseButton((int) VirtualMouse.BUTTON_LEFT);
+                            _automation.Controller.ReleaseMouseButton(0);
                             break;
                         }
                         // Pops the first visible balloon in a fixed colour order, one per click
@@ -968,9 +968,9 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                         if (test_itemsHit >= 5 && test_numTries < test_masteredWords)
                         {
                             //Balloon Pop Tests
-                            if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.POP_BALLOON_INCOMPLETE)))
+                            if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 32)))
                             {
-                                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.POP_BALLOON_INCOMPLETE), false);
+                                _automation.Flow.Add(string.Format("{0}.0", 32), false);
                             }
                         }
                         break;
@@ -1022,9 +1022,9 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         break;
                     case 2:
-                        if (_automation.Controller.IsMouseButtonPressed((int) VirtualMouse.BUTTON_LEFT))
+                        if (_automation.Controller.IsMouseButtonPressed(0))
                         {
-                            _automation.Controller.ReleaseMouseButton((int) VirtualMouse.BUTTON_LEFT);
+                            _automation.Controller.ReleaseMouseButton(0);
                             break;
                         }
 
@@ -1044,9 +1044,9 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                         //Check for game completion
                         if (test_itemsHit >= 5 && test_numTries < test_masteredWords)
                         {
-                            if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateTest.MILK_INCOMPLETE)))
+                            if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 42)))
                             {
-                                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.MILK_INCOMPLETE), false);
+                                _automation.Flow.Add(string.Format("{0}.0", 42), false);
                             }
                         }
                         break;
@@ -1098,9 +1098,9 @@ namespace SelvoVel.Test_RecognizeEverydayWords
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         break;
                     case 2:
-                        if (_automation.Controller.IsMouseButtonPressed((int) VirtualMouse.BUTTON_LEFT))
+                        if (_automation.Controller.IsMouseButtonPressed(0))
                         {
-                            _automation.Controller.ReleaseMouseButton((int) VirtualMouse.BUTTON_LEFT);
+                            _automation.Controller.ReleaseMouseButton(0);
                             break;
                         }
 
@@ -1119,7 +1119,7 @@ namespace SelvoVel.Test_RecognizeEverydayWords
         /// Declared with new, not as an override, so the lesson's own reward state is called
         /// directly through base. The State attribute is what ties this method to the reward state.
         /// </summary>
-        [State((int)RewardState.REWARD)]
+        [State(-9999)]
         public new void RewardScreenState()
         {
             if (_automation.CheckToEndActivity())
@@ -1143,7 +1143,7 @@ namespace SelvoVel.Test_RecognizeEverydayWords
 
                 switch (_currentInteraction)
                 {
-                    case (int)RewardScreenInteraction.REWARDSCREEN_INTERACTION_MENUSCREEN:
+                    case 50:
                         // Leaves the reward screen once it reaches the menu interaction.
                         _automation.AutomationLetsGo(this);
                         break;
@@ -1165,49 +1165,49 @@ namespace SelvoVel.Test_RecognizeEverydayWords
         {
             if (_automation.TestMode == TestModes.Automation)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.INSTRUCT_CORRECT), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.INSTRUCT_INCORRECT), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.INSTRUCT_END), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.CHALLENGE_SCREEN), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.END_DIALOG), false);
+                _automation.Flow.Add(string.Format("{0}.0", 1), false);
+                _automation.Flow.Add(string.Format("{0}.0", 2), false);
+                _automation.Flow.Add(string.Format("{0}.0", 6), false);
+                _automation.Flow.Add(string.Format("{0}.0", 3), false);
+                _automation.Flow.Add(string.Format("{0}.0", 7), false);
             }
 
             if (_automation.TestMode == TestModes.AutomationAtGlance)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.INSTRUCT_CORRECT), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.INSTRUCT_INCORRECT), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.INSTRUCT_END), false);
+                _automation.Flow.Add(string.Format("{0}.0", 1), false);
+                _automation.Flow.Add(string.Format("{0}.0", 2), false);
+                _automation.Flow.Add(string.Format("{0}.0", 6), false);
                 // At-a-glance always answers wrongly unless a quota is set, so both triangle
                 // feedback screens are expected from the start.
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.TRIANGLE_CORRECT), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.TRIANGLE_NOTCORRECT), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.CHALLENGE_SCREEN), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.END_DIALOG), false);
+                _automation.Flow.Add(string.Format("{0}.0", 4), false);
+                _automation.Flow.Add(string.Format("{0}.0", 5), false);
+                _automation.Flow.Add(string.Format("{0}.0", 3), false);
+                _automation.Flow.Add(string.Format("{0}.0", 7), false);
             }
 
             if(_automation.TestMode == TestModes.AutomationMissedItems)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.INSTRUCT_CORRECT), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.INSTRUCT_INCORRECT), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.INSTRUCT_END), false);
+                _automation.Flow.Add(string.Format("{0}.0", 1), false);
+                _automation.Flow.Add(string.Format("{0}.0", 2), false);
+                _automation.Flow.Add(string.Format("{0}.0", 6), false);
                 // DataSet 60 gives a quota of 10 correct answers in State1, so the triangle
                 // correct screen is not expected for that data set.
                 if(DataSet != 60)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.TRIANGLE_CORRECT), false);
+                    _automation.Flow.Add(string.Format("{0}.0", 4), false);
                 }
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.CHALLENGE_SCREEN), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.END_DIALOG), false);
+                _automation.Flow.Add(string.Format("{0}.0", 3), false);
+                _automation.Flow.Add(string.Format("{0}.0", 7), false);
             }
 
             if (_automation.TestMode == TestModes.AutomationAllItems)
             {
                 //FOR AUTOMATION ALL ITEMS selected!!!!!!!
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.INSTRUCT_CORRECT), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.INSTRUCT_INCORRECT), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.INSTRUCT_END), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.CHALLENGE_SCREEN), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateTest.END_DIALOG), false);
+                _automation.Flow.Add(string.Format("{0}.0", 1), false);
+                _automation.Flow.Add(string.Format("{0}.0", 2), false);
+                _automation.Flow.Add(string.Format("{0}.0", 6), false);
+                _automation.Flow.Add(string.Format("{0}.0", 3), false);
+                _automation.Flow.Add(string.Format("{0}.0", 7), false);
             }
         }
     }

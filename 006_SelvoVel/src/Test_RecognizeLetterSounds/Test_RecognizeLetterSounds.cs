@@ -4,19 +4,14 @@ using System;
 using System.Collections.Generic;
 using SelvoVel.RecognizeLetterSounds;
 using Lanvania.Automation;
-using Lanvania.Automation.Data;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex;
 using ValneRex.Attributes;
-using ValneRex.Exceptions;
 using ValneRex.Framework;
-using ValneRex.Input;
 using ValneRex.Sprites;
 using ValneRex.UI;
 using Point = QuaviTix.Point;
-using Timer = ValneRex.Framework.Timer;
-using Rectangle = QuaviTix.Rectangle;
 
 #endregion
 

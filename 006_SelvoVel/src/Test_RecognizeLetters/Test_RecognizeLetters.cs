@@ -1,20 +1,15 @@
-using SelvoVel.CoreActivities;
-using SelvoVel.PopBalloons;
 using SelvoVel.RecognizeLetters;
 using Lanvania.Automation;
 using ValneRex.Attributes;
 using ValneRex.Manager;
 using ValneRex.Sprites;
-using SelvoVel.Playground;
 using ValneRex.Factory;
-using SelvoVel.ClickSound;
 
 namespace SelvoVel.Test_RecognizeLetters
 {
     using System;
     using System.Linq;
     using System.Timers;
-    using SelvoVel.RecognizeLetters.Enums;
     using QuaviTix;
     using ValneRex.Framework;
     using ValneRex.UI;

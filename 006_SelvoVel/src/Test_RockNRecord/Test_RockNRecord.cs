@@ -463,36 +463,36 @@ namespace SelvoVel.Test_RockNRecord
                 // states.
                 if (DataSet == 1)
                 {
-                    _automation.Flow.Add("1.0");
-                    _automation.Flow.Add("2.0");
-                    _automation.Flow.Add("3.0");
-                    _automation.Flow.Add("4.0");
-                    _automation.Flow.Add("5.0");
-                    _automation.Flow.Add("6.0");
-                    _automation.Flow.Add("7.0");
-                    _automation.Flow.Add("8.0");
+                    _automation.Flow.Add("1.0", false);
+                    _automation.Flow.Add("2.0", false);
+                    _automation.Flow.Add("3.0", false);
+                    _automation.Flow.Add("4.0", false);
+                    _automation.Flow.Add("5.0", false);
+                    _automation.Flow.Add("6.0", false);
+                    _automation.Flow.Add("7.0", false);
+                    _automation.Flow.Add("8.0", false);
                 }
                 else
                 {
-                    _automation.Flow.Add("1.0");
-                    _automation.Flow.Add("3.0");
-                    _automation.Flow.Add("4.0");
-                    _automation.Flow.Add("5.0");
-                    _automation.Flow.Add("6.0");
-                    _automation.Flow.Add("7.0");
-                    _automation.Flow.Add("8.0");
+                    _automation.Flow.Add("1.0", false);
+                    _automation.Flow.Add("3.0", false);
+                    _automation.Flow.Add("4.0", false);
+                    _automation.Flow.Add("5.0", false);
+                    _automation.Flow.Add("6.0", false);
+                    _automation.Flow.Add("7.0", false);
+                    _automation.Flow.Add("8.0", false);
                 }
             }
             else
             {
-                _automation.Flow.Add("1.0");
-                _automation.Flow.Add("2.0");
-                _automation.Flow.Add("3.0");
-                _automation.Flow.Add("4.0");
-                _automation.Flow.Add("5.0");
-                _automation.Flow.Add("6.0");
-                _automation.Flow.Add("7.0");
-                _automation.Flow.Add("8.0");
+                _automation.Flow.Add("1.0", false);
+                _automation.Flow.Add("2.0", false);
+                _automation.Flow.Add("3.0", false);
+                _automation.Flow.Add("4.0", false);
+                _automation.Flow.Add("5.0", false);
+                _automation.Flow.Add("6.0", false);
+                _automation.Flow.Add("7.0", false);
+                _automation.Flow.Add("8.0", false);
             }
         }
     }

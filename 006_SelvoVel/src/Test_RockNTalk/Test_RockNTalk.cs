@@ -46,14 +46,14 @@ namespace SelvoVel.Test_RockNTalk
 
             // The flow uses interaction numbers as well as states. For example, "1.8" means state
             // 1 at interaction 8, where ProcessPage calls VerifyFlow.
-            _automation.Flow.Add("1.0");
-            _automation.Flow.Add("1.8");
-            _automation.Flow.Add("2.0");
-            _automation.Flow.Add("2.5");
-            _automation.Flow.Add("3.0");
-            _automation.Flow.Add("3.7");
-            _automation.Flow.Add("4.0");
-            _automation.Flow.Add("4.6");
+            _automation.Flow.Add("1.0", false);
+            _automation.Flow.Add("1.8", false);
+            _automation.Flow.Add("2.0", false);
+            _automation.Flow.Add("2.5", false);
+            _automation.Flow.Add("3.0", false);
+            _automation.Flow.Add("3.7", false);
+            _automation.Flow.Add("4.0", false);
+            _automation.Flow.Add("4.6", false);
         }
 
         [State(1)]

@@ -1,21 +1,15 @@
 using System;
+using Automation = Lanvania.Automation;
 using SelvoVel.AutomationClientMenu;
-using SelvoVel.RepeatItAfterMe2;
 using ValneRex.Attributes;
-using ValneRex.Database;
 using ValneRex.Event;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Primitives;
-using ValneRex.Services;
-using ValneRex.Input;
 
-using ValneRex.Animations;
 using ValneRex.Sprites;
 using Lanvania.Framework.ServerCommunication;
-using Lanvania.Framework.Renderers;
 using ValneRex.Enum;
-using SelvoVel.MatchingPairs;
 
 namespace SelvoVel.Test_SayWhat
 {

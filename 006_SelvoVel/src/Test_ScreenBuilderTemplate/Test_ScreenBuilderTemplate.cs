@@ -458,11 +458,11 @@ namespace SelvoVel.Test_ScreenBuilderTemplate
         {
             // One expected flow entry per state, each at interaction 0 and marked false until
             // VerifyFlow reports it.
-            _automation.Flow.Add(string.Format("{0}.0", StateConstants.State1), false);
-            _automation.Flow.Add(string.Format("{0}.0", StateConstants.State2), false);
-            _automation.Flow.Add(string.Format("{0}.0", StateConstants.State3), false);
-            _automation.Flow.Add(string.Format("{0}.0", StateConstants.State4), false);
-            _automation.Flow.Add(string.Format("{0}.0", StateConstants.State5), false);
+            _automation.Flow.Add(string.Format("{0}.0", 1), false);
+            _automation.Flow.Add(string.Format("{0}.0", 2), false);
+            _automation.Flow.Add(string.Format("{0}.0", 3), false);
+            _automation.Flow.Add(string.Format("{0}.0", 4), false);
+            _automation.Flow.Add(string.Format("{0}.0", 5), false);
         }
 
         private void ForceDownloadRarelyUsedIGraphics()

@@ -118,7 +118,7 @@ namespace SelvoVel.Test_SetTheStageScenes
 
         private void SetFlow()
         {
-            _automation.Flow.Add(string.Format("{0}.0", StateConstants.State1), false);
+            _automation.Flow.Add(string.Format("{0}.0", 1), false);
         }
     }
 }

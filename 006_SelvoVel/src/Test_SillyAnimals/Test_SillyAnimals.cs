@@ -9,12 +9,9 @@ using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Factory;
 using ValneRex.Framework;
-using ValneRex.OptionBox;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using ValneRex.UI;
-using Lanvania.Automation.AutomationLogic;
-using Lanvania.Automation.AutomationLogic.Controller;
 using UnityEngine;
 
 namespace SelvoVel.Test_SillyAnimals
@@ -25,8 +22,8 @@ namespace SelvoVel.Test_SillyAnimals
     /// </summary>
     [AutomationMode(TestModes.RandomCorrect)]
     [AutomationMode(TestModes.RandomIncorrect)]
-    [AutomationMode(TestModes.RandomSpecialCase1, AutomationConstants.AutomationDataMode.API)]
-    [AutomationMode(TestModes.RandomSpecialCase2, AutomationConstants.AutomationDataMode.GUI)]
+    [AutomationMode(TestModes.RandomSpecialCase1)]
+    [AutomationMode(TestModes.RandomSpecialCase2)]
     [AutomationActivityTest]
     public class Test_SillyAnimals : SillyAnimals.SillyAnimals
     {
@@ -97,19 +94,19 @@ namespace SelvoVel.Test_SillyAnimals
 
             // Flow entries use the "state.interaction" form with interaction 0, one per state the
             // run must reach; VerifyFlowAtEnd compares the visited states against this list.
-            _automation.Flow.Add(string.Format("{0}.0", (int)StateManager.SillyAnimalsStates.Introduction));
-            _automation.Flow.Add(string.Format("{0}.0", (int)StateManager.SillyAnimalsStates.AskQuestion));
-            _automation.Flow.Add(string.Format("{0}.0", (int)StateManager.SillyAnimalsStates.WaitForAnswer));
-            _automation.Flow.Add(string.Format("{0}.0", (int)StateManager.SillyAnimalsStates.CorrectAnswer));
-            _automation.Flow.Add(string.Format("{0}.0", (int)StateManager.SillyAnimalsStates.ChooseAnimal));
-            _automation.Flow.Add(string.Format("{0}.0", (int)StateManager.SillyAnimalsStates.PlaceAnimal));
+            _automation.Flow.Add(string.Format("{0}.0", (int)IntroductionStateNum), false);
+            _automation.Flow.Add(string.Format("{0}.0", (int)AskQuestionStateNum), false);
+            _automation.Flow.Add(string.Format("{0}.0", (int)WaitForAnswerState), false);
+            _automation.Flow.Add(string.Format("{0}.0", (int)CorrectStateNum), false);
+            _automation.Flow.Add(string.Format("{0}.0", (int)ChooseAnimalStateNum), false);
+            _automation.Flow.Add(string.Format("{0}.0", (int)PlaceAnimalStateNum), false);
 
             // Every mode that answers correctly at least once must end in SomeCorrectState.
             if (_automation.TestMode == TestModes.RandomCorrect
                 || _automation.TestMode == TestModes.RandomSpecialCase1
                 || _automation.TestMode == TestModes.RandomSpecialCase2)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateManager.SillyAnimalsStates.SomeCorrectState));
+                _automation.Flow.Add(string.Format("{0}.0", (int)SomeCorrectStateNum), false);
             }
 
             // Every mode that gives a wrong answer at least once must pass through
@@ -118,20 +115,20 @@ namespace SelvoVel.Test_SillyAnimals
                  || _automation.TestMode == TestModes.RandomSpecialCase1
                  || _automation.TestMode == TestModes.RandomSpecialCase2)
             {
-               _automation.Flow.Add(string.Format("{0}.0", (int)StateManager.SillyAnimalsStates.IncorrectAnswer));
+               _automation.Flow.Add(string.Format("{0}.0", (int)IncorrectStateNum), false);
             }
 
             // Only the all-wrong mode can end with zero correct answers, so only it expects
             // ZeroCorrectState.
             if (_automation.TestMode == TestModes.RandomIncorrect)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateManager.SillyAnimalsStates.ZeroCorrectState));
+                _automation.Flow.Add(string.Format("{0}.0", (int)ZeroCorrectStateNum), false);
             }            
         }
 
         #endregion
 
-        [State((int) StateManager.SillyAnimalsStates.Introduction)]
+        [State((int) IntroductionStateNum)]
         public new void Introduction()
         {
             // Each state handler checks first whether automation wants the activity ended, and
@@ -162,7 +159,7 @@ namespace SelvoVel.Test_SillyAnimals
                     {
                         // The test mode is turned into flags here, once per run, because
                         // WaitForAnswer reads the flags rather than the mode.
-                        case (int) SillyAnimals.Introduction.SillyQ1:
+                        case 0:
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
                             //adding to automation test fix where this NavBar gets stuck, always keep it disabled.
@@ -188,7 +185,7 @@ namespace SelvoVel.Test_SillyAnimals
             }
         }
 
-        [State((int) StateManager.SillyAnimalsStates.AskQuestion)]
+        [State((int) AskQuestionStateNum)]
         public new void AskQuestion()
         {
             if (_automation.CheckToEndActivity())
@@ -212,7 +209,7 @@ namespace SelvoVel.Test_SillyAnimals
                     {
                         // A new question starts, so the target, distractor and drop positions go
                         // back to the first one.
-                        case (int) SillyAnimals.AskQuestion.SillyQ2:
+                        case 0:
                             //Verify the Flow of this state
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             _targetChoiceIndex = 0;
@@ -228,7 +225,7 @@ namespace SelvoVel.Test_SillyAnimals
             }
         }
 
-        [State((int) StateManager.SillyAnimalsStates.WaitForAnswer)]
+        [State((int) WaitForAnswerState)]
         public new void WaitForAnswer()
         {
             if (_automation.CheckToEndActivity())
@@ -250,7 +247,7 @@ namespace SelvoVel.Test_SillyAnimals
                     }
                     switch (_currentInteraction)
                     {
-                        case (int)SillyAnimals.WaitForAnswer.SillyQ3:
+                        case 0:
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             //set up the List that contains the indices of correct and incorrect cards
                             _targetChoices = new List<int>();
@@ -263,7 +260,7 @@ namespace SelvoVel.Test_SillyAnimals
                             }
                             break;
 
-                        case (int)SillyAnimals.WaitForAnswer.SillyQ4:
+                        case 1:
                             // A drag takes two passes. The first pass presses on an option and
                             // records the start and end points. The following passes walk the
                             // pointer toward the drop box and release it on arrival.
@@ -331,7 +328,7 @@ namespace SelvoVel.Test_SillyAnimals
             }
         }
 
-        [State((int) StateManager.SillyAnimalsStates.CorrectAnswer)]
+        [State((int) CorrectStateNum)]
         public new void CorrectAnswer()
         {
             if (_automation.CheckToEndActivity())
@@ -353,14 +350,14 @@ namespace SelvoVel.Test_SillyAnimals
                     }
                     switch (_currentInteraction)
                     {
-                        case (int)CorrectOrIncorrect.SillyQ5:
+                        case 0:
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             // A correct placement fills a slot, so the next target goes to the
                             // next empty slot.
                             _targetChoiceIndex++;
                             _dropLocationIndex++;
                             break;
-                        case (int)CorrectOrIncorrect.NoAnimal:
+                        case 1:
                             // Reaching the correct state after dragging a distractor means the
                             // activity accepted a wrong answer.
                             if (!correctAnswerExpected)
@@ -378,7 +375,7 @@ namespace SelvoVel.Test_SillyAnimals
             }
         }
 
-        [State((int) StateManager.SillyAnimalsStates.IncorrectAnswer)]
+        [State((int) IncorrectStateNum)]
         public new void IncorrectAnswer()
         {
             if (_automation.CheckToEndActivity())
@@ -400,20 +397,20 @@ namespace SelvoVel.Test_SillyAnimals
                     }
                     switch (_currentInteraction)
                     {
-                        case (int)CorrectOrIncorrect.SillyQ6:
+                        case 0:
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             // Only the distractor index moves on; the drop slot is still empty, so
                             // the next try aims at the same slot.
                             _distractorChoiceIndex++;
                             break;
-                        case (int)CorrectOrIncorrect.NoAnimal:
+                        case 1:
                             if (correctAnswerExpected)
                             {
                                 _logger.Error("**AUTOMATION TEST FAILED** - In Incorrect State when trying to place the correct IGraphic.");
                                 _passed = false;
                             }
                             break;
-                        case (int)CorrectOrIncorrect.SillyQ7:
+                        case 2:
                             // After a wrong pick, the option that was picked must show as grayed
                             // out.
                             if (!test_pickedOption.test_IsGrayed)
@@ -431,7 +428,7 @@ namespace SelvoVel.Test_SillyAnimals
             }
         }
 
-        [State((int) StateManager.SillyAnimalsStates.ChooseAnimal)]
+        [State((int) ChooseAnimalStateNum)]
         public new void ChooseAnimal()
         {
             if (_automation.CheckToEndActivity())
@@ -453,7 +450,7 @@ namespace SelvoVel.Test_SillyAnimals
                     }
                     switch (_currentInteraction)
                     {
-                        case (int)SillyAnimals.ChooseAnimal.SillyQ9:
+                        case 2:
                             // The animal to choose follows DataSet in a cycle of three: 1→0, 2→1,
                             // 3→2, 4→0, 5→1, 6→2.
                             if (DataSet <= 3) _animalToChoose = DataSet - 1;
@@ -464,7 +461,7 @@ namespace SelvoVel.Test_SillyAnimals
                             if (_animalToChoose >= test_animalsToChooseFrom.Count) _animalToChoose = 0;
                             _logger.Info("                ############  _animalToChoose = (" + _animalToChoose + "), TotalToChooseFrom = (" + test_animalsToChooseFrom.Count + ")  ############");
                             break;
-                        case (int)SillyAnimals.ChooseAnimal.SillyQ10:
+                        case 5:
 
                             // Releases a pending press before starting a new click, so the press
                             // and release of one click land on separate passes.
@@ -486,13 +483,13 @@ namespace SelvoVel.Test_SillyAnimals
             }
         }
 
-        [State((int) StateManager.SillyAnimalsStates.PlaceAnimal)]
+        [State((int) PlaceAnimalStateNum)]
         public new void PlaceAnimal()
         {
             _automation.EmptyAutomationState(base.PlaceAnimal, StateManager.State, StateManager.Interaction);
         }
 
-        [State((int) StateManager.SillyAnimalsStates.SomeCorrectState)]
+        [State((int) SomeCorrectStateNum)]
         public new void SomeCorrectState()
         {
             if (_automation.CheckToEndActivity())
@@ -514,7 +511,7 @@ namespace SelvoVel.Test_SillyAnimals
                     }
                     switch (_currentInteraction)
                     {
-                        case (int) Rewards.SillyQ11:
+                        case 0:
                             // Fills the data stores before the rewards screen so the test run does
                             // not try to download media.
                             MockDownloadAllAnimalsAndRewards();
@@ -546,7 +543,7 @@ namespace SelvoVel.Test_SillyAnimals
             }
         }
 
-        [State((int) StateManager.SillyAnimalsStates.ZeroCorrectState)]
+        [State((int) ZeroCorrectStateNum)]
         public new void ZeroCorrectState()
         {
              if (_automation.CheckToEndActivity())
@@ -568,13 +565,13 @@ namespace SelvoVel.Test_SillyAnimals
                     }
                     switch (_currentInteraction)
                     {
-                        case (int)NoCorrects.SillyQ13:
+                        case 0:
                             MockDownloadAllAnimalsAndRewards();
 
                             //Verify the Flow of this state
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             break;
-                        case (int)NoCorrects.SillyQ14:
+                        case 4:
                             if (!_posted)
                             {
                                 _passed = _automation.VerifyFlowAtEnd(_passed);
@@ -596,7 +593,7 @@ namespace SelvoVel.Test_SillyAnimals
             }
         }
 
-        [State((int)StateManager.SillyAnimalsStates.RewardScreenState)]
+        [State(-9999)]
         public new void RewardScreenState()
         {
             if (_automation.CheckToEndActivity())
@@ -618,7 +615,7 @@ namespace SelvoVel.Test_SillyAnimals
                     }
                     switch (_currentInteraction)
                     {
-                        case (int)Rewards.SillyQ53:
+                        case 53:
                             _automation.AutomationLetsGo(this);
                             break;
                     }

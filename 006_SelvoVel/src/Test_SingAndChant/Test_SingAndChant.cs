@@ -1,6 +1,5 @@
 using SelvoVel.SingAndChant;
 using Lanvania.Automation;
-using Lanvania.Automation.AutomationLogic.Controller;
 using Lanvania.Automation.Interface;
 using ValneRex.Attributes;
 using ValneRex.Enum;
@@ -57,7 +56,7 @@ namespace SelvoVel.Test_SingAndChant
 
         #endregion
 
-        [State((int) StateManager.SingAndChantState.Intro)]
+        [State(1)]
         public void State1()
         {
             if (_automation.CheckToEndActivity())
@@ -79,10 +78,10 @@ namespace SelvoVel.Test_SingAndChant
                     }
                     switch (_currentInteraction)
                     {
-                        case (int)SingAndChant.Introduction.IntroInteraction1:
+                        case 0:
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             break;
-                        case (int)SingAndChant.Introduction.IntroInteraction2:
+                        case 5:
                             // In the second intro interaction the wall screen is clicked. Each
                             // call either presses or releases, so one click spans two passes.
                             ClickPic(Test_gWallscreen);
@@ -97,7 +96,7 @@ namespace SelvoVel.Test_SingAndChant
             }
         }
 
-        [State((int) StateManager.SingAndChantState.PlayVideo)]
+        [State(2)]
         public void State2()
         {
             if (_automation.CheckToEndActivity())
@@ -119,10 +118,10 @@ namespace SelvoVel.Test_SingAndChant
                     }
                     switch (_currentInteraction)
                     {
-                        case (int)Sing_Chant.Sing_Chant_Intro_1:
+                        case 0:
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             break;
-                        case (int)Sing_Chant.Sing_Chant_Intro_2:
+                        case 3:
                             // Marks the playback start time that the outro step uses to measure
                             // how long the video ran.
                             _startTime = _dateTime.Now;
@@ -138,7 +137,7 @@ namespace SelvoVel.Test_SingAndChant
             }
         }
 
-        [State((int)StateManager.SingAndChantState.RepeatOrLetsGo)]
+        [State(3)]
         public void State3()
         {
             if (_automation.CheckToEndActivity())
@@ -160,10 +159,10 @@ namespace SelvoVel.Test_SingAndChant
                     }
                     switch (_currentInteraction)
                     {
-                        case (int)Repeat_Or_Lets_Go.Outro_Interaction_1:
+                        case 0:
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             break;
-                        case (int)Repeat_Or_Lets_Go.Outro_Interaction_2:
+                        case 2:
                             // E.g. a 60000 ms video must have been running at least 55000 ms. The
                             // check applies only in GUI mode, where playback really runs.
                             double minimumVideoPlayback = Test_vMovie.Duration.TotalMilliseconds - Buffer;
@@ -187,7 +186,7 @@ namespace SelvoVel.Test_SingAndChant
                                 }
                             }
                             break;
-                        case (int)Repeat_Or_Lets_Go.Outro_Interaction_3:
+                        case 3:
                             // Replays while the activity still allows it; otherwise the activity
                             // moves on.
                             if (NavBar.IsButtonEnabled(NavBarButton.PlayAgain))
@@ -228,9 +227,9 @@ namespace SelvoVel.Test_SingAndChant
         {
             // The run is expected to pass through intro, video and the repeat-or-continue state in
             // that order.
-            _automation.Flow.Add(string.Format("{0}.0", (int)StateManager.SingAndChantState.Intro));
-            _automation.Flow.Add(string.Format("{0}.0", (int)StateManager.SingAndChantState.PlayVideo));
-            _automation.Flow.Add(string.Format("{0}.0", (int)StateManager.SingAndChantState.RepeatOrLetsGo));
+            _automation.Flow.Add(string.Format("{0}.0", 1), false);
+            _automation.Flow.Add(string.Format("{0}.0", 2), false);
+            _automation.Flow.Add(string.Format("{0}.0", 3), false);
         }
 
         #endregion

@@ -1,4 +1,5 @@
 using System;
+using Automation = Lanvania.Automation;
 using SelvoVel.SolveIt;
 using SelvoVel.SolveIt.Utilities;
 using Lanvania.Automation.Interface;
@@ -7,8 +8,6 @@ using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Factory;
 using ValneRex.Framework;
-using ValneRex.Input;
-using ValneRex.Input.ComponentEvents;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 

@@ -179,7 +179,7 @@ namespace SelvoVel.Test_Songs
                             // Assumes a letter has already been released. If _letterIndex is still
                             // 0, this indexing throws and the outer catch logs it as an automation
                             // error.
-                            if (!Letters[_letters[_letterIndex - 1]].IsGrayed)
+                            if (!((ValneRex.Sprites.IGrayable)Letters[_letters[_letterIndex - 1]]).IsGrayed)
                             {
                                 _logger.Error("**AUTOMATION TEST FAILED** - Previous clicked letter was NOT grayed (" + _letters[_letterIndex - 1] + "), State = (" + StateManager.State + ")");
                                 _passed = false;
@@ -255,7 +255,7 @@ namespace SelvoVel.Test_Songs
                         case 6:
                             // This is the same grey check as in State2, done after the letter
                             // video in data set 3, where state 3 replaces state 2.
-                            if (!Letters[_letters[_letterIndex - 1]].IsGrayed)
+                            if (!((ValneRex.Sprites.IGrayable)Letters[_letters[_letterIndex - 1]]).IsGrayed)
                             {
                                 _logger.Error("**AUTOMATION TEST FAILED** - Previous clicked letter was NOT grayed (" + _letters[_letterIndex - 1] + "), State = (" + StateManager.State + ")");
                                 _passed = false;
@@ -311,26 +311,26 @@ namespace SelvoVel.Test_Songs
             // to letter selection in state 2.
             if (DataSet >= 1 && DataSet <= 2)
             {
-                _automation.Flow.Add(String.Format("{0}.0", 1));
-                _automation.Flow.Add(String.Format("{0}.0", 2));
+                _automation.Flow.Add(String.Format("{0}.0", 1), false);
+                _automation.Flow.Add(String.Format("{0}.0", 2), false);
 
             }
 
             if (DataSet == 3)
             {
-                _automation.Flow.Add(String.Format("{0}.0", 1));
-                _automation.Flow.Add(String.Format("{0}.0", 3));
+                _automation.Flow.Add(String.Format("{0}.0", 1), false);
+                _automation.Flow.Add(String.Format("{0}.0", 3), false);
             }
 
             if (DataSet >= 4 && DataSet <= 7)
             {
-                _automation.Flow.Add(String.Format("{0}.0", 1));
-                _automation.Flow.Add(String.Format("{0}.0", 2));
+                _automation.Flow.Add(String.Format("{0}.0", 1), false);
+                _automation.Flow.Add(String.Format("{0}.0", 2), false);
             }
 
             if (DataSet >= 8 && DataSet <= 9)
             {
-                _automation.Flow.Add(String.Format("{0}.0", 1));
+                _automation.Flow.Add(String.Format("{0}.0", 1), false);
             }
         }
 

@@ -8,7 +8,6 @@ using Lanvania.Automation.Interface;
 using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Sprites;
-using ValneRex.Controls;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Primitives;

@@ -1,7 +1,6 @@
 using System;
 
 using SelvoVel.SpellBall;
-using QuaviTix.Core;
 
 
 using ValneRex.Attributes;

@@ -1,19 +1,13 @@
 using System;
-using SelvoVel.SpellBallShowdown.Actions;
-using SelvoVel.SpellBallShowdown.Resources;
 using Lanvania.Automation;
-using QuaviTix.Utilities;
 using ValneRex;
-using ValneRex.Actions;
 using ValneRex.Attributes;
-using ValneRex.Animation;
 using ValneRex.Framework;
 using ValneRex.Manager;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using TouchScript.Gestures;
 using UnityEngine;
-using Screen = SelvoVel.SpellBallShowdown.Resources.Screen;
 
 namespace SelvoVel.Test_SpellBallShowdown
 {
@@ -55,7 +49,7 @@ namespace SelvoVel.Test_SpellBallShowdown
             _logger     = dependencies.Logger;
             // Registered with automation before SetFlow, which reads the test mode from
             // automation.
-            _automation.SetupAutomation(this, verbose: true);
+            _automation.SetupAutomation(this, true);
             _dateTime = dateTime;
             _started = _dateTime.Now;
             _clicked = _dateTime.Now;
@@ -145,8 +139,8 @@ namespace SelvoVel.Test_SpellBallShowdown
                                     _correctSpelling = true;
 
                                     //tell _automation to test this path
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)Interactions.MakeTheSound)))
-                                        _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.MakeTheSound), false);
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 3)))
+                                        _automation.Flow.Add(string.Format("{0}.0", 3), false);
                                 }
                                 else
                                 {
@@ -154,10 +148,10 @@ namespace SelvoVel.Test_SpellBallShowdown
                                     _logger.Info("Spell " + CurrentWord + " incorrect");
 
                                     //tell _automation to test these paths
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)Interactions.ScrambledSpelling)))
-                                        _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.ScrambledSpelling), false);
-                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)Interactions.TimesSpelled)))
-                                        _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.TimesSpelled), false);
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 4)))
+                                        _automation.Flow.Add(string.Format("{0}.0", 4), false);
+                                    if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 5)))
+                                        _automation.Flow.Add(string.Format("{0}.0", 5), false);
                                 }
                             }
 
@@ -230,8 +224,8 @@ namespace SelvoVel.Test_SpellBallShowdown
                                             // Times-spelled is only added to the expected flow
                                             // when test_timesSpelled is 1, so AllCorrect runs do
                                             // not expect that screen.
-                                            if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)Interactions.TimesSpelled)) && test_timesSpelled == 1 )
-                                                _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.TimesSpelled), false);
+                                            if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 5)) && test_timesSpelled == 1 )
+                                                _automation.Flow.Add(string.Format("{0}.0", 5), false);
                                             _spell = "incorrect";
                                             _used[tmp] = true;
                                             _automation.Controller.SetMousePosition(_automation.Controller.GetCenterPoint(ball));
@@ -461,7 +455,7 @@ namespace SelvoVel.Test_SpellBallShowdown
                 }
             }
         }
-        [State(BaseState.Reward)]
+        [State(-9999)]
         public new void RewardScreenState()
         {
             if (_automation.CheckToEndActivity())
@@ -486,7 +480,7 @@ namespace SelvoVel.Test_SpellBallShowdown
                     switch (_currentInteraction)
                     {
                         // When the reward screen finishes, automation moves the activity on.
-                        case (int)Rewards.Done:
+                        case 53:
                             _automation.AutomationLetsGo(this);
                             break;
                     }
@@ -537,26 +531,26 @@ namespace SelvoVel.Test_SpellBallShowdown
         {
             if (_automation.TestMode == TestModes.AllCorrect)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.Start), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.Listen), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.MakeTheSound), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.End), false);
+                _automation.Flow.Add(string.Format("{0}.0", 1), false);
+                _automation.Flow.Add(string.Format("{0}.0", 2), false);
+                _automation.Flow.Add(string.Format("{0}.0", 3), false);
+                _automation.Flow.Add(string.Format("{0}.0", 6), false);
             }
             if (_automation.TestMode == TestModes.AllIncorrect)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.Start), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.Listen), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.ScrambledSpelling), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.TimesSpelled), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.End), false);
+                _automation.Flow.Add(string.Format("{0}.0", 1), false);
+                _automation.Flow.Add(string.Format("{0}.0", 2), false);
+                _automation.Flow.Add(string.Format("{0}.0", 4), false);
+                _automation.Flow.Add(string.Format("{0}.0", 5), false);
+                _automation.Flow.Add(string.Format("{0}.0", 6), false);
             }
             // Mode None starts with just the screens every run passes through; the
             // answer-dependent screens are added for each round in state 2.
             if (_automation.TestMode == TestModes.None)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.Start), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.Listen), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)Interactions.End), false);
+                _automation.Flow.Add(string.Format("{0}.0", 1), false);
+                _automation.Flow.Add(string.Format("{0}.0", 2), false);
+                _automation.Flow.Add(string.Format("{0}.0", 6), false);
             }
         }
     }
