@@ -52,6 +52,16 @@ namespace QuaviTix
             get { return Y + Height; }
         }
 
+        public double XMin
+        {
+            get { return X; }
+        }
+
+        public double YMin
+        {
+            get { return Y; }
+        }
+
         public double XMax
         {
             get { return X + Width; }
@@ -121,6 +131,34 @@ namespace QuaviTix
         public Rect ScaleAboutCenter(double factor)
         {
             return new Rect(X + Width * (1 - factor) / 2, Y + Height * (1 - factor) / 2, Width * factor, Height * factor);
+        }
+
+        /// <summary>
+        /// Width times height.
+        /// </summary>
+        public double Area
+        {
+            get { return Width * Height; }
+        }
+
+        /// <summary>
+        /// The overlap of this rect and rect; an empty Rect (0, 0, 0, 0) when they do not overlap.
+        /// </summary>
+        public Rect Intersection(Rect rect)
+        {
+            var left = System.Math.Max(Left, rect.Left);
+            var top = System.Math.Max(Top, rect.Top);
+            var right = System.Math.Min(Right, rect.Right);
+            var bottom = System.Math.Min(Bottom, rect.Bottom);
+            return right > left && bottom > top ? new Rect(left, top, right - left, bottom - top) : new Rect(0, 0, 0, 0);
+        }
+
+        /// <summary>
+        /// True when the whole of rect lies inside this one; edges are inclusive.
+        /// </summary>
+        public bool Contains(Rect rect)
+        {
+            return Contains(rect.TopLeft) && Contains(rect.BottomRight);
         }
 
         public static bool operator ==(Rect a, Rect b)

@@ -188,7 +188,7 @@ namespace ValneRex.Components
         /// <summary>
         /// Programmatically remove highlight on the specified choice.
         /// </summary>
-        void UnHighlightChoice(string word, int occurrence);
+        void UnHighlightChoice(string word, int occurrence = 1);
 
         /// <summary>
         /// Highlight all choices which have been picked.
