@@ -7,6 +7,7 @@ namespace QuaviTix.DynamicDataPOCOs
     {
         Left,
         Center,
-        Right
+        Right,
+        Middle = Center
     }
 }

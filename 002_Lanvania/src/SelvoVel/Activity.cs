@@ -265,9 +265,17 @@ namespace SelvoVel
             return InitializeAudio(audioName, AudioType.Sfx);
         }
 
-        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true)
+        /// <summary>
+        /// A hidden graphic is created invisible, to be shown later.
+        /// </summary>
+        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool isHidden = false)
         {
-            return TrackDownload(Factory.GraphicFactory.Create(MediaSet, mediaName, parent, readable), waitForDownload);
+            var graphic = TrackDownload(Factory.GraphicFactory.Create(MediaSet, mediaName, parent, readable), waitForDownload);
+            if (isHidden)
+            {
+                graphic.Visible = false;
+            }
+            return graphic;
         }
 
         public IVideo InitializeVideo(string videoName, ISprite parent = null, bool waitForDownload = true)
@@ -486,6 +494,14 @@ namespace SelvoVel
                 MediaSet.AddMediaRecords(task.Result.GetMediaRecords());
                 return task.Result;
             });
+        }
+
+        /// <summary>
+        /// A random index from 0 to max - 1, from the activity's random factory.
+        /// </summary>
+        protected int Random(int max)
+        {
+            return RandomFactory.Next(max);
         }
 
         #endregion

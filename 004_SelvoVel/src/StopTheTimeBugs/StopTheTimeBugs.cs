@@ -2,7 +2,6 @@ using SelvoVel.Extensions;
 using SelvoVel.Framework;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
-using QuaviTix.Enum;
 using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Enum;

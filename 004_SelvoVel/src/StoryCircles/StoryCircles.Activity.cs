@@ -379,7 +379,7 @@ namespace SelvoVel.StoryCircles
         private void Intro_DownloadMedia()
         {
             _background = InitializeGraphic("background");
-            _titleGraphic = InitializeGraphic("title", autoCenter: true);
+            _titleGraphic = InitializeGraphic("title");
             _vennBackground = InitializeGraphic("venn_background");
             _arrows = InitializeGraphic("venn_arrows");
 

@@ -1,18 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using SelvoVel.Framework;
-using SelvoVel.SyllableCount.Framework;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs.English;
 using QuaviTix.Extensions;
 using ValneRex.Attributes;
 using ValneRex.Components;
-using ValneRex.Constants;
-using ValneRex.DisposableElements;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Factory;
-using ValneRex.Helpers;
 using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;
@@ -1353,7 +1349,7 @@ namespace SelvoVel.SyllableCount
 
         private void ResizeGraphic(IGraphic icon)
         {
-            icon.Resize(maximumWidth: 200, maximumHeight: 200, shouldEnlarge: true, keepAspect: true);
+            icon.Resize(200, 200, sizeKeepingAspectRatio: true);
         }
         #endregion
 

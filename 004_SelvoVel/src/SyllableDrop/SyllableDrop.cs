@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QuaviTix.DynamicDataPOCOs.English;
-using QuaviTix.Serialization.DataModel.English;
-using ValneRex.AbstractClasses;
 using ValneRex.Attributes;
 using ValneRex.Components;
 using ValneRex.Enum;
@@ -14,8 +12,6 @@ using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;
 using QuaviTix;
-using QuaviTix.Sprites;
-using QuaviTix.Utility;
 
 namespace SelvoVel.SyllableDrop
 {

@@ -10,7 +10,6 @@ using ValneRex.Event;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Manager;
-using ValneRex.Phase;
 using ValneRex.Sprites;
 using QuaviTix;
 using Color = QuaviTix.Color;
