@@ -94,6 +94,14 @@ namespace UnityEngine
                     : type == typeof(GameObject) ? new GameObject(Path.GetFileName(full), true)
                     : (Object)Activator.CreateInstance(type, true);
                 asset.name = Path.GetFileName(full);
+                // A prefab placeholder names its components, one a line (such as ParticleSystem).
+                if (type == typeof(GameObject))
+                {
+                    foreach (var component in File.ReadAllLines(file).Where(line => line.Trim().Length > 0))
+                    {
+                        ((GameObject)asset).AddComponent(typeof(Object).Assembly.GetType("UnityEngine." + component.Trim(), true));
+                    }
+                }
                 return asset;
             }
             return null;

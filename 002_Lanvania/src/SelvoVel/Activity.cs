@@ -266,14 +266,19 @@ namespace SelvoVel
         }
 
         /// <summary>
-        /// A hidden graphic is created invisible, to be shown later.
+        /// A hidden graphic is created invisible and one not enabled takes no presses, until the
+        /// activity shows or enables it.
         /// </summary>
-        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool isHidden = false)
+        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool isHidden = false, bool enabled = true)
         {
             var graphic = TrackDownload(Factory.GraphicFactory.Create(MediaSet, mediaName, parent, readable), waitForDownload);
             if (isHidden)
             {
                 graphic.Visible = false;
+            }
+            if (!enabled)
+            {
+                graphic.Disable();
             }
             return graphic;
         }

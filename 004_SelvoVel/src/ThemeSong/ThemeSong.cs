@@ -3,7 +3,6 @@ using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Event;
-using ValneRex.Menu;
 using ValneRex.Sprites;
 
 namespace SelvoVel.ThemeSong

@@ -187,7 +187,7 @@ namespace SelvoVel.TuneIn {
                     // Setup loads media in steps. Each Download is awaited before the next step
                     // lays out what it loaded.
                     case 0:
-                         _intro = InitializeVideo("TuneInIntroMov", hasAlpha: true);
+                         _intro = InitializeVideo("TuneInIntroMov");
                          break;
 
                     case 1:
@@ -228,7 +228,7 @@ namespace SelvoVel.TuneIn {
                          // fixed position.
                          _progressDots.Location = _progressDotsPosition;
 
-                         _imageBlurrer =  _imageBlurrerFactory.CreateWithMediaset(MediaSet, "TopicImage", Point.Origin, "Slider", "BlurSliderBar", "BlurSliderBackground", new Point(125, 425), new Point(30, 48), SliderMax);
+                         _imageBlurrer =  _imageBlurrerFactory.CreateWithMediaset(MediaSet, "TopicImage", Point.Origin, "Slider", "BlurSliderBar", "BlurSliderBackground", new Point(125, 425), new Point(30, 48), 0, SliderMax);
                          _imageBlurrer.Visible = false;
 
                          StateManager.WaitFor(_imageBlurrer.Download());

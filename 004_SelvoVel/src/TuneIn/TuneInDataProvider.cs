@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QuaviTix.DynamicDataPOCOs.English;
-using QuaviTix.DynamicDataPOCOs.English.Translation;
 using ValneRex.Framework;
 
 namespace SelvoVel.TuneIn

@@ -3,16 +3,13 @@ using System.Linq;
 using System.Collections.Generic;
 using QuaviTix;
 using QuaviTix.Extensions;
-using ValneRex.Activity;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Event;
-using ValneRex.InteractionData;
 using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;
 using ValneRex.Factory;
-using ValneRex.Sprites.Extensions;
 
 namespace SelvoVel.TypesOfEvidence
 {

@@ -145,7 +145,7 @@ namespace ValneRex.Components
         /// </summary>
         /// <param name="choice">Choice.</param>
         /// <param name="instance">Instance.</param>
-        void RemoveChoice(string choice, int instance, bool ignoreCase = false);
+        void RemoveChoice(string choice, int instance = 1, bool ignoreCase = false);
 
         /// <summary>
         /// Remove all choices.
