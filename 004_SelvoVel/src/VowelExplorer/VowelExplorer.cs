@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using SelvoVel.Speller;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs.English;
 using ValneRex;
@@ -242,7 +241,7 @@ namespace SelvoVel.VowelExplorer
                         // For level 1 the question box shows a single target graphic named after
                         // the question, for example "Q3TargetGraphic". The name that is actually
                         // used is the one assigned on line 192.
-                        var question = new Question( GraphicMediaName: _questionName );
+                        var question = new Question( graphicMediaName: _questionName );
                         _questionName = "Q" + (_questionNumber+1) + "TargetGraphic";
                         question.GraphicMediaName = _questionName;
                         var singleQuestionList = new Dictionary<string, Question> { {_questionName, question}};
@@ -1488,6 +1487,18 @@ namespace SelvoVel.VowelExplorer
             // True if any question is a demo. Progress-dot and score numbering shift by one when
             // it is.
             return _vowelExplorerData.QuestionDatas.Any(questionData => questionData.IsDemo);
+        }
+
+        /// <summary>
+        /// Builds the question's multiple-choice component from the question parts: the target is
+        /// answer 0 and the distractors follow in data order (the component shows them in its own
+        /// random order). The boxes come from the shared component media.
+        /// </summary>
+        private TaskWaitEvent<IMultipleChoice> InitializeMultipleChoiceComponent(Dictionary<string, Question> questionParts, string target, List<string> distractors)
+        {
+            var answers = new List<Answer> { new Answer(true, target) };
+            answers.AddRange(distractors.Select(distractor => new Answer(false, distractor)));
+            return _multipleChoiceFactory.Create(new MultChoiceData(questionParts, answers) { MediaSet = MediaSet });
         }
         #region Events
 

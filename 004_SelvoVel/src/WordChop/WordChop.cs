@@ -1,12 +1,9 @@
 using System;
 using System.Linq;
-using SelvoVel.Common;
-using SelvoVel.Events;
 using QuaviTix;
 using QuaviTix.Effects;
 using ValneRex;
 using ValneRex.Attributes;
-using ValneRex.Common;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Manager;
@@ -17,7 +14,7 @@ using ValneRex.Static;
 namespace SelvoVel.WordChop
 {
 	using UserInput = ValneRex.Static.UserInput;
-	using FontFamily = ValneRex.Common.FontFamily;
+	using FontFamily = QuaviTix.FontFamily;
 	[ActivityVisibility(ReleaseLevel.Gamma, ReleaseVisibility.Live)]
 	[ProductFeature(Product.TENV_Renewal)]
 	public class WordChop : Activity

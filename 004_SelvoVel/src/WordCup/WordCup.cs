@@ -7,7 +7,6 @@ using ValneRex.Event;
 using ValneRex.Media;
 using ValneRex.Sprites;
 using ValneRex.Manager;
-using QuaviTix.Enum;
 using ValneRex.Static;
 
 namespace SelvoVel.WordCup

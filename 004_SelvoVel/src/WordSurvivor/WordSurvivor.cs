@@ -242,10 +242,10 @@ namespace SelvoVel.WordSurvivor
             switch (StateManager.Interaction)        
             {
                 case 0:
-                    _introMusic = InitializeAudio("intro", AudioType.SoundFx, audioRequirement: AudioRequirement.LogicalRequired);
-                    _incorrect = InitializeAudio("incorrect", AudioType.SoundFx, audioRequirement: AudioRequirement.LogicalRequired);
-                    _correct = InitializeAudio("correct", AudioType.SoundFx, audioRequirement: AudioRequirement.LogicalRequired);
-                    _footstepsAudio = InitializeAudio("footsteps", AudioType.SoundFx, audioRequirement: AudioRequirement.LogicalRequired);
+                    _introMusic = InitializeAudio("intro", AudioType.SoundFx, requirement: AudioRequirement.LogicalRequired);
+                    _incorrect = InitializeAudio("incorrect", AudioType.SoundFx, requirement: AudioRequirement.LogicalRequired);
+                    _correct = InitializeAudio("correct", AudioType.SoundFx, requirement: AudioRequirement.LogicalRequired);
+                    _footstepsAudio = InitializeAudio("footsteps", AudioType.SoundFx, requirement: AudioRequirement.LogicalRequired);
                     break;
                 case 1:
                     _letsGo = InitializeAudio("RW_letsgo", AudioType.Instruction);
@@ -1252,7 +1252,7 @@ namespace SelvoVel.WordSurvivor
 
             for (int i = 1; i <= NUM_BUTTONS; i++)
             {
-                _buttons[i - 1] = InitializeButtonSprite(normal, depressed: depressed);
+                _buttons[i - 1] = InitializeButtonSprite(normal, depressedName: depressed);
                 _buttons[i - 1].Dragging.IsEnabled = true;
             }
 

@@ -9,7 +9,6 @@ using QuaviTix.Effects;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
 using ValneRex.Static;
-using ValneRex.Videos;
 
 namespace SelvoVel.WordVideos
 {

@@ -1,9 +1,6 @@
 using SelvoVel.Extensions;
-using SelvoVel.YakkityYak.config;
 using QuaviTix;
 using ValneRex.Attributes;
-using ValneRex.Display;
-using ValneRex.DynamicData;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Framework;
@@ -427,7 +424,7 @@ namespace SelvoVel.YakkityYak
                 case 14:
                     _boxes[0].Enable();
                     _icon.Enable();
-                    EnableUserInput(maxTime: 15000, autoRepeat: false);
+                    EnableUserInput(15000, false);
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -637,7 +634,7 @@ namespace SelvoVel.YakkityYak
                     break;
                 case 4:
                     _icon.Enable();
-                    EnableUserInput(maxTime: 15000, autoRepeat: false);
+                    EnableUserInput(15000, false);
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -823,7 +820,7 @@ namespace SelvoVel.YakkityYak
                     StateManager.WaitFor(AudioManager.PlayInstruction(question));
                     break;
                 case 5:
-                    EnableUserInput(maxTime: 15000, autoRepeat: false);
+                    EnableUserInput(15000, false);
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -872,7 +869,7 @@ namespace SelvoVel.YakkityYak
                     StateManager.WaitFor(AudioManager.Play(_instruct10));
                     break;
                 case 6:
-                    EnableUserInput(maxTime: 15000, autoRepeat: false);
+                    EnableUserInput(15000, false);
                     break;
                 default:
                     StateManager.RepeatInteraction();

@@ -22,6 +22,28 @@ namespace SelvoVel.Extensions
         }
 
         /// <summary>
+        /// Shuffles the list and two lists that run alongside it with the same moves, so the items
+        /// at one index stay together.
+        /// </summary>
+        public static void Shuffle<T, TSecond, TThird>(this IList<T> list, IList<TSecond> second, IList<TThird> third, IRandomFactory randomFactory)
+        {
+            for (var i = list.Count - 1; i > 0; i--)
+            {
+                var j = randomFactory.Next(i + 1);
+                Swap(list, i, j);
+                Swap(second, i, j);
+                Swap(third, i, j);
+            }
+        }
+
+        private static void Swap<T>(IList<T> list, int i, int j)
+        {
+            var item = list[i];
+            list[i] = list[j];
+            list[j] = item;
+        }
+
+        /// <summary>
         /// The index of the first element from startIndex on that matches, or -1.
         /// </summary>
         public static int IndexOf<T>(this IList<T> list, Func<T, bool> match, int startIndex = 0)
