@@ -266,8 +266,8 @@ namespace SelvoVel
         }
 
         /// <summary>
-        /// A hidden graphic is created invisible and one not enabled takes no presses, until the
-        /// activity shows or enables it.
+        /// A hidden graphic is created invisible until it is placed (its Location set) or shown; one
+        /// not enabled takes no presses until the activity enables it.
         /// </summary>
         public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool isHidden = false, bool enabled = true)
         {
@@ -275,6 +275,11 @@ namespace SelvoVel
             if (isHidden)
             {
                 graphic.Visible = false;
+                var sprite = graphic as Sprites.Sprite;
+                if (sprite != null)
+                {
+                    sprite.HiddenUntilPlaced = true;
+                }
             }
             if (!enabled)
             {

@@ -5,16 +5,8 @@ using SelvoVel.StopTheTimeBugs;
 using Lanvania.Automation;
 using ValneRex.Attributes;
 using ValneRex.Framework;
-using ValneRex.Graphics;
-using ValneRex.IO;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using ValneRex.StateMachine;
-using ValneRex.Utilities;
-using Lanvania.Serialization;
-using Lanvania.Sound.Interface;
-using Lanvania.Xml;
-using Lanvania.Xml.Services;
 using UnityEngine;
 
 
@@ -25,6 +17,36 @@ namespace SelvoVel.Test_StopTheTimeBugs
     [AutomationActivityTestAttribute]
     public class Test_StopTheTimeBugs : StopTheTimeBugs.StopTheTimeBugs
     {
+        /// <summary>
+        /// StopTheTimeBugs's state numbers, by the names this test gives them; RewardScreenState
+        /// is the framework's reward screen state.
+        /// </summary>
+        private static class ActivityState
+        {
+            public const int Intro = Intro_State;
+            public const int AnswerQuestions = AnswerQuestions_State;
+            public const int BeginNewQuestion = BeginNewQuestion_State;
+            public const int CorrectGeneral = CorrectAnswerGeneral_State;
+            public const int CorrectMode1 = CorrectAnswerMode1_State;
+            public const int CorrectMode2 = CorrectAnswerMode2_State;
+            public const int CorrectMode3 = CorrectAnswerMode3_State;
+            public const int CorrectEndState = CorrectAnswerGeneralEnd_State;
+            public const int Incorrect = IncorrectAnswerGeneral_State;
+            public const int IncorrectReviewGeneral = ReviewOfIncorrectsGeneral_State;
+            public const int IncorrectReviewMode1 = ReviewOfIncorrectsMode1_State;
+            public const int LeftColumnEnabled = LeftColumnEnabledMode1_State;
+            public const int LeftColumnClicked = LeftColumnClickedMode1_State;
+            public const int RightColumnEnabled = RightColumnEnabledMode1_State;
+            public const int RightColumnClicked = RightColumnClickedMode1_State;
+            public const int IncorrectReviewMode2 = ReviewOfIncorrectsMode2_State;
+            public const int ListItemClickedMode2 = ListItemClickedMode2_State;
+            public const int IncorrectReviewMode3 = ReviewOfIncorrectsMode3_State;
+            public const int ListItemClickedMode3 = ListItemClickedMode3_State;
+            public const int CorrectFeedback = CorrectFeedback_State;
+            public const int LetsGoState = LetsGo_State;
+            public const int RewardScreenState = -9999;
+        }
+
         #region class fields
         DateTime _started;
         private readonly IDateTime _dateTime;
@@ -764,221 +786,221 @@ namespace SelvoVel.Test_StopTheTimeBugs
                     // Each entry is the integer value of the state followed by ".0", the
                     // interaction index that VerifyFlow is called with on interaction 0. For
                     // example, a state whose value is 5 is written as "5.0".
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode1));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode1), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 21 && DataSet <= 30)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode3));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode3), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 31 && DataSet <= 42)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 43 && DataSet <= 44)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode3));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode3), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 45 && DataSet <= 46)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode1));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode1), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 47 && DataSet <= 50)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 51 && DataSet <= 52)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode1));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode1), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 53 && DataSet <= 54)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 55 && DataSet <= 58)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode3));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode3), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 59 && DataSet <= 62)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode1));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode1), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 63 && DataSet <= 64)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 65 && DataSet <= 66)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode1));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode1), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 67 && DataSet <= 68)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 69 && DataSet <= 72)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode1));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode1), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 73 && DataSet <= 74)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode3));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode3), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 75 && DataSet <= 76)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode1));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode1), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 77 && DataSet <= 80)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectEndState), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.CorrectFeedback), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
             }
 
@@ -993,255 +1015,255 @@ namespace SelvoVel.Test_StopTheTimeBugs
                     // In Entertain mode every question is answered wrong. Mode1 bands expect the
                     // two-column review (left then right column), while Mode2 and Mode3 bands
                     // expect a single list followed by its clicked state.
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode1));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnEnabled));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnClicked));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnEnabled));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnClicked));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode1), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnEnabled), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnClicked), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnEnabled), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnClicked), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 21 && DataSet <= 30)
                 {
 
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode3));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode3));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode3), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode3), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 31 && DataSet <= 42)
                 {
 
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 43 && DataSet <= 44)
                 {
 
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode3));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode3));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode3), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode3), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 45 && DataSet <= 46)
                 {
 
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode1));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnEnabled));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnClicked));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnEnabled));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnClicked));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode1), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnEnabled), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnClicked), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnEnabled), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnClicked), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 47 && DataSet <= 50)
                 {
 
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 51 && DataSet <= 52)
                 {
 
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode1));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnEnabled));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnClicked));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnEnabled));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnClicked));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode1), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnEnabled), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnClicked), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnEnabled), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnClicked), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 53 && DataSet <= 54)
                 {
 
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 55 && DataSet <= 58)
                 {
 
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode3));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode3));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode3), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode3), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 59 && DataSet <= 62)
                 {
 
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode1));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnEnabled));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnClicked));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnEnabled));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnClicked));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode1), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnEnabled), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnClicked), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnEnabled), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnClicked), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 63 && DataSet <= 64)
                 {
 
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 65 && DataSet <= 66)
                 {
 
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode1));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnEnabled));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnClicked));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnEnabled));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnClicked));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode1), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnEnabled), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnClicked), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnEnabled), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnClicked), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 67 && DataSet <= 68)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 69 && DataSet <= 72)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode1));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnEnabled));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnClicked));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnEnabled));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnClicked));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode1), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnEnabled), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnClicked), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnEnabled), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnClicked), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 73 && DataSet <= 74)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode3));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode3));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode3), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode3), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 75 && DataSet <= 76)
                 {
 
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode1));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnEnabled));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnClicked));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnEnabled));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnClicked));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode1), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnEnabled), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LeftColumnClicked), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnEnabled), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.RightColumnClicked), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
 
                 // Dataset group flow Individual List or Random
                 if (DataSet >= 77 && DataSet <= 80)
                 {
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode2));
-                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState));
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Intro), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.AnswerQuestions), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.BeginNewQuestion), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.Incorrect), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewGeneral), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.IncorrectReviewMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.ListItemClickedMode2), false);
+                    _automation.Flow.Add(string.Format("{0}.0", (int)ActivityState.LetsGoState), false);
                 }
             }
         }

@@ -19,6 +19,58 @@ namespace SelvoVel.Test_StoryCircles
     [AutomationActivityTestAttribute ]
     public class Test_StoryCircles : global::SelvoVel.StoryCircles.StoryCircles
     {
+        /// <summary>
+        /// The shared steps of the test's drag-and-drop (the automation state), apart from
+        /// AutomationStates' values: drag, wait for the screenshot and wait for the sound to stop.
+        /// START is the first of AutomationStates.
+        /// </summary>
+        private static class FASTState
+        {
+            public const int START = 0;
+            public const int DRAG = 100;
+            public const int WAITING = 101;
+            public const int SOUND_STOP = 102;
+        }
+
+        /// <summary>
+        /// The interactions of the other states this test acts on: the first (the flow check), and
+        /// the one each state repeats while it waits for input, where the test places a picture
+        /// (PlaceVennObjects 1, SecondIncorrect and Finish 4, Correct 5).
+        /// </summary>
+        private static class InteractionsDoinStoryCircle
+        {
+            public const int LOOK_AT_THIS_GRID = 0;
+            public const int WELL_DONE = 0;
+            public const int CAN_YOU_PLACE_A_PICTURE = 1;
+            public const int DONT_WORRY = 4;
+            public const int BETTER_START = 4;
+            public const int YOU_PLACED_ALL = 5;
+        }
+
+        /// <summary>
+        /// The interactions of the tutorial state this test acts on: the first (the flow check), and
+        /// the one the tutorial repeats once it takes input, where the test places a picture.
+        /// </summary>
+        private static class TutorialInteractionsDoinFunKidStoryCircle
+        {
+            public const int LOOK_AT_THIS_GRID = 0;
+            public const int CAN_YOU_PLACE_A_PICTURE = 8;
+        }
+
+        /// <summary>
+        /// StoryCircles's state numbers, by the names this test gives them.
+        /// </summary>
+        private static class StoryCirclesStates
+        {
+            public const int CORRECT = Correct;
+            public const int FINISH = Finish;
+            public const int FIRST_INCORRECT = FirstIncorrect;
+            public const int INTRODUCTION = Introduction;
+            public const int PLACE_VENN_OBJECTS = PlaceVennObjects;
+            public const int SECOND_INCORRECT = SecondIncorrect;
+            public const int TUTORIAL = Tutorial;
+        }
+
         private enum AutomationStates
         {
             PLAY_YOUTUBE = 0,
@@ -318,7 +370,7 @@ namespace SelvoVel.Test_StoryCircles
 
             // A tolerance of 15 and a comparison tolerance of 0.5 loosen the match. The dataset is
             // passed through so baselines are kept per dataset.
-            _automation.CompareImage(image, temp, "StoryCircles", dataSet: DataSet, callBack: ImageCompareDone, tolerance: 15, comparisonTolerance: 0.5f);
+            _automation.CompareImage(image, temp, "StoryCircles", dataset: DataSet, customProcessor: ImageCompareDone, coloertolerance: 15, pixeltolerance: 0.5f);
             _automation.PreviousState();
             _automation.State += 1;
 
@@ -378,7 +430,7 @@ namespace SelvoVel.Test_StoryCircles
                     // Each tick moves the pointer up to 10 towards the drop point; `_startPoint`
                     // is advanced by ref. Only when the walk reports arrival is the button
                     // released and the next step chosen.
-                    if (_automation.Controller.WalkToPoint(ref _startPoint, _dropPoint, 10, usingLeftMouse: true))
+                    if (_automation.Controller.WalkToPoint(ref _startPoint, _dropPoint, 10))
                     {
                         // Restarting the clock here makes REVIEW or WAITING, whichever comes next,
                         // wait 2 seconds after the drop.
@@ -452,7 +504,7 @@ namespace SelvoVel.Test_StoryCircles
 
                         // Captures a 695 by 600 area from the origin. The baseline image is looked
                         // up under the name built in ScreenshotDone.
-                        Rect view = new Rect(0, 0, 695, 600);
+                        UnityEngine.Rect view = new UnityEngine.Rect(0, 0, 695, 600);
                         _imageName = "StoryDiagram";
 
                         if (_automation.TestMode == TestModes.Normal)
@@ -650,11 +702,11 @@ namespace SelvoVel.Test_StoryCircles
         {
             if (_automation.TestMode == TestModes.Normal)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.INTRODUCTION));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.TUTORIAL));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.PLACE_VENN_OBJECTS));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.CORRECT));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.FINISH));
+                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.INTRODUCTION), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.TUTORIAL), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.PLACE_VENN_OBJECTS), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.CORRECT), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.FINISH), false);
 
 
             }
@@ -662,13 +714,13 @@ namespace SelvoVel.Test_StoryCircles
             //Flow for an automation run.
             if (_automation.TestMode == TestModes.VideoPlay)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.INTRODUCTION));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.TUTORIAL));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.PLACE_VENN_OBJECTS));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.FIRST_INCORRECT));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.SECOND_INCORRECT));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.CORRECT));
-                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.FINISH));
+                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.INTRODUCTION), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.TUTORIAL), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.PLACE_VENN_OBJECTS), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.FIRST_INCORRECT), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.SECOND_INCORRECT), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.CORRECT), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)StoryCirclesStates.FINISH), false);
             }
         }
     }

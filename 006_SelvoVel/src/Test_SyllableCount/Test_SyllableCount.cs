@@ -3,12 +3,11 @@ namespace SelvoVel.Test_SyllableCount
     using System;
 
     using ValneRex.Attributes;
-    using ValneRex.Data;
     using ValneRex.Factory;
     using ValneRex.Framework;
 
-    using Automation;
-    using Automation.Interface;
+    using Lanvania.Automation;
+    using Lanvania.Automation.Interface;
 
     [AutomationActivityTest]
     [AutomationModeAttribute(TestModes.AllCorrect, true)]

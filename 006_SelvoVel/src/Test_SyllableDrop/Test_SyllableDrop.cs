@@ -13,6 +13,42 @@ namespace SelvoVel.Test_SyllableDrop
     [AutomationModeAttribute(TestModes.passive, true)]
     public class Test_SyllableDrop : SyllableDrop.SyllableDrop
 	{
+        /// <summary>
+        /// The test's own steps (the automation state); a run starts at IntroAudio_0.
+        /// </summary>
+        private static class AutomationStates
+        {
+            public const int IntroAudio_0 = 0;
+        }
+
+        /// <summary>
+        /// The interaction numbers the test switches on, by name.
+        /// </summary>
+        private static class SequenceCounter
+        {
+            public const int _zero = 0;
+            public const int _one = 1;
+            public const int _two = 2;
+            public const int _three = 3;
+            public const int _four = 4;
+        }
+
+        /// <summary>
+        /// SyllableDrop's state numbers, by the names this test gives them.
+        /// </summary>
+        private static class States
+        {
+            public const int Correct = CorrectState;
+            public const int FinalAndProgress = FinalState;
+            public const int FirstIncorrect = FirstIncorrectState;
+            public const int FirstQuestionInstruction = FirstQuestionInstructionState;
+            public const int FirstQuestionInstruction2 = FirstQuestionInstruction2State;
+            public const int Instruction = InstructionState;
+            public const int Intro = IntroState;
+            public const int QuestionSetup = QuestionSetupState;
+            public const int SecondIncorrect = SecondIncorrectState;
+        }
+
 		#region Private Variables
 		private readonly IAutomation _automation;
 		private readonly ILogger _logger;

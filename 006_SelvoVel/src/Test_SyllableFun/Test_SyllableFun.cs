@@ -9,6 +9,34 @@ namespace SelvoVel.Test_SyllableFun
 	[AutomationActivityTestAttribute()]
 	public class Test_SyllableFun : SyllableFun.SyllableFun
 	{
+		/// <summary>
+		/// The test's own steps (the automation state); a run starts at IntroAudio_0.
+		/// </summary>
+		private static class AutomationStates
+		{
+			public const int IntroAudio_0 = 0;
+		}
+
+		/// <summary>
+		/// The interaction numbers the test switches on, by name.
+		/// </summary>
+		private static class SequenceCounter
+		{
+			public const int _zero = 0;
+			public const int _one = 1;
+			public const int _two = 2;
+			public const int _three = 3;
+			public const int _four = 4;
+		}
+
+		/// <summary>
+		/// SyllableFun's state numbers, by the names this test gives them.
+		/// </summary>
+		private static class States
+		{
+			public const int Intro = IntroState;
+		}
+
 		#region Private Variables
 		private readonly IAutomation _automation;
 		private readonly ILogger _logger;

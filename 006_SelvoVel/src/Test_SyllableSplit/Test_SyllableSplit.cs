@@ -1,11 +1,8 @@
 using System;
-using Common.Xml;
 using Lanvania.Automation;
 using ValneRex.Framework;
 using ValneRex.Sprites;
 using ValneRex.Attributes;
-using SelvoVel.SyllableSplit.Data;
-using ValneRex.Soundboard;
 using ValneRex.Factory;
 using Lanvania.Automation.Interface;
 using QuaviTix;
@@ -20,6 +17,24 @@ namespace SelvoVel.Test_SyllableSplit
     [AutomationMode(TestModes.FunctionalityRandom, true)]
     public class Test_SyllableSplit: SyllableSplit.SyllableSplit
     {
+        /// <summary>
+        /// The reward screen's interaction this test acts on: the one the reward screen repeats once
+        /// its LetsGo button is on and its time-out started (after
+        /// RewardScreenInteractions.StartTimeout, 52), where the test clicks on to the next activity.
+        /// </summary>
+        private static class RewardScreenInteractions
+        {
+            public const int ClickNextActivityButton = 53;
+        }
+
+        /// <summary>
+        /// The framework's state numbers this test names: EndActivity is the reward screen state.
+        /// </summary>
+        private static class StateMachine
+        {
+            public const int EndActivity = -9999;
+        }
+
         private readonly IAutomationDetector _automationDetector;
         private readonly IAutomation _automation;
         private readonly ILogger _logger;
@@ -738,7 +753,7 @@ namespace SelvoVel.Test_SyllableSplit
                 {
                     // Outside GUI mode the word object is pinned at X = 10, so the screen
                     // positions read below are based on a known offset.
-                    Test_WordSplitObject.X = 10;
+                    Test_WordSplitObject.Location = new Common.Point(10, Test_WordSplitObject.Location.Y);
                 }
                 // The drag starts at the centre of the separator. The pointer is pressed on its
                 // middle, not its top-left corner.

@@ -4,7 +4,6 @@ using SelvoVel.SyllableStory;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
 using QuaviTix;
-using QuaviTix.Factory;
 using ValneRex.Attributes;
 using ValneRex.Factory;
 using ValneRex.Framework;

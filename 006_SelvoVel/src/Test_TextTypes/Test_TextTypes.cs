@@ -15,6 +15,41 @@ namespace SelvoVel.Test_TextTypes
     [AutomationActivityTest]
     public class Test_TextTypes : TextTypes.TextTypes
     {
+        /// <summary>
+        /// The mouse button this test presses.
+        /// </summary>
+        private static class MouseButtons
+        {
+            public const int LeftMouseButton = 0;
+        }
+
+        /// <summary>
+        /// The interaction where each state of this test checks the flow.
+        /// </summary>
+        private static class InteractionEnum
+        {
+            public const int VerifyFlow = 0;
+        }
+
+        /// <summary>
+        /// TextTypes's state numbers, by the names this test gives them.
+        /// </summary>
+        private static class StateEnum
+        {
+            public const int State1 = 1;
+            public const int State10 = 10;
+            public const int State11 = 11;
+            public const int State13 = 13;
+            public const int State2 = 2;
+            public const int State3 = 3;
+            public const int State4 = 4;
+            public const int State5 = 5;
+            public const int State6 = 6;
+            public const int State7 = 7;
+            public const int State8 = 8;
+            public const int State9 = 9;
+        }
+
         private readonly IAutomation _automation;
         private readonly ILogger _logger;
         private IDateTime _dateTime;
@@ -636,7 +671,7 @@ namespace SelvoVel.Test_TextTypes
             if (_automation.Controller.IsMouseButtonPressed(MouseButtons.LeftMouseButton))
                 _automation.Controller.ReleaseMouseButton(MouseButtons.LeftMouseButton);
             else
-                _automation.Controller.ClickOnSprite(whatToclick, addMouseIndicator: true, buttonId: MouseButtons.LeftMouseButton, preAppearanceDelay: 0, postAppearanceDelay: 0, retryLimit: 10);
+                _automation.Controller.ClickOnSprite(whatToclick, buttonid: MouseButtons.LeftMouseButton);
         }
 
         /// <summary>

@@ -15,6 +15,27 @@ namespace SelvoVel.Test_ThemeSong
     [AutomationActivityTest]
     public class Test_ThemeSong : ThemeSong.ThemeSong
     {
+        /// <summary>
+        /// The interactions of the intro video state this test acts on: the flow check, the video's
+        /// start (timing begins), its end (the result is posted) and the next, where the test ends
+        /// the activity.
+        /// </summary>
+        private static class InteractionEnum
+        {
+            public const int VerifyFlow = 0;
+            public const int StateExp_1 = 2;
+            public const int Passed = 3;
+            public const int End = 4;
+        }
+
+        /// <summary>
+        /// ThemeSong's state numbers, by the names this test gives them.
+        /// </summary>
+        private static class StateEnum
+        {
+            public const int IntroVideo_State = IntroVideo;
+        }
+
         private readonly IAutomation _automation;
         private readonly ILogger _logger;
         private readonly IDateTime _autoDateTime;

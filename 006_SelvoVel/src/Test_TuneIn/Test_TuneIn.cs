@@ -18,6 +18,50 @@ namespace SelvoVel.Test_TuneIn
     [AutomationMode(TestModes.AllIncorrect)]
     public class Test_TuneIn : Activities.TuneIn.TuneIn
     {
+        /// <summary>
+        /// The reward screen's interaction this test acts on: the one it repeats once its LetsGo
+        /// button is on and its time-out started (after RewardScreenInteractions.StartTimeout, 52),
+        /// where the test ends the activity.
+        /// </summary>
+        private static class RewardInteractions
+        {
+            public const int DisappearTimerExpired = 53;
+        }
+
+        /// <summary>
+        /// The interactions of TuneIn's states this test acts on: the first (the flow check), and the
+        /// one each state repeats while it waits (WaitForInput and Final 1, Tune and FirstIncorrect
+        /// 2, Question and SecondIncorrect 3), where the test answers.
+        /// </summary>
+        private static class Interactions
+        {
+            public const int QSequence = 0;
+            public const int LoopTimerExpired = 1;
+            public const int Loop = 1;
+            public const int TuneDone = 2;
+            public const int IncorrectTimerExpired = 2;
+            public const int BoxMoved = 3;
+            public const int IncorrectTimerExpired_B = 3;
+        }
+
+        /// <summary>
+        /// TuneIn's state numbers, by the names this test gives them; ENDSTATE is the framework's
+        /// reward screen state.
+        /// </summary>
+        private const int STATE_Setup = SetupState;
+        private const int STATE_Intro = IntroState;
+        private const int STATE_Listen = ListenState;
+        private const int STATE_SetupQuestion = SetupQuestionState;
+        private const int STATE_Question = QuestionState;
+        private const int STATE_ReadQandA = ReadQuestionAndAnswerState;
+        private const int STATE_WaitForInput = WaitForInputState;
+        private const int STATE_Tune = TuneState;
+        private const int STATE_CorrectAnswer = CorrectAnswerState;
+        private const int STATE_FirstIncorrect = FirstIncorrectState;
+        private const int STATE_SecondIncorrect = SecondIncorrectState;
+        private const int STATE_Final = FinalState;
+        private const int ENDSTATE = -9999;
+
         // This is the automation suite that this activity will use for automation child class  
         private readonly IAutomation _automation;
         private readonly ILogger _logger;
@@ -773,7 +817,7 @@ namespace SelvoVel.Test_TuneIn
 						else
 						{
 							// Click on the first word in the list //  Get location of mouse point for the WORD
-							_wordToClickPoint = Test_selectableQuestion.TextObject.ConvertPositionToLocation(Test_selectableQuestion.TextObject.GetText().WholeWordIndexOf(_clickableWords[0]) + 2) +
+							_wordToClickPoint = Test_selectableQuestion.TextObject.ConvertPositionToLocation(Test_selectableQuestion.TextObject.GetText().WholeWordIndexOf(_clickableWords[0], 0) + 2) +
                                 Test_selectableQuestion.TextObject.Location;
 							// Offset the mouse point for Y by a tenth of the text height
 								 _wordToClickPoint.Y = _wordToClickPoint.Y + (Test_selectableQuestion.TextObject.Height / 10);

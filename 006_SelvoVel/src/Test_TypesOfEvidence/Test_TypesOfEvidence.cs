@@ -20,6 +20,26 @@ namespace SelvoVel.Test_TypesOfEvidence
   [AutomationMode(TestModes.Automation, true)]
   public class Test_TypesOfEvidence : TypesOfEvidence.TypesOfEvidence
   {
+      /// <summary>
+      /// TypesOfEvidence's state numbers, by the names this test gives them.
+      /// </summary>
+      private static class TestStates
+      {
+          public const int Check = CHECK_STATE;
+          public const int CorrectNo = CORRECT_NO_STATE;
+          public const int CorrectYes = CORRECT_YES_STATE;
+          public const int ExplainStatType = EXPLAIN_STAT_TYPE_STATE;
+          public const int ExplainType = EXPLAIN_TYPE_STATE;
+          public const int IncorrectNo = INCORRECT_NO_STATE;
+          public const int IncorrectYes = INCORRECT_YES_STATE;
+          public const int Intro = INTRO_STATE;
+          public const int Outro = OUTRO_STATE;
+          public const int PickType = PICK_TYPE_STATE;
+          public const int Question = QUESTION_STATE;
+          public const int Splash = SPLASH_STATE;
+          public const int RewardScreen = -9999;
+      }
+
     private IText _optionAnswerToUse;
     protected readonly IAutomation _automation;
 

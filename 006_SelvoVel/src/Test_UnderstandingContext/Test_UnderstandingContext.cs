@@ -1,8 +1,6 @@
 using System;
 
-using SelvoVel.Graphics;
 
-using Lanvania.Automation.Controller;
 using Lanvania.Automation.Interface;
 
 using QuaviTix;
@@ -11,7 +9,6 @@ using ValneRex.Enum;
 using ValneRex.Attributes;
 using ValneRex.Framework;
 using ValneRex.Primitives;
-using ValneRex.ActivitiesDI;
 using ValneRex.Sprites;
 namespace SelvoVel.Test_UnderstandingContext
 {
@@ -27,6 +24,14 @@ namespace SelvoVel.Test_UnderstandingContext
     [AutomationMode(TestModes.Expected_LittleData)]
     public class Test_UnderstandingContext:UnderstandingContext.UnderstandingContext
     {
+        /// <summary>
+        /// The mouse button this test presses.
+        /// </summary>
+        private static class MouseButton
+        {
+            public const int Left = 0;
+        }
+
         #region Public Variables
 
         protected Lanvania.Automation.IAutomation _automation;

@@ -1069,73 +1069,73 @@ namespace SelvoVel.Test_VocrabIsland
                 {
                     // Every entry has the form "n.0", for example "13.0" for FlashWords at
                     // interaction 0.
-                    _automation.Flow.Add( string.Format( "{0}.0", 1 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 2 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 3 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 4 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 5 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 6 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 13 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 14 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 15 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 16 ) );
+                    _automation.Flow.Add( string.Format( "{0}.0", 1 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 2 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 3 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 4 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 5 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 6 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 13 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 14 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 15 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 16 ) , false);
                     break;
                 }
                 case TestModes.RandomFail_40:
                 {
-                    _automation.Flow.Add( string.Format( "{0}.0", 1 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 2 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 3 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 4 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 5 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 7 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 8 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 9 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 10 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 11 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 12 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 13 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 14 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 15 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 16 ) );
+                    _automation.Flow.Add( string.Format( "{0}.0", 1 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 2 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 3 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 4 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 5 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 7 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 8 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 9 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 10 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 11 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 12 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 13 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 14 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 15 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 16 ) , false);
                     break;
                 }
                 case TestModes.Fail:
                 case TestModes.RandomFail_20:
                 {
-                    _automation.Flow.Add( string.Format( "{0}.0", 1 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 2 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 3 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 4 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 8 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 9 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 10 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 11 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 12 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 13 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 14 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 15 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 16 ) );
+                    _automation.Flow.Add( string.Format( "{0}.0", 1 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 2 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 3 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 4 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 8 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 9 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 10 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 11 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 12 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 13 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 14 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 15 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 16 ) , false);
                     break;
                 }
                 case TestModes.WrongAnswersOnly:
                 {
-                    _automation.Flow.Add( string.Format( "{0}.0", 1 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 2 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 3 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 4 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 5 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 6 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 7 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 8 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 9 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 10 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 11 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 12 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 13 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 14 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 15 ) );
-                    _automation.Flow.Add( string.Format( "{0}.0", 16 ) );
+                    _automation.Flow.Add( string.Format( "{0}.0", 1 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 2 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 3 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 4 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 5 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 6 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 7 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 8 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 9 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 10 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 11 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 12 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 13 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 14 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 15 ) , false);
+                    _automation.Flow.Add( string.Format( "{0}.0", 16 ) , false);
                     break;
                 }
                 case TestModes.GUI:

@@ -200,7 +200,7 @@ namespace SelvoVel.Test_VowelExplorer
                             // button-up with no matching press.
                             if (_automation.Controller.IsProcessingClick)
                             {
-                               _automation.Controller.ReleaseMouseButton(button: 0);
+                               _automation.Controller.ReleaseMouseButton(0);
                             }
 
                             // The answer sprites are read fresh for each question, because the
@@ -302,7 +302,7 @@ namespace SelvoVel.Test_VowelExplorer
                             // Realease ...
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
 
                             break;
@@ -387,7 +387,7 @@ namespace SelvoVel.Test_VowelExplorer
                             // Realease ...
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
 
                             boxesCount = boxesCount + 1;
@@ -498,7 +498,7 @@ namespace SelvoVel.Test_VowelExplorer
 
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
 
                             break;
@@ -565,7 +565,7 @@ namespace SelvoVel.Test_VowelExplorer
 
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
                             break;
 
@@ -647,7 +647,7 @@ namespace SelvoVel.Test_VowelExplorer
                             // Realease ...
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
 
                             break;
@@ -718,7 +718,7 @@ namespace SelvoVel.Test_VowelExplorer
 
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
                             
                             boxes = test_multipleChoice.Answers();
@@ -820,7 +820,7 @@ namespace SelvoVel.Test_VowelExplorer
                                     // Realease ...
                                     if (_automation.Controller.IsProcessingClick)
                                     {
-                                        _automation.Controller.ReleaseMouseButton(button: 0);
+                                        _automation.Controller.ReleaseMouseButton(0);
                                     }
 
                                     correct = test_multipleChoice.CorrectAnswer();
@@ -877,7 +877,7 @@ namespace SelvoVel.Test_VowelExplorer
                             // Realease ...
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
 
                             break;
@@ -948,7 +948,7 @@ namespace SelvoVel.Test_VowelExplorer
                             _automation.Controller.ClickOnSprite(test_multipleChoice.QuestionBox);
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
                             boxes = test_multipleChoice.Answers();
 
@@ -1097,7 +1097,7 @@ namespace SelvoVel.Test_VowelExplorer
                             // Realease ...
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
 
                             break;
@@ -1174,7 +1174,7 @@ namespace SelvoVel.Test_VowelExplorer
                             // Realease ...
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
                             break;
                     }
@@ -1290,7 +1290,7 @@ namespace SelvoVel.Test_VowelExplorer
                                     // Realease ...
                                     if (_automation.Controller.IsProcessingClick)
                                     {
-                                        _automation.Controller.ReleaseMouseButton(button: 0);
+                                        _automation.Controller.ReleaseMouseButton(0);
                                     }
 
                                     correct = test_multipleChoice.CorrectAnswer();
@@ -1325,7 +1325,7 @@ namespace SelvoVel.Test_VowelExplorer
                                         // Realease ...
                                         if (_automation.Controller.IsProcessingClick)
                                         {
-                                            _automation.Controller.ReleaseMouseButton(button: 0);
+                                            _automation.Controller.ReleaseMouseButton(0);
                                         }
 
                                         correct = test_multipleChoice.CorrectAnswer();
@@ -1374,7 +1374,7 @@ namespace SelvoVel.Test_VowelExplorer
                                         // Realease ...
                                         if (_automation.Controller.IsProcessingClick)
                                         {
-                                            _automation.Controller.ReleaseMouseButton(button: 0);
+                                            _automation.Controller.ReleaseMouseButton(0);
                                         }
 
                                         correct = test_multipleChoice.CorrectAnswer();
@@ -1393,7 +1393,7 @@ namespace SelvoVel.Test_VowelExplorer
                             // Realease ...
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
                             break;
 
@@ -1472,7 +1472,7 @@ namespace SelvoVel.Test_VowelExplorer
                                 // Realease ...
                                 if (_automation.Controller.IsProcessingClick)
                                 {
-                                    _automation.Controller.ReleaseMouseButton(button: 0);
+                                    _automation.Controller.ReleaseMouseButton(0);
                                 }
                             }
 
@@ -1488,7 +1488,7 @@ namespace SelvoVel.Test_VowelExplorer
                                     // Realease ...
                                     if (_automation.Controller.IsProcessingClick)
                                     {
-                                        _automation.Controller.ReleaseMouseButton(button: 0);
+                                        _automation.Controller.ReleaseMouseButton(0);
                                     }
                                 }
 
@@ -1510,7 +1510,7 @@ namespace SelvoVel.Test_VowelExplorer
                                 // Realease ...
                                 if (_automation.Controller.IsProcessingClick)
                                 {
-                                    _automation.Controller.ReleaseMouseButton(button: 0);
+                                    _automation.Controller.ReleaseMouseButton(0);
                                 }
 
                             }
@@ -1521,7 +1521,7 @@ namespace SelvoVel.Test_VowelExplorer
                             // Realease ...
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
 
                             break;
@@ -1653,7 +1653,7 @@ namespace SelvoVel.Test_VowelExplorer
                             // Realease ...
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
                             break;
                     }
@@ -1730,7 +1730,7 @@ namespace SelvoVel.Test_VowelExplorer
                                     // Realease ...
                                     if (_automation.Controller.IsProcessingClick)
                                     {
-                                        _automation.Controller.ReleaseMouseButton(button: 0);
+                                        _automation.Controller.ReleaseMouseButton(0);
                                     }
 
                                     // A third wrong pick reads incorrectList[2], so this path
@@ -1753,7 +1753,7 @@ namespace SelvoVel.Test_VowelExplorer
                                         // Realease ...
                                         if (_automation.Controller.IsProcessingClick)
                                         {
-                                            _automation.Controller.ReleaseMouseButton(button: 0);
+                                            _automation.Controller.ReleaseMouseButton(0);
                                         }
 
                                         incorrect = incorrectList[2];
@@ -1772,7 +1772,7 @@ namespace SelvoVel.Test_VowelExplorer
                                     // Realease ...
                                     if (_automation.Controller.IsProcessingClick)
                                     {
-                                        _automation.Controller.ReleaseMouseButton(button: 0);
+                                        _automation.Controller.ReleaseMouseButton(0);
                                     }
 
                                     incorrect = incorrectList[2];
@@ -1791,7 +1791,7 @@ namespace SelvoVel.Test_VowelExplorer
                             // Realease ...
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
 
                             break;
@@ -1894,7 +1894,7 @@ namespace SelvoVel.Test_VowelExplorer
                             // Realease ...
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
 
 
@@ -1983,7 +1983,7 @@ namespace SelvoVel.Test_VowelExplorer
                                 // Realease ...
                                 if (_automation.Controller.IsProcessingClick)
                                 {
-                                    _automation.Controller.ReleaseMouseButton(button: 0);
+                                    _automation.Controller.ReleaseMouseButton(0);
                                 }
 
                                 correct = test_multipleChoice.CorrectAnswer();
@@ -1998,7 +1998,7 @@ namespace SelvoVel.Test_VowelExplorer
                             // Realease ...
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(button: 0);
+                                _automation.Controller.ReleaseMouseButton(0);
                             }
 
                             break;

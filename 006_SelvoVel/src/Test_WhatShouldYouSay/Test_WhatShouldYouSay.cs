@@ -7,7 +7,6 @@ using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Factory;
 using ValneRex.Framework;
-using ValneRex.Input;
 using SelvoVel.WhatShouldYouSay;
 using ValneRex.Primitives;
 using ValneRex.Sprites;

@@ -6,16 +6,10 @@ using System.Diagnostics;
 using QuaviTix;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
-using ValneRex.Content;
 using ValneRex.Framework;
-using ValneRex.Input;
-using ValneRex.Logging;
 using ValneRex.Manager;
 using ValneRex.Primitives;
-using ValneRex.Services;
-using ValneRex.Sound;
 using ValneRex.Sprites;
-using Lanvania.Shared.Terminals;
 using Debug = UnityEngine.Debug;
 using ILogger = ValneRex.Framework.ILogger;
 
@@ -544,19 +538,19 @@ namespace SelvoVel.Test_WhatsYourEvidence
 
             if (_automation.TestMode == TestModes.Failing)
             {
-                _automation.Flow.Add(string.Format("{0}{1}", 42, ".0"));
+                _automation.Flow.Add(string.Format("{0}{1}", 42, ".0"), false);
             }
 
-            _automation.Flow.Add(string.Format("{0}{1}", 10, ".0"));
+            _automation.Flow.Add(string.Format("{0}{1}", 10, ".0"), false);
 
-            _automation.Flow.Add(string.Format("{0}{1}", 20, ".0"));
-            _automation.Flow.Add(string.Format("{0}{1}", 30, ".0"));
+            _automation.Flow.Add(string.Format("{0}{1}", 20, ".0"), false);
+            _automation.Flow.Add(string.Format("{0}{1}", 30, ".0"), false);
 
-            _automation.Flow.Add(string.Format("{0}{1}", 40, ".0"));
-            _automation.Flow.Add(string.Format("{0}{1}", 41, ".0"));
-            _automation.Flow.Add(string.Format("{0}{1}", 50, ".0"));
+            _automation.Flow.Add(string.Format("{0}{1}", 40, ".0"), false);
+            _automation.Flow.Add(string.Format("{0}{1}", 41, ".0"), false);
+            _automation.Flow.Add(string.Format("{0}{1}", 50, ".0"), false);
 
-            _automation.Flow.Add(string.Format("{0}{1}", 60, ".0"));
+            _automation.Flow.Add(string.Format("{0}{1}", 60, ".0"), false);
         }   //end setFlow
 
         /// <summary>

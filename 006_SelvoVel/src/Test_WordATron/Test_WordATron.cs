@@ -2,23 +2,15 @@ using System;
 using System.Collections.Generic;
 using ValneRex.Framework;
 using UnityEngine;
-using ValneRex.Data.Attributes;
-using ValneRex.Data.XML;
-using ValneRex.Net;
-using ValneRex.Net.Attributes;
 using ValneRex.UI;
 using ValneRex.Sprites;
 using ValneRex.Primitives;
-using ValneRex.Audio;
-using ValneRex.Content;
 using ValneRex.Attributes;
 using QuaviTix;
-using ValneRex.UI.Attributes;
 using ValneRex.Static;
 using Lanvania.Automation;
 using SelvoVel.WordATron;
 using Lanvania.Automation.Interface;
-using ValneRex.Controllers;
 
 namespace SelvoVel.Test_WordATron
 {
@@ -27,6 +19,31 @@ namespace SelvoVel.Test_WordATron
 	[AutomationMode(TestModes.AllAlwaysLose, true)]
 	public class Test_WordATron : Activities.WordATron.WordATron
 	{		
+		/// <summary>
+		/// WordATron's state numbers, by the names this test gives them.
+		/// </summary>
+		private static class StateIndex
+		{
+			public const int DefineWordOrPhraseState = DefineWordOrPhraseStateIndex;
+			public const int DefinitionShowoffState = DefinitionShowoffStateIndex;
+			public const int DefinitionTranslationState = DefinitionTranslationStateIndex;
+			public const int GameOverState = GameOverStateIndex;
+			public const int IntroVideoState = IntroVideoStateIndex;
+			public const int MatchingGameDoneState = MatchingGameDoneStateIndex;
+			public const int MatchingGameFirstCorrectState = MatchingGameFirstCorrectStateIndex;
+			public const int MatchingGameFirstIncorrectState = MatchingGameFirstIncorrectStateIndex;
+			public const int MatchingGameSecondIncorrectState = MatchingGameSecondIncorrectStateIndex;
+			public const int MatchingGameSetupState = MatchingGameSetupStateIndex;
+			public const int MatchingGameShowoffState = MatchingGameShowoffStateIndex;
+			public const int MatchingGameState = MatchingGameStateIndex;
+			public const int MoreWordsState = MoreWordsStateIndex;
+			public const int PutWordInSentenceCorrectState = PutWordInSentenceCorrectStateIndex;
+			public const int PutWordInSentenceIncorrectState = PutWordInSentenceIncorrectStateIndex;
+			public const int PutWordInSentenceState = PutWordInSentenceStateIndex;
+			public const int WordTranslationState = WordTranslationStateIndex;
+			public const int RewardScreenState = -9999;
+		}
+
 		#region Variables
 		readonly IDateTime _dateTime;
 		readonly IAutomation _automation;

@@ -6,16 +6,10 @@ using System.Diagnostics;
 using QuaviTix;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
-using ValneRex.Content;
 using ValneRex.Framework;
-using ValneRex.Input;
-using ValneRex.Logging;
 using ValneRex.Manager;
 using ValneRex.Primitives;
-using ValneRex.Services;
-using ValneRex.Sound;
 using ValneRex.Sprites;
-using Lanvania.Shared.Terminals;
 using ILogger = ValneRex.Framework.ILogger;
 
 namespace SelvoVel.Test_WordAlert
@@ -65,11 +59,11 @@ namespace SelvoVel.Test_WordAlert
 
             _automation.SetupAutomation(this, true);
 
-            _automation.Flow.Add(string.Format("{0}{1}", 1, ".0"));
-            _automation.Flow.Add(string.Format("{0}{1}", 2, ".0"));
-            _automation.Flow.Add(string.Format("{0}{1}", 3, ".0"));
-            _automation.Flow.Add(string.Format("{0}{1}", 4, ".0"));
-            _automation.Flow.Add(string.Format("{0}{1}", 5, ".0"));
+            _automation.Flow.Add(string.Format("{0}{1}", 1, ".0"), false);
+            _automation.Flow.Add(string.Format("{0}{1}", 2, ".0"), false);
+            _automation.Flow.Add(string.Format("{0}{1}", 3, ".0"), false);
+            _automation.Flow.Add(string.Format("{0}{1}", 4, ".0"), false);
+            _automation.Flow.Add(string.Format("{0}{1}", 5, ".0"), false);
             //End setup
         } //end ctor
 

@@ -1,19 +1,32 @@
 using System;
-using SelvoVel.ContractWords;
 using SelvoVel.WordChop;
 using ValneRex.Attributes;
 using ValneRex.Framework;
 using ValneRex.Media;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using ValneRex.States;
 
 namespace SelvoVel.Test_WordChop
 {
     [AutomationActivityTest]
     public class Test_WordChop : WordChop.WordChop
     {
-        private readonly Automation.IAutomation _automation;
+        /// <summary>
+        /// WordChop's state numbers, by the names this test gives them.
+        /// </summary>
+        private static class States
+        {
+            public const int CorrectChop = WordChop.WordChop.CorrectChop;
+            public const int CorrectSuffix = WordChop.WordChop.CorrectSuffix;
+            public const int Intro = WordChop.WordChop.Intro;
+            public const int PrefixMeaning = WordChop.WordChop.PrefixMeaning;
+            public const int RightOption = WordChop.WordChop.RightOption;
+            public const int SuffixMeaning = WordChop.WordChop.SuffixMeaning;
+            public const int WrongChop = WordChop.WordChop.WrongChop;
+            public const int WrongOption = WordChop.WordChop.WrongOption;
+        }
+
+        private readonly Lanvania.Automation.IAutomation _automation;
         private readonly ILogger _logger;
         private readonly IDateTime _dateTime;
         private int _speakerIndex;
@@ -25,7 +38,7 @@ namespace SelvoVel.Test_WordChop
         private int _currentInteraction = -1;
         private bool _passed = true;
 
-        public Test_WordChop(ActivityDependencies dependencies, Automation.IAutomation auto, IDateTime datetime)
+        public Test_WordChop(ActivityDependencies dependencies, Lanvania.Automation.IAutomation auto, IDateTime datetime)
             : base(dependencies)
         {
             _automation = auto;
@@ -476,14 +489,14 @@ namespace SelvoVel.Test_WordChop
         /// </summary>
         private void SetFlow()
         {
-            _automation.Flow.Add($@"{(int)States.Intro}.{0}");
-            _automation.Flow.Add($@"{(int)States.WrongOption}.{0}");
-            _automation.Flow.Add($@"{(int)States.RightOption}.{0}");
-            _automation.Flow.Add($@"{(int)States.WrongChop}.{0}");
-            _automation.Flow.Add($@"{(int)States.CorrectChop}.{0}");
-            _automation.Flow.Add($@"{(int)States.PrefixMeaning}.{0}");
-            _automation.Flow.Add($@"{(int)States.CorrectSuffix}.{0}");
-            _automation.Flow.Add($@"{(int)States.SuffixMeaning}.{0}");
+            _automation.Flow.Add($@"{(int)States.Intro}.{0}", false);
+            _automation.Flow.Add($@"{(int)States.WrongOption}.{0}", false);
+            _automation.Flow.Add($@"{(int)States.RightOption}.{0}", false);
+            _automation.Flow.Add($@"{(int)States.WrongChop}.{0}", false);
+            _automation.Flow.Add($@"{(int)States.CorrectChop}.{0}", false);
+            _automation.Flow.Add($@"{(int)States.PrefixMeaning}.{0}", false);
+            _automation.Flow.Add($@"{(int)States.CorrectSuffix}.{0}", false);
+            _automation.Flow.Add($@"{(int)States.SuffixMeaning}.{0}", false);
         }
     }
 }

@@ -1,18 +1,11 @@
 using System;
-using Lanvania.Activities3D.WordCup;
 using Lanvania.Automation;
 using QuaviTix;
-using ValneRex.Animation;
 using ValneRex.Attributes;
 using ValneRex.Sprites;
-using Lanvania.Automation.Booleans;
-using Lanvania.Automation.Gate;
 using ValneRex.Framework;
 using ValneRex.Static;
-using ValneRex.Configuration;
 using QuaviTix.Extensions;
-using Lanvania.Sprites;
-using Lanvania.Audio;
 
 namespace  SelvoVel.Test_WordCup
 {

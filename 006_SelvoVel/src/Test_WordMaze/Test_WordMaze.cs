@@ -21,6 +21,38 @@ namespace SelvoVel.Test_WordMaze
     [AutomationActivityTestAttribute]
     public class Test_WordMaze : global::SelvoVel.WordMaze.WordMaze
     {
+        /// <summary>
+        /// The data set this test treats apart: none of this program's WordMaze data sets is the
+        /// OpenWord set.
+        /// </summary>
+        private static class WordMazeDataSet
+        {
+            public const int OpenWord = -1;
+        }
+
+        /// <summary>
+        /// The test mode this test names apart from TestModes.
+        /// </summary>
+        private static class AutomationModes
+        {
+            public const TestModes Validate = TestModes.Validate;
+        }
+
+        /// <summary>
+        /// WordMaze's state numbers, by the names this test gives them.
+        /// </summary>
+        private static class VisualElementState
+        {
+            public const int DraggedCorrect = DraggedCorrectState;
+            public const int DraggedIncorrect = DraggedIncorrectState;
+            public const int Entire = SelectWordState;
+            public const int GameComplete = DragWordState;
+            public const int Intro = IntroState;
+            public const int RewardScreen = RewardScreenState;
+            public const int SelectedCorrect = SelectedCorrectState;
+            public const int SelectedIncorrect = SelectedIncorrectState;
+        }
+
         #region Data Members
         /// <summary>
         /// Owns the simulated pointer (Controller), the expected-screen Flow table, the test mode

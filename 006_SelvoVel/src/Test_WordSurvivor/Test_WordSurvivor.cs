@@ -20,6 +20,25 @@ namespace SelvoVel.Test_WordSurvivor
     [AutomationMode(TestModes.ControlTest)]
     class Test_WordSurvivor : WordSurvivor.WordSurvivor
     {
+        /// <summary>
+        /// WordSurvivor's state numbers, by the names this test gives them.
+        /// </summary>
+        private static class GameStates
+        {
+            public const int ActivityComplete = ACTIVITY_COMPLETE_STATE;
+            public const int DisplayWordSurvivorActivity = INTRO_PART1_STATE;
+            public const int NoCorrectAnswers = LAST_WORD_STATE;
+            public const int ShowRewardsOrFinish = NO_REWARD_STATE;
+            public const int ShowRewardsState = REWARD_STATE;
+            public const int StartWordSurvivor = INITIALIZE_STATE;
+            public const int TestActivityStart = GOOD_JOB_STATE;
+            public const int WaitUntilAudioFinishs = INTRO_PART2_STATE;
+            public const int WaitUntilContinueIsPressed = CORRECT_PART2_STATE;
+            public const int WaitUntilCorrectAudioIsFinished = PICK_STATE;
+            public const int WaitUntilSelectAudioIsFinished = INCORRECT_STATE;
+            public const int WaitUntilYoureCorrectAboutThatAudioIsFinished = CORRECT_STATE;
+        }
+
         private readonly IAutomation _automation;
 
         /// <summary>

@@ -169,7 +169,7 @@ namespace SelvoVel.Test_WordWarehouse
                             // Each tick does only one thing: it releases a button still held from
                             // the last click, or it clicks. So a click and its release always land
                             // on separate ticks.
-                            if (_automation.Controller.IsMouseButtonPressed(0)) _automation.Controller.ReleaseMouseButton(0, automationDebugging: false);
+                            if (_automation.Controller.IsMouseButtonPressed(0)) _automation.Controller.ReleaseMouseButton(0);
                             else
                             {
                                 // _crateCount is 1 or 2 here. Any value other than 1 selects crate
@@ -398,7 +398,7 @@ namespace SelvoVel.Test_WordWarehouse
                                     _automation.State = 0;
                                     if (!_skipSpacesCount)
                                     {
-                                        _automation.Controller.ReleaseMouseButton(0, automationDebugging: false);
+                                        _automation.Controller.ReleaseMouseButton(0);
                                         _startTime = _dateTime.Now;
                                     }
                                     _skipSpacesCount = false;

@@ -1,6 +1,7 @@
 using System;
 using Lanvania.Automation;
 using ValneRex.Attributes;
+using ValneRex.Enum;
 using ValneRex.Framework;
 
 namespace SelvoVel.Test_YourTurnToTalk
@@ -354,7 +355,7 @@ namespace SelvoVel.Test_YourTurnToTalk
                             _logger.Info("@@@@@ DEBUG @@@@@ - 6.4: Pressing the Recorder IGraphic again (" + _recordCount +
                                          ") times.");
                         }
-                        else if (!test_recorder.IsEnabled && NavBar.IsButtonEnabled(NavBarButton.NextButton))
+                        else if (!test_recorder.IsEnabled && NavBar.IsButtonEnabled(NavBarButton.Forward))
                         {
                             _logger.Info("@@@@@ DEBUG @@@@@ - 6.4: OnMoveOnButton");
                             OnMoveOnButton();

@@ -465,6 +465,7 @@ namespace ValneRex.Attributes
         WrongClick,
         WrongWithLoss,
         assessment,
+        Validate,
         AllInCorrect = AllIncorrect,
         RANDOM = Random,
         Specialcase1 = SpecialCase1,

@@ -5,7 +5,8 @@ namespace Uniject
 {
     /// <summary>
     /// Wraps the camera on the scene object of the given name. When the scene has no such object,
-    /// one is made with a camera on it.
+    /// one is made with a camera on it, orthographic over the 800 by 600 world with one unit a
+    /// pixel, as the sprites are placed (ToVector3).
     /// </summary>
     public class UnityCamera : ICamera
     {
@@ -13,7 +14,12 @@ namespace Uniject
 
         public UnityCamera(string gameObjectName)
         {
-            var gameObject = UnityEngine.GameObject.Find(gameObjectName) ?? new GameObject(gameObjectName);
+            var gameObject = UnityEngine.GameObject.Find(gameObjectName);
+            if (gameObject == null)
+            {
+                gameObject = new GameObject(gameObjectName);
+                gameObject.AddComponent<Camera>().orthographicSize = Screen.height / 2f;
+            }
 
             _camera = gameObject.GetComponent<Camera>() ?? gameObject.AddComponent<Camera>();
         }

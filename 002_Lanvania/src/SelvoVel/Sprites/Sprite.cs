@@ -110,8 +110,18 @@ namespace SelvoVel.Sprites
             {
                 _location = value;
                 UpdateTransform();
+                if (HiddenUntilPlaced)
+                {
+                    HiddenUntilPlaced = false;
+                    Visible = true;
+                }
             }
         }
+
+        /// <summary>
+        /// Set on a sprite created hidden until it is placed: the first Location given shows it.
+        /// </summary>
+        public bool HiddenUntilPlaced { get; set; }
 
         public double X
         {
