@@ -287,9 +287,11 @@ namespace SelvoVel
 
         /// <summary>
         /// The graphic starts hidden when visible or isVisible is false or startHidden is true, and
-        /// grayed when gray is true.
+        /// grayed when gray is true. A hidden one (isHidden) is created invisible until it is placed
+        /// (its Location set) or shown; one not enabled takes no presses until the activity enables
+        /// it.
         /// </summary>
-        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool visible = true, bool startHidden = false, bool isVisible = true, bool gray = false)
+        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool visible = true, bool startHidden = false, bool isVisible = true, bool gray = false, bool isHidden = false, bool enabled = true)
         {
             var graphic = TrackDownload(Factory.GraphicFactory.Create(MediaSet, mediaName, parent, readable), waitForDownload);
             if (!visible || startHidden || !isVisible)
@@ -299,6 +301,19 @@ namespace SelvoVel
             if (gray)
             {
                 graphic.Gray();
+            }
+            if (isHidden)
+            {
+                graphic.Visible = false;
+                var sprite = graphic as Sprites.Sprite;
+                if (sprite != null)
+                {
+                    sprite.HiddenUntilPlaced = true;
+                }
+            }
+            if (!enabled)
+            {
+                graphic.Disable();
             }
             return graphic;
         }
