@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Lanvania.Automation.Interface;
 using Lanvania.Framework;
 using QuaviTix.Extensions;
+using QuaviTix.Tasks;
 using SelvoVel;
 using ValneRex;
 using ValneRex.Enum;
@@ -15,7 +16,8 @@ using ILogger = ValneRex.Framework.ILogger;
 
 /// <summary>
 /// The main scene's activity loader. On Start it loads the application, takes the activity and
-/// dataset from the launch URL, loads the global media and then the first activity. Each activity
+/// dataset from the launch URL (and reads the program's settings), loads the global media and then
+/// the first activity. Each activity
 /// runs under a MenuOrchestrator. A new activity replaces the running one at the next frame, so a
 /// request made from inside the running activity's callbacks does not dispose it while they run.
 /// </summary>
@@ -28,6 +30,7 @@ public class ActivityContainer : MonoBehaviour, IActivityLoader
     [Inject] private IPreferences _preferences;
     [Inject] private ILogger _logger;
     [Inject] private IAutomationDetector _automationDetector;
+    [Inject] private ISettingsProcessor _settingsProcessor;
 
     private ActivityFactory _activityFactory;
     private IActivity _activity;
@@ -40,18 +43,25 @@ public class ActivityContainer : MonoBehaviour, IActivityLoader
         _application.Load();
 
         // Without a launch URL the first activity is Persistent's default.
+        Task settingsRead = Task.FromResult(true);
         if (!string.IsNullOrEmpty(_application.AbsoluteUrl))
         {
             _logger.Info("ActivityContainer: Launch URL " + _application.AbsoluteUrl);
             _urlActivityLoader.LoadActivityParameters(_application.AbsoluteUrl);
+            // The activity of the URL comes without Initial, which reads the program's settings
+            // (the media servers among them), so they are read here.
+            settingsRead = _settingsProcessor.GetAndProcessSettingsBundle();
         }
 
-        _logger.Info("ActivityContainer: Loading the global media");
-        _globalMediaContainer.DownloadGlobalMediaAndPrepareStubs().ContinueWith(task =>
+        settingsRead.ContinueWith(settings =>
         {
-            // ActivityFactory takes the global media set when it is made, so it is resolved only now.
-            _activityFactory = _container.Resolve<ActivityFactory>();
-            GetNextActivity(Persistent.NextActivity, Persistent.DataSet, false, Persistent.ActivitySpecific);
+            _logger.Info("ActivityContainer: Loading the global media");
+            _globalMediaContainer.DownloadGlobalMediaAndPrepareStubs().ContinueWith(task =>
+            {
+                // ActivityFactory takes the global media set when it is made, so it is resolved only now.
+                _activityFactory = _container.Resolve<ActivityFactory>();
+                GetNextActivity(Persistent.NextActivity, Persistent.DataSet, false, Persistent.ActivitySpecific);
+            });
         });
     }
 

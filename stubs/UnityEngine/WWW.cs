@@ -1,4 +1,5 @@
-// Stand-in for Unity 5's UnityEngine.WWW: an HTTP request run in the background with System.Net.Http; text and bytes as received, media as blank placeholders.
+// Stand-in for Unity 5's UnityEngine.WWW: an HTTP request run in the background with System.Net.Http (a file:// URL reads the
+// file); text and bytes as received, media as blank placeholders.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,6 +34,11 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
+            if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            {
+                _request = Task.Run(() => Read(new Uri(url).LocalPath));
+                return;
+            }
             var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
             if (postData != null)
             {
@@ -68,6 +74,18 @@ namespace UnityEngine
             catch (Exception e)
             {
                 _error = e.InnerException != null ? e.InnerException.Message : e.Message;
+            }
+        }
+
+        private void Read(string path)
+        {
+            try
+            {
+                _bytes = File.ReadAllBytes(path);
+            }
+            catch (Exception e)
+            {
+                _error = "Couldn't open file " + path + ": " + e.Message;
             }
         }
 

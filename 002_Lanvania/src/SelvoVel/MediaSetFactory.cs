@@ -9,8 +9,10 @@ using ValneRex.Media;
 namespace SelvoVel
 {
     /// <summary>
-    /// Builds media sets from their media lists (IMLs). A media set the IML file list does not
-    /// name is empty, so every name looked up in it gives the stub records.
+    /// Builds media sets from their media lists (IMLs), which come, as their media do, from the
+    /// media server that the program's settings set. A media set the IML file list does not name,
+    /// or any set while no media server is set, is empty, so every name looked up in it gives the
+    /// stub records.
     /// </summary>
     public class MediaSetFactory : IMediaSetFactory
     {
@@ -19,9 +21,11 @@ namespace SelvoVel
         private readonly IActivityNameMap _activityNameMap;
         private readonly IStub _stub;
         private readonly ILogger _logger;
+        private readonly ISessionData _sessionData;
 
-        public MediaSetFactory(IMLFileFactory imlFileFactory, IImlFileList imlFileList, IActivityNameMap activityNameMap, IStub stub, ILogger logger)
+        public MediaSetFactory(IMLFileFactory imlFileFactory, IImlFileList imlFileList, IActivityNameMap activityNameMap, IStub stub, ILogger logger, ISessionData sessionData)
         {
+            _sessionData = sessionData;
             _imlFileFactory = imlFileFactory;
             _imlFileList = imlFileList;
             _activityNameMap = activityNameMap;
@@ -56,6 +60,13 @@ namespace SelvoVel
                 if (list.IsFaulted || list.Result.All(path => path.ActivityName.ToLower() != fixedName))
                 {
                     _logger.Warning(string.Format("No media list for {0}; its media are stubs", mediaSetName));
+                    tcs.SetResult(CreateMediaSet(dataSet, new MediaRecord[0]));
+                    return;
+                }
+
+                if (!_sessionData.MediaServerInfo.MediaServers.Any())
+                {
+                    _logger.Warning(string.Format("No media server is set for the media of {0}; they are stubs", mediaSetName));
                     tcs.SetResult(CreateMediaSet(dataSet, new MediaRecord[0]));
                     return;
                 }

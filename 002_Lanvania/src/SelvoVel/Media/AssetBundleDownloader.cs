@@ -15,8 +15,8 @@ namespace SelvoVel.Media
     {
         public AssetBundleDownloader(AssetBundleRecord record, MediaElementCreationFlags flags, MediaElementLoaderFactory factory,
             IWebClientFactory webClientFactory, IMediaServerChooser mediaServerChooser, MediaPathResolver mediaPathResolver,
-            IFile file, ITarAnimationParser tarAnimationParser, ILogger logger)
-            : base(record, flags, factory, webClientFactory, mediaServerChooser, mediaPathResolver, file, tarAnimationParser, logger)
+            IFile file, IDirectory directory, MediaDownloadVerifier mediaDownloadVerifier, ITarAnimationParser tarAnimationParser, ILogger logger)
+            : base(record, flags, factory, webClientFactory, mediaServerChooser, mediaPathResolver, file, directory, mediaDownloadVerifier, tarAnimationParser, logger)
         {
         }
     }

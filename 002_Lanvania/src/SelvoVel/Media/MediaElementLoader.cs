@@ -13,11 +13,16 @@ namespace SelvoVel.Media
 {
     /// <summary>
     /// Loads the media of one record: from the factory's cache when it is already loaded, else
-    /// from the local media cache when the file is there, else from the chosen media server. Each
-    /// load ends with LoadCompleted, the element also going into the factory's cache.
+    /// from the local media cache when the file there passes verification, else from the chosen
+    /// media server into the local media cache. A file is named by its MD5 (e.g. "ab12cd.PNG"), and
+    /// a download that fails verification (short or corrupt) is fetched again, up to
+    /// DownloadAttempts times, then reported. Each load ends with LoadCompleted, the element also
+    /// going into the factory's cache.
     /// </summary>
     public class MediaElementLoader : IMediaElementLoader
     {
+        private const int DownloadAttempts = 3;
+
         private readonly MediaRecord _record;
         private readonly MediaElementCreationFlags _flags;
         private readonly MediaElementLoaderFactory _factory;
@@ -25,6 +30,8 @@ namespace SelvoVel.Media
         private readonly IMediaServerChooser _mediaServerChooser;
         private readonly MediaPathResolver _mediaPathResolver;
         private readonly IFile _file;
+        private readonly IDirectory _directory;
+        private readonly MediaDownloadVerifier _mediaDownloadVerifier;
         private readonly ITarAnimationParser _tarAnimationParser;
         private readonly ILogger _logger;
         private bool _loading;
@@ -33,7 +40,7 @@ namespace SelvoVel.Media
 
         public MediaElementLoader(MediaRecord record, MediaElementCreationFlags flags, MediaElementLoaderFactory factory,
             IWebClientFactory webClientFactory, IMediaServerChooser mediaServerChooser, MediaPathResolver mediaPathResolver,
-            IFile file, ITarAnimationParser tarAnimationParser, ILogger logger)
+            IFile file, IDirectory directory, MediaDownloadVerifier mediaDownloadVerifier, ITarAnimationParser tarAnimationParser, ILogger logger)
         {
             _record = record;
             _flags = flags;
@@ -42,6 +49,8 @@ namespace SelvoVel.Media
             _mediaServerChooser = mediaServerChooser;
             _mediaPathResolver = mediaPathResolver;
             _file = file;
+            _directory = directory;
+            _mediaDownloadVerifier = mediaDownloadVerifier;
             _tarAnimationParser = tarAnimationParser;
             _logger = logger;
         }
@@ -67,20 +76,36 @@ namespace SelvoVel.Media
             }
 
             _loading = true;
-            // The cache holds files as the media lists name them, e.g. "ab12cd.PNG".
             var fileName = Path.GetFileName(_record.Md5Url);
             var localPath = _mediaPathResolver.GetLocalPath(fileName);
+            if (_mediaDownloadVerifier.SingleFileMediaIsValid(localPath, Md5))
+            {
+                _logger.InfoFormat("Loading {0} {1} from the media cache: {2}", _record.MediaType, _record.Name, fileName);
+                Download(new Uri(localPath).AbsoluteUri, null, 0);
+                return;
+            }
+
             if (_file.Exists(localPath))
             {
-                Download("file:///" + localPath.Replace("\\", "/"));
+                _logger.WarnFormat("Media in the cache failed verification, fetching it again: {0}", localPath);
+                _file.Delete(localPath);
             }
-            else
-            {
-                _mediaServerChooser.GetBestMediaServer(fileName, server => Download(new Uri(server, fileName.Substring(0, 2) + "/" + fileName).AbsoluteUri));
-            }
+            _mediaServerChooser.GetBestMediaServer(fileName, server => Download(new Uri(server, fileName.Substring(0, 2) + "/" + fileName).AbsoluteUri, localPath, DownloadAttempts));
         }
 
-        private void Download(string url)
+        /// <summary>
+        /// The MD5 of the record's file, which names it.
+        /// </summary>
+        private string Md5
+        {
+            get { return Path.GetFileNameWithoutExtension(_record.Md5Url); }
+        }
+
+        /// <summary>
+        /// With a local path, the bytes go into the media cache there and are verified before the
+        /// element is made.
+        /// </summary>
+        private void Download(string url, string localPath, int attemptsLeft)
         {
             var webClient = _webClientFactory.Create(url, CallFlags.Retry);
             webClient.CompletionTask.ContinueWith(task =>
@@ -95,8 +120,43 @@ namespace SelvoVel.Media
                 }
 
                 DownloadedSize = client.Bytes.Length;
+                if (localPath != null)
+                {
+                    if (!Store(client.Bytes, localPath))
+                    {
+                        if (attemptsLeft > 1)
+                        {
+                            _logger.WarnFormat("Download of file '{0}' failed verification test. Retrying...", Path.GetFileName(localPath));
+                            Download(url, localPath, attemptsLeft - 1);
+                        }
+                        else
+                        {
+                            _loading = false;
+                            _logger.ErrorFormat("Download of file '{0}' failed verification test after maximum download attempts.", Path.GetFileName(localPath));
+                        }
+                        return;
+                    }
+                    _logger.InfoFormat("Downloaded and verified {0} {1} from {2} ({3} bytes)", _record.MediaType, _record.Name, url, DownloadedSize);
+                }
                 CreateElement(client, url);
             });
+        }
+
+        /// <summary>
+        /// Writes the bytes to the media cache; a file that fails verification is removed.
+        /// </summary>
+        private bool Store(byte[] bytes, string localPath)
+        {
+            _directory.Create(Path.GetDirectoryName(localPath));
+            _file.WriteAllBytes(localPath, bytes);
+            if (_mediaDownloadVerifier.SingleFileMediaIsValid(localPath, Md5))
+            {
+                return true;
+            }
+
+            _logger.WarnFormat("Media was corrupt on download: {0}", localPath);
+            _file.Delete(localPath);
+            return false;
         }
 
         /// <summary>

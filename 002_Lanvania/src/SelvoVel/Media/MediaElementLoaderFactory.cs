@@ -20,18 +20,22 @@ namespace SelvoVel.Media
         private readonly IMediaServerChooser _mediaServerChooser;
         private readonly MediaPathResolver _mediaPathResolver;
         private readonly IFile _file;
+        private readonly IDirectory _directory;
+        private readonly MediaDownloadVerifier _mediaDownloadVerifier;
         private readonly ITarAnimationParser _tarAnimationParser;
         private readonly ILogger _logger;
         private readonly Dictionary<string, MediaElement> _elements = new Dictionary<string, MediaElement>();
         private int _bytesDownloaded;
 
         public MediaElementLoaderFactory(IWebClientFactory webClientFactory, IMediaServerChooser mediaServerChooser, MediaPathResolver mediaPathResolver,
-            IFile file, ITarAnimationParser tarAnimationParser, ILogger logger)
+            IFile file, IDirectory directory, MediaDownloadVerifier mediaDownloadVerifier, ITarAnimationParser tarAnimationParser, ILogger logger)
         {
             _webClientFactory = webClientFactory;
             _mediaServerChooser = mediaServerChooser;
             _mediaPathResolver = mediaPathResolver;
             _file = file;
+            _directory = directory;
+            _mediaDownloadVerifier = mediaDownloadVerifier;
             _tarAnimationParser = tarAnimationParser;
             _logger = logger;
         }
@@ -51,10 +55,10 @@ namespace SelvoVel.Media
             var assetBundleRecord = mediaRecord as AssetBundleRecord;
             if (assetBundleRecord != null)
             {
-                return new AssetBundleDownloader(assetBundleRecord, flags, this, _webClientFactory, _mediaServerChooser, _mediaPathResolver, _file, _tarAnimationParser, _logger);
+                return new AssetBundleDownloader(assetBundleRecord, flags, this, _webClientFactory, _mediaServerChooser, _mediaPathResolver, _file, _directory, _mediaDownloadVerifier, _tarAnimationParser, _logger);
             }
 
-            return new MediaElementLoader(mediaRecord, flags, this, _webClientFactory, _mediaServerChooser, _mediaPathResolver, _file, _tarAnimationParser, _logger);
+            return new MediaElementLoader(mediaRecord, flags, this, _webClientFactory, _mediaServerChooser, _mediaPathResolver, _file, _directory, _mediaDownloadVerifier, _tarAnimationParser, _logger);
         }
 
         public IMediaElementLoader Create(AudioRecord audioRecord)

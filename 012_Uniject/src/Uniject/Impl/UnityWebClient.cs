@@ -424,6 +424,9 @@ namespace Uniject.Impl
 				}
 				
 				_disposed = true;
+				// Its object goes at the end of the frame; until then the poller must not update,
+				// for the client it polls has let go of its request.
+				Enabled = false;
 				GameObject.Destroy(0f);
 				base.Dispose();
 			}
