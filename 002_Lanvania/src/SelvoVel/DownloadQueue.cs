@@ -122,9 +122,10 @@ namespace SelvoVel
 
                 LastQueued = download.Url;
                 _active.Add(download);
-                _mediaServerChooser.GetBestMediaServer(download.Url, server =>
+                var serverPath = download.Url.Substring(0, 2) + "/" + download.Url;
+                _mediaServerChooser.GetBestMediaServer(serverPath, server =>
                 {
-                    download.FullUrl = new Uri(server, download.Url.Substring(0, 2) + "/" + download.Url);
+                    download.FullUrl = new Uri(server, serverPath);
                     download.Downloader = _fileDownloaderFactory.Create();
                     download.Downloader.BeginFileDownload(download.FullUrl, download.Path);
                 });

@@ -90,7 +90,9 @@ namespace SelvoVel.Media
                 _logger.WarnFormat("Media in the cache failed verification, fetching it again: {0}", localPath);
                 _file.Delete(localPath);
             }
-            _mediaServerChooser.GetBestMediaServer(fileName, server => Download(new Uri(server, fileName.Substring(0, 2) + "/" + fileName).AbsoluteUri, localPath, DownloadAttempts));
+            // On the server, as in the cache, the file is in the folder of its first two characters.
+            var serverPath = fileName.Substring(0, 2) + "/" + fileName;
+            _mediaServerChooser.GetBestMediaServer(serverPath, server => Download(new Uri(server, serverPath).AbsoluteUri, localPath, DownloadAttempts));
         }
 
         /// <summary>
