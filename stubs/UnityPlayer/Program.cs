@@ -5,6 +5,7 @@
 // 800 by 600 window, counted from its top left.
 using System;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.Globalization;
 using System.Threading;
 using UnityEngine;
@@ -16,6 +17,14 @@ namespace UnityPlayer
     public static class Program
     {
         private const float FrameSeconds = 1f / 30f;
+
+        /// <summary>
+        /// Unity's longest frame: a slower one advances the game's time by this much only.
+        /// </summary>
+        private const float MaximumFrameSeconds = 1f / 3f;
+
+        private static readonly Stopwatch _clock = Stopwatch.StartNew();
+        private static TimeSpan _lastFrame = TimeSpan.Zero;
 
         public static void Main(string[] args)
         {
@@ -92,10 +101,21 @@ namespace UnityPlayer
             RunFrame();
         }
 
+        /// <summary>
+        /// Runs a frame that advances the game's time by the real time since the last one, as
+        /// Unity's frames do, then waits for the rest of a thirtieth of a second.
+        /// </summary>
         public static void RunFrame()
         {
-            PlayerLoop.RunFrame(FrameSeconds);
-            Thread.Sleep(TimeSpan.FromSeconds(FrameSeconds));
+            var start = _clock.Elapsed;
+            var frameSeconds = _lastFrame == TimeSpan.Zero ? FrameSeconds : (float)(start - _lastFrame).TotalSeconds;
+            _lastFrame = start;
+            PlayerLoop.RunFrame(Math.Min(frameSeconds, MaximumFrameSeconds));
+            var rest = TimeSpan.FromSeconds(FrameSeconds) - (_clock.Elapsed - start);
+            if (rest > TimeSpan.Zero)
+            {
+                Thread.Sleep(rest);
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the iTween plug-in: ValueTo and MoveTo tweens that run frame by frame as a component
-// on their target, with the stop, pause, resume and count calls the code makes. Every ease is
-// linear.
+// on their target, with the stop, pause, resume and count calls the code makes. A tween follows its
+// "easetype" curve (linear, spring, punch, and easeIn/easeOut/easeInOut of quad, cubic, quart, quint,
+// sine, expo, circ, bounce, back and elastic); an ease of another name is linear.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -32,6 +33,7 @@ public class iTween : MonoBehaviour
     private bool _ignoreTimeScale;
     private bool _isLocal;
     private string _loopType;
+    private string _easeType;
     private object _onUpdate;
     private GameObject _onUpdateTarget;
     private object _onComplete;
@@ -213,6 +215,7 @@ public class iTween : MonoBehaviour
         tween._ignoreTimeScale = lowered["ignoretimescale"] != null && (bool)lowered["ignoretimescale"];
         tween._isLocal = lowered["islocal"] != null && (bool)lowered["islocal"];
         tween._loopType = lowered["looptype"] != null ? lowered["looptype"].ToString().ToLower() : "none";
+        tween._easeType = lowered["easetype"] != null ? lowered["easetype"].ToString().ToLower() : "linear";
         tween._onUpdate = lowered["onupdate"];
         tween._onUpdateTarget = lowered["onupdatetarget"] as GameObject ?? target;
         tween._onComplete = lowered["oncomplete"];
@@ -266,12 +269,85 @@ public class iTween : MonoBehaviour
         return type == null || _type.StartsWith(type.ToLower(), StringComparison.Ordinal);
     }
 
+    /// <summary>
+    /// How far along its way the tween is at the share t of its time: 0 at the start, 1 at the end,
+    /// beyond them where the curve overshoots.
+    /// </summary>
+    private static float Ease(string easeType, float t)
+    {
+        if (easeType == "spring")
+        {
+            return (Mathf.Sin(t * Mathf.PI * (0.2f + 2.5f * t * t * t)) * Mathf.Pow(1f - t, 2.2f) + t) * (1f + 1.2f * (1f - t));
+        }
+        if (easeType == "punch")
+        {
+            return t == 0f || t == 1f ? 0f : Mathf.Pow(2f, -10f * t) * Mathf.Sin((t - 0.075f) * 2f * Mathf.PI / 0.3f);
+        }
+
+        Func<float, float> easeIn;
+        var curve = easeType.Replace("easeinout", string.Empty).Replace("easein", string.Empty).Replace("easeout", string.Empty);
+        switch (curve)
+        {
+            case "quad": easeIn = x => x * x; break;
+            case "cubic": easeIn = x => x * x * x; break;
+            case "quart": easeIn = x => x * x * x * x; break;
+            case "quint": easeIn = x => x * x * x * x * x; break;
+            case "sine": easeIn = x => 1f - Mathf.Cos(x * Mathf.PI / 2f); break;
+            case "expo": easeIn = x => x == 0f ? 0f : Mathf.Pow(2f, 10f * (x - 1f)); break;
+            case "circ": easeIn = x => 1f - Mathf.Sqrt(1f - x * x); break;
+            case "back": easeIn = x => x * x * (2.70158f * x - 1.70158f); break;
+            case "elastic": easeIn = x => x == 0f || x == 1f ? x : -Mathf.Pow(2f, 10f * (x - 1f)) * Mathf.Sin((x - 1.075f) * 2f * Mathf.PI / 0.3f); break;
+            case "bounce": easeIn = x => 1f - BounceOut(1f - x); break;
+            default: return t;
+        }
+
+        if (easeType.StartsWith("easeinout", StringComparison.Ordinal))
+        {
+            return t < 0.5f ? easeIn(2f * t) / 2f : 1f - easeIn(2f - 2f * t) / 2f;
+        }
+        if (easeType.StartsWith("easeout", StringComparison.Ordinal))
+        {
+            return 1f - easeIn(1f - t);
+        }
+        return easeType.StartsWith("easein", StringComparison.Ordinal) ? easeIn(t) : t;
+    }
+
+    /// <summary>
+    /// A ball dropped from 0 to 1 that bounces three times, smaller each time.
+    /// </summary>
+    private static float BounceOut(float t)
+    {
+        if (t < 1f / 2.75f)
+        {
+            return 7.5625f * t * t;
+        }
+        if (t < 2f / 2.75f)
+        {
+            t -= 1.5f / 2.75f;
+            return 7.5625f * t * t + 0.75f;
+        }
+        if (t < 2.5f / 2.75f)
+        {
+            t -= 2.25f / 2.75f;
+            return 7.5625f * t * t + 0.9375f;
+        }
+        t -= 2.625f / 2.75f;
+        return 7.5625f * t * t + 0.984375f;
+    }
+
     private void Apply(float progress)
     {
+        // A finished tween lands on its end value exactly.
+        var ended = progress >= 1f && _easeType != "punch";
+        progress = Ease(_easeType, progress);
         object value;
-        if (_from is Vector3)
+        if (ended)
         {
-            value = Vector3.Lerp((Vector3)_from, (Vector3)_to, progress);
+            value = _to;
+        }
+        else if (_from is Vector3)
+        {
+            value = (Vector3)_from + ((Vector3)_to - (Vector3)_from) * progress;
         }
         else if (_from is Vector2)
         {

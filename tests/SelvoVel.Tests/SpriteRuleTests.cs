@@ -32,6 +32,22 @@ namespace SelvoVel.Tests
         }
 
         [Fact]
+        public void AFadeTakesTheChildrenWithIt()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var parent = activity.Factory.RectangleFactory.Create();
+                var child = activity.InitializeGraphic("Graphic", parent);
+
+                var fade = parent.FadeTo(100, 0.4f);
+                _host.Frames(10);
+
+                Assert.True(fade.IsFinished);
+                Assert.Equal(0.4f, (float)child.Opacity);
+            }
+        }
+
+        [Fact]
         public void AJiggableSpriteStillEndsItsMove()
         {
             using (var activity = _host.Start("EndOfProduct"))

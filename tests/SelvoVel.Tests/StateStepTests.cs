@@ -50,6 +50,32 @@ namespace SelvoVel.Tests
         }
 
         [Fact]
+        public void AStepThatMovesOnAndAlsoRepeatsMovesOn()
+        {
+            using (var activity = _host.Start(d => new TwoStates(d)))
+            {
+                // As ActivityFrameworkTester's animation check and the client menu's wait do.
+                activity.One = a =>
+                {
+                    if (a.StateManager.Interaction == 1) a.StateManager.GoToNextInteraction();
+                    a.StateManager.RepeatInteraction();
+                };
+
+                _host.Frames(4);
+
+                Assert.Equal(new[] { "1:0", "1:0", "1:0", "1:0" }, activity.Steps);
+                activity.One = a =>
+                {
+                    if (a.StateManager.Interaction == 0) a.StateManager.GoToNextInteraction();
+                    a.StateManager.RepeatInteraction();
+                };
+                _host.Frames(2);
+
+                Assert.Equal(new[] { "1:0", "1:0", "1:0", "1:0", "1:0", "1:1" }, activity.Steps);
+            }
+        }
+
+        [Fact]
         public void AFaultyStepDoesNotStopTheLoop()
         {
             using (var activity = _host.Start(d => new TwoStates(d)))

@@ -353,12 +353,10 @@ namespace SelvoVel
             {
                 ChangeState(_queuedState, _queuedInteraction);
             }
-            else if (_repeatInteraction)
+            else if (!_interactionSet && !_repeatInteraction)
             {
-                _interaction = interaction;
-            }
-            else if (!_interactionSet)
-            {
+                // A repeated interaction runs again; one the step moved to (even a step that also
+                // asked to repeat) runs next.
                 _interaction = interaction + 1;
             }
         }

@@ -637,11 +637,11 @@ namespace SelvoVel.Sprites
         }
 
         /// <summary>
-        /// A move that eases in and out over easingTime milliseconds at each end.
+        /// A move that slows down to rest at the point; with an easingTime it also starts slowly.
         /// </summary>
         public WaitEvent SlideTo(Point point, float duration = 1000, int easingTime = 0)
         {
-            return MoveTo(point, duration, easingTime > 0 ? EaseType.EaseInOutSine : EaseType.Linear);
+            return MoveTo(point, duration, easingTime > 0 ? EaseType.EaseInOutCubic : EaseType.EaseOutCubic);
         }
 
         /// <summary>
@@ -697,7 +697,7 @@ namespace SelvoVel.Sprites
         public WaitEvent FadeTo(float milliseconds, float opacity, int delayMs = 0)
         {
             StopFading();
-            var tween = TweenFactory.CreateOpacityTween(SpriteController, value => Opacity = ToDouble(value), "fade", milliseconds / 1000f, Opacity, opacity);
+            var tween = TweenFactory.CreateOpacityTween(SpriteController, value => FadeWithChildren(ToDouble(value)), "fade", milliseconds / 1000f, Opacity, opacity);
             tween.Delay = delayMs / 1000f;
             _fadeTweens = new List<PausableTween> { tween };
             return PausableTween.BeginMultipleAndWait(_fadeTweens);
@@ -706,6 +706,18 @@ namespace SelvoVel.Sprites
         public void StopFading()
         {
             EndTweens(_fadeTweens);
+        }
+
+        /// <summary>
+        /// A fade takes the sprite's children with it, as the engine fades a whole object.
+        /// </summary>
+        private void FadeWithChildren(double opacity)
+        {
+            Opacity = opacity;
+            foreach (var child in _children.OfType<Sprite>())
+            {
+                child.FadeWithChildren(opacity);
+            }
         }
 
         public void StopAllTweens()

@@ -325,6 +325,13 @@ namespace Lanvania.Automation
         /// </summary>
         public void SetupAutomation(Activity activity, bool setupTimeOutEvent = true)
         {
+            // Back at the client menu, a test that ended without posting its result has failed.
+            if (activity.ActivityName == ClientMenu && HaveJob && !_posted)
+            {
+                LogError(CurrentTestName + " ended without posting a result");
+                PostFinalResult(false);
+            }
+
             UnwireTimeOutEvent(_activity);
             _activity = activity;
             _endedActivity = null;
