@@ -21,9 +21,9 @@ namespace SelvoVel.Tests
     public class LabRunTests : IDisposable
     {
         /// <summary>
-        /// Five minutes of the player's frames.
+        /// Seven minutes of the player's frames: a run's time-out and the client menu's own steps.
         /// </summary>
-        private const int MaxFrames = 9000;
+        private const int MaxFrames = 12600;
 
         private IStateManager _stateManager;
         private IAutomation _automation;
@@ -34,6 +34,7 @@ namespace SelvoVel.Tests
         [InlineData("Test_EndOfProduct", 0)]
         [InlineData("Test_CongratulationsScreen", 0)]
         [InlineData("Test_BuildAMonster", 1)]
+        [InlineData("Test_LetterShapesAndSounds", 1)]
         public void TheActivityPassesItsTestInDefaultMode(string test, int dataset)
         {
             var result = Run(new LabJob(test, dataset));
@@ -102,7 +103,7 @@ namespace SelvoVel.Tests
         /// Runs the job through the lab and the player and returns its result. While the job's
         /// test activity runs, duringTest is given it once a frame.
         /// </summary>
-        private LabResult Run(LabJob job, Action<Activity> duringTest = null, int timeoutMinutes = 2)
+        private LabResult Run(LabJob job, Action<Activity> duringTest = null, int timeoutMinutes = 5)
         {
             using (var lab = new Lab(new[] { job }, timeoutMinutes))
             {

@@ -92,7 +92,7 @@ namespace SelvoVel.Tests
             Assert.True(activity.MediaSet.LookupGraphic("checkmark").IsStubbed);
             var checkmark = activity.InitializeGraphic("checkmark");
             Assert.True(checkmark.IsDownloaded);
-            Assert.Equal(64, checkmark.Width);
+            Assert.Equal(20, checkmark.Width);
         }
 
         [Fact]

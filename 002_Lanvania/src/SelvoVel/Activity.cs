@@ -425,6 +425,7 @@ namespace SelvoVel
             var drawableRectangle = Track(Factory.RectangleFactory.CreateDrawable(parent));
             drawableRectangle.Width = width;
             drawableRectangle.Height = height;
+            drawableRectangle.PrepareForDrawing(width, height);
             return drawableRectangle;
         }
 

@@ -364,8 +364,8 @@ namespace SelvoVel.LetterShapesAndSounds
         /// <summary>
         /// The letter is traced stroke by stroke: the arrow shows a stroke (7), its start and end
         /// dots are placed (8), and the state waits at interaction -1 while the child traces it
-        /// (9). After the last stroke the trace is counted (12) and play again or move on is
-        /// offered; play again comes back in at interaction 2.
+        /// (9). After the last stroke the trace is counted (12) and, after the first trace, play again
+        /// or move on is offered; play again comes back in at interaction 2.
         /// </summary>
         [State(TRACE_LETTER)]
         public void TraceLetter()
@@ -447,7 +447,13 @@ namespace SelvoVel.LetterShapesAndSounds
                     if (!_arrow.AllSequencesPlayed) StateManager.GoToInteraction(7);
                     break;
                 case 12:
+                    // Play again or move on is offered after the first trace; after the second the
+                    // activity moves on by itself, as its Spanish twin does.
                     _timesTraced++;
+                    if (_timesTraced > 1)
+                    {
+                        StateManager.GoToState(SELECT_FIRST_LETTER_OF_WORD);
+                    }
                     break;
                 case 13:
                     // LSAS_19 and LSAS_20 highlight the two buttons while they name them.

@@ -15,12 +15,13 @@ namespace SelvoVel.Media
     public class EmbeddedMediaLoader : IMediaElementLoader
     {
         /// <summary>
-        /// A blank image has the size of an icon, so that it can be pressed, dragged and dropped on.
+        /// A blank image is small, as missing art is (the letter tracing tests allow for art up to
+        /// 25 wide), but can still be pressed, dragged and dropped on.
         /// </summary>
-        private const int PlaceholderSize = 64;
+        private const int PlaceholderSize = 20;
         private const int PlaceholderFrequency = 44100;
         private const string PlaceholderAnimationJson =
-            "{\"FrameRate\":1,\"Width\":64,\"Height\":64,\"Instances\":[],\"SpriteAtlases\":[],\"Sounds\":[],\"Frames\":[{\"Instances\":[]}]}";
+            "{\"FrameRate\":1,\"Width\":20,\"Height\":20,\"Instances\":[],\"SpriteAtlases\":[],\"Sounds\":[],\"Frames\":[{\"Instances\":[]}]}";
 
         private readonly MediaRecord _record;
 

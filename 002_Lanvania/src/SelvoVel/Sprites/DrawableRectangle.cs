@@ -77,10 +77,12 @@ namespace SelvoVel.Sprites
         }
 
         /// <summary>
-        /// A blank drawing surface of the given size in pixels.
+        /// A blank drawing surface of the given size in pixels; the rectangle takes that size.
         /// </summary>
         public void PrepareForDrawing(int width, int height)
         {
+            Width = width;
+            Height = height;
             _drawingController.PrepareForDrawing(width, height);
             PointsConnected = false;
         }
