@@ -286,15 +286,15 @@ namespace SelvoVel
         }
 
         /// <summary>
-        /// The graphic starts hidden when visible or isVisible is false or startHidden is true, and
-        /// grayed when gray is true. A hidden one (isHidden) is created invisible until it is placed
-        /// (its Location set) or shown; one not enabled takes no presses until the activity enables
-        /// it.
+        /// The graphic starts hidden when visible or isVisible is false or startHidden or hide is
+        /// true, and grayed when gray is true. A hidden one (isHidden) is created invisible until it
+        /// is placed (its Location set) or shown; one not enabled takes no presses until the
+        /// activity enables it.
         /// </summary>
-        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool visible = true, bool startHidden = false, bool isVisible = true, bool gray = false, bool isHidden = false, bool enabled = true)
+        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool visible = true, bool startHidden = false, bool isVisible = true, bool gray = false, bool isHidden = false, bool enabled = true, bool hide = false)
         {
             var graphic = TrackDownload(Factory.GraphicFactory.Create(MediaSet, mediaName, parent, readable), waitForDownload);
-            if (!visible || startHidden || !isVisible)
+            if (!visible || startHidden || !isVisible || hide)
             {
                 graphic.Visible = false;
             }

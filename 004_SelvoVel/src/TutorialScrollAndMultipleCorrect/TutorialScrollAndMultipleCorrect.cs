@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using SelvoVel.ReadingAce.Activity;
-using SelvoVel.ReadingAce.Components;
 using SelvoVel.ReadingAce.QuestionManagers;
 using QuaviTix;
 using QuaviTix.Extensions;
-using ValneRex.Activity;
 using ValneRex.Attributes;
 using ValneRex.Components;
 using ValneRex.Enum;

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
-using QuaviTix.Logger;
 using ValneRex.Attributes;
 using ValneRex.Components;
 using ValneRex.Enum;
@@ -743,7 +742,7 @@ namespace SelvoVel.UnderstandWhatIRead
                     {
                         foreach (string phrase in highlightPhrases)
                         {
-                            _curQuestion.QuestionText.HighlightText(phrase, matchWordBoundaries: true);
+                            _curQuestion.QuestionText.HighlightText(phrase, wholeWord: true);
                         }
                     }
 
@@ -1622,7 +1621,7 @@ namespace SelvoVel.UnderstandWhatIRead
             StopBookPageHighlight();
 
             // Book/Question is no longer interactive
-            _curQuestion.EnableInput();
+            _curQuestion.EnableInput(true);
             _stubQuestionText.Disable();
             _book.Disable();
             DisablePageButtonPress();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SelvoVel.SolveIt.Utilities;
-using SelvoVel.TextToSpeech.Utilities;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs.English;
 using QuaviTix.Extensions;

@@ -4,11 +4,8 @@ using System.Linq;
 using SelvoVel.TutorialScrollAndMultipleCorrect;
 using Lanvania.Automation;
 using QuaviTix;
-using Lanvania.Framework.AutomationUtility;
 using ValneRex.Attributes;
-using ValneRex.Builder;
 using ValneRex.Framework;
-using ValneRex.Platform;
 using ValneRex.Sprites;
 using ValneRex.Factory;
 using ValneRex.Enum;
@@ -23,6 +20,46 @@ namespace SelvoVel.Test_TutorialScrollAndMultipleCorrect
     [AutomationModeAttribute(TestModes.CleanFlow, true),]
     public class Test_TutorialScrollAndMultipleCorrect : SelvoVel.TutorialScrollAndMultipleCorrect.TutorialScrollAndMultipleCorrect
     {
+        /// <summary>
+        /// The mouse button this test presses.
+        /// </summary>
+        private static class MouseButtons
+        {
+            public const int Left = 0;
+        }
+
+        /// <summary>
+        /// The interaction numbers the test switches on, by name.
+        /// </summary>
+        private static class INTERACTION
+        {
+            public const int INTERACTION0 = 0;
+            public const int INTERACTION2 = 2;
+            public const int INTERACTION3 = 3;
+            public const int INTERACTION4 = 4;
+            public const int INTERACTION5 = 5;
+            public const int INTERACTION7 = 7;
+        }
+
+        /// <summary>
+        /// TutorialScrollAndMultipleCorrect's state numbers, by the names this test gives them.
+        /// </summary>
+        private static class STATE
+        {
+            public const int STATE_DIRECTIONS_SHOULDER_BUTTON_INCORRECT = INCORRECT_STATE;
+            public const int STATE_DIRECTIONS_SHOULDER_BUTTON_LIVE = CORRECT_STATE;
+            public const int STATE_INTRO = INTRO_STATE;
+            public const int STATE_MULTIPLE_CORRECT_PRACTICE_1 = MULTIPLE_CORRECT_PRACTICE_1_STATE;
+            public const int STATE_MULTIPLE_CORRECT_PRACTICE_2 = MULTIPLE_CORRECT_PRACTICE_2_STATE;
+            public const int STATE_MULTIPLE_CORRECT_TUTORIAL_1 = MULTIPLE_CORRECT_TUTORIAL_1_STATE;
+            public const int STATE_OUTRO_SHOULDER_BUTTON_LIVE = OUTRO_STATE;
+            public const int STATE_SCROLL_TUTORIAL_1 = SCROLL_TUTORIAL_1_STATE;
+            public const int STATE_SCROLL_TUTORIAL_2 = SCROLL_TUTORIAL_2_STATE;
+            public const int STATE_SCROLL_TUTORIAL_3 = SCROLL_TUTORIAL_3_STATE;
+            public const int STATE_SPLASH = SPLASH_STATE;
+            public const int STATE_REWARD_SCREEN = -9999;
+        }
+
         //************************************
         //*********v AUTOMATION v*************
         //************************************

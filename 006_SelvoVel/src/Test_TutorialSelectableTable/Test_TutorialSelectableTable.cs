@@ -6,7 +6,6 @@ using Lanvania.Automation;
 using ValneRex.Attributes;
 using ValneRex.Factory;
 using ValneRex.Framework;
-using Lanvania.Sprite;
 
 namespace SelvoVel.Test_TutorialSelectableTable
 {

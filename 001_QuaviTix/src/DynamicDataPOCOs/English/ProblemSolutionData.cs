@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace QuaviTix.DynamicDataPOCOs.English
 {
@@ -14,7 +16,22 @@ namespace QuaviTix.DynamicDataPOCOs.English
         }
 
         public int Dataset { get; set; }
-        public List<Passage> Passages { get; private set; }
+        public List<Passage> Passages { get; set; }
+
+        /// <summary>
+        /// Splits each passage's text into its sentences; those that are neither its problem nor
+        /// one of its solutions become its distractors, each once, in text order.
+        /// </summary>
+        public void AddDistractors()
+        {
+            foreach (var passage in Passages)
+            {
+                // A sentence ends at '.', '!', '?' or ':' followed by whitespace and a capital.
+                passage.Sentences = new List<string>(Regex.Split(passage.FullText, @"(?<=[.!?:])\s+(?=[A-Z])"));
+                var nonDistractors = new HashSet<string>(passage.Solutions) { passage.Problem };
+                passage.Distractors.AddRange(passage.Sentences.Where(sentence => nonDistractors.Add(sentence)));
+            }
+        }
 
         /// <summary>
         /// One passage: its title, text and picture caption, the sentence that states the problem
