@@ -1481,7 +1481,13 @@ namespace SelvoVel.MegaMazels
 			MutlipleQuestionsAllCorrect,
 			MultipleQeustionsAllIncorrect,
 			MultipleQuestionsOneIncorrect,
-			MultipleQuestionsOneOrMoreIncorrect
+			MultipleQuestionsOneOrMoreIncorrect,
+			OneCorrect,
+			TwoCorrect,
+			TwoIncorrect,
+			OneCorrectOneIncorrect,
+			OneCorrectOneNotCompleted,
+			TwoCorrectOutOfFourTries
 		}
 
 		/// <summary>

@@ -65,7 +65,7 @@ namespace SelvoVel.MisPrimerosLibritos
 		{
 			switch (StateManager.Interaction)
 			{
-				case StateEntryInteraction:
+				case FirstInteraction:
 					InitializeMedia();
 					break;
 
@@ -121,7 +121,7 @@ namespace SelvoVel.MisPrimerosLibritos
 		{
 			switch (StateManager.Interaction)
 			{
-				case StateEntryInteraction:
+				case FirstInteraction:
 					AudioHighlightOption audioHighlightOption = AudioHighlightOption.HighlightTextAndSprites;
 					// The cover page is read as audio only; recording books get no read-aloud at
 					// all so the child reads alone.
@@ -176,7 +176,7 @@ namespace SelvoVel.MisPrimerosLibritos
 		{
 			switch (StateManager.Interaction)
 			{
-				case StateEntryInteraction:
+				case FirstInteraction:
 					_gmpl1 = InitializeAudio("GMPL_1", AudioType.Instruction);
 					_gmpl2 = InitializeAudio("GMPL_2", AudioType.Instruction);
 					_gmpl3 = InitializeAudio("GMPL_3", AudioType.Instruction);
@@ -239,7 +239,7 @@ namespace SelvoVel.MisPrimerosLibritos
 		{
 			switch (StateManager.Interaction)
 			{
-				case StateEntryInteraction:
+				case FirstInteraction:
 					// The Record prompt is played automatically only on the first text page.
 					if (Book.CurrentPage == 1)
 						StateManager.WaitFor(AudioManager.Play(_gmpl4));
@@ -266,7 +266,7 @@ namespace SelvoVel.MisPrimerosLibritos
 		{
 			switch (StateManager.Interaction)
 			{
-				case StateEntryInteraction:
+				case FirstInteraction:
 					NavBar.DisableButton(NavBarButton.Back);
 					AudioManager.InterruptAllAudio();
 					DisableUserInput();
@@ -313,7 +313,7 @@ namespace SelvoVel.MisPrimerosLibritos
 		{
 			switch (StateManager.Interaction)
 			{
-				case StateEntryInteraction:
+				case FirstInteraction:
 					
 					// The first recording on page 1, before any playback, goes to the guided
 					// instruction sequence instead of simply enabling Play.
@@ -345,7 +345,7 @@ namespace SelvoVel.MisPrimerosLibritos
 		{
 			switch (StateManager.Interaction)
 			{
-				case StateEntryInteraction:
+				case FirstInteraction:
 					DisableUserInput();
 					_sequence = new AudioSequence();
 					if (_recordingPlaybacks < 2)
@@ -415,7 +415,7 @@ namespace SelvoVel.MisPrimerosLibritos
 		{
 			switch (StateManager.Interaction)
 			{
-				case StateEntryInteraction:
+				case FirstInteraction:
 					AudioManager.InterruptAllAudio();
 					ButtonPanel.Disable();
 					DisableUserInput();

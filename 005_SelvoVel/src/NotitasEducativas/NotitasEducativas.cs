@@ -24,7 +24,7 @@ namespace SelvoVel.NotitasEducativas
 		{
 			switch (StateManager.Interaction)
 			{
-				case StateEntryInteraction:
+				case FirstInteraction:
 					_video = base.InitializeVideo("video", null, true);
 					break;
 

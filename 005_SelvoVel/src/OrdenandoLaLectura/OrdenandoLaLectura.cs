@@ -363,9 +363,9 @@ namespace SelvoVel.OrdenandoLaLectura
                         }
                     }
 
-                    _instruct1 = InitializeAudio("CR_2_esp", contentRequirement: AudioRequirement.Mandatory);
-                    _instruct2 = InitializeAudio("CR_3_esp", contentRequirement: AudioRequirement.Mandatory);
-                    _instruct3 = InitializeAudio("CR_4_esp", contentRequirement: AudioRequirement.Mandatory);
+                    _instruct1 = InitializeAudio("CR_2_esp", requirement: AudioRequirement.Mandatory);
+                    _instruct2 = InitializeAudio("CR_3_esp", requirement: AudioRequirement.Mandatory);
+                    _instruct3 = InitializeAudio("CR_4_esp", requirement: AudioRequirement.Mandatory);
                     _topArrow.PressBegan += MoveArrowTop;
                     break;
                 case 1:
@@ -422,11 +422,11 @@ namespace SelvoVel.OrdenandoLaLectura
                     _topArrow.StopFlashing();
                     _topArrow.ShowNormal();
                     DisableUserInput();
-                    _instruct1 = InitializeAudio("CR_5_esp", contentRequirement: AudioRequirement.Mandatory);
-                    _instruct2 = InitializeAudio("CR_6_esp", contentRequirement: AudioRequirement.Mandatory);
+                    _instruct1 = InitializeAudio("CR_5_esp", requirement: AudioRequirement.Mandatory);
+                    _instruct2 = InitializeAudio("CR_6_esp", requirement: AudioRequirement.Mandatory);
                     if (DataSet == 1 || DataSet == 10)
                     {
-                        _instruct3 = InitializeAudio("CR_19_esp", contentRequirement: AudioRequirement.Mandatory);
+                        _instruct3 = InitializeAudio("CR_19_esp", requirement: AudioRequirement.Mandatory);
                         _instructAudios = InitializeAudioSequence(_instruct1, _instruct2, _instruct3);
                     }
                     else
@@ -529,10 +529,10 @@ namespace SelvoVel.OrdenandoLaLectura
                     DisableUserInput();
 
                     _instruct1 = InitializeAudio("instruct1");
-                    _instruct1B = InitializeAudio("instruct1b", contentRequirement: AudioRequirement.Optional);
+                    _instruct1B = InitializeAudio("instruct1b", requirement: AudioRequirement.Optional);
                     _instruct2 = InitializeAudio("instruct2");
                     _instruct3 = InitializeAudio("instruct3");
-                    _instruct3B = InitializeAudio("instruct3b", contentRequirement: AudioRequirement.Optional);
+                    _instruct3B = InitializeAudio("instruct3b", requirement: AudioRequirement.Optional);
                     _instruct4 = InitializeAudio("CR_1_esp");
                     // Same prompts as the opening, but without CR_1_esp, so the done button is not
                     // flashed again here.
@@ -571,7 +571,7 @@ namespace SelvoVel.OrdenandoLaLectura
                     _disabledDoneButton.Visible = true;
                     // Picture narration files are numbered from 1, so count 0 loads choice1Audio.
                     _pageAudio = InitializeAudio("choice" + (_forcedCorrectCount + 1) + "Audio", AudioType.Content, AudioRequirement.Mandatory);
-                    _instruct4 = InitializeAudio("CR_12_esp", contentRequirement: AudioRequirement.Mandatory);
+                    _instruct4 = InitializeAudio("CR_12_esp", requirement: AudioRequirement.Mandatory);
                     _highlightGraphic = InitializeGraphic("page_highlight", null);
 
                     // Only the picture for the current box stays enabled. Pictures that were
@@ -581,11 +581,11 @@ namespace SelvoVel.OrdenandoLaLectura
                         ResetChoices();
                         _choices[1].Disable();
                         _choices[2].Disable();
-                        _instruct1 = InitializeAudio("CR_2_esp", contentRequirement: AudioRequirement.Mandatory);
-                        _instruct2 = InitializeAudio("CR_8_esp", contentRequirement: AudioRequirement.Mandatory);
-                        _instruct3 = InitializeAudio("CR_9_esp", contentRequirement: AudioRequirement.Mandatory);
+                        _instruct1 = InitializeAudio("CR_2_esp", requirement: AudioRequirement.Mandatory);
+                        _instruct2 = InitializeAudio("CR_8_esp", requirement: AudioRequirement.Mandatory);
+                        _instruct3 = InitializeAudio("CR_9_esp", requirement: AudioRequirement.Mandatory);
                         _instructAudios = InitializeAudioSequence(_instruct1, _instruct2, _instruct3);
-                        _locationAudio = InitializeAudio("CR_16_esp", contentRequirement: AudioRequirement.Mandatory);
+                        _locationAudio = InitializeAudio("CR_16_esp", requirement: AudioRequirement.Mandatory);
                         _highlightGraphic.ChangeParentTo(_choices[0]);
                     }
                     else if (_forcedCorrectCount == 1)
@@ -593,9 +593,9 @@ namespace SelvoVel.OrdenandoLaLectura
                         _choices[1].Enable();
                         _choices[0].Disable();
                         _choices[2].Disable();
-                        _instruct1 = InitializeAudio("CR_10_esp", contentRequirement: AudioRequirement.Mandatory);
+                        _instruct1 = InitializeAudio("CR_10_esp", requirement: AudioRequirement.Mandatory);
                         _instructAudios = InitializeAudioSequence(_instruct1);
-                        _locationAudio = InitializeAudio("CR_17_esp", contentRequirement: AudioRequirement.Mandatory);
+                        _locationAudio = InitializeAudio("CR_17_esp", requirement: AudioRequirement.Mandatory);
                         _highlightGraphic.ChangeParentTo(_choices[1]);
                     }
                     else
@@ -603,9 +603,9 @@ namespace SelvoVel.OrdenandoLaLectura
                         _choices[2].Enable();
                         _choices[0].Disable();
                         _choices[1].Disable();
-                        _instruct1 = InitializeAudio("CR_11_esp", contentRequirement: AudioRequirement.Mandatory);
+                        _instruct1 = InitializeAudio("CR_11_esp", requirement: AudioRequirement.Mandatory);
                         _instructAudios = InitializeAudioSequence(_instruct1);
-                        _locationAudio = InitializeAudio("CR_18_esp", contentRequirement: AudioRequirement.Mandatory);
+                        _locationAudio = InitializeAudio("CR_18_esp", requirement: AudioRequirement.Mandatory);
                         _highlightGraphic.ChangeParentTo(_choices[2]);
                     }
                     _locationAudios = InitializeAudioSequence(_instruct4, _locationAudio);
@@ -649,9 +649,9 @@ namespace SelvoVel.OrdenandoLaLectura
                     }
                     _doneButton.Disable();
                     DisableUserInput();
-                    _instruct1 = InitializeAudio("CR_13_esp", contentRequirement: AudioRequirement.Mandatory);
-                    _instruct2 = InitializeAudio("CDMC_line_14", contentRequirement: AudioRequirement.Mandatory);
-                    _instruct3 = InitializeAudio("CR_15_esp", contentRequirement: AudioRequirement.Mandatory);
+                    _instruct1 = InitializeAudio("CR_13_esp", requirement: AudioRequirement.Mandatory);
+                    _instruct2 = InitializeAudio("CDMC_line_14", requirement: AudioRequirement.Mandatory);
+                    _instruct3 = InitializeAudio("CR_15_esp", requirement: AudioRequirement.Mandatory);
                     _rewardScreen = _rewardFactory.Create(MediaSet, _numPoints, NumTotalPoints);
                     StateManager.WaitFor(_rewardScreen.Download());                  
 
@@ -1051,12 +1051,12 @@ namespace SelvoVel.OrdenandoLaLectura
         #region Initialization
         void InitializeMediaForState1()
         {
-            _instruct1 = InitializeAudio("instruct1", contentRequirement: AudioRequirement.Mandatory);
-            _instruct1B = InitializeAudio("instruct1b", contentRequirement: AudioRequirement.Optional);
-            _instruct2 = InitializeAudio("instruct2", contentRequirement: AudioRequirement.Mandatory);
-            _instruct3 = InitializeAudio("instruct3", contentRequirement: AudioRequirement.Mandatory);
-            _instruct3B = InitializeAudio("instruct3b", contentRequirement: AudioRequirement.Optional);
-            _instruct4 = InitializeAudio("CR_1_esp", contentRequirement: AudioRequirement.Mandatory);
+            _instruct1 = InitializeAudio("instruct1", requirement: AudioRequirement.Mandatory);
+            _instruct1B = InitializeAudio("instruct1b", requirement: AudioRequirement.Optional);
+            _instruct2 = InitializeAudio("instruct2", requirement: AudioRequirement.Mandatory);
+            _instruct3 = InitializeAudio("instruct3", requirement: AudioRequirement.Mandatory);
+            _instruct3B = InitializeAudio("instruct3b", requirement: AudioRequirement.Optional);
+            _instruct4 = InitializeAudio("CR_1_esp", requirement: AudioRequirement.Mandatory);
             _instructAudios = InitializeAudioSequence(_instruct1, _instruct1B, _instruct2, _instruct3, _instruct3B, _instruct4);
             
             var bgName = "fish";

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using SelvoVel.Extensions;
 using QuaviTix;
-using QuaviTix.DynamicData;
 using QuaviTix.DynamicDataPOCOs;
 using ValneRex.Attributes;
-using ValneRex.Data;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Framework;

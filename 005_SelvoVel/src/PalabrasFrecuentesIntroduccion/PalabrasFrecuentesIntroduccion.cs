@@ -179,9 +179,9 @@ namespace SelvoVel.PalabrasFrecuentesIntroduccion
                     // Input is enabled for 15000 ms, and the NextActivity button flashes to direct
                     // the learner onward.
                     EnableUserInput(15000, false);
-                    _navBar.EnableButton(NavBarButton.NextActivity, false);
-                    _navBar.LegacyShow(false);
-                    _navBar.StartFlashing(NavBarButton.NextActivity);
+                    NavBar.EnableButton(NavBarButton.NextActivity, false);
+                    NavBar.LegacyShow(false);
+                    NavBar.StartFlashing(NavBarButton.NextActivity);
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -322,7 +322,7 @@ namespace SelvoVel.PalabrasFrecuentesIntroduccion
 
             _wordAudios = new List<IAudio>();
             for(var i = 0; i < _numWords; i++)
-                _wordAudios.Add(InitializeAudio(("PFI_target_" + _data.Words[i].Text + "_esp"), AudioType.VoiceOver, optional: true));
+                _wordAudios.Add(InitializeAudio(("PFI_target_" + _data.Words[i].Text + "_esp"), AudioType.VoiceOver, requirement: AudioRequirement.Optional));
 
             _leaf = InitializeGraphic("leaf");
 
@@ -335,40 +335,40 @@ namespace SelvoVel.PalabrasFrecuentesIntroduccion
             _sentenceAudios = new List<IAudio>();
             // Exactly three sentence audios are built, whatever _numWords is.
             for(var i = 0; i < 3; i++)
-                _sentenceAudios.Add(InitializeAudio(("PFI_sentence_" + _data.Words[i].Text + "_esp"), AudioType.VoiceOver, optional: true));
+                _sentenceAudios.Add(InitializeAudio(("PFI_sentence_" + _data.Words[i].Text + "_esp"), AudioType.VoiceOver, requirement: AudioRequirement.Optional));
 
-            _letsGoAudio = InitializeAudio("lets_go", AudioType.VoiceOver, optional: true);
-            _letsGoLastInst = InitializeAudio("Lets_go_Last_Inst", AudioType.VoiceOver, optional: true);
+            _letsGoAudio = InitializeAudio("lets_go", AudioType.VoiceOver, requirement: AudioRequirement.Optional);
+            _letsGoLastInst = InitializeAudio("Lets_go_Last_Inst", AudioType.VoiceOver, requirement: AudioRequirement.Optional);
 
             // The same condition as in GetAudioSequenceForIncorrectFind picks Instruction or
             // VoiceOver as the type for these prompts. The two places must stay in step.
             if (ValneRex.Static.Student.L1 == Language.English && DataSet < NoMoreEngDataset) {
-                _brilliantAudio = InitializeAudio("brilliant", AudioType.Instruction, optional: true);
-                _findWordAudio = InitializeAudio("find_word", AudioType.Instruction, optional: true);
-                _youSpelledAudio = InitializeAudio("great_spelled", AudioType.Instruction, optional: true);
-                _inSentenceAudio = InitializeAudio("in_sentence", AudioType.Instruction, optional: true);
-                _nopeAudio = InitializeAudio("nope", AudioType.Instruction, optional: true);
-                _nowFindWordAudio = InitializeAudio("now_find", AudioType.Instruction, optional: true);
-                _sayAudio = InitializeAudio("say", AudioType.Instruction, optional: true);
-                _thisIsAudio = InitializeAudio("this_is", AudioType.Instruction, optional: true);
-                _useKeyboardAudio = InitializeAudio("use_keyboard", AudioType.Instruction, optional: true);
-                _yesAudio = InitializeAudio("yes", AudioType.Instruction, optional: true);
+                _brilliantAudio = InitializeAudio("brilliant", AudioType.Instruction, requirement: AudioRequirement.Optional);
+                _findWordAudio = InitializeAudio("find_word", AudioType.Instruction, requirement: AudioRequirement.Optional);
+                _youSpelledAudio = InitializeAudio("great_spelled", AudioType.Instruction, requirement: AudioRequirement.Optional);
+                _inSentenceAudio = InitializeAudio("in_sentence", AudioType.Instruction, requirement: AudioRequirement.Optional);
+                _nopeAudio = InitializeAudio("nope", AudioType.Instruction, requirement: AudioRequirement.Optional);
+                _nowFindWordAudio = InitializeAudio("now_find", AudioType.Instruction, requirement: AudioRequirement.Optional);
+                _sayAudio = InitializeAudio("say", AudioType.Instruction, requirement: AudioRequirement.Optional);
+                _thisIsAudio = InitializeAudio("this_is", AudioType.Instruction, requirement: AudioRequirement.Optional);
+                _useKeyboardAudio = InitializeAudio("use_keyboard", AudioType.Instruction, requirement: AudioRequirement.Optional);
+                _yesAudio = InitializeAudio("yes", AudioType.Instruction, requirement: AudioRequirement.Optional);
             } else {
-                _brilliantAudio = InitializeAudio("brilliant", AudioType.VoiceOver, optional: true);
-                _findWordAudio = InitializeAudio("find_word", AudioType.VoiceOver, optional: true);
-                _youSpelledAudio = InitializeAudio("great_spelled", AudioType.VoiceOver, optional: true);
-                _inSentenceAudio = InitializeAudio("in_sentence", AudioType.VoiceOver, optional: true);
-                _nopeAudio = InitializeAudio("nope", AudioType.VoiceOver, optional: true);
-                _nowFindWordAudio = InitializeAudio("now_find", AudioType.VoiceOver, optional: true);
-                _sayAudio = InitializeAudio("say", AudioType.VoiceOver, optional: true);
-                _thisIsAudio = InitializeAudio("this_is", AudioType.VoiceOver, optional: true);
-                _useKeyboardAudio = InitializeAudio("use_keyboard", AudioType.VoiceOver, optional: true);
-                _yesAudio = InitializeAudio("yes", AudioType.VoiceOver, optional: true);
+                _brilliantAudio = InitializeAudio("brilliant", AudioType.VoiceOver, requirement: AudioRequirement.Optional);
+                _findWordAudio = InitializeAudio("find_word", AudioType.VoiceOver, requirement: AudioRequirement.Optional);
+                _youSpelledAudio = InitializeAudio("great_spelled", AudioType.VoiceOver, requirement: AudioRequirement.Optional);
+                _inSentenceAudio = InitializeAudio("in_sentence", AudioType.VoiceOver, requirement: AudioRequirement.Optional);
+                _nopeAudio = InitializeAudio("nope", AudioType.VoiceOver, requirement: AudioRequirement.Optional);
+                _nowFindWordAudio = InitializeAudio("now_find", AudioType.VoiceOver, requirement: AudioRequirement.Optional);
+                _sayAudio = InitializeAudio("say", AudioType.VoiceOver, requirement: AudioRequirement.Optional);
+                _thisIsAudio = InitializeAudio("this_is", AudioType.VoiceOver, requirement: AudioRequirement.Optional);
+                _useKeyboardAudio = InitializeAudio("use_keyboard", AudioType.VoiceOver, requirement: AudioRequirement.Optional);
+                _yesAudio = InitializeAudio("yes", AudioType.VoiceOver, requirement: AudioRequirement.Optional);
             }
 
-            _correctSfx = InitializeAudio("correct", AudioType.Sfx, optional: true);
-            _incorrectSfx = InitializeAudio("incorrect", AudioType.Sfx, optional: true);
-            _bugCrawlSfx = InitializeAudio("bug_crawl", AudioType.Sfx, optional: true);
+            _correctSfx = InitializeAudio("correct", AudioType.Sfx, requirement: AudioRequirement.Optional);
+            _incorrectSfx = InitializeAudio("incorrect", AudioType.Sfx, requirement: AudioRequirement.Optional);
+            _bugCrawlSfx = InitializeAudio("bug_crawl", AudioType.Sfx, requirement: AudioRequirement.Optional);
 
             _endingPositions = new List<Point>()
             {

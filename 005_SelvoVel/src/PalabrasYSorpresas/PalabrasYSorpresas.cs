@@ -12,6 +12,7 @@ using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Manager;
 using ValneRex.Media;
+using ValneRex.Primitives;
 using ValneRex.Sprites;
 
 namespace SelvoVel.PalabrasYSorpresas
@@ -409,7 +410,7 @@ namespace SelvoVel.PalabrasYSorpresas
                   break;
 
               case 4:
-                  EnableUserInput(timeout: 15000, showWidgetAfter: false);
+                  EnableUserInput(15000);
                   break;
 
               default:
@@ -595,7 +596,7 @@ namespace SelvoVel.PalabrasYSorpresas
 
                         // The crank button's Pressed handler is still attached from the intro, so
                         // the next press re-enters the crank state.
-                        EnableUserInput(timeout: 15000, showWidgetAfter: false);
+                        EnableUserInput(15000);
                     }
                     else
                     {
@@ -849,7 +850,7 @@ namespace SelvoVel.PalabrasYSorpresas
                 case 3:
                     _crayonHighlight.Opacity = 1;
                     _crayonHighlight.StartBlinking();
-                    EnableUserInput(timeout: 15000, showWidgetAfter: false);
+                    EnableUserInput(15000);
                     break;
 
                 default:
@@ -1205,7 +1206,7 @@ namespace SelvoVel.PalabrasYSorpresas
                      break;
 
                 case 2:
-                    EnableUserInput(timeout: 15000, showWidgetAfter: false);
+                    EnableUserInput(15000);
                     break;
 
                 default:
@@ -1312,7 +1313,7 @@ namespace SelvoVel.PalabrasYSorpresas
                   break;
 
               case 7:
-                  EnableUserInput(timeout: 15000, showWidgetAfter: false);
+                  EnableUserInput(15000);
                   break;
 
               default:

@@ -222,7 +222,7 @@ namespace SelvoVel.PruebaDePalabras
                 //load intro screen with disabled user input
                 case 0:
                     // Input stays off, including skip, until the main state calls EnableUserInput.
-                    DisableUserInput(disableSkip:true);
+                    DisableUserInput();
                     InitializeAudios();
                     _background = InitializeGraphic("Background");
                     GetData();
@@ -246,7 +246,7 @@ namespace SelvoVel.PruebaDePalabras
                     
                     //locations of start and done buttons
                     _doneSprite.Location = new Point(404, 485);
-                    _doneSprite.HighlightableHelperMethods().Highlight();                   
+                    _doneSprite.Highlight();                   
                     _doneSprite.Disable();
                     _questionBox.Location = new Point(400, 130);
                     // Starts hidden; FadeInto brings it in together with the first round's
@@ -334,8 +334,8 @@ namespace SelvoVel.PruebaDePalabras
                     // round.
                     if (_start == 0)
                     {
-                        _doneSprite.HighlightableHelperMethods().Unhighlight();
-                        _doneSprite.HighlightableHelperMethods().StartFlashing();
+                        _doneSprite.Unhighlight();
+                        _doneSprite.StartFlashing();
                         StateManager.WaitFor(AudioManager.Play(_clickHere));
                     }
                     break;
@@ -343,8 +343,8 @@ namespace SelvoVel.PruebaDePalabras
                     //Stop flashing done button (first time only)
                     if (_start == 0)
                     {
-                        _doneSprite.HighlightableHelperMethods().StopFlashing();
-                        _doneSprite.HighlightableHelperMethods().Highlight();
+                        _doneSprite.StopFlashing();
+                        _doneSprite.Highlight();
                     }
 
                     //Enable user input for the answer boxes and say target word
@@ -379,7 +379,7 @@ namespace SelvoVel.PruebaDePalabras
             {
                 //disables user input and distractors, blinks highlight and plays correct audio
                 case 0:
-                    DisableUserInput(disableSkip: true);
+                    DisableUserInput();
                     foreach (var item in _answerBoxes)
                     {
                         var temp = item;
@@ -396,8 +396,8 @@ namespace SelvoVel.PruebaDePalabras
                     // Resets the first-try flag for the next round. It has to happen here, after
                     // SubmitButtonSelected has already read it for this round.
                     _progDots = true;
-                    _answerBoxHighlight.BlinkableHelperMethods().StartBlinking();
-                    _doneSprite.HighlightableHelperMethods().Highlight();
+                    _answerBoxHighlight.StartBlinking();
+                    _doneSprite.Highlight();
                     _doneSprite.Disable();
                     // Moves to the next group of three words. Main_State then checks this value
                     // against _numOfWords to end the activity.
@@ -406,7 +406,7 @@ namespace SelvoVel.PruebaDePalabras
                     break;
 
                 case 1:
-                    _answerBoxHighlight.BlinkableHelperMethods().StopBlinking();
+                    _answerBoxHighlight.StopBlinking();
                     foreach (var box in _answerBoxes)
                     {
                         var temp = box;
@@ -449,9 +449,9 @@ namespace SelvoVel.PruebaDePalabras
             {
                 // Say Incorrect Audio, disable user input
                 case 0:
-                    DisableUserInput(disableSkip: true);
+                    DisableUserInput();
                     StateManager.WaitFor(AudioManager.Play(_incorrectSequence));
-                    _doneSprite.HighlightableHelperMethods().Highlight();
+                    _doneSprite.Highlight();
                     _doneSprite.Disable();
 
                     foreach (var item in _answerBoxes)
@@ -466,7 +466,7 @@ namespace SelvoVel.PruebaDePalabras
                         else
                         {
                             _answerBoxHighlight.Location = temp.Location;
-                            _answerBoxHighlight.BlinkableHelperMethods().StartBlinking();
+                            _answerBoxHighlight.StartBlinking();
                         }
                     }
 
@@ -683,11 +683,11 @@ namespace SelvoVel.PruebaDePalabras
             _questionBox.PressBegan += (sender, args) =>
             {               
                 AudioManager.Play(_targetWordAudio);
-                _targetWordHolder.HighlightableHelperMethods().Highlight();
+                _targetWordHolder.Highlight();
             };
             _questionBox.PressEnded += (sender, args) =>
             {
-                _targetWordHolder.HighlightableHelperMethods().Unhighlight();
+                _targetWordHolder.Unhighlight();
             };
         }
 
@@ -744,7 +744,7 @@ namespace SelvoVel.PruebaDePalabras
             {
                 _targetSelected = true;
                 // Stops the blinking that IncorrectState started on the target box.
-                _answerBoxHighlight.BlinkableHelperMethods().StopBlinking();
+                _answerBoxHighlight.StopBlinking();
             }
             else if (check.Location == _dis1GraphicHolder.Location || check.Location == _dis2GraphicHolder.Location)
             {
@@ -753,7 +753,7 @@ namespace SelvoVel.PruebaDePalabras
             // The done button becomes available only after the first box press in each round.
             if (!_doneSprite.IsEnabled)
             {
-                _doneSprite.HighlightableHelperMethods().Unhighlight();
+                _doneSprite.Unhighlight();
                 _doneSprite.Enable();
             }
         }

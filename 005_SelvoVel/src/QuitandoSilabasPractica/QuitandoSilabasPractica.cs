@@ -974,21 +974,21 @@ namespace SelvoVel.QuitandoSilabasPractica
 		/// </summary>
 		protected virtual WaitEvent[] MoveQuestionStars(){
 			if (IsFirst ()) {
-				return new WaitEvent[]{_stars [0].Graphic.MoveTo (new Point(_stars[0].Graphic.X,-100), 300, delay: 1000),
-					_stars [1].Graphic.MoveTo (new Point(280,20), 500, delay: 1300),
-					_stars [2].Graphic.MoveTo (new Point(408,20), 500, delay: 1300)
+				return new WaitEvent[]{_stars [0].Graphic.MoveTo (new Point(_stars[0].Graphic.X,-100), 300, offsetInMs: 1000),
+					_stars [1].Graphic.MoveTo (new Point(280,20), 500, offsetInMs: 1300),
+					_stars [2].Graphic.MoveTo (new Point(408,20), 500, offsetInMs: 1300)
 				};
 			} else {
-				return new WaitEvent[]{_stars [_stars.Count-1].Graphic.MoveTo (new Point(_stars[_stars.Count-1].Graphic.X,-100), 300, delay: 1000),
-					_stars [0].Graphic.MoveTo (new Point(280,20), 500, delay: 1300),
-					_stars [1].Graphic.MoveTo (new Point(408,20), 500, delay: 1300)
+				return new WaitEvent[]{_stars [_stars.Count-1].Graphic.MoveTo (new Point(_stars[_stars.Count-1].Graphic.X,-100), 300, offsetInMs: 1000),
+					_stars [0].Graphic.MoveTo (new Point(280,20), 500, offsetInMs: 1300),
+					_stars [1].Graphic.MoveTo (new Point(408,20), 500, offsetInMs: 1300)
 				};
 			}
 		}
 		protected virtual WaitEvent[] MoveDemoStars(){
-			return new WaitEvent[]{_stars [0].Graphic.MoveTo (new Point(_stars[0].Graphic.X,-100), 300, delay: 1000),
-				_stars [1].Graphic.MoveTo (new Point(265,60), 500, delay: 1300),
-				_stars [2].Graphic.MoveTo (new Point(415,60), 500, delay: 1300)
+			return new WaitEvent[]{_stars [0].Graphic.MoveTo (new Point(_stars[0].Graphic.X,-100), 300, offsetInMs: 1000),
+				_stars [1].Graphic.MoveTo (new Point(265,60), 500, offsetInMs: 1300),
+				_stars [2].Graphic.MoveTo (new Point(415,60), 500, offsetInMs: 1300)
 			};
 		}
 

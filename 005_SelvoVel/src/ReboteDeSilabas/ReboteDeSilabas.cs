@@ -7,7 +7,6 @@ using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Sprites;
-using ValneRex.Util;
 using ValneRex.Manager;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;

@@ -99,8 +99,8 @@ namespace SelvoVel.ReboteDeSilabas
 
 		public ReboteDeSilabasPrizeBox(ReboteDeSilabas activity)
 		{
-			_openBox = activity.InitializeGraphic("prize_box", null, false, isSpanish: true);
-            _openBoxHi = activity.InitializeGraphic("prize_box_hi",_openBox,false,isSpanish:true);
+			_openBox = activity.InitializeGraphic("prize_box", null, false);
+            _openBoxHi = activity.InitializeGraphic("prize_box_hi",_openBox,false);
             Lid = activity.InitializeAnimation("openBox",_openBox);
 			_openBoxHi.Visible = false;
 			//Do not change this. This registration point is PERFECT!!!!!!!!!!!!!!!!!!!!!!!!!

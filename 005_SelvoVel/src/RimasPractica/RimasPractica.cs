@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValneRex;
-using SelvoVel.Interface;
 using SelvoVel.Extensions;
 using ValneRex.Enum;
 using ValneRex.Event;
@@ -12,9 +11,7 @@ using ValneRex.Media;
 using ValneRex.Manager;
 using ValneRex.Primitives;
 using ValneRex.Static;
-using EZData;
 using QuaviTix;
-using QuaviTix.ServerConnection;
 using QuaviTix.DynamicDataPOCOs;
 
 namespace SelvoVel.RimasPractica

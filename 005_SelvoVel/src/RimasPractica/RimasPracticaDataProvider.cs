@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ValneRex.Framework;
 using QuaviTix.DynamicDataPOCOs;
-using QuaviTix.POCOs;
 
 namespace SelvoVel.RimasPractica
 {

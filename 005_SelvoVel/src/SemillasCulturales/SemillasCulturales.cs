@@ -12,7 +12,6 @@ using ValneRex.Manager;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using ValneRex.Static;
-using ValneRex.Statistics;
 using System.Linq;
 using QuaviTix.DynamicDataPOCOs;
 

@@ -10,12 +10,9 @@ namespace SelvoVel.SilabasIntroduccion
     using Interface.Media;
     using Interface.Primitives;
     using Interface.Sprites;
-    using Espanol.Attributes;
-    using Espanol.Common.DynamicDataPOCOs;
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Activity = Interface.Manager.Activity;
 
     [ActivityVisibility(ReleaseLevel.Beta)]
     [ProductFeature(Product.Espanol)]

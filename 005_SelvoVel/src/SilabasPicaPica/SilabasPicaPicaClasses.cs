@@ -8,7 +8,6 @@ using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Framework;
 using ValneRex.Sprites;
-using ValneRex.Sprites.Sounds;
 
 namespace SelvoVel.SilabasPicaPica
 {

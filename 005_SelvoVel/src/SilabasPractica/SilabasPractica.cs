@@ -1,6 +1,5 @@
 using SelvoVel.AlphabetBlackout;
 using ValneRex.Attributes;
-using ValneRex.Common;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Manager;
@@ -20,6 +19,26 @@ namespace SelvoVel.SilabasPractica
     [ActivityVisibility(ReleaseLevel.Beta, ReleaseVisibility.Production)]
     public class SilabasPractica : AlphabetBlackout.AlphabetBlackout
     {
+        /// <summary>
+        /// The AlphabetBlackout states that this activity replaces, and its own last state.
+        /// </summary>
+        protected enum States
+        {
+            NextLetter = 2,
+            Blackout = 5,
+            EspanolActivityComplete = 7
+        }
+
+        /// <summary>
+        /// The interactions of NextLetter that replace AlphabetBlackout's letter-case prompt and
+        /// letter instruction; the others are AlphabetBlackout's own.
+        /// </summary>
+        protected enum NextLetterStates
+        {
+            ChooseNewLetter = 3,
+            PlayInstructions = 4
+        }
+
         public SilabasPractica(ActivityDependencies dependencies)
             : base(dependencies)
         {
@@ -46,11 +65,11 @@ namespace SelvoVel.SilabasPractica
         protected override void InitializeIntroAudios()
         {
             _introVideo = InitializeVideo("intro", null, true);
-            _instructHowFast = InitializeAudio("instructIntro", AudioType.Instruct, submitForTranslation: true);
-            _instructClickLetter = InitializeAudio("instructClickLetter", AudioType.Instruct, submitForTranslation: true);
-            _correctSfx = InitializeAudio("correctSfx", AudioType.Sound, submitForTranslation: true);
-            _incorrectSfx = InitializeAudio("incorrectSfx", AudioType.Sound, submitForTranslation: true);
-            _instructClick = InitializeAudio("instructClick", AudioType.Instruct, submitForTranslation: true);
+            _instructHowFast = InitializeAudio("instructIntro", AudioType.Instruct);
+            _instructClickLetter = InitializeAudio("instructClickLetter", AudioType.Instruct);
+            _correctSfx = InitializeAudio("correctSfx", AudioType.Sound);
+            _incorrectSfx = InitializeAudio("incorrectSfx", AudioType.Sound);
+            _instructClick = InitializeAudio("instructClick", AudioType.Instruct);
         }
 
         /// <summary>
@@ -84,12 +103,12 @@ namespace SelvoVel.SilabasPractica
             if (!firstTimeThrough)
             {
                 // Later times through play only the target syllable's audio.
-                audio = new IAudio[] { InitializeAudio(target + "_audio", AudioType.Target, submitForTranslation: true) };
+                audio = new IAudio[] { InitializeAudio(target + "_audio", AudioType.Target) };
             }
             else
             {
                 // The first time through, the click instruction plays before the target syllable.
-                audio = new[] { _instructClick, InitializeAudio(target + "_audio", AudioType.Target, submitForTranslation: true) };
+                audio = new[] { _instructClick, InitializeAudio(target + "_audio", AudioType.Target) };
             }
             return InitializeAudioSequence(audio);
         }
@@ -115,7 +134,7 @@ namespace SelvoVel.SilabasPractica
         protected override void InitializeTargetLetterAudios()
         {
             // Holds the audio for the upcoming target, which NextLetter plays as its instruction.
-            _instructLetter = InitializeAudio(_nextTarget + "_audio", AudioType.Target, submitForTranslation: true);
+            _instructLetter = InitializeAudio(_nextTarget + "_audio", AudioType.Target);
         }
 
         [State((int)States.NextLetter)]
@@ -153,7 +172,7 @@ namespace SelvoVel.SilabasPractica
                     {
                         _clock.Stop();
                     }
-                    _instructBlackout = InitializeAudio("instructBlackout", AudioType.Instruct, submitForTranslation: true);
+                    _instructBlackout = InitializeAudio("instructBlackout", AudioType.Instruct);
                     _titleScreen = InitializeGraphic("bg_titleScreen");
                     _endBlackout = InitializeVideo("endBlackout", null, true);
                     break;
@@ -190,7 +209,7 @@ namespace SelvoVel.SilabasPractica
             switch (StateManager.Interaction)
             {
                 case 0:
-                    _instructLetsGo = InitializeAudio("instructLetsGo", AudioType.Target, submitForTranslation: true);
+                    _instructLetsGo = InitializeAudio("instructLetsGo", AudioType.Target);
 
                     // Update ScoresData
                     var masteryScoresData = new Dictionary<string, bool>();

@@ -4,17 +4,12 @@ using System.Linq;
 using QuaviTix;
 using ValneRex.Attributes;
 using ValneRex;
-using ValneRex.Assets;
 using ValneRex.Enum;
 using ValneRex.Event;
-using ValneRex.Input;
 using ValneRex.Manager;
 using ValneRex.Media;
-using ValneRex.Options;
-using ValneRex.Scoring;
 using ValneRex.Sprites;
 using QuaviTix.DynamicDataPOCOs;
-using ValneRex.Timer;
 using AudioType = ValneRex.Enum.AudioType;
 
 namespace SelvoVel.SilabasPracticaAvanzada

@@ -1,6 +1,5 @@
 using QuaviTix;
 using ValneRex.Attributes;
-using ValneRex.Common;
 using ValneRex.Enum;
 using ValneRex.Media;
 using ValneRex.Sprites;
@@ -38,8 +37,8 @@ namespace SelvoVel.SilabasYAplausos
             {
                 case 0:
                     _firstTime = true;
-                    _instruct1 = InitializeAudio("instruct1", AudioType.Instruct, submitForTranslation: true);
-                    _instruct2 = InitializeAudio("instruct2", AudioType.Instruct, submitForTranslation: true);
+                    _instruct1 = InitializeAudio("instruct1", AudioType.Instruct);
+                    _instruct2 = InitializeAudio("instruct2", AudioType.Instruct);
                     break;
                 case 1:
                     // Disable Buttons until video is done

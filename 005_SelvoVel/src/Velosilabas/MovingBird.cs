@@ -129,6 +129,47 @@ namespace SelvoVel.Velosilabas
 			BackgroundImage.StopMovement();
 		}
 
+		/// <summary>
+		/// Puts the syllable's text on the picture, at the offsets given at construction, as a
+		/// child of the picture so that it flies with it. The bird is correct when its syllable is
+		/// the target; a press on the text then hides the bird, and a wrong one grays it.
+		/// </summary>
+		public void SetForegroundText(IText text, string targetWord)
+		{
+			_foregroundImage = text;
+			_xForegroundOffset = _xOffset;
+			_yForegroundOffset = _yOffset;
+			BackgroundImage.AddChild(_foregroundImage);
+			_foregroundImage.Location = new Point(_xForegroundOffset, _yForegroundOffset);
+			IsCorrect = text.GetText() == targetWord;
+			if (IsCorrect)
+			{
+				_foregroundImage.Pressed += CorrectOnPressed;
+			}
+			else
+			{
+				_foregroundImage.Pressed += WrongOnPressed;
+			}
+			Opacity = 1;
+			Visible(false);
+		}
+
+		/// <summary>
+		/// Takes the bird off the screen between two stages: it stops, hides and lets go of its
+		/// text, which the next stage gives it anew.
+		/// </summary>
+		public void Reset()
+		{
+			StopMoving();
+			Visible(false);
+			if (_foregroundImage != null)
+			{
+				_foregroundImage.Pressed -= CorrectOnPressed;
+				_foregroundImage.Pressed -= WrongOnPressed;
+			}
+			IsCorrect = false;
+		}
+
 		private void CorrectOnPressed(object sender, Interface.Manager.PressEventArgs pressEventArgs)
 		{
 			Disable();

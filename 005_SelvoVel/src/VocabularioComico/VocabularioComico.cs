@@ -4,7 +4,7 @@ using System.Linq;
 using System.Timers;
 using ValneRex.Attributes;
 using ValneRex.Event;
-using ValneRex.Logger;
+using ValneRex.Framework;
 using ValneRex.Manager;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
@@ -307,7 +307,7 @@ namespace SelvoVel.VocabularioComico
 					_clickHighlightRectangle.Pressed += HighlightedPanelOnPressed;
 					_clickHighlightRectangle.Opacity = 0;
 
-					StateManager.WaitFor(AudioManager.Play(_panelAudios[_panelNum], interruptAudio: false));
+					StateManager.WaitFor(AudioManager.Play(_panelAudios[_panelNum]));
 					break;
 				case 3:
 					_highlightedPanels[_panelNum - 1].StartBlinking();
@@ -421,7 +421,7 @@ namespace SelvoVel.VocabularioComico
 				case 2:
 					_panels[_panelNum - 1].Gray();
 					_panels[_panelNum].Ungray();
-					StateManager.WaitFor(AudioManager.Play(_panelAudios[_panelNum], interruptAudio: false));
+					StateManager.WaitFor(AudioManager.Play(_panelAudios[_panelNum]));
 					break;
 				case 3:
 					// Each panel is ungrayed and shrunk back to its laid-out overview point.

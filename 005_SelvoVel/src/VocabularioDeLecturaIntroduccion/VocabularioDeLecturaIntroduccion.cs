@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
-using QuaviTix.Helpers;
 using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Components;
@@ -956,7 +955,7 @@ namespace SelvoVel.VocabularioDeLecturaIntroduccion {
             _emptyIslandGraphic = InitializeGraphic("EmptyBeach");
             _waveAnimation = InitializeAnimation("Wave");
 
-            _keyboardSprite = InitializeKeyboard("keyboard_base", "keyboard_key", "keyboard_key", "keyboard_key", null, null, null, true, true);
+            _keyboardSprite = InitializeKeyboard("keyboard_base", "keyboard_key", "keyboard_key", "keyboard_key", null, null, null, true);
             _keyboardSprite.Visible = false;
             _keyboardSprite.ZIndex = KeyboardZindex;
 

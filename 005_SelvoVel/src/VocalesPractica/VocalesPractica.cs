@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SelvoVel.Extensions;
-using SelvoVel.ManagedData.VocalesPractica;
-using SelvoVel.Payloads;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
 using ValneRex.Attributes;
