@@ -111,11 +111,11 @@ namespace SelvoVel.Blaster
         private static readonly Point LadyFireflyLaser2Location = new Point(58, 25);
         private static readonly Point FireyTitanLaser1Location = new Point(48, -6);
 
-        private ValneRex.Sprites.IAudio _instruct1;
-        private ValneRex.Sprites.IAudio _instruct8;
-        private ValneRex.Sprites.IAudio _instruct15;
-        private ValneRex.Sprites.IAudio _click;
-        private ValneRex.Sprites.IAudio _letsgo;
+        protected ValneRex.Sprites.IAudio _instruct1;
+        protected ValneRex.Sprites.IAudio _instruct8;
+        protected ValneRex.Sprites.IAudio _instruct15;
+        protected ValneRex.Sprites.IAudio _click;
+        protected ValneRex.Sprites.IAudio _letsgo;
         protected ValneRex.Sprites.IAudio _instruct3;
         protected ValneRex.Sprites.IAudio _instruct5;
         protected ValneRex.Sprites.IAudio _instruct6;

@@ -71,36 +71,36 @@ namespace SelvoVel.Test_QuitandoSonidosPractica
                _automation.State = 0;          
 
               //Adding this for automation flow listing...
-               _automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.Workspace, 0));
+               _automation.Flow.Add(string.Format("{0}.{1}", (int)ActivitySetup, 0));
 
                 // The demo screen is expected only for data set 1. Flow entries are
                 // "state.interaction" strings, and the order added here is the order VerifyFlow
                 // expects.
                 if (DataSet == 1)
-                    _automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.Demo, 0));
+                    _automation.Flow.Add(string.Format("{0}.{1}", (int)Demo, 0));
 				
-                _automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.SetupQuestion, 0));
-                _automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.Question, 0));
+                _automation.Flow.Add(string.Format("{0}.{1}", (int)SetupQuestion, 0));
+                _automation.Flow.Add(string.Format("{0}.{1}", (int)Question, 0));
 
-                _automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.PlayerAnswer, 0));
-                _automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.Correct, 0));
+                _automation.Flow.Add(string.Format("{0}.{1}", (int)WaitForUser, 0));
+                _automation.Flow.Add(string.Format("{0}.{1}", (int)Correct, 0));
                 // QuickTest never answers wrong, so the incorrect-answer screens are expected only
                 // in the other modes. Listing them for QuickTest would fail the flow check.
                 if (_automation.TestMode != TestModes.QuickTest)              
                 {
-                    _automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.FirstIncorrect, 0));
-                    _automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.SecondIncorrect, 0));
+                    _automation.Flow.Add(string.Format("{0}.{1}", (int)FirstIncorrect, 0));
+                    _automation.Flow.Add(string.Format("{0}.{1}", (int)SecondIncorrect, 0));
                 }
                   
-                _automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.DisplayNewWord, 0));
-                _automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.EndActivity, 0));
+                _automation.Flow.Add(string.Format("{0}.{1}", (int)DisplayNewWord, 0));
+                _automation.Flow.Add(string.Format("{0}.{1}", (int)EndActivity, 0));
                //End of Automation flow setup...
 
              
         }
 
        
-        [State((int)StateManager.States.Workspace)]
+        [State((int)ActivitySetup)]
         public void ActivitySetup_State()
         {
             // Each handler first asks automation whether the run should end and, if so, lets the
@@ -164,7 +164,7 @@ namespace SelvoVel.Test_QuitandoSonidosPractica
         }
 
   
-        [State((int)StateManager.States.Demo)]
+        [State((int)Demo)]
         public void Demo_State()
         {
             if (_automation.CheckToEndActivity())
@@ -219,7 +219,7 @@ namespace SelvoVel.Test_QuitandoSonidosPractica
            
         }
 
-        [State((int)StateManager.States.SetupQuestion)]
+        [State((int)SetupQuestion)]
         public void SetupQuestion_State()
         {
             if (_automation.CheckToEndActivity())
@@ -278,7 +278,7 @@ namespace SelvoVel.Test_QuitandoSonidosPractica
         }
 
 
-        [State((int)StateManager.States.Question)]
+        [State((int)Question)]
         public void Question_State()
         {
             if (_automation.CheckToEndActivity())
@@ -338,7 +338,7 @@ namespace SelvoVel.Test_QuitandoSonidosPractica
         }
 
 
-        [State((int)StateManager.States.PlayerAnswer)]
+        [State((int)WaitForUser)]
         public void WaitForUser_State()
         {
             if (_automation.CheckToEndActivity())
@@ -500,7 +500,7 @@ namespace SelvoVel.Test_QuitandoSonidosPractica
         }
 
         
-        [State((int)StateManager.States.Correct)]
+        [State((int)Correct)]
         public void Correct_State()
         {
 
@@ -570,7 +570,7 @@ namespace SelvoVel.Test_QuitandoSonidosPractica
              }
         }
 
-        [State((int)StateManager.States.FirstIncorrect)]
+        [State((int)FirstIncorrect)]
         public void FirstIncorrect_State()
         {
 
@@ -631,7 +631,7 @@ namespace SelvoVel.Test_QuitandoSonidosPractica
         }
 
 
-        [State((int)StateManager.States.SecondIncorrect)]
+        [State((int)SecondIncorrect)]
         public void SecondIncorrect_State()
         {
 
@@ -692,7 +692,7 @@ namespace SelvoVel.Test_QuitandoSonidosPractica
         }
 
 
-        [State((int)StateManager.States.DisplayNewWord)]
+        [State((int)DisplayNewWord)]
         public void DisplayNewWord_State()
         {
 
@@ -748,7 +748,7 @@ namespace SelvoVel.Test_QuitandoSonidosPractica
 
         }
 
-        [State((int)StateManager.States.EndActivity)]
+        [State((int)EndActivity)]
         public void EndActivity_State()
         {
             if (_automation.CheckToEndActivity())
