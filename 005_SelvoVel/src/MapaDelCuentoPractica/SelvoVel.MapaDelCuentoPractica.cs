@@ -257,7 +257,7 @@ namespace SelvoVel.MapaDelCuentoPractica
         }
 
         [State(SetUp)]
-        public void SetUp_State()
+        public virtual void SetUp_State()
         {
             // Interaction 0 shows the splash screen. Interaction 1 loads the sprites while the
             // splash audio plays. Interaction 2 wires the sprites together once all lists exist.
@@ -306,7 +306,7 @@ namespace SelvoVel.MapaDelCuentoPractica
         }
 
         [State(StoryMap)]
-        public void StoryMap_State()
+        public virtual void StoryMap_State()
         {
             switch (StateManager.Interaction)
             {
@@ -354,7 +354,7 @@ namespace SelvoVel.MapaDelCuentoPractica
         }
 
         [State(Question)]
-        public void Question_State()
+        public virtual void Question_State()
         {
             switch (StateManager.Interaction)
             {
@@ -415,7 +415,7 @@ namespace SelvoVel.MapaDelCuentoPractica
         }
 
         [State(OrderingQuestion)]
-        public void OrderingQuestion_State()
+        public virtual void OrderingQuestion_State()
         {
             switch (StateManager.Interaction)
             {
@@ -526,7 +526,7 @@ namespace SelvoVel.MapaDelCuentoPractica
         }
 
         [State(Correct)]
-        public void Correct_State()
+        public virtual void Correct_State()
         {
             switch (StateManager.Interaction)
             {
@@ -606,7 +606,7 @@ namespace SelvoVel.MapaDelCuentoPractica
         }
 
         [State(FirstIncorrect)]
-        public void FirstIncorrect_State()
+        public virtual void FirstIncorrect_State()
         {
             switch (StateManager.Interaction)
             {
@@ -639,7 +639,7 @@ namespace SelvoVel.MapaDelCuentoPractica
         }
 
         [State(SecondIncorrect)]
-        public void SecondIncorrect_State()
+        public virtual void SecondIncorrect_State()
         {
             switch (StateManager.Interaction)
             {
@@ -678,7 +678,7 @@ namespace SelvoVel.MapaDelCuentoPractica
         }
 
         [State(TramaIncorrect)]
-        public void TramaIncorrect_State()
+        public virtual void TramaIncorrect_State()
         {
             switch (StateManager.Interaction)
             {
@@ -747,7 +747,7 @@ namespace SelvoVel.MapaDelCuentoPractica
         }
 
         [State(End)]
-        public void End_State()
+        public virtual void End_State()
         {
             switch (StateManager.Interaction)
             {
@@ -789,7 +789,7 @@ namespace SelvoVel.MapaDelCuentoPractica
         /// child try again.
         /// </summary>
         [State(WaitOnDraggingState)]
-        public void WaitOnDragging_State()
+        public virtual void WaitOnDragging_State()
         {
             switch (StateManager.Interaction)
             {

@@ -2,14 +2,11 @@ using System;
 using SelvoVel;
 using ValneRex.Factory;
 using Lanvania.Automation;
-using Lanvania.Automation.ActivitySprites;
 using Lanvania.Automation.Interface;
 using QuaviTix;
-using Lanvania.Espanol3D.ActivitySprites;
 using ValneRex;
 using ValneRex.Attributes;
 using System.Collections.Generic;
-using ValneRex.Enums;
 using ValneRex.Framework;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
@@ -490,15 +487,15 @@ namespace SelvoVel.Test_MapaDelCuentoIntroduccion
         /// </summary>
         private bool ClickSprite(ISprite spriteToClick)
 		{
-			if (_automation.Controller.IsMouseButtonPressed(MouseButtons.ButtonLeft))
+			if (_automation.Controller.IsMouseButtonPressed(0))
 			{
-				_automation.Controller.ReleaseMouseButton(MouseButtons.ButtonLeft);
+				_automation.Controller.ReleaseMouseButton(0);
 				return true;
 			}
 
 			// With the centre flag true the offsets stay at zero, so the click lands on the sprite
 			// itself without any offset.
-			_automation.Controller.ClickOnSprite(spriteToClick, true, MouseButtons.ButtonLeft, 0.0f, 0.0f );
+			_automation.Controller.ClickOnSprite(spriteToClick, true, 0, 0.0f, 0.0f );
 			return false;
 		}
 

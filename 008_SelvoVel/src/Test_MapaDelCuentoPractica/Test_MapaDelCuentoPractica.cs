@@ -47,6 +47,38 @@ namespace SelvoVel.Test_MapaDelCuentoPractica
         bool _invalidDropLocationAttemptDone = false;
 
         Dictionary<String, object> listScriptString = null;
+
+        // The activity's states, and the interactions of each that the checks below act on: the
+        // state's start and the interaction where it waits for the child.
+        enum TState
+        {
+            SetUp = MapaDelCuentoPractica.MapaDelCuentoPractica.SetUp,
+            StoryMap = MapaDelCuentoPractica.MapaDelCuentoPractica.StoryMap,
+            Question = MapaDelCuentoPractica.MapaDelCuentoPractica.Question,
+            OrderingQuestion = MapaDelCuentoPractica.MapaDelCuentoPractica.OrderingQuestion,
+            CorrectAnswer = MapaDelCuentoPractica.MapaDelCuentoPractica.Correct,
+            FirstWrongAnswer = MapaDelCuentoPractica.MapaDelCuentoPractica.FirstIncorrect,
+            SecondWrongAnswer = MapaDelCuentoPractica.MapaDelCuentoPractica.SecondIncorrect,
+            TramaIncorrect = MapaDelCuentoPractica.MapaDelCuentoPractica.TramaIncorrect,
+            End = MapaDelCuentoPractica.MapaDelCuentoPractica.End,
+            WaitOnDragging = MapaDelCuentoPractica.MapaDelCuentoPractica.WaitOnDraggingState
+        }
+
+        enum SetupStates { Init = 0 }
+        enum StoryMapStates { LesenTimer = 0, StoryMapClickables = 4 }
+        enum QuestionStates { DisplayTimer = 0, OptionClickables = 4 }
+        enum OrderingQuestionStates { IntroAudio = 0, OptionVisibility = 6 }
+        enum CorrectAnswerStates { CompletionTimer = 0 }
+        enum FirstIncorrectStates { DisplayTimer = 0, OptionClickables = 4 }
+        enum SecondIncorrectStates { DisplayTimer = 0 }
+        enum TramaIncorrectStates { AddImageTimer = 0 }
+        enum EndStates { OverlayTimer = 0, IBook = 4 }
+        enum WaitOnDraggingStates { WaitOnDraggingTimer = 0, OptionClickables = 3 }
+
+        // The steps of SelectAnswerOption, kept in _automation.State: a question's and the
+        // ordering question's.
+        enum QuestionActions { SelectOption = 0, SubmitAnswer = 1 }
+        enum OrderingQuestionActions { SelectOption = 2, DragClickable = 3 }
         #endregion
 
         public Test_MapaDelCuentoPractica(

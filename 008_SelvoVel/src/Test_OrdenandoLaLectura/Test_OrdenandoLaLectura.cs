@@ -155,7 +155,7 @@ namespace SelvoVel.Test_OrdenandoLaLectura
         // --Drag pictures to the boxes
         // --End
         //////////////////////////////////////////////////////////////////////////////// 
-        [State((int)StateMachine.StateNames.MainPlayState)]
+        [State((int)MainPlay)]
         new public void MainPlay_State()
         {
 
@@ -196,7 +196,7 @@ namespace SelvoVel.Test_OrdenandoLaLectura
                     case 0:
                         _automation.VerifyFlow(this.StateManager.State, _currentInteraction);
 
-                        if (this._automation.Script != null && (this._automation.TestType & AutomationTestType.Initial) != AutomationTestType.Initial)
+                        if (this._automation.Script != null && (this._automation.TestType & TestTypes.Initial) != TestTypes.Initial)
                         {
                             _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
 
@@ -248,7 +248,7 @@ namespace SelvoVel.Test_OrdenandoLaLectura
         // Tap Incorrect arow to move story pane down
         // End... 
         //////////////////////////////////////////////////////////////////////////////// 
-        [State((int)StateMachine.StateNames.IncorrectAnswerState)]
+        [State((int)Incorrect)]
         new public void Incorrect_State()
         {
             if (_automation.CheckToEndActivity())
@@ -320,7 +320,7 @@ namespace SelvoVel.Test_OrdenandoLaLectura
         // Tap book page arrows
         // End...             
         //////////////////////////////////////////////////////////////////////////////// 
-        [State((int)StateMachine.StateNames.ReviewState)]
+        [State((int)Review)]
         new public void Review_State()
         {
             if (_automation.CheckToEndActivity())
@@ -381,7 +381,7 @@ namespace SelvoVel.Test_OrdenandoLaLectura
         // Tap book pages and page arrows
         // End...
         //////////////////////////////////////////////////////////////////////////////// 
-        [State((int)StateMachine.StateNames.MovePageState)]
+        [State((int)MovePageState)]
         new public void MovePage_State()
         {
             if (_automation.CheckToEndActivity())
@@ -445,7 +445,7 @@ namespace SelvoVel.Test_OrdenandoLaLectura
         // Drag pictures to the boxes
         // End...
         //////////////////////////////////////////////////////////////////////////////// 
-        [State((int)StateMachine.StateNames.ReturnToQuestionState)]
+        [State((int)ReturnToQuestion)]
         new public void ReturnToQuestion_State()
         {
             if (_automation.CheckToEndActivity())
@@ -521,7 +521,7 @@ namespace SelvoVel.Test_OrdenandoLaLectura
         // Drag pictures to the boxes
         // End 
         //////////////////////////////////////////////////////////////////////////////// 
-        [State((int)StateMachine.StateNames.ForcedCorrectState)]
+        [State((int)ForcedCorrect)]
         new public void ForcedCorrect_State()
         {
             if (_automation.CheckToEndActivity())
@@ -597,7 +597,7 @@ namespace SelvoVel.Test_OrdenandoLaLectura
         //  - Post the final results
         //  - End the state
         //////////////////////////////////////////////////////////////////////////////// 
-        [State((int)StateMachine.StateNames.RewardState)]
+        [State((int)Reward)]
         new public void Reward_State()
         {
             if (_automation.CheckToEndActivity())
@@ -962,29 +962,29 @@ namespace SelvoVel.Test_OrdenandoLaLectura
                             {
                                 _targetPictureIndex = _incorrectOrder[_choiceIndex];
 
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateMachine.StateNames.IncorrectAnswerState)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)Incorrect)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.IncorrectAnswerState), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", (int)Incorrect), false);
                                 }
 
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateMachine.StateNames.ReviewState)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)Review)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.ReviewState), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", (int)Review), false);
                                 }
 
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateMachine.StateNames.MovePageState)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)MovePageState)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.MovePageState), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", (int)MovePageState), false);
                                 }
 
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateMachine.StateNames.ReturnToQuestionState)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)ReturnToQuestion)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.ReturnToQuestionState), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", (int)ReturnToQuestion), false);
                                 }
 
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)StateMachine.StateNames.ForcedCorrectState)))
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", (int)ForcedCorrect)))
                                 {
-                                    _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.ForcedCorrectState), false);
+                                    _automation.Flow.Add(string.Format("{0}.0", (int)ForcedCorrect), false);
                                 }
                             }
                         }
@@ -1267,25 +1267,25 @@ namespace SelvoVel.Test_OrdenandoLaLectura
             // path, and scripted mode adds those keys later only if a wrong answer is scripted.
             if (_automation.TestMode == TestModes.FreeMode || _automation.TestMode == TestModes.CorrectAnswer)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.MainPlayState), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.RewardState), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)MainPlay), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)Reward), false);
             }
 
             if (_automation.TestMode == TestModes.IncorrectAnswer || _automation.TestMode == TestModes.IncorrectForceCorrectAnswer)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.MainPlayState), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.IncorrectAnswerState), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.ReviewState), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.MovePageState), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.ReturnToQuestionState), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.ForcedCorrectState), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.RewardState), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)MainPlay), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)Incorrect), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)Review), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)MovePageState), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)ReturnToQuestion), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)ForcedCorrect), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)Reward), false);
             }
 
             if (_automation.TestMode == TestModes.ScriptedAnswer)
             {
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.MainPlayState), false);
-                _automation.Flow.Add(string.Format("{0}.0", (int)StateMachine.StateNames.RewardState), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)MainPlay), false);
+                _automation.Flow.Add(string.Format("{0}.0", (int)Reward), false);
             }
         }
 

@@ -17,7 +17,7 @@ namespace SelvoVel.Test_PalabrasCompuestasIntroduccion
     [AutomationModeAttribute(TestModes.EndToEnd, Language.English, true)]
     [AutomationActivityTest]
     public class
-        Test_PalabrasCompuestasIntroduccion : PalabrasCompuestasIntroduccion
+        Test_PalabrasCompuestasIntroduccion : PalabrasCompuestasIntroduccion.PalabrasCompuestasIntroduccion
     {
         private readonly IAutomation _automation;
         private readonly IAutomationDetector _automationDetector;
@@ -47,34 +47,34 @@ namespace SelvoVel.Test_PalabrasCompuestasIntroduccion
             _automation.State = 0;
             // Each Flow entry is keyed "state.interaction" and starts as false. VerifyFlow marks a
             // key when it is reached, and VerifyFlowAtEnd checks the marks to decide the result.
-            _automation.Flow.Add(string.Format("{0}.{1}", PALABRAS_COMPUESTAS_INTRO_STATE_SPLASHSCREEN, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", SplashScreen, 0), false);
 
-            _automation.Flow.Add(string.Format("{0}.{1}", PALABRAS_COMPUESTAS_INTRO_STATE_INTRO, 0), false);
-            _automation.Flow.Add(string.Format("{0}.{1}", PALABRAS_COMPUESTAS_KARATE_KID_ANIM_1_STATE, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", Intro, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", KarateKidAnim1, 0), false);
            
-            _automation.Flow.Add(string.Format("{0}.{1}", PALABRAS_COMPUESTAS_CORRECT_STATE, 0), false);
-            _automation.Flow.Add(string.Format("{0}.{1}", PALABRAS_COMPUESTAS_KARATE_KID_ANIM_2_STATE, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", Correct, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", KarateKidAnim2, 0), false);
 
-            _automation.Flow.Add(string.Format("{0}.{1}", PALABRAS_COMPUESTAS_ADD_ICONS_STATE, 0), false);
-            _automation.Flow.Add(string.Format("{0}.{1}", PALABRAS_COMPUESTAS_ICON_CORRECT_STATE, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", PutPictures, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", IconCorrect, 0), false);
 
-            _automation.Flow.Add(string.Format("{0}.{1}", PALABRAS_COMPUESTAS_END_STATE, 0), false);
-            _automation.Flow.Add(string.Format("{0}.{1}", PALABRAS_COMPUESTAS_STATE_SETINTOPLACE, 0), false);
-            _automation.Flow.Add(string.Format("{0}.{1}", PALABRAS_COMPUESTAS_STATE_SETICONINTOPLACE, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", EndofActivity, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", SetIntoPlace, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", SetIconIntoPlace, 0), false);
                         
             // Only these modes make deliberate wrong drops, so the Incorrect states are expected
             // only here. Manual mode never enters them.
             if (_automation.TestMode == TestModes.EndToEnd || _automation.TestMode == TestModes.Exploratory)
             {
-                _automation.Flow.Add(string.Format("{0}.{1}", PALABRAS_COMPUESTAS_INCORRECT_STATE, 0), false);
-                _automation.Flow.Add(string.Format("{0}.{1}", PALABRAS_COMPUESTAS_ICON_INCORRECT_STATE, 0), false);
+                _automation.Flow.Add(string.Format("{0}.{1}", Incorrect, 0), false);
+                _automation.Flow.Add(string.Format("{0}.{1}", IconIncorrect, 0), false);
 
             }
         }
 
         #region SplashScreen
 
-        [State(PALABRAS_COMPUESTAS_INTRO_STATE_SPLASHSCREEN)]
+        [State(SplashScreen)]
         public void SplashScreen_State()
         {
             // Once the automation decides the activity should end, the state is skipped and the
@@ -127,7 +127,7 @@ namespace SelvoVel.Test_PalabrasCompuestasIntroduccion
 
         #region Intro
 
-        [State(PALABRAS_COMPUESTAS_INTRO_STATE_INTRO)]
+        [State(Intro)]
         public void Intro_State()
         {
             if (_automation.CheckToEndActivity())
@@ -172,7 +172,7 @@ namespace SelvoVel.Test_PalabrasCompuestasIntroduccion
 
         #region KarateKidAnim1
 
-        [State(PALABRAS_COMPUESTAS_KARATE_KID_ANIM_1_STATE)]
+        [State(KarateKidAnim1)]
         public void KarateKidAnim1_State()
         {
             if (_automation.CheckToEndActivity())
@@ -243,7 +243,7 @@ namespace SelvoVel.Test_PalabrasCompuestasIntroduccion
 
         #region Correct
 
-        [State(PALABRAS_COMPUESTAS_CORRECT_STATE)]
+        [State(Correct)]
         public void Correct_State()
         {
             if (_automation.CheckToEndActivity())
@@ -300,7 +300,7 @@ namespace SelvoVel.Test_PalabrasCompuestasIntroduccion
 
         #region Incorrect
 
-        [State(PALABRAS_COMPUESTAS_INCORRECT_STATE)]
+        [State(Incorrect)]
         public void Incorrect_State()
         {
             if (_automation.CheckToEndActivity())
@@ -357,7 +357,7 @@ namespace SelvoVel.Test_PalabrasCompuestasIntroduccion
 
         #region KarateKidAnim2
 
-        [State(PALABRAS_COMPUESTAS_KARATE_KID_ANIM_2_STATE)]
+        [State(KarateKidAnim2)]
         public void KarateKidAnim2_State()
         {
             if (_automation.CheckToEndActivity())
@@ -410,7 +410,7 @@ namespace SelvoVel.Test_PalabrasCompuestasIntroduccion
 
         #region AddIcons
 
-        [State(PALABRAS_COMPUESTAS_ADD_ICONS_STATE)]
+        [State(PutPictures)]
         public void AddIcons_State()
         {
             if (_automation.CheckToEndActivity())
@@ -460,7 +460,7 @@ namespace SelvoVel.Test_PalabrasCompuestasIntroduccion
 
         #region IconCorrect
 
-        [State(PALABRAS_COMPUESTAS_ICON_CORRECT_STATE)]
+        [State(IconCorrect)]
         public void IconCorrect_State()
         {
             if (_automation.CheckToEndActivity())
@@ -516,7 +516,7 @@ namespace SelvoVel.Test_PalabrasCompuestasIntroduccion
 
         #region IconIncorrect
 
-        [State(PALABRAS_COMPUESTAS_ICON_INCORRECT_STATE)]
+        [State(IconIncorrect)]
         public void IconIncorrect_State()
         {
             if (_automation.CheckToEndActivity())
@@ -573,7 +573,7 @@ namespace SelvoVel.Test_PalabrasCompuestasIntroduccion
 
         #region End
 
-        [State(PALABRAS_COMPUESTAS_END_STATE)]
+        [State(EndofActivity)]
         public void End_State()
         {
             if (_automation.CheckToEndActivity())
@@ -635,7 +635,7 @@ namespace SelvoVel.Test_PalabrasCompuestasIntroduccion
 
         #region SetIntoPlace
 
-        [State(PALABRAS_COMPUESTAS_STATE_SETINTOPLACE)]
+        [State(SetIntoPlace)]
         public void SetIntoPlace_State()
         {
             if (_automation.CheckToEndActivity())
@@ -694,7 +694,7 @@ namespace SelvoVel.Test_PalabrasCompuestasIntroduccion
 
         #region SetIconIntoPlace
 
-        [State(PALABRAS_COMPUESTAS_STATE_SETICONINTOPLACE)]
+        [State(SetIconIntoPlace)]
         public void SetIconIntoPlace_State()
         {
             if (_automation.CheckToEndActivity())

@@ -26,7 +26,7 @@ namespace SelvoVel.Test_PalabrasCompuestasPractica
         false)]
 
     [AutomationActivityTest]
-	public class Test_PalabrasCompuestasPractica:PalabrasCompuestasPractica
+	public class Test_PalabrasCompuestasPractica:PalabrasCompuestasPractica.PalabrasCompuestasPractica
 	{
 		private readonly IAutomation _automation;
 		private readonly IAutomationDetector _automationDetector;

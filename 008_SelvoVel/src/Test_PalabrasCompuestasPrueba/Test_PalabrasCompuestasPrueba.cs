@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SelvoVel.PalabrasCompuestasPrueba;
 using Lanvania.Automation;
-using Lanvania.Automation.Attributes;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex;
@@ -22,7 +21,7 @@ namespace SelvoVel.Test_PalabrasCompuestasPrueba
     [AutomationMode(TestModes.HappyPath, Language.Spanish, true)]
     [AutomationMode(TestModes.IncorrectCorrectAnswers, Language.Spanish, true)]
     [AutomationMode(TestModes.Exhaustive, Language.English, false)]
-    public class Test_PalabrasCompuestasPrueba : PalabrasCompuestasPrueba
+    public class Test_PalabrasCompuestasPrueba : PalabrasCompuestasPrueba.PalabrasCompuestasPrueba
     {
        #region Fields
 

@@ -4,8 +4,6 @@ using System.Linq;
 using Lanvania.Data;
 using SelvoVel;
 using ValneRex.UI;
-using ValneRex.SceneControllers;
-using ValneRex.Services;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using ValneRex.Components;
@@ -14,15 +12,8 @@ using ValneRex.Enum.Automation;
 using ValneRex.Framework;
 using ValneRex.Factory;
 using ValneRex.Enum;
-using SelvoVel.Espanol;
 using QuaviTix;
-using ValneRex.Enum.Gravader;
 using Lanvania.Automation;
-using ValneRex.Annotations;
-using Lanvania.Data.Home;
-using ValneRex.Handlers;
-using ValneRex.Formatting;
-using Lanvania.Data.Schedule;
 using Lanvania.Automation.Interface;
 using QuaviTix.Extensions;
 
@@ -156,7 +147,7 @@ namespace SelvoVel.Test_PalabrasFrecuentesIntroduccion
 
                 switch (_currentInteraction)
                 {
-                    case (int)CommonStateInteractions.Init:
+                    case FirstInteraction:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         break;
                     // Interaction 3 of the typing state is where a key is sent. On touch screens
@@ -187,7 +178,7 @@ namespace SelvoVel.Test_PalabrasFrecuentesIntroduccion
                             // On non-touch devices a key event is sent in one step, so a new
                             // letter is chosen and, in Correct mode, _letterIndex advances on
                             // every pass through this interaction.
-                            _automation.Controller.SendKey(FindLetterToType(_wordNumber, ref _letterIndex), KeyboardEvent.Pressed);
+                            _automation.Controller.SendKey(FindLetterToType(_wordNumber, ref _letterIndex), KeyboardEvent.Changed);
                         }
                        break;
 
@@ -210,7 +201,7 @@ namespace SelvoVel.Test_PalabrasFrecuentesIntroduccion
 
                 switch (_currentInteraction)
                 {
-                    case (int)CommonStateInteractions.Init:
+                    case FirstInteraction:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         // Reaching the wrong-letter state in Correct mode means a wrong letter was
                         // accepted as typed, so the test is marked failed.
@@ -239,7 +230,7 @@ namespace SelvoVel.Test_PalabrasFrecuentesIntroduccion
                         }
                         else
                         {
-                            _automation.Controller.SendKey(FindLetterToType(_wordNumber, ref _letterIndex), KeyboardEvent.Pressed);
+                            _automation.Controller.SendKey(FindLetterToType(_wordNumber, ref _letterIndex), KeyboardEvent.Changed);
                         }
                         break;
 
@@ -265,7 +256,7 @@ namespace SelvoVel.Test_PalabrasFrecuentesIntroduccion
 
                 switch (_currentInteraction)
                 {
-                    case (int)CommonStateInteractions.Init:
+                    case FirstInteraction:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         // In Incorrect mode the correct-letter state should never be reached,
                         // because only letters missing from the word are typed.
@@ -294,7 +285,7 @@ namespace SelvoVel.Test_PalabrasFrecuentesIntroduccion
                         }
                         else
                         {
-                            _automation.Controller.SendKey(FindLetterToType(_wordNumber, ref _letterIndex), KeyboardEvent.Pressed);
+                            _automation.Controller.SendKey(FindLetterToType(_wordNumber, ref _letterIndex), KeyboardEvent.Changed);
                         }
                         break;
                 }
@@ -317,7 +308,7 @@ namespace SelvoVel.Test_PalabrasFrecuentesIntroduccion
 
                 switch (_currentInteraction)
                 {
-                    case (int)CommonStateInteractions.Init:
+                    case FirstInteraction:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         // _questionNum is raised on entering the sentence state and again in
                         // State9. It serves as the key for scripted answers and in failure
@@ -356,7 +347,7 @@ namespace SelvoVel.Test_PalabrasFrecuentesIntroduccion
 
                 switch (_currentInteraction)
                 {
-                    case (int)CommonStateInteractions.Init:
+                    case FirstInteraction:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         // Reaching a wrong-sentence state in Correct mode means a wrong word was
                         // chosen, so the test is marked failed.
@@ -394,7 +385,7 @@ namespace SelvoVel.Test_PalabrasFrecuentesIntroduccion
 
                 switch (_currentInteraction)
                 {
-                    case (int)CommonStateInteractions.Init:
+                    case FirstInteraction:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         if (_automation.TestMode == TestModes.Correct)
                         {
@@ -435,7 +426,7 @@ namespace SelvoVel.Test_PalabrasFrecuentesIntroduccion
                     // Moving to the next word resets the letter position. Without this reset,
                     // GetCorrectLetter would index past the end of the new word or start partway
                     // through it.
-                    case (int)CommonStateInteractions.Init:
+                    case FirstInteraction:
                     _automation.VerifyFlow(StateManager.State, _currentInteraction);
                     _questionNum++;
                     _wordNumber++;
@@ -466,7 +457,7 @@ namespace SelvoVel.Test_PalabrasFrecuentesIntroduccion
 
                 switch (_currentInteraction)
                 {
-                    case (int)CommonStateInteractions.Init:
+                    case FirstInteraction:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         break;
                     // Interaction 9 runs more than once. The result is checked and posted only the
@@ -507,7 +498,7 @@ namespace SelvoVel.Test_PalabrasFrecuentesIntroduccion
                 {
                     // On the Clean interaction of the reward screen, control returns to the
                     // automation library.
-                    case (int)RewardScreenStateInteractions.Clean:
+                    case (int)RewardScreenInteractions.Finished:
                         _automation.AutomationLetsGo(this);
                           break;
                 }
@@ -576,7 +567,7 @@ namespace SelvoVel.Test_PalabrasFrecuentesIntroduccion
         /// </summary>
         private void setupScripting()
         {
-            if (_automation.Script != null && !_automation.TestType.HasFlag(TestFlags.FlowOnly))
+            if (_automation.Script != null && !_automation.TestType.HasFlag(TestTypes.FlowOnly))
             {
                 _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
                 listScriptString = _automation.Script;

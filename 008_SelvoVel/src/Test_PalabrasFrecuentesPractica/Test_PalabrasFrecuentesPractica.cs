@@ -19,7 +19,7 @@ namespace SelvoVel.Test_PalabrasFrecuentesPractica
     [AutomationModeAttribute(TestModes.RandomTestMode, Language.ENGLISH, false)]
     [AutomationActivityTest]
     [AutomationModeAttribute(TestModes.CorrectTestMode, Language.SPANISH, true)]
-    public class Test_PalabrasFrecuentesPractica : PalabrasFrecuentesPractica
+    public class Test_PalabrasFrecuentesPractica : PalabrasFrecuentesPractica.PalabrasFrecuentesPractica
     {
         const int TWO = 2;
         private readonly IAutomation _automation;

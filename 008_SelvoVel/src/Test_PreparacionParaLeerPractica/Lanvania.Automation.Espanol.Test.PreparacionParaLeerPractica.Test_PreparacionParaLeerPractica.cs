@@ -6,7 +6,6 @@ using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex.Sprites;
 
-using Activity = ValneRex.Framework.Activity;
 
 using AutomationActivityTestAttribute = ValneRex.Attributes.AutomationActivityTestAttribute;
 using State = ValneRex.Attributes.StateAttribute;
@@ -80,6 +79,16 @@ namespace SelvoVel.Test_PreparacionParaLeerPractica
         bool answerSet = false;
         readonly System.Random _randomInt = new System.Random();
 
+        /// <summary>
+        /// The three mazels of a word by their 0-based index: the right word, then the two wrong.
+        /// </summary>
+        private enum ChoiceNumbers
+        {
+            Correct = 0,
+            Incorrect1 = 1,
+            Incorrect2 = 2
+        }
+
         public Test_PreparacionParaLeerPractica(ActivityDependencies dependencies, IProgressDotsFactory progressDotsFactory, IAutomation auto, IAutomationDetector automationDetector, IDateTime dateTime)
             : base(dependencies, progressDotsFactory)
         {
@@ -115,7 +124,7 @@ namespace SelvoVel.Test_PreparacionParaLeerPractica
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         // Read in the script
                         if ((_automation.Script != null)
-                            && ((_automation.TestType & AutomationTestHelper.TestModeTypes.Error) != AutomationTestHelper.TestModeTypes.Error))
+                            && ((_automation.TestType & TestTypes.Error) != TestTypes.Error))
                         {
                             _logger.Info("@@@@ DEBUG @@@@ - Automation.Atuomation.Script NOT NULL", false);
                             listScriptString = _automation.Script;

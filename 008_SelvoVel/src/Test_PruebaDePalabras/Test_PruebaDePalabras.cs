@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ValneRex.Attributes;
 using ValneRex.Factory;
-using SelvoVel.Espanol3D.Constants;
 using System.Text.RegularExpressions;
 using SelvoVel.PruebaDePalabras;
 
@@ -19,7 +18,7 @@ namespace SelvoVel.Test_PruebaDePalabras
     public class Test_PruebaDePalabras : PruebaDePalabras.PruebaDePalabras
     {
         private const string DEFAULT = "true";
-        readonly Automation.IAutomation _automation;
+        readonly Lanvania.Automation.IAutomation _automation;
         readonly Interface.Framework.ILogger _logger;
         int _currentInteraction = -1;
         bool _posted = false;
@@ -38,7 +37,7 @@ namespace SelvoVel.Test_PruebaDePalabras
 
         public Test_PruebaDePalabras(ActivityDependencies dependencies,
             IProgressDotsFactory progressDotsFactory,
-            ISpanishRewardScreenFactory spanishRewardScreenFactory, Automation.IAutomation auto)
+            ISpanishRewardScreenFactory spanishRewardScreenFactory, Lanvania.Automation.IAutomation auto)
             : base(dependencies, progressDotsFactory, spanishRewardScreenFactory)
         {
             _automation = auto;
@@ -91,7 +90,7 @@ namespace SelvoVel.Test_PruebaDePalabras
                         // A supplied script is used only when the test type lacks the FirstRun
                         // flag. In the script modes the built-in keys below then replace it for
                         // data sets 1 to 9.
-                        if (_automation.Script != null && (_automation.TestType & ValneRex.Attributes.TestTypes.FirstRun) != ValneRex.Attributes.TestTypes.FirstRun)
+                        if (_automation.Script != null && (_automation.TestType & Lanvania.Automation.TestTypes.FirstRun) != Lanvania.Automation.TestTypes.FirstRun)
                         {
                             _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
                             listScriptString = (Dictionary<string, object>)_automation.Script;

@@ -3,10 +3,7 @@ using System.Linq;
 using UnityEngine;
 using SelvoVel.QuitandoSilabasPractica;
 using ValneRex.Attributes;
-using ValneRex.Drawing;
 using ValneRex.Sprites;
-using ValneRex.Input;
-using ValneRex.Processors;
 using ValneRex.Primitives;
 using ValneRex.Factory;
 using ValneRex.Framework;
@@ -76,30 +73,30 @@ namespace SelvoVel.Test_QuitandoSilabasPractica
             // Each entry is "state.interaction". The entries are added in the order the states are
             // expected to run, and VerifyFlow compares against them at interaction 0 of each
             // state.
-            _automation.Flow.Add((int)States.ACTIVITY_SETUP + ".0");
+            _automation.Flow.Add((int)ActivitySetup + ".0");
             // The demo state is expected only for data set 1. Any other set goes straight from
             // setup to the question.
             if (DataSet == 1)
-                _automation.Flow.Add((int)States.DEMO + ".0");
-            _automation.Flow.Add((int)States.SETUP_QUESTION + ".0");
-            _automation.Flow.Add((int)States.QUESTION + ".0");
-            _automation.Flow.Add((int)States.WAIT_FOR_USER + ".0");
-            _automation.Flow.Add((int)States.CORRECT + ".0");
+                _automation.Flow.Add((int)Demo + ".0");
+            _automation.Flow.Add((int)SetupQuestion + ".0");
+            _automation.Flow.Add((int)Question + ".0");
+            _automation.Flow.Add((int)WaitForUser + ".0");
+            _automation.Flow.Add((int)Correct + ".0");
 
             // NEW_USER always answers correctly on the first try, so the wrong-answer states are
             // expected only in the other modes. This list must match the branching in
             // WaitForUser_State.
             if (_automation.TestMode != TestModes.NEW_USER)
             {
-                _automation.Flow.Add((int)States.FIRST_INCORRECT + ".0");
-                _automation.Flow.Add((int)States.SECOND_INCORRECT + ".0");
+                _automation.Flow.Add((int)FirstIncorrect + ".0");
+                _automation.Flow.Add((int)SecondIncorrect + ".0");
             }
 
-            _automation.Flow.Add((int)States.DISPLAY_NEW_WORD + ".0");
-            _automation.Flow.Add((int)States.END_ACTIVITY + ".0");
+            _automation.Flow.Add((int)DisplayNewWord + ".0");
+            _automation.Flow.Add((int)EndActivity + ".0");
         }
 
-        [State(States.ACTIVITY_SETUP)]
+        [State(ActivitySetup)]
         public new void ActivitySetup_State()
         {
             // When automation asks to end, the product's own handler is skipped and the activity
@@ -150,7 +147,7 @@ namespace SelvoVel.Test_QuitandoSilabasPractica
         }
 
 
-        [State(States.DEMO)]
+        [State(Demo)]
         public new void Demo_State()
         {
             if (_automation.CheckToEndActivity())
@@ -191,7 +188,7 @@ namespace SelvoVel.Test_QuitandoSilabasPractica
             }
         }
 
-        [State(States.SETUP_QUESTION)]
+        [State(SetupQuestion)]
         public new void SetupQuestion_State()
         {
             if (_automation.CheckToEndActivity())
@@ -233,7 +230,7 @@ namespace SelvoVel.Test_QuitandoSilabasPractica
         }
 
 
-        [State(States.QUESTION)]
+        [State(Question)]
         public new void Question_State()
         {
             if (_automation.CheckToEndActivity())
@@ -275,7 +272,7 @@ namespace SelvoVel.Test_QuitandoSilabasPractica
         }
 
 
-        [State(States.WAIT_FOR_USER)]
+        [State(WaitForUser)]
         public new void WaitForUser_State()
         {
             if (_automation.CheckToEndActivity())
@@ -412,7 +409,7 @@ namespace SelvoVel.Test_QuitandoSilabasPractica
 
 
 
-        [State(States.CORRECT)]
+        [State(Correct)]
         public new void Correct_State()
         {
             if (_automation.CheckToEndActivity())
@@ -465,7 +462,7 @@ namespace SelvoVel.Test_QuitandoSilabasPractica
         }
 
 
-        [State(States.FIRST_INCORRECT)]
+        [State(FirstIncorrect)]
         public new void FirstIncorrect_State()
         {
             if (_automation.CheckToEndActivity())
@@ -517,7 +514,7 @@ namespace SelvoVel.Test_QuitandoSilabasPractica
         }
 
 
-        [State(States.SECOND_INCORRECT)]
+        [State(SecondIncorrect)]
         public new void SecondIncorrect_State()
         {
             if (_automation.CheckToEndActivity())
@@ -567,7 +564,7 @@ namespace SelvoVel.Test_QuitandoSilabasPractica
         }
 
 
-        [State(States.DISPLAY_NEW_WORD)]
+        [State(DisplayNewWord)]
         public new void DisplayNewWord_State()
         {
             if (_automation.CheckToEndActivity())
@@ -609,7 +606,7 @@ namespace SelvoVel.Test_QuitandoSilabasPractica
         }
 
 
-        [State(States.END_ACTIVITY)]
+        [State(EndActivity)]
         public new void EndActivity_State()
         {
             if (_automation.CheckToEndActivity())

@@ -1,20 +1,12 @@
 using System;
-using EnglishIdlCommon.Activity.Splats;
-using SelvoVel.Espanol;
-using SelvoVel.Espanol3D;
-using Lanvania.Assets;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex.Attributes;
-using ValneRex.Fonts;
 using ValneRex.Framework;
 using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;
-using Lanvania.Util;
-using QuaviTix.DataStructures;
-using ValneRex.Files;
 using ValneRex.Static;
 
 using SelvoVel;

@@ -2,22 +2,15 @@ using System;
 using System.Collections.Generic;
 using SelvoVel;
 using SelvoVel.FreeTheAliens;
-using Lanvania.Assets;
 using Lanvania.Automation;
 using QuaviTix;
 using ValneRex.Attributes;
-using ValneRex.Fonts;
 using ValneRex.Framework;
 using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;
-using Lanvania.Util;
-using QuaviTix.DataStructures;
-using ValneRex.Files;
 using ValneRex.Static;
 
-using EnglishIdlCommon.Activity.Splats;
-using SelvoVel.Espanol;
 
 namespace SelvoVel.Test_RescatandoLetrasYMarcianos
 {
@@ -167,7 +160,7 @@ namespace SelvoVel.Test_RescatandoLetrasYMarcianos
                 _automation.VerifyFlow(StateManager.State, _currentInteraction);  //Just check what state is on flow
                 // A button still held down from an earlier tick is released first, and no new
                 // click is sent on that tick.
-                if (!_automation.Controller.IsMouseButtonPressed(InputDevice.MOUSE_BUTTON.LEFT)) // if mouse button is not pressed
+                if (!_automation.Controller.IsMouseButtonPressed(0)) // if mouse button is not pressed
                         {
                             //Searches of correct aliens based on current letter.
                     if (_automation.Verbose) _logger.Debug("Searching for : " + CorrectLetter);

@@ -6,12 +6,10 @@ using ValneRex.Enum;
 
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
-using Lanvania.Automation.Interface.Constants;
 
 using QuaviTix;
 using SelvoVel.RimasIntroduccion;
 using ValneRex.Primitives;
-using ValneRex.Activity;
 using ValneRex.Sprites;
 
 namespace SelvoVel.Test_RimasIntroduccion

@@ -5,12 +5,10 @@ using ValneRex.Framework;
 
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
-using Lanvania.Automation.Interface.Constants;
 
 using QuaviTix;
 using SelvoVel.RimasPractica;
 using ValneRex.Primitives;
-using ValneRex.Activity;
 
 namespace SelvoVel.Test_RimasPractica
 {

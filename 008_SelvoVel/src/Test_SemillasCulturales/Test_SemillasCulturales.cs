@@ -3,20 +3,15 @@ using ValneRex;
 using ValneRex.Framework;
 using ValneRex.Primitives;
 using SelvoVel;
-using SelvoVel.Interface;
 using SelvoVel.SemillasCulturales;
 using ValneRex.Attributes;
 using Lanvania.Automation.Interface;
-using ValneRex.Framework.Interface;
 using ValneRex.Sprites;
-using ValneRex.States;
 using Lanvania.Automation;
-using ValneRex.Misc;
 using System;
 using UnityEngine;
 using System.Linq;
 using Point = QuaviTix.Point;
-using Rectangle = QuaviTix.Rectangle;
 using ValneRex.Static;
 
 namespace SelvoVel.Test_SemillasCulturales
@@ -30,7 +25,7 @@ namespace SelvoVel.Test_SemillasCulturales
     [AutomationActivityTest]
     [AutomationMode(TestModes.Observe, false)]
     [AutomationMode(TestModes.Alternate, 1, true)]
-    public class Test_SemillasCulturales : SemillasCulturales
+    public class Test_SemillasCulturales : SemillasCulturales.SemillasCulturales
     {
         private readonly IAutomation _automation;
         private readonly ILogger _logger;

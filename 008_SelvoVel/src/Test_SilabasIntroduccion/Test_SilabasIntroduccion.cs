@@ -3,19 +3,14 @@ using ValneRex;
 using ValneRex.Framework;
 using ValneRex.Primitives;
 using SelvoVel;
-using SelvoVel.Interface;
 using SelvoVel.SilabasIntroduccion;
 using ValneRex.Attributes;
 using Lanvania.Automation.Interface;
-using ValneRex.Framework.Interface;
 using ValneRex.Sprites;
-using ValneRex.States;
 using Lanvania.Automation;
-using ValneRex.Misc;
 using System;
 using UnityEngine;
 using Point = QuaviTix.Point;
-using Rectangle = QuaviTix.Rectangle;
 
 namespace SelvoVel.Test_SilabasIntroduccion
 {
@@ -27,7 +22,7 @@ namespace SelvoVel.Test_SilabasIntroduccion
     [AutomationMode(TestModes.Incorrect, Language.Spanish, true)]
     [AutomationMode(TestModes.Correct, Language.Spanish, true)]
     [AutomationMode(TestModes.Alternate, false)]
-    public class Test_SilabasIntroduccion : SilabasIntroduccion
+    public class Test_SilabasIntroduccion : SilabasIntroduccion.SilabasIntroduccion
     {
         private readonly IAutomation _automation;
         private readonly IAutomationDetector _automationDetector;

@@ -8,9 +8,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using UnityEngine;
-using Lanvania.Activities3D;
-using Lanvania.Activities3D.Espanol;
-using Lanvania.Activities3D.Espanol.SilabasPicaPica;
 
 namespace SelvoVel.Test_SilabasPicaPica
 {
@@ -90,6 +87,41 @@ namespace SelvoVel.Test_SilabasPicaPica
 		Dictionary<int, bool> _correctLetterAnswers = new Dictionary<int, bool>();
 
 		/// <summary>
+		/// The interactions of SilabasPicaPica's states that this test acts on: each state's start,
+		/// the step where the answers are on the screen and input is turned on, and the step where
+		/// the state waits for the answer dragged to its blank.
+		/// </summary>
+		private static class InteractionStates
+		{
+			public const int INTERACTION_INTRODUCTION_INTRO = 0;
+			public const int INTERACTION_DISPLAYVOWEL_INTRO = 0;
+			public const int INTERACTION_DISPLAYVOWEL_ONCORRECTANSWER = 5;
+			public const int INTERACTION_DISPLAYVOWEL_ONSYLLABLEDCORRECTLY = 6;
+			public const int INTERACTION_CORRECTSYLLABLE_INTRO = 0;
+			public const int INTERACTION_FIRSTINCORRECTSYLLABLE_INTRO = 0;
+			public const int INTERACTION_FIRSTINCORRECTSYLLABLE_ONINCORRECTANSWER = 4;
+			public const int INTERACTION_FIRSTINCORRECTSYLLABLE_ONSYLLABLEDCORRECTLY = 5;
+			public const int INTERACTION_SECONDINCORRECTSYLLABLE_INTRO = 0;
+			public const int INTERACTION_ASSESSMENTINTRO_INTRO = 0;
+			public const int INTERACTION_ASSESSMENTPRACTICE_INTRO = 0;
+			public const int INTERACTION_ASSESSMENTPRACTICE_ONCORRECTANSWER = 5;
+			public const int INTERACTION_ASSESSMENTPRACTICE_ONSYLLABLEDCORRECTLY = 6;
+			public const int INTERACTION_ASSESSMENTCORRECTLETTER_INTRO = 0;
+			public const int INTERACTION_ASSESSMENTCORRECTLETTER_ONSYLLABLEDCORRECTLY = 3;
+			public const int INTERACTION_ASSESSMENTFIRSTINCORRECTLETTER_INTRO = 0;
+			public const int INTERACTION_ASSESSMENTFIRSTINCORRECTLETTER_ONINCORRECTANSWER = 2;
+			public const int INTERACTION_ASSESSMENTSECONDINCORRECTLETTER_INTRO = 0;
+			public const int INTERACTION_ASSESSMENTSECONDINCORRECTLETTER_ONINCORRECTANSWER = 4;
+			public const int INTERACTION_ASSESSMENTTHIRDINCORRECTLETTER_INTRO = 0;
+			public const int INTERACTION_ASSESSMENTTHIRDINCORRECTLETTER_ONINCORRECTANSWER = 4;
+			public const int INTERACTION_ASSESSMENTFORCEDCORRECTLETTER_INTRO = 0;
+			public const int INTERACTION_ASSESSMENTFORCEDCORRECTLETTER_ONSYLLABLEDCORRECTLY = 2;
+			public const int INTERACTION_ASSESSMENTCOMPLETEDWORD_INTRO = 0;
+			public const int INTERACTION_REWARD_INTRO = 0;
+			public const int INTERACTION_REWARD_LASTINTERACTION = 6;
+		}
+
+		/// <summary>
 		/// The order of the Flow entries only lists what should be visited. Which optional states
 		/// are added depends on the test mode, so a mode that skips a feedback state also leaves it
 		/// out here.
@@ -104,12 +136,12 @@ namespace SelvoVel.Test_SilabasPicaPica
 
 			// Each flow entry is "state.interaction", always with interaction 0. For example, a
 			// state value of 3 gives "3.0".
-			_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_INTRODUCTION, 0));
-			_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_DISPLAYVOWEL, 0));
-			_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_ASSESSMENTINTRO, 0));
-			_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_ASSESSMENTPRACTICE, 0));
-			_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_ASSESSMENTCOMPLETEDWORD, 0));
-			_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_REWARD, 0));
+			_automation.Flow.Add(string.Format("{0}.{1}", (int)IntroductionState, 0));
+			_automation.Flow.Add(string.Format("{0}.{1}", (int)DisplayVowelState, 0));
+			_automation.Flow.Add(string.Format("{0}.{1}", (int)AssessmentIntroState, 0));
+			_automation.Flow.Add(string.Format("{0}.{1}", (int)AssessmentPracticeState, 0));
+			_automation.Flow.Add(string.Format("{0}.{1}", (int)AssessmentCompletedWordState, 0));
+			_automation.Flow.Add(string.Format("{0}.{1}", (int)RewardState, 0));
 
 			// These modes always drag correct answers, so only the correct-feedback states are
 			// expected.
@@ -118,8 +150,8 @@ namespace SelvoVel.Test_SilabasPicaPica
 				_automation.TestMode == TestModes.SPP421)
 			{
 				//Correct Answer Test Runs
-				_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_CORRECTSYLLABLE, 0));
-				_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_ASSESSMENTCORRECTLETTER, 0));
+				_automation.Flow.Add(string.Format("{0}.{1}", (int)CorrectSyllableState, 0));
+				_automation.Flow.Add(string.Format("{0}.{1}", (int)AssessmentCorrectLetterState, 0));
 			}
 			else if( _automation.TestMode == TestModes.SPP502_502 ||
 				_automation.TestMode == TestModes.SPP302_302 ||
@@ -140,10 +172,10 @@ namespace SelvoVel.Test_SilabasPicaPica
 					if(_automation.TestMode != TestModes.SPP332_332 &&
 						_automation.TestMode != TestModes.SPP342_342)
 					{
-						_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_SECONDINCORRECTSYLLABLE, 0));
-						_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_ASSESSMENTFORCEDCORRECTLETTER, 0));
+						_automation.Flow.Add(string.Format("{0}.{1}", (int)SecondIncorrectSyllableState, 0));
+						_automation.Flow.Add(string.Format("{0}.{1}", (int)AssessmentForcedCorrectState, 0));
 					}
-					_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_FIRSTINCORRECTSYLLABLE, 0));
+					_automation.Flow.Add(string.Format("{0}.{1}", (int)FirstIncorrectSyllableState, 0));
 				}
 
 				// These three modes never give a correct answer before the incorrect-letter
@@ -152,18 +184,18 @@ namespace SelvoVel.Test_SilabasPicaPica
 					_automation.TestMode != TestModes.SPP32_32 &&
 					_automation.TestMode != TestModes.SPP422)
 				{
-					_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_CORRECTSYLLABLE, 0));
-					_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_ASSESSMENTCORRECTLETTER, 0));
+					_automation.Flow.Add(string.Format("{0}.{1}", (int)CorrectSyllableState, 0));
+					_automation.Flow.Add(string.Format("{0}.{1}", (int)AssessmentCorrectLetterState, 0));
 				}
 
-				_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_ASSESSMENTFIRSTINCORRECTLETTER, 0));
-				_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_ASSESSMENTSECONDINCORRECTLETTER, 0));
-				_automation.Flow.Add(string.Format("{0}.{1}", (int)StateManager.States.STATE_ASSESSMENTTHIRDINCORRECTLETTER, 0));
+				_automation.Flow.Add(string.Format("{0}.{1}", (int)AssessmentFirstIncorrectState, 0));
+				_automation.Flow.Add(string.Format("{0}.{1}", (int)AssessmentSecondIncorrectState, 0));
+				_automation.Flow.Add(string.Format("{0}.{1}", (int)AssessmentThirdIncorrectState, 0));
 			}
 		}
 
 		#region STATE_INTRODUCTION
-		[StateAttribute((int)StateManager.States.STATE_INTRODUCTION)]
+		[StateAttribute((int)IntroductionState)]
 		public void Introduction_State()
 		{
 			// Once the framework signals the end, the handler only advances the activity and does
@@ -190,7 +222,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 					}
 					switch (_currentInteraction)
 					{
-						case (int)StateManager.InteractionStates.INTERACTION_INTRODUCTION_INTRO:
+						case (int)InteractionStates.INTERACTION_INTRODUCTION_INTRO:
 							{
 								_automation.VerifyFlow(StateManager.State, _currentInteraction);
 								// IsShowing is nullable. Only a definite true disables the bar.
@@ -215,7 +247,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 		}
 		#endregion
 		#region STATE_DISPLAYVOWEL
-		[StateAttribute((int)StateManager.States.STATE_DISPLAYVOWEL)]
+		[StateAttribute((int)DisplayVowelState)]
 		public void DisplayVowel_State()
 		{
 			if( _automation.CheckToEndActivity() == true )
@@ -238,13 +270,13 @@ namespace SelvoVel.Test_SilabasPicaPica
 					}
 					switch (_currentInteraction)
 					{
-						case (int)StateManager.InteractionStates.INTERACTION_DISPLAYVOWEL_INTRO:
+						case (int)InteractionStates.INTERACTION_DISPLAYVOWEL_INTRO:
 							_automation.VerifyFlow(StateManager.State, _currentInteraction);
 							// The wrong-vowel map must be cleared here. The ONCORRECTANSWER case
 							// below adds keys again, and a leftover key would make Add throw.
 							_incorrectVowelAnswers.Clear();
 							break;
-						case (int)StateManager.InteractionStates.INTERACTION_DISPLAYVOWEL_ONCORRECTANSWER:
+						case (int)InteractionStates.INTERACTION_DISPLAYVOWEL_ONCORRECTANSWER:
 							for (int i = 0; i < test_answers.Length; i++)
 							{
 								// The answer whose text equals the first-part syllable is the
@@ -292,7 +324,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 								GetNextWrongVowelAnswer();
 							}
 							break;
-						case (int)StateManager.InteractionStates.INTERACTION_DISPLAYVOWEL_ONSYLLABLEDCORRECTLY:
+						case (int)InteractionStates.INTERACTION_DISPLAYVOWEL_ONSYLLABLEDCORRECTLY:
 							// This is called once per frame. SelectAndDragLetterToBlank steps
 							// through press and walk using _automation.State until the mouse is
 							// released.
@@ -314,7 +346,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 		}
 		#endregion
 		#region STATE_CORRECTSYLLABLE
-		[StateAttribute((int)StateManager.States.STATE_CORRECTSYLLABLE)]
+		[StateAttribute((int)CorrectSyllableState)]
 		public void CorrectSyllable_State()
 		{
 			if( _automation.CheckToEndActivity() == true )
@@ -337,7 +369,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 					}
 					switch (_currentInteraction)
 					{
-						case (int)StateManager.InteractionStates.INTERACTION_CORRECTSYLLABLE_INTRO:
+						case (int)InteractionStates.INTERACTION_CORRECTSYLLABLE_INTRO:
 							_automation.VerifyFlow(StateManager.State, _currentInteraction);
 							if( !_correctAnswerExpected )
 							{
@@ -360,7 +392,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 		}
 		#endregion
 		#region STATE_FIRSTINCORRECTSYLLABLE
-		[StateAttribute((int)StateManager.States.STATE_FIRSTINCORRECTSYLLABLE)]
+		[StateAttribute((int)FirstIncorrectSyllableState)]
 		public void FirstIncorrectSyllable_State()
 		{
 			if( _automation.CheckToEndActivity() == true )
@@ -383,7 +415,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 					}
 					switch (_currentInteraction)
 					{
-						case (int)StateManager.InteractionStates.INTERACTION_FIRSTINCORRECTSYLLABLE_INTRO:
+						case (int)InteractionStates.INTERACTION_FIRSTINCORRECTSYLLABLE_INTRO:
 							_automation.VerifyFlow(StateManager.State, _currentInteraction);
 							// Reaching an incorrect-feedback state while a correct answer was
 							// planned counts as a failure.
@@ -393,7 +425,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 								_logger.Error(String.Format("FAIL - In the InCorrect Answer State when a correct answer was given."));
 							}
 							break;
-						case (int)StateManager.InteractionStates.INTERACTION_FIRSTINCORRECTSYLLABLE_ONINCORRECTANSWER:
+						case (int)InteractionStates.INTERACTION_FIRSTINCORRECTSYLLABLE_ONINCORRECTANSWER:
 							// In these modes a further wrong vowel is tried. In all other modes
 							// the known correct answer is used, so the lesson can move on.
 							if(_automation.TestMode == TestModes.SPP101_101 ||
@@ -413,7 +445,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 								_correctAnswerExpected = true;
 							}
 							break;
-						case (int)StateManager.InteractionStates.INTERACTION_FIRSTINCORRECTSYLLABLE_ONSYLLABLEDCORRECTLY:
+						case (int)InteractionStates.INTERACTION_FIRSTINCORRECTSYLLABLE_ONSYLLABLEDCORRECTLY:
 							SelectAndDragLetterToBlank(test_answers[_currentAnswer], test_targetWordBlank.Location);
 							break;
 						default:
@@ -431,7 +463,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 		}
 		#endregion
 		#region STATE_SECONDINCORRECTSYLLABLE
-		[StateAttribute((int)StateManager.States.STATE_SECONDINCORRECTSYLLABLE)]
+		[StateAttribute((int)SecondIncorrectSyllableState)]
 		public void SecondIncorrectSyllable_State()
 		{
 			if( _automation.CheckToEndActivity() == true )
@@ -454,7 +486,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 					}
 					switch (_currentInteraction)
 					{
-						case (int)StateManager.InteractionStates.INTERACTION_SECONDINCORRECTSYLLABLE_INTRO:
+						case (int)InteractionStates.INTERACTION_SECONDINCORRECTSYLLABLE_INTRO:
 							_automation.VerifyFlow(StateManager.State, _currentInteraction);
 							if (_correctAnswerExpected)
 							{
@@ -477,7 +509,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 		}
 		#endregion
 		#region STATE_ASSESSMENTINTRO
-		[StateAttribute((int)StateManager.States.STATE_ASSESSMENTINTRO)]
+		[StateAttribute((int)AssessmentIntroState)]
 		public void AssessmentIntro_State()
 		{
 			if( _automation.CheckToEndActivity() == true )
@@ -500,7 +532,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 					}
 					switch (_currentInteraction)
 					{
-						case (int)StateManager.InteractionStates.INTERACTION_ASSESSMENTINTRO_INTRO:
+						case (int)InteractionStates.INTERACTION_ASSESSMENTINTRO_INTRO:
 							_automation.VerifyFlow(StateManager.State, _currentInteraction);
 							// The counter is reset so that the assessment phase gets its own
 							// DataSet correct answers.
@@ -521,7 +553,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 		}
 		#endregion
 		#region STATE_ASSESSMENTPRACTICE
-		[StateAttribute((int)StateManager.States.STATE_ASSESSMENTPRACTICE)]
+		[StateAttribute((int)AssessmentPracticeState)]
 		public void AssessmentPractice_State()
 		{
 			if( _automation.CheckToEndActivity() == true )
@@ -544,14 +576,14 @@ namespace SelvoVel.Test_SilabasPicaPica
 					}
 					switch (_currentInteraction)
 					{
-						case (int)StateManager.InteractionStates.INTERACTION_ASSESSMENTPRACTICE_INTRO:
+						case (int)InteractionStates.INTERACTION_ASSESSMENTPRACTICE_INTRO:
 							_automation.VerifyFlow(StateManager.State, _currentInteraction);
 							// Both letter maps are rebuilt for each practice word. Without this
 							// clear, the Add calls below would throw on reused indices.
 							_incorrectLetterAnswers.Clear();
 							_correctLetterAnswers.Clear();
 							break;
-						case (int)StateManager.InteractionStates.INTERACTION_ASSESSMENTPRACTICE_ONCORRECTANSWER:
+						case (int)InteractionStates.INTERACTION_ASSESSMENTPRACTICE_ONCORRECTANSWER:
 							for(int i = 0; i < test_assessmentAnswers.Length; i++)
 							{
 								// Both the consonant and the second-part vowel count as correct
@@ -620,7 +652,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 								GetNextWrongAssessmentAnswer();
 							}
 							break;
-						case (int)StateManager.InteractionStates.INTERACTION_ASSESSMENTPRACTICE_ONSYLLABLEDCORRECTLY:
+						case (int)InteractionStates.INTERACTION_ASSESSMENTPRACTICE_ONSYLLABLEDCORRECTLY:
 							// A practice answer always goes to the first blank. The correct-letter
 							// state fills the second blank.
 							SelectAndDragLetterToBlank(this.test_assessmentAnswers[_currentAnswer], this.test_targetAssessmentBlank.IndividualLetters[this.test_targetAssessmentBlank._firstBlank].Location);
@@ -640,7 +672,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 		}
 		#endregion
 		#region STATE_ASSESSMENTCORRECTLETTER
-		[StateAttribute((int)StateManager.States.STATE_ASSESSMENTCORRECTLETTER)]
+		[StateAttribute((int)AssessmentCorrectLetterState)]
 		public void AssessmentCorrectLetter_State()
 		{
 			if( _automation.CheckToEndActivity() == true )
@@ -663,7 +695,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 					}
 					switch (_currentInteraction)
 					{
-						case (int)StateManager.InteractionStates.INTERACTION_ASSESSMENTCORRECTLETTER_INTRO:
+						case (int)InteractionStates.INTERACTION_ASSESSMENTCORRECTLETTER_INTRO:
 							_automation.VerifyFlow(StateManager.State, _currentInteraction);
 							if( !_correctAnswerExpected )
 							{
@@ -719,7 +751,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 								GetNextWrongAssessmentAnswer();
 							}
 							break;
-						case (int)StateManager.InteractionStates.INTERACTION_ASSESSMENTCORRECTLETTER_ONSYLLABLEDCORRECTLY:
+						case (int)InteractionStates.INTERACTION_ASSESSMENTCORRECTLETTER_ONSYLLABLEDCORRECTLY:
 							// The second blank is used here because the first was filled in the
 							// practice state.
 							SelectAndDragLetterToBlank(this.test_assessmentAnswers[_currentAnswer], this.test_targetAssessmentBlank.IndividualLetters[this.test_targetAssessmentBlank._secondBlank].Location);
@@ -739,7 +771,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 		}
 		#endregion
 		#region STATE_ASSESSMENTFIRSTINCORRECTLETTER
-		[StateAttribute((int)StateManager.States.STATE_ASSESSMENTFIRSTINCORRECTLETTER)]
+		[StateAttribute((int)AssessmentFirstIncorrectState)]
 		public void AssessmentFirstIncorrect_State()
 		{
 			if( _automation.CheckToEndActivity() == true )
@@ -763,7 +795,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 					QuaviTix.Point endPoint;
 					switch (_currentInteraction)
 					{
-						case (int)StateManager.InteractionStates.INTERACTION_ASSESSMENTFIRSTINCORRECTLETTER_INTRO:
+						case (int)InteractionStates.INTERACTION_ASSESSMENTFIRSTINCORRECTLETTER_INTRO:
 							_automation.VerifyFlow(StateManager.State, _currentInteraction);
 							if( _correctAnswerExpected )
 							{
@@ -792,7 +824,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 								}
 							}
 							break;
-						case (int)StateManager.InteractionStates.INTERACTION_ASSESSMENTFIRSTINCORRECTLETTER_ONINCORRECTANSWER:
+						case (int)InteractionStates.INTERACTION_ASSESSMENTFIRSTINCORRECTLETTER_ONINCORRECTANSWER:
 							// If the first blank is already shown as filled, the wrong letter is
 							// aimed at the second blank instead.
 							endPoint = this.test_targetAssessmentBlank.IndividualLetters[this.test_targetAssessmentBlank._firstBlank].Location;
@@ -815,7 +847,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 		}
 		#endregion
 		#region STATE_ASSESSMENTSECONDINCORRECTLETTER
-		[StateAttribute((int)StateManager.States.STATE_ASSESSMENTSECONDINCORRECTLETTER)]
+		[StateAttribute((int)AssessmentSecondIncorrectState)]
 		public void AssessmentSecondIncorrect_State()
 		{
 			if( _automation.CheckToEndActivity() == true )
@@ -839,7 +871,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 					QuaviTix.Point endPoint;
 					switch (_currentInteraction)
 					{
-						case (int)StateManager.InteractionStates.INTERACTION_ASSESSMENTSECONDINCORRECTLETTER_INTRO:
+						case (int)InteractionStates.INTERACTION_ASSESSMENTSECONDINCORRECTLETTER_INTRO:
 							_automation.VerifyFlow(StateManager.State, _currentInteraction);
 							if( _correctAnswerExpected )
 							{
@@ -866,7 +898,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 								}
 							}
 							break;
-						case (int)StateManager.InteractionStates.INTERACTION_ASSESSMENTSECONDINCORRECTLETTER_ONINCORRECTANSWER:
+						case (int)InteractionStates.INTERACTION_ASSESSMENTSECONDINCORRECTLETTER_ONINCORRECTANSWER:
 							endPoint = this.test_targetAssessmentBlank.IndividualLetters[this.test_targetAssessmentBlank._firstBlank].Location;
 							if(this.test_targetAssessmentBlank.PartiallyFilledWord1.Visible == true)
 								endPoint = this.test_targetAssessmentBlank.IndividualLetters[this.test_targetAssessmentBlank._secondBlank].Location;
@@ -887,7 +919,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 		}
 		#endregion
 		#region STATE_ASSESSMENTTHIRDINCORRECTLETTER
-		[StateAttribute((int)StateManager.States.STATE_ASSESSMENTTHIRDINCORRECTLETTER)]
+		[StateAttribute((int)AssessmentThirdIncorrectState)]
 		public void AssessmentThirdIncorrect_State()
 		{
 			if( _automation.CheckToEndActivity() == true )
@@ -911,7 +943,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 					QuaviTix.Point endPoint;
 					switch (_currentInteraction)
 					{
-						case (int)StateManager.InteractionStates.INTERACTION_ASSESSMENTTHIRDINCORRECTLETTER_INTRO:
+						case (int)InteractionStates.INTERACTION_ASSESSMENTTHIRDINCORRECTLETTER_INTRO:
 							_automation.VerifyFlow(StateManager.State, _currentInteraction);
 							if( _correctAnswerExpected )
 							{
@@ -932,7 +964,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 								}
 							}
 							break;
-						case (int)StateManager.InteractionStates.INTERACTION_ASSESSMENTTHIRDINCORRECTLETTER_ONINCORRECTANSWER:
+						case (int)InteractionStates.INTERACTION_ASSESSMENTTHIRDINCORRECTLETTER_ONINCORRECTANSWER:
 							endPoint = this.test_targetAssessmentBlank.IndividualLetters[this.test_targetAssessmentBlank._firstBlank].Location;
 							if(this.test_targetAssessmentBlank.PartiallyFilledWord1.Visible == true)
 								endPoint = this.test_targetAssessmentBlank.IndividualLetters[this.test_targetAssessmentBlank._secondBlank].Location;
@@ -953,7 +985,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 		}
 		#endregion
 		#region STATE_ASSESSMENTFORCEDCORRECTLETTER
-		[StateAttribute((int)StateManager.States.STATE_ASSESSMENTFORCEDCORRECTLETTER)]
+		[StateAttribute((int)AssessmentForcedCorrectState)]
 		public void AssessmentForcedCorrect_State()
 		{
 			if( _automation.CheckToEndActivity() == true )
@@ -976,7 +1008,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 					}
 					switch (_currentInteraction)
 					{
-						case (int)StateManager.InteractionStates.INTERACTION_ASSESSMENTFORCEDCORRECTLETTER_INTRO:
+						case (int)InteractionStates.INTERACTION_ASSESSMENTFORCEDCORRECTLETTER_INTRO:
 							_automation.VerifyFlow(StateManager.State, _currentInteraction);
 
 							// If every correct letter is already marked used, none is chosen.
@@ -992,7 +1024,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 								}
 							}
 							break;
-						case (int)StateManager.InteractionStates.INTERACTION_ASSESSMENTFORCEDCORRECTLETTER_ONSYLLABLEDCORRECTLY:
+						case (int)InteractionStates.INTERACTION_ASSESSMENTFORCEDCORRECTLETTER_ONSYLLABLEDCORRECTLY:
 							SelectAndDragLetterToBlank(this.test_assessmentAnswers[_currentAnswer], this.test_targetAssessmentBlank.IndividualLetters[this.test_targetAssessmentBlank._secondBlank].Location);
 							break;
 						default:
@@ -1010,7 +1042,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 		}
 		#endregion
 		#region STATE_ASSESSMENTCOMPLETEDWORD
-		[StateAttribute((int)StateManager.States.STATE_ASSESSMENTCOMPLETEDWORD)]
+		[StateAttribute((int)AssessmentCompletedWordState)]
 		public void AssessmentCompletedWord_State()
 		{
 			if( _automation.CheckToEndActivity() == true )
@@ -1033,7 +1065,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 					}
 					switch (_currentInteraction)
 					{
-						case (int)StateManager.InteractionStates.INTERACTION_ASSESSMENTCOMPLETEDWORD_INTRO:
+						case (int)InteractionStates.INTERACTION_ASSESSMENTCOMPLETEDWORD_INTRO:
 							_automation.VerifyFlow(StateManager.State, _currentInteraction);
 							break;
 						default:
@@ -1051,7 +1083,7 @@ namespace SelvoVel.Test_SilabasPicaPica
 		}
 		#endregion
 		#region STATE_REWARD
-		[StateAttribute((int)StateManager.States.STATE_REWARD)]
+		[StateAttribute((int)RewardState)]
 		public void Reward_State()
 		{
 			if( _automation.CheckToEndActivity() == true )
@@ -1074,10 +1106,10 @@ namespace SelvoVel.Test_SilabasPicaPica
 					}
 					switch (_currentInteraction)
 					{
-						case (int)StateManager.InteractionStates.INTERACTION_REWARD_INTRO:
+						case (int)InteractionStates.INTERACTION_REWARD_INTRO:
 							_automation.VerifyFlow(StateManager.State, _currentInteraction);
 							break;
-						case (int)StateManager.InteractionStates.INTERACTION_REWARD_LASTINTERACTION:
+						case (int)InteractionStates.INTERACTION_REWARD_LASTINTERACTION:
 							if(_posted == false)
 							{
 								// Posting is spread over four frames, one step per call: verify

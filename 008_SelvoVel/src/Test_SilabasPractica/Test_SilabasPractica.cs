@@ -153,7 +153,7 @@ namespace SelvoVel.Test_SilabasPractica
                                     // This rectangle is the 695 by 600 area starting at the
                                     // origin, in screen coordinates. Baseline images were captured
                                     // with this size, so changing it breaks every comparison.
-                                    var screenshotResolution = new Rect(0, 0, 695f, 600f); //overlap of deviceTouchPoints in test mode
+                                    var screenshotResolution = new UnityEngine.Rect(0, 0, 695f, 600f); //overlap of deviceTouchPoints in test mode
 
                                     _imageName = "TestImage";
                                     _automation.TakeScreenshot(ScreenshotDone, screenshotResolution);

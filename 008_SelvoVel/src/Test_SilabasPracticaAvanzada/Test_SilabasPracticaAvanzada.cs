@@ -8,11 +8,9 @@ using Lanvania.Automation;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex.Attributes;
-using ValneRex.Controls;
 using ValneRex.Framework;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using ValneRex.Enums;
 
 using UnityEngine;
 using SelvoVel.SilabasPracticaAvanzada;
@@ -767,23 +765,23 @@ namespace SelvoVel.Test_SilabasPracticaAvanzada
 			// The expected order of states, each at interaction 0, is checked against VerifyFlow
 			// calls as the lesson runs. Its contents depend on the test mode, so it has to be
 			// built after SetupAutomation.
-			_automation.Flow.Add(string.Format("{0}.0", StateManager.State_1_IntroPart1), false);
-			_automation.Flow.Add(string.Format("{0}.0", StateManager.State_2_IntroPart2), false);
-			_automation.Flow.Add(string.Format("{0}.0", StateManager.State_3_LightUp), false);
-			_automation.Flow.Add(string.Format("{0}.0", StateManager.State_4_Listen), false);
-			_automation.Flow.Add(string.Format("{0}.0", StateManager.State_5_Play), false);
+			_automation.Flow.Add(string.Format("{0}.0", IntroPart1), false);
+			_automation.Flow.Add(string.Format("{0}.0", IntroPart2), false);
+			_automation.Flow.Add(string.Format("{0}.0", LightUpPart1), false);
+			_automation.Flow.Add(string.Format("{0}.0", Listen), false);
+			_automation.Flow.Add(string.Format("{0}.0", Play), false);
 			
 			// Only the modes that answer wrongly on purpose expect the Incorrect state in the
 			// flow.
 			if(_automation.TestMode == TestModes.ForVisualMocks || _automation.TestMode == TestModes.VideoExtraction || _automation.TestMode == TestModes.DataCollection)
-				_automation.Flow.Add(string.Format("{0}.0", StateManager.State_6_Incorrect), false);
+				_automation.Flow.Add(string.Format("{0}.0", Incorrect), false);
 		
-			_automation.Flow.Add(string.Format("{0}.0", StateManager.State_7_LightUpPart2), false);
-			_automation.Flow.Add(string.Format("{0}.0", StateManager.State_8_End), false);
+			_automation.Flow.Add(string.Format("{0}.0", LightUpPart2), false);
+			_automation.Flow.Add(string.Format("{0}.0", End), false);
 		
 			// Only the modes that always answer correctly expect the Win state after End.
 			if(_automation.TestMode == TestModes.ForVideoSplitting || _automation.TestMode == TestModes.GenerateTTSFiles)
-				_automation.Flow.Add(string.Format("{0}.0", StateManager.State_9_Win), false);
+				_automation.Flow.Add(string.Format("{0}.0", Win), false);
 		}
 	}
 }

@@ -1,8 +1,6 @@
 using System;
 using SelvoVel.SilabasYAplausos;
 using Lanvania.Automation;
-using Lanvania.Automation.Attributes;
-using Lanvania.Automation.Controller;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex.Attributes;
@@ -23,7 +21,7 @@ namespace SelvoVel.Test_SilabasYAplausos
     [AutomationActivityTest]
     public class Test_SilabasYAplausos
         :
-        SilabasYAplausos
+        SilabasYAplausos.SilabasYAplausos
     {
         /// <summary>
         /// Allowed error in milliseconds, plus or minus 10 s, between measured and expected video
@@ -42,6 +40,25 @@ namespace SelvoVel.Test_SilabasYAplausos
         private readonly IAutomationDetector _automationDetector;
         private bool replayVideoDone = false;
         private bool videoReallyPlayedAgain = false;
+
+        // The activity's one state, and the interactions of it that the checks below act on: its
+        // start, the buttons disabled, the video made (Play), played, ended, the instructions and
+        // the wait for the child.
+        private enum States
+        {
+            Task = ActivityState
+        }
+
+        private enum TaskState
+        {
+            WaitForVideo = 0,
+            ReplayVideoReady = 1,
+            Victory = 10,
+            VerifyVideo1_Start = 11,
+            VerifyVideo2_Playing = 12,
+            VerifyVideo3_End = 13,
+            Done = 14
+        }
         /// <summary>
         /// Initializes a new instance of the <see cref="Test_SilabasYAplausos" /> class.
         /// </summary>

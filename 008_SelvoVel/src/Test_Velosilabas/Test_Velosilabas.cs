@@ -5,7 +5,6 @@ using ValneRex.Attributes;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Sprites;
-using ValneRex.Sprites.Particles;
 using ValneRex.Static;
 using System;
 using System.Linq;

@@ -1,5 +1,4 @@
 using SelvoVel.VocabularioAcademicoIntroduccion;
-using Lanvania.Activities3D;
 using Lanvania.Automation;
 using QuaviTix;
 using ValneRex;
@@ -515,7 +514,7 @@ namespace SelvoVel.Test_VocabularioAcademicoIntroduccion
             // no new click is issued until the following interaction.
             if (this._automation.Controller.IsProcessingClick)
             {
-                this._automation.Controller.ReleaseMouseButton(MouseButtons.Left, true);
+                this._automation.Controller.ReleaseMouseButton(0, true);
                 this._automation.State += 1;
             }
             else
@@ -531,29 +530,29 @@ namespace SelvoVel.Test_VocabularioAcademicoIntroduccion
                         // state compares this value against StateManager.State and fails the test
                         // on a mismatch.
                         this._expectedState = 4;
-                        this._automation.Controller.ClickOnSprite(test_button1, true, MouseButtons.Left, 0.0f, 0.0f, 10, null);
+                        this._automation.Controller.ClickOnSprite(test_button1, true, 0, 0.0f, 0.0f, 10, null);
                         break;
                     case 1:
                         this._logger.Info(string.Format("            @@@@@@@@  PRESSING BUTTON 2  @@@@@@@@"), false);
                         // Clicking the definition button should lead to state 5 (HearAndSeeDef).
                         this._expectedState = 5;
-                        this._automation.Controller.ClickOnSprite(test_button2, true, MouseButtons.Left, 0.0f, 0.0f, 10, null);
+                        this._automation.Controller.ClickOnSprite(test_button2, true, 0, 0.0f, 0.0f, 10, null);
                         break;
                     case 2:
                         this._logger.Info(string.Format("            @@@@@@@@  PRESSING BUTTON 3  @@@@@@@@"), false);
                         // Clicking the sentence button should lead to state 6 (HearAndSeeSent).
                         this._expectedState = 6;
-                        this._automation.Controller.ClickOnSprite(test_button3, true, MouseButtons.Left, 0.0f, 0.0f, 10, null);
+                        this._automation.Controller.ClickOnSprite(test_button3, true, 0, 0.0f, 0.0f, 10, null);
                         break;
                     case 3:
                         this._logger.Info(string.Format("            @@@@@@@@  PRESSING QUESTIONMARK  @@@@@@@@"), false);
                         // The question mark and record clicks set no _expectedState, because
                         // states 7 to 9 never check it.
-                        this._automation.Controller.ClickOnSprite(this.test_questionMarkText, true, MouseButtons.Left, 0.0f, 0.0f, 10, null);
+                        this._automation.Controller.ClickOnSprite(this.test_questionMarkText, true, 0, 0.0f, 0.0f, 10, null);
                         break;
                     case 4:
                         this._logger.Info(string.Format("            @@@@@@@@  PRESSING RECORD  @@@@@@@@"), false);
-                        this._automation.Controller.ClickOnSprite(this.test_recordingButton, true, MouseButtons.Left, 0.0f, 0.0f, 10, null);
+                        this._automation.Controller.ClickOnSprite(this.test_recordingButton, true, 0, 0.0f, 0.0f, 10, null);
                         break;
                 }
             }

@@ -7,6 +7,7 @@ using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.UI;
 using ValneRex.Sprites;
+using Lanvania.Automation;
 
 namespace SelvoVel.Test_VocabularioComico
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using SelvoVel.VocabularioDeLecturaIntroduccion;
 using Lanvania.Automation;
-using Lanvania.Automation.Common;
-using Lanvania.Automation.Enums;
 using QuaviTix;
 using QuaviTix.Extensions;
 using ValneRex;
@@ -13,8 +11,6 @@ using ValneRex.Enum.Automation;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Sprites;
-using ValneRex.Sprites.UI;
-using ValneRex.Sprites.Brushes;
 
 namespace SelvoVel.Test_VocabularioDeLecturaIntroduccion
 {
@@ -112,7 +108,7 @@ namespace SelvoVel.Test_VocabularioDeLecturaIntroduccion
                             // The script dictionary is taken only when one exists and the test
                             // type does not carry the Script flag.
                             if (_automation.Script != null &&
-                                ((_automation.TestType & TestScriptTypes.Script) != TestScriptTypes.Script))
+                                ((_automation.TestType & TestTypes.Script) != TestTypes.Script))
                             {
                                 _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
                                 listScriptString = _automation.Script;
@@ -581,7 +577,7 @@ namespace SelvoVel.Test_VocabularioDeLecturaIntroduccion
                 if (IsTouchScreen)
                     _automation.Controller.ClickOnSprite(test_keyboardSprite.GetKeyButton(c.ToLanvaniaKeyCode()), true);
                 else
-                    _automation.Controller.SendKey(c, KeyboardEvent.Down);
+                    _automation.Controller.SendKey(c, KeyboardEvent.Changed);
                 
             }
         }

@@ -4,13 +4,10 @@ using System;
 using UnityEngine;
 using QuaviTix;
 using SelvoVel.VocalesPractica;
-using ValneRex.Activities;
 using ValneRex.Attributes;
-using ValneRex.Main;
 using ValneRex.Framework;
 using ValneRex.Primitives;
 using Lanvania.Automation;
-using Lanvania.Automation.UI;
 using Lanvania.Automation.Interface;
 using ValneRex.Sprites;
 
@@ -72,6 +69,16 @@ namespace SelvoVel.Test_VocalesPractica
 			private bool _firstWrongAnswerDone = false;
 			private bool _secondWrongAnswerDone = false;
 
+			/// <summary>
+			/// The steps of MakeSelections, kept in _automation.State.
+			/// </summary>
+			private static class AutomationStates
+			{
+				public const int PlayLikeKid = 0;
+				public const int SelectCorrectAnswer = 1;
+				public const int ClickCheckMark = 2;
+			}
+
 		#endregion
 
         #region Activity Constructor
@@ -96,20 +103,20 @@ namespace SelvoVel.Test_VocalesPractica
 
             // The expected order of states that VerifyFlow and VerifyFlowAtEnd compare against.
             // Each entry is "state.interaction", here always interaction 0.
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.SplashScreen));
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.Introduction));
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.Question_State));
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.Correct_State));
+            _automation.Flow.Add(string.Format("{0}.0", (int)SplashScreen));
+            _automation.Flow.Add(string.Format("{0}.0", (int)IntroductionState));
+            _automation.Flow.Add(string.Format("{0}.0", (int)QuestionState));
+            _automation.Flow.Add(string.Format("{0}.0", (int)CorrectState));
 
             // In-class trials answer correctly at once, so the two incorrect-answer states are
             // expected only in the other modes.
             if(_automation.TestMode == TestModes.Schedule || _automation.TestMode == TestModes.Workshop)
 			{
-	            _automation.Flow.Add(string.Format("{0}.0", (int)States.FirstIncorrect));
-	            _automation.Flow.Add(string.Format("{0}.0", (int)States.SecondIncorrect));
+	            _automation.Flow.Add(string.Format("{0}.0", (int)FirstIncorrectState));
+	            _automation.Flow.Add(string.Format("{0}.0", (int)SecondIncorrectState));
 			}
 			    
-            _automation.Flow.Add(string.Format("{0}.0", (int)States.End_State));
+            _automation.Flow.Add(string.Format("{0}.0", (int)EndState));
         }
         #endregion
 
@@ -118,7 +125,7 @@ namespace SelvoVel.Test_VocalesPractica
 		/// <summary>
 		///   Custom states to perform automation on.
 		/// </summary>
-		[State((int) States.SplashScreen)]
+		[State((int) SplashScreen)]
 		public void SplashScreen_State()
 		{
 			// If this is an auto-restart and there were too many errors, just end this round of the test.
@@ -168,7 +175,7 @@ namespace SelvoVel.Test_VocalesPractica
 			}
 		}
 		
-		[State((int) States.Introduction)]
+		[State((int) IntroductionState)]
 		public void Introduction_State()
 		{
 			if (_automation.CheckToEndActivity()) { LetsGo(); return; }
@@ -212,7 +219,7 @@ namespace SelvoVel.Test_VocalesPractica
 			}
 		}
 		
-		[State((int) States.Question_State)]
+		[State((int) QuestionState)]
 		public void Question_State()
 		{
 			if (_automation.CheckToEndActivity()) { LetsGo(); return; }
@@ -261,7 +268,7 @@ namespace SelvoVel.Test_VocalesPractica
 			}
 		}
 		
-		[State((int) States.Correct_State)]
+		[State((int) CorrectState)]
 		public void Correct_State()
 		{
 			if (_automation.CheckToEndActivity()) { LetsGo(); return; }
@@ -311,7 +318,7 @@ namespace SelvoVel.Test_VocalesPractica
 			}
 		}
 		
-		[State((int) States.FirstIncorrect)]
+		[State((int) FirstIncorrectState)]
 		public void FirstIncorrect_State()
 		{
 			if (_automation.CheckToEndActivity()) { LetsGo(); return; }
@@ -366,7 +373,7 @@ namespace SelvoVel.Test_VocalesPractica
 			}
 		}
 		
-		[State((int) States.SecondIncorrect)]
+		[State((int) SecondIncorrectState)]
 		public void SecondIncorrect_State()
 		{
 			if (_automation.CheckToEndActivity()) { LetsGo(); return; }
@@ -419,7 +426,7 @@ namespace SelvoVel.Test_VocalesPractica
 			}
 		}
 		
-		[State((int) States.End_State)]
+		[State((int) EndState)]
 		public void End_State()
 		{
 			if (_automation.CheckToEndActivity()) { LetsGo(); return; }
@@ -500,7 +507,7 @@ namespace SelvoVel.Test_VocalesPractica
 		                
 						if( _automation.Controller.IsProcessingClick )
 						{
-							_automation.Controller.ReleaseMouseButton(MouseCursor.Left);
+							_automation.Controller.ReleaseMouseButton(0);
 							// The comparison happens after the release, so the last audio button
 							// is fully clicked before vowel selection begins. With 3 buttons, the
 							// change comes after the release that follows the click on index 2.
@@ -522,7 +529,7 @@ namespace SelvoVel.Test_VocalesPractica
 					{
 						if( _automation.Controller.IsProcessingClick )
 						{
-							_automation.Controller.ReleaseMouseButton(MouseCursor.Left);
+							_automation.Controller.ReleaseMouseButton(0);
 							_automation.State = AutomationStates.ClickCheckMark;
 						}
 						else
@@ -578,7 +585,7 @@ namespace SelvoVel.Test_VocalesPractica
 					{
 						if( _automation.Controller.IsProcessingClick )
 						{
-			                _automation.Controller.ReleaseMouseButton(MouseCursor.Left);
+			                _automation.Controller.ReleaseMouseButton(0);
 			                
 			                // A wrong answer sends the flow back to choosing, so the next pick is
 			                // made in the same question.

@@ -260,6 +260,15 @@ namespace Lanvania.Automation
         SimCLI          = 0x0004,
         Custom1         = 0x0008,
         Custom2         = 0x0010,
-        Student         = 0x0020
+        Student         = 0x0020,
+        // The run types for which the Spanish tests leave their script unread.
+        Automated       = 0x0040,
+        Generate        = 0x0080,
+        DrawBoxParty    = 0x0100,
+        Initial         = 0x0200,
+        FirstRun        = 0x0400,
+        Script          = 0x0800,
+        Error           = 0x1000,
+        FlowOnly        = 0x2000
     }
 }
