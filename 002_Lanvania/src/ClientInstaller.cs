@@ -1,5 +1,6 @@
 using Assets.Plugins.Uniject.Cloud;
 using Assets.Plugins.Uniject.Implementation;
+using Assets.Source;
 using Assets.Source.Framework;
 using Assets.Source.Framework.Factories;
 using Assets.Source.Framework.ServerCommunication;
@@ -11,6 +12,7 @@ using Lanvania.Framework.ServerCommunication;
 using Lanvania.Mercury;
 using QuaviTix;
 using SelvoVel;
+using SelvoVel.Framework;
 using SelvoVel.Media;
 using SelvoVel.PopupWindow;
 using SelvoVel.Sprites;
@@ -31,7 +33,8 @@ using ILogger = ValneRex.Framework.ILogger;
 
 /// <summary>
 /// The global bindings of the main scene, installed by the CompositionRoot on "InjectionRoot".
-/// The program runs in menu mode: no server is bound. Managers, bars and screens that every
+/// The login and a student's session go to the engine (its address is the EngineAddress setting);
+/// without a logged-in student the program runs in menu mode. Managers, bars and screens that every
 /// activity shares are single, and each concrete class is bound as well as its interfaces where
 /// callers ask for the class, so both get the same instance.
 /// </summary>
@@ -89,6 +92,7 @@ public class ClientInstaller : MonoInstaller
         Container.Bind<ICacheContainer>().ToSingle<NoopCacheContainer>();
         // The web clients report their requests to the loading progress.
         Container.Bind<INetworkEvents>().ToSingle<NetworkLoadingProgress>();
+        Container.Bind<IProgress>().ToSingle<NetworkLoadingProgress>();
         Container.Bind<IWebClientFactory>().ToSingle<WebClientFactorySwitcher>();
         Container.Bind<IRestClientFactory>().ToSingle<UnityRestClientFactory>();
 
@@ -102,6 +106,7 @@ public class ClientInstaller : MonoInstaller
         Container.Bind<ProductConfigurator>().ToSingle<ProductConfigurator>();
         Container.Bind<IProductFeatureInfo>().ToSingle<ProductConfigurator>();
         Container.Bind<IUrlActivityLoader>().ToSingle<UrlActivityLoader>();
+        Container.Bind<IActivitySpecificDataBuilder>().ToSingle<ActivitySpecificDataBuilder>();
 
         // Session, sign-in state and events.
         Container.Bind<ICloudSiteCodeProvider>().ToSingle<PreferencesCloudSiteCodeProvider>();
@@ -124,8 +129,29 @@ public class ClientInstaller : MonoInstaller
         Container.Bind<ILatencyMonitor>().ToSingle<NoopLatencyMonitor>();
         Container.Bind<IProblemNotifier>().ToSingle<EndUserProblemNotifier>();
         Container.Bind<IAnalytics>().ToSingle<NoopAnalytics>();
-        // No server in menu mode: the uploader keeps the recordings.
-        Container.Bind<IRecordingsUploader>().ToMethod(c => new RecordingsUploader(null));
+        Container.Bind<IRecordingsUploader>().ToSingle<RecordingsUploader>();
+
+        // Login and the student's session: the engine's clients, the cloud's login beside them
+        // (a stored cloud site code selects it), the demo activation and single sign-on.
+        Container.Bind<AuthenticationManager>().ToSingle<AuthenticationManager>();
+        Container.Bind<EngineLogin>().ToSingle<EngineLogin>();
+        Container.Bind<EngineFunctions>().ToSingle<EngineFunctions>();
+        Container.Bind<IEngineProxy>().ToTransient<EngineProxy>();
+        Container.Bind<EngineLoginAdapter>().ToSingle<EngineLoginAdapter>();
+        Container.Bind<ICloudClientIdProvider>().ToSingle<CloudClientIdProvider>();
+        Container.Bind<IOAuthTokenInfo>().ToSingle<OAuthTokenInfo>();
+        Container.Bind<CloudLogin>().ToSingle<CloudLogin>();
+        Container.Bind<IServerLogin>().ToMethod(c => new EngineOrCloudDetector(c.Resolve<EngineLoginAdapter>(), c.Resolve<CloudLogin>(),
+            c.Resolve<IPreferences>(), c.Resolve<ICloudSiteCodeProvider>()));
+        Container.Bind<IServerCommunication>().ToSingle<EngineCommunicationAdapter>();
+        Container.Bind<IDemoAuthorization>().ToSingle<DemoAuthorization>();
+        Container.Bind<ISingleSignOnDetails>().ToSingle<SingleSignOnDetails>();
+        Container.Bind<ISingleSignOnLoginDetails>().ToSingle<SingleSignOnLoginDetails>();
+        Container.Bind<IStudentDataProvider>().ToSingle<LocalStudentDataProvider>();
+        Container.Bind<IStudentData>().ToSingle<StudentData>();
+        // No media server: Initial downloads media only in Smart caching mode, and this player
+        // streams (UnityApplication.CachingMode), so the login's caching step has nothing to start.
+        Container.Bind<IPreGameAction>().ToInstance(null);
 
         // Media. The lists of media files come from Resources.
         Container.Bind<IImlFileList>().ToSingle<IMLFileList>();
@@ -179,13 +205,14 @@ public class ClientInstaller : MonoInstaller
         Container.Bind<PauseScreen>().ToSingle<PauseScreen>();
         Container.Bind<IPauseScreen>().ToSingle<PauseScreen>();
         Container.Bind<IPreferenceScreen>().ToSingle<NoopPreferenceScreen>();
+        // The loading screen the sequenced session's overlay shows between activities.
+        Container.Bind<ILoadingScreen>().ToSingle<NoopLoadingScreen>();
         Container.Bind<ClientDebugInfo>().ToSingle<ClientDebugInfo>();
         Container.Bind<ITroubleshootingInfo>().ToSingle<ClientDebugInfo>();
 
         // The screen components' factories; ActivityComponentModule asks whether this is an
         // automation run. The lab client and the tests it runs drive the program through scripted
-        // input and keyboard, and one automation run serves all their activities. There is no
-        // server here, so the client menu ends no session.
+        // input and keyboard, and one automation run serves all their activities.
         var automationDetector = new AutomationDetector(Container.Resolve<IApplication>());
         Container.Bind<IAutomationDetector>().ToInstance(automationDetector);
         if (automationDetector.IsAutomation)
@@ -196,7 +223,6 @@ public class ClientInstaller : MonoInstaller
             Container.Bind<IAutomationControl>().ToSingle<AutomationControl>();
             Container.Bind<AutomationTestLogger>().ToSingle<AutomationTestLogger>();
             Container.Bind<IAutomation>().ToSingle<Automation>();
-            Container.Bind<IServerCommunication>().ToInstance(null);
         }
         Container.Install<ActivityComponentModule>();
 

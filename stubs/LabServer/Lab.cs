@@ -1,6 +1,6 @@
 // Stand-in for the automation lab server: on loopback it registers lab devices, hands out its jobs one by one, takes
 // the log lines and the screenshots the devices send (an image is compared with the first one saved under its name),
-// and collects one result per job.
+// and collects one result per job. The program's servers (stubs/Servers, with its students.json) run beside it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,6 +11,7 @@ using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
 using System.Xml.Linq;
+using Servers;
 
 namespace LabServer
 {
@@ -22,6 +23,7 @@ namespace LabServer
         private readonly Dictionary<string, string> _machineNames = new Dictionary<string, string>();
         private readonly Dictionary<string, byte[]> _savedImages = new Dictionary<string, byte[]>();
         private readonly List<LabResult> _results = new List<LabResult>();
+        private readonly ProgramServers _servers = new ProgramServers(Roster.Read(Path.Combine(AppContext.BaseDirectory, "students.json")));
         private readonly object _lock = new object();
         private int _handedOut;
 
@@ -79,11 +81,13 @@ namespace LabServer
             _listener.Prefixes.Add("http://" + Address + "/");
             _listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
+            _servers.Start();
         }
 
         /// <summary>
         /// Points the program at this lab: the AutomationLab setting in the program's own settings file
-        /// (client_settings.json in its persistent data folder), keeping the file's other settings.
+        /// (client_settings.json in its persistent data folder), keeping the file's other settings; and at
+        /// the servers beside it (its engine address and web proxy).
         /// </summary>
         public void WriteClientSettings(string persistentDataPath)
         {
@@ -91,10 +95,12 @@ namespace LabServer
             var settings = File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)).AsObject() : new JsonObject();
             settings["AutomationLab"] = Address;
             File.WriteAllText(path, settings.ToJsonString());
+            _servers.WriteClientSettings(persistentDataPath);
         }
 
         public void Dispose()
         {
+            _servers.Dispose();
             if (_listener.IsListening)
             {
                 _listener.Stop();

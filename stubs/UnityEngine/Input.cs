@@ -1,4 +1,4 @@
-// Stand-in for Unity 5's UnityEngine.Input: the mouse as the host sets it through StandIn.PlayerLoop; there is no keyboard, so no key is ever pressed.
+// Stand-in for Unity 5's UnityEngine.Input: the mouse and the typed text as the host sets them through StandIn.PlayerLoop; no key is ever held or pressed.
 namespace UnityEngine
 {
     public sealed class Input
@@ -7,6 +7,8 @@ namespace UnityEngine
         private static readonly bool[] _heldLastFrame = new bool[3];
         private static readonly bool[] _down = new bool[3];
         private static readonly bool[] _up = new bool[3];
+        internal static string _typed = string.Empty;
+        private static string _inputString = string.Empty;
 
         public static Vector3 mousePosition { get; internal set; }
 
@@ -25,9 +27,12 @@ namespace UnityEngine
             return _up[button];
         }
 
+        /// <summary>
+        /// The text typed in this frame ('\n' is Enter).
+        /// </summary>
         public static string inputString
         {
-            get { return string.Empty; }
+            get { return _inputString; }
         }
 
         public static bool anyKey
@@ -153,6 +158,8 @@ namespace UnityEngine
                 _up[i] = !_held[i] && _heldLastFrame[i];
                 _heldLastFrame[i] = _held[i];
             }
+            _inputString = _typed;
+            _typed = string.Empty;
         }
     }
 }

@@ -2,7 +2,7 @@
 // ClientInstaller and CompositionRoot), which get Awake as they are added, then runs one frame after another (Start
 // comes with the first) until the program calls Application.Quit or standard input ends. Its argument is the launch URL,
 // Application.absoluteURL. Each line "x y" of standard input is a click of the left mouse button at that point of the
-// 800 by 600 window, counted from its top left.
+// 800 by 600 window, counted from its top left; a line "type <text>" types the text into the focused field and presses Enter.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -38,7 +38,14 @@ namespace UnityPlayer
                 string line;
                 if (lines.TryTake(out line))
                 {
-                    Click(line);
+                    if (line.StartsWith("type ", StringComparison.Ordinal))
+                    {
+                        Type(line.Substring(5));
+                    }
+                    else
+                    {
+                        Click(line);
+                    }
                 }
                 else
                 {
@@ -89,6 +96,15 @@ namespace UnityPlayer
             PlayerLoop.SetMouseButton(0, true);
             RunFrame();
             PlayerLoop.SetMouseButton(0, false);
+            RunFrame();
+        }
+
+        /// <summary>
+        /// Types the text and Enter in one frame.
+        /// </summary>
+        public static void Type(string text)
+        {
+            PlayerLoop.TypeText(text + "\n");
             RunFrame();
         }
 

@@ -11,7 +11,6 @@ using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Framework;
 using ValneRex.Media;
-using ValneRex.Net;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using ValneRex.Static;
@@ -202,7 +201,7 @@ namespace SelvoVel.Initial
 
         private readonly string[] _specialUsers =
         {
-            "automationclient@schoolapp.example",
+            "automationclient@mail.example",
             "demo"
         };
 

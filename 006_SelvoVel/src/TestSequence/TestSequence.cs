@@ -1,11 +1,10 @@
+using Automation = Lanvania.Automation;
 using ValneRex.Attributes;
 using ValneRex.Event;
-using ValneRex.Database;
 using System.Collections.Generic;
 using Lanvania.Framework.ServerCommunication;
 using ValneRex.Enum;
 using System;
-using ValneRex.Assets;
 using global::System.Collections;
 using ValneRex.Framework;
 using ValneRex.Primitives;

@@ -1,11 +1,8 @@
+using Automation = Lanvania.Automation;
 using ValneRex.Attributes;
-using ValneRex.Database;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Primitives;
-using ValneRex.Services;
-using ValneRex.Input;
-using ValneRex.Assets;
 using ValneRex.Event;
 using ValneRex.Enum;
 
@@ -21,7 +18,7 @@ namespace SelvoVel.TestSequence__Cloud
     public class TestSequence__Cloud: Activities.TestSequence.TestSequence
 
     {
-        public TestSequence__Cloud(ActivityDependencies dependencies, Automation.IAutomation auto, IDateTime dateTime, IPreferences preferences, Framework.ServerCommunication.IServerCommunication serverCommunication, global::IActivityLoader activityLoader) : 
+        public TestSequence__Cloud(ActivityDependencies dependencies, Automation.IAutomation auto, IDateTime dateTime, IPreferences preferences, Lanvania.Framework.ServerCommunication.IServerCommunication serverCommunication, global::IActivityLoader activityLoader) : 
                 base(dependencies, auto, dateTime, preferences, serverCommunication, activityLoader)
         {
 			

@@ -6,13 +6,50 @@ using ValneRex.Attributes;
 using ValneRex.Enum.Automation;
 using ValneRex.Framework;
 using ValneRex.Primitives;
-using StateManager = SelvoVel.Framework.StateManager;
 
 namespace SelvoVel.Test_Initial
 {
     [AutomationActivityTest]
     public class Test_Initial : Initial.Initial
     {
+        /// <summary>
+        /// Initial's state numbers, by the names this test gives them.
+        /// </summary>
+        private static class States
+        {
+            public const int Intro = IntroState;
+            public const int EngineAuthenticationScreen = EngineAuthenticationScreenState;
+            public const int CacheMedia = CacheMediaState;
+            public const int RequestMicrophonePermission = RequestMicrophonePermissionState;
+            public const int LoginScreen = LoginScreenState;
+        }
+
+        /// <summary>
+        /// The test's own steps (the automation state), one after the other from where a screen's
+        /// scripted entry starts (98) to the clean-up after a failed attempt (108, after step 107);
+        /// a run starts at Begin. The address screen's steps share the numbers of the login
+        /// screen's.
+        /// </summary>
+        private static class Steps
+        {
+            public const int Begin = 0;
+            public const int ClickedOnEngine = 98;
+            public const int ClickedOnUsername = 98;
+            public const int WaitingForScreenToLoad = 99;
+            public const int ClickedOnLoginVerifyUsername = 100;
+            public const int EngineTextHasFocus = 101;
+            public const int UsernameTextHasFocus = 101;
+            public const int WaitForScreenToLoad2 = 102;
+            public const int WaitForWindowToCloseBeforeEnteringPassword = 102;
+            public const int ClickedOnPassword = 103;
+            public const int WaitForPasswordTextbox = 104;
+            public const int PasswordTextHasFocus = 105;
+            public const int LoginAttemptStarted = 106;
+            public const int CleanUp = 108;
+            public const int UsernameFieldDidNotTypeCorrn = 109;
+            public const int LogOut = 110;
+        }
+
         private IAutomation _automation;
         /// <summary>
         /// Proxies the shared automation end-test flag so this class and the automation object
@@ -176,7 +213,7 @@ namespace SelvoVel.Test_Initial
 
                             case Steps.EngineTextHasFocus:
                                 // A missing address fails the test and ends the run through
-                                // Test_Sequence with Test set to "end". State still advances
+                                // TestSequence with Test set to "end". State still advances
                                 // below, so the following steps can run on later ticks.
                                 if (_automation.Script != null && _automation.Script.ContainsKey("engineAddress"))
                                 {
@@ -198,7 +235,7 @@ namespace SelvoVel.Test_Initial
                                     {
                                         data.Add("Test", "end");
                                     }
-                                    LetsGo("Test_Sequence", 0, data);
+                                    LetsGo("TestSequence", 0, data);
                                 }
                                 _automation.State++;
                                 _started = _dateTime.Now;
@@ -274,8 +311,8 @@ namespace SelvoVel.Test_Initial
                                 {
                                     data2.Add("Test", "end");
                                 }
-                                // Ends the run by going to Test_Sequence with Test set to "end".
-                                LetsGo("Test_Sequence", 0, data2);
+                                // Ends the run by going to TestSequence with Test set to "end".
+                                LetsGo("TestSequence", 0, data2);
                                 break;
 						}
 					    break;
@@ -363,7 +400,7 @@ namespace SelvoVel.Test_Initial
                                 break;
                             case Steps.UsernameTextHasFocus:  // insert username
                                 // A missing username fails the test and ends the run through
-                                // Test_Sequence. State still advances below.
+                                // TestSequence. State still advances below.
                                 if (_automation.Script != null && _automation.Script.ContainsKey("username"))
                                 {
                                     _logger.Info(string.Format("Typing username: {0}", _automation.Script["username"]));
@@ -382,7 +419,7 @@ namespace SelvoVel.Test_Initial
                                     {
                                         data.Add("Test", "end");
                                     }
-                                    LetsGo("Test_Sequence", 0, data);
+                                    LetsGo("TestSequence", 0, data);
                                 }
                                 _automation.State++;
                                 _started = _dateTime.Now;
@@ -516,7 +553,7 @@ namespace SelvoVel.Test_Initial
                                     {
                                         data.Add("Test", "end");
                                     }
-                                    LetsGo("Test_Sequence", 0, data);
+                                    LetsGo("TestSequence", 0, data);
                                 }
                                 break;
                             case Steps.UsernameFieldDidNotTypeCorrn:

@@ -17,7 +17,8 @@ namespace ValneRex.Enum
         Student = 1 << 0,
         Teacher = 1 << 1, // REMAX-1783 - Teacher report login
         None = 0,
-        Name = 1 << 2,
+        // A login by the name typed at the login screen: the server tells a student from a teacher.
+        Name = Student | Teacher,
         StudentOrTeacher = Student | Teacher,
         Both = Student | Teacher,
         Demo = 1 << 3,

@@ -1,4 +1,4 @@
-// Stand-in for Unity 5's player loop (UnityEngine.StandIn.PlayerLoop): the host runs the scene one frame at a time, sets the launch URL and the mouse state that Input reports, and sees when the program asks to quit.
+// Stand-in for Unity 5's player loop (UnityEngine.StandIn.PlayerLoop): the host runs the scene one frame at a time, sets the launch URL and the mouse state and typed text that Input reports, and sees when the program asks to quit.
 namespace UnityEngine.StandIn
 {
     public static class PlayerLoop
@@ -65,6 +65,14 @@ namespace UnityEngine.StandIn
         public static void SetMouseButton(int button, bool held)
         {
             Input._held[button] = held;
+        }
+
+        /// <summary>
+        /// Types the text: the next frame reports it as Input.inputString ('\n' is Enter).
+        /// </summary>
+        public static void TypeText(string text)
+        {
+            Input._typed = text;
         }
     }
 }

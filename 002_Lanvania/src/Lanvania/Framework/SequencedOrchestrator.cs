@@ -6,9 +6,7 @@ using SelvoVel.SpanishUnityReviewMenu;
 using SelvoVel.UnityReviewMenu;
 using QuaviTix;
 using QuaviTix.Tasks;
-using Lanvania.Espanol;
 using Lanvania.Framework.ServerCommunication;
-using Lanvania.Framework.ServerCommunication.RequestDefinitions;
 using ValneRex;
 using ValneRex.Framework;
 using ValneRex.Manager;
@@ -217,7 +215,7 @@ namespace Lanvania.Framework
 		    ActivityLoader.GetNextActivity(activityResult.NextActivity, activityResult.NextDataset, playImmediately: true, activitySpecificData: activityResult.ActivitySpecificData, timesThrough: activityResult.TimesThrough);
 		}
 
-	    protected void LogActivityStart(string activityName, short dataSet, Dictionary<string, string> activitySpecificData) {
+	    protected void LogActivityStart(string activityName, short dataSet = 0, Dictionary<string, string> activitySpecificData = null) {
 	        if (activitySpecificData != null) {
 	            // Pairs are logged as {key,value} joined with "; ", for example {a,1}; {b,2}.
 	            var activitySpecificString = string.Join("; ", activitySpecificData.Select(x => "{" + x.Key + "," + x.Value + "}").ToArray());

@@ -13,7 +13,8 @@ using UnityEngine;
 namespace Uniject.Impl
 {
     /// <summary>
-    /// One request on the .NET web stack, sent through the proxy named by the WebProxy preference.
+    /// One request on the .NET web stack, sent through the proxy named by the WebProxy preference
+    /// (local addresses are reached directly).
     /// The request starts at construction and completes on a worker thread, where all three events
     /// are raised. Only text, bytes and pictures can be read from the reply.
     /// </summary>
@@ -33,7 +34,7 @@ namespace Uniject.Impl
 
             var handler = new HttpClientHandler
             {
-                Proxy = new WebProxy(preferences.GetString("WebProxy")),
+                Proxy = new WebProxy(preferences.GetString("WebProxy"), true),
                 UseProxy = true
             };
             _httpClient = new HttpClient(handler);

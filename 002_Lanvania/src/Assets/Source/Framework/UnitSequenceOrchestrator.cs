@@ -15,7 +15,6 @@ namespace Assets.Source.Framework
     using Lanvania.Framework;
     using QuaviTix.Tasks;
     using Uniject.Impl;
-    using Data;
 
     public class UnitSequenceOrchestrator : SequencedOrchestrator
     {

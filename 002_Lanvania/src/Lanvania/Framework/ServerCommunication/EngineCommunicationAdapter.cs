@@ -6,6 +6,7 @@ using Lanvania.Framework.Rest;
 using ValneRex;
 using ValneRex.Framework;
 using ValneRex.Static;
+using ValneRex.WireEntities.ActivityCompleted;
 
 
 namespace Lanvania.Framework.ServerCommunication
