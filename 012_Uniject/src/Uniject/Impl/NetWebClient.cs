@@ -13,8 +13,7 @@ using UnityEngine;
 namespace Uniject.Impl
 {
     /// <summary>
-    /// One request on the .NET web stack, sent through the proxy named by the WebProxy preference
-    /// (local addresses are reached directly).
+    /// One request on the .NET web stack, sent through the proxy named by the WebProxy preference.
     /// The request starts at construction and completes on a worker thread, where all three events
     /// are raised. Only text, bytes and pictures can be read from the reply.
     /// </summary>
@@ -34,7 +33,7 @@ namespace Uniject.Impl
 
             var handler = new HttpClientHandler
             {
-                Proxy = new WebProxy(preferences.GetString("WebProxy"), true),
+                Proxy = new WebProxy(preferences.GetString("WebProxy")),
                 UseProxy = true
             };
             _httpClient = new HttpClient(handler);
