@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Lanvania.Automation.Interface;
 using Lanvania.Framework;
+using Lanvania.Framework.ServerCommunication;
 using QuaviTix.Extensions;
 using QuaviTix.Tasks;
 using SelvoVel;
@@ -17,8 +18,8 @@ using ILogger = ValneRex.Framework.ILogger;
 /// <summary>
 /// The main scene's activity loader. On Start it loads the application, takes the activity and
 /// dataset from the launch URL (and reads the program's settings), loads the global media and then
-/// the first activity. Each activity
-/// runs under a MenuOrchestrator. A new activity replaces the running one at the next frame, so a
+/// the first activity. Each activity runs under a MenuOrchestrator; a logged-in student's session
+/// goes on with the activity the server gives. A new activity replaces the running one at the next frame, so a
 /// request made from inside the running activity's callbacks does not dispose it while they run.
 /// </summary>
 public class ActivityContainer : MonoBehaviour, IActivityLoader
@@ -31,6 +32,8 @@ public class ActivityContainer : MonoBehaviour, IActivityLoader
     [Inject] private ILogger _logger;
     [Inject] private IAutomationDetector _automationDetector;
     [Inject] private ISettingsProcessor _settingsProcessor;
+    [Inject] private IAuthenticationInfo _authenticationInfo;
+    [Inject] private IServerCommunication _serverCommunication;
 
     private ActivityFactory _activityFactory;
     private IActivity _activity;
@@ -82,11 +85,29 @@ public class ActivityContainer : MonoBehaviour, IActivityLoader
     }
 
     /// <summary>
-    /// In menu mode there is no curriculum sequence: the next activity is the product's menu, or
-    /// the automation client menu in an automation run.
+    /// A logged-in student's session goes on with the activity the server gives (a failed answer
+    /// goes back to the login). In menu mode there is no curriculum sequence: the next activity is
+    /// the product's menu, or the automation client menu in an automation run.
     /// </summary>
     public void GetNextActivity()
     {
+        if (_authenticationInfo.IsStudentLoggedIn)
+        {
+            _serverCommunication.RequestActivityFromEngine().ContinueWith(task =>
+            {
+                var next = task.Result as ActivityRequestResult;
+                if (next == null || !next.Success)
+                {
+                    _logger.Error("ActivityContainer: The server gave no next activity, going back to the login screen");
+                    GetNextActivity("Initial", 0);
+                    return;
+                }
+
+                GetNextActivity(next.NextActivity, next.NextDataset, true, next.ActivitySpecificData, null, next.TimesThrough);
+            }, TaskContinuationOptions.ExecuteSynchronously);
+            return;
+        }
+
         if (_automationDetector.IsAutomation)
         {
             Persistent.LoadAutomationClientMenu();

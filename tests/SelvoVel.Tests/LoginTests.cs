@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Servers;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Program = UnityPlayer.Program;
+using ValneRex.Enum;
+using ValneRex.Manager;
+using ValneRex.Primitives;
+using ValneRex.Static;
+using Xunit;
+using Zenject;
+
+namespace SelvoVel.Tests
+{
+    /// <summary>
+    /// The program started without a launch URL, as the player starts it, with the servers' stand-in
+    /// on loopback that its settings point at: the login screen (Initial), a student's session and
+    /// its end. Each test leaves an empty scene and no session.
+    /// </summary>
+    public class LoginTests : IDisposable
+    {
+        /// <summary>
+        /// Thirty seconds of frames.
+        /// </summary>
+        private const int MaxFrames = 900;
+        private const int LoginScreenState = 5;
+
+        private readonly ProgramServers _servers;
+        private IStateManager _stateManager;
+        private DiContainer _container;
+
+        public LoginTests()
+        {
+            var ana = new RosterStudent { UserName = "ana", Password = "tiger", StudentName = "Ana Ruiz", FirstLanguage = "Spanish", SessionMinutes = 30 };
+            ana.Sequence.Add(new SequenceStep { Activity = "EndOfProduct", DataSet = 0 });
+            ana.Sequence.Add(new SequenceStep { Activity = "CongratulationsScreen", DataSet = 0 });
+            var roster = new Roster
+            {
+                Students = new List<RosterStudent> { ana, new RosterStudent { UserName = "ben", Password = "river", StudentName = "Ben Okafor", FirstLanguage = "English" } },
+                Teachers = new List<RosterUser> { new RosterUser { UserName = "mr.lee", Password = "apple" } }
+            };
+            _servers = new ProgramServers(roster);
+            _servers.Start();
+            _servers.WriteClientSettings(Application.persistentDataPath);
+        }
+
+        [Fact]
+        public void TheEndOfTheSessionReachesEndOfSession()
+        {
+            // Ben's session has no activity left.
+            LogIn("ben", "river");
+            RunUntil(() => IsRunning("EndOfSession"));
+
+            Assert.Contains("engine: ben next EndOfSession (data set 0)", _servers.Calls);
+        }
+
+        [Fact]
+        public void AWrongPasswordShowsTheLoginErrorAndStaysOnTheLoginScreen()
+        {
+            LogIn("ana", "lion");
+            RunUntil(() => _servers.Calls.Any(x => x.StartsWith("engine: login ana refused", StringComparison.Ordinal)));
+            var initial = (Initial.Initial)_stateManager.Activity;
+            RunUntil(() => initial.test_ErrorText.GetText().Length > 0);
+            Frames(30);
+
+            Assert.Equal("The user name or password is not correct. Please try again.", initial.test_ErrorText.GetText());
+            Assert.Same(initial, _stateManager.Activity);
+            Assert.Equal(LoginScreenState, _stateManager.State);
+        }
+
+        [Fact]
+        public void ARefusedDemoCodeKeepsTheDemoClosed()
+        {
+            // A name of "@" and a code asks the demo authorizer to open the demo on this device.
+            LogIn("@OPEN2DAY", "x");
+            RunUntil(() => _servers.Calls.Any(x => x.StartsWith("demo authorizer:", StringComparison.Ordinal)));
+            var initial = (Initial.Initial)_stateManager.Activity;
+            RunUntil(() => initial.test_ErrorText.GetText().Length > 0);
+
+            Assert.Contains("demo authorizer: code \"OPEN2DAY\" refused", _servers.Calls);
+            Assert.Equal("That demo code was not accepted.", initial.test_ErrorText.GetText());
+            Assert.False(_container.Resolve<IPreferences>().GetBoolean("DemoActivated"));
+            Assert.Equal(LoginScreenState, _stateManager.State);
+        }
+
+        public void Dispose()
+        {
+            foreach (var transform in UnityEngine.Object.FindObjectsOfType<Transform>())
+            {
+                if (transform != null && transform.parent == null)
+                {
+                    UnityEngine.Object.DestroyImmediate(transform.gameObject);
+                }
+            }
+            Persistent.SessionVariables.Remove("StartStudentResponse");
+            _servers.Dispose();
+        }
+
+        /// <summary>
+        /// Starts the program without a URL, waits for the login screen and types the name and the
+        /// password into its fields, the password with Enter.
+        /// </summary>
+        private void LogIn(string userName, string password)
+        {
+            PlayerLoop.SetAbsoluteUrl(string.Empty);
+            Persistent.NextActivity = "Initial";
+            Persistent.DataSet = 0;
+            _container = Program.LoadScene(null).GetComponent<CompositionRoot>().Container;
+            _stateManager = _container.Resolve<IStateManager>();
+            RunUntil(() => IsRunning("Initial") && _stateManager.State == LoginScreenState && _stateManager.Interaction > 5);
+
+            var initial = (Initial.Initial)_stateManager.Activity;
+            Click(initial.test_UsernameTextInput.ParentSprite.ScreenRect);
+            Program.Type(userName);
+            Click(initial.test_PasswordTextInput.ParentSprite.ScreenRect);
+            Program.Type(password);
+        }
+
+        private static void Click(QuaviTix.Rect rect)
+        {
+            Program.Click(string.Format(CultureInfo.InvariantCulture, "{0} {1}", rect.X + rect.Width / 2, rect.Y + rect.Height / 2));
+        }
+
+        private bool IsRunning(string activityName)
+        {
+            return _stateManager.Activity != null && _stateManager.Activity.ActivityName == activityName && _stateManager.State > 0;
+        }
+
+        private static void Frames(int count)
+        {
+            for (var frame = 0; frame < count; frame++)
+            {
+                Program.RunFrame();
+            }
+        }
+
+        private static void RunUntil(Func<bool> condition)
+        {
+            for (var frame = 0; !condition(); frame++)
+            {
+                Assert.True(frame < MaxFrames, "The condition did not hold within " + MaxFrames + " frames");
+                Program.RunFrame();
+            }
+        }
+    }
+}
