@@ -113,6 +113,9 @@ public class ClientInstaller : MonoInstaller
         Container.Bind<ITeacherSessionData>().ToSingle<TeacherSessionData>();
         Container.Bind<IHeartbeat>().ToSingle<Heartbeat>();
         Container.Bind<ISessionTimes>().ToSingle<SessionTimes>();
+        // What one activity leaves for the next; the static store is the one the scenes' own
+        // installers (DeloreanInstaller) bind, so both see the same data.
+        Container.Bind<IPreviousActivityData>().ToSingle<StaticPreviousActivityData>();
         Container.Bind<ApplicationGeneralEvents>().ToSingle<ApplicationGeneralEvents>();
         Container.Bind<IErrorMessage>().ToSingle<ErrorMessage>();
         Container.Bind<IClientNetworkInfo>().ToSingle<ClientNetworkInfo>();

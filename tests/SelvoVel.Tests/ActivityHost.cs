@@ -35,11 +35,11 @@ namespace SelvoVel.Tests
         /// <summary>
         /// Creates the activity as ActivityContainer does and starts it as its orchestrator does.
         /// </summary>
-        public Activity Start(string activityName)
+        public Activity Start(string activityName, int dataSet = 0)
         {
             Persistent.NextActivity = activityName;
-            Persistent.DataSet = 0;
-            var activity = _activityFactory.Create(activityName, 0);
+            Persistent.DataSet = dataSet;
+            var activity = _activityFactory.Create(activityName, dataSet);
             activity.StartActivityProcessing();
             return activity;
         }

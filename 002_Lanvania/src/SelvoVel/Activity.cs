@@ -269,6 +269,14 @@ namespace SelvoVel
             return TrackDownload(Factory.AudioFactory.Create(MediaSet, audioName, audioType, requirement), waitForDownload);
         }
 
+        /// <summary>
+        /// An audio of another media set than the activity's own.
+        /// </summary>
+        public IAudio InitializeAudio(IMediaSet mediaSet, string audioName, AudioType audioType = AudioType.L2, AudioRequirement requirement = AudioRequirement.Required, bool waitForDownload = true)
+        {
+            return TrackDownload(Factory.AudioFactory.Create(mediaSet, audioName, audioType, requirement), waitForDownload);
+        }
+
         public IAudio InitializeSfx(string audioName)
         {
             return InitializeAudio(audioName, AudioType.Sfx);
@@ -277,6 +285,17 @@ namespace SelvoVel
         public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true)
         {
             return TrackDownload(Factory.GraphicFactory.Create(MediaSet, mediaName, parent, readable), waitForDownload);
+        }
+
+        /// <summary>
+        /// A graphic that can be drawn on. It is disposed with the activity only when addToList is
+        /// set; otherwise the caller disposes it.
+        /// </summary>
+        public IDrawableGraphic InitializeDrawableGraphic(string mediaName, bool addToList = false)
+        {
+            var graphic = Factory.GraphicFactory.CreateDrawable(MediaSet, mediaName, false, Point.Origin);
+            StateManager.WaitFor(graphic.Download());
+            return addToList ? Track(graphic) : graphic;
         }
 
         public IVideo InitializeVideo(string videoName, ISprite parent = null, bool waitForDownload = true)
@@ -366,21 +385,16 @@ namespace SelvoVel
         }
 
         /// <summary>
-        /// A graphic that can be drawn on. With addToList it is disposed with the activity's other
-        /// sprites; otherwise its caller disposes it.
+        /// Booster, the guide character that walks in, points and speaks.
         /// </summary>
-        public IDrawableGraphic InitializeDrawableGraphic(string mediaName, ISprite parent = null, bool addToList = false, bool waitForDownload = true)
+        public IBooster InitializeBooster(bool waitForDownload = true)
         {
-            var graphic = Factory.GraphicFactory.CreateDrawable(MediaSet, mediaName, false, Point.Origin, parent);
-            if (addToList)
-            {
-                Track(graphic);
-            }
+            var booster = Track(Factory.BoosterFactory.Create(_dependencies.MediaSetFactory, StateManager, RandomFactory, AudioManager, Factory, MediaElementLoaderFactory));
             if (waitForDownload)
             {
-                StateManager.WaitFor(graphic.Download());
+                StateManager.WaitFor(new DownloadBoosterWaitEvent(booster));
             }
-            return graphic;
+            return booster;
         }
 
         public IPointer InitializePointer(string mediaName, ISprite parent = null, bool waitForDownload = true)
@@ -515,6 +529,22 @@ namespace SelvoVel
             });
         }
 
+        /// <summary>
+        /// A random index from 0 to max - 1, from the activity's random factory.
+        /// </summary>
+        protected int Random(int max)
+        {
+            return RandomFactory.Next(max);
+        }
+
+        /// <summary>
+        /// A random integer from min to max - 1, from the activity's random factory.
+        /// </summary>
+        protected int Random(int min, int max)
+        {
+            return RandomFactory.Next(min, max);
+        }
+
         #endregion
 
         #region Waiting
@@ -526,22 +556,6 @@ namespace SelvoVel
         public TimerWaitEvent Delay(int milliseconds, bool interruptible = true)
         {
             return new TimerWaitEvent(Factory.ActivityTimerFactory, milliseconds, interruptible);
-        }
-
-        /// <summary>
-        /// A random number from 0 up to, but not including, max.
-        /// </summary>
-        protected int Random(int max)
-        {
-            return RandomFactory.Next(max);
-        }
-
-        /// <summary>
-        /// A random number from min up to, but not including, max.
-        /// </summary>
-        protected int Random(int min, int max)
-        {
-            return RandomFactory.Next(min, max);
         }
 
         /// <summary>

@@ -231,7 +231,7 @@ namespace SelvoVel.DecodableBooks
 
                         if (_bookType == BookType.Decodable)
                         {
-                            AudioSequence clickHereToBeginSequence = InitializeAudioSequence(false);
+                            AudioSequence clickHereToBeginSequence = InitializeAudioSequence();
 
                             if (Book.Number <= 35 && !Book.IsReview)
                             {
@@ -797,7 +797,7 @@ namespace SelvoVel.DecodableBooks
                     break;
                 case 1:
                     NavBar.EnableButton(NavBarButton.Print);
-                    NavBar.LegacyShow(showNavBar: false);
+                    NavBar.LegacyShow(false);
 
                     AudioManager.Play(InitializeAudioSequence(AUDIO["DBS15"], AUDIO["DBS16"]));
                     break;
@@ -1080,9 +1080,11 @@ namespace SelvoVel.DecodableBooks
                 (BookSegment) Enum.Parse(typeof (BookSegment), GetActivitySpecific(SEGMENT_KEY, "Full"), true);
             _bookType = BookHelpers.GetDecodableBookType(_bookNumber);
 
-            // Only touch screens let the child interrupt narration.
-            BookOperations bookOperations = IsTouchScreen ? BookOperations.CanInterruptAudio : BookOperations.None;
-            PageVisibilityOptions pageVisibilityOptions = PageVisibilityOptions.Enabled |
+            // Only touch screens let the child interrupt narration. Every word of the book can be
+            // clicked to hear it, and the book has its glossary, in every mode. Each mode below also
+            // names itself, so the book loads that mode's media.
+            BookOperations bookOperations = (IsTouchScreen ? BookOperations.CanInterruptAudio : BookOperations.None) | BookOperations.EnableAudioForEveryWord | BookOperations.Glossary;
+            PageVisibilityOptions pageVisibilityOptions = PageVisibilityOptions.Cover | PageVisibilityOptions.Single | PageVisibilityOptions.Enabled |
                                                           PageVisibilityOptions.BufferEnabled;
             Point location = ORIGIN;
             switch (_bookMode)
@@ -1100,13 +1102,13 @@ namespace SelvoVel.DecodableBooks
                     }
                     break;
                 case BookMode.ReadStory:
-                    bookOperations |= BookOperations.AudioNavButtons;
+                    bookOperations |= BookOperations.Read | BookOperations.AudioNavButtons;
                     // Readable books split text at page breaks. Decodable books treat the page's
                     // words as one stretch.
                     bookOperations |= _bookType == BookType.Readable ? BookOperations.DefinePageBreaks : BookOperations.TrackWordRangeReadAsOneStretch;
                     break;
                 case BookMode.FindWord:
-                    bookOperations |= BookOperations.AutoHighlightWordsAsTheyAreTapped | BookOperations.NavigateWithinCurrentPage;
+                    bookOperations |= BookOperations.FindWord | BookOperations.AutoHighlightWordsAsTheyAreTapped | BookOperations.NavigateWithinCurrentPage;
                     if (_bookType == BookType.Decodable)
                     {
                         bookOperations |= BookOperations.HighlightRhymingWords | BookOperations.HighlightRhymingPhrases;
@@ -1118,7 +1120,7 @@ namespace SelvoVel.DecodableBooks
                     _bookScale = 0.8f;
                     _pageWidth = 640;
                     _pageHeight = 480;
-                    bookOperations |= BookOperations.Paginate | BookOperations.NavigateWithinCurrentPage | BookOperations.DisplayRhymes;
+                    bookOperations |= BookOperations.Record | BookOperations.Paginate | BookOperations.NavigateWithinCurrentPage | BookOperations.DisplayRhymes;
                     if (_bookType == BookType.Readable)
                     {
                         bookOperations |= BookOperations.DefinePageBreaks;
@@ -1132,7 +1134,7 @@ namespace SelvoVel.DecodableBooks
 
             Book = _bookFactory.Create(
                 _bookNumber, bookOperations, pageVisibilityOptions, _bookSegment,
-                true, "Books/DecodableBooks", null, _bookScale, pageOverride: _highestReadPage > 0? _highestReadPage + 1 : 0);
+                true, "Books/DecodableBooks", null, _bookScale, firstPage: _highestReadPage > 0? _highestReadPage + 1 : 0);
             Book.Location = _bookMode == BookMode.Record ? RECORD_BOOK_LOCATION : location;
             StateManager.WaitFor(Book.CreateBook());
 
@@ -2192,7 +2194,7 @@ namespace SelvoVel.DecodableBooks
                     if (_nextPage <= _endPage)
                     {
                         _isFirstPage = false;
-                        NavBar.LegacyHide(showNavBar: false);
+                        NavBar.LegacyHide(false);
                         TimeOutManager.Stop();
                         StateManager.GoToState(FTW_STATE_GO_TO_NEXT_PAGE);
                     }
@@ -2504,7 +2506,7 @@ namespace SelvoVel.DecodableBooks
                     break;
                 case 1:
                     NavBar.EnableButton(NavBarButton.Print);
-                    NavBar.LegacyShow(showNavBar: false);
+                    NavBar.LegacyShow(false);
                     break;
                 case 2:
                     StateManager.WaitFor(AudioManager.Play(new AudioSequence(AUDIO["DBS15"], AUDIO["DBS16"])));
@@ -2540,7 +2542,7 @@ namespace SelvoVel.DecodableBooks
                 case 2:
                     TimeOutManager.Start();
                     NavBar.EnableButton(NavBarButton.Start);
-                    NavBar.LegacyShow(showNavBar: false);
+                    NavBar.LegacyShow(false);
                     UserInput.Enable();
                     AudioManager.PlayInstruction(AUDIO["DBS129"]);
                     break;

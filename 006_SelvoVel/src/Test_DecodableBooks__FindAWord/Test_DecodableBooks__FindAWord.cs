@@ -5,7 +5,7 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
     using QuaviTix;
     using QuaviTix.DynamicDataPOCOs;
     using QuaviTix.Extensions;
-    using QuaviTix.Punctuation;
+    using static QuaviTix.Punctuation;
     using ValneRex.Attributes;
     using ValneRex.Components;
     using ValneRex.Factory;
@@ -85,12 +85,12 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
 
             // These entries are the "state.interaction" pairs that VerifyFlow and VerifyFlowAtEnd
             // check the run against. Every state here reports at interaction 0.
-            _automation.Flow.Add($"{(int)States.InitializationState}.0");
-            _automation.Flow.Add($"{(int)States.FTWIntroState}.0");
-            _automation.Flow.Add($"{(int)States.FTWGoToNextPage}.0");
-            _automation.Flow.Add($"{(int)States.ClickedCorrectWordFTW}.0");
-            _automation.Flow.Add($"{(int)States.LetsGoFTW}.0");
-            _automation.Flow.Add($"{(int)States.Printout}.0");
+            _automation.Flow.Add($"{DB_STATE_INIT}.0", false);
+            _automation.Flow.Add($"{FTW_STATE_INTRO}.0", false);
+            _automation.Flow.Add($"{FTW_STATE_GO_TO_NEXT_PAGE}.0", false);
+            _automation.Flow.Add($"{FTW_STATE_CORRECT}.0", false);
+            _automation.Flow.Add($"{FTW_STATE_LETS_GO}.0", false);
+            _automation.Flow.Add($"{FTW_STATE_PRINT}.0", false);
             
             // These were copied from there respective PromptForWords
             if (DataSet <= 62)
@@ -99,20 +99,20 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
                 // mode clicks wrong words.
                 if (_automation.TestMode == TestModes.RunAlsoWithNoListenAvailable)
                 {
-                    _automation.Flow.Add($"{(int)States.ClickedIncorrectWordDecodableFTW}.0");
-                    _automation.Flow.Add($"{(int)States.ClickedSecondIncorrectWordFTW}.0");
+                    _automation.Flow.Add($"{DECODABLE_FTW_STATE_INCORRECT}.0", false);
+                    _automation.Flow.Add($"{FTW_STATE_INCORRECT2}.0", false);
                 }
-                _automation.Flow.Add($"{(int)States.PromptForWordDecodableFTW}.0");
+                _automation.Flow.Add($"{DECODABLE_FTW_STATE_PROMPT}.0", false);
             }
             else
             {
                 if (_automation.TestMode == TestModes.RunAlsoWithNoListenAvailable)
                 {
-                    _automation.Flow.Add($"{(int)States.ClickedSecondIncorrectWordFTW}.0");
-                    _automation.Flow.Add($"{(int)States.ClickedIncorrectWordReadableFTW}.0");
-                    _automation.Flow.Add($"{(int)States.ClickedIncorrectWordReadableFTWFinish}.0");
+                    _automation.Flow.Add($"{FTW_STATE_INCORRECT2}.0", false);
+                    _automation.Flow.Add($"{READABLE_FTW_STATE_INCORRECT}.0", false);
+                    _automation.Flow.Add($"{READABLE_FTW_STATE_INCORRECT_FINISH}.0", false);
                 }
-                _automation.Flow.Add($"{(int)States.PromptForWordReadableFTW}.0");
+                _automation.Flow.Add($"{READABLE_FTW_STATE_PROMPT}.0", false);
             }
 
             // For these two datasets the end flag is set before any state runs, so the state
@@ -120,28 +120,28 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
             if (DataSet == 3001 || DataSet == 3003) _letsGo = true;
         }
 
-        [StateAttribute((int)States.InitializationState)]
+        [StateAttribute(DB_STATE_INIT)]
         public void State1()
         {
             _automation.EmptyAutomationState(base.InitializationState, StateManager.State,
                                              StateManager.Interaction);
         }
 
-        [StateAttribute((int)States.FTWIntroState)]
+        [StateAttribute(FTW_STATE_INTRO)]
         public void IntroFTW()
         {
             _automation.EmptyAutomationState(base.IntroFTW, StateManager.State,
                                              StateManager.Interaction);
         }
 
-        [StateAttribute((int)States.FTWGoToNextPage)]
+        [StateAttribute(FTW_STATE_GO_TO_NEXT_PAGE)]
         public void FTWGoToNextPage()
         {
             _automation.EmptyAutomationState(base.FTWGoToNextPage, StateManager.State,
                                              StateManager.Interaction);
         }
 
-        [StateAttribute((int)States.PromptForWordDecodableFTW)]
+        [StateAttribute(DECODABLE_FTW_STATE_PROMPT)]
         public void PromptForWordDecodableFTW()
         {
             if (_automation.CheckToEndActivity())
@@ -198,7 +198,7 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
             }
         }
         
-        [StateAttribute((int)States.PromptForWordReadableFTW)]
+        [StateAttribute(READABLE_FTW_STATE_PROMPT)]
         public void PromptForWordReadableFTW()
         {
             if (_automation.CheckToEndActivity())
@@ -223,7 +223,7 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
                 switch (_currentInteraction)
                 {
                     case 0:
-                        _cameFromState = (int)States.PromptForWordReadableFTW;
+                        _cameFromState = READABLE_FTW_STATE_PROMPT;
                         _automation.VerifyFlow(StateManager.State,
                                                _currentInteraction);
                         
@@ -252,7 +252,7 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
             }
         }
 
-        [StateAttribute((int)States.ClickedCorrectWordFTW)]
+        [StateAttribute(FTW_STATE_CORRECT)]
         public void ClickedCorrectWordFTW()
         {
             if (_automation.CheckToEndActivity())
@@ -286,13 +286,13 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
                         // incorrect-word state. Any other previous state fails the test, but the
                         // run goes on.
                         if (_automation.TestMode == TestModes.RunAlsoWithNoListenAvailable &&
-                            _cameFromState != (int)States.ClickedSecondIncorrectWordFTW)
+                            _cameFromState != FTW_STATE_INCORRECT2)
                         {
                             _logger.Error("Should be coming from incorrect state two, instead came from" +
                                           _cameFromState);
                             _passed = false;
                         }
-                        _cameFromState = (int)States.ClickedCorrectWordFTW;
+                        _cameFromState = FTW_STATE_CORRECT;
                         break;
                 }
             }
@@ -302,7 +302,7 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
             }
         }
         
-        [StateAttribute((int)States.ClickedIncorrectWordDecodableFTW)]
+        [StateAttribute(DECODABLE_FTW_STATE_INCORRECT)]
         public void ClickedIncorrectWordDecodableFTW()
         {
             if (_automation.CheckToEndActivity())
@@ -327,7 +327,7 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
                 switch (_currentInteraction)
                 {
                     case 0:
-                        _cameFromState = (int)States.ClickedIncorrectWordDecodableFTW;
+                        _cameFromState = DECODABLE_FTW_STATE_INCORRECT;
                         _automation.VerifyFlow(StateManager.State,
                                                _currentInteraction);
                         break;
@@ -346,14 +346,14 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
             }
         }
 
-        [StateAttribute((int)States.Printout)]
+        [StateAttribute(FTW_STATE_PRINT)]
         public void PrintoutFTW()
         {
             _automation.EmptyAutomationState(base.PrintoutFTW, StateManager.State,
                                              StateManager.Interaction);
         }
 
-        [StateAttribute((int)States.ClickedIncorrectWordReadableFTW)]
+        [StateAttribute(READABLE_FTW_STATE_INCORRECT)]
         public void ClickedIncorrectWordReadableFTW()
         {
             if (_automation.CheckToEndActivity())
@@ -378,7 +378,7 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
                 switch (_currentInteraction)
                 {
                     case 0:
-                        _cameFromState = (int)States.ClickedIncorrectWordReadableFTW;
+                        _cameFromState = READABLE_FTW_STATE_INCORRECT;
                         _automation.VerifyFlow(StateManager.State,
                                                _currentInteraction);
 
@@ -406,7 +406,7 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
             }
         }
 
-        [StateAttribute((int)States.ClickedIncorrectWordReadableFTWFinish)]
+        [StateAttribute(READABLE_FTW_STATE_INCORRECT_FINISH)]
         public void ClickedIncorrectWordReadableFTWFinish()
         {
             if (_automation.CheckToEndActivity())
@@ -449,7 +449,7 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
             }
         }
 
-        [StateAttribute((int)States.ClickedSecondIncorrectWordFTW)]
+        [StateAttribute(FTW_STATE_INCORRECT2)]
         public void ClickedSecondIncorrectWordFTW()
         {
             if (_automation.CheckToEndActivity())
@@ -474,7 +474,7 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
                 switch (_currentInteraction)
                 {
                     case 0:
-                        _cameFromState = (int)States.ClickedSecondIncorrectWordFTW;
+                        _cameFromState = FTW_STATE_INCORRECT2;
                         _automation.VerifyFlow(StateManager.State,
                                                _currentInteraction);
                         break;
@@ -495,7 +495,7 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
             }
         }
 
-        [StateAttribute((int)States.LetsGoFTW)]
+        [StateAttribute(FTW_STATE_LETS_GO)]
         public void LetsGoFTW()
         {
             if (_automation.CheckToEndActivity())
@@ -671,7 +671,7 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
             }
             else
             {
-                _automation.Controller.ReleaseMouseButton(reset: true);
+                _automation.Controller.ReleaseMouseButton(0, true);
             }
         }
 
@@ -753,7 +753,7 @@ namespace SelvoVel.Test_DecodableBooks__FindAWord
         {
             // Releasing as soon as the close press begins stops the held click from carrying over
             // into the next word click.
-            _automation.Controller.ReleaseMouseButton(reset: true);
+            _automation.Controller.ReleaseMouseButton(0, true);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace SelvoVel.Test_DecodableBooks__Record
 	/// base activity step, then drives the next simulated click from _automation.State.
 	/// </summary>
 	[AutomationActivityTestAttribute]
-	public class Test_DecodableBooks__Record : DecodableBooks
+	public class Test_DecodableBooks__Record : DecodableBooks.DecodableBooks
 	{
 		#region properties 
 
@@ -61,15 +61,15 @@ namespace SelvoVel.Test_DecodableBooks__Record
 			_automation.SetupAutomation(this);
 
 			// Setup flow list
-			_automation.Flow.Add(string.Format("{0}.0", (int) DecodableBooks_States.Initialization), false);
+			_automation.Flow.Add(string.Format("{0}.0", DB_STATE_INIT), false);
 			// Setup cover screen
-			_automation.Flow.Add(string.Format("{0}.0", (int) DecodableBooks_States.Intro_Reading_Request), false);
+			_automation.Flow.Add(string.Format("{0}.0", REC_STATE_COVER), false);
 			// Setup read
-			_automation.Flow.Add(string.Format("{0}.0", (int) DecodableBooks_States.Display_Page), false);
-			_automation.Flow.Add(string.Format("{0}.0", (int)DecodableBooks_States.Bad_Record), false);
-			_automation.Flow.Add(string.Format("{0}.0", (int)DecodableBooks_States.Play_Back), false);
+			_automation.Flow.Add(string.Format("{0}.0", REC_STATE_DISPLAY_PAGE), false);
+			_automation.Flow.Add(string.Format("{0}.0", REC_STATE_BAD_RECORD), false);
+			_automation.Flow.Add(string.Format("{0}.0", REC_STATE_PLAY_BACK), false);
 			// Setup Complete
-			_automation.Flow.Add(string.Format("{0}.0", (int)DecodableBooks_States.LetsGo), false);
+			_automation.Flow.Add(string.Format("{0}.0", STATE_LETS_GO), false);
 
 			// The step counter starts at 0 so the cover state can add Book_Show to the flow once.
 			_automation.State = 0;
@@ -79,7 +79,7 @@ namespace SelvoVel.Test_DecodableBooks__Record
 
 		#region states
 
-		[State((int)DecodableBooks_States.Initialization)]
+		[State(DB_STATE_INIT)]
 		public void InitializationState()
 		{
 			_automation.EmptyAutomationState(delegate
@@ -88,7 +88,7 @@ namespace SelvoVel.Test_DecodableBooks__Record
 			}, StateManager.State, StateManager.Interaction);
 		}
 
-		[State((int)DecodableBooks_States.Intro_Reading_Request)]
+		[State(REC_STATE_COVER)]
 		public void REC_STATE_COVER_1201()
 		{
 			_automation.EmptyAutomationState(delegate
@@ -102,14 +102,14 @@ namespace SelvoVel.Test_DecodableBooks__Record
 				// Only decodable books are expected to reach Book_Show, so only they add it to the
 				// flow. Otherwise VerifyFlowAtEnd would count it as unvisited.
 				if(_bookType == BookType.Decodable)
-					_automation.Flow.Add(string.Format("{0}.0", (int)DecodableBooks_States.Book_Show), false);
+					_automation.Flow.Add(string.Format("{0}.0", REC_STATE_END), false);
 				// Moving the step counter off 0 stops the Book_Show entry from being added again
 				// on later calls to this state.
 				_automation.State++;
 			}
 		}
 
-		[State((int)DecodableBooks_States.Display_Page)]
+		[State(REC_STATE_DISPLAY_PAGE)]
 		public void REC_STATE_DISPLAY_PAGE_1203()
 		{
 			// Once the automation asks to end, every state skips its own work and goes straight to
@@ -144,7 +144,7 @@ namespace SelvoVel.Test_DecodableBooks__Record
 						_automation.State = 0;
 						break;
 
-					case (int)DecodableBooks_InteractionIndex.ReadAndRec_Display_Page__Post_VO:
+					case 5: // ReadAndRec_Display_Page__Post_VO
 						ProcessPage();
 						break;
 				}
@@ -155,7 +155,7 @@ namespace SelvoVel.Test_DecodableBooks__Record
 			}
 		}
 
-		[State((int)DecodableBooks_States.Bad_Record)]
+		[State(REC_STATE_BAD_RECORD)]
 		public void REC_STATE_BAD_RECORD_1204()
 		{
 			if (_automation.CheckToEndActivity())
@@ -181,7 +181,7 @@ namespace SelvoVel.Test_DecodableBooks__Record
 					case 0:
 						_automation.VerifyFlow(StateManager.State, _currentInteraction);
 						break;
-					case (int)DecodableBooks_InteractionIndex.Bad_Record__Post_VO:
+					case 6: // Bad_Record__Post_VO
 						// A delay of exactly 200 ms means this bad-record prompt followed the
 						// short recording. Any other delay means the long one, which also moves on
 						// to the next step.
@@ -200,7 +200,7 @@ namespace SelvoVel.Test_DecodableBooks__Record
 						}
 
 						break;
-					case (int)DecodableBooks_InteractionIndex.Bad_Record__Page_Clicked:
+					case 7: // Bad_Record__Page_Clicked
 						ProcessPage();
 						break;
 				}
@@ -211,7 +211,7 @@ namespace SelvoVel.Test_DecodableBooks__Record
 			}
 		}
 
-		[State((int)DecodableBooks_States.Play_Back)]
+		[State(REC_STATE_PLAY_BACK)]
 		public void REC_STATE_PLAY_BACK_1205()
 		{
 			if (_automation.CheckToEndActivity())
@@ -240,7 +240,7 @@ namespace SelvoVel.Test_DecodableBooks__Record
 						// this page.
 						_turnPageTouchScreen = false;
 						break;
-					case (int)DecodableBooks_InteractionIndex.PlayBack__Post_VO:
+					case 11: // PlayBack__Post_VO
 						// Both recording checks must have fired by the time page 1 plays back.
 						// Otherwise the run fails here.
 						if (Book.CurrentPage == 1)
@@ -257,7 +257,7 @@ namespace SelvoVel.Test_DecodableBooks__Record
 							}
 						}
 						break;
-					case (int)DecodableBooks_InteractionIndex.PlayBack__Page_Clicked:
+					case 12: // PlayBack__Page_Clicked
 						TurnPage();
 						break;
 				}
@@ -268,7 +268,7 @@ namespace SelvoVel.Test_DecodableBooks__Record
 			}
 		}
 
-		[State((int) DecodableBooks_States.Book_Show)]
+		[State(REC_STATE_END)]
 		public void REC_STATE_END_1208()
 		{
 			_automation.EmptyAutomationState(delegate
@@ -277,7 +277,7 @@ namespace SelvoVel.Test_DecodableBooks__Record
 			}, StateManager.State, StateManager.Interaction);
 		}
 
-		[State((int) DecodableBooks_States.Print_Request)]
+		[State(REC_PRINT_STATE)]
 		public void REC_PRINT_STATE_1207()
 		{
 			_automation.EmptyAutomationState(delegate
@@ -286,7 +286,7 @@ namespace SelvoVel.Test_DecodableBooks__Record
 			}, StateManager.State, StateManager.Interaction);
 		}
 
-		[State((int) DecodableBooks_States.LetsGo)]
+		[State(STATE_LETS_GO)]
 		public void StateLetsGo()
 		{
 			// Handles the scenario where an exception was thrown before this state had a chance to remove all

@@ -992,7 +992,7 @@ namespace Assets.Source.Framework.Components.Implementation
 
             if(pageNumber == Cover)
             {
-                pageParams.PageData = new PageData { PageNumber = Cover };
+                pageParams.PageData = new PageData { PageNumber = Cover, TextBoxes = new List<TextBoxData>() };
                 pageParams.TitleLocation = _bookData.TitleLoc;
                 pageParams.AuthorLocation = _bookData.AuthorLoc;
                 pageParams.AuthorAudioFiles = _bookData.AuthorAudioFiles;
