@@ -7,7 +7,6 @@ using ValneRex.Attributes;
 using ValneRex.Components;
 using ValneRex.Enum;
 using ValneRex.Framework;
-using ValneRex.Framework.TestConfig;
 using ValneRex.Manager;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
