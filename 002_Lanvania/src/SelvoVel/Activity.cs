@@ -280,14 +280,6 @@ namespace SelvoVel
             return TrackDownload(Factory.AudioFactory.Create(mediaSet, audioName, audioType, requirement), waitForDownload);
         }
 
-        /// <summary>
-        /// An audio of another media set than the activity's own.
-        /// </summary>
-        public IAudio InitializeAudio(IMediaSet mediaSet, string audioName, AudioType audioType = AudioType.L2, AudioRequirement requirement = AudioRequirement.Required, bool waitForDownload = true)
-        {
-            return TrackDownload(Factory.AudioFactory.Create(mediaSet, audioName, audioType, requirement), waitForDownload);
-        }
-
         public IAudio InitializeSfx(string audioName)
         {
             return InitializeAudio(audioName, AudioType.Sfx);
@@ -332,17 +324,6 @@ namespace SelvoVel
         public IGraphic InitializeGraphic(IMediaSet mediaSet, string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true)
         {
             return TrackDownload(Factory.GraphicFactory.Create(mediaSet, mediaName, parent, readable), waitForDownload);
-        }
-
-        /// <summary>
-        /// A graphic that can be drawn on. It is disposed with the activity only when addToList is
-        /// set; otherwise the caller disposes it.
-        /// </summary>
-        public IDrawableGraphic InitializeDrawableGraphic(string mediaName, bool addToList = false)
-        {
-            var graphic = Factory.GraphicFactory.CreateDrawable(MediaSet, mediaName, false, Point.Origin);
-            StateManager.WaitFor(graphic.Download());
-            return addToList ? Track(graphic) : graphic;
         }
 
         public IVideo InitializeVideo(string videoName, ISprite parent = null, bool waitForDownload = true)
@@ -445,6 +426,24 @@ namespace SelvoVel
             drawableRectangle.Width = width;
             drawableRectangle.Height = height;
             return drawableRectangle;
+        }
+
+        /// <summary>
+        /// A graphic that can be drawn on. With addToList it is disposed with the activity's other
+        /// sprites; otherwise its caller disposes it.
+        /// </summary>
+        public IDrawableGraphic InitializeDrawableGraphic(string mediaName, ISprite parent = null, bool addToList = false, bool waitForDownload = true)
+        {
+            var graphic = Factory.GraphicFactory.CreateDrawable(MediaSet, mediaName, false, Point.Origin, parent);
+            if (addToList)
+            {
+                Track(graphic);
+            }
+            if (waitForDownload)
+            {
+                StateManager.WaitFor(graphic.Download());
+            }
+            return graphic;
         }
 
         /// <summary>
@@ -598,22 +597,6 @@ namespace SelvoVel
                 MediaSet.AddMediaRecords(task.Result.GetMediaRecords());
                 return task.Result;
             });
-        }
-
-        /// <summary>
-        /// A random index from 0 to max - 1, from the activity's random factory.
-        /// </summary>
-        protected int Random(int max)
-        {
-            return RandomFactory.Next(max);
-        }
-
-        /// <summary>
-        /// A random integer from min to max - 1, from the activity's random factory.
-        /// </summary>
-        protected int Random(int min, int max)
-        {
-            return RandomFactory.Next(min, max);
         }
 
         #endregion
