@@ -1788,8 +1788,8 @@ namespace SelvoVel.AffixAction
 
         /// <summary>
         /// This walks columns in prefix, root, suffix order and flashes the correct entry of the
-        /// first needed column not yet correct. It returns false when none is left, and callers
-        /// treat that as "the word is complete".
+        /// first needed column not yet correct, enabled and ungrayed so it can be pressed. It
+        /// returns false when none is left, and callers treat that as "the word is complete".
         /// </summary>
         private bool FlashNextCorrectPart()
         {
@@ -1802,7 +1802,7 @@ namespace SelvoVel.AffixAction
                     {
                         if (_columns[i].AffixList[j].Affix.GetText() == _columns[i].CorrectEntry)
                         {
-                            _columns[i].AffixList[j].Affix.Enable();
+                            _columns[i].AffixList[j].Affix.Enable(true);
                             _columns[i].AffixList[j].Affix.StartFlashing();
                             _columns[i].ColumnGraphic.Highlight();
                             result = true;

@@ -188,7 +188,7 @@ namespace SelvoVel.HiddenObjectsTemplate
                         _preQuestionAudios = new List<IAudio>();
                         foreach (AudioMedia instructionItem in preQuestNode.Value.AudioItems)
                         {
-                            if (instructionItem.ResolveNameTo == CommonTemplateActivityData.ResolveAudioTo.Name)
+                            if (instructionItem.ResolveNameTo == CommonTemplateActivityData.ResolveAudioTo.MediaName)
                                 _preQuestionAudios.Add(InitializeAudio(instructionItem.Name, instructionItem.AudioType,
                                     instructionItem.AudioRequirement, true));
                             else

@@ -50,8 +50,8 @@ namespace SelvoVel.HowToReadAStory
                     AddMediaFromAnotherMediaSet("Books_Global");
                     var bookType = IsTouchScreen ? BookOperations.BookTouchScreenMode : BookOperations.None;
                     bookType |= BookOperations.BookDisableVideoHintIfNotStartable;
-                    _book = _bookFactory.Create(dataSet: DataSet, bookVis: PageVisibilityOptions.VisiblePages, segment: BookSegment.Narration, hide: false, 
-                        book: BookData, mediaSet: MediaSet, bookScale: 1f, type:null, pageOffset: 0, options:bookType);
+                    _book = _bookFactory.Create(DataSet, bookType, PageVisibilityOptions.VisiblePages, BookSegment.Narration, true,
+                        BookData, MediaSet, 1f, null, 0);
 
                     StateManager.WaitFor(_book.CreateBook());
                     _splashScreen = InitializeVideo("SplashScreen");
@@ -314,7 +314,7 @@ namespace SelvoVel.HowToReadAStory
         /// </summary>
         private void HowToReadAStory_Pressed(object sender, ChoicePressEventArgs e)
         {
-            _page.TextBoxes[1].HighlightPhrase(e.ChoicePressed);
+            _page.TextBoxes[1].HighlightPhrase(e.ChoicePressed, 1);
             switch (e.ChoicePressed)
             {
                 case "We're":
@@ -341,7 +341,7 @@ namespace SelvoVel.HowToReadAStory
         private void AddHighlight(string word)
         {
             _page.TextBoxes[1].AddSelectablePhrase(word, 1, true, false);
-            _page.TextBoxes[1].HighlightPhrase(word);
+            _page.TextBoxes[1].HighlightPhrase(word, 1);
         }
     }
 }

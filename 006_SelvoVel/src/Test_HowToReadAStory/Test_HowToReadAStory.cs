@@ -12,7 +12,6 @@ using UnityEngine;
 using Point = QuaviTix.Point;
 using Rect = QuaviTix.Rect;
 using ILogger = ValneRex.Framework.ILogger;
-using Text = Lanvania.Activities3D.Internal.Text;
 
 namespace SelvoVel.Test_HowToReadAStory
 {
@@ -338,7 +337,7 @@ namespace SelvoVel.Test_HowToReadAStory
         public void ClickOnPoint(Point point)
         {
      
-                 if (_automation.Controller.IsMouseButtonPressed(MouseButton.Left))
+                 if (_automation.Controller.IsMouseButtonPressed(0))
                   {
                       _automation.Controller.ReleaseMouseButton();
                   }
@@ -353,7 +352,7 @@ namespace SelvoVel.Test_HowToReadAStory
         /// </summary>
         public void ClickOnWord(string word, int occurrence = 1)
         {
-            if (_automation.Controller.IsMouseButtonPressed(MouseButton.Left))
+            if (_automation.Controller.IsMouseButtonPressed(0))
             {
                 _automation.Controller.ReleaseMouseButton();
             }

@@ -8,7 +8,6 @@ using System;
 using ValneRex.Sprites;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
-using Lanvania.Automation.Controller;
 using QuaviTix;
 using ValneRex.Framework;
 using System.Collections.Generic;

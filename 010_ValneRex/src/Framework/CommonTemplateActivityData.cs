@@ -33,7 +33,9 @@ namespace ValneRex.Framework {
 			GetReady,
 			Normal,
 			Outro,
-			ProgressNormal
+			ProgressNormal,
+			Intro,
+			Introduction
 		};
 
 		public enum KnownAudioBundleIDs
@@ -80,6 +82,8 @@ namespace ValneRex.Framework {
 			, PlayAllSequentially
 			, PlayOnePerSceneInOrder
 			, PlayOneRandomly
+			, PlayOneItem
+			, StopInterruptions
 		}
 		#endregion
 		#region Fields

@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
+using ValneRex.Components;
 using SelvoVel.DecodableBooks;
 using ValneRex.Static;
 using Xunit;
@@ -6,11 +10,11 @@ using Xunit;
 namespace SelvoVel.Tests
 {
     [Collection("ActivityHost")]
-    public class BookCoverTests
+    public class BookTests
     {
         private readonly ActivityHost _host;
 
-        public BookCoverTests(ActivityHost host)
+        public BookTests(ActivityHost host)
         {
             _host = host;
         }
@@ -30,9 +34,12 @@ namespace SelvoVel.Tests
             {
                 using (var activity = _host.Start("DecodableBooks", 1))
                 {
-                    for (int i = 0; i < 2000 && activity.StateManager.State != pageState; i++)
+                    // The page turn runs on the clock, so the frames are spread over real time.
+                    var end = DateTime.Now.AddSeconds(30);
+                    while (activity.StateManager.State != pageState && DateTime.Now < end)
                     {
                         _host.Frames(1);
+                        Thread.Sleep(5);
                     }
 
                     Assert.Equal(pageState, activity.StateManager.State);
@@ -41,6 +48,25 @@ namespace SelvoVel.Tests
             finally
             {
                 Persistent.ActivitySpecific = null;
+            }
+        }
+
+        /// <summary>
+        /// HowToReadAStory's book has no cover and asks for no first page: it opens on page 1, and
+        /// page 1 is loaded with it, the page the tutorial works on.
+        /// </summary>
+        [Fact]
+        public void ABookWithoutCoverLoadsPageOne()
+        {
+            using (var activity = _host.Start("HowToReadAStory"))
+            {
+                for (int i = 0; i < 2000 && activity.StateManager.Interaction < 3; i++)
+                {
+                    _host.Frames(1);
+                }
+
+                var book = (IBook)typeof(ListenToAStory.ListenToAStory).GetField("_book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
+                Assert.True(book.Pages.ContainsKey(1));
             }
         }
     }
