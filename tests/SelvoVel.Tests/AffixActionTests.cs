@@ -1,0 +1,64 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using ValneRex.Sprites;
+using Xunit;
+
+namespace SelvoVel.Tests
+{
+    [Collection("ActivityHost")]
+    public class AffixActionTests
+    {
+        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+        private readonly ActivityHost _host;
+
+        public AffixActionTests(ActivityHost host)
+        {
+            _host = host;
+        }
+
+        /// <summary>
+        /// After the second wrong word every part is grayed and disabled; the correct part that
+        /// then flashes is the one the child must press, so it is enabled and no longer gray.
+        /// </summary>
+        [Fact]
+        public void TheFlashedCorrectPartCanBePressed()
+        {
+            using (var activity = _host.Start("AffixAction"))
+            {
+                var end = DateTime.Now.AddSeconds(30);
+                while ((activity.StateManager.State != 2 || activity.StateManager.Interaction < 3) && DateTime.Now < end)
+                {
+                    _host.Frames(1);
+                    Thread.Sleep(5);
+                }
+
+                var type = typeof(AffixAction.AffixAction);
+                var columns = ((IEnumerable)type.GetField("_columns", Private).GetValue(activity)).Cast<object>().ToList();
+                // As after a first wrong word: the columns the word needs are marked, then all are
+                // grayed as after the second.
+                foreach (var column in columns)
+                {
+                    column.GetType().GetProperty("NeedsThisColumn").SetValue(column, (string)Get(column, "CorrectEntry") != "");
+                    type.GetMethod("GrayColumn", Private).Invoke(activity, new[] { column });
+                }
+                Assert.True((bool)type.GetMethod("FlashNextCorrectPart", Private).Invoke(activity, null));
+
+                var flashed = columns.First(c => (bool)Get(c, "NeedsThisColumn") && !(bool)Get(c, "ChosenEntryIsCorrect"));
+                var correct = ((IEnumerable)Get(flashed, "AffixList")).Cast<object>()
+                    .Select(e => (IText)Get(e, "Affix"))
+                    .First(t => t.GetText() == (string)Get(flashed, "CorrectEntry"));
+                Assert.True(correct.IsEnabled);
+                Assert.False(correct.IsGrayed);
+            }
+        }
+
+        private static object Get(object item, string property)
+        {
+            return item.GetType().GetProperty(property).GetValue(item);
+        }
+    }
+}
