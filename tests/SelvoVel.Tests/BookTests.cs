@@ -69,5 +69,38 @@ namespace SelvoVel.Tests
                 Assert.True(book.Pages.ContainsKey(1));
             }
         }
+
+        /// <summary>
+        /// A word of a page is found on its page whatever its case, as the child sees it: "sat",
+        /// the second word of "Sam sat.", and "Sam" at the start of the line.
+        /// </summary>
+        [Fact]
+        public void APageFindsTheRectanglesOfItsWords()
+        {
+            Persistent.ActivitySpecific = new Dictionary<string, string> { { "Mode", "FindWord" } };
+            try
+            {
+                using (var activity = _host.Start("DecodableBooks", 1))
+                {
+                    var end = DateTime.Now.AddSeconds(30);
+                    while (activity.StateManager.State != DecodableBooks.DecodableBooks.DECODABLE_FTW_STATE_PROMPT && DateTime.Now < end)
+                    {
+                        _host.Frames(1);
+                        Thread.Sleep(5);
+                    }
+
+                    var book = (IBook)typeof(DecodableBooks.DecodableBooks).GetField("Book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
+                    var sam = book.Pages[1].GetWordRects("Sam");
+                    var sat = book.Pages[1].GetWordRects("sat");
+                    Assert.Single(sam);
+                    Assert.Single(sat);
+                    Assert.True(sat[0].X > sam[0].X);
+                }
+            }
+            finally
+            {
+                Persistent.ActivitySpecific = null;
+            }
+        }
     }
 }

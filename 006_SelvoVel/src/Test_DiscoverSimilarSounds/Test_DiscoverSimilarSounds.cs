@@ -43,7 +43,9 @@ namespace SelvoVel.Test_DiscoverSimilarSounds
 		private bool _passed = true;
 		private bool _posted = false;
 
-		private bool answerCorrect = true;
+		// Every mode but Correct submits the incorrect items first, as the flow expects: only Correct
+		// mode leaves the IncorrectAnswer state out.
+		private bool answerCorrect = false;
 		private bool correctAnswerExpected = true;
 
 		private  List<int> _correctItems;

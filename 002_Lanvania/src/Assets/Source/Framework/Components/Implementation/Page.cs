@@ -570,7 +570,8 @@ namespace Assets.Source.Framework.Components.Implementation
                 }
                 // Rects come back relative to the text object. The loop below moves them into
                 // screen coordinates.
-                Rect[] rects = text.GetTextRects(word, instance, stringIndex, false);
+                // The instance is the one found at stringIndex, matched ignoring case as above.
+                Rect[] rects = text.GetTextRects(word, 1, stringIndex, true);
                 for (int i = 0; i < rects.Length; i++)
                 {
                     rects[i].X += text.ScreenX;
