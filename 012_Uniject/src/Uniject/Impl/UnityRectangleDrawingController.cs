@@ -39,6 +39,19 @@ namespace Uniject.Impl
         }
 
         /// <summary>
+        /// The drawing surface takes the rectangle's size whenever it is sized, so a rectangle can be
+        /// painted on once it has a width and a height.
+        /// </summary>
+        public override void Resize(int width, int height)
+        {
+            base.Resize(width, height);
+            if (width > 0 && height > 0)
+            {
+                PrepareForDrawing(width, height);
+            }
+        }
+
+        /// <summary>
         /// Points are given from the top left, as on the stage.
         /// </summary>
         public bool Draw(QuaviTix.Point start, QuaviTix.Point end, QuaviTix.Color color, int brushRadius)
