@@ -17,7 +17,8 @@ namespace SelvoVel.CoolCars
     /// it among three words and confirms with the check mark. Each question belongs to one part of
     /// a car (colour, wheels, stripes, lights, spoiler); a word found by the student earns the
     /// choice of that part, a word found only after two misses (the answer is shown, then a helper
-    /// video) earns none. At the end the car the student built is shown, or the reward screen when
+    /// video) earns none. After the last question the student chooses the parts earned, one after
+    /// the other, in that order; then the car the student built is shown, or the reward screen when
     /// no part was earned.
     /// </summary>
     [ProductFeature(Product.Lanvania)]
@@ -56,6 +57,8 @@ namespace SelvoVel.CoolCars
         private int _selectedWordIndex;
         private int _firstTryCorrect;
         private bool _forced;
+        private readonly List<int> _earnedParts = new List<int>();
+        private int _partsChosen;
 
         private IGraphic _background;
         private IVideo _introVideo;
@@ -448,14 +451,11 @@ namespace SelvoVel.CoolCars
                     break;
                 case 2:
                     HideQuestion();
-                    if (_forced)
+                    if (!_forced)
                     {
-                        NextQuestion();
+                        _earnedParts.Add(_questionIndex);
                     }
-                    else
-                    {
-                        StateManager.GoToState((int)States.ChooseCarPart);
-                    }
+                    NextQuestion();
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -464,7 +464,7 @@ namespace SelvoVel.CoolCars
         }
 
         /// <summary>
-        /// The part of this question (the colour for the first, the spoiler for the fifth) is
+        /// The next part earned (the colour for the first question, the spoiler for the fifth) is
         /// offered in five kinds.
         /// </summary>
         [State((int)States.ChooseCarPart)]
@@ -506,7 +506,7 @@ namespace SelvoVel.CoolCars
 
         private string CarPartName
         {
-            get { return CarPartNames[_questionIndex % CarPartNames.Length]; }
+            get { return CarPartNames[_earnedParts[_partsChosen] % CarPartNames.Length]; }
         }
 
         private void PartPressed(int option)
@@ -537,7 +537,8 @@ namespace SelvoVel.CoolCars
                     }
                     _partButtons.Clear();
                     _car.Visible = false;
-                    NextQuestion();
+                    _partsChosen++;
+                    StateManager.GoToState(_partsChosen < _earnedParts.Count ? (int)States.ChooseCarPart : (int)States.RewardTransition);
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -619,7 +620,14 @@ namespace SelvoVel.CoolCars
                 _questionVideo = null;
             }
             _questionIndex++;
-            StateManager.GoToState(_questionIndex < _data.Questions.Count ? (int)States.PresentQuestion : (int)States.RewardTransition);
+            if (_questionIndex < _data.Questions.Count)
+            {
+                StateManager.GoToState((int)States.PresentQuestion);
+            }
+            else
+            {
+                StateManager.GoToState(_earnedParts.Any() ? (int)States.ChooseCarPart : (int)States.RewardTransition);
+            }
         }
 
         private void ShowLetsGo()
