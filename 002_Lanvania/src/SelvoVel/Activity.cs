@@ -447,6 +447,19 @@ namespace SelvoVel
             return graphic;
         }
 
+        /// <summary>
+        /// Booster, the guide character that walks in, points and speaks.
+        /// </summary>
+        public IBooster InitializeBooster(bool waitForDownload = true)
+        {
+            var booster = Track(Factory.BoosterFactory.Create(_dependencies.MediaSetFactory, StateManager, RandomFactory, AudioManager, Factory, MediaElementLoaderFactory));
+            if (waitForDownload)
+            {
+                StateManager.WaitFor(new DownloadBoosterWaitEvent(booster));
+            }
+            return booster;
+        }
+
         public IPointer InitializePointer(string mediaName, ISprite parent = null, bool waitForDownload = true)
         {
             return TrackDownload(Factory.GraphicFactory.CreatePointer(MediaSet, mediaName, parent), waitForDownload);
