@@ -12,8 +12,9 @@ namespace SelvoVel.MatchItUp
     /// <summary>
     /// A balloon carrying one word: its sprite with a highlight, its string, the pop animation and
     /// the word's audio and definition. It can wander around where it is or drift upwards, and a
-    /// press on it raises Pressed and is remembered (IntroPressed in the definition phase,
-    /// AnswerPressed in the game) until Reset.
+    /// press on it raises Pressed and is remembered: the first (IntroPressed) hears the
+    /// definition, a later one (AnswerPressed, until Reset) answers. A balloon held down stays
+    /// where it is.
     /// </summary>
     public class Balloon : IDisposable
     {
@@ -23,9 +24,11 @@ namespace SelvoVel.MatchItUp
         private const int WanderIntervalMs = 50;
 
         /// <summary>
-        /// How far a balloon strays from its place while it wanders in place.
+        /// How far a balloon bobs up and down from its place while it wanders in place, and the
+        /// steps one bob takes.
         /// </summary>
-        private const double WanderRadius = 6;
+        private const double WanderRadius = 4;
+        private const int WanderSteps = 60;
 
         /// <summary>
         /// Pixels a balloon rises per step at speed 0; each speed increment adds one more.
@@ -36,6 +39,8 @@ namespace SelvoVel.MatchItUp
         private Point _home;
         private Point _upwardsTarget;
         private bool _wanderingInPlace;
+        private int _wanderStep;
+        private bool _held;
         private double _riseStep;
 
         public IGraphic BalloonSprite { get; set; }
@@ -110,6 +115,8 @@ namespace SelvoVel.MatchItUp
             TightString.Visible = true;
             BalloonSprite.Disable();
             BalloonSprite.Pressed += OnBalloonPressed;
+            BalloonSprite.PressBegan += OnBalloonPressBegan;
+            BalloonSprite.PressEnded += OnBalloonPressEnded;
 
             _wanderTimer = timerFactory.Create(WanderIntervalMs, OnWanderTimer, true);
         }
@@ -197,6 +204,7 @@ namespace SelvoVel.MatchItUp
         public void StartWanderingInPlace()
         {
             _home = BalloonSprite.Location;
+            _wanderStep = RandomFactory.Next(WanderSteps);
             _wanderingInPlace = true;
             IsWanderingUpwards = false;
             _wanderTimer.Start();
@@ -242,13 +250,18 @@ namespace SelvoVel.MatchItUp
                 _wanderTimer.Dispose();
             }
             BalloonSprite.Pressed -= OnBalloonPressed;
+            BalloonSprite.PressBegan -= OnBalloonPressBegan;
+            BalloonSprite.PressEnded -= OnBalloonPressEnded;
             BalloonSprite.Dispose();
         }
 
+        /// <summary>
+        /// The first press hears the definition; every later one is an answer.
+        /// </summary>
         private void OnBalloonPressed(object sender, PressEventArgs e)
         {
+            AnswerPressed = IntroPressed;
             IntroPressed = true;
-            AnswerPressed = true;
             var pressed = Pressed;
             if (pressed != null)
             {
@@ -256,8 +269,22 @@ namespace SelvoVel.MatchItUp
             }
         }
 
+        private void OnBalloonPressBegan(object sender, PressEventArgs e)
+        {
+            _held = true;
+        }
+
+        private void OnBalloonPressEnded(object sender, PressEventArgs e)
+        {
+            _held = false;
+        }
+
         private void OnWanderTimer(object sender, ActivityTimerEventArgs e)
         {
+            if (_held)
+            {
+                return;
+            }
             if (IsWanderingUpwards)
             {
                 var location = BalloonSprite.Location;
@@ -274,8 +301,8 @@ namespace SelvoVel.MatchItUp
             }
             else if (_wanderingInPlace)
             {
-                BalloonSprite.Location = new Point(_home.X + (RandomFactory.NextDouble() * 2 - 1) * WanderRadius,
-                                                   _home.Y + (RandomFactory.NextDouble() * 2 - 1) * WanderRadius);
+                _wanderStep = (_wanderStep + 1) % WanderSteps;
+                BalloonSprite.Location = new Point(_home.X, _home.Y + Math.Sin(2 * Math.PI * _wanderStep / WanderSteps) * WanderRadius);
             }
         }
     }
