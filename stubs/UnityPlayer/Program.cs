@@ -58,8 +58,7 @@ namespace UnityPlayer
                 PlayerLoop.SetAbsoluteUrl(absoluteUrl);
             }
 
-            // The scene's 2D camera shows the 800 by 600 screen one world unit to a pixel, as the
-            // sprites are placed (half the screen's height is its orthographic size).
+            // The scene's 2D camera shows the 800 by 600 stage, one world unit a pixel.
             new GameObject("2D Camera").AddComponent<Camera>().orthographicSize = Screen.height / 2f;
 
             // CompositionRoot injects the scene's behaviours in its Awake, so ActivityContainer must

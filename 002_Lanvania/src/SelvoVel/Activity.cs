@@ -234,6 +234,15 @@ namespace SelvoVel
         }
 
         /// <summary>
+        /// The level of the activity's content, which the teacher time-out screen shows; the
+        /// program has one level.
+        /// </summary>
+        public ContentLevel ContentLevel
+        {
+            get { return ContentLevel.Level1; }
+        }
+
+        /// <summary>
         /// True when a student, rather than a staff user or nobody, is logged in.
         /// </summary>
         public bool IsStudentMode
@@ -278,9 +287,11 @@ namespace SelvoVel
 
         /// <summary>
         /// The graphic starts hidden when visible or isVisible is false or startHidden is true, and
-        /// grayed when gray is true.
+        /// grayed when gray is true. A hidden one (isHidden) is created invisible until it is placed
+        /// (its Location set) or shown; one not enabled takes no presses until the activity enables
+        /// it.
         /// </summary>
-        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool visible = true, bool startHidden = false, bool isVisible = true, bool gray = false)
+        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool visible = true, bool startHidden = false, bool isVisible = true, bool gray = false, bool isHidden = false, bool enabled = true)
         {
             var graphic = TrackDownload(Factory.GraphicFactory.Create(MediaSet, mediaName, parent, readable), waitForDownload);
             if (!visible || startHidden || !isVisible)
@@ -291,7 +302,28 @@ namespace SelvoVel
             {
                 graphic.Gray();
             }
+            if (isHidden)
+            {
+                graphic.Visible = false;
+                var sprite = graphic as Sprites.Sprite;
+                if (sprite != null)
+                {
+                    sprite.HiddenUntilPlaced = true;
+                }
+            }
+            if (!enabled)
+            {
+                graphic.Disable();
+            }
             return graphic;
+        }
+
+        /// <summary>
+        /// A graphic of another media set than the activity's own, such as one LoadMediaSet gave.
+        /// </summary>
+        public IGraphic InitializeGraphic(IMediaSet mediaSet, string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true)
+        {
+            return TrackDownload(Factory.GraphicFactory.Create(mediaSet, mediaName, parent, readable), waitForDownload);
         }
 
         public IVideo InitializeVideo(string videoName, ISprite parent = null, bool waitForDownload = true)
@@ -394,6 +426,24 @@ namespace SelvoVel
             drawableRectangle.Width = width;
             drawableRectangle.Height = height;
             return drawableRectangle;
+        }
+
+        /// <summary>
+        /// A graphic that can be drawn on. With addToList it is disposed with the activity's other
+        /// sprites; otherwise its caller disposes it.
+        /// </summary>
+        public IDrawableGraphic InitializeDrawableGraphic(string mediaName, ISprite parent = null, bool addToList = false, bool waitForDownload = true)
+        {
+            var graphic = Factory.GraphicFactory.CreateDrawable(MediaSet, mediaName, false, Point.Origin, parent);
+            if (addToList)
+            {
+                Track(graphic);
+            }
+            if (waitForDownload)
+            {
+                StateManager.WaitFor(graphic.Download());
+            }
+            return graphic;
         }
 
         public IPointer InitializePointer(string mediaName, ISprite parent = null, bool waitForDownload = true)
@@ -838,7 +888,7 @@ namespace SelvoVel
             else
             {
                 PauseManager.Pause();
-                TimeOutManager.ShowTeacherTimeOutScreen(ContentLevel.Level1);
+                TimeOutManager.ShowTeacherTimeOutScreen(ContentLevel);
             }
         }
 

@@ -1,5 +1,4 @@
 using QuaviTix;
-using QuaviTix.StateMachine;
 using QuaviTix.Tasks;
 using ValneRex.Attributes;
 using ValneRex.Enum;

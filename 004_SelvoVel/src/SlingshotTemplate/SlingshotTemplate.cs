@@ -10,7 +10,6 @@ using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Media;
 using ValneRex.Sprites;
-using SelvoVel.Common;
 using QuaviTix;
 using QuaviTix.Extensions;
 using ValneRex.Event;
@@ -912,7 +911,7 @@ namespace SelvoVel.SlingshotTemplate
             // tracers and a span of (200, -400), each step is (50, -100).
             var size = clamped - start;
             //divide into equal segments
-            size /= _tracers.Count;
+            size = size.Scale(1.0 / _tracers.Count);
 
             //position tracers accordingly
             _tracers.First().Location = start + size;

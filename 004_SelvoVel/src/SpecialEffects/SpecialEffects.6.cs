@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using SelvoVel.Extensions;
-using SelvoVel.Properties;
 using QuaviTix;
 using QuaviTix.Extensions;
 using ValneRex;
@@ -14,8 +13,6 @@ using ValneRex.Framework;
 using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;
-using ValneRex.User;
-using XmlExtensions = QuaviTix.Extensions.XmlExtensions;
 
 namespace SelvoVel.SpecialEffects
 {
@@ -354,7 +351,7 @@ namespace SelvoVel.SpecialEffects
         void OnChoicePressedFromCause_4(object sender, ChoicePressEventArgs e)
         {
             _draggable_4.Location = _passageBackdrop_4.GetMidPoint() - new Point(_draggable_4.Width / 2, _draggable_4.Height / 2);
-            _draggable_4.SetText(_selectablesPairs_4.Single(x => x.Key == e.Text && x.Value.Length == e.Text.Length).Value);
+            _draggable_4.SetText(_selectablesPairs_4.Single(x => x.Key == e.ChoicePressed && x.Value.Length == e.ChoicePressed.Length).Value);
 
             _passageText_4.Disable();
 

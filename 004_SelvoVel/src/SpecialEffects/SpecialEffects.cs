@@ -3,18 +3,14 @@ using System.Linq;
 using System.Collections.Generic;
 using SelvoVel.Extensions;
 using QuaviTix.Extensions;
-using ValneRex.Activity;
 using ValneRex.Attributes;
 using ValneRex.Components;
 using ValneRex.Enum;
 using ValneRex.Event;
-using ValneRex.Extensions;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Media;
 using ValneRex.Sprites;
-using ValneRex.Extensions.ActivityExtensions;
-using ValneRex.Helpers;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
 
@@ -315,12 +311,12 @@ namespace SelvoVel.SpecialEffects
                 case 0: // Load sprites
                     _splashVideo = InitializeVideo( "splash", null, true );
 
-                    _backgroundGraphic = InitializeGraphic( "background", null, interactive: true );
+                    _backgroundGraphic = InitializeGraphic( "background", null );
 
                     // This is a second instance of the background art, used only as the fade
                     // cover. It is not the same sprite as the background, so the two can have
                     // different z-order and opacity.
-                    _fadeGraphic = InitializeGraphic( "background", null, interactive: true );
+                    _fadeGraphic = InitializeGraphic( "background", null );
 
                     _clickSfx = InitializeAudio( "clickSFX" );
 

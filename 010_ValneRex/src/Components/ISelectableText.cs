@@ -188,7 +188,7 @@ namespace ValneRex.Components
         /// <summary>
         /// Programmatically remove highlight on the specified choice.
         /// </summary>
-        void UnHighlightChoice(string word, int occurrence);
+        void UnHighlightChoice(string word, int occurrence = 1);
 
         /// <summary>
         /// Highlight all choices which have been picked.
@@ -213,7 +213,7 @@ namespace ValneRex.Components
         /// <summary>
         /// Programmatically select a choice.
         /// </summary>
-        bool SelectChoice(string word, int occurrence);
+        bool SelectChoice(string word, int occurrence = 1);
 
         /// <summary>
         /// Programmatically select a word occurrence.
