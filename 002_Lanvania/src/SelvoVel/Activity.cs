@@ -390,13 +390,15 @@ namespace SelvoVel
 
         /// <summary>
         /// Text in a box of the given size at the given location. Without a font size the text
-        /// keeps its own; center centres the text in the box.
+        /// keeps its own; center centres the text in the box. With autoResize the text wraps at
+        /// the width and the box is as high as its lines.
         /// </summary>
-        public IText InitializeText(string text, double width, double height, Point location, ISprite parent = null, double? fontSize = null, int red = 0, int green = 0, int blue = 0, bool center = false)
+        public IText InitializeText(string text, double width, double height, Point location, ISprite parent = null, double? fontSize = null, int red = 0, int green = 0, int blue = 0, bool center = false, bool autoResize = false)
         {
             var textSprite = InitializeText(text, parent);
             textSprite.Width = width;
-            textSprite.Height = height;
+            textSprite.Height = autoResize ? 0 : height;
+            textSprite.WordWrap |= autoResize;
             textSprite.Location = location;
             if (fontSize.HasValue)
             {

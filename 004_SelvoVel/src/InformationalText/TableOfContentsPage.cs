@@ -53,14 +53,15 @@ namespace SelvoVel.InformationalText
 		{
 			Type = ContentType.TableOfContents;
 
+			// The texts of this page are made with the framework's fontSize (the first commit wrote size
+			// and an isFloating flag that no InitializeText takes; the flag is left out).
 			Title = new Tuple<IText, IAudio>(Activity.InitializeText(
 				title,
 				width: Background.Width,
 				height: 60,
 				location: new Point(0, 37),
 				parent: Background,
-				size: TITLE_FONT_SIZE,
-				isFloating: true),
+				fontSize: TITLE_FONT_SIZE),
 				null);
 			var Title2 = Title.Item1;
 			Title2.FontFamily = BOLD_ITALIC_FONT;
@@ -87,8 +88,7 @@ namespace SelvoVel.InformationalText
 				height: 40,
 				location: new Point(0, 130),
 				parent: Background,
-				size: SUBTITLE_FONT_SIZE,
-				isFloating: true),
+				fontSize: SUBTITLE_FONT_SIZE),
 				null);
 			var SubTitle2 = SubTitle.Item1;
 			SubTitle2.PressBegan += (s, e) => _SubTitlePressBegan.RaiseEvent(s, new SubTitleEventArgs
@@ -126,7 +126,7 @@ namespace SelvoVel.InformationalText
 						Activity.InitializeText(
 							sections[section].ToString(),
 							parent: Background,
-							size: SECTION_FONT_SIZE),
+							fontSize: SECTION_FONT_SIZE),
 						null));
 				// i matches the index of this section in both lists, so PageNumbers[i] and
 				// SectionHeadings[i] always belong to the same section.
@@ -152,8 +152,7 @@ namespace SelvoVel.InformationalText
 						height: 30,
 						location: new Point(0, yLoc),
 						parent: Background,
-						size: SECTION_FONT_SIZE,
-						isFloating: true),
+						fontSize: SECTION_FONT_SIZE),
 						null));
 				var curSectionHeading = SectionHeadings[i].Item1;
 				SetupSectionHeadingEvents(curSectionHeading);

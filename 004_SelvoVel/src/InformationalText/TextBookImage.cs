@@ -45,6 +45,11 @@ namespace SelvoVel.InformationalText
             set { Graphic.Location = value; }
         }
 
+        public override Point AbsoluteLocation
+        {
+            get { return Graphic.ScreenLocation; }
+        }
+
 		public override VisualAidHorizontalAlignment Alignment { get; protected set; }
 
         internal IGraphic Graphic;

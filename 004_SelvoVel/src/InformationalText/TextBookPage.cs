@@ -66,7 +66,7 @@ namespace SelvoVel.InformationalText
             {
                 // Without a location, a left-hand page goes to the default left spot and any other
                 // side to the default right spot.
-                Background.Location = this.Side == Side.LHS ? PageDefaults.DEFAULT_LEFT_PAGE_UL : PageDefaults.DEFAULT_RIGHT_PAGE_UL;
+                Background.Location = this.Side == Side.Left ? PageDefaults.DEFAULT_LEFT_PAGE_UL : PageDefaults.DEFAULT_RIGHT_PAGE_UL;
             }
             else
             {
