@@ -9,7 +9,7 @@ using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Factory;
 using ValneRex.Framework;
-using ValneRex.Framework.CommonTemplateActivityData;
+using static ValneRex.Framework.CommonTemplateActivityData;
 using ValneRex.Manager;
 using ValneRex.Media;
 using ValneRex.Sprites;
@@ -147,7 +147,7 @@ namespace SelvoVel.MovingClickableObjectTemplate
                                 }
                                 break;
 
-                            case CommonTemplateActivityData.ResolveAudioTo.TargetName:
+                            case CommonTemplateActivityData.ResolveAudioTo.TargetAudio:
                                 foreach (TemplateQuestion question in _movingClickableObjectDatasetData.Questions)
                                 {
                                     foreach (var target in question.Targets)
@@ -498,7 +498,7 @@ namespace SelvoVel.MovingClickableObjectTemplate
                         audioName = question.Skill.AudioName ?? question.Skill.SkillName;
                         break;
 
-                    case CommonTemplateActivityData.ResolveAudioTo.TargetName:
+                    case CommonTemplateActivityData.ResolveAudioTo.TargetAudio:
                         if (selectableItem != null && !string.IsNullOrEmpty(selectableItem.AudioName))
                         {
                             audioName = selectableItem.AudioName;

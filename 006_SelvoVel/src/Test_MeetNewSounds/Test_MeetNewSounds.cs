@@ -8,12 +8,9 @@ using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Framework;
 using ValneRex.Static;
-using QuaviTix.Data;
 using ValneRex.Primitives;
 using SelvoVel;
-using ValneRex.Utility;
 using ValneRex.UI;
-using ValneRex.Three_Dimension;
 
 namespace SelvoVel.Test_MeetNewSounds
 {

@@ -155,12 +155,6 @@ namespace Assets.Source.Framework.Components.Implementation
             CurrentPage = (PageVisibilityOptions & PageVisibilityOptions.Cover) == PageVisibilityOptions.Cover
                 ? Cover
                 : FirstPage;
-            // A book shown without its cover starts on its first page, so that is the page loaded
-            // first when no other start page is given.
-            if (_startPage == Cover)
-            {
-                _startPage = CurrentPage;
-            }
 
             _touchScreenMode = (BookOperations & BookOperations.Tap) == BookOperations.Tap;
 
