@@ -350,7 +350,7 @@ namespace SelvoVel.MakingMusic
                         var select = sender as Option;
                         if (select != null)
                         {
-                            select.Media.HighlightSprite = _stageGraphics.PressedStyleButton;
+                            ((IGraphic)select.Media).HighlightSprite = _stageGraphics.PressedStyleButton;
                             _chooseMusicType.StopFlashing();
                             _chooseMusicType.Options[1].Unhighlight();
                             _chooseMusicType.Options[2].Unhighlight();
@@ -363,7 +363,7 @@ namespace SelvoVel.MakingMusic
                         var select = sender as Option;
                         if (select != null)
                         {
-                            select.Media.HighlightSprite = _drumsetGraphics.PressedStyleButton;
+                            ((IGraphic)select.Media).HighlightSprite = _drumsetGraphics.PressedStyleButton;
                             _chooseMusicType.StopFlashing();
                             _chooseMusicType.Options[0].Unhighlight();
                             _chooseMusicType.Options[2].Unhighlight();
@@ -376,7 +376,7 @@ namespace SelvoVel.MakingMusic
                         var select = sender as Option;
                         if (select != null)
                         {
-                            select.Media.HighlightSprite = _keyboardGraphics.PressedStyleButton;
+                            ((IGraphic)select.Media).HighlightSprite = _keyboardGraphics.PressedStyleButton;
                             _chooseMusicType.StopFlashing();
                             _chooseMusicType.Options[0].Unhighlight();
                             _chooseMusicType.Options[1].Unhighlight();
@@ -558,7 +558,7 @@ namespace SelvoVel.MakingMusic
                     _chooseCorrectSound = new Decision(new[]
                     {
                         new Option(this, _currentScene.TargetIcon, ICON_FRAME_LOCS[0], null,
-                            _currentScene.TargetWord, isCorrect: true),
+                            _currentScene.TargetWord, correct: true),
                         new Option(this, _currentScene.DistractorIcon1, ICON_FRAME_LOCS[1], null,
                             _currentScene.DistractorWord1),
                         new Option(this, _currentScene.DistractorIcon2, ICON_FRAME_LOCS[2], null,
@@ -574,7 +574,7 @@ namespace SelvoVel.MakingMusic
                         _currentScene.BlueOverlay[i].Width = _currentScene.TargetIcon.Width;
                         _currentScene.BlueOverlay[i].Height = _currentScene.TargetIcon.Height;
                         _currentScene.BlueOverlay[i].Opacity = 0.25;
-                        _chooseCorrectSound.Options[i].Media.HighlightSprite = _currentScene.BlueOverlay[i];
+                        ((IGraphic)_chooseCorrectSound.Options[i].Media).HighlightSprite = _currentScene.BlueOverlay[i];
                     }
 
                     // Any pick disables the choice and goes to the feedback state, State11. Wrong
