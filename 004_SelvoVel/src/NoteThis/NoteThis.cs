@@ -930,9 +930,9 @@ namespace SelvoVel.NoteThis
                 case 1:
                     SetRecordingName();
                     RecordingManager.Start(_recordingWordName);
-                    // Recording stops on its own after 5000 ms by going to PlaybackState; the stop
+                    // Recording stops on its own once, after 5000 ms, by going to PlaybackState; the stop
                     // button cancels this timer first.
-                    _recordingTimer = InitializeActivityTimer(RECORDING_TIME_UPPER_BOUND, (s, e) => StateManager.GoToState(PlaybackState));
+                    _recordingTimer = InitializeActivityTimer(RECORDING_TIME_UPPER_BOUND, (s, e) => StateManager.GoToState(PlaybackState), false);
                     _recordingTimer.Start();
                     break;
                 default:
