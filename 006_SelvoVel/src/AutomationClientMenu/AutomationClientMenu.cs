@@ -206,7 +206,7 @@ namespace SelvoVel.AutomationClientMenu
 					if (ProductMode.ToLower() == "spanish") header = new Color("FF0000");
 
 					// Title
-					_client = Factory.TextFactory.Create(string.Format("{0}", _automation.MachineName));
+					_client = InitializeText(string.Format("{0}", _automation.MachineName));
 					_client.Location = new Point(10, 10);
 					_client.FontSize = 30;
 					_client.SetColor(header);
@@ -214,7 +214,7 @@ namespace SelvoVel.AutomationClientMenu
 					_client.Enable();
 
 					// Title
-					_title = Factory.TextFactory.Create(string.Format("Automation Client Menu ({0})", _automation.Platform));
+					_title = InitializeText(string.Format("Automation Client Menu ({0})", _automation.Platform));
 					_title.Location = new Point(10, 50);
 					_title.FontSize = 30;
 					_title.SetColor(header);
@@ -222,7 +222,7 @@ namespace SelvoVel.AutomationClientMenu
 					_title.Enable();
 
 					// OS Version
-					_osVersion = Factory.TextFactory.Create(string.Format("{0}", _automation.OperatingSystem));
+					_osVersion = InitializeText(string.Format("{0}", _automation.OperatingSystem));
 					_osVersion.Location = new Point(10, 90);
 					_osVersion.FontSize = 10;
 					_osVersion.SetColor(header);
@@ -232,7 +232,7 @@ namespace SelvoVel.AutomationClientMenu
 					if (Debug)
 					{
 						// Debugging
-						Debugging = Factory.TextFactory.Create(string.Format("{0}", _automation.Xml));
+						Debugging = InitializeText(string.Format("{0}", _automation.Xml));
 						Debugging.Location = new Point(10, 105);
 						Debugging.Width = 750;
 						Debugging.Height = 100;
@@ -243,7 +243,7 @@ namespace SelvoVel.AutomationClientMenu
 						Debugging.Enable();
 
 						// DebuggingState
-						DebuggingState = Factory.TextFactory.Create("State: ");
+						DebuggingState = InitializeText("State: ");
 						DebuggingState.Location = new Point(600, 155);
 						DebuggingState.FontSize = 15;
 						DebuggingState.SetColor(header);
@@ -251,7 +251,7 @@ namespace SelvoVel.AutomationClientMenu
 						DebuggingState.Enable();
 
 						// DebuggingInteraction
-						DebuggingInteraction = Factory.TextFactory.Create("Interaction: ");
+						DebuggingInteraction = InitializeText("Interaction: ");
 						DebuggingInteraction.Location = new Point(600, 175);
 						DebuggingInteraction.FontSize = 15;
 						DebuggingInteraction.SetColor(header);
@@ -259,7 +259,7 @@ namespace SelvoVel.AutomationClientMenu
 						DebuggingInteraction.Enable();
 
 						// DebuggingAutomation
-						DebuggingAutomation = Factory.TextFactory.Create("Automation Interaction: ");
+						DebuggingAutomation = InitializeText("Automation Interaction: ");
 						DebuggingAutomation.Location = new Point(600, 195);
 						DebuggingAutomation.FontSize = 15;
 						DebuggingAutomation.SetColor(header);
@@ -268,7 +268,7 @@ namespace SelvoVel.AutomationClientMenu
 					}
 
 					// Status
-					_status = Factory.TextFactory.Create(("Waiting for job"));
+					_status = InitializeText(("Waiting for job"));
 					_status.Location = new Point(10, 125);
 					_status.FontSize = 20;
 					_status.SetColor(header);
@@ -277,28 +277,28 @@ namespace SelvoVel.AutomationClientMenu
 
 
 					// Client Version
-					_clientVersion = Factory.TextFactory.Create("Client Version: " + _automation.Version);
+					_clientVersion = InitializeText("Client Version: " + _automation.Version);
 					_clientVersion.Location = new Point(10, 150);
 					_clientVersion.FontSize = 20;
 					_clientVersion.SetColor(header);
 					_clientVersion.Visible = true;
 					_clientVersion.Enable();
 
-					_lab = Factory.TextFactory.Create("Lab identifier:");
+					_lab = InitializeText("Lab identifier:");
 					_lab.Location = new Point(10, 215);
 					_lab.FontSize = 15;
 					_lab.SetColor(header);
 					_lab.Visible = true;
 					_lab.Enable();
 
-					_clientVersion = Factory.TextFactory.Create("Product Mode: " + ProductMode);
+					_clientVersion = InitializeText("Product Mode: " + ProductMode);
 					_clientVersion.Location = new Point(10, 175);
 					_clientVersion.FontSize = 20;
 					_clientVersion.SetColor(header);
 					_clientVersion.Visible = true;
 					_clientVersion.Enable();
 
-					_cacheType = Factory.TextFactory.Create("Cache Type: " + _pref.GetString("CachingMode"));
+					_cacheType = InitializeText("Cache Type: " + _pref.GetString("CachingMode"));
 					_cacheType.FontSize = 20;
 					// Right-aligned against an 800-wide layout with a 20 margin. For example, a
 					// width of 200 gives x = 580.
@@ -308,14 +308,14 @@ namespace SelvoVel.AutomationClientMenu
 					_cacheType.Enable();
 
 					// Device Identifier
-					_deviceIdentifier = Factory.TextFactory.Create("Device Identifier: " + _automation.GetDeviceIdentifier());
+					_deviceIdentifier = InitializeText("Device Identifier: " + _automation.GetDeviceIdentifier());
 					_deviceIdentifier.Location = new Point(10, 200);
 					_deviceIdentifier.FontSize = 10;
 					_deviceIdentifier.SetColor(header);
 					_deviceIdentifier.Visible = true;
 					_deviceIdentifier.Enable();
 
-					_button = Factory.TextFactory.Create("Test Menu");
+					_button = InitializeText("Test Menu");
 					_button.Pressed += _button_Pressed;
 					_button.Location = new Point(800 - _button.Width - 20, 50);
 					_button.FontSize = 20;
@@ -323,7 +323,7 @@ namespace SelvoVel.AutomationClientMenu
 					_button.Visible = true;
 					_button.Enable();
 
-					_button2 = Factory.TextFactory.Create("Refresh DeviceId");
+					_button2 = InitializeText("Refresh DeviceId");
 					_button2.Pressed += _cleanDeviceId;
 					_button2.Location = new Point(800 - _button2.Width - 20, 500);
 					_button2.FontSize = 20;
@@ -331,7 +331,7 @@ namespace SelvoVel.AutomationClientMenu
 					_button2.Visible = true;
 					_button2.Enable();
 
-					_button3 = Factory.TextFactory.Create("OnScreenLogger Toggle");
+					_button3 = InitializeText("OnScreenLogger Toggle");
 					_button3.Pressed += _onScreenLoggerToggle;
 					_button3.Location = new Point(800 - _button3.Width - 5, _button2.Location.Y - 50);
 					_button3.FontSize = 20;
@@ -339,7 +339,7 @@ namespace SelvoVel.AutomationClientMenu
 					_button3.Visible = true;
 					_button3.Enable();
 
-					_activityCount = Factory.TextFactory.Create("Test Run Count: " + ActivitiesLaunched);
+					_activityCount = InitializeText("Test Run Count: " + ActivitiesLaunched);
 					_activityCount.Location = new Point(800 - _activityCount.Width - 20, 125);
 					_activityCount.FontSize = 20;
 					_activityCount.SetColor(header);
@@ -347,7 +347,7 @@ namespace SelvoVel.AutomationClientMenu
 					_activityCount.Enable();
 
 					// PreviousTest
-					_previousTest = Factory.TextFactory.Create((PreviousTest));
+					_previousTest = InitializeText((PreviousTest));
 					// Anchored from the bottom of a 525-high layout. The engine and site code
 					// lines below are stacked upward from this line.
 					_previousTest.Location = new Point(10, 525 - _previousTest.Height - 20);
@@ -356,7 +356,7 @@ namespace SelvoVel.AutomationClientMenu
 					_previousTest.Visible = true;
 					_previousTest.Enable();
 
-					_disabled = Factory.TextFactory.Create("Automation Disabled!");
+					_disabled = InitializeText("Automation Disabled!");
 					_disabled.FontSize = 75;
 					// Centered on 400 by 300, and kept hidden until the device is reported as
 					// disabled.
@@ -364,14 +364,14 @@ namespace SelvoVel.AutomationClientMenu
 					_disabled.SetColor(Colors.Red);
 					_disabled.Visible = false;
 
-					_memoryChange = Factory.TextFactory.Create("SiteCode: " + _pref.GetString("CloudSiteCode_sync"));
+					_memoryChange = InitializeText("SiteCode: " + _pref.GetString("CloudSiteCode_sync"));
 					_memoryChange.Location = new Point(10, _previousTest.Y - _previousTest.Height - 10);
 					_memoryChange.FontSize = 20;
 					_memoryChange.SetColor(header);
 					_memoryChange.Visible = true;
 					_memoryChange.Enable();
 
-					_memoryUsed = Factory.TextFactory.Create("Engine: " + _pref.GetString("EngineAddress_sync"));
+					_memoryUsed = InitializeText("Engine: " + _pref.GetString("EngineAddress_sync"));
 					_memoryUsed.Location = new Point(10, _memoryChange.Y - _previousTest.Height - 10);
 					_memoryUsed.FontSize = 20;
 					_memoryUsed.SetColor(header);
