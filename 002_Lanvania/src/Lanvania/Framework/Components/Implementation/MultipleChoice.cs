@@ -113,12 +113,12 @@ namespace Lanvania.Framework.Components.Implementation
 
             _root = rectangleFactory.Create();
             _root.SetColor(Colors.Transparent);
+            // Both areas show with the component until a caller hides one (NewsbreakComprehension,
+            // ReadingAce and TutorialScrollAndMultipleCorrect never show them).
             _questionArea = rectangleFactory.Create(_root);
             _questionArea.SetColor(Colors.Transparent);
-            _questionArea.Visible = false;
             _answerArea = rectangleFactory.Create(_root);
             _answerArea.SetColor(Colors.Transparent);
-            _answerArea.Visible = false;
 
             // The custom background is made first so the question box is drawn over it.
             if (!string.IsNullOrEmpty(questionCustomBackground))
