@@ -926,7 +926,7 @@ namespace SelvoVel.PointsAndReasons
             {
                 //play the audio
                 var theBox = (IGraphic)(sender);
-                IText theText = (IText)(IGraphic)theBox.Children[0];
+                IText theText = (IText)theBox.Children[0];
                 theText.Highlight();
 
                 if (DataSet == 1 || DataSet == 2)
