@@ -16,6 +16,9 @@ namespace SelvoVel.Passage
 		private int _wordIndex;
 		
 		protected readonly Color GLOSSARY_TEXT_HIGHLIGHT_COLOR = Colors.DarkOrange;
+		// The word and its definition in the glossary box, which Initialize puts at (55, 47).
+		protected readonly Point FIRST_PAGE_GLOSSARY_WORD = new Point(175, 162);
+		protected readonly Point FIRST_PAGE_GLOSSARY_DEF = new Point(166, 235);
 		
 		public ReadablePassageGlossary(Activity activity, PassageBook book, PassageData data, GlossaryBoxPassageGraphics graphics) : base(activity)
 		{
