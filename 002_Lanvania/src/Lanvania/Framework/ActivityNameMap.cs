@@ -25,7 +25,7 @@ namespace Lanvania.Framework
 
         /// <summary>
         /// GetActivityTypeFromMetaData searches these in order and the first match wins. The
-        /// Spanish list is used only for Fluency metadata.
+        /// Spanish list is used for the activities that the Spanish details list.
         /// </summary>
         private string[] DllListEnglish = new string[] {"SelvoVel", "Lanvania.Activities3D", "Lanvania.Automation"};
         private string[] DllListSpanish = new string[] {"SelvoVel", "Lanvania.Espanol", "Lanvania.Espanol3D", "Lanvania.Automation.Espanol"};
@@ -261,12 +261,13 @@ namespace Lanvania.Framework
 
         /// <summary>
         /// Loads each candidate assembly by name and looks up the full type name. Throws if no
-        /// assembly in the list contains it.
+        /// assembly in the list contains it. An activity is Spanish when the Spanish details (the
+        /// Fluency product's) list it, whatever product its own attribute names.
         /// </summary>
         public Type GetActivityTypeFromMetaData(ActivityMetaData activityData)
         {
-            string[] assembliesToSearch = 
-                                          activityData.ProductFeature == Product.Fluency? DllListSpanish : DllListEnglish;
+            bool isSpanish = GetSpanishActivityDetails().Concat(GetSpanishTestActivityDetails()).Any(a => a.FullName == activityData.FullName);
+            string[] assembliesToSearch = isSpanish ? DllListSpanish : DllListEnglish;
             Type t =null;
             foreach (string assemblyName in assembliesToSearch)
             {
