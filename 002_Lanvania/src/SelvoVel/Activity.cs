@@ -170,6 +170,14 @@ namespace SelvoVel
             get { return _dependencies.SessionVariables; }
         }
 
+        /// <summary>
+        /// The value stored under the key in SessionVariables; throws when there is none.
+        /// </summary>
+        public object GetSessionVariable(string key)
+        {
+            return SessionVariables[key];
+        }
+
         public IDynamicDataProvider DynamicDataProvider
         {
             get { return _dependencies.DynamicDataProvider; }

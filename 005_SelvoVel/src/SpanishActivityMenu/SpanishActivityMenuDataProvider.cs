@@ -178,28 +178,15 @@ namespace SelvoVel.SpanishActivityMenu
 		{
 			// The type is found by naming convention, namespace and class both equal to the
 			// activity name, looked up first in Lanvania.Espanol and then in Lanvania.Espanol3D. A
-			// name found in neither counts as incomplete, so its entry is dropped.
+			// name found in neither counts as incomplete, so its entry is dropped; a name found is
+			// listed, whatever its visibility attribute names.
 			Type activityType = Type.GetType(string.Format("SelvoVel.{0}.{0}, Lanvania.Espanol", activityName));
 			if (activityType == null)
 			{
 				activityType = Type.GetType(string.Format("SelvoVel.{0}.{0}, Lanvania.Espanol3D", activityName));
 				if (activityType == null) return true;
 			}
-			if (Attribute.IsDefined(activityType, typeof(ActivityVisibilityAttribute), false))
-			{
-				var visibilityAttribute = (ActivityVisibilityAttribute)Attribute.GetCustomAttribute(activityType, typeof(ActivityVisibilityAttribute));
-				if (visibilityAttribute.ActivityReleaseVisibility == ReleaseVisibility.Hidden || visibilityAttribute.ActivityReleaseVisibility == ReleaseVisibility.Default)
-				{
-					return false;
-				}
-				if (visibilityAttribute.ActivityReleaseLevel == ReleaseLevel.Complete)
-				{
-					return false;
-				}
-			}
-
-			// An activity without ActivityVisibilityAttribute is always treated as incomplete.
-			return true;
+			return false;
 		}
 	}
 }
