@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
 using QuaviTix.Enums;
-using QuaviTix.Geometry;
-using QuaviTix.Utilities;
 using ValneRex.Framework;
 
 namespace SelvoVel.AClasificarPractica

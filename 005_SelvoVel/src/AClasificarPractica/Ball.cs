@@ -1,6 +1,5 @@
 using QuaviTix;
 using QuaviTix.Effects;
-using QuaviTix.Geometry;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Framework;

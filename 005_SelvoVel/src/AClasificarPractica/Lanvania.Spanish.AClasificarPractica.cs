@@ -748,7 +748,7 @@ namespace SelvoVel.AClasificarPractica
 					EnableUserInput();
 					NavBar.EnableButton(NavBarButton.DirectionsRight);
 					NavBar.LegacyShow(false);
-					AudioManager.PlayVoiceOver(_letsGo);
+					AudioManager.Play(_letsGo);
 					break;
 
 				default:

@@ -6,7 +6,6 @@ using ValneRex.Attributes;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using ValneRex.Static;
-using SelvoVel.AConjugarIntroduccion.Properties;
 using QuaviTix;
 using ValneRex.Event;
 using Enum = ValneRex.Enum;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelvoVel.OmeletteCore;
 using QuaviTix;
 using ValneRex.Attributes;
 using ValneRex.Enum;
@@ -129,7 +128,7 @@ namespace SelvoVel.ALeer
         }
 
         [State(Intro)]
-        public void Intro_State()
+        public virtual void Intro_State()
         {
             switch (StateManager.Interaction)
             {
@@ -258,7 +257,7 @@ namespace SelvoVel.ALeer
         }
 
         [State(PuzzleChosenState)]
-        public void PuzzleChosen_State()
+        public virtual void PuzzleChosen_State()
         {
             switch (StateManager.Interaction)
             {
@@ -300,7 +299,7 @@ namespace SelvoVel.ALeer
         }
 
         [State(PuzzleRecordingState)]
-        public void PuzzleRecording_State()
+        public virtual void PuzzleRecording_State()
         {
             switch (StateManager.Interaction)
             {
@@ -368,7 +367,7 @@ namespace SelvoVel.ALeer
         }
 
         [State(SentenceStartState)]
-        public void SentenceStart_State()
+        public virtual void SentenceStart_State()
         {
             switch (StateManager.Interaction)
             {
@@ -407,7 +406,7 @@ namespace SelvoVel.ALeer
         }
 
         [State(SentenceRecordingState)]
-        public void SentenceRecording_State()
+        public virtual void SentenceRecording_State()
         {
             switch (StateManager.Interaction)
             {
@@ -548,7 +547,7 @@ namespace SelvoVel.ALeer
         }
 
         [State(LetsGoState)]
-        public void LetsGo_State()
+        public virtual void LetsGo_State()
         {
             switch (StateManager.Interaction)
             {

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using SelvoVel.InternalMethods;
-using SelvoVel.Publish;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
 using ValneRex.Attributes;

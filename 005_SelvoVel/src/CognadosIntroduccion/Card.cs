@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using QuaviTix;
+using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Sprites;
 

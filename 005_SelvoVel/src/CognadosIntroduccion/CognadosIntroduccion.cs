@@ -271,7 +271,7 @@ namespace SelvoVel.CognadosIntroduccion
                     // Flips the B pair forward as the example match. The cursor then moves down to
                     // its partner in the bottom row.
                     StateManager.WaitFor(_cardB1.TurnCardForward(_round));
-                    StateManager.WaitFor(_cursor.MoveTo(new Point(360, 450), 1000, delay:1000));
+                    StateManager.WaitFor(_cursor.MoveTo(new Point(360, 450), 1000, offsetInMs: 1000));
                     AudioManager.PlayInstruction(_instruct3);
                     break;
 
@@ -475,14 +475,14 @@ namespace SelvoVel.CognadosIntroduccion
                     _sideCardD.SetLocation(_hidePoint);
 
                     // Reset Cards
-                    StateManager.WaitFor(_cardA1.TurnCardForward(_round: _round));
-                    StateManager.WaitFor(_cardA2.TurnCardForward(_round: _round));
-                    StateManager.WaitFor(_cardB1.TurnCardForward(_round: _round));
-                    StateManager.WaitFor(_cardB2.TurnCardForward(_round: _round));
-                    StateManager.WaitFor(_cardC1.TurnCardForward(_round: _round));
-                    StateManager.WaitFor(_cardC2.TurnCardForward(_round: _round));
-                    StateManager.WaitFor(_cardD1.TurnCardForward(_round: _round));
-                    StateManager.WaitFor(_cardD2.TurnCardForward(_round: _round));
+                    StateManager.WaitFor(_cardA1.TurnCardForward(round: _round));
+                    StateManager.WaitFor(_cardA2.TurnCardForward(round: _round));
+                    StateManager.WaitFor(_cardB1.TurnCardForward(round: _round));
+                    StateManager.WaitFor(_cardB2.TurnCardForward(round: _round));
+                    StateManager.WaitFor(_cardC1.TurnCardForward(round: _round));
+                    StateManager.WaitFor(_cardC2.TurnCardForward(round: _round));
+                    StateManager.WaitFor(_cardD1.TurnCardForward(round: _round));
+                    StateManager.WaitFor(_cardD2.TurnCardForward(round: _round));
 
                     // Init Audio
                     InitTransAudio();
@@ -580,7 +580,7 @@ namespace SelvoVel.CognadosIntroduccion
                     // which is cleared in Play_State.
                     _flipValue += _flippedCard.Value;
                     _flipCount++;
-                    StateManager.WaitFor(_flippedCard.TurnCardForward(_round: _round));
+                    StateManager.WaitFor(_flippedCard.TurnCardForward(round: _round));
                     break;
                 case 1:
                     // When this is the second card, wait for the first card's word to finish so

@@ -357,7 +357,7 @@ namespace SelvoVel.CombinacionDeSilabasPractica
                     {
                         StateManager.WaitFor(TrainList[i].MoveTo(TrainLocations[NumOfTrainsInTutorial-2][i], 1000, EaseType.QuinticEaseOut));
                     }
-                    AudioManager.PlaySfx(_popUpSfx, 0.5);
+                    AudioManager.PlaySfx(_popUpSfx, 0.5f);
                     _tutorialAnimations.Add(InitializeAnimation("TutorialAnimation" + 5 + _animationsLanguage));
                     break;
                 case 6:
@@ -454,7 +454,7 @@ namespace SelvoVel.CombinacionDeSilabasPractica
                     // later plays index 8.
                     if (_syllablesPlayed == 6)
                         _tutorialAnimations.Add(InitializeAnimation("TutorialAnimation" + 10 + _animationsLanguage));
-                    AudioManager.PlaySfx(_trainClickSfx, 0.5);
+                    AudioManager.PlaySfx(_trainClickSfx, 0.5f);
                     break;
                 
                 case 2:
@@ -578,7 +578,7 @@ namespace SelvoVel.CombinacionDeSilabasPractica
                     {
                         StateManager.WaitFor(TrainList[i].MoveTo(new Point(TrainList[i].X,TrainList[i].Y-DistanceToMoveDown), 1000, EaseType.QuinticEaseOut));
                     }
-                    AudioManager.PlaySfx(_popUpSfx, 0.5);
+                    AudioManager.PlaySfx(_popUpSfx, 0.5f);
                     break;
                 case 4:
                     _icon.CenterRegPoint(false,true);
@@ -605,7 +605,7 @@ namespace SelvoVel.CombinacionDeSilabasPractica
                 case 8:
                     _syllablesPlayed = 0;
                     StateManager.WaitFor(_recordbtn.MoveTo(new Point(_recordbtn.X,355), 1000, EaseType.QuinticEaseOut));
-                    AudioManager.PlaySfx(_popUpSfx, 0.5);
+                    AudioManager.PlaySfx(_popUpSfx, 0.5f);
                     break;
                 case 9:
                     AudioManager.Play(new AudioSequence(_instruct5,_instruct10));
@@ -690,7 +690,7 @@ namespace SelvoVel.CombinacionDeSilabasPractica
                     StateManager.WaitFor(_listenbar.RotateTo(0, 1500, EaseType.QuinticEaseOut));
                     _checkbtn.MoveTo(new Point(_checkbtn.X, 515), 750, EaseType.QuinticEaseOut);
                     _background5.MoveTo(new Point(0, 200), 750);
-                    AudioManager.PlaySfx(_crossingArmDownSfx,0.5);
+                    AudioManager.PlaySfx(_crossingArmDownSfx, 0.5f);
                     break;
                 case 1:
                     StateManager.WaitFor(AudioManager.Play(_instruct6));
@@ -777,7 +777,7 @@ namespace SelvoVel.CombinacionDeSilabasPractica
                     // advances after a choice, so a -1 never reaches this comparison.
                     if (_btnSelected == _correctBtn)
                     {
-                        AudioManager.PlaySfx(_correct,0.5);
+                        AudioManager.PlaySfx(_correct, 0.5f);
                         _progressDots.SetStatus(ProgressStatus.Pass, _wordsSeen);
                         // Scores are kept only for datasets above 13. Dictionary.Add throws if two
                         // words in a dataset share a SkillName.
@@ -786,7 +786,7 @@ namespace SelvoVel.CombinacionDeSilabasPractica
                     }
                     else
                     {
-                        AudioManager.PlaySfx(_incorrect,0.5);
+                        AudioManager.PlaySfx(_incorrect, 0.5f);
                         _progressDots.SetStatus(ProgressStatus.Fail, _wordsSeen);
                         if(DataSet>13)
                             _scoring.Add(Data.Words[_wordsSeen].SkillName, false);
@@ -795,7 +795,7 @@ namespace SelvoVel.CombinacionDeSilabasPractica
                     StateManager.WaitFor(_listenbar.RotateTo(-90, 1000, EaseType.QuinticEaseOut));
                     _checkbtn.MoveTo(new Point(_checkbtn.X, _checkbtn.Y+300), 500);
                     _background5.MoveTo(Point.Origin, 500);
-                    AudioManager.PlaySfx(_crossingArmUpSfx,0.5);
+                    AudioManager.PlaySfx(_crossingArmUpSfx, 0.5f);
                     break;
                 case 1:
                     WordTrain.Visible = true;
@@ -806,7 +806,7 @@ namespace SelvoVel.CombinacionDeSilabasPractica
                     // Cars slide to the join row while their long syllable audio plays. The loop
                     // stops at the last syllable in step 2.
                     TrainList[_syllablesPlayed].MoveTo(_combiningTrainsLocation[_numOfSyllables-2][_syllablesPlayed],600);
-                    AudioManager.PlaySfx(_trainClickSfx, 0.5);
+                    AudioManager.PlaySfx(_trainClickSfx, 0.5f);
                     break;
                 case 2:
                     if (_syllablesPlayed < _numOfSyllables - 1)
@@ -826,7 +826,7 @@ namespace SelvoVel.CombinacionDeSilabasPractica
                     break;
                 case 4:
                     StateManager.WaitFor(WordTrain.MoveTo(_wordTrainLocation[_numOfSyllables - 2], 1000, EaseType.QuinticEaseOut));
-                    AudioManager.PlaySfx(_popUpSfx, 0.5);
+                    AudioManager.PlaySfx(_popUpSfx, 0.5f);
                     break;
                 case 5:
                     StateManager.WaitFor(AudioManager.Play(_wordAudio));
@@ -837,13 +837,13 @@ namespace SelvoVel.CombinacionDeSilabasPractica
                     // so they return to their original positions.
                     _stationDoorLeft.MoveTo(new Point(_stationDoorLeft.X-100,_stationDoorLeft.Y), 1000);
                     _stationDoorRight.MoveTo(new Point(_stationDoorRight.X+100,_stationDoorRight.Y), 1000);
-                    AudioManager.PlaySfx(_doorOpenSfx, 0.5);
+                    AudioManager.PlaySfx(_doorOpenSfx, 0.5f);
                     break;
                 case 7:
                     StateManager.WaitFor(WordTrain.MoveTo(new Point(_wordTrainLocation[_numOfSyllables - 2].X,_wordTrainLocation[_numOfSyllables - 2].Y+DistanceToMoveDown), 1000));
                     _stationDoorLeft.MoveTo(new Point(_stationDoorLeft.X+100,_stationDoorLeft.Y), 1000);
                     _stationDoorRight.MoveTo(new Point(_stationDoorRight.X-100,_stationDoorRight.Y), 1000);
-                    AudioManager.PlaySfx(_doorCloseSfx, 0.5);
+                    AudioManager.PlaySfx(_doorCloseSfx, 0.5f);
                     break;
                 case 8:
                     _icon.Dispose();
@@ -961,7 +961,7 @@ namespace SelvoVel.CombinacionDeSilabasPractica
         private void TutorialTimer(object sender, ActivityTimerEventArgs activityTimerEventArgs)
         {
             WordTrain.MoveTo(_wordTrainLocationTutorial, 1000, EaseType.QuinticEaseOut);
-            AudioManager.PlaySfx(_popUpSfx, 0.5);
+            AudioManager.PlaySfx(_popUpSfx, 0.5f);
         }
 
         private void CheckbtnOnPressed(object sender, PressEventArgs pressEventArgs)

@@ -1,7 +1,6 @@
 using SelvoVel.CombinacionDeSilabasIntroduccion;
 using QuaviTix;
 using ValneRex.Attributes;
-using ValneRex.Constants;
 using ValneRex.Enum;
 using ValneRex.Event;
 

@@ -2,7 +2,6 @@ using SelvoVel.CombinacionDeSilabasPractica;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
 using ValneRex.Attributes;
-using ValneRex.Constants;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Factory;

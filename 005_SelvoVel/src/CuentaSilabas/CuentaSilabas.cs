@@ -8,7 +8,6 @@ using QuaviTix.DynamicDataPOCOs;
 using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Components;
-using ValneRex.Entities;
 using ValneRex.Event;
 using ValneRex.Factory;
 using ValneRex.Manager;

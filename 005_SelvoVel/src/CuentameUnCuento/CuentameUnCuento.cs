@@ -2,8 +2,6 @@ using System;
 using SelvoVel.ListenToAStory;
 using ValneRex;
 using ValneRex.Attributes;
-using ValneRex.Components.Player;
-using ValneRex.Dataset;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Factory;
@@ -13,6 +11,7 @@ using ValneRex.Media;
 using ValneRex.Sprites;
 using QuaviTix.DynamicDataPOCOs;
 using BookType = ValneRex.Components.BookType;
+using AudioHighlightOption = ValneRex.Components.AudioHighlightOption;
 
 namespace SelvoVel.CuentameUnCuento
 {

@@ -3,6 +3,7 @@ using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Sprites;
 using ValneRex.Event;
+using SelvoVel.VocabDrop;
 
 namespace SelvoVel.FiccionYNoFiccionIntroduccion
 {

@@ -1798,16 +1798,16 @@ namespace SelvoVel.FiccionYNoFiccionPractica
             _fictionLabel.HighlightSprite = InitializeGraphic("FNF_cart_plaque_F_hi");
             _nonfictionLabel.HighlightSprite = InitializeGraphic("FNF_cart_plaque_NF_hi");
 
-            _fictionButton1 = InitializeButtonSprite("FNF_icon_fictionbook", highlightFilename:"FNF_icon_fictionbook");
+            _fictionButton1 = InitializeButtonSprite("FNF_icon_fictionbook", highlightName:"FNF_icon_fictionbook");
             _nonfictionButton1 = InitializeButtonSprite("FNF_icon_nonfiction_book",
-                highlightFilename: "FNF_icon_nonfiction_book");
+                highlightName: "FNF_icon_nonfiction_book");
 
             if (DataSet > 2)
             {
                 _fictionButton2 = InitializeButtonSprite("FNF_icon_fiction_frog",
-                    highlightFilename: "FNF_icon_fiction_frog");
+                    highlightName: "FNF_icon_fiction_frog");
                 _nonfictionButton2 = InitializeButtonSprite("FNF_icon_nonfiction_frog",
-                    highlightFilename: "FNF_icon_nonfiction_frog");
+                    highlightName: "FNF_icon_nonfiction_frog");
 
                 _instruct17 = InitializeAudio("instruction17", AudioType.InstructionVo,
                     AudioRequirement.RequiredForActivity, true);
@@ -1817,10 +1817,10 @@ namespace SelvoVel.FiccionYNoFiccionPractica
 
             if (DataSet > 4)
             {
-                _fictionButton3 = InitializeButtonSprite("FNF_icon_fiction_drawing", highlightFilename: "FNF_icon_fiction_drawing");
+                _fictionButton3 = InitializeButtonSprite("FNF_icon_fiction_drawing", highlightName: "FNF_icon_fiction_drawing");
 
                 _nonfictionButton3 = InitializeButtonSprite("FNF_icon_nonfiction_camera",
-                    highlightFilename: "FNF_icon_nonfiction_camera");
+                    highlightName: "FNF_icon_nonfiction_camera");
 
                 _instruct19 = InitializeAudio("instruction19", AudioType.InstructionVo,
                     AudioRequirement.RequiredForActivity, true);

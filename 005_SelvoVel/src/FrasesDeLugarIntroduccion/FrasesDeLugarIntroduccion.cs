@@ -97,15 +97,15 @@ namespace SelvoVel.FrasesDeLugarIntroduccion
                     DisableUserInput(true);
                     InitializeAudios();
 
-                    _splash = InitializeGraphic("splash",false);
-                    _background = InitializeGraphic("background",false);
+                    _splash = InitializeGraphic("splash", readable: false);
+                    _background = InitializeGraphic("background", readable: false);
 
                     var distractors = FrasesDeLugarIntroduccionDataProvider.DistractorObjects(DataSet);
                     foreach (var item in distractors)
                     {
                         var distractor = item;
                         var d = InitializeGraphic(distractor.Distractor);
-                        d.HighlightSprite = InitializeGraphic(distractor.Distractor + "_hi", false);
+                        d.HighlightSprite = InitializeGraphic(distractor.Distractor + "_hi", readable: false);
                         _distractors.Add(d);
                     }
 
@@ -114,7 +114,7 @@ namespace SelvoVel.FrasesDeLugarIntroduccion
                     // should not list more than four crayons.
                     for (var i = 0; i < 4; i++)
                     {
-                        var targetcrayon = InitializeGraphic("targetcrayon" + (i + 1), false);
+                        var targetcrayon = InitializeGraphic("targetcrayon" + (i + 1), readable: false);
                         _targetCrayons.Add(targetcrayon);
                     }
 
@@ -123,7 +123,7 @@ namespace SelvoVel.FrasesDeLugarIntroduccion
                     for (var i = 0; i < _data.CrayonPointsList.Count; i++)
                     {
                         var c = InitializeGraphic("findcrayon" + (i + 1));
-                        c.HighlightSprite = InitializeGraphic("findcrayonhi" + (i + 1), false);
+                        c.HighlightSprite = InitializeGraphic("findcrayonhi" + (i + 1), readable: false);
                         _crayons.Add(c);
                     }
                     break;

@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using SelvoVel;
-using SelvoVel.SharedCode;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
 using ValneRex.Attributes;
@@ -37,7 +36,7 @@ namespace SelvoVel.FrasesDeLugarPractica
 
     #region Fields and Accessors
 
-    private readonly DynamicDataPOCOs.FrasesDeLugarPracticaDatasetData _data;
+    private readonly FrasesDeLugarPracticaDatasetData _data;
 
     private IGraphic _border;
     private IGraphic _splash;

@@ -126,7 +126,7 @@ namespace SelvoVel.FrasesDeLugarPrueba
 
         #region SplashScreen
         [State(SplashScreen)]
-        public void SplashScreen_State()
+        public virtual void SplashScreen_State()
         {
             switch (StateManager.Interaction)
             {
@@ -168,7 +168,7 @@ namespace SelvoVel.FrasesDeLugarPrueba
 
         #region Intro
         [State(Intro)]
-        public void Intro_State()
+        public virtual void Intro_State()
         {
             switch (StateManager.Interaction)
             {
@@ -239,7 +239,7 @@ namespace SelvoVel.FrasesDeLugarPrueba
 
         #region Question
         [State(Question)]
-        public void Question_State()
+        public virtual void Question_State()
         {
             switch (StateManager.Interaction)
             {
@@ -302,7 +302,7 @@ namespace SelvoVel.FrasesDeLugarPrueba
         #endregion
         #region FirstTryWrongItem
         [State(FirstTryWrongItem)]
-        public void FirstTryWrongItem_State()
+        public virtual void FirstTryWrongItem_State()
         {
             switch (StateManager.Interaction)
             {
@@ -340,7 +340,7 @@ namespace SelvoVel.FrasesDeLugarPrueba
         #endregion
         #region ForceCorrectItem
         [State(ForceCorrectItem)]
-        public void ForceCorrectItem_State()
+        public virtual void ForceCorrectItem_State()
         {
             switch (StateManager.Interaction)
             {
@@ -388,7 +388,7 @@ namespace SelvoVel.FrasesDeLugarPrueba
         #region FirstTryWrongPlace
 
         [State(FirstTryWrongPlace)]
-        public void FirstTryWrongPlace_State()
+        public virtual void FirstTryWrongPlace_State()
         {
             switch (StateManager.Interaction)
             {
@@ -435,7 +435,7 @@ namespace SelvoVel.FrasesDeLugarPrueba
         #endregion
         #region ForceCorrectLocation
         [State(ForceCorrectPlace)]
-        public void ForceCorrectLocation_State()
+        public virtual void ForceCorrectLocation_State()
         {
             switch (StateManager.Interaction)
             {
@@ -492,7 +492,7 @@ namespace SelvoVel.FrasesDeLugarPrueba
         #endregion
         #region Correct
         [State(Correct)]
-        public void Correct_State()
+        public virtual void Correct_State()
         {
             switch (StateManager.Interaction)
             {
@@ -544,7 +544,7 @@ namespace SelvoVel.FrasesDeLugarPrueba
         #endregion
         #region End
         [State(EndOfActivity)]
-        public void End_State()
+        public virtual void End_State()
         {
             switch (StateManager.Interaction)
             {

@@ -1,6 +1,5 @@
 using System;
 using QuaviTix;
-using ValneRex.AssetPackage;
 using ValneRex.Event;
 using ValneRex.Sprites;
 

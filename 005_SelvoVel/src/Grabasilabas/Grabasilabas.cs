@@ -266,11 +266,11 @@ namespace SelvoVel.Grabasilabas
                 _targetAssessmentBlank.Location = new Point(390 - _targetAssessmentBlank.Width / 2, 170);
                 _part1LightWords.Add(InitializeText(_target[0]));
 
-                _wordAudio = InitializeAudio("gs_" + _target[0] + "_esp", container: true,
-                                             audiotype: AudioType.Pronunciation);
+                _wordAudio = InitializeAudio("gs_" + _target[0] + "_esp", waitForDownload: true,
+                                             audioType: AudioType.Pronunciation);
                 _wordQuestioAudio = InitializeAudio("gs_" + _target[0] + "_question_esp",
-                                                        container: true,
-                                                        audiotype: AudioType.Pronunciation);
+                                                        waitForDownload: true,
+                                                        audioType: AudioType.Pronunciation);
                 break;
             case 1:
                 if(_lastWasCorrect)
@@ -785,8 +785,8 @@ namespace SelvoVel.Grabasilabas
                 // Stores the recording of the last word, which OnMoveOnButton does not store when
                 // it goes to FinishActivity.
                 StoreAudioRecording();
-                _instruct15 = InitializeAudio("gs_15_esp", container: true);
-                _instruct16 = InitializeAudio("gs_16_esp", container: true);
+                _instruct15 = InitializeAudio("gs_15_esp", waitForDownload: true);
+                _instruct16 = InitializeAudio("gs_16_esp", waitForDownload: true);
                 break;
             case 1:
                 _stopRecordingRec.Disable();
@@ -1205,28 +1205,28 @@ namespace SelvoVel.Grabasilabas
 
         private void InitializePart2Audios()
         {
-            _instruct12 = InitializeAudio("gs_12_esp", container: true);
-            _instruct13 = InitializeAudio("gs_13a_esp", container: true);
-            _instruct13_2 = InitializeAudio("gs_13b_esp", container: true);
-            _instruct14 = InitializeAudio("gs_14_esp", container: true);
-            _instruct17 = InitializeAudio("gs_17_esp", container: true);
-            _instruct20 = InitializeAudio("gs_20_esp", container: true);
-            _instruct21 = InitializeAudio("gs_21_esp", container: true);
+            _instruct12 = InitializeAudio("gs_12_esp", waitForDownload: true);
+            _instruct13 = InitializeAudio("gs_13a_esp", waitForDownload: true);
+            _instruct13_2 = InitializeAudio("gs_13b_esp", waitForDownload: true);
+            _instruct14 = InitializeAudio("gs_14_esp", waitForDownload: true);
+            _instruct17 = InitializeAudio("gs_17_esp", waitForDownload: true);
+            _instruct20 = InitializeAudio("gs_20_esp", waitForDownload: true);
+            _instruct21 = InitializeAudio("gs_21_esp", waitForDownload: true);
         }
 
         private void InitializePart1Audios()
         {
-            _activityMusic = InitializeAudio("gs_intromusic_sfx", container: true, audiotype: AudioType.SoundEffects);
-            _instruct1 = InitializeAudio("gs_1_esp", container: true);
-            _instruct2 = InitializeAudio("gs_2_esp", container: true);
-            _instruct3 = InitializeAudio("gs_3_esp", container: true);
-            _instruct6 = InitializeAudio("gs_6_esp", container: true);
-            _instruct7 = InitializeAudio("gs_7_esp", container: true);
-            _instruct9 = InitializeAudio("gs_9_esp", container: true);
-            _instruct10 = InitializeAudio("gs_10_esp", container: true);
-            _instruct11 = InitializeAudio("gs_11_esp", container: true);
-            _instruct18 = InitializeAudio("gs_18_esp", container: true);
-            _instruct19 = InitializeAudio("gs_19_esp", container: true);
+            _activityMusic = InitializeAudio("gs_intromusic_sfx", waitForDownload: true, audioType: AudioType.SoundEffects);
+            _instruct1 = InitializeAudio("gs_1_esp", waitForDownload: true);
+            _instruct2 = InitializeAudio("gs_2_esp", waitForDownload: true);
+            _instruct3 = InitializeAudio("gs_3_esp", waitForDownload: true);
+            _instruct6 = InitializeAudio("gs_6_esp", waitForDownload: true);
+            _instruct7 = InitializeAudio("gs_7_esp", waitForDownload: true);
+            _instruct9 = InitializeAudio("gs_9_esp", waitForDownload: true);
+            _instruct10 = InitializeAudio("gs_10_esp", waitForDownload: true);
+            _instruct11 = InitializeAudio("gs_11_esp", waitForDownload: true);
+            _instruct18 = InitializeAudio("gs_18_esp", waitForDownload: true);
+            _instruct19 = InitializeAudio("gs_19_esp", waitForDownload: true);
         }
 
         private void InitializeBackground()

@@ -39,8 +39,8 @@ namespace SelvoVel.JuegoDePalabras
         /// Five lanes spaced 145 apart, starting below the visible area at y 600 and ending well
         /// above it at y -500, so balloons enter and leave off screen.
         /// </summary>
-        protected readonly Point[] StartingPoints = { new Point(-20, 600), new Point(125, 600), new Point(270, 600), new Point(415, 600), new Point(560, 600) };
-        protected readonly Point[] EndingPoints = { new Point(-20, -500), new Point(125, -500), new Point(270, -500), new Point(415, -500), new Point(560, -500) };
+        protected Point[] StartingPoints = { new Point(-20, 600), new Point(125, 600), new Point(270, 600), new Point(415, 600), new Point(560, 600) };
+        protected Point[] EndingPoints = { new Point(-20, -500), new Point(125, -500), new Point(270, -500), new Point(415, -500), new Point(560, -500) };
 
         #endregion
 

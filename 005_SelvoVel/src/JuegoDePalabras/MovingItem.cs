@@ -164,6 +164,49 @@ namespace SelvoVel.JuegoDePalabras
             AlreadyMoved = true;
         }
 
+        /// <summary>
+        /// Puts this stage's picture on the item: it rides on the background, and a press on it
+        /// takes the item away when it is the target's picture (IsCorrect) or grays it when not.
+        /// </summary>
+        public void SetForegroundImage(IGraphic foreground, string targetMediaName)
+        {
+            ForegroundImage = foreground;
+            IsCorrect = foreground.MediaName == targetMediaName;
+            ForegroundImage.ChangeParentTo(BackgroundImage);
+            ForegroundImage.ZIndex = _zindex;
+            ForegroundImage.Opacity = BackgroundImage.Opacity;
+            if (IsCorrect)
+            {
+                ForegroundImage.Pressed += CorrectOnPressed;
+            }
+            else
+            {
+                ForegroundImage.Pressed += WrongOnPressed;
+            }
+        }
+
+        /// <summary>
+        /// Takes the stage's picture off the item and readies it for the next stage: not moving,
+        /// back on its first track, hidden at full opacity until it starts again.
+        /// </summary>
+        public void Reset()
+        {
+            if (ForegroundImage != null)
+            {
+                ForegroundImage.Pressed -= CorrectOnPressed;
+                ForegroundImage.Pressed -= WrongOnPressed;
+                ForegroundImage.ChangeParentTo();
+                ForegroundImage.Visible = false;
+                ForegroundImage = null;
+            }
+            BackgroundImage.Visible = false;
+            Opacity = 1;
+            IsMoving = false;
+            IsCorrect = false;
+            AlreadyMoved = false;
+            _index = 0;
+        }
+
         public void StopMoving()
         {
             if (ForegroundImage != null)

@@ -5,7 +5,6 @@ using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Framework;
 using ValneRex.Media;
-using ValneRex.SiteData;
 using ValneRex.Sprites;
 
 namespace SelvoVel.LasLetrasYSusSonidosII {

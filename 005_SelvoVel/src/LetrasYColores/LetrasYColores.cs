@@ -6,7 +6,6 @@ using ValneRex.Event;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Media;
-using ValneRex.SiteData;
 using ValneRex.Sprites;
 
 namespace SelvoVel.LetrasYColores {

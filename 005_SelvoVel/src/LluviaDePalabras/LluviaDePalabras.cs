@@ -1,21 +1,16 @@
 namespace SelvoVel.LluviaDePalabras {
 	using ValneRex.Attributes;
-	using SelvoVel.SpelloutJeux;
-	using ValneRex.Audio;
-	using ValneRex.Storage;
 	using QuaviTix;
 	using ValneRex.Sprites;
 	using ValneRex.Enum;
-	using ValneRex.Input;
 	using ValneRex.Event;
-	using SelvoVel.Options;
 	using SelvoVel.JuegoDePalabras;
 	using ValneRex.Factory;
 
     [ActivityVisibilityAttribute(ReleaseLevel.PublicBeta)]
 	[ProductFeature(Product.Lanvania)]
     public class LluviaDePalabras
-		: JuegoDePalabras.JuegoDePalabras {
+		: JuegoDePalabras {
 		
 		public LluviaDePalabras(ActivityDependencies dependencies, 
 			IProgressTimerFactory progressTimerFactory,

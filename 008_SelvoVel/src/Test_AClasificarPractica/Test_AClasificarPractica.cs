@@ -1,5 +1,4 @@
 using System;
-using SelvoVel.AClasificar2;
 using SelvoVel.AClasificarPractica;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
@@ -47,22 +46,22 @@ namespace SelvoVel.Test_AClasificarPractica
 
             // Each entry is keyed as "State.0", matching the VerifyFlow calls made at interaction
             // 0 of each state.
-            _automation.Flow.Add(string.Format("{0}.0", States.SplashScreen), false);
-            _automation.Flow.Add(string.Format("{0}.0", States.Intro), false);
-            _automation.Flow.Add(string.Format("{0}.0", States.Play), false);
+            _automation.Flow.Add(string.Format("{0}.0", SplashScreen), false);
+            _automation.Flow.Add(string.Format("{0}.0", Introduction), false);
+            _automation.Flow.Add(string.Format("{0}.0", Play), false);
 
             // Only Back and Forward deliberately produce a wrong answer, so only they expect the
             // Incorrect state.
             if (_automation.TestMode == TestModes.Back || _automation.TestMode == TestModes.Forward)
-                _automation.Flow.Add(string.Format("{0}.0", States.Incorrect), false);
+                _automation.Flow.Add(string.Format("{0}.0", Incorrect), false);
 
-            _automation.Flow.Add(string.Format("{0}.0", States.Correct), false);
-            _automation.Flow.Add(string.Format("{0}.0", States.End), false);
+            _automation.Flow.Add(string.Format("{0}.0", Correct), false);
+            _automation.Flow.Add(string.Format("{0}.0", EndOfActivity), false);
 
         }
 
 
-        [State(States.SplashScreen)]
+        [State(SplashScreen)]
         public  void SplashScreen_State()
         {
             // Once automation signals that the activity should end, the state logic is skipped and
@@ -115,7 +114,7 @@ namespace SelvoVel.Test_AClasificarPractica
 
         }
 
-        [State(States.Intro)]
+        [State(Introduction)]
         public  void Intro_State()
         {
             if (_automation.CheckToEndActivity())
@@ -170,7 +169,7 @@ namespace SelvoVel.Test_AClasificarPractica
             }
         }
 
-        [State(States.Play)]
+        [State(Play)]
         public  void Play_State()
         {
             if (_automation.CheckToEndActivity())
@@ -230,7 +229,7 @@ namespace SelvoVel.Test_AClasificarPractica
 
         }
 
-        [State(States.Incorrect)]
+        [State(Incorrect)]
         public  void Incorrect_State()
         {
             if (_automation.CheckToEndActivity())
@@ -293,7 +292,7 @@ namespace SelvoVel.Test_AClasificarPractica
             }
         }
 
-        [State(States.Correct)]
+        [State(Correct)]
         public  void Correct_State()
         {
             if (_automation.CheckToEndActivity())
@@ -349,7 +348,7 @@ namespace SelvoVel.Test_AClasificarPractica
             }
         }
 
-        [State(States.End)]
+        [State(EndOfActivity)]
         public  void End_State()
         {
             if (_automation.CheckToEndActivity())
@@ -442,7 +441,7 @@ namespace SelvoVel.Test_AClasificarPractica
                     // the first drop goes to the other hoop, and the retry made from
                     // Incorrect_State goes to the matching hoop. This is why the Incorrect entry
                     // is added to the flow only for those two modes.
-                    if (_automation.TestMode == TestModes.Automation || StateManager.State == States.Incorrect)
+                    if (_automation.TestMode == TestModes.Automation || StateManager.State == Incorrect)
                     {
                         _endPoint = test_leftHoop.Location;
                         _correctAnswerExpected = true;
@@ -455,7 +454,7 @@ namespace SelvoVel.Test_AClasificarPractica
                 }
                 else
                 {
-                    if (_automation.TestMode == TestModes.Automation || StateManager.State == States.Incorrect)
+                    if (_automation.TestMode == TestModes.Automation || StateManager.State == Incorrect)
                     {
                         _endPoint = test_rightHoop.Location;
                         _correctAnswerExpected = true;

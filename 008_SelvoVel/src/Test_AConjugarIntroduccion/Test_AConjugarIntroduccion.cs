@@ -3,24 +3,17 @@ using System;
 using UnityEngine;
 
 using Lanvania.Data;
-using Lanvania.Data.Evaluation;
-using Lanvania.GUI;
 using ValneRex.Framework;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Enum.Automation;
-using ValneRex.Evaluation.Variables;
-using ValneRex.MemoryBank;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using Lanvania.Manager;
-using Lanvania.Manager.Memory;
 using Lanvania.Automation;
+using ValneRex.Automation;
 using Lanvania.Automation.Interface;
-using ValneRex.Enums;
 using QuaviTix;
 using QuaviTix.Extensions;
-using Lanvania.Manager.Sprites;
 
 namespace SelvoVel.Test_AConjugarIntroduccion
 {

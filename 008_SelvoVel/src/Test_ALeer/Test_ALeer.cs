@@ -3,14 +3,10 @@ using System;
 using UnityEngine;
 
 using QuaviTix;
-using ValneRex.Main;
 using ValneRex.Attributes;
 using ValneRex.Framework;
 using ValneRex.Primitives;
-using ValneRex.Drawables;
-using ValneRex.Drawables.UI;
 using ValneRex.Sprites;
-using ValneRex.Textures;
 
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;

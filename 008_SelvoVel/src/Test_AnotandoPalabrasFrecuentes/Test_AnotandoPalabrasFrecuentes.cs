@@ -2,7 +2,6 @@ using System;
 using Lanvania.Automation;
 using QuaviTix;
 using ValneRex.Attributes;
-using ValneRex.Dataset;
 using ValneRex.Framework;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
@@ -145,7 +144,7 @@ namespace SelvoVel.Test_AnotandoPalabrasFrecuentes
                             _automation.State++;
                              // Step 0 of a drag presses on the current sticky note. The
                              // interaction 11 case moves the pointer and then lets go.
-                             _automation.Controller.ClickOnSprite(_automation.GetSpriteWrapper(test_stickyNotes[stickyNoteIndex]), true);
+                             _automation.Controller.ClickOnSprite(test_stickyNotes[stickyNoteIndex], true);
                         }
                         break;
 
@@ -231,7 +230,7 @@ namespace SelvoVel.Test_AnotandoPalabrasFrecuentes
                         if (_automation.State == 0)
                         {
                             _automation.State++;
-                            _automation.Controller.ClickOnSprite(_automation.GetSpriteWrapper(test_stickyNotes[stickyNoteIndex]), true);
+                            _automation.Controller.ClickOnSprite(test_stickyNotes[stickyNoteIndex], true);
                         }
                         else if (_automation.State == 1)
                         {
@@ -361,7 +360,7 @@ namespace SelvoVel.Test_AnotandoPalabrasFrecuentes
                         if (_automation.State == 0)
                         {
                             _automation.State++;
-                            _automation.Controller.ClickOnSprite(_automation.GetSpriteWrapper(test_stickyNotes[stickyNoteIndex]), true);
+                            _automation.Controller.ClickOnSprite(test_stickyNotes[stickyNoteIndex], true);
                         }
                         else if (_automation.State == 1)
                         {
@@ -431,7 +430,7 @@ namespace SelvoVel.Test_AnotandoPalabrasFrecuentes
                         if (_automation.State == 0)
                         {
                             _automation.State++;
-                            _automation.Controller.ClickOnSprite(_automation.GetSpriteWrapper(test_stickyNotes[stickyNoteIndex]), true);                            
+                            _automation.Controller.ClickOnSprite(test_stickyNotes[stickyNoteIndex], true);                            
                         }
                         else if (_automation.State == 1)
                         {

@@ -1,17 +1,12 @@
-using SelvoVel.AutomationLog.Interface;
-using SelvoVel.Sprites.Interface;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex.Attributes;
 using ValneRex.Framework;
 using ValneRex.Primitives;
-using ValneRex.Timing;
 using ValneRex.Sprites;
-using ValneRex.User;
 
 using System;
-using SelvoVel.UserProfile.Interface;
 
 namespace SelvoVel.Test_Canciones
 {

@@ -1,8 +1,4 @@
 using SelvoVel.CognadosIntroduccion;
-using SelvoVel.CognadosIntroduccion.Interface;
-using SelvoVel.AutomationLog.Interface;
-using SelvoVel.UserProfile.Interface;
-using SelvoVel.UxA.Interface;
 
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
@@ -11,10 +7,8 @@ using QuaviTix;
 
 using ValneRex.Attributes;
 using ValneRex.Framework;
-using ValneRex.Input;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using ValneRex.User;
 
 using System;
 using System.Collections.Generic;
@@ -110,8 +104,8 @@ namespace SelvoVel.Test_CognadosIntroduccion
                         case 0:
                             _automation.VerifyFlow(this.StateManager.State, _currentInteraction);
                             // The script is taken only when one exists and the test type lacks the
-                            // Human flag.
-                            if ((_automation.Script != null) && ((_automation.TestType & GameTestType.Human) != GameTestType.Human))
+                            // Sequence flag.
+                            if ((_automation.Script != null) && ((_automation.TestType & TestTypes.Sequence) != TestTypes.Sequence))
                             { 
                                 _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL",false); 
                                 listScriptString = _automation.Script;

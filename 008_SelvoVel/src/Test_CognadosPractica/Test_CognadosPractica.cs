@@ -2,17 +2,12 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Lanvania.Automation;
-using Lanvania.Automation.Attributes;
 using Lanvania.Automation.Interface;
 using QuaviTix;
-using QuaviTix.Texting;
 using ValneRex.Attributes;
-using ValneRex.Messaging;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using ValneRex.Texting;
 using SelvoVel;
-using QuaviTix.Tracking;
 
 namespace SelvoVel.Test_CognadosPractica
 {
@@ -127,8 +122,8 @@ namespace SelvoVel.Test_CognadosPractica
                     case 0:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
-                        // A recorded script is kept only for non-generative test types.
-                        if (_automation.Script != null && (((_automation.TestType & TestTypes.Generative) != TestTypes.Generative)))
+                        // A recorded script is kept only outside sequence runs.
+                        if (_automation.Script != null && (((_automation.TestType & TestTypes.Sequence) != TestTypes.Sequence)))
                         {
                             _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
                             listScriptString = _automation.Script;

@@ -4,13 +4,10 @@ using System.Diagnostics;
 using SelvoVel.CombinacionDeSilabasIntroduccion;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
-using Lanvania.Automation.Logic;
 using QuaviTix;
 using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Framework;
-using ValneRex.Services;
-using ValneRex.Sounds;
 using ValneRex.Sprites;
 using CombinacionDeSilabasIntroduccionBase = SelvoVel.CombinacionDeSilabasIntroduccion.CombinacionDeSilabasIntroduccion;
 
@@ -185,8 +182,8 @@ namespace SelvoVel.Test_CombinacionDeSilabasIntroduccion
 
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
-                        // Special test types ignore the script even when one is given.
-                        if (_automation.Script != null && !_automation.TestType.HasFlag(TestTypes.Special))
+                        // Sequence runs ignore the script even when one is given.
+                        if (_automation.Script != null && !_automation.TestType.HasFlag(TestTypes.Sequence))
                         {
                             _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
                             listScriptString = _automation.Script;

@@ -6,13 +6,10 @@ using SelvoVel.CombinacionDeSilabasPractica;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
 using QuaviTix;
-using Lanvania.GlobalData;
 using ValneRex;
 using ValneRex.Attributes;
-using ValneRex.Collections;
 using ValneRex.Factory;
 using ValneRex.Framework;
-using ValneRex.Graphics;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using ValneRex.Static;
@@ -41,7 +38,7 @@ namespace SelvoVel.Test_CombinacionDeSilabasPractica
     [AutomationMode(TestModes.SpanishWeeks, new int[] { 14, 15, 16, 17, 18, 19, 20, 21 })]
     [AutomationMode(TestModes.SpanishSoloContinuousOverrideWeeks, new int[] { 14, 15, 16, 17, 18, 19, 20, 21 })]
     [AutomationMode(TestModes.EnglishSoloContinuousOverrideWeeks, new int[] { 14, 15, 16, 17, 18, 19, 20, 21 })]
-    public class Test_CombinacionDeSilabasPractica : CombinacionDeSilabasPractica
+    public class Test_CombinacionDeSilabasPractica : CombinacionDeSilabasPractica.CombinacionDeSilabasPractica
     {
         private readonly IAutomation _automation;
         private readonly ILogger _logger;
@@ -132,9 +129,9 @@ namespace SelvoVel.Test_CombinacionDeSilabasPractica
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
                             // The script is used only when one is supplied and the test type lacks
-                            // the GreenHouse flag. TestType is treated as a bit set, so other
+                            // the Sequence flag. TestType is treated as a bit set, so other
                             // flags may be set alongside it.
-                            if (_automation.Script != null && ((_automation.TestType & TestType.GreenHouse) != TestType.GreenHouse))
+                            if (_automation.Script != null && ((_automation.TestType & TestTypes.Sequence) != TestTypes.Sequence))
                             {
                                 _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
 

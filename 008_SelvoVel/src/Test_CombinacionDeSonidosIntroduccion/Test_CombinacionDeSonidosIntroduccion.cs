@@ -125,8 +125,8 @@ namespace SelvoVel.Test_CombinacionDeSonidosIntroduccion
 					case 0:
 					_automation.VerifyFlow(StateManager.State, _currentInteraction);
 					// The script is stored only when one exists and the test type does not include
-					// the IMAG_RANDOM bit.
-					if (_automation.Script != null && ((_automation.TestType & (int) TestModes.IMAG_RANDOM) != (int) TestModes.IMAG_RANDOM))
+					// the Sequence bit.
+					if (_automation.Script != null && ((_automation.TestType & TestTypes.Sequence) != TestTypes.Sequence))
 					{
 						_logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
 						listScriptString = _automation.Script;
@@ -509,13 +509,13 @@ namespace SelvoVel.Test_CombinacionDeSonidosIntroduccion
 		/// </summary>
 		void SetFlow ()
 		{
-			_automation.Flow.Add (String.Format("{0}.{1}",(int)SubActivities.SplashScreen,0 ), false);
-			_automation.Flow.Add (String.Format("{0}.{1}",(int)SubActivities.Introduction,0 ), false);
-			_automation.Flow.Add (String.Format("{0}.{1}",(int)SubActivities.Transition,0 ), false);
-			_automation.Flow.Add (String.Format("{0}.{1}",(int)SubActivities.PracticeTutorial,0 ), false);
-			_automation.Flow.Add (String.Format("{0}.{1}",(int)SubActivities.Practice,0 ), false);
-			_automation.Flow.Add (String.Format("{0}.{1}",(int)SubActivities.PracticeTransition,0 ), false);
-			_automation.Flow.Add (String.Format("{0}.{1}",(int)SubActivities.EndOfActivity,0 ), false);
+			_automation.Flow.Add (String.Format("{0}.{1}",SplashScreen,0 ), false);
+			_automation.Flow.Add (String.Format("{0}.{1}",Introduction,0 ), false);
+			_automation.Flow.Add (String.Format("{0}.{1}",Transition,0 ), false);
+			_automation.Flow.Add (String.Format("{0}.{1}",PracticeTutorial,0 ), false);
+			_automation.Flow.Add (String.Format("{0}.{1}",Practice,0 ), false);
+			_automation.Flow.Add (String.Format("{0}.{1}",PracticeTransition,0 ), false);
+			_automation.Flow.Add (String.Format("{0}.{1}",EndOfActivity,0 ), false);
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using SelvoVel.CombinacionDeSonidosPractica;
 using Lanvania.Automation;
+using ValneRex.Automation;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex.Attributes;
@@ -104,10 +105,10 @@ namespace SelvoVel.Test_CombinacionDeSonidosPractica
                         // lists the stages expected.
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
             
-                        // A script is taken only outside Play mode. In Play mode, listScriptString
+                        // A script is taken only outside sequence runs. In a sequence run, listScriptString
                         // stays null.
                         if (_automation.Script != null && 
-                            (_automation.TestType & TestTypes.Play) != TestTypes.Play)
+                            (_automation.TestType & TestTypes.Sequence) != TestTypes.Sequence)
                         {
                             _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");  
                             listScriptString = _automation.Script;
@@ -569,8 +570,8 @@ namespace SelvoVel.Test_CombinacionDeSonidosPractica
             switch (_automation.State)
             {
                 case 0:
-                    int l = carToDrag.Location.X;
-                    int Maxht = carToDrag.Height;
+                    double l = carToDrag.Location.X;
+                    double Maxht = carToDrag.Height;
                     float xf = (float)((float)l * 0.1);
                     float yf = (float)((float)Maxht * 0.5);
                     _endingPoint = EndPoint;

@@ -26,7 +26,7 @@ namespace SelvoVel.Test_ComprendiendoLaLectura
     [AutomationActivityTest]
     //  The Class name MUST be the game name (without the 'Test_' prefix).
     //  Ex: The game 'Call Response' will be 'CallResponse'
-    public class Test_ComprendiendoLaLectura : ComprendiendoLaLectura
+    public class Test_ComprendiendoLaLectura : ComprendiendoLaLectura.ComprendiendoLaLectura
     {
         //  These are the standard private members for all Automation tests:
         private readonly IAutomation _automation;
@@ -113,11 +113,11 @@ namespace SelvoVel.Test_ComprendiendoLaLectura
                     // interactionNum 0
                     case 0:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
-                        // The script is taken only when the run is not limited to pure automation.
+                        // The script is taken only when the run is not a sequence run.
                         // Otherwise _listScriptString stays null.
                         if (_automation.Script != null && (_automation.TestType & 
-                            TestType.OnlyAutomationTest) != 
-                            TestType.OnlyAutomationTest)
+                            TestTypes.Sequence) != 
+                            TestTypes.Sequence)
                         {
                             _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
                             _listScriptString = _automation.Script;

@@ -23,6 +23,45 @@ namespace SelvoVel.Test_ConectandoLaLectura
         : ConectandoLaLectura.ConectandoLaLectura
 	{
         /// <summary>
+        /// The interactions of ConectandoLaLectura's states that this test acts in: each state's
+        /// first (Setup), the one where a state waits for the answer after enabling input (User),
+        /// and the reward's wait for the Next button (PostRewardTime).
+        /// </summary>
+        private static class IntroInteractions
+        {
+            public const int Setup = 0;
+        }
+
+        private static class QuestionInteractions
+        {
+            public const int Setup = 0;
+            public const int User = 4;
+        }
+
+        private static class CorrectInteractions
+        {
+            public const int Setup = 0;
+        }
+
+        private static class FirstIncorrectInteractions
+        {
+            public const int Setup = 0;
+            public const int User = 4;
+        }
+
+        private static class SecondIncorrectInteractions
+        {
+            public const int Setup = 0;
+            public const int User = 4;
+        }
+
+        private static class RewardInteractions
+        {
+            public const int Setup = 0;
+            public const int PostRewardTime = 5;
+        }
+
+        /// <summary>
 		/// The automation handler.
 		/// </summary>
 		private readonly IAutomation _automation;
@@ -44,7 +83,7 @@ namespace SelvoVel.Test_ConectandoLaLectura
 
         public Test_ConectandoLaLectura(ActivityDependencies dependencies,
             ISpanishRewardScreenFactory spanishRewardScreen, IProgressDotsFactory progressDots, 
-            Automation.IAutomation auto)
+            IAutomation auto)
             : base(dependencies, spanishRewardScreen, progressDots)
 		{
             _automation = auto;
@@ -60,7 +99,7 @@ namespace SelvoVel.Test_ConectandoLaLectura
                         ValneRex.Static.Student.L1, _automation.TestMode));
 		}
 
-        [State((int)States.Intro)]
+        [State(Intro)]
         public void Intro_State()
         {
             // When the automation says the activity should end, all checks are skipped and the
@@ -95,9 +134,9 @@ namespace SelvoVel.Test_ConectandoLaLectura
                         case (int)IntroInteractions.Setup:
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
-                            // A supplied script is kept only for non-verify test types. In verify
+                            // A supplied script is kept only outside sequence runs. In sequence
                             // runs it is ignored even when present.
-                            if (_automation.Script != null && (_automation.TestType & TestTypes.AutomationActivityVerify) != TestTypes.AutomationActivityVerify)
+                            if (_automation.Script != null && (_automation.TestType & TestTypes.Sequence) != TestTypes.Sequence)
                             {
                                 _logger .Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
                                 _listScriptString = _automation.Script;
@@ -120,7 +159,7 @@ namespace SelvoVel.Test_ConectandoLaLectura
             }
         }
 
-        [State((int)States.Question)]
+        [State(Question)]
         public void Question_State()
         {
             if (_automation.CheckToEndActivity())
@@ -191,8 +230,8 @@ namespace SelvoVel.Test_ConectandoLaLectura
                                     // expected flow, because SetFlow leaves it out for this mode.
                                     // The check comes first because the same question type can
                                     // recur, and the key should be added only once.
-                                    if (!_automation.Flow.ContainsKey (String .Format ("{0}.0", (int)States.FirstIncorrect)))
-                                        _automation.Flow.Add(String .Format ("{0}.0", (int)States.FirstIncorrect), false);
+                                    if (!_automation.Flow.ContainsKey (String .Format ("{0}.0", FirstIncorrect)))
+                                        _automation.Flow.Add(String .Format ("{0}.0", FirstIncorrect), false);
                                 }
                             }
                             break;
@@ -209,7 +248,7 @@ namespace SelvoVel.Test_ConectandoLaLectura
             }
         }
 
-        [State((int)States.Correct)]
+        [State(Correct)]
         public void Correct_State()
         {
             if (_automation.CheckToEndActivity())
@@ -262,7 +301,7 @@ namespace SelvoVel.Test_ConectandoLaLectura
             }
         }
 
-        [State((int)States.FirstIncorrect)]
+        [State(FirstIncorrect)]
         public void FirstIncorrect_State()
         {
             if (_automation.CheckToEndActivity())
@@ -334,8 +373,8 @@ namespace SelvoVel.Test_ConectandoLaLectura
                                     // This works like the FirstIncorrect entry: SecondIncorrect
                                     // becomes expected only after the script has answered wrongly
                                     // twice.
-                                    if (!_automation.Flow.ContainsKey (String .Format ("{0}.0", (int)States.SecondIncorrect)))
-                                        _automation.Flow.Add(String .Format ("{0}.0", (int)States.SecondIncorrect), false);
+                                    if (!_automation.Flow.ContainsKey (String .Format ("{0}.0", SecondIncorrect)))
+                                        _automation.Flow.Add(String .Format ("{0}.0", SecondIncorrect), false);
                                 }
                                     
                             }
@@ -353,7 +392,7 @@ namespace SelvoVel.Test_ConectandoLaLectura
             }
         }
 
-        [State((int)States.SecondIncorrect)]
+        [State(SecondIncorrect)]
         public void SecondIncorrect_State()
         {
             if (_automation.CheckToEndActivity())
@@ -417,7 +456,7 @@ namespace SelvoVel.Test_ConectandoLaLectura
             }
         }
 
-        [State((int)States.Reward)]
+        [State(Reward)]
 		public void Reward_State()
 		{
             if (_automation.CheckToEndActivity())
@@ -538,40 +577,40 @@ namespace SelvoVel.Test_ConectandoLaLectura
             if (_automation.TestMode == TestModes.AllCorrect || _automation.TestMode == TestModes.AutomaticallyVerifyCorrect ||
                 _automation.TestMode == TestModes.RequireInteraction)
             {
-                _automation.Flow.Add(String.Format("{0}.0", (int)States.Intro), false);
-                _automation.Flow.Add(String.Format("{0}.0", (int)States.Question), false);
-                _automation.Flow.Add(String.Format("{0}.0", (int)States.Correct), false);
+                _automation.Flow.Add(String.Format("{0}.0", Intro), false);
+                _automation.Flow.Add(String.Format("{0}.0", Question), false);
+                _automation.Flow.Add(String.Format("{0}.0", Correct), false);
 
-                _automation.Flow.Add(String .Format("{0}.0", (int)States .Reward), false);
+                _automation.Flow.Add(String .Format("{0}.0", Reward), false);
             }
             if (_automation.TestMode == TestModes.AllIncorrect || _automation.TestMode == TestModes.AutomaticallyVerifySounds)
             {
-                _automation.Flow.Add(String.Format("{0}.0", (int)States.Intro), false);
-                _automation.Flow.Add(String.Format("{0}.0", (int)States.Question), false);
-                _automation.Flow.Add(String.Format("{0}.0", (int)States.Correct), false);
-                _automation.Flow.Add(String.Format("{0}.0", (int)States.FirstIncorrect), false);
-                _automation.Flow.Add(String .Format("{0}.0", (int)States .SecondIncorrect), false);
+                _automation.Flow.Add(String.Format("{0}.0", Intro), false);
+                _automation.Flow.Add(String.Format("{0}.0", Question), false);
+                _automation.Flow.Add(String.Format("{0}.0", Correct), false);
+                _automation.Flow.Add(String.Format("{0}.0", FirstIncorrect), false);
+                _automation.Flow.Add(String .Format("{0}.0", SecondIncorrect), false);
 
-                _automation.Flow.Add(String .Format("{0}.0", (int)States .Reward), false);
+                _automation.Flow.Add(String .Format("{0}.0", Reward), false);
             }
             if (_automation.TestMode == TestModes.Interactivity || _automation.TestMode == TestModes.Verify)
             {
-                _automation.Flow.Add(String.Format("{0}.0", (int)States.Intro), false);
-                _automation.Flow.Add(String.Format("{0}.0", (int)States.Question), false);
-                _automation.Flow.Add(String.Format("{0}.0", (int)States.Correct), false);
-                _automation.Flow.Add(String.Format("{0}.0", (int)States.FirstIncorrect), false);
+                _automation.Flow.Add(String.Format("{0}.0", Intro), false);
+                _automation.Flow.Add(String.Format("{0}.0", Question), false);
+                _automation.Flow.Add(String.Format("{0}.0", Correct), false);
+                _automation.Flow.Add(String.Format("{0}.0", FirstIncorrect), false);
 
-                _automation.Flow.Add(String.Format("{0}.0", (int)States.Reward), false);
+                _automation.Flow.Add(String.Format("{0}.0", Reward), false);
             }
             // The scripted mode starts with only the path for correct answers. The incorrect
             // states are added while the test runs, as the script calls for wrong answers.
             if (_automation.TestMode == TestModes.AutomaticallyVerifyScript)
             {
-                _automation.Flow.Add(String.Format("{0}.0", (int)States.Intro), false);
-                _automation.Flow.Add(String.Format("{0}.0", (int)States.Question), false);
-                _automation.Flow.Add(String.Format("{0}.0", (int)States.Correct), false);
+                _automation.Flow.Add(String.Format("{0}.0", Intro), false);
+                _automation.Flow.Add(String.Format("{0}.0", Question), false);
+                _automation.Flow.Add(String.Format("{0}.0", Correct), false);
 
-                _automation.Flow.Add(String .Format("{0}.0", (int)States .Reward), false);
+                _automation.Flow.Add(String .Format("{0}.0", Reward), false);
             }
         }
 	}

@@ -4,10 +4,7 @@ using SelvoVel.CuentaSilabas;
 using SelvoVel.FiccionYNoFiccionIntroduccion;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
-using Lanvania.Automation.Sprites;
-using Lanvania.Automation.Unity;
 using QuaviTix;
-using Lanvania.Helpers;
 using ValneRex;
 using ValneRex.Attributes;
 using ValneRex.Factory;
@@ -17,7 +14,6 @@ using ValneRex.Sprites;
 using ValneRex.Static;
 using ValneRex.UI;
 using Lanvania.Services;
-using Lanvania.Util.Interfaces;
 using UnityEngine;
 
 namespace SelvoVel.Test_CuentaSilabas
@@ -132,8 +128,8 @@ namespace SelvoVel.Test_CuentaSilabas
 								}
 
 								// The script is copied only when one exists and TestType does not
-								// include the Script flag.
-								if(_automation.Script != null &&  (_automation.TestType & TestType.Script) != TestType.Script )
+								// include the Sequence flag.
+								if(_automation.Script != null &&  (_automation.TestType & TestTypes.Sequence) != TestTypes.Sequence )
 								{
 									_logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL", false);
 									

@@ -4,20 +4,13 @@ using SelvoVel.CuentameUnCuento;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
 using QuaviTix;
-using Lanvania.Espanol.Graphics;
-using Lanvania.Espanol3D.Graphics;
 using ValneRex.Attributes;
-using ValneRex.Controls;
 using ValneRex.Enum;
 using ValneRex.Factory;
 using ValneRex.Framework;
-using ValneRex.Layout.Elements;
 using ValneRex.Manager;
-using ValneRex.Objects;
-using ValneRex.Objects3D;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using ValneRex.Strategy;
 using ValneRex.UI;
 
 using Thread = System.Threading.Thread;
@@ -88,15 +81,15 @@ namespace SelvoVel.Test_CuentameUnCuento
 
 			// Each entry is "state.interaction" for interaction 0, which is where VerifyFlow is
 			// called in each state.
-			_automation.Flow.Add(String.Format("{0}.0", (int) States.Intro), false);
-			_automation.Flow.Add(String.Format("{0}.0", (int) States.LetsGo), false);
-			_automation.Flow.Add(String.Format("{0}.0", (int) States.SetupFirstPage), false);
-			_automation.Flow.Add(String.Format("{0}.0", (int) States.ReadPage), false);
+			_automation.Flow.Add(String.Format("{0}.0", IntroState), false);
+			_automation.Flow.Add(String.Format("{0}.0", LetsGoState), false);
+			_automation.Flow.Add(String.Format("{0}.0", SetupBookState), false);
+			_automation.Flow.Add(String.Format("{0}.0", ReadPageState), false);
 		}
 
 		#endregion public
 
-		[State((int) States.Intro)]
+		[State(IntroState)]
 		public void State1()
 		{
 			// When automation asks to end, every state hands off to LetsGo, where the result is
@@ -170,7 +163,7 @@ namespace SelvoVel.Test_CuentameUnCuento
 			InitializeAudio("emptyaudio", AudioType.Sfx, AudioRequirement.NotRequired, true);
 		}
 
-		[State((int) States.LetsGo)]
+		[State(LetsGoState)]
 		public void State11()
 		{
 			if (_automation.CheckToEndActivity())
@@ -238,7 +231,7 @@ namespace SelvoVel.Test_CuentameUnCuento
 			}
 		}
 
-		[State((int) States.SetupFirstPage)]
+		[State(SetupBookState)]
 		public void State300()
 		{
 			if (_automation.CheckToEndActivity())
@@ -327,7 +320,7 @@ namespace SelvoVel.Test_CuentameUnCuento
 			}
 		}
 
-		[State((int) States.ReadPage)]
+		[State(ReadPageState)]
 		public void ReadPage()
 		{
 			if (_automation.CheckToEndActivity())
@@ -464,7 +457,7 @@ namespace SelvoVel.Test_CuentameUnCuento
 					if (!_playAgainDone)
 						ClickMoveOn();
 					else
-						StateManager.GoToState((int) States.LetsGo);
+						StateManager.GoToState(LetsGoState);
 				}
 				else
 					PageTurn();

@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
-using Espanol.Activities;
 using Lanvania.Automation;
+using ValneRex.Automation;
 using Lanvania.Automation.Interface;
 using QuaviTix;
-using QuaviTix.Resource;
-using Lanvania.Core.Framework;
-using Lanvania.Espanol.Services.Content;
 using ValneRex.Attributes;
-using ValneRex.BenchMarking;
 using ValneRex.Framework;
-using ValneRex.Framework.Data;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 
@@ -26,6 +21,19 @@ namespace SelvoVel.Test_FiccionYNoFiccionPractica
 
 	public class Test_FiccionYNoFiccionPractica : FiccionYNoFiccionPractica.FiccionYNoFiccionPractica
 	{
+		/// <summary>
+		/// The interactions of a state, by number.
+		/// </summary>
+		private static class Interaction
+		{
+			public const int Interaction0 = 0;
+			public const int Interaction2 = 2;
+			public const int Interaction4 = 4;
+			public const int Interaction7 = 7;
+			public const int Interaction10 = 10;
+			public const int Interaction11 = 11;
+		}
+
 		/// <summary>
 		/// This is the automation step at which label selection ends. It is also the state number
 		/// of Incorrect_State, used as the flow key "7.0".
@@ -117,8 +125,8 @@ namespace SelvoVel.Test_FiccionYNoFiccionPractica
 						_automation.State = 1;
 
 						// An injected script is kept only when the test type does not already
-						// include the Script flag.
-						if (_automation.Script != null && (_automation.TestType & TestType.Script) != TestType.Script)
+						// include the Sequence flag.
+						if (_automation.Script != null && (_automation.TestType & TestTypes.Sequence) != TestTypes.Sequence)
 						{
 							_logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
 							listScriptString = _automation.Script;
@@ -676,9 +684,9 @@ namespace SelvoVel.Test_FiccionYNoFiccionPractica
             {
                 if (!_openedCurrentBook)
                 {
-                    if (_automation.Controller.IsMouseButtonPressed(MouseButtonId.Left))
+                    if (_automation.Controller.IsMouseButtonPressed((int)MouseButton.Left))
                     {
-                        _automation.Controller.ReleaseMouseButton(MouseButtonId.Left);
+                        _automation.Controller.ReleaseMouseButton((int)MouseButton.Left);
                         _openedCurrentBook = true;
                     }
                     else
@@ -780,11 +788,11 @@ namespace SelvoVel.Test_FiccionYNoFiccionPractica
         private void ClickSprite(ISprite sprite)
         {
           
-            if (_automation.Controller.IsMouseButtonPressed(MouseButtonId.Left))
+            if (_automation.Controller.IsMouseButtonPressed((int)MouseButton.Left))
             {
                 _automation.State++;
                 _startTime = _dateTime.Now;
-                _automation.Controller.ReleaseMouseButton(MouseButtonId.Left);
+                _automation.Controller.ReleaseMouseButton((int)MouseButton.Left);
             }
             else
                 _automation.Controller.ClickOnSprite(sprite);
@@ -824,7 +832,7 @@ namespace SelvoVel.Test_FiccionYNoFiccionPractica
                             if (_automation.Controller.WalkToPoint(ref _startingPoint, _endingPoint, deltaDistance, true))
                             {
 
-                                _automation.Controller.ReleaseMouseButton(MouseButtonId.Left);
+                                _automation.Controller.ReleaseMouseButton((int)MouseButton.Left);
                                 _automation.State = 0;
 
                                 return true;

@@ -10,13 +10,8 @@ using ValneRex.Framework;
 using ValneRex.Media;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using Lanvania.Interfaces;
 using QuaviTix;
-using Lanvania.Automation.Sprites;
-using Lanvania.Automation.Primitives;
-using ValneRex.Sprites3D;
 using System.Collections.Generic;
-using Lanvania.Automation.Media;
 
 namespace SelvoVel.Test_FiccionYNoFiccionPrueba
 {
@@ -30,7 +25,7 @@ namespace SelvoVel.Test_FiccionYNoFiccionPrueba
     [AutomationMode(TestModes.Random, Language.Espanol)]        // The purpose is to limit the number of runs per Automation category
     [AutomationMode(TestModes.NonRandomDistractors, 1)]
     [AutomationMode(TestModes.RandomDistractors, 1)]
-    public class Test_FiccionYNoFiccionPrueba : FiccionYNoFiccionPrueba
+    public class Test_FiccionYNoFiccionPrueba : FiccionYNoFiccionPrueba.FiccionYNoFiccionPrueba
     {
         /// <summary>
         /// Injected automation facade. It drives the mouse, holds the Flow expectation table, and
@@ -85,7 +80,7 @@ namespace SelvoVel.Test_FiccionYNoFiccionPrueba
             _automation = auto;
             _logger = dependencies.Logger;
             // Runs before SetFlow, which writes into _automation.Flow.
-            _automation.SetupAutomation(this, isScoreable: true);
+            _automation.SetupAutomation(this, true);
             _automationDetector = automationDetector;   // Needed to initialize the detectors
 
             // Capture start time to measure Flow check execution time
@@ -144,9 +139,9 @@ namespace SelvoVel.Test_FiccionYNoFiccionPrueba
                             // Marks the "1.0" checkpoint registered in SetFlow as reached.
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
-                            // The script is copied only in non-Frustration runs. It is kept for
+                            // The script is copied only outside sequence runs. It is kept for
                             // debugging and drives no logic here.
-                            if ((_automation.Script != null) && ((_automation.TestType & TestTypes.Frustration) != TestTypes.Frustration))
+                            if ((_automation.Script != null) && ((_automation.TestType & TestTypes.Sequence) != TestTypes.Sequence))
                             {
                                 // @@@@ DEBUG @@@@ - START  >>> Developer Log
                                 _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL", false);

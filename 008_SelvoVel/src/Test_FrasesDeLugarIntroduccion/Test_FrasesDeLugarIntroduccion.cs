@@ -10,13 +10,8 @@ using ValneRex.Framework;
 using ValneRex.Media;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using Lanvania.Interfaces;
 using QuaviTix;
-using Lanvania.Automation.Sprites;
-using Lanvania.Automation.Primitives;
-using ValneRex.Sprites3D;
 using System.Collections.Generic;
-using Lanvania.Automation.Media;
 
 namespace SelvoVel.Test_FrasesDeLugarIntroduccion
 {
@@ -30,7 +25,7 @@ namespace SelvoVel.Test_FrasesDeLugarIntroduccion
     [AutomationMode(TestModes.NonRandomDistractors, 1)]
     [AutomationMode(TestModes.NonRandom, Language.Espanol)]     // These are to pick only one Activity for each language
     [AutomationMode(TestModes.Random, Language.Espanol)]        // The purpose is to limit the number of runs per Automation category
-    public class Test_FrasesDeLugarIntroduccion : FrasesDeLugarIntroduccion
+    public class Test_FrasesDeLugarIntroduccion : FrasesDeLugarIntroduccion.FrasesDeLugarIntroduccion
     {
         readonly IAutomation _automation;
         readonly ILogger _logger;
@@ -80,7 +75,7 @@ namespace SelvoVel.Test_FrasesDeLugarIntroduccion
             _automation = auto;
             _logger = dependencies.Logger;
             // Runs before SetFlow, which writes into _automation.Flow.
-            _automation.SetupAutomation(this, isScoreable: true);
+            _automation.SetupAutomation(this, true);
             _automationDetector = automationDetector;   // Needed to initialize the detectors
 
             // Capture start time to measure Flow check execution time
@@ -130,9 +125,9 @@ namespace SelvoVel.Test_FrasesDeLugarIntroduccion
                         case 0:
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
-                            // The script is copied only in non-Frustration runs. It is kept for
+                            // The script is copied only outside sequence runs. It is kept for
                             // debugging and drives no logic here.
-                            if ((_automation.Script != null) && ((_automation.TestType & TestTypes.Frustration) != TestTypes.Frustration))
+                            if ((_automation.Script != null) && ((_automation.TestType & TestTypes.Sequence) != TestTypes.Sequence))
                             {
                                 // @@@@ DEBUG @@@@ - START  >>> Developer Log
                                 _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL", false);

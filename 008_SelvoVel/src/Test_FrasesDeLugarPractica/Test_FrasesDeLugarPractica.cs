@@ -5,7 +5,6 @@ using SelvoVel.FrasesDeLugarPractica;
 using QuaviTix;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
-using ValneRex.IDControl;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using ValneRex.Framework;
@@ -102,8 +101,8 @@ namespace SelvoVel.Test_FrasesDeLugarPractica
 						//Verify states and interactions
 						_automation.VerifyFlow(StateManager.State, _currentInteraction);
 
-						// The script is kept only when the run is not a mouse-animation run.
-						if (_automation.Script != null && (_automation.TestType & ScriptTypes.AnimateMouse) != ScriptTypes.AnimateMouse)
+						// The script is kept only when the run is not a sequence run.
+						if (_automation.Script != null && (_automation.TestType & TestTypes.Sequence) != TestTypes.Sequence)
 						{
 							_logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
 							listScriptString = _automation.Script;

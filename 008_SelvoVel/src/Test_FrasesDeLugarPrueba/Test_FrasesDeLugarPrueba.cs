@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using SelvoVel;
 using Lanvania.Automation;
+using ValneRex.Automation;
 using QuaviTix;
 using ValneRex.Sprites;
 using SelvoVel.FrasesDeLugarPrueba;
@@ -17,7 +18,7 @@ namespace SelvoVel.Test_FrasesDeLugarPrueba
 	[AutomationModeAttribute(TestModes.SelfPaceStatic, Language.English, true)]
 	[AutomationModeAttribute(TestModes.AssessmentStatic, Language.Espanol, true)]
 	[AutomationModeAttribute(TestModes.AssessmentRandom, Language.Espanol, true)]
-	public class Test_FrasesDeLugarPrueba: FrasesDeLugarPrueba
+	public class Test_FrasesDeLugarPrueba: FrasesDeLugarPrueba.FrasesDeLugarPrueba
 	{
 		private readonly IAutomation _automation;
 		private readonly ILogger _logger;
@@ -103,8 +104,8 @@ namespace SelvoVel.Test_FrasesDeLugarPrueba
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
                             // The script is kept only when one is supplied and the run is not of
-                            // the Prodi type.
-                            if ((_automation.Script != null) && ((_automation.TestType & TestType.Prodi) != TestType.Prodi))
+                            // the Sequence type.
+                            if ((_automation.Script != null) && ((_automation.TestType & TestTypes.Sequence) != TestTypes.Sequence))
                             {
                                 _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
                                 listScriptString = _automation.Script;
@@ -278,7 +279,7 @@ namespace SelvoVel.Test_FrasesDeLugarPrueba
                             // drag from starting midway.
                             if (_automation.Controller.IsProcessingClick)
                             {
-                                _automation.Controller.ReleaseMouseButton(MouseButtonIndex.Left, true);
+                                _automation.Controller.ReleaseMouseButton((int)MouseButton.Left, true);
                                 _automation.State = 0;
                             }
 
@@ -366,7 +367,7 @@ namespace SelvoVel.Test_FrasesDeLugarPrueba
                             // Only the button is released here; the drag state is reset later by
                             // SetIncorrectDropLocation at interaction 4.
                             if (_automation.Controller.IsProcessingClick)
-                                _automation.Controller.ReleaseMouseButton(MouseButtonIndex.Left, true);
+                                _automation.Controller.ReleaseMouseButton((int)MouseButton.Left, true);
 
                             if (_correctAnswerExpected)
                             {
@@ -728,7 +729,7 @@ namespace SelvoVel.Test_FrasesDeLugarPrueba
                         {
                             if (_automation.Controller.WalkToPoint(ref _startingPoint, _endingPoint, seconds, true))
                             {
-                                _automation.Controller.ReleaseMouseButton(MouseButtonIndex.Left, true);
+                                _automation.Controller.ReleaseMouseButton((int)MouseButton.Left, true);
                                 _automation.State = 0;
                                 return true;
                             }
@@ -742,19 +743,19 @@ namespace SelvoVel.Test_FrasesDeLugarPrueba
 
         private void SetFlow()
         {
-            _automation.Flow.Add(String.Format("{0}.0", ((int)State.SplashScreen).ToString()));
-            _automation.Flow.Add(String.Format("{0}.0", ((int)State.Intro).ToString()));
-            _automation.Flow.Add(String.Format("{0}.0", ((int)State.Question).ToString()));
-            _automation.Flow.Add(String.Format("{0}.0", ((int)State.Correct).ToString()));
-            _automation.Flow.Add(String.Format("{0}.0", ((int)State.End).ToString()));
+            _automation.Flow.Add(String.Format("{0}.0", SplashScreen.ToString()));
+            _automation.Flow.Add(String.Format("{0}.0", Intro.ToString()));
+            _automation.Flow.Add(String.Format("{0}.0", Question.ToString()));
+            _automation.Flow.Add(String.Format("{0}.0", Correct.ToString()));
+            _automation.Flow.Add(String.Format("{0}.0", EndOfActivity.ToString()));
 
             if ((_automation.TestMode == TestModes.AssessmentStatic)
                || (_automation.TestMode == TestModes.SelfPaceStatic))
             {
-                _automation.Flow.Add(String.Format("{0}.0", ((int)State.FirstTryWrongItem).ToString()));
-                _automation.Flow.Add(String.Format("{0}.0", ((int)State.ForceCorrectItem).ToString()));
-                _automation.Flow.Add(String.Format("{0}.0", ((int)State.FirstTryWrongPlace).ToString()));
-                _automation.Flow.Add(String.Format("{0}.0", ((int)State.ForceCorrectLocation).ToString()));
+                _automation.Flow.Add(String.Format("{0}.0", FirstTryWrongItem.ToString()));
+                _automation.Flow.Add(String.Format("{0}.0", ForceCorrectItem.ToString()));
+                _automation.Flow.Add(String.Format("{0}.0", FirstTryWrongPlace.ToString()));
+                _automation.Flow.Add(String.Format("{0}.0", ForceCorrectPlace.ToString()));
             }
         }
 	}

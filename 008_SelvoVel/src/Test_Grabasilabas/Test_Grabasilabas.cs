@@ -167,9 +167,9 @@ namespace SelvoVel.Test_Grabasilabas
                 {
                     case 0:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
-                        // The script is taken only when this is not a UI detector run; otherwise
+                        // The script is taken only when this is not a sequence run; otherwise
                         // _listScriptString stays null.
-                        if( _automation.Script != null && (_automation.TestType & AutomationTestType.UIDetectorTest) != AutomationTestType.UIDetectorTest )
+                        if( _automation.Script != null && (_automation.TestType & TestTypes.Sequence) != TestTypes.Sequence )
                         {
                             _logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
                             _listScriptString = _automation.Script;

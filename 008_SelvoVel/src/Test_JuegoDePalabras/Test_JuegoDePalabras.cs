@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Lanvania.Automation;
-using Lanvania.Automation.Support;
 using SelvoVel.JuegoDePalabras;
 using QuaviTix;
 using ValneRex.Attributes;

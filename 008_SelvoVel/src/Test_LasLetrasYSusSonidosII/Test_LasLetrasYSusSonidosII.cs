@@ -47,7 +47,7 @@ namespace SelvoVel.Test_LasLetrasYSusSonidosII
         {
             _automation = auto;
             _logger = dependencies.Logger;
-            _automation.SetupAutomation(this, log: true);
+            _automation.SetupAutomation(this, true);
             // Expected flow: states 1 to 5 and then 31 must all be visited for the run to pass;
             // state 32 is added later only in modes that click a wrong answer.
             _automation.Flow.Add(string.Format(_format, 1), false);
@@ -373,7 +373,7 @@ namespace SelvoVel.Test_LasLetrasYSusSonidosII
                             if (_automation.Controller.IsProcessingClick)
                             {
                                 if (_automation.Controller.IsMouseButtonPressed())
-                                    _automation.Controller.ReleaseMouseButton(processClicks: false);
+                                    _automation.Controller.ReleaseMouseButton(0, false);
                             }
                             else
                             {
@@ -431,7 +431,7 @@ namespace SelvoVel.Test_LasLetrasYSusSonidosII
                                 if (_automation.Controller.IsProcessingClick)
                                 {
                                     if (_automation.Controller.IsMouseButtonPressed())
-                                        _automation.Controller.ReleaseMouseButton(processClicks: false);
+                                        _automation.Controller.ReleaseMouseButton(0, false);
                                 }
                                 else if (CorrectClicks != 2)
                                 {
@@ -539,7 +539,7 @@ namespace SelvoVel.Test_LasLetrasYSusSonidosII
                             if (_automation.Controller.IsProcessingClick)
                             {
                                 if (_automation.Controller.IsMouseButtonPressed())
-                                    _automation.Controller.ReleaseMouseButton(processClicks: false);
+                                    _automation.Controller.ReleaseMouseButton(0, false);
                             }
                             else
                             {
@@ -569,7 +569,7 @@ namespace SelvoVel.Test_LasLetrasYSusSonidosII
             sprite.PressBegan += Test_LetterShapesAndSounds_PressBegan;
             sprite.Pressed += sprite_Pressed;
             sprite.PressEnded += Test_LetterShapesAndSounds_PressEnded;
-            return _automation.Controller.ClickOnSprite(sprite, center: center, button: 0, maxAdjustmentX: 0, maxAdjustmentY: 0, sampleArea: 10);
+            return _automation.Controller.ClickOnSprite(sprite, findCenter: center, buttonid: 0, xoffset: 0, yoffset: 0, maxFindSteps: 10);
         }
 
         private void ClickToDraw(Point p, ISprite sprite = null)
@@ -595,7 +595,7 @@ namespace SelvoVel.Test_LasLetrasYSusSonidosII
         private void Test_LetterShapesAndSounds_PressBegan(object sender, PressEventArgs e)
         {
             (sender as ISprite).PressBegan -= Test_LetterShapesAndSounds_PressBegan;
-            _automation.Controller.ReleaseMouseButton(processClicks: false);
+            _automation.Controller.ReleaseMouseButton(0, false);
         }
 
         /// <summary>

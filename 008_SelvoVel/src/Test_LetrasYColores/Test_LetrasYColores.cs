@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Lanvania.Activities3D;
 using Lanvania.Automation;
 using QuaviTix;
 using ValneRex.Attributes;
 using ValneRex.Framework;
-using ValneRex.Lanvania;
 using ValneRex.Manager;
 using ValneRex.Sprites;
 
@@ -16,6 +14,37 @@ namespace SelvoVel.Test_LetrasYColores
 	[AutomationMode(TestModes.BlankScreen)]
 	public class Test_LetrasYColores : Activities.LetrasYColores.LetrasYColores
 	{
+        /// <summary>
+        /// The tutorial's interaction where its flow is checked.
+        /// </summary>
+        private static class Test1_States
+        {
+            public const int TutorialClickCurrentImage = 1;
+        }
+
+        /// <summary>
+        /// The game loop's interaction that waits for the student's input.
+        /// </summary>
+        private static class Implementation
+        {
+            public const int PICK_A_COLOR = 2;
+        }
+
+        /// <summary>
+        /// The steps of this test in the game loop, in order (the automation's State).
+        /// </summary>
+        private static class Derived_Implementation_State1
+        {
+            public const int Initialize = 1;
+            public const int ClickSliders = 2;
+            public const int ClickSwatches = 3;
+            public const int StartPuzzle = 4;
+            public const int Eraser = 5;
+            public const int DrawingGraphicUp = 6;
+            public const int DrawingGraphicDown = 7;
+            public const int TestFinished = 8;
+        }
+
         private readonly IAutomation _automation;
         private Point _startingPoint;
         private Point _endingPoint;
@@ -81,8 +110,8 @@ namespace SelvoVel.Test_LetrasYColores
             _passed = true;
             _moveToNextColor = true;
             //don't check the last state's interactions because they won't complete
-            _automation.Flow.Add(string.Format("{0}.1", TUTORIAL_STATE), false);
-            _automation.Flow.Add(string.Format("{0}.0", GAME_LOOP_STATE), false);
+            _automation.Flow.Add(string.Format("{0}.1", 1), false);
+            _automation.Flow.Add(string.Format("{0}.0", 2), false);
             // Expected colors, given as slider positions between SliderMin and SliderMax and
             // turned into RGB by SlidersToColors. Each key must match a name set by SetColor and,
             // except for custom, a key in _swatchGraphic.
@@ -102,7 +131,7 @@ namespace SelvoVel.Test_LetrasYColores
             _swatchGraphic = new Dictionary<string, IGraphic>();
         }
 
-        [StateAttribute(TUTORIAL_STATE)]
+        [StateAttribute(1)]
         public void State1_InitializationAndTutorial()
         {
             // Once a failure has set _letsGo, every later state call only runs LetsGo and stops,
@@ -150,7 +179,7 @@ namespace SelvoVel.Test_LetrasYColores
             }
         }
 
-        [StateAttribute(GAME_LOOP_STATE)]
+        [StateAttribute(2)]
         public void State2_GameLoop()
         {
             CheckLetsGo();

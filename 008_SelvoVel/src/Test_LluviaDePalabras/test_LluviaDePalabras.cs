@@ -1,10 +1,10 @@
 using System;
 using SelvoVel;
 using Lanvania.Automation;
+using ValneRex.Automation;
 using QuaviTix;
 using ValneRex;
 using ValneRex.Attributes;
-using ValneRex.Enums;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Primitives;
@@ -231,9 +231,9 @@ namespace SelvoVel.Test_LluviaDePalabras
 						case -1:
 						{
 							// wait for the mouse button to be released 
-							if (_automation.Controller.IsMouseButtonPressed(MouseButtons.ButtonLeft))
+							if (_automation.Controller.IsMouseButtonPressed((int)MouseButton.Left))
 							{
-								_automation.Controller.ReleaseMouseButton(MouseButtons.ButtonLeft);
+								_automation.Controller.ReleaseMouseButton((int)MouseButton.Left);
 								_automation.PreviousState();	
 							}
 							break;
@@ -262,7 +262,7 @@ namespace SelvoVel.Test_LluviaDePalabras
 								// measured from the sprite's origin. Example: a 100×200 balloon is
 								// clicked at offset (20, 180). Setting State to -1 first makes the
 								// next frame release the button before another balloon is sought.
-								_automation.Controller.ClickOnSprite(_balloonGraphic, false, MouseButtons.ButtonLeft, 
+								_automation.Controller.ClickOnSprite(_balloonGraphic, false, (int)MouseButton.Left, 
 									(float)(_balloonGraphic.Width * 0.20), (float)(_balloonGraphic.Height * 0.90), 10);
 
 							}
@@ -369,9 +369,9 @@ namespace SelvoVel.Test_LluviaDePalabras
 				{
 				case 0:
 					_automation.VerifyFlow(StateManager.State, _currentInteraction);
-					if (_automation.Controller.IsMouseButtonPressed(MouseButtons.ButtonLeft))
+					if (_automation.Controller.IsMouseButtonPressed((int)MouseButton.Left))
 					{
-						_automation.Controller.ReleaseMouseButton(MouseButtons.ButtonLeft);
+						_automation.Controller.ReleaseMouseButton((int)MouseButton.Left);
 						// A press still held on entering the conclusion means its click may not
 						// have been counted by the game. The same correction as in State2 applies.
 						if(_automationCorrectCount > test_numCorrectClicks)

@@ -16,6 +16,7 @@ namespace ValneRex.Components
         AudioOnly,
         HighlightTextAndSprites,
         None,
-        Sound
+        Sound,
+        Yes
     }
 }

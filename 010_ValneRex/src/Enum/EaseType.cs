@@ -71,6 +71,7 @@ namespace ValneRex.Enum
         SoftEaseOut,
         quartInOut,
         LINEAR = Linear,
+        Normal = Linear,
         EASE_OUT_QUAD = EaseOutQuad,
         NONE = None,
         none = None,

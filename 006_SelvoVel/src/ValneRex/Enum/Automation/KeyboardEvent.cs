@@ -12,6 +12,10 @@ namespace ValneRex.Enum.Automation
         Completed   = 0x0001,
         Next        = 0x0002,
         Show        = 0x0004,
-        Hide        = 0x0008
+        Hide        = 0x0008,
+        /// <summary>
+        /// A key pressed changes the input, as Changed.
+        /// </summary>
+        Press       = Changed
     }
 }
