@@ -8,7 +8,7 @@ namespace SelvoVel.Tests
 {
     public class SerializationTests
     {
-        private static readonly Type[] KnownTypes = { typeof(LoadSettingRequest), typeof(GetLastSettingChangeTimeResponse) };
+        private static readonly Type[] KnownTypes = Lanvania.Framework.ServerCommunication.EngineProxy.KnownTypes;
 
         [Theory]
         [InlineData(true)]

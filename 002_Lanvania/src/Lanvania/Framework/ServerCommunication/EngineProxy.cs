@@ -12,7 +12,7 @@ namespace Lanvania.Framework.ServerCommunication
     /// <summary>
     /// Posts a batch of requests to the engine as the XML of a Request array, at
     /// http://(ServerName)/engine/requests, and reads the Response array it answers. The serializer
-    /// knows the types sent and, for each XRequest, the XResponse of the same namespace.
+    /// knows every request and response of the services.
     /// </summary>
     public class EngineProxy : IEngineProxy
     {
@@ -30,7 +30,7 @@ namespace Lanvania.Framework.ServerCommunication
         public void ProcessRequest(Request[] requests, Action<ReceivedResponses> responsesReceived, Action<ExceptionInfo> exceptionOccurred,
             Action<ExceptionInfo, ExceptionType> exceptionAndTypeOccurred = null, Action timedOut = null)
         {
-            var knownTypes = KnownTypes(requests);
+            var knownTypes = KnownTypes;
             var headers = new Dictionary<string, string> { { "Content-Type", "text/xml" } };
             _restClientFactory.Create(HttpVerb.Post, EngineLogin.EngineUrl(ServerName, "requests"), Serialization.GetRequest(requests, knownTypes), headers)
                 .Execute(CallFlags.Async | CallFlags.EnableLogging)
@@ -63,12 +63,13 @@ namespace Lanvania.Framework.ServerCommunication
                 }, TaskContinuationOptions.ExecuteSynchronously);
         }
 
-        private static Type[] KnownTypes(IEnumerable<Request> requests)
-        {
-            var sent = requests.Select(x => x.GetType()).Distinct().ToList();
-            var answers = sent.Select(x => x.Assembly.GetType(x.FullName.Substring(0, x.FullName.Length - "Request".Length) + "Response"))
-                .Where(x => x != null);
-            return sent.Concat(answers).ToArray();
-        }
+        /// <summary>
+        /// Every request and response of the services that XML can carry (none with a dictionary): a serializer is kept
+        /// per root type with the known types of its first use, so each batch passes the same whole set.
+        /// </summary>
+        public static readonly Type[] KnownTypes = typeof(LanvaniaRequest).Assembly.GetTypes()
+            .Where(x => !x.IsAbstract && !x.IsGenericTypeDefinition && (typeof(Request).IsAssignableFrom(x) || typeof(Response).IsAssignableFrom(x))
+                && x.GetProperties().All(p => !typeof(System.Collections.IDictionary).IsAssignableFrom(p.PropertyType)))
+            .ToArray();
     }
 }
