@@ -149,9 +149,23 @@ public class ClientInstaller : MonoInstaller
         Container.Bind<ISingleSignOnLoginDetails>().ToSingle<SingleSignOnLoginDetails>();
         Container.Bind<IStudentDataProvider>().ToSingle<LocalStudentDataProvider>();
         Container.Bind<IStudentData>().ToSingle<StudentData>();
-        // No media server: Initial downloads media only in Smart caching mode, and this player
-        // streams (UnityApplication.CachingMode), so the login's caching step has nothing to start.
-        Container.Bind<IPreGameAction>().ToInstance(null);
+        // Initial's media caching step, which runs in Smart caching mode (this player streams, see
+        // UnityApplication.CachingMode): the media lists and files of the product's activities are
+        // downloaded into the media cache, archives unpacked, orphaned media deleted.
+        Container.Bind<IPreGameAction>().ToSingle<DownloadMediaAction>();
+        Container.Bind<IDownloadMediaView>().ToSingle<DownloadMediaView>();
+        Container.Bind<IMediaLocator>().ToSingle<MediaLocator>();
+        Container.Bind<IMLLocator>().ToSingle<IMLLocator>();
+        // The media lists are read as IMLFileFactory reads them, in this platform's compression types.
+        Container.Bind<IMLFileReader>().ToMethod(c => new IMLFileReader(IMLFile.AudioCompressionType, IMLFile.VideoCompressionType, IMLFile.AssetBundleCompressionType));
+        Container.Bind<ICacheListProvider>().ToSingle<CacheListProvider>();
+        Container.Bind<DownloadQueue>().ToSingle<DownloadQueue>();
+        Container.Bind<IFileDownloaderFactory>().ToSingle<TcpFileDownloaderFactory>();
+        Container.Bind<DownloadHash>().ToSingle<DownloadHash>();
+        Container.Bind<IMediaUnarchiver>().ToSingle<MediaUnarchiver>();
+        // Archives unpack into the media cache.
+        Container.Bind<IReaderFactory>().ToMethod(c => new SharpCompressReaderFactory(c.Resolve<MediaPathResolver>().LocalMediaDirectory, c.Resolve<IFile>(), c.Resolve<IDirectory>()));
+        Container.Bind<IDeviceUtilities>().ToSingle<NoopDeviceUtilities>();
 
         // Media. The lists of media files come from Resources.
         Container.Bind<IImlFileList>().ToSingle<IMLFileList>();
