@@ -14,5 +14,14 @@ namespace SelvoVel
         public const int Interaction5 = 5;
         public const int Interaction6 = 6;
         public const int Interaction7 = 7;
+        public const int Zero = 0;
+        public const int One = 1;
+        public const int Two = 2;
+        public const int Three = 3;
+        public const int Four = 4;
+        public const int Five = 5;
+        public const int Six = 6;
+        public const int Seven = 7;
+        public const int Eight = 8;
     }
 }

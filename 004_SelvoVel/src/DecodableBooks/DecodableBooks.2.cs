@@ -10,7 +10,12 @@ namespace SelvoVel.DecodableBooks
         /// <summary>
         /// Marks a mode that is none of the valid ones.
         /// </summary>
-        Invalid
+        Invalid,
+        // The modes of MisPrimerosLibritos' books (005).
+        Traditional,
+        Decodable,
+        Listen,
+        Recording
     }
 
     public enum RecordPanelState

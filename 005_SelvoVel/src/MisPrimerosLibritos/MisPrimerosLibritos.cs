@@ -738,8 +738,7 @@ namespace SelvoVel.MisPrimerosLibritos
 				new Point(654, 65),
 				Point.Origin,
 				Book.BookSprite,
-				bookHeight: 115,
-				useRosy: false
+				yOffset: 115
 			);
 			ButtonPanel.Record.ButtonClickEvent += (sender, args) => StateManager.GoToState(RecordingStartedState);
 			ButtonPanel.Stop.ButtonClickEvent += StopOnButtonClickEvent;

@@ -13,12 +13,17 @@ namespace SelvoVel.SpanishUnityReviewMenu
     [ProductFeature(Product.Espanol)]
     public class SpanishUnityReviewMenu : SelvoVel.SpanishActivityMenu.SpanishActivityMenu
     {
+        private readonly ISessionData _sessionData;
+
         public SpanishUnityReviewMenu(ActivityDependencies dependencies, IProtectedKeysManager protectedKeysManager,
              IPreferences preferences, ITeacherSessionData teacherSessionData,
              ActivitySpecificDataBuilder activitySpecificDataBuilder, ICloudDetector cloudDetector,
              ICloudSiteCodeProvider cloudSiteCodeProvider, IActivityNameMap activityNameMap)
             : base(dependencies, protectedKeysManager, preferences, teacherSessionData, activitySpecificDataBuilder,
-             cloudDetector, cloudSiteCodeProvider, activityNameMap) { }
+             cloudDetector, cloudSiteCodeProvider, activityNameMap)
+        {
+            _sessionData = dependencies.SessionData;
+        }
 
         protected override void Init()
         {
@@ -39,7 +44,7 @@ namespace SelvoVel.SpanishUnityReviewMenu
             _sidebarSettingsButton.Visible = false;
             _sidebarMuseumButton.Visible = false;
             // Marks the menu as the review variant for the shared menu code.
-            FromReviewMenu = true;
+            _sessionData.FromReviewMenu = true;
         }
     }
 }

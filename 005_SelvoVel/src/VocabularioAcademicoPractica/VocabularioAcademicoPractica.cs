@@ -17,7 +17,6 @@ using System.Linq;
 using ValneRex.Manager;
 using ValneRex.Attributes;
 using ValneRex.Media;
-using ValneRex.Database;
 
 namespace SelvoVel.VocabularioAcademicoPractica
 {
@@ -190,10 +189,10 @@ namespace SelvoVel.VocabularioAcademicoPractica
                     // bg_3, 4 gives bg_1 again.
                     string bgName = "bg_" + ((DataSet - 1) % 3 + 1);
                     _bg = InitializeGraphic(bgName);
-                    _sfxBounce = InitializeAudio("sfxBounce", type: AudioType.Sfx);
-                    _sfxCorrect = InitializeAudio("sfxCorrect", type: AudioType.Sfx);
-                    _sfxIncorrect = InitializeAudio("sfxIncorrect", type: AudioType.Sfx);
-                    _bgMusic = InitializeAudio("bgMusic", type: AudioType.Sfx);
+                    _sfxBounce = InitializeAudio("sfxBounce", audioType: AudioType.Sfx);
+                    _sfxCorrect = InitializeAudio("sfxCorrect", audioType: AudioType.Sfx);
+                    _sfxIncorrect = InitializeAudio("sfxIncorrect", audioType: AudioType.Sfx);
+                    _bgMusic = InitializeAudio("bgMusic", audioType: AudioType.Sfx);
 
                     // blob setup
                     InitBlob(_currBlobType, _currBlobColor);
@@ -219,8 +218,8 @@ namespace SelvoVel.VocabularioAcademicoPractica
                     InitStarBg(_data.Data.Count);
                     _corrects = new bool[ATTEMPTS_PER_WORD];
 
-                    _correctSfx = InitializeAudio("correctSfx", type: AudioType.Sfx);
-                    _incorrectSfx = InitializeAudio("incorrectSfx", type: AudioType.Sfx);
+                    _correctSfx = InitializeAudio("correctSfx", audioType: AudioType.Sfx);
+                    _incorrectSfx = InitializeAudio("incorrectSfx", audioType: AudioType.Sfx);
 
                     InitFlyingObjects();
 
@@ -584,17 +583,17 @@ namespace SelvoVel.VocabularioAcademicoPractica
                     {
                         // Feedback audio is loaded lazily once per tier and cached in the array,
                         // so repeat words reuse the same instance.
-                        _currFeedback = _feedbackAudios[0] ?? (_feedbackAudios[0] = InitializeAudio("instruct9", type: AudioType.Dialog));
+                        _currFeedback = _feedbackAudios[0] ?? (_feedbackAudios[0] = InitializeAudio("instruct9", audioType: AudioType.Dialog));
                         _rewardLevel = 0;
                     }
                     else if (_scores[_data.Data[_currSet].SkillName][0] == 1)
                     {
-                        _currFeedback = _feedbackAudios[1] ?? (_feedbackAudios[1] = InitializeAudio("instruct10", type: AudioType.Dialog));
+                        _currFeedback = _feedbackAudios[1] ?? (_feedbackAudios[1] = InitializeAudio("instruct10", audioType: AudioType.Dialog));
                         _rewardLevel = 0;
                     }
                     else if (_scores[_data.Data[_currSet].SkillName][0] == 2 && _scores[_data.Data[_currSet].SkillName][1] == 3)
                     {
-                        _currFeedback = _feedbackAudios[2] ?? (_feedbackAudios[2] = InitializeAudio("instruct11", type: AudioType.Dialog));
+                        _currFeedback = _feedbackAudios[2] ?? (_feedbackAudios[2] = InitializeAudio("instruct11", audioType: AudioType.Dialog));
                         // Picking a new colour must happen before TransformBlob runs in the next
                         // interaction, because TransformBlob builds the blob from the current type
                         // and colour.
@@ -603,7 +602,7 @@ namespace SelvoVel.VocabularioAcademicoPractica
                     }
                     else
                     {
-                        _currFeedback = _feedbackAudios[3] ?? (_feedbackAudios[3] = InitializeAudio("instruct12", type: AudioType.Dialog));
+                        _currFeedback = _feedbackAudios[3] ?? (_feedbackAudios[3] = InitializeAudio("instruct12", audioType: AudioType.Dialog));
                         InitBlob(patterned: true);
                         _rewardLevel = 2;
                     }
@@ -684,7 +683,7 @@ namespace SelvoVel.VocabularioAcademicoPractica
                     SlowDown();
                     // Singular or plural instruction is chosen by how many words need review.
                     _ins3_repasar = InitializeAudio((_reviewWords.Count > 1 ? "instruct14" : "instruct13"));
-                    _ins4_vamosAVer = InitializeAudio("instruct15", type: AudioType.Dialog);
+                    _ins4_vamosAVer = InitializeAudio("instruct15", audioType: AudioType.Dialog);
                     _reviewScreen = InitializeGraphic("reviewScreen");
                     InitStarBg(_reviewWords.Count);
                     // All marks are hidden here and re-laid out after the review screens via
@@ -736,7 +735,7 @@ namespace SelvoVel.VocabularioAcademicoPractica
                     _reviewIcon.SafeDispose();
                     _reviewIcon = InitializeGraphic(GetIconName(_data.Data[word].TargetWord));
                     _reviewWordAudio = _wordAudios[word];
-                    _reviewDefAudio = InitializeAudio(GetDefinitionAudioName(_data.Data[word].TargetWord), type: AudioType.Dialog);
+                    _reviewDefAudio = InitializeAudio(GetDefinitionAudioName(_data.Data[word].TargetWord), audioType: AudioType.Dialog);
                     break;
                 case 1:
                     _reviewIcon.Resize(280, 280, true, true, false);
@@ -825,7 +824,7 @@ namespace SelvoVel.VocabularioAcademicoPractica
             switch (StateManager.Interaction)
             {
                 case 0:
-                    _ins5_bonus = InitializeAudio("instruct16", type: AudioType.Dialog);
+                    _ins5_bonus = InitializeAudio("instruct16", audioType: AudioType.Dialog);
 
                     _currLevel = GameLevel.Bonus;
                     _currReviewWord = 0;
@@ -864,7 +863,7 @@ namespace SelvoVel.VocabularioAcademicoPractica
                     SetPercentageScoresData(_scores);
                     DisableAllInput();
                     _introVid = InitializeVideo("outroVid");
-                    _letsGo = InitializeAudio("instruct18", type: AudioType.Dialog);
+                    _letsGo = InitializeAudio("instruct18", audioType: AudioType.Dialog);
                     _letsGo.Started += LetsGoStarted;
                     _letsGo.Stopped += LetsGoStopped;
                     break;
@@ -883,7 +882,7 @@ namespace SelvoVel.VocabularioAcademicoPractica
                     EnableUserInput(15000, false);
                     break;
                 case 4:
-                    AudioManager.PlayInstruction(_letsGo, interruptible: false);
+                    AudioManager.PlayInstruction(_letsGo);
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -991,7 +990,7 @@ namespace SelvoVel.VocabularioAcademicoPractica
                 _flyingDistractors.Add(new VAP_FlyingObject(Factory.GraphicFactory, MediaSet, GetIconName(d.Distractor4), "iconBg")
                 { Correct = false, IconArea = ICON_AREA });
 
-                _wordAudios.Add(InitializeAudio(GetWordAudioName(d.TargetWord), type: AudioType.Dialog));
+                _wordAudios.Add(InitializeAudio(GetWordAudioName(d.TargetWord), audioType: AudioType.Dialog));
             }
 
             foreach (VAP_FlyingObject f in _flyingTargets.Concat(_flyingDistractors))

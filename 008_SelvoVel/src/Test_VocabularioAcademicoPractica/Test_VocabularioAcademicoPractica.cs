@@ -2,20 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SelvoVel.VocabularioAcademicoPractica;
-using Lanvania.Automation.Attributes;
 using Lanvania.Automation;
 using Lanvania.Automation.Interface;
 using QuaviTix.Enums;
 using ValneRex.Enum;
 using Lanvania.Espanol.Espanol_Activity.VocabularioAcademicoPractica;
-using SelvoVel.VocabularioAcademicoPractica.Interface;
 using ValneRex.Attributes;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
 using UnityEngine;
-using Lanvania.Automation.Entities;
 
 namespace SelvoVel.Test_VocabularioAcademicoPractica
 {
@@ -42,7 +39,7 @@ namespace SelvoVel.Test_VocabularioAcademicoPractica
         }
 
 		private int _currentInteraction = -1;
-		private int _expectedState = Automation.States.Zero;
+		private int _expectedState = States.Zero;
 		private bool _posted = false;
 		private bool _passed = true;
 
@@ -63,7 +60,7 @@ namespace SelvoVel.Test_VocabularioAcademicoPractica
 			// The detector has to be set up and the state reset before the mouse indicator and
 			// grid are created on this activity.
 			_automation.SetupAutomation(this);
-			_automation.State = Automation.States.Zero;
+			_automation.State = States.Zero;
 
             _automation.Controller.CreateMouseIndicator(this);
             _automation.Controller.CreateGrid(this);
@@ -73,7 +70,7 @@ namespace SelvoVel.Test_VocabularioAcademicoPractica
 		}
 
 
-		[State(Automation.States.One)]
+		[State(States.One)]
 		public void Setup_State()
 		{
 			// Each state handler first checks whether the test must end, and if so hands control
@@ -108,7 +105,7 @@ namespace SelvoVel.Test_VocabularioAcademicoPractica
 						_automation.VerifyFlow(StateManager.State, _currentInteraction);
 
 						// The script dictionary is kept only for tests that are not visual.
-						if (_automation.Script != null && (_automation.TestType & TestType.Visual) != TestType.Visual)
+						if (_automation.Script != null && (_automation.TestType & TestTypes.Visual) != TestTypes.Visual)
 						{
 							_logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script NOT NULL");
 							listScriptString = _automation.Script;
@@ -130,7 +127,7 @@ namespace SelvoVel.Test_VocabularioAcademicoPractica
 			}
 		}
 
-		[State(Automation.States.Two)]
+		[State(States.Two)]
 		public void Intro_State()
 		{
 			if (_automation.CheckToEndActivity())
@@ -166,7 +163,7 @@ namespace SelvoVel.Test_VocabularioAcademicoPractica
 			}
 		}
 
-        [State(Automation.States.Three)]
+        [State(States.Three)]
         public void Tutorial_State()
         {
             if (_automation.CheckToEndActivity())
@@ -202,7 +199,7 @@ namespace SelvoVel.Test_VocabularioAcademicoPractica
                             if (_automation.Controller.IsProcessingClick)
                                 _automation.Controller.ReleaseMouseButton(0, true);
                             else
-                                _automation.Controller.ClickOnPoint(test_laneRects[0].Center, automationObject: null, fingerId: 0);
+                                _automation.Controller.ClickOnPoint(test_laneRects[0].Center, null, 0);
                         }
                         else
                         {
@@ -229,7 +226,7 @@ namespace SelvoVel.Test_VocabularioAcademicoPractica
                             if (_automation.Controller.IsProcessingClick)
                                 _automation.Controller.ReleaseMouseButton(0, true);
                             else
-                                _automation.Controller.ClickOnPoint(test_laneRects[1].Center, automationObject: null, fingerId: 0);
+                                _automation.Controller.ClickOnPoint(test_laneRects[1].Center, null, 0);
                         }
                         else
                         {
@@ -265,7 +262,7 @@ namespace SelvoVel.Test_VocabularioAcademicoPractica
             }
         }
 
-        [State(Automation.States.Four)]
+        [State(States.Four)]
         public void Reminder_State()
         {
             if (_automation.CheckToEndActivity())
@@ -301,7 +298,7 @@ namespace SelvoVel.Test_VocabularioAcademicoPractica
             }
         }
 
-		[State(Automation.States.Five)]
+		[State(States.Five)]
 		public void PlayGame_State()
 		{
 			if (_automation.CheckToEndActivity())
@@ -438,7 +435,7 @@ namespace SelvoVel.Test_VocabularioAcademicoPractica
                                 if (_automation.Controller.IsProcessingClick)
                                     _automation.Controller.ReleaseMouseButton(0, true);
                                 else
-                                    _automation.Controller.ClickOnPoint(test_laneRects[_moveBlobToThisLane].Center, automationObject: null, fingerId: 0);
+                                    _automation.Controller.ClickOnPoint(test_laneRects[_moveBlobToThisLane].Center, null, 0);
                             }
                             else
                             {
@@ -477,7 +474,7 @@ namespace SelvoVel.Test_VocabularioAcademicoPractica
 			}
 		}
 
-		[State(Automation.States.Six)]
+		[State(States.Six)]
 		public void WordFeedback_State()
 		{
 			if (_automation.CheckToEndActivity())
@@ -525,7 +522,7 @@ namespace SelvoVel.Test_VocabularioAcademicoPractica
 			}
 		}
 
-		[State(Automation.States.Seven)]
+		[State(States.Seven)]
 		public void HearAndSeeSent_State()
 		{
 			if (_automation.CheckToEndActivity())
@@ -875,7 +872,7 @@ namespace SelvoVel.Test_VocabularioAcademicoPractica
 		{
             if (!_automationDetector.IsGUIMode)
             {
-                InitializeGraphic("tabletTap", asOnDemand: false);
+                InitializeGraphic("tabletTap");
                 InitializeAudio("instruct6");
 				InitializeAudio("instruct13");
 
@@ -934,9 +931,9 @@ namespace SelvoVel.Test_VocabularioAcademicoPractica
                 InitializeAnimation("blob_4_incorrect");
                 InitializeAnimation("blob_2_incorrect");
 
-                InitializeGraphic("starBg_1", asOnDemand: false);
-                InitializeGraphic("starBg_2", asOnDemand: false);
-                InitializeGraphic("starBg_3", asOnDemand: false);
+                InitializeGraphic("starBg_1");
+                InitializeGraphic("starBg_2");
+                InitializeGraphic("starBg_3");
             }
         }
 		

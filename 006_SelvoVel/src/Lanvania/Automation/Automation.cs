@@ -269,6 +269,7 @@ namespace Lanvania.Automation
         FirstRun        = 0x0400,
         Script          = 0x0800,
         Error           = 0x1000,
-        FlowOnly        = 0x2000
+        FlowOnly        = 0x2000,
+        Visual          = 0x4000
     }
 }
