@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Assets.Source.Framework;
 using Lanvania.Automation.Interface;
 using Lanvania.Framework;
 using Lanvania.Framework.ServerCommunication;
@@ -18,8 +19,8 @@ using ILogger = ValneRex.Framework.ILogger;
 /// <summary>
 /// The main scene's activity loader. On Start it loads the application, takes the activity and
 /// dataset from the launch URL (and reads the program's settings), loads the global media and then
-/// the first activity. Each activity runs under a MenuOrchestrator; a logged-in student's session
-/// goes on with the activity the server gives. A new activity replaces the running one at the next frame, so a
+/// the first activity. Each activity runs under a MenuOrchestrator, a logged-in student's under a
+/// SequencedOrchestrator; the session goes on after the login with the activity the server gives. A new activity replaces the running one at the next frame, so a
 /// request made from inside the running activity's callbacks does not dispose it while they run.
 /// </summary>
 public class ActivityContainer : MonoBehaviour, IActivityLoader
@@ -155,8 +156,21 @@ public class ActivityContainer : MonoBehaviour, IActivityLoader
         _activity = _activityFactory.Create(activityName, dataSet);
 
         // The orchestrator gets the activity from a container of its own and the rest from the scene's.
+        // A logged-in student's activity is reported to the server, which chooses the next one (by
+        // units with the UseUnitBasedSequence preference); otherwise the program is in menu mode.
         var orchestratorContainer = new DiContainer { FallbackProvider = new DiContainerProvider(_container) };
         orchestratorContainer.Bind<IActivity>().ToInstance(_activity);
-        _orchestrator = orchestratorContainer.Resolve<MenuOrchestrator>();
+        if (!_authenticationInfo.IsStudentLoggedIn)
+        {
+            _orchestrator = orchestratorContainer.Resolve<MenuOrchestrator>();
+        }
+        else if (_preferences.GetBoolean("UseUnitBasedSequence"))
+        {
+            _orchestrator = orchestratorContainer.Resolve<UnitSequenceOrchestrator>();
+        }
+        else
+        {
+            _orchestrator = orchestratorContainer.Resolve<SequencedOrchestrator>();
+        }
     }
 }

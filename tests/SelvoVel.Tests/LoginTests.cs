@@ -48,6 +48,20 @@ namespace SelvoVel.Tests
         }
 
         [Fact]
+        public void AStudentGetsTheSequenceFromTheServerAndEachCompletionIsReported()
+        {
+            LogIn("ana", "tiger");
+            RunUntil(() => IsRunning("EndOfProduct") && _stateManager.Interaction > 1);
+            Assert.Contains("engine: ana next EndOfProduct (data set 0)", _servers.Calls);
+
+            // EndOfProduct ends with its flashing Check button, the nav bar's LetsGo.
+            Program.Click("501 546");
+            RunUntil(() => IsRunning("CongratulationsScreen"));
+
+            Assert.Contains("engine: ana completed EndOfProduct (data set 0), next CongratulationsScreen (data set 0)", _servers.Calls);
+        }
+
+        [Fact]
         public void TheEndOfTheSessionReachesEndOfSession()
         {
             // Ben's session has no activity left.
