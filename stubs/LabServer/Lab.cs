@@ -23,7 +23,8 @@ namespace LabServer
         private readonly Dictionary<string, string> _machineNames = new Dictionary<string, string>();
         private readonly Dictionary<string, byte[]> _savedImages = new Dictionary<string, byte[]>();
         private readonly List<LabResult> _results = new List<LabResult>();
-        private readonly ProgramServers _servers = new ProgramServers(Roster.Read(Path.Combine(AppContext.BaseDirectory, "students.json")));
+        private readonly Roster _roster = Roster.Read(Path.Combine(AppContext.BaseDirectory, "students.json"));
+        private readonly ProgramServers _servers;
         private readonly object _lock = new object();
         private int _handedOut;
 
@@ -34,6 +35,7 @@ namespace LabServer
         {
             _jobs = jobs.ToList();
             _timeoutMinutes = timeoutMinutes;
+            _servers = new ProgramServers(_roster);
         }
 
         /// <summary>
@@ -210,7 +212,20 @@ namespace LabServer
                 new XElement("Activity", job.Test),
                 new XElement("Dataset", job.Dataset),
                 new XElement("Mode", job.Mode),
-                new XElement("Timeout", _timeoutMinutes)).ToString();
+                new XElement("Timeout", _timeoutMinutes),
+                new XElement("Script", ScriptOf(job))).ToString();
+        }
+
+        /// <summary>
+        /// A sequence test (TestSequence) logs in to the servers beside the lab as the first student of their file;
+        /// the other tests have no script.
+        /// </summary>
+        private string ScriptOf(LabJob job)
+        {
+            var student = _roster.Students.FirstOrDefault();
+            return job.Test == "TestSequence" && student != null
+                ? string.Format("server={0};username={1};password={2}", _servers.Address, student.UserName, student.Password)
+                : string.Empty;
         }
 
         private string TakeResult(XElement result)
