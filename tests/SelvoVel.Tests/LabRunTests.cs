@@ -34,6 +34,15 @@ namespace SelvoVel.Tests
         [InlineData("Test_EndOfProduct", 0)]
         [InlineData("Test_CongratulationsScreen", 0)]
         [InlineData("Test_BuildAMonster", 1)]
+        // Issue 8: the English activities A-I whose tests pass in Default mode. AnimatedEverydayWords'
+        // data sets count from 1, CreateAComic's are 3, 6, 9, ...
+        [InlineData("Test_AlphabetAction", 0)]
+        [InlineData("Test_AnimatedEverydayWords", 1)]
+        [InlineData("Test_BeARecordingArtist", 0)]
+        [InlineData("Test_BouncyBlends", 0)]
+        [InlineData("Test_CreateAComic", 3)]
+        [InlineData("Test_DiscoverSimilarSounds", 0)]
+        [InlineData("Test_FixItUp", 0)]
         public void TheActivityPassesItsTestInDefaultMode(string test, int dataset)
         {
             var result = Run(new LabJob(test, dataset));
