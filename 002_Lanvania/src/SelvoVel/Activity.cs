@@ -170,6 +170,14 @@ namespace SelvoVel
             get { return _dependencies.SessionVariables; }
         }
 
+        /// <summary>
+        /// The value stored under the key in SessionVariables; throws when there is none.
+        /// </summary>
+        public object GetSessionVariable(string key)
+        {
+            return SessionVariables[key];
+        }
+
         public IDynamicDataProvider DynamicDataProvider
         {
             get { return _dependencies.DynamicDataProvider; }
@@ -286,15 +294,15 @@ namespace SelvoVel
         }
 
         /// <summary>
-        /// The graphic starts hidden when visible or isVisible is false or startHidden is true, and
-        /// grayed when gray is true. A hidden one (isHidden) is created invisible until it is placed
-        /// (its Location set) or shown; one not enabled takes no presses until the activity enables
-        /// it.
+        /// The graphic starts hidden when visible or isVisible is false or startHidden or hide is
+        /// true, and grayed when gray is true. A hidden one (isHidden) is created invisible until it
+        /// is placed (its Location set) or shown; one not enabled takes no presses until the
+        /// activity enables it.
         /// </summary>
-        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool visible = true, bool startHidden = false, bool isVisible = true, bool gray = false, bool isHidden = false, bool enabled = true)
+        public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool visible = true, bool startHidden = false, bool isVisible = true, bool gray = false, bool isHidden = false, bool enabled = true, bool hide = false)
         {
             var graphic = TrackDownload(Factory.GraphicFactory.Create(MediaSet, mediaName, parent, readable), waitForDownload);
-            if (!visible || startHidden || !isVisible)
+            if (!visible || startHidden || !isVisible || hide)
             {
                 graphic.Visible = false;
             }
@@ -390,13 +398,15 @@ namespace SelvoVel
 
         /// <summary>
         /// Text in a box of the given size at the given location. Without a font size the text
-        /// keeps its own; center centres the text in the box.
+        /// keeps its own; center centres the text in the box. With autoResize the text wraps at
+        /// the width and the box is as high as its lines.
         /// </summary>
-        public IText InitializeText(string text, double width, double height, Point location, ISprite parent = null, double? fontSize = null, int red = 0, int green = 0, int blue = 0, bool center = false)
+        public IText InitializeText(string text, double width, double height, Point location, ISprite parent = null, double? fontSize = null, int red = 0, int green = 0, int blue = 0, bool center = false, bool autoResize = false)
         {
             var textSprite = InitializeText(text, parent);
             textSprite.Width = width;
-            textSprite.Height = height;
+            textSprite.Height = autoResize ? 0 : height;
+            textSprite.WordWrap |= autoResize;
             textSprite.Location = location;
             if (fontSize.HasValue)
             {
@@ -425,6 +435,7 @@ namespace SelvoVel
             var drawableRectangle = Track(Factory.RectangleFactory.CreateDrawable(parent));
             drawableRectangle.Width = width;
             drawableRectangle.Height = height;
+            drawableRectangle.PrepareForDrawing(width, height);
             return drawableRectangle;
         }
 

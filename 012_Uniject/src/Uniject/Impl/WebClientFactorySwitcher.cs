@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using ValneRex.Primitives;
@@ -5,8 +6,8 @@ using ValneRex.Primitives;
 namespace Uniject.Impl
 {
     /// <summary>
-    /// Routes each call to the Unity factory when the WebProxy preference is empty, otherwise to
-    /// the .NET factory.
+    /// Routes each call to the Unity factory when the WebProxy preference is empty or the address
+    /// is this machine's (which a proxy does not serve), otherwise to the .NET factory.
     /// </summary>
     public class WebClientFactorySwitcher : IWebClientFactory
     {
@@ -21,16 +22,17 @@ namespace Uniject.Impl
             _netWebClientFactory = netWebClientFactory;
         }
 
-        private bool IsSpecialProxy()
+        private bool IsSpecialProxy(string url)
         {
-            // True when no proxy is set; the check is repeated on every call, so a preference
-            // change applies to the next request.
-            return string.IsNullOrEmpty(_preferences.GetString("WebProxy"));
+            // True when no proxy is set or the address is a loopback one; the check is repeated on
+            // every call, so a preference change applies to the next request.
+            Uri uri;
+            return string.IsNullOrEmpty(_preferences.GetString("WebProxy")) || (Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.IsLoopback);
         }
 
         public IWebClient Create(string url, [Optional, DefaultParameterValue(CallFlags.None)] CallFlags callFlags)
         {
-            if (IsSpecialProxy())
+            if (IsSpecialProxy(url))
             {
                 return _unityWebClientFactory.Create(url, callFlags);
             }
@@ -39,7 +41,7 @@ namespace Uniject.Impl
 
         public IWebClient Create(string url, byte[] postData, Dictionary<string, string> headers, [Optional, DefaultParameterValue(CallFlags.None)] CallFlags extraActions)
         {
-            if (IsSpecialProxy())
+            if (IsSpecialProxy(url))
             {
                 return _unityWebClientFactory.Create(url, postData, headers, extraActions);
             }
@@ -48,7 +50,7 @@ namespace Uniject.Impl
 
         public IWebClient CreateBundleClient(string url)
         {
-            if (IsSpecialProxy())
+            if (IsSpecialProxy(url))
             {
                 return _unityWebClientFactory.CreateBundleClient(url);
             }
