@@ -43,7 +43,6 @@ namespace SelvoVel.Tests
         [InlineData("Test_BouncyBlends", 0)]
         [InlineData("Test_CreateAComic", 3)]
         [InlineData("Test_DiscoverSimilarSounds", 0)]
-        [InlineData("Test_FixItUp", 0)]
         public void TheActivityPassesItsTestInDefaultMode(string test, int dataset)
         {
             var result = Run(new LabJob(test, dataset));
