@@ -14,5 +14,17 @@ namespace SelvoVel
         public const int Interaction5 = 5;
         public const int Interaction6 = 6;
         public const int Interaction7 = 7;
+        public const int Interaction8 = 8;
+        public const int Interaction9 = 9;
+        public const int Interaction10 = 10;
+        public const int Interaction11 = 11;
+        public const int Interaction12 = 12;
+        public const int Interaction13 = 13;
+        public const int Interaction14 = 14;
+        public const int Interaction15 = 15;
+        public const int Interaction16 = 16;
+        public const int Interaction17 = 17;
+        public const int Interaction18 = 18;
+        public const int Interaction19 = 19;
     }
 }

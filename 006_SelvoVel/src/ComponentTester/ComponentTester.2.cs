@@ -15,6 +15,7 @@ using UnityEngine;
 using Point = QuaviTix.Point;
 using Rect = QuaviTix.Rect;
 using FontFamily = QuaviTix.FontFamily;
+using static SelvoVel.Interactions;
 
 
 
@@ -499,22 +500,22 @@ namespace SelvoVel.ComponentTester
                                             {
                                                 new Dictionary<string, Question>
                                                     {
-                                                        {"Question1", new Question(soundName: "question1")}
+                                                        {"Question1", new Question(audioMediaName: "question1")}
                                                     },
                                                 new Dictionary<string, Question>
                                                     {
-                                                        {"Question2", new Question(graphicName: "DummyGraphic")}
+                                                        {"Question2", new Question(graphicMediaName: "DummyGraphic")}
                                                     },
                                                 new Dictionary<string, Question>
                                                     {
-                                                        {"Question3", new Question(animationName: "Instruct2s")}
+                                                        {"Question3", new Question(animationMediaName: "Instruct2s")}
                                                     }
                                             };
                     wordQuestions = new List<Question>
                                         {
-                                            new Question(soundName: "question1"),
-                                            new Question(graphicName: "TargetSentenceGraphic1"),
-                                            new Question(animationName: "Instruct2s")
+                                            new Question(audioMediaName: "question1"),
+                                            new Question(graphicMediaName: "TargetSentenceGraphic1"),
+                                            new Question(animationMediaName: "Instruct2s")
                                         };
                     // The deprecated multiple choice state walks every question in one loop. With
                     // three sentence questions and three word questions, the total is 6.
@@ -533,7 +534,7 @@ namespace SelvoVel.ComponentTester
                     else
                     {
                         int num = _currentQuestionNumber - sentenceQuestions.Count;
-                        _multipleChoiceWaitEvent = _multipleChoiceFactory.Create(new MultChoiceData(wordQuestions[num], _answers[num]) {MediaSet = MediaSet, QuestionBoxName = "QuestionBox", AnswerBoxName = "AnswerBox"});
+                        _multipleChoiceWaitEvent = _multipleChoiceFactory.Create(new MultChoiceData(new Dictionary<string, Question> {{_questionNames[num], wordQuestions[num]}}, _answers[num]) {MediaSet = MediaSet, QuestionBoxName = "QuestionBox", AnswerBoxName = "AnswerBox"});
                         _usingQuestionParts = false;
                     }
                     StateManager.WaitFor(_multipleChoiceWaitEvent);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SelvoVel.Utilities;
 using ValneRex;
 using ValneRex.Components;
 using ValneRex.Factory;
@@ -11,10 +10,11 @@ using ValneRex.Enum;
 using QuaviTix;
 using ValneRex.Event;
 using ValneRex.Sprites;
-using Media = ValneRex.Media;
 
 namespace SelvoVel.ComponentTester
 {
+    using Media = ValneRex.Media;
+
     public partial class ComponentTester : Activity
     {
 
@@ -329,9 +329,9 @@ namespace SelvoVel.ComponentTester
                     // separator handlers are attached before any loading.
                     _wordSplitter = _wordSplitterFactory.Create(_wordToSplit, new Point(400, 300), _mediaSet, "WordDivider", "WordDividerHi");
                     _wordSplitter.FontColor = Colors.White;
-                    _wordSplitter.SeparatorPressMoved += WordSplitterOnSeparatorPressMoved;
-                    _wordSplitter.SeparatorPressBegan += WordSplitterOnSeparatorPressBegan;
-                    _wordSplitter.SeparatorPressEnded += WordSplitterOnSeparatorPressEnded;
+                    _wordSplitter.SeparatorPressMoved += WordInputSelector_SeparatorEntered;
+                    _wordSplitter.SeparatorPressBegan += WordInputSelector_SeparatorEnteredOnInvalid;
+                    _wordSplitter.SeparatorPressEnded += WordInputSelector_SeparatorExited;
                     break;
                 case 3:
                     // Download is waited on in its own interaction, after the separator handlers

@@ -1,22 +1,20 @@
 namespace SelvoVel.ComponentTester
 {
     using System;
-    using Common;
-    using Common.Extensions;
-    using Interface.Attributes;
-    using Interface.Cms;
-    using Interface.Components;
-    using Interface.Components.DragAndDropComponent;
-    using Interface.Components.MovingClickableObjectsComponent;
-    using Interface.Components.MultipleChoiceComponent;
-    using Interface.Enum;
-    using Interface.Event;
-    using Interface.Framework;
-    using Interface.Manager;
-    using Interface.Media;
-    using Interface.Sprites;
-    using Interface.Framework.CommonTemplateActivityData;
-    using Interface.Framework.FillInTheBlanksActivityData;
+    using QuaviTix;
+    using QuaviTix.Extensions;
+    using ValneRex.Attributes;
+    using ValneRex.Components;
+    using ValneRex.Components.DragAndDropComponent;
+    using ValneRex.Components.MovingClickableObjectsComponent;
+    using ValneRex.Components.MultipleChoiceComponent;
+    using ValneRex.Enum;
+    using ValneRex.Event;
+    using ValneRex.Framework;
+    using ValneRex.Manager;
+    using ValneRex.Media;
+    using ValneRex.Sprites;
+    using static ValneRex.Framework.CommonTemplateActivityData;
     using SelvoVel;
 
     public partial class ComponentTester : Activity
@@ -458,13 +456,13 @@ namespace SelvoVel.ComponentTester
 					var data = dataProvider.GetActivityData();
 				    var datasetData = dataProvider.GetDatasetData();
 
-					// Find returns null when no entry has the MediaVocabulary skill, and the
-					// Create call below would then dereference that null.
+					// Find returns null when no entry has this screen id, and the Create call
+					// below would then dereference that null.
 					var multipleChoiceActivityScreen
-						= datasetData.MultipleChoiceData.Find(mc => mc.Skill == SkillArea.MediaVocabulary);
+						= datasetData.MultipleChoiceData.Find(MultipleChoiceComponentDataPredicate);
                 
 					var instructionScreen
-						= data.InstructionScreens.Find(instruction => instruction.Type == ScreenType.Multiplechoice);
+						= data.InstructionScreens.Find(MultipleChoiceInstructionScreenPredicate);
 
                     // These will be multiple choice componentdata
 					var componentData = instructionScreen.AssessmentComponentData as IMultipleChoiceComponentData;
@@ -569,10 +567,10 @@ namespace SelvoVel.ComponentTester
                     var datasetData = dataProvider.GetDatasetData();
 
                     var dragAndDropActivityScreen
-                        = datasetData.DragAndDropData.Find(dd => dd.Skill == SkillArea.MediaVocabulary);
+                        = datasetData.DragAndDropData.Find(DragAndDropComponentDataPredicate);
 
                     var instructionScreen
-                        = data.InstructionScreens.Find(instruction => instruction.Type == ScreenType.Draganddrop);
+                        = data.InstructionScreens.Find(DragAndDropInstructionScreenPredicate);
 
                     var componentData = instructionScreen.AssessmentComponentData as IDragAndDropComponentData;
 

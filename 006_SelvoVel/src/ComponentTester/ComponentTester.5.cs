@@ -3,24 +3,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelvoVel.Assets3dTemplate;
-using SelvoVel.Assets3dTemplate.Data;
 using SelvoVel.Extensions;
 using SelvoVel.HiddenObjectsTemplate;
 using SelvoVel.ScreenBuilderTemplate;
-using Lanvania.Assessments.SentenceBuilder;
 using QuaviTix;
-using QuaviTix.Data.Diagnostics;
 using QuaviTix.DynamicDataPOCOs;
 using QuaviTix.Extensions;
 using ValneRex.Attributes;
 using ValneRex.Components;
 using ValneRex.Components.HiddenObjectsComponent;
 using ValneRex.Components.SentenceBuilderComponent;
-using ValneRex.Diagnostics;
 using ValneRex.Enum;
 using ValneRex.Event;
-using ValneRex.Exceptions;
 using ValneRex.Framework;
 using ValneRex.Manager;
 using ValneRex.Media;
@@ -275,8 +269,9 @@ namespace SelvoVel.ComponentTester
 
                         switch (hiddenObjectData.Type)
                         {
-                            case HiddenObjectType.Animation:
-                                var animation = InitializeAnimation(hiddenObjectData.MediaName, loop: true);
+                            case HiddenObjectType.Animated:
+                                var animation = InitializeAnimation(hiddenObjectData.MediaName);
+                                animation.Loop = true;
                                 animation.Location = locationsStack.Pop();
                                 animation.ZIndex = 20;
 
@@ -292,7 +287,7 @@ namespace SelvoVel.ComponentTester
 
                                 hiddenObject = _hiddenObjectFactory.CreateHiddenTextObject(text);
                                 break;
-                            case HiddenObjectType.Graphic:
+                            case HiddenObjectType.Normal:
                                 var graphic = InitializeGraphic(hiddenObjectData.MediaName);
                                 graphic.Location = locationsStack.Pop();
                                 graphic.ZIndex = 20;
@@ -349,6 +344,19 @@ namespace SelvoVel.ComponentTester
             // ignored until then.
             if (_detector == null) return;
             _detector.Location = InputManager.InputPoint;
+        }
+
+        /// <summary>
+        /// A press on an object that the data marks correct finds it: it is no longer hidden.
+        /// Presses on other objects are only logged.
+        /// </summary>
+        private void HiddenObjectOnObjectPressed(object sender, PressEventArgs pressEventArgs)
+        {
+            var hiddenObject = sender as IHiddenObject;
+            if (hiddenObject == null) return;
+            bool isCorrect;
+            if (_correctObjects.TryGetValue(hiddenObject, out isCorrect) && isCorrect) hiddenObject.IsHidden = false;
+            LoggingManager.DebugFormat("Hidden object pressed: {0}, correct: {1}", hiddenObject.ObjectText, isCorrect);
         }
         #endregion
         

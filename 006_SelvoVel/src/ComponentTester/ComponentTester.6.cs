@@ -1,14 +1,6 @@
 using UnityEngine;
 
-using ValneRex.Audio;
-using ValneRex.Ink;
-using ValneRex.Animation;
 using ValneRex.Attributes;
-using ValneRex.BaseActivity;
-using ValneRex.GraphicsManagement;
-using ValneRex.Instruction;
-using ValneRex.Progress;
-using ValneRex.Transition;
 
 using SelvoVel;
 

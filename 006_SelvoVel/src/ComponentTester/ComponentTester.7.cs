@@ -12,8 +12,7 @@ namespace SelvoVel.ComponentTester
     /// and nesting in the text must therefore match whatever reads it, and any change to them has
     /// to be made on both sides together.
     /// </summary>
-    [AutomationActivityTestAttribute]
-    public class ComponentTester : Activity
+    public partial class ComponentTester : Activity
     {
         /// <summary>
         /// Pairs the screen script (ActivityData) with the content shown on those screens
@@ -1384,7 +1383,7 @@ namespace SelvoVel.ComponentTester
         /// columns (x 128, 237, 346, 451, 564) by two rows (y 0, 86) inside itemTray_h, which spans
         /// x 128 to 672 (128 + 544) and is 188 tall.
         /// </summary>
-        private static class HiddenObjectsData
+        private static partial class HiddenObjectsData
         {
             /// <summary>
             /// instructionSets are keyed by "when": SplashScreen, PreActivity and PostActivity.

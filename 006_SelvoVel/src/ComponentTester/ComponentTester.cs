@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using ValneRex.Attributes;
 using ValneRex.Event;
 using ValneRex.Framework;
-using ValneRex.Framework.CommonTemplateActivityData;
+using static ValneRex.Framework.CommonTemplateActivityData;
 using ValneRex.Sprites;
 using ValneRex.Components;
 using ValneRex.Factory;
@@ -92,6 +92,39 @@ namespace SelvoVel.ComponentTester
 		/// </summary>
 		private const int _correctSplitIndex = 3;
 		private const string _sentence = "The lion didn't see the net in the overgrown grass.";
+
+		/// <summary>
+		/// Where the progress-timer scene puts its timers: the vertical one at the right edge, the
+		/// horizontal one along the bottom.
+		/// </summary>
+		private const double X_COORD = 700;
+		private const double Y_COORD = 100;
+		private const double X_COORD_2 = 100;
+		private const double Y_COORD_2 = 500;
+		/// <summary>
+		/// Font size of the answers in the deprecated multiple-choice scene.
+		/// </summary>
+		private const uint TEST_ANIMAL_FONT_SIZE = 30;
+		/// <summary>
+		/// The deprecated multiple-choice scene goes here after its last question: the interaction
+		/// that shows the Let's Go arrow.
+		/// </summary>
+		private const int DummyInteraction = Interactions.Interaction19;
+		/// <summary>
+		/// The selectable-table scene's cells (width, height, font size) and its submit button,
+		/// drawn with the correct-answer mark.
+		/// </summary>
+		private const double TABLE_WIDTH = 200;
+		private const double TABLE_HEIGHT = 65;
+		private const double TABLE_FONT_SIZE = 24;
+		private const string _correctGraphicName = "CorrectMark";
+		private const double SUBMITBUTTON_WIDTH = 100;
+		private const double SUBMITBUTTON_HEIGHT = 50;
+		/// <summary>
+		/// Width and font size of the drag-to-order words.
+		/// </summary>
+		private const double DRAG_TO_ORDER_WIDTH = 600;
+		private const double DRAG_TO_ORDER_FONT_SIZE = 30;
 
 		/// <summary>
 		/// Draw order for the hidden-objects scene, lowest at the back: bottom screen layer 10,
@@ -211,6 +244,10 @@ namespace SelvoVel.ComponentTester
 		protected int _currentQuestionNumber = 0;
 		int _questionsTotal;
 		IMediaSet _mediaSet;
+		/// <summary>
+		/// The first media set of the deprecated multiple-choice scene, kept while the second loads.
+		/// </summary>
+		IMediaSet _dummyMediaSet;
 		/// <summary>
 		/// Media names looked up per question, in the same order as _answers; index i here pairs
 		/// with _answers[i].

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelvoVel.Data.UserData;
-using SelvoVel.Data.Xml;
 using Lanvania.Automation;
-using Lanvania.Automation.AutomationTestModes;
-using Lanvania.Automation.ControllerCommands;
 using Lanvania.Automation.Interface;
-using Lanvania.Automation.Interface.Verify;
 using QuaviTix;
 using ValneRex;
 using ValneRex.Attributes;
@@ -18,11 +13,8 @@ using ValneRex.Factory.DragAndDropComponent;
 using ValneRex.Factory.MultipleChoiceComponent;
 using ValneRex.Factory.SentenceBuilderComponent;
 using ValneRex.Framework;
-using ValneRex.Media.Animations;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using ValneRex.Sprites.Sprites;
-using ValneRex.Visuals;
 
 namespace SelvoVel.Test_ComponentTester
 {
@@ -35,6 +27,14 @@ namespace SelvoVel.Test_ComponentTester
 	[AutomationActivityTestAttribute]
 	public class Test_ComponentTester : ComponentTester.ComponentTester
 	{
+		/// <summary>
+		/// The mouse buttons this test presses, as the controller numbers them.
+		/// </summary>
+		private static class Mouse
+		{
+			public const int LEFT = 0;
+		}
+
 		private const int TWO = 2;
 
 		private const int THREE = 3;
@@ -347,6 +347,8 @@ namespace SelvoVel.Test_ComponentTester
 		private int _firstClick = 1;
 
 		private int _carsClick = 0;
+
+		private bool _wasPressingCar = false;
 
 		private int _spriteIndexToUse = 0;
 
@@ -3653,20 +3655,20 @@ namespace SelvoVel.Test_ComponentTester
 				switch (_currentInteraction)
 				{
 				case 4:
-					if (base.Instruction != null)
+					if (test_instructionComponent != null)
 					{
 						// _click follows whether the instruction currently accepts input, so
 						// train-car clicks are issued only while it does.
-						SpecialEventHandler specialEventHandler = delegate
+						EventHandler specialEventHandler = delegate
 						{
 							_click = true;
 						};
-						base.Instruction.UserInputEnabled += specialEventHandler;
+						base.UserInputEnabled += specialEventHandler;
 						specialEventHandler = delegate
 						{
 							_click = false;
 						};
-						base.Instruction.UserInputDisabled += specialEventHandler;
+						base.UserInputDisabled += specialEventHandler;
 					}
 					break;
 				case 1:
@@ -3780,6 +3782,20 @@ namespace SelvoVel.Test_ComponentTester
 			{
 				_automation.Controller.ClickOnSprite(test_instructionComponent.Test_Graphics[car]);
 			}
+		}
+
+		/// <summary>
+		/// Counts the presses of the instruction scene in _carsClick: a frame with a click in
+		/// progress after a frame without one is a new press.
+		/// </summary>
+		private void Test_PressSpriteCounter()
+		{
+			bool pressing = _automation.Controller.IsProcessingClick;
+			if (pressing && !_wasPressingCar)
+			{
+				_carsClick++;
+			}
+			_wasPressingCar = pressing;
 		}
 
 		[State(18)]

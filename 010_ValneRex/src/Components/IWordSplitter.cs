@@ -63,6 +63,18 @@ namespace ValneRex.Components
 		Point SeparatorLocation { get; }
 
 		/// <summary>
+		/// Left and top of the splitter (its Location), and the size of the word with its
+		/// separator, known once it is downloaded and laid out.
+		/// </summary>
+		double X { get; }
+
+		double Y { get; }
+
+		double Width { get; }
+
+		double Height { get; }
+
+		/// <summary>
 		/// Width of a single separator
 		/// </summary>
 		double SeparatorWidth { get; }

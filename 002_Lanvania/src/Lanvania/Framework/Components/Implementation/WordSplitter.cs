@@ -129,6 +129,26 @@ namespace Lanvania.Framework.Components.Implementation
             set { _container.Location = value; }
         }
 
+        public double X
+        {
+            get { return _container.Location.X; }
+        }
+
+        public double Y
+        {
+            get { return _container.Location.Y; }
+        }
+
+        public double Width
+        {
+            get { return _container.Width; }
+        }
+
+        public double Height
+        {
+            get { return _container.Height; }
+        }
+
         public bool Visible
         {
             get { return _container.Visible; }
