@@ -228,6 +228,14 @@ namespace SelvoVel.Sprites
         public void AddItem(IVisibleComponent c, Point offsetLoc)
         {
             _items[c] = offsetLoc;
+            // The pane scrolls only up and down: a text without a width of its own that is wider
+            // than the visible area wraps at it.
+            var text = c as IText;
+            if (text != null && text.Width == text.NaturalWidth && text.Width > VisibleWidth - offsetLoc.X)
+            {
+                text.Width = VisibleWidth - offsetLoc.X;
+                text.WordWrap = true;
+            }
             var sprite = c as ISprite;
             if (sprite != null)
             {
