@@ -111,7 +111,7 @@ namespace SelvoVel.AnotandoPalabrasFrecuentes
                     _notebookOpen.StopFlashing();
                     // The timer is created here and started in the next interaction so the
                     // notebook stops flashing first.
-                    _stickerArrangementTimer = InitializeActivityTimer(StickerArrangementTime, TimerEnded);
+                    _stickerArrangementTimer = InitializeActivityTimer(StickerArrangementTime, TimerEnded, false);
                     break;
                 case 1:
                     _stickerArrangementTimer.Start();

@@ -328,6 +328,7 @@ namespace SelvoVel.CombinacionDeSilabasPractica
                     break;
                 case 2:
                     InitializeTutorial();
+                    InitializeTutorialAnimations();
                     break;
                 case 3:
                     _tutorialAnimations[0].ZIndex = 5;
@@ -1034,8 +1035,7 @@ namespace SelvoVel.CombinacionDeSilabasPractica
         }
 
         /// <summary>
-        /// Builds the fixed "me" + "sa" = "mesa" example. It starts the animation list with entries
-        /// 0 and 1; later steps append one animation at a time, just before each is needed.
+        /// Builds the fixed "me" + "sa" = "mesa" example.
         /// </summary>
         protected virtual void InitializeTutorial()
         {
@@ -1055,6 +1055,14 @@ namespace SelvoVel.CombinacionDeSilabasPractica
             SyllableTrainText.Add(text1);
             SyllableTrainText.Add(text2);
             WordTrainWord = InitializeText("mesa", Fontsize, WordTrain);
+        }
+
+        /// <summary>
+        /// Starts the tutorial's animation list with entries 0 and 1, for the syllables and the
+        /// sounds alike; later steps append one animation at a time, just before each is needed.
+        /// </summary>
+        private void InitializeTutorialAnimations()
+        {
             // English animation variants are used only for English-L1 students who are still
             // within the fade-L1 pass count. Otherwise the name has no suffix.
             if (Student.L1 == Language.English)

@@ -94,27 +94,26 @@ namespace SelvoVel.Test_CombinacionDeSilabasIntroduccion
             try
             {
                 _currentInteraction = StateManager.Interaction;
+                try
+                {
+                    // Product exceptions are caught here apart from script errors, so the
+                    // log tells which side failed; either way the test is failed and
+                    // ended.
+                    base.SplashScreen_State();
+                }
+                catch (Exception exp)
+                {
+                    _logger.Error(String.Format("Test FAILED in State:Interaction {0}:{1} due to Product exception : {2}", StateManager.State, StateManager.Interaction, exp.Message));
+                    _logger.Error(exp.StackTrace);
+                    _automation.Passed = false;
+                    //Fail the test
+                    _automation.EndTest = true;
+                }
                 switch (_currentInteraction)
                 {
 
                     case 0:
                         #region Interaction 0
-
-                        try
-                        {
-                            // Product exceptions are caught here apart from script errors, so the
-                            // log tells which side failed; either way the test is failed and
-                            // ended.
-                            base.SplashScreen_State();
-                        }
-                        catch (Exception exp)
-                        {
-                            _logger.Error(String.Format("Test FAILED in State:Interaction {0}:{1} due to Product exception : {2}", StateManager.State, StateManager.Interaction, exp.Message));
-                            _logger.Error(exp.StackTrace);
-                            _automation.Passed = false;
-                            //Fail the test
-                            _automation.EndTest = true;
-                        }
 
                         // Marks this state and interaction as visited so VerifyFlowAtEnd can check
                         // the expected flow.

@@ -136,8 +136,9 @@ namespace SelvoVel.Test_CombinacionDeSonidosIntroduccion
 						_logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script IS NULL");
 					}
 					break;
-					// INTERACTION: 10 : engageToTrain
-					case 10:
+					// INTERACTION: 12 : engageToTrain, the interaction where the introduction takes
+					// the learner's drags after its demo (as in Test_CombinacionDeSilabasIntroduccion)
+					case 12:
 					
 					Point autoEndingPoint;
 					

@@ -239,9 +239,11 @@ namespace SelvoVel.Test_CombinacionDeSonidosPractica
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         break;
 
-                    case 10:
+                    case 11:
                         // The record button is pressed on one tick and released on the next tick
-                        // that sees the button held, so a press is never left held down.
+                        // that sees the button held, so a press is never left held down. Interaction
+                        // 11 is the one that waits for it, once 10 has enabled the input (as in
+                        // Test_CombinacionDeSilabasPractica).
                         if(_automation.Controller.IsMouseButtonPressed((int)MouseButton.Left))
                             _automation.Controller.ReleaseMouseButton((int)MouseButton.Left);
                         else{

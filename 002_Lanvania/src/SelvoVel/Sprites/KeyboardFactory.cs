@@ -1,4 +1,5 @@
 using QuaviTix;
+using Uniject;
 using Uniject.ActivityFramework;
 using ValneRex.Factory;
 using ValneRex.Manager;
@@ -17,6 +18,7 @@ namespace SelvoVel.Sprites
         private readonly ButtonFactory _buttonFactory;
         private readonly TextFactory _textFactory;
         private readonly IImageControllerFactory _imageControllerFactory;
+        private readonly IKeyboard _keyboard;
 
         public KeyboardFactory(
             GraphicFactory graphicFactory,
@@ -27,12 +29,14 @@ namespace SelvoVel.Sprites
             ILayoutManager layoutManager,
             TweenFactory tweenFactory,
             StateManager stateManager,
-            PauseManager pauseManager) : base(spriteDependencies, layoutManager, tweenFactory, stateManager, pauseManager)
+            PauseManager pauseManager,
+            IKeyboard keyboard) : base(spriteDependencies, layoutManager, tweenFactory, stateManager, pauseManager)
         {
             _graphicFactory = graphicFactory;
             _buttonFactory = buttonFactory;
             _textFactory = textFactory;
             _imageControllerFactory = imageControllerFactory;
+            _keyboard = keyboard;
         }
 
         public IKeyboardSprite Create(IMediaSet mediaset, string background, string keyButtonNormal, string keyButtonHighlight, string keyButtonDepressed, ISprite parent = null, bool readable = false)
@@ -43,7 +47,7 @@ namespace SelvoVel.Sprites
         public IKeyboardSprite Create(IMediaSet mediaset, string background, string keyButtonNormal, string keyButtonHighlight, string keyButtonDepressed,
             string spacebarNormal, string spacebarHighlight, string spacebarDepressed, ISprite parent = null, bool readable = false)
         {
-            var keyboard = new KeyboardSprite(_graphicFactory.Create(mediaset, background, null, readable), _imageControllerFactory.Create(), parent, LayoutManager, TweenFactory, StateManager);
+            var keyboard = new KeyboardSprite(_graphicFactory.Create(mediaset, background, null, readable), _imageControllerFactory.Create(), parent, LayoutManager, TweenFactory, StateManager, _keyboard);
 
             for (var key = KeyCode.A; key <= KeyCode.Z; key++)
             {

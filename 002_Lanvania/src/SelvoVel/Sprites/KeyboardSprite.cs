@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using QuaviTix;
 using QuaviTix.Extensions;
+using Uniject;
 using Uniject.ActivityFramework;
 using ValneRex.Manager;
 using ValneRex.Sprites;
@@ -12,20 +13,27 @@ namespace SelvoVel.Sprites
     /// <summary>
     /// An on-screen keyboard: a background graphic with a labelled button for each letter (and
     /// the space bar when it has one). A key pressed raises KeyPressBegan and, released on it,
-    /// KeyPressed, with the key's letter. Enabled and disabled with its keys.
+    /// KeyPressed, with the key's letter. Enabled and disabled with its keys. A key typed on the
+    /// physical keyboard raises both too while the keyboard is enabled.
     /// </summary>
     public class KeyboardSprite : Sprite, IKeyboardSprite
     {
         private readonly IGraphic _background;
         private readonly Dictionary<KeyCode, IButtonSprite> _keys = new Dictionary<KeyCode, IButtonSprite>();
+        private readonly IKeyboard _keyboard;
 
-        public KeyboardSprite(IGraphic background, IImageController imageController, ISprite parentSprite, ILayoutManager layoutManager, TweenFactory tweenFactory, StateManager stateManager)
+        public KeyboardSprite(IGraphic background, IImageController imageController, ISprite parentSprite, ILayoutManager layoutManager, TweenFactory tweenFactory, StateManager stateManager, IKeyboard keyboard)
             : base(background.MediaName, parentSprite, imageController, layoutManager, tweenFactory, stateManager)
         {
             imageController.InitializeEmpty();
             _background = background;
             _background.ChangeParentTo(this);
             _background.Location = _background.RegPoint;
+
+            _keyboard = keyboard;
+            _keyboard.InputChanged += KeyboardInputChanged;
+            _keyboard.Enable();
+            Disposed += (sender, e) => _keyboard.InputChanged -= KeyboardInputChanged;
         }
 
         public event EventHandler<InputArgs> KeyPressed;
@@ -148,6 +156,15 @@ namespace SelvoVel.Sprites
             foreach (var key in _keys.Values)
             {
                 key.Disable();
+            }
+        }
+
+        private void KeyboardInputChanged(object sender, InputArgs e)
+        {
+            if (IsEnabled)
+            {
+                KeyPressBegan.RaiseEvent(this, e);
+                KeyPressed.RaiseEvent(this, e);
             }
         }
     }
