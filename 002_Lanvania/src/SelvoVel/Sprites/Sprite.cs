@@ -556,6 +556,11 @@ namespace SelvoVel.Sprites
                 StartJig();
             }
             ((Dragging)Dragging).BeginDrag();
+            if (Dragging.IsEnabled)
+            {
+                // A draggable sprite taken while it moves stops where it is and follows the press.
+                StopMovement();
+            }
             FirePressBegan(this, e);
         }
 
