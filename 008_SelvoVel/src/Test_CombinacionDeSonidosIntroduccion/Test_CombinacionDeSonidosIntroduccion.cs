@@ -346,7 +346,9 @@ namespace SelvoVel.Test_CombinacionDeSonidosIntroduccion
 					case 0:
 					_automation.VerifyFlow(StateManager.State, _currentInteraction);
 					break;
-					case 6:
+					// Interaction 7 repeats while the practice takes the drags, once 6 has enabled
+					// the input (as in Test_CombinacionDeSilabasIntroduccion).
+					case 7:
 					if (test_numPracticeCarsPlaced < test_practiceCars.Count)
 					{
 						// The drop point is 20 units right of and below the target's corner,
