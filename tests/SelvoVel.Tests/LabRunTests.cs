@@ -35,6 +35,10 @@ namespace SelvoVel.Tests
         [InlineData("Test_CongratulationsScreen", 0)]
         [InlineData("Test_BuildAMonster", 1)]
         [InlineData("Test_LetterShapesAndSounds", 1)]
+        // Issue 12: the Spanish activities A (the quickest; the others that pass are run by the lab command).
+        [InlineData("Test_AConjugarIntroduccion", 0)]
+        [InlineData("Test_ALeer", 0)]
+        [InlineData("Test_FiccionYNoFiccionIntroduccion", 0)]
         public void TheActivityPassesItsTestInDefaultMode(string test, int dataset)
         {
             var result = Run(new LabJob(test, dataset));
