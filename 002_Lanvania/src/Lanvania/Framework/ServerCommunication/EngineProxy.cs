@@ -12,7 +12,7 @@ namespace Lanvania.Framework.ServerCommunication
     /// <summary>
     /// Posts a batch of requests to the engine as the XML of a Request array, at
     /// http://(ServerName)/engine/requests, and reads the Response array it answers. The serializer
-    /// knows the types sent and, for each XRequest, the XResponse of the same namespace.
+    /// knows every request and response of the assemblies of the types sent.
     /// </summary>
     public class EngineProxy : IEngineProxy
     {
@@ -63,12 +63,17 @@ namespace Lanvania.Framework.ServerCommunication
                 }, TaskContinuationOptions.ExecuteSynchronously);
         }
 
+        /// <summary>
+        /// Every request and response of the assemblies of the requests sent: the serializer of a
+        /// Request array is made once, with the known types of its first batch, and serves every
+        /// later batch.
+        /// </summary>
         private static Type[] KnownTypes(IEnumerable<Request> requests)
         {
-            var sent = requests.Select(x => x.GetType()).Distinct().ToList();
-            var answers = sent.Select(x => x.Assembly.GetType(x.FullName.Substring(0, x.FullName.Length - "Request".Length) + "Response"))
-                .Where(x => x != null);
-            return sent.Concat(answers).ToArray();
+            return requests.Select(x => x.GetType().Assembly).Distinct()
+                .SelectMany(x => x.GetTypes())
+                .Where(x => !x.IsAbstract && (typeof(Request).IsAssignableFrom(x) || typeof(Response).IsAssignableFrom(x)))
+                .ToArray();
         }
     }
 }
