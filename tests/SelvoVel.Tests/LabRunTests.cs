@@ -43,6 +43,10 @@ namespace SelvoVel.Tests
         [InlineData("Test_BouncyBlends", 0)]
         [InlineData("Test_CreateAComic", 3)]
         [InlineData("Test_DiscoverSimilarSounds", 0)]
+        // Issue 12: the Spanish activities A (the quickest; the others that pass are run by the lab command).
+        [InlineData("Test_AConjugarIntroduccion", 0)]
+        [InlineData("Test_ALeer", 0)]
+        [InlineData("Test_FiccionYNoFiccionIntroduccion", 0)]
         public void TheActivityPassesItsTestInDefaultMode(string test, int dataset)
         {
             var result = Run(new LabJob(test, dataset));
