@@ -35,6 +35,10 @@ namespace SelvoVel.Tests
         [InlineData("Test_CongratulationsScreen", 0)]
         [InlineData("Test_BuildAMonster", 1)]
         [InlineData("Test_LetterShapesAndSounds", 1)]
+        // Issue 13: the Spanish activities B whose test passes in Default mode well within a minute
+        // (the others' tests act only in the modes their [AutomationMode] attributes name).
+        [InlineData("Test_MapaDelCuentoIntroduccion", 0)]
+        [InlineData("Test_NotitasEducativas", 0)]
         public void TheActivityPassesItsTestInDefaultMode(string test, int dataset)
         {
             var result = Run(new LabJob(test, dataset));
