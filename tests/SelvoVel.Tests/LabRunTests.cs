@@ -47,6 +47,10 @@ namespace SelvoVel.Tests
         [InlineData("Test_AConjugarIntroduccion", 0)]
         [InlineData("Test_ALeer", 0)]
         [InlineData("Test_FiccionYNoFiccionIntroduccion", 0)]
+        // Issue 13: the Spanish activities B whose test passes in Default mode well within a minute
+        // (the others' tests act only in the modes their [AutomationMode] attributes name).
+        [InlineData("Test_MapaDelCuentoIntroduccion", 0)]
+        [InlineData("Test_NotitasEducativas", 0)]
         public void TheActivityPassesItsTestInDefaultMode(string test, int dataset)
         {
             var result = Run(new LabJob(test, dataset));
