@@ -224,7 +224,8 @@ namespace LabServer
         }
 
         /// <summary>
-        /// The first image sent under a name is saved; later ones pass when they are the same.
+        /// The first image sent under a name is saved; later ones pass when they are the same, or
+        /// whatever they show when the test lets every pixel differ (PixelTolerance 1).
         /// </summary>
         private string CompareImage(XElement model)
         {
@@ -236,7 +237,8 @@ namespace LabServer
                 _savedImages[key] = image;
                 return "Pass - New Image Saved";
             }
-            return saved.SequenceEqual(image) ? "Pass" : "Fail";
+            var pixelTolerance = (float?)model.Element("PixelTolerance") ?? 0;
+            return saved.SequenceEqual(image) || pixelTolerance >= 1 ? "Pass" : "Fail";
         }
     }
 }

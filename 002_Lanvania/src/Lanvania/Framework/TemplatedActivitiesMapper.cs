@@ -62,6 +62,10 @@ using SelvoVel;
                             return _templatedActivities.Where(x => x.ProductFeature == null || (x.ProductFeature == Product.Animation)).ToList();
                         case Product.Riddles:
                             return _templatedActivities.Where(x => x.ProductFeature == Product.Riddles).ToList();
+                        case Product.Fluency:
+                            // The Spanish list takes only the Fluency entries; the English list
+                            // already has the rest, and a name listed twice cannot be found.
+                            return _templatedActivities.Where(x => x.ProductFeature == Product.Fluency).ToList();
                     }
                 }
 

@@ -148,7 +148,11 @@ namespace Assets.Source.Framework.Components.Implementation
             PageTurning += OnPageTurning;
             _displayPageNumbers = bookParams.DisplayPageNumbers;
             _scale = bookParams.Scale;
-            _startPage = bookParams.FirstPage;
+            // A book without a cover and without a first page asked for starts on page 1, the page
+            // it shows, so that page is the one loaded first.
+            _startPage = bookParams.FirstPage > Cover || (PageVisibilityOptions & PageVisibilityOptions.Cover) == PageVisibilityOptions.Cover
+                ? bookParams.FirstPage
+                : FirstPage;
 
             // The book starts on the cover only when Cover visibility is set. Otherwise it starts
             // on page 1.
@@ -992,7 +996,7 @@ namespace Assets.Source.Framework.Components.Implementation
 
             if(pageNumber == Cover)
             {
-                pageParams.PageData = new PageData { PageNumber = Cover };
+                pageParams.PageData = new PageData { PageNumber = Cover, TextBoxes = new List<TextBoxData>() };
                 pageParams.TitleLocation = _bookData.TitleLoc;
                 pageParams.AuthorLocation = _bookData.AuthorLoc;
                 pageParams.AuthorAudioFiles = _bookData.AuthorAudioFiles;
