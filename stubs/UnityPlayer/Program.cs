@@ -2,9 +2,10 @@
 // ClientInstaller and CompositionRoot), which get Awake as they are added, then runs one frame after another (Start
 // comes with the first) until the program calls Application.Quit or standard input ends. Its argument is the launch URL,
 // Application.absoluteURL. Each line "x y" of standard input is a click of the left mouse button at that point of the
-// 800 by 600 window, counted from its top left.
+// 800 by 600 window, counted from its top left; a line "type <text>" types the text into the focused field and presses Enter.
 using System;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.Globalization;
 using System.Threading;
 using UnityEngine;
@@ -16,6 +17,14 @@ namespace UnityPlayer
     public static class Program
     {
         private const float FrameSeconds = 1f / 30f;
+
+        /// <summary>
+        /// Unity's longest frame: a slower one advances the game's time by this much only.
+        /// </summary>
+        private const float MaximumFrameSeconds = 1f / 3f;
+
+        private static readonly Stopwatch _clock = Stopwatch.StartNew();
+        private static TimeSpan _lastFrame = TimeSpan.Zero;
 
         public static void Main(string[] args)
         {
@@ -38,7 +47,14 @@ namespace UnityPlayer
                 string line;
                 if (lines.TryTake(out line))
                 {
-                    Click(line);
+                    if (line.StartsWith("type ", StringComparison.Ordinal))
+                    {
+                        Type(line.Substring(5));
+                    }
+                    else
+                    {
+                        Click(line);
+                    }
                 }
                 else
                 {
@@ -92,10 +108,30 @@ namespace UnityPlayer
             RunFrame();
         }
 
+        /// <summary>
+        /// Types the text and Enter in one frame.
+        /// </summary>
+        public static void Type(string text)
+        {
+            PlayerLoop.TypeText(text + "\n");
+            RunFrame();
+        }
+
+        /// <summary>
+        /// Runs a frame that advances the game's time by the real time since the last one, as
+        /// Unity's frames do, then waits for the rest of a thirtieth of a second.
+        /// </summary>
         public static void RunFrame()
         {
-            PlayerLoop.RunFrame(FrameSeconds);
-            Thread.Sleep(TimeSpan.FromSeconds(FrameSeconds));
+            var start = _clock.Elapsed;
+            var frameSeconds = _lastFrame == TimeSpan.Zero ? FrameSeconds : (float)(start - _lastFrame).TotalSeconds;
+            _lastFrame = start;
+            PlayerLoop.RunFrame(Math.Min(frameSeconds, MaximumFrameSeconds));
+            var rest = TimeSpan.FromSeconds(FrameSeconds) - (_clock.Elapsed - start);
+            if (rest > TimeSpan.Zero)
+            {
+                Thread.Sleep(rest);
+            }
         }
     }
 }
