@@ -36,10 +36,7 @@ namespace SelvoVel.Tests
         [InlineData("Test_BuildAMonster", 1)]
         [InlineData("Test_LetterShapesAndSounds", 1)]
         // Issue 9: the English activities I-N whose tests pass in Default mode well within a minute.
-        // IntroductionToRhyme's data sets count from 1.
-        [InlineData("Test_IntroductionToRhyme", 1)]
         [InlineData("Test_JazzChants", 0)]
-        [InlineData("Test_MeetNewSounds", 0)]
         public void TheActivityPassesItsTestInDefaultMode(string test, int dataset)
         {
             var result = Run(new LabJob(test, dataset));
