@@ -51,6 +51,8 @@ namespace SelvoVel.Tests
         // (the others' tests act only in the modes their [AutomationMode] attributes name).
         [InlineData("Test_MapaDelCuentoIntroduccion", 0)]
         [InlineData("Test_NotitasEducativas", 0)]
+        // Issue 9: the English activities I-N whose tests pass in Default mode well within a minute.
+        [InlineData("Test_JazzChants", 0)]
         public void TheActivityPassesItsTestInDefaultMode(string test, int dataset)
         {
             var result = Run(new LabJob(test, dataset));
