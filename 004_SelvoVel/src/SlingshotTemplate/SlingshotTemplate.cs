@@ -184,7 +184,8 @@ namespace SelvoVel.SlingshotTemplate
                         {
                             if(audio.ResolveNameTo == CommonTemplateActivityData.ResolveAudioTo.MediaName)
                             {
-                                _audioBundleLists[bundle].Add(new ResolvedAudio(audio.ResolveNameTo, InitializeAudio(audio.Name, audio.AudioType, AudioRequirement.Low, true)));
+                                // One clip, the same for every question (and for the setup, index -1).
+                                _audioBundleLists[bundle].Add(new ResolvedAudio(CommonTemplateActivityData.ResolveAudioTo.One, InitializeAudio(audio.Name, audio.AudioType, AudioRequirement.Low, true)));
                                 continue;
                             }
 
