@@ -35,6 +35,9 @@ namespace SelvoVel.Tests
         [InlineData("Test_CongratulationsScreen", 0)]
         [InlineData("Test_BuildAMonster", 1)]
         [InlineData("Test_LetterShapesAndSounds", 1)]
+        // Issue 10: the English activities N-Sp whose tests pass in well under a minute.
+        [InlineData("Test_CompoundBreakdown", 0)]
+        [InlineData("Test_ProveThePoint", 0)]
         public void TheActivityPassesItsTestInDefaultMode(string test, int dataset)
         {
             var result = Run(new LabJob(test, dataset));
