@@ -202,13 +202,13 @@ namespace SelvoVel.Test_SpecialEffects
     [State(302)]
     public void Intro2State_3()
     {
-      _automation.EmptyAutomationState(Intro2State_3, StateManager.State, StateManager.Interaction);
+      _automation.EmptyAutomationState(base.Intro2State_3, StateManager.State, StateManager.Interaction);
     }//Intro2State_3
 
     [State(303)]
     public void ExplainIntroState_3()
     {
-      _automation.EmptyAutomationState(ExplainIntroState_3, StateManager.State, StateManager.Interaction);
+      _automation.EmptyAutomationState(base.ExplainIntroState_3, StateManager.State, StateManager.Interaction);
     }//ExplainIntroState_3
 
     [State(304)]
@@ -296,7 +296,7 @@ namespace SelvoVel.Test_SpecialEffects
     [State(306)]
     public void IntroCleanState_3()
     {
-      _automation.EmptyAutomationState(IntroCleanState_3, StateManager.State, StateManager.Interaction);
+      _automation.EmptyAutomationState(base.IntroCleanState_3, StateManager.State, StateManager.Interaction);
     }//IntroCleanState_3
 
     [State(307)]
@@ -356,7 +356,7 @@ namespace SelvoVel.Test_SpecialEffects
     [State(308)]
     public void CleanSignalState_3()
     {
-      _automation.EmptyAutomationState(CleanSignalState_3, StateManager.State, StateManager.Interaction);
+      _automation.EmptyAutomationState(base.CleanSignalState_3, StateManager.State, StateManager.Interaction);
     }//CleanSignalState_3
 
     [State(309)]
@@ -707,7 +707,7 @@ namespace SelvoVel.Test_SpecialEffects
     [State(312)]
     public void Practice1CleanState_3()
     {
-      _automation.EmptyAutomationState(Practice1CleanState_3, StateManager.State, StateManager.Interaction);
+      _automation.EmptyAutomationState(base.Practice1CleanState_3, StateManager.State, StateManager.Interaction);
     }//Practice1CleanState_3
 
     [State(313)]
@@ -787,7 +787,7 @@ namespace SelvoVel.Test_SpecialEffects
     [State(314)]
     public void Swap2State_3()
     {
-      _automation.EmptyAutomationState(Swap2State_3, StateManager.State, StateManager.Interaction);
+      _automation.EmptyAutomationState(base.Swap2State_3, StateManager.State, StateManager.Interaction);
     }//Swap2State_3
 
     [State(315)]
@@ -879,7 +879,7 @@ namespace SelvoVel.Test_SpecialEffects
     [State(316)]
     public void SwapCleanState_3()
     {
-      _automation.EmptyAutomationState(SwapCleanState_3, StateManager.State, StateManager.Interaction);
+      _automation.EmptyAutomationState(base.SwapCleanState_3, StateManager.State, StateManager.Interaction);
     }//SwapCleanState_3
 
     [State(317)]
@@ -1294,7 +1294,7 @@ namespace SelvoVel.Test_SpecialEffects
     [State(401)]
     public void CauseEffectReview1State_4()
     {
-      _automation.EmptyAutomationState(CauseEffectReview1State_4, StateManager.State, StateManager.Interaction);
+      _automation.EmptyAutomationState(base.CauseEffectReview1State_4, StateManager.State, StateManager.Interaction);
     }//CauseEffectReview1State_4
 
     [State(402)]
@@ -1383,7 +1383,7 @@ namespace SelvoVel.Test_SpecialEffects
     [State(404)]
     public void CauseEffectReviewCleanState_4()
     {
-      _automation.EmptyAutomationState(CauseEffectReviewCleanState_4, StateManager.State, StateManager.Interaction);
+      _automation.EmptyAutomationState(base.CauseEffectReviewCleanState_4, StateManager.State, StateManager.Interaction);
     }//CauseEffectReviewCleanState_4
 
     [State(405)]
@@ -1439,13 +1439,13 @@ namespace SelvoVel.Test_SpecialEffects
     [State(406)]
     public void CleanSignalState_4()
     {
-      _automation.EmptyAutomationState(CleanSignalState_4, StateManager.State, StateManager.Interaction);
+      _automation.EmptyAutomationState(base.CleanSignalState_4, StateManager.State, StateManager.Interaction);
     }//CleanSignalState_4
 
     [State(407)]
     public void ExplainMultiEffectState_4()
     {
-      _automation.EmptyAutomationState(ExplainMultiEffectState_4, StateManager.State, StateManager.Interaction);
+      _automation.EmptyAutomationState(base.ExplainMultiEffectState_4, StateManager.State, StateManager.Interaction);
     }//ExplainMultiEffectState_4
 
     [State(408)]
