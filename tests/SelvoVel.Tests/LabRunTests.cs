@@ -53,6 +53,9 @@ namespace SelvoVel.Tests
         [InlineData("Test_NotitasEducativas", 0)]
         // Issue 9: the English activities I-N whose tests pass in Default mode well within a minute.
         [InlineData("Test_JazzChants", 0)]
+        // Issue 10: the English activities N-Sp whose tests pass in well under a minute.
+        [InlineData("Test_CompoundBreakdown", 0)]
+        [InlineData("Test_ProveThePoint", 0)]
         public void TheActivityPassesItsTestInDefaultMode(string test, int dataset)
         {
             var result = Run(new LabJob(test, dataset));
