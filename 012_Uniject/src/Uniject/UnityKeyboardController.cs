@@ -12,7 +12,9 @@ namespace Uniject
     /// <summary>
     /// Takes typed text from the physical keyboard while enabled and focused. A press inside the
     /// press area gives the focus, a press elsewhere takes it away. Return completes the input and
-    /// tab asks for the next one. It takes no room on the screen.
+    /// tab asks for the next one. The keyboard bound for key input (the automation's keyboard in an
+    /// automation run) also types here: it is enabled while the input has the focus, and its text
+    /// becomes the input's. It takes no room on the screen.
     /// </summary>
     public class UnityKeyboardController : UnitySpriteController, IKeyboardController
     {
@@ -23,12 +25,17 @@ namespace Uniject
         private bool _enabled;
         private bool _hasFocus;
         private UnitySpriteController _pressAreaController;
+        private readonly IKeyboard _keyboard;
 
-        public UnityKeyboardController(IGameObjectFactory gameObjectFactory, ITweener tween, ILogger logger)
+        public UnityKeyboardController(IGameObjectFactory gameObjectFactory, ITweener tween, ILogger logger, IKeyboard keyboard)
             : base(gameObjectFactory.Create(true), tween, logger)
         {
             GameObject.Name = "Keyboard";
             new KeyboardReader(GameObject, this);
+            _keyboard = keyboard;
+            _keyboard.InputChanged += (sender, args) => Relay(InputChanged, args);
+            _keyboard.InputComplete += (sender, args) => Relay(InputComplete, args);
+            _keyboard.NextInput += (sender, args) => Relay(NextInput, args);
         }
 
         public event EventHandler<InputArgs> InputComplete;
@@ -62,6 +69,14 @@ namespace Uniject
 
         public void SetFocus(bool hasFocus)
         {
+            if (hasFocus)
+            {
+                _keyboard.Enable();
+            }
+            else if (_hasFocus)
+            {
+                _keyboard.Disable();
+            }
             _hasFocus = hasFocus;
         }
 
@@ -90,7 +105,18 @@ namespace Uniject
         public void Disable()
         {
             _enabled = false;
-            _hasFocus = false;
+            SetFocus(false);
+        }
+
+        private void Relay(EventHandler<InputArgs> handler, InputArgs args)
+        {
+            if (!_enabled || !_hasFocus)
+            {
+                return;
+            }
+
+            _text = args.InputText ?? string.Empty;
+            handler.RaiseEvent(this, args);
         }
 
         private void ReadInput()
