@@ -1,5 +1,8 @@
 using System;
 using System.Reflection;
+using Lanvania.Automation.TestAutomation;
+using QuaviTix;
+using Uniject;
 using UnityEngine;
 using UnityPlayer;
 using ValneRex.Manager;
@@ -35,6 +38,25 @@ namespace SelvoVel.Tests
             menu.Dispose();
 
             Assert.True(client.IsDisposed);
+        }
+
+        /// <summary>
+        /// What a test types on the automation's keyboard reaches the text input that has the focus
+        /// (the login's fields, which Test_Initial types into).
+        /// </summary>
+        [Fact]
+        public void ATextInputWithTheFocusTakesWhatATestTypes()
+        {
+            var container = Program.LoadScene("http://localhost/?activity=AutomationClientMenu&dataset=0").GetComponent<CompositionRoot>().Container;
+            var controller = container.Resolve<IKeyboardControllerFactory>().Create();
+            string typed = null;
+            controller.InputChanged += (sender, args) => typed = args.InputText;
+            controller.Enable();
+            controller.SetFocus(true);
+
+            ((IAutomationKeyboard)container.Resolve<IKeyboard>()).SetString("ana");
+
+            Assert.Equal("ana", typed);
         }
 
         /// <summary>
