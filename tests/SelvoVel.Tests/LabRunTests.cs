@@ -75,6 +75,18 @@ namespace SelvoVel.Tests
             Assert.Empty(result.Unreached);
         }
 
+        /// <summary>
+        /// Without a script the cloud sequence test logs in as the lab's own user, whom the servers
+        /// beside the lab do not know: the refused login fails the sequence test.
+        /// </summary>
+        [Fact]
+        public void ARefusedLoginFailsTheSequenceTest()
+        {
+            var result = Run(new LabJob("TestSequence__Cloud"));
+
+            Assert.False(result.Passed);
+        }
+
         [Fact]
         public void TheTimeOutEndsTheTestAndFailsIt()
         {

@@ -291,7 +291,7 @@ namespace SelvoVel.Test_Initial
                                     _logger.Error(test_ErrorText.GetText());
                                 }
 
-                                _automation.Passed = false;
+                                _automation.TestPassed = false;
                                 _automation.State++;
                                 break;
 
@@ -535,7 +535,7 @@ namespace SelvoVel.Test_Initial
                                         _logger.Error(test_ErrorText.GetText());
                                     }
 
-                                    _automation.Passed = false;
+                                    _automation.TestPassed = false;
                                     _automation.State++;
                                 }
                                 break;
