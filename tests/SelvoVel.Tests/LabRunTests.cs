@@ -83,6 +83,8 @@ namespace SelvoVel.Tests
         public void ARefusedLoginFailsTheSequenceTest()
         {
             var result = Run(new LabJob("TestSequence__Cloud"));
+            // A run without a script leaves the client menu waiting for a person (watchdog mode).
+            AutomationClientMenu.AutomationClientMenu.Manualmode = false;
 
             Assert.False(result.Passed);
         }
