@@ -96,6 +96,20 @@ namespace SelvoVel.Tests
             Assert.Empty(result.Unreached);
         }
 
+        /// <summary>
+        /// Without a script the cloud sequence test logs in as the lab's own user, whom the servers
+        /// beside the lab do not know: the refused login fails the sequence test.
+        /// </summary>
+        [Fact]
+        public void ARefusedLoginFailsTheSequenceTest()
+        {
+            var result = Run(new LabJob("TestSequence__Cloud"));
+            // A run without a script leaves the client menu waiting for a person (watchdog mode).
+            AutomationClientMenu.AutomationClientMenu.Manualmode = false;
+
+            Assert.False(result.Passed);
+        }
+
         [Fact]
         public void TheTimeOutEndsTheTestAndFailsIt()
         {
