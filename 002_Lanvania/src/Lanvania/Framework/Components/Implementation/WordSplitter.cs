@@ -51,6 +51,7 @@ namespace Lanvania.Framework.Components.Implementation
                 _separator.HighlightSprite = _separatorHighlight;
             }
 
+            _separator.Enable();
             _separator.Dragging.IsEnabled = true;
             _separator.PressBegan += SeparatorOnPressBegan;
             _separator.PressMoved += SeparatorOnPressMoved;
