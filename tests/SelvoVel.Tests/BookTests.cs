@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
+using ValneRex.Components;
+using SelvoVel.DecodableBooks;
+using ValneRex.Static;
+using Xunit;
+
+namespace SelvoVel.Tests
+{
+    [Collection("ActivityHost")]
+    public class BookTests
+    {
+        private readonly ActivityHost _host;
+
+        public BookTests(ActivityHost host)
+        {
+            _host = host;
+        }
+
+        /// <summary>
+        /// DecodableBooks opens its book on the cover, one page at a time. The cover page, which
+        /// has no text boxes of its own, loads, and the activity turns to its first page and waits
+        /// for the child there: the word prompt in find-a-word, the page display in record.
+        /// </summary>
+        [Theory]
+        [InlineData("FindWord", DecodableBooks.DecodableBooks.DECODABLE_FTW_STATE_PROMPT)]
+        [InlineData("Record", DecodableBooks.DecodableBooks.REC_STATE_DISPLAY_PAGE)]
+        public void ADecodableBookLoadsItsCoverAndReachesItsFirstPage(string mode, int pageState)
+        {
+            Persistent.ActivitySpecific = new Dictionary<string, string> { { "Mode", mode } };
+            try
+            {
+                using (var activity = _host.Start("DecodableBooks", 1))
+                {
+                    // The page turn runs on the clock, so the frames are spread over real time.
+                    var end = DateTime.Now.AddSeconds(30);
+                    while (activity.StateManager.State != pageState && DateTime.Now < end)
+                    {
+                        _host.Frames(1);
+                        Thread.Sleep(5);
+                    }
+
+                    Assert.Equal(pageState, activity.StateManager.State);
+                }
+            }
+            finally
+            {
+                Persistent.ActivitySpecific = null;
+            }
+        }
+
+        /// <summary>
+        /// HowToReadAStory's book has no cover and asks for no first page: it opens on page 1, and
+        /// page 1 is loaded with it, the page the tutorial works on.
+        /// </summary>
+        [Fact]
+        public void ABookWithoutCoverLoadsPageOne()
+        {
+            using (var activity = _host.Start("HowToReadAStory"))
+            {
+                for (int i = 0; i < 2000 && activity.StateManager.Interaction < 3; i++)
+                {
+                    _host.Frames(1);
+                }
+
+                var book = (IBook)typeof(ListenToAStory.ListenToAStory).GetField("_book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
+                Assert.True(book.Pages.ContainsKey(1));
+            }
+        }
+
+        /// <summary>
+        /// A word of a page is found on its page whatever its case, as the child sees it: "sat",
+        /// the second word of "Sam sat.", and "Sam" at the start of the line.
+        /// </summary>
+        [Fact]
+        public void APageFindsTheRectanglesOfItsWords()
+        {
+            Persistent.ActivitySpecific = new Dictionary<string, string> { { "Mode", "FindWord" } };
+            try
+            {
+                using (var activity = _host.Start("DecodableBooks", 1))
+                {
+                    var end = DateTime.Now.AddSeconds(30);
+                    while (activity.StateManager.State != DecodableBooks.DecodableBooks.DECODABLE_FTW_STATE_PROMPT && DateTime.Now < end)
+                    {
+                        _host.Frames(1);
+                        Thread.Sleep(5);
+                    }
+
+                    var book = (IBook)typeof(DecodableBooks.DecodableBooks).GetField("Book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
+                    var sam = book.Pages[1].GetWordRects("Sam");
+                    var sat = book.Pages[1].GetWordRects("sat");
+                    Assert.Single(sam);
+                    Assert.Single(sat);
+                    Assert.True(sat[0].X > sam[0].X);
+                }
+            }
+            finally
+            {
+                Persistent.ActivitySpecific = null;
+            }
+        }
+    }
+}
