@@ -33,6 +33,7 @@ namespace SelvoVel.Passage
         {
             DataSet = dataset;
             Title = title;
+            FooterTitle1 = title;
             PageInfo = pages;
             for (var i = 0; i < glossaryWords.Count; i++)
             {
@@ -65,6 +66,9 @@ namespace SelvoVel.Passage
         /// </summary>
         public string Title { get; set; }
 
+        /// <summary>
+        /// The title the pages' footers show until a page with a title of its own: the passage's.
+        /// </summary>
         public string FooterTitle1 { get; set; }
 
         public string FooterTitle2 { get; set; }

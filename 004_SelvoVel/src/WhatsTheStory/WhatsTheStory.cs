@@ -1145,7 +1145,7 @@ namespace SelvoVel.WhatsTheStory
                     // text, so they stay matched after the shuffle.
                     _texts.Shuffle(RandomFactory);
 
-                    _text1 = InitializeText(parent: _button1);
+                    _text1 = InitializeText(string.Empty, _button1);
                     _text1.SetHighlightColor(GLOSSARY_TEXT_HIGHLIGHT_COLOR);
                     _text1.VerticalContentAlignment = VerticalContentAlignment.Center;
                     _text1.Width = 197;
@@ -1154,7 +1154,7 @@ namespace SelvoVel.WhatsTheStory
                     // Centres each answer text on x = 121.5 within its button.
                     _text1.Location = new Point(121.5 - _text1.NaturalWidth/2, 9.5);
 
-                    _text2 = InitializeText(parent: _button2);
+                    _text2 = InitializeText(string.Empty, _button2);
                     _text2.SetHighlightColor(GLOSSARY_TEXT_HIGHLIGHT_COLOR);
                     _text2.VerticalContentAlignment = VerticalContentAlignment.Center;
                     _text2.Width = 197;
@@ -1162,7 +1162,7 @@ namespace SelvoVel.WhatsTheStory
                     _text2.SetText(_texts[1]);
                     _text2.Location = new Point(121.5 - _text2.NaturalWidth/2, 9.5);
 
-                    _text3 = InitializeText(parent: _button3);
+                    _text3 = InitializeText(string.Empty, _button3);
                     _text3.SetHighlightColor(GLOSSARY_TEXT_HIGHLIGHT_COLOR);
                     _text3.VerticalContentAlignment = VerticalContentAlignment.Center;
                     _text3.Width = 197;
@@ -1624,7 +1624,7 @@ namespace SelvoVel.WhatsTheStory
                 FirstPageBkgd = _titlepage,
                 TwoPageBkgd = _openBook,
                 RightCornerCurl = _pageButton,
-                RightCornerHighlight = _pageButton.HighlightSprite
+                RightCornerHighlight = (IGraphic)_pageButton.HighlightSprite
             };
 
             var pageAudios = new List<IAudio>();
@@ -1647,7 +1647,7 @@ namespace SelvoVel.WhatsTheStory
 
         private void InitializeTitlePage(ICollection<PassagePage> pages, ICollection<IAudio> pageAudios, PassageData data)
         {
-            var passagePage = new PassagePage(this, data, _data.GetBookTitle(), 0, true, false, true);
+            var passagePage = new PassagePage(this, data, _data.GetBookTitle(), 0, true, false, true, string.Empty, TEXT_AND_GRAPHICS_ZINDEX);
             var titles = new List<IText>();
             var textboxes = new List<IText>();
 
@@ -1737,8 +1737,8 @@ namespace SelvoVel.WhatsTheStory
                 int leftPageNumber = i * 2 + 1;
                 int rightPageNumber = leftPageNumber + 1;
 
-                var leftPage = new PassagePage(this, data, _data.GetBookTitle(), leftPageNumber, false, true, !String.IsNullOrEmpty(_data.GetPageLeftSideText(i + 1)));
-                var rightPage = new PassagePage(this, data, _data.GetBookTitle(), rightPageNumber, false, false, !String.IsNullOrEmpty(_data.GetPageRightSideText(i + 1)));
+                var leftPage = new PassagePage(this, data, _data.GetBookTitle(), leftPageNumber, false, true, !String.IsNullOrEmpty(_data.GetPageLeftSideText(i + 1)), string.Empty, TEXT_AND_GRAPHICS_ZINDEX);
+                var rightPage = new PassagePage(this, data, _data.GetBookTitle(), rightPageNumber, false, false, !String.IsNullOrEmpty(_data.GetPageRightSideText(i + 1)), string.Empty, TEXT_AND_GRAPHICS_ZINDEX);
 
                 IGraphic illustration = null;
 

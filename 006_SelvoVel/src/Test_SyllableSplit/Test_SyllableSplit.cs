@@ -802,7 +802,7 @@ namespace SelvoVel.Test_SyllableSplit
                 {
                     if (_automation.Controller.IsProcessingClick)
                     {
-                        _automation.Controller.ReleaseMouseButton(0);
+                        _automation.Controller.ReleaseMouseButton(0, true);
                     }
                 }
                 else

@@ -65,7 +65,7 @@ namespace SelvoVel.Test_WhatsTheStory
 			_automation = auto;
 			_logger = dependencies.Logger;
 			
-			_automation.SetupAutomation(this, keepOutputFile:true);
+			_automation.SetupAutomation(this, true);
 			// SetFlow reads TestMode and DataSet to fill _automation.Flow, so it follows
 			// SetupAutomation.
 			SetFlow();
