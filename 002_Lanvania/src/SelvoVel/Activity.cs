@@ -615,10 +615,11 @@ namespace SelvoVel
         #region Waiting
 
         /// <summary>
-        /// A wait of the given length for StateManager.WaitFor. An interruptible delay also ends
-        /// when the wait is interrupted.
+        /// A wait of the given length for StateManager.WaitFor (a second when none is given, the
+        /// delay most callers ask for). An interruptible delay also ends when the wait is
+        /// interrupted.
         /// </summary>
-        public TimerWaitEvent Delay(int milliseconds, bool interruptible = true)
+        public TimerWaitEvent Delay(int milliseconds = 1000, bool interruptible = true)
         {
             return new TimerWaitEvent(Factory.ActivityTimerFactory, milliseconds, interruptible);
         }

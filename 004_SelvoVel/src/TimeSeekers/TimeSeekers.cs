@@ -4,7 +4,6 @@ using SelvoVel.Extensions;
 using QuaviTix;
 using QuaviTix.DynamicDataPOCOs;
 using QuaviTix.Extensions;
-using QuaviTix.Interfaces;
 using ValneRex.Attributes;
 using ValneRex.Enum;
 using ValneRex.Event;

@@ -4,9 +4,7 @@ using Lanvania.Automation;
 using Lanvania.Automation.Interface;
 using QuaviTix;
 using ValneRex.Attributes;
-using ValneRex.Audio;
 using ValneRex.Framework;
-using ValneRex.GameObjects;
 using ValneRex.Sprites;
 
 namespace SelvoVel.Test_TimeSeekers
