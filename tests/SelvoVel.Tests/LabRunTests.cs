@@ -35,6 +35,8 @@ namespace SelvoVel.Tests
         [InlineData("Test_CongratulationsScreen", 0)]
         [InlineData("Test_BuildAMonster", 1)]
         [InlineData("Test_LetterShapesAndSounds", 1)]
+        // Issue 11: the English activities St-Y.
+        [InlineData("Test_SyllableFun", 0)]
         public void TheActivityPassesItsTestInDefaultMode(string test, int dataset)
         {
             var result = Run(new LabJob(test, dataset));
