@@ -73,7 +73,8 @@ namespace SelvoVel.Sprites
             button.ZIndex = 1;
             _keys[key] = button;
 
-            var args = new InputArgs(key == KeyCode.Space ? " " : key.ToString(), key);
+            // A key types its letter in lower case, as the words the activities compare it with.
+            var args = new InputArgs(key == KeyCode.Space ? " " : key.ToString().ToLowerInvariant(), key);
             button.PressBegan += (sender, e) => KeyPressBegan.RaiseEvent(this, args);
             button.Pressed += (sender, e) => KeyPressed.RaiseEvent(this, args);
             if (IsEnabled)
