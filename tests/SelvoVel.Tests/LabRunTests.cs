@@ -37,6 +37,18 @@ namespace SelvoVel.Tests
         [InlineData("Test_LetterShapesAndSounds", 1)]
         // Issue 11: the English activities St-Y.
         [InlineData("Test_SyllableFun", 0)]
+        // Issue 8: the English activities A-I whose tests pass in Default mode. AnimatedEverydayWords'
+        // data sets count from 1, CreateAComic's are 3, 6, 9, ...
+        [InlineData("Test_AlphabetAction", 0)]
+        [InlineData("Test_AnimatedEverydayWords", 1)]
+        [InlineData("Test_BeARecordingArtist", 0)]
+        [InlineData("Test_BouncyBlends", 0)]
+        [InlineData("Test_CreateAComic", 3)]
+        [InlineData("Test_DiscoverSimilarSounds", 0)]
+        // Issue 12: the Spanish activities A (the quickest; the others that pass are run by the lab command).
+        [InlineData("Test_AConjugarIntroduccion", 0)]
+        [InlineData("Test_ALeer", 0)]
+        [InlineData("Test_FiccionYNoFiccionIntroduccion", 0)]
         public void TheActivityPassesItsTestInDefaultMode(string test, int dataset)
         {
             var result = Run(new LabJob(test, dataset));

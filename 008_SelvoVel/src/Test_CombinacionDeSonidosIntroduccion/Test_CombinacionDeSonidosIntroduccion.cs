@@ -136,8 +136,9 @@ namespace SelvoVel.Test_CombinacionDeSonidosIntroduccion
 						_logger.Info("@@@@ DEBUG @@@@ - Automation.Automation.Script IS NULL");
 					}
 					break;
-					// INTERACTION: 10 : engageToTrain
-					case 10:
+					// INTERACTION: 12 : engageToTrain, the interaction where the introduction takes
+					// the learner's drags after its demo (as in Test_CombinacionDeSilabasIntroduccion)
+					case 12:
 					
 					Point autoEndingPoint;
 					
@@ -345,7 +346,9 @@ namespace SelvoVel.Test_CombinacionDeSonidosIntroduccion
 					case 0:
 					_automation.VerifyFlow(StateManager.State, _currentInteraction);
 					break;
-					case 6:
+					// Interaction 7 repeats while the practice takes the drags, once 6 has enabled
+					// the input (as in Test_CombinacionDeSilabasIntroduccion).
+					case 7:
 					if (test_numPracticeCarsPlaced < test_practiceCars.Count)
 					{
 						// The drop point is 20 units right of and below the target's corner,
