@@ -35,6 +35,8 @@ namespace SelvoVel.Tests
         [InlineData("Test_CongratulationsScreen", 0)]
         [InlineData("Test_BuildAMonster", 1)]
         [InlineData("Test_LetterShapesAndSounds", 1)]
+        // Issue 11: the English activities St-Y.
+        [InlineData("Test_SyllableFun", 0)]
         // Issue 8: the English activities A-I whose tests pass in Default mode. AnimatedEverydayWords'
         // data sets count from 1, CreateAComic's are 3, 6, 9, ...
         [InlineData("Test_AlphabetAction", 0)]
