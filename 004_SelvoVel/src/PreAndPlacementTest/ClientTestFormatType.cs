@@ -2,7 +2,7 @@ namespace SelvoVel.PreAndPlacementTest
 {
     /// <summary>
     /// Negative values mark screens that are not scored questions; positive values are question
-    /// formats, and zero is never used.
+    /// formats, and zero (Default) stands for a question without a layout.
     /// </summary>
     public enum ClientTestFormatType
     {
@@ -11,6 +11,7 @@ namespace SelvoVel.PreAndPlacementTest
         /// renumbering any member changes what saved data decodes to.
         /// </summary>
         SyllableCountIntroduction = -13,
+        Default = 0,
         TestIntro = -12,
         ReadPassage = -11,
         UnitTestsVideoPlayer = -10,

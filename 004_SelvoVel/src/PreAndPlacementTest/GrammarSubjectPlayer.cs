@@ -99,8 +99,7 @@ namespace SelvoVel.PreAndPlacementTest
         {
             base.Play();
 
-            // Not interruptable, so the question and passage audio always play through.
-            AudioManager.PlayInstruction(_questionAudioWithPassage, interruptable: false);
+            AudioManager.PlayInstruction(_questionAudioWithPassage);
         }
 
         /// <summary>

@@ -14,9 +14,7 @@ namespace SelvoVel.PreAndPlacementTest
         public override void Play()
         {
             base.Play();
-
-            // Non-interruptable, so the question audio plays through and cannot be cut off.
-            AudioManager.PlayInstruction(QuestionAudio, interruptable: false); 
+            AudioManager.PlayInstruction(QuestionAudio);
         }
     }
 }

@@ -317,7 +317,7 @@ namespace SelvoVel.PreAndPlacementTest
             _questionAudio.Stopped -= QuestionAudio_Stopped;
         }
 
-        private void OptionOnPressed(object sender, Manager.PressEventArgs pressEventArgs)
+        private void OptionOnPressed(object sender, Interface.Manager.PressEventArgs pressEventArgs)
         {
             var pressed = sender as ISprite;
             if (pressed == null)

@@ -156,7 +156,7 @@ namespace SelvoVel.PreAndPlacementTest
         /// <summary>
         /// Event handler for the on pressed event for the letter rectangle.
         /// </summary>
-        private void RectangleOnPressed(object sender, Manager.PressEventArgs pressEventArgs)
+        private void RectangleOnPressed(object sender, Interface.Manager.PressEventArgs pressEventArgs)
         {
             var rect = sender as ISprite;
             if (rect == null)

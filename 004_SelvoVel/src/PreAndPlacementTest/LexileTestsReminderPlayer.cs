@@ -23,8 +23,8 @@ namespace SelvoVel.PreAndPlacementTest
 			var waitEvents = base.Initialize();
 
 			//BACKGROUND
-			_background = Factory.GraphicFactory.Create(MediaSet, BACKGROUND, null);
-			_containerSprite = Factory.GraphicFactory.Create(MediaSet, QUESTION_BACKDROP, null);
+			_background = Factory.GraphicFactory.Create(MediaSet, BACKGROUND, parent: null);
+			_containerSprite = Factory.GraphicFactory.Create(MediaSet, QUESTION_BACKDROP, parent: null);
 
 			//AUDIO
 			for (var i = 0; i < _reminderAudios.Count(); i++)

@@ -440,7 +440,7 @@ namespace SelvoVel.PreAndPlacementTest
 
                 foreach (var radioButton in _radioButtons)
                 {
-                    correspondingAnswer = Options[(int)radioButton.Vars[KEY_OPTION]];
+                    correspondingAnswer = (IHighlightable)Options[(int)radioButton.Vars[KEY_OPTION]];
                     if (correspondingAnswer.IsHighlighted)
                     {
                         radioButton.Highlight();

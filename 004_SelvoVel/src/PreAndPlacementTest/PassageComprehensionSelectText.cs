@@ -106,7 +106,7 @@ namespace SelvoVel.PreAndPlacementTest
 			_theExcerpt.HighlightColor = new Color(119, 97, 168);
 			_theExcerpt.Width = 300;
 			_theExcerpt.TextObject.FontSize = 20;
-			_theExcerpt.ZIndex = (int) ZIndex.Answers;
+			_theExcerpt.ZIndex = ContentZIndex;
 
 			// Stays disabled until it is placed and enabled below the question text.
 			_theExcerpt.Disable();

@@ -138,7 +138,7 @@ namespace SelvoVel.PreAndPlacementTest
             _footLocations = NextFootPrint().GetEnumerator();
 
             // Ticks every 500 ms, and each tick shows one footprint and plays its step sound.
-            _walkTimer = Factory.ActivityTimerFactory.Create(500, WalkTimerElapsed, autoStart: true);
+            _walkTimer = Factory.ActivityTimerFactory.Create(500, WalkTimerElapsed, repeats: true);
             _locationVideo.Finished += OnLocationVideoOnFinished;
             _toGraphic.FadeCompleted += OnToGraphicOnFadeCompleted;
             _fromGraphic.FadeCompleted += OnFromGraphicOnFadeCompleted;

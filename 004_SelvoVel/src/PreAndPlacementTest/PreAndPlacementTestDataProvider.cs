@@ -154,7 +154,7 @@ namespace SelvoVel.PreAndPlacementTest
             short intMediaType;
             if (Int16.TryParse(mediaType, out intMediaType))
             {
-                var testMediaType = (TestMediaType) intMediaType;
+                var testMediaType = (Lanvania.Data.Static.TestMediaType) intMediaType;
                 mediaType = testMediaType.ToString();
             }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using QuaviTix;
 using ValneRex.Enum;
 using ValneRex.Event;
 using ValneRex.Media;

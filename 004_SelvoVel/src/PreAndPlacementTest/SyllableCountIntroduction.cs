@@ -70,19 +70,19 @@ namespace SelvoVel.PreAndPlacementTest
             // create the audio
             _pauseAudio = Factory.AudioFactory.Create(MediaSet, "pause", AudioType.Sfx);
             _boopSfx = Factory.AudioFactory.Create(MediaSet, "PPT_Boop_SFX", AudioType.Sfx);
-            _listenForTheSoundsAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_1");
-            _thisIsAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_2");
+            _listenForTheSoundsAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_1", AudioType.Instruction);
+            _thisIsAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_2", AudioType.Instruction);
             _targetWordAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_target_skate", AudioType.Letter);
-            _iWillClickOneButtonForEachSound = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_3");
+            _iWillClickOneButtonForEachSound = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_3", AudioType.Instruction);
             _sSoundAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_ltrsnd_s_beg", AudioType.Letter);
             _kSoundAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_ltrsnd_k_med", AudioType.Letter);
             _aSoundAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_ltrsnd_a_med", AudioType.Letter);
             _tSoundAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_ltrsnd_t_end", AudioType.Letter);
-            _helpMeClickTheLastButtonAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_4");
+            _helpMeClickTheLastButtonAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_4", AudioType.Instruction);
             _yesThereAreFourSoundsAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_5", AudioType.Letter);
-            _nowClickHereToSubmitAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_6");
-            _greatJob = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_7");
-            _nowYouAreReadyAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_8");
+            _nowClickHereToSubmitAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_6", AudioType.Instruction);
+            _greatJob = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_7", AudioType.Instruction);
+            _nowYouAreReadyAudio = Factory.AudioFactory.Create(MediaSet, "PPT_phseg_8", AudioType.Instruction);
 
             downloadWaitEvents.Add(_pauseAudio.Download());
             downloadWaitEvents.Add(_boopSfx.Download());

@@ -52,7 +52,7 @@ namespace SelvoVel.PreAndPlacementTest
 
         protected TestType TestType;
 
-        protected INavBar NavBar;
+        protected NavBar NavBar;
 
         protected ISprite Background;
         protected Dictionary<string, int> ProgressBarDict;
@@ -215,7 +215,7 @@ namespace SelvoVel.PreAndPlacementTest
         {
             if (!UserInput.IsEnabled)
             {
-                _activity.EnableUserInput(TimeoutInterval, shouldResetActivity: false);
+                _activity.EnableUserInput(TimeoutInterval);
             }
             else
             {
@@ -227,7 +227,7 @@ namespace SelvoVel.PreAndPlacementTest
         {
             if (UserInput.IsEnabled)
             {
-                _activity.DisableUserInput(shouldResetActivity: false);
+                _activity.DisableUserInput(hideNavBar: false);
             }
             else
             {
@@ -344,7 +344,7 @@ namespace SelvoVel.PreAndPlacementTest
                     SetUpUnitTestIcon = true;
                     UnitTestIcon = this.Factory.GraphicFactory.Create(MediaSet, this.Data.MediaItems.GetGraphicNames().First());
                     UnitTestFrame = this.Factory.GraphicFactory.Create(MediaSet, "PPT_icon_frame");
-                    UnitTestSpeaker = Factory.ButtonFactory.Create(MediaSet, speakerButtonGraphicName, highlightName: speakerButtonHighlightName);
+                    UnitTestSpeaker = Factory.ButtonFactory.Create(MediaSet, speakerButtonGraphicName, mediaNameHighlight: speakerButtonHighlightName);
                     QuestionDisposables.Add(UnitTestIcon);
                     QuestionDisposables.Add(UnitTestFrame);
                     QuestionDisposables.Add(UnitTestSpeaker);
@@ -352,7 +352,7 @@ namespace SelvoVel.PreAndPlacementTest
 
                 if (SetUpUnitTestSpeaker)
                 {
-                    UnitTestSpeaker = Factory.ButtonFactory.Create(MediaSet, speakerButtonGraphicName, highlightName: speakerButtonHighlightName);
+                    UnitTestSpeaker = Factory.ButtonFactory.Create(MediaSet, speakerButtonGraphicName, mediaNameHighlight: speakerButtonHighlightName);
                     QuestionDisposables.Add(UnitTestSpeaker);
                 }
                 

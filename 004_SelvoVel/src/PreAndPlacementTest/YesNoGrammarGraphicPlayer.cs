@@ -24,9 +24,9 @@ namespace SelvoVel.PreAndPlacementTest
         {
             var baseEvents = base.Initialize();
 
-            _pictureFrame = Factory.GraphicFactory.Create(MediaSet, "image_icon_frame", parent: null, showProgressBarOnDownload: false);
+            _pictureFrame = Factory.GraphicFactory.Create(MediaSet, "image_icon_frame");
             // Single() requires exactly one graphic in the passage media; zero or several throws.
-            _questionIcon = Factory.GraphicFactory.Create(MediaSet, Data.TestPassage.MediaItems.GetGraphicNames().Single(), parent: null, showProgressBarOnDownload: false);
+            _questionIcon = Factory.GraphicFactory.Create(MediaSet, Data.TestPassage.MediaItems.GetGraphicNames().Single());
 
             QuestionDisposables.Add(_pictureFrame);
             QuestionDisposables.Add(_questionIcon);

@@ -246,6 +246,7 @@ namespace ValneRex.Attributes
         AllIncorrect_NoPath,
         AllPictures,
         AllWrongNoSkipAll,
+        AllWrongSkipAll,
         AltLetters,
         AltMoveLetter,
         AltNoLetter,
