@@ -30,5 +30,29 @@ namespace SelvoVel.Tests
                 Assert.True(pane.IsScrollbarVisible);
             }
         }
+
+        [Fact]
+        public void ItemsStandOneBelowTheOtherAsTheirSizesAreWhenThePaneIsUpdated()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var rectangles = activity.Factory.RectangleFactory;
+                var pane = new VerticalScrollPaneFactory(rectangles).Create(200, 150);
+                var first = rectangles.Create(new QuaviTix.Rect(0, 0, 100, 0));
+                var second = rectangles.Create(new QuaviTix.Rect(0, 0, 100, 50));
+
+                pane.AddItem(first, 0, 0);
+                pane.AddItem(second, 0, 10);
+                Assert.Equal(10, second.Location.Y);
+                Assert.False(pane.IsScrollbarVisible);
+
+                // The first item grows after it was added, as a question does when it is laid out.
+                first.Height = 100;
+                pane.UpdateMaxScrollLoc();
+
+                Assert.Equal(110, second.Location.Y);
+                Assert.True(pane.IsScrollbarVisible);
+            }
+        }
     }
 }

@@ -265,6 +265,9 @@ namespace SelvoVel.ReadingAce
                     _questionsScrollPane.Location = new Point(419, 51);
 
                     _questions.ForEach(q => q.Layout());
+                    // The questions have their sizes now: the pane places them one below the other
+                    // and measures how far it scrolls.
+                    _questionsScrollPane.UpdateMaxScrollLoc();
 
                     _scrollOverlay.Location = new Point(0, 0);
 

@@ -27,6 +27,7 @@ namespace SelvoVel.Sprites
         private readonly double _height;
         private readonly bool _scaleSlider;
         private readonly Dictionary<IVisibleComponent, Point> _items = new Dictionary<IVisibleComponent, Point>();
+        private readonly List<IVisibleComponent> _itemOrder = new List<IVisibleComponent>();
 
         private ISprite _upButton;
         private ISprite _downButton;
@@ -223,10 +224,15 @@ namespace SelvoVel.Sprites
         }
 
         /// <summary>
-        /// The item goes on the content at the offset; a sprite becomes the content's child.
+        /// The item goes on the content below the items added before it, moved by the offset; a
+        /// sprite becomes the content's child.
         /// </summary>
         public void AddItem(IVisibleComponent c, Point offsetLoc)
         {
+            if (!_items.ContainsKey(c))
+            {
+                _itemOrder.Add(c);
+            }
             _items[c] = offsetLoc;
             // The pane scrolls only up and down: a text without a width of its own that is wider
             // than the visible area wraps at it.
@@ -242,7 +248,6 @@ namespace SelvoVel.Sprites
                 sprite.ChangeParentTo(_content);
                 sprite.ZIndex = 1;
             }
-            PlaceItem(c);
             UpdateMaxScrollLoc();
         }
 
@@ -250,13 +255,14 @@ namespace SelvoVel.Sprites
         {
             var sprite = c as ISprite;
             var width = sprite != null ? sprite.Width : 0;
-            AddItem(c, (VisibleWidth - width) / 2, ContentHeight);
+            AddItem(c, (VisibleWidth - width) / 2, 0);
         }
 
         public void RemoveItem(IVisibleComponent c)
         {
             if (_items.Remove(c))
             {
+                _itemOrder.Remove(c);
                 var sprite = c as ISprite;
                 if (sprite != null && sprite.ParentSprite == _content)
                 {
@@ -267,21 +273,30 @@ namespace SelvoVel.Sprites
         }
 
         /// <summary>
-        /// Puts every item back at its offset under the current scroll.
+        /// Puts the items one below the other, each at its offset from the bottom of the one before
+        /// as their sizes are now, under the current scroll.
         /// </summary>
         public void RecalculateLocation()
         {
             _content.Location = new Point(0, -_scrollLocation);
-            foreach (var item in _items.Keys.ToList())
+            var top = 0.0;
+            foreach (var item in _itemOrder.ToList())
             {
-                PlaceItem(item);
+                var offset = _items[item];
+                PlaceItem(item, new Point(offset.X, top + offset.Y));
+                top += offset.Y + HeightOf(item);
             }
             PlaceSlider();
         }
 
-        private void PlaceItem(IVisibleComponent item)
+        private static double HeightOf(IVisibleComponent item)
         {
-            var offset = _items[item];
+            var sprite = item as ISprite;
+            return sprite != null ? sprite.Height : 0;
+        }
+
+        private void PlaceItem(IVisibleComponent item, Point offset)
+        {
             if (item is ISprite)
             {
                 item.Location = offset;
@@ -404,11 +419,7 @@ namespace SelvoVel.Sprites
         {
             get
             {
-                return _items.Count == 0 ? 0 : _items.Max(item =>
-                {
-                    var sprite = item.Key as ISprite;
-                    return item.Value.Y + (sprite != null ? sprite.Height : 0);
-                });
+                return _itemOrder.Sum(item => _items[item].Y + HeightOf(item));
             }
         }
 
