@@ -60,6 +60,28 @@ namespace SelvoVel.Tests
         }
 
         /// <summary>
+        /// A test starts with its own step counter at zero, whatever the test before it left there
+        /// (Test_Newsbreak posts its result when the counter goes 0, 1, 2).
+        /// </summary>
+        [Fact]
+        public void ATestStartsItsStepCounterAtZero()
+        {
+            var container = Program.LoadScene("http://localhost/?activity=AutomationClientMenu&dataset=0").GetComponent<CompositionRoot>().Container;
+            var stateManager = container.Resolve<IStateManager>();
+            for (var frame = 0; !(stateManager.Activity is AutomationClientMenu.AutomationClientMenu); frame++)
+            {
+                Assert.True(frame < 300, "The client menu did not start within 300 frames");
+                Program.RunFrame();
+            }
+            var automation = container.Resolve<Lanvania.Automation.IAutomation>();
+            automation.State = 3;
+
+            automation.SetupAutomation((Activity)stateManager.Activity, false);
+
+            Assert.Equal(0, automation.State);
+        }
+
+        /// <summary>
         /// Destroys every root object the program made.
         /// </summary>
         public void Dispose()

@@ -336,6 +336,8 @@ namespace Lanvania.Automation
             _activity = activity;
             _endedActivity = null;
             Flow = new Dictionary<string, bool>();
+            // The test's own step counter starts again with each test.
+            State = 0;
             _errors.Clear();
             _unreached.Clear();
             Passed = true;
