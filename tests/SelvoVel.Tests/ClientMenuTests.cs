@@ -82,6 +82,23 @@ namespace SelvoVel.Tests
         }
 
         /// <summary>
+        /// A press at a point, with no sprite to report its end, ends with its release (the
+        /// template test drags from a point and releases; SolveIt's test clicks a sentence so).
+        /// </summary>
+        [Fact]
+        public void APressAtAPointEndsWithItsRelease()
+        {
+            var container = Program.LoadScene("http://localhost/?activity=AutomationClientMenu&dataset=0").GetComponent<CompositionRoot>().Container;
+            var controller = container.Resolve<Lanvania.Automation.IAutomation>().Controller;
+
+            controller.ClickOnPoint(new Point(400, 300));
+            Assert.True(controller.IsProcessingClick);
+            controller.ReleaseMouseButton();
+
+            Assert.False(controller.IsProcessingClick);
+        }
+
+        /// <summary>
         /// Destroys every root object the program made.
         /// </summary>
         public void Dispose()

@@ -243,7 +243,7 @@ namespace SelvoVel.Test_ScreenBuilderTemplate
                                     {
                                         if (_automation.Controller.IsProcessingClick)
                                         {
-                                            _automation.Controller.ReleaseMouseButton(0, true);
+                                            _automation.Controller.ReleaseMouseButton(0);
                                             _dragCount = 1;
                                             if (_automation.TestMode == TestModes.GeneralAccuracyTest)
                                             {

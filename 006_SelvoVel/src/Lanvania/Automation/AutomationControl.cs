@@ -46,6 +46,7 @@ namespace Lanvania.Automation
     private Point _walkingPoint;
     private Point _dropSpot;
     private bool _verbose;
+    private bool _pointClick;
     private readonly IAutomationDetector _automationDetector;
     public bool ShowMouseIndicator = false;
     public bool Trace = true;
@@ -291,8 +292,10 @@ namespace Lanvania.Automation
     public void ReleaseMouseButton(int buttonid = 0, bool overrideProcessingFlag = false)
     {
       _input.ReleaseMouseButton(buttonid);
-      if (overrideProcessingFlag)
+      // A press at a point with no sprite has no press end to wait for: its release ends it.
+      if (overrideProcessingFlag || _pointClick)
       {
+        _pointClick = false;
         IsProcessingClick = false;
       }
     }
@@ -640,6 +643,7 @@ namespace Lanvania.Automation
     /// </summary>
     public void ClickOnPoint(Point p, ISprite sprite = null, int mouseButton = 0)
     {
+      _pointClick = sprite == null;
       if (sprite != null)
       {
         sprite.PressBegan += sprite_PressBegan;
@@ -670,6 +674,7 @@ namespace Lanvania.Automation
       // The flag is set before the search and cleared again if no point is found. Otherwise it
       // stays set until a PressEnded event clears it.
       IsProcessingClick = true;
+      _pointClick = false;
       if (Verbose) _logger.Debug(string.Format("* sprite: X {0} Y {1} Height {2}  Width {3} Loc {4}", sprite.ScreenX, sprite.ScreenY, sprite.Height, sprite.Width, sprite.Location));
 
       Point p;
