@@ -486,6 +486,8 @@ namespace SelvoVel.AnswerOnYourOwn
                     break;
 
                 case 1:
+                    // The book takes presses from here on (a press on the small book enlarges it).
+                    _book.Enable();
                     EnableUserInput(TWENTY_SECONDS);
                     break;
 
@@ -1169,25 +1171,25 @@ namespace SelvoVel.AnswerOnYourOwn
             string skillName = ""; 
             switch (_book.Data.Type)
             {
-                case PassageType.Information:
+                case PassageType.Informational:
                     skillName = "InfoText";
                     break;
-                case PassageType.Fiction:
+                case PassageType.CCFiction:
                     skillName = "CompareContrast_Fiction";
                     break;
-                case PassageType.NonFiction:
+                case PassageType.CCNonfiction:
                     skillName = "CompareContrast_NonFiction";
                     break;
             }
             switch (_book.Data.Difficulty)
             {
-                case PassageDifficulty.Middle:
+                case PassageDifficulty.BelowBasic:
                     skillName += "_BB";
                     break;
-                case PassageDifficulty.Harder:
+                case PassageDifficulty.Basic:
                     skillName += "_B";
                     break;
-                case PassageDifficulty.Hardest:
+                case PassageDifficulty.Proficient:
                     skillName += "_P";
                     break;
             }

@@ -1,13 +1,10 @@
 using System;
 using SelvoVel.AnswerOnYourOwn;
-using Lanvania.Activities3D.LanvaniaBook;
 using Lanvania.Automation;
 using ValneRex.Attributes;
-using ValneRex.Controllers;
 using ValneRex.Framework;
 using ValneRex.Primitives;
 using ValneRex.Sprites;
-using Automation.Common;
 using Lanvania.Automation.Interface;
 
 namespace SelvoVel.Test_AnswerOnYourOwn

@@ -1,0 +1,42 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using SelvoVel.Passage;
+using Xunit;
+
+namespace SelvoVel.Tests
+{
+    [Collection("ActivityHost")]
+    public class AnswerOnYourOwnTests
+    {
+        private readonly ActivityHost _host;
+
+        public AnswerOnYourOwnTests(ActivityHost host)
+        {
+            _host = host;
+        }
+
+        /// <summary>
+        /// Once the activity waits for an answer, the small book takes presses (a press on it
+        /// enlarges it), on its first page and on its spreads.
+        /// </summary>
+        [Fact]
+        public void TheSmallBookCanBePressedWhileAnswersAreAwaited()
+        {
+            using (var activity = _host.Start("AnswerOnYourOwn", 1))
+            {
+                var end = DateTime.Now.AddSeconds(30);
+                while ((activity.StateManager.State != 13 || activity.StateManager.Interaction < 2) && DateTime.Now < end)
+                {
+                    _host.Frames(1);
+                    Thread.Sleep(5);
+                }
+                Assert.Equal(13, activity.StateManager.State);
+
+                var book = (ResizablePassageBook)activity.GetType().GetProperty("Test_Book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
+                Assert.True(book._graphics.FirstPageBkgd.IsClickable);
+                Assert.True(book._graphics.TwoPageBkgd.IsEnabled);
+            }
+        }
+    }
+}
