@@ -17,6 +17,7 @@ using StateAttribute = ValneRex.Attributes.StateAttribute;
 
 namespace SelvoVel.TextExpert
 {
+  using TextBook = SelvoVel.InformationalText.TextBook;
   [ActivitySequenceName("TextExpert")]
   [ActivityVisibility(ReleaseLevel.None)]
   [ProductFeature(Product.All)]
@@ -584,7 +585,7 @@ namespace SelvoVel.TextExpert
           AudioManager.SetLastInstruction(_fullQuestion);
           break;
         case 3:
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           break;
         default:
           StateManager.RepeatInteraction();
@@ -630,7 +631,7 @@ namespace SelvoVel.TextExpert
           correctHeading.Enable();
           break;
         case 4:
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           break;
         default:
           StateManager.RepeatInteraction();
@@ -770,7 +771,7 @@ namespace SelvoVel.TextExpert
           _listenButtonAudio = InitializeAudioSequence(new[] { _instruct8, _glossaryDefinition });
           break;
         case 5:
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           break;
         default:
           StateManager.RepeatInteraction();
@@ -860,7 +861,7 @@ namespace SelvoVel.TextExpert
           AudioManager.SetLastInstruction(_clickHere);
           break;
         case 2:
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           break;
         default:
           StateManager.RepeatInteraction();
@@ -900,7 +901,7 @@ namespace SelvoVel.TextExpert
           _timedOutAudio = InitializeAudioSequence(new[] { _instruct12 });
           break;
         case 3:
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           break;
         default:
           StateManager.RepeatInteraction();
@@ -935,7 +936,7 @@ namespace SelvoVel.TextExpert
           StateManager.WaitFor(AudioManager.PlayInstruction(_clickHere));
           break;
         case 4:
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           break;
         default:
           StateManager.RepeatInteraction();
@@ -1006,7 +1007,7 @@ namespace SelvoVel.TextExpert
           StateManager.WaitFor(AudioManager.PlayInstruction(_instruct16));
           break;
         case 2:
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           AudioManager.PlayInstruction(_headingQuestion);
           AudioManager.SetLastInstruction(_fullQuestion);
           break;
@@ -1166,7 +1167,7 @@ namespace SelvoVel.TextExpert
           break;
         case 4:
           StartFlashingSectionHeadings();
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           break;
         default:
           StateManager.RepeatInteraction();
@@ -1213,7 +1214,7 @@ namespace SelvoVel.TextExpert
           // Only the correct heading stays pressable after the second miss.
           _book.DisableCurrentPages();
           EnableCorrectSectionHeading();
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           break;
         default:
           StateManager.RepeatInteraction();
@@ -1284,7 +1285,7 @@ namespace SelvoVel.TextExpert
           _book.GlossaryTab.Pressed += State13_GlossaryTabClicked;
           _book.IndexTab.Pressed += State13_IndexTabClicked;
           _book.EnableAllTabs();
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           break;
         default:
           StateManager.RepeatInteraction();
@@ -1351,7 +1352,7 @@ namespace SelvoVel.TextExpert
           AudioManager.PlayInstruction(_instruct21);
           break;
         case 4:
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           break;
         default:
           StateManager.RepeatInteraction();
@@ -1382,7 +1383,7 @@ namespace SelvoVel.TextExpert
           StateManager.WaitFor(AudioManager.PlayInstruction(_clickHere));
           break;
         case 4:
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           break;
         default:
           StateManager.RepeatInteraction();
@@ -1431,7 +1432,7 @@ namespace SelvoVel.TextExpert
             page.EnableSidebar();
             page.EnableCaptions();
           });
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           break;
         default:
           StateManager.RepeatInteraction();
@@ -1459,7 +1460,7 @@ namespace SelvoVel.TextExpert
           AudioManager.PlayInstruction(InitializeAudioSequence(new[] { _instruct25, _sidebarAudio }));
           break;
         case 4:
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           break;
         default:
           StateManager.RepeatInteraction();
@@ -1494,7 +1495,7 @@ namespace SelvoVel.TextExpert
           // answer.
           _book.DisableCurrentPages();
           EnableSidebar();
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           break;
         default:
           StateManager.RepeatInteraction();
@@ -1525,7 +1526,7 @@ namespace SelvoVel.TextExpert
           break;
         case 2:
           NavBar.EnableButton(NavBarButton.Continue);
-          EnableUserInput(microfonoMode: false);
+          EnableUserInput(showNavBarMinimized: false);
           StateManager.WaitFor(AudioManager.PlayInstruction(_letsgo));
           break;
         default:

@@ -6,8 +6,6 @@ using System.Xml.Linq;
 using SelvoVel.InformationalText;
 
 using QuaviTix;
-using QuaviTix.Enum;
-using QuaviTix.Utility;
 using ValneRex;
 using ValneRex.Enum;
 using ValneRex.Sprites;
@@ -15,10 +13,10 @@ using ValneRex.Event;
 using ValneRex.Media;
 using ValneRex.Manager;
 using ValneRex.Attributes;
-using ValneRex.Exceptions;
 
 namespace SelvoVel.TextExplorer
 {
+	using TextBook = SelvoVel.InformationalText.TextBook;
 	[ActivityVisibility(ReleaseLevel.NorthCarolina)]
 	[ProductFeature(Product.UTK)]
 	public class TextExplorer : Activity
@@ -1282,7 +1280,7 @@ namespace SelvoVel.TextExplorer
 
 					var page = _book.ReadablePages[0];
 					page.GrayAndDisablePageHeading();
-					page.ShowPageHeading();
+					page.ShowPageHeading(true);
 
 					InitializeCorrectSfx();
 					break;

@@ -3,29 +3,25 @@
 using System;
 using Lanvania.Automation;
 using QuaviTix;
-using QuaviTix.Hyperlinks;
 using QuaviTix.Extensions;
 using SelvoVel.InformationalText;
 using SelvoVel.TextExpert;
 using ValneRex.Attributes;
-using ValneRex.Controllers;
 using ValneRex.Framework;
-using ValneRex.Interactions;
-using ValneRex.Properties;
 using ValneRex.Sprites;
-using Lanvania.Tags;
 
 #endregion
 
 namespace SelvoVel.Test_TextExpert
 {
+    using TextBook = SelvoVel.InformationalText.TextBook;
     /// <summary>
     /// Automated run of the TextExpert activity. Each StateN method runs the base activity's step
     /// for that state and then, at fixed interaction numbers, checks the flow or clicks for the
     /// learner. Pass or fail builds up in _passed and is posted once, in State19.
     /// </summary>
     [AutomationActivityTest]
-    public class Test_TextExpert : TextExpert
+    public class Test_TextExpert : TextExpert.TextExpert
     {
         #region Fields
 

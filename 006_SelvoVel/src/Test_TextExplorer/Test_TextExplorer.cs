@@ -13,6 +13,38 @@ namespace SelvoVel.Test_TextExplorer
     [AutomationActivityTest]
     public class Test_TextExplorer : TextExplorer.TextExplorer
     {
+        /// <summary>
+        /// The mouse button this test presses.
+        /// </summary>
+        private static class MouseButton
+        {
+            public const int Left = 0;
+        }
+
+        /// <summary>
+        /// TextExplorer's state numbers, by the names this test gives them.
+        /// </summary>
+        private static class StateEnum
+        {
+            public const int State1 = 1;
+            public const int State2 = 2;
+            public const int State3 = 3;
+            public const int State4 = 4;
+            public const int State5 = 5;
+            public const int State6 = 6;
+            public const int State7 = 7;
+            public const int State8 = 8;
+            public const int State9 = 9;
+            public const int State10 = 10;
+            public const int State11 = 11;
+            public const int State12 = 12;
+            public const int State13 = 13;
+            public const int State14 = 14;
+            public const int State15 = 15;
+            public const int State16 = 16;
+            public const int State17 = 17;
+        }
+
         #region Fields
         private readonly IAutomation _automation;
 
