@@ -561,6 +561,7 @@ namespace SelvoVel.MegaMazels
 						_mazelChoices[i].PressBegan += MazelChoicePressBegan;
 						_mazelChoices[i].PressMoved += MazelChoicePressMoved;
 						_mazelChoices[i].PressEnded += MazelChoicePressEnded;
+						_mazelChoices[i].Dragging.IsEnabled = true;
 						_mazelChoices[i].Enable();
 					}
 					_target.Location = _targetPoint;
@@ -996,7 +997,8 @@ namespace SelvoVel.MegaMazels
 				case 0:
 					// Sets the audio that is replayed when the Listen button is used.
 					AudioManager.SetLastInstruction(_generalInstructAudio);
-					_mazelChoices.ForEach(mazel => mazel.Enable());
+					// Dragging comes back on after the first tutorial switched it off.
+					_mazelChoices.ForEach(mazel => { mazel.Dragging.IsEnabled = true; mazel.Enable(); });
 					EnableUserInput(15000);
 					break;
 				default:
