@@ -165,14 +165,16 @@ namespace SelvoVel.JuegoDePalabras
         }
 
         /// <summary>
-        /// Puts this stage's picture on the item: it rides on the background, and a press on it
-        /// takes the item away when it is the target's picture (IsCorrect) or grays it when not.
+        /// Puts this stage's picture on the item: it rides on the background, a press on the
+        /// background is a press on the picture, and a press on it takes the item away when it is
+        /// the target's picture (IsCorrect) or grays it when not.
         /// </summary>
         public void SetForegroundImage(IGraphic foreground, string targetMediaName)
         {
             ForegroundImage = foreground;
             IsCorrect = foreground.MediaName == targetMediaName;
             ForegroundImage.ChangeParentTo(BackgroundImage);
+            BackgroundImage.Pressed += BackgroundOnPressed;
             ForegroundImage.ZIndex = _zindex;
             ForegroundImage.Opacity = BackgroundImage.Opacity;
             if (IsCorrect)
@@ -191,6 +193,7 @@ namespace SelvoVel.JuegoDePalabras
         /// </summary>
         public void Reset()
         {
+            BackgroundImage.Pressed -= BackgroundOnPressed;
             if (ForegroundImage != null)
             {
                 ForegroundImage.Pressed -= CorrectOnPressed;
@@ -213,6 +216,12 @@ namespace SelvoVel.JuegoDePalabras
                 ForegroundImage.StopMovement();
             BackgroundImage.StopMovement();
             IsMoving = false;
+        }
+
+        //The item is pressed where its picture does not cover it
+        private void BackgroundOnPressed(object sender, PressEventArgs pressEventArgs)
+        {
+            ForegroundImage.FirePressed(ForegroundImage, pressEventArgs);
         }
 
         //When the correct item is pressed
