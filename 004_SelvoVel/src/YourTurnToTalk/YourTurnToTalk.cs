@@ -232,7 +232,7 @@ namespace SelvoVel.YourTurnToTalk
 						{
 							UserInput.Disable();
 							NavBar.LegacyHide(false);
-							NavBar.DisableButton(NavBarButton.Forward, true);
+							NavBar.DisableButton(NavBarButton.LetsGo, true);
 
 							StateManager.GoToState(SetupRecorder_State);
 						}
@@ -653,7 +653,7 @@ namespace SelvoVel.YourTurnToTalk
 						InitializeAudio("instruct12b", AudioType.Level1InstructPhrase, AudioRequirement.Mandatory));
 
 					// Plays instruct9 (try again) then instruct11 (move on); their AudioStarted
-					// handlers flash the recorder and then the Action button.
+					// handlers flash the recorder and then the MoveOn button.
 					_repeatInstruct = InitializeAudioSequence(_instruct9, _instruct11);
 
 					break;
@@ -668,12 +668,11 @@ namespace SelvoVel.YourTurnToTalk
 
 					NavBar.EnableButton(NavBarButton.Microphone, false);
 
-					// Action moves to the next phrase; Forward appears only on the last phrase and
-					// leads to LetsGo.
+					// MoveOn moves to the next phrase; LetsGo appears only on the last phrase.
 					if(_currentPhrase < _numphrases)
-						NavBar.EnableButton(NavBarButton.Action, false);
+						NavBar.EnableButton(NavBarButton.MoveOn, false);
 					else
-						NavBar.EnableButton(NavBarButton.Forward, false);
+						NavBar.EnableButton(NavBarButton.LetsGo, false);
 	
 					// After two takes the recorder stays disabled, so only moving on is offered.
 					if (_numRecordingsCurrentPhrase < 2)
@@ -757,7 +756,7 @@ namespace SelvoVel.YourTurnToTalk
 					break;
 			}
 
-			NavBar.DisableButton(NavBarButton.Action, true);
+			NavBar.DisableButton(NavBarButton.MoveOn, true);
 
 			DisableUserInput(true);
 		}
@@ -794,7 +793,7 @@ namespace SelvoVel.YourTurnToTalk
 	                break;
 
                 case "instruct11":
-                    NavBar.StartFlashing(NavBarButton.Action);
+                    NavBar.StartFlashing(NavBarButton.MoveOn);
 	                break;
 
                 case "instruct10":
@@ -802,7 +801,7 @@ namespace SelvoVel.YourTurnToTalk
 	                break;
 
                 case "instruct10letsgo":
-                    NavBar.StartFlashing(NavBarButton.Forward);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     break;
             }
         }
@@ -820,7 +819,7 @@ namespace SelvoVel.YourTurnToTalk
                     break;
 
                 case "instruct11":
-                    NavBar.StopFlashing(NavBarButton.Action);
+                    NavBar.StopFlashing(NavBarButton.MoveOn);
                     break;
 
                 case "instruct10":
@@ -828,7 +827,7 @@ namespace SelvoVel.YourTurnToTalk
                     break;
 
                 case "instruct10letsgo":
-                    NavBar.StopFlashing(NavBarButton.Forward);
+                    NavBar.StopFlashing(NavBarButton.LetsGo);
                     break;
             }
         }
@@ -836,7 +835,7 @@ namespace SelvoVel.YourTurnToTalk
         public override void OnMoveOnButton()
         {
             base.OnMoveOnButton();
-            // Not bounds-checked here; Action is enabled only while _currentPhrase < _numphrases.
+            // Not bounds-checked here; MoveOn is enabled only while _currentPhrase < _numphrases.
             _currentPhrase++;
             _numRecordingsCurrentPhrase = 0;
             StateManager.GoToState(SetupRecorder_State);

@@ -355,7 +355,7 @@ namespace SelvoVel.Test_YourTurnToTalk
                             _logger.Info("@@@@@ DEBUG @@@@@ - 6.4: Pressing the Recorder IGraphic again (" + _recordCount +
                                          ") times.");
                         }
-                        else if (!test_recorder.IsEnabled && NavBar.IsButtonEnabled(NavBarButton.Forward))
+                        else if (!test_recorder.IsEnabled && NavBar.IsButtonEnabled(NavBarButton.MoveOn))
                         {
                             _logger.Info("@@@@@ DEBUG @@@@@ - 6.4: OnMoveOnButton");
                             OnMoveOnButton();
