@@ -60,7 +60,7 @@ namespace ValneRex.Components
         Default = 0x100,
         Enabled = 0x200,
         LeftPage = 0x400,
-        OnlyCurrentAndNext = 0x800,
+        OnlyCurrentAndNext = Pager | 0x800,
         RightPage = 0x1000,
         ShowLeftRightBorders = 0x2000,
         VisiblePages = 0x4000
