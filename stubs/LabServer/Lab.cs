@@ -218,10 +218,14 @@ namespace LabServer
 
         /// <summary>
         /// A sequence test (TestSequence) logs in to the servers beside the lab as the first student of their file;
-        /// the other tests have no script.
+        /// the other tests have the script their job names, if any.
         /// </summary>
         private string ScriptOf(LabJob job)
         {
+            if (job.Script.Length > 0)
+            {
+                return job.Script;
+            }
             var student = _roster.Students.FirstOrDefault();
             return job.Test == "TestSequence" && student != null
                 ? string.Format("server={0};username={1};password={2}", _servers.Address, student.UserName, student.Password)

@@ -40,7 +40,7 @@ namespace LabServer
             }
             if (jobs.Count == 0)
             {
-                Console.Error.WriteLine("usage: LabServer [--timeout minutes] [--verbose] [--player UnityPlayer.dll] Test_Name[:dataset[:Mode]] ...");
+                Console.Error.WriteLine("usage: LabServer [--timeout minutes] [--verbose] [--player UnityPlayer.dll] Test_Name[:dataset[:Mode[:script]]] ...");
                 return 2;
             }
 

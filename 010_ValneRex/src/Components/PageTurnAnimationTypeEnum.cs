@@ -62,7 +62,11 @@ namespace ValneRex.Components
         LeftPage = 0x400,
         OnlyCurrentAndNext = 0x800,
         RightPage = 0x1000,
-        ShowLeftRightBorders = 0x2000,
+        /// <summary>
+        /// A single-page book with its cover, its left and right borders shown (MisPrimerosLibritos'
+        /// book, which opens on the cover and turns a page at a time up to its last).
+        /// </summary>
+        ShowLeftRightBorders = Cover | Single | 0x2000,
         VisiblePages = 0x4000
     }
 }

@@ -1,0 +1,39 @@
+using System.Reflection;
+using ValneRex.Components;
+using Xunit;
+
+namespace SelvoVel.Tests
+{
+    [Collection("ActivityHost")]
+    public class MisPrimerosLibritosTests
+    {
+        private readonly ActivityHost _host;
+
+        public MisPrimerosLibritosTests(ActivityHost host)
+        {
+            _host = host;
+        }
+
+        /// <summary>
+        /// MisPrimerosLibritos' book (ShowLeftRightBorders) opens on its cover, read as audio only,
+        /// and holds all its pages, so the book's last page (4) is the highest it can turn to.
+        /// </summary>
+        [Fact]
+        public void TheBookOpensOnItsCoverWithAllItsPages()
+        {
+            var bookField = typeof(MisPrimerosLibritos.MisPrimerosLibritos).GetField("Book", BindingFlags.Instance | BindingFlags.NonPublic);
+            using (var activity = _host.Start("MisPrimerosLibritos"))
+            {
+                // State 2 (ReadPage) comes once the book is made.
+                for (int frame = 0; frame < 2000 && activity.StateManager.State != 2; frame++)
+                {
+                    _host.Frames(1);
+                }
+
+                var book = (IBook)bookField.GetValue(activity);
+                Assert.Equal(0, book.CurrentPage);
+                Assert.Equal(4, book.HighestAvailablePage);
+            }
+        }
+    }
+}
