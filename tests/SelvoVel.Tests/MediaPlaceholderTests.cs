@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace SelvoVel.Tests
@@ -26,6 +27,23 @@ namespace SelvoVel.Tests
                 var graphic = activity.InitializeGraphic("background");
                 Assert.True(graphic.IsDownloaded);
                 Assert.True(graphic.Width > 0 && graphic.Height > 0);
+            }
+        }
+
+        [Fact]
+        public void AMediaListThatShipsWithTheProgramNamesItsMediaWithoutAMediaServer()
+        {
+            using (var activity = _host.Start("Blaster"))
+            {
+                _host.Frames(2);
+
+                // Blaster counts its asteroid art in its media set (Resources/MediaLookups), and
+                // each named medium loads as a placeholder.
+                Assert.Equal(4, activity.MediaSet.Graphics.Keys.Count(name => name.StartsWith("B_Asteroid_Small_")));
+                Assert.False(activity.MediaSet.LookupGraphic("B_Asteroid_Small_1").IsStubbed);
+                var graphic = activity.InitializeGraphic("B_Asteroid_Small_1");
+                Assert.True(graphic.IsDownloaded);
+                Assert.Equal(20, graphic.Width);
             }
         }
     }

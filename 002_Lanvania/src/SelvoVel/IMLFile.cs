@@ -71,24 +71,24 @@ namespace SelvoVel
 
         /// <summary>
         /// The records of the data set, with the media every data set shares; null gives the
-        /// records of all data sets.
+        /// records of all data sets. Records without their files load as blank placeholders.
         /// </summary>
-        public IEnumerable<MediaRecord> GetMediaRecords(int? dataSet)
+        public IEnumerable<MediaRecord> GetMediaRecords(int? dataSet, bool withFiles = true)
         {
             return _entries
                 .Where(e => !e.DataSet.HasValue || !dataSet.HasValue || e.DataSet.Value == dataSet.Value)
-                .Select(CreateRecord)
+                .Select(e => CreateRecord(e, withFiles))
                 .Where(r => r != null)
                 .ToList();
         }
 
         /// <summary>
-        /// Each record names its file as the media cache keeps it, e.g. "ab12cd.PNG". Entries of
-        /// other kinds, such as PDF, give no record.
+        /// Each record names its file as the media cache keeps it, e.g. "ab12cd.PNG", or none.
+        /// Entries of other kinds, such as PDF, give no record.
         /// </summary>
-        private static MediaRecord CreateRecord(ImlEntry entry)
+        private static MediaRecord CreateRecord(ImlEntry entry, bool withFile)
         {
-            var file = entry.MD5 + "." + entry.CompressionType;
+            var file = withFile ? entry.MD5 + "." + entry.CompressionType : string.Empty;
             switch (entry.CompressionType)
             {
                 case CompressionType.PNG:

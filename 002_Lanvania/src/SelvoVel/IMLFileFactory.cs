@@ -150,14 +150,10 @@ namespace SelvoVel
 
             string path;
 
-            // Md5 may use backslash separators, but resource keys need forward slashes. For
-            // example, "ab\cd" becomes "MediaLookups/ab/cd".
-            string key = "MediaLookups/" + pathObject.Md5.Replace("\\", "/");
-            var textAsset = _resourceLoader.LoadTextAsset(key);
-            // An asset of one byte or less counts as absent, so lookup falls through to the cache.
-            if (textAsset != null && textAsset.Bytes != null && textAsset.Bytes.Length > 1)
+            var textAsset = LoadEmbeddedIml(pathObject);
+            if (textAsset != null)
             {
-                _logger.DebugFormat("Using embedded media for activity {0} from: {1}", activityName, key);
+                _logger.DebugFormat("Using embedded media for activity {0} from: {1}", activityName, pathObject.Md5);
                 tcs.SetResult(textAsset.Bytes);
             }
             else if (_cacheContainer.TryGetFilePath(pathObject.Md5, out path))
@@ -169,6 +165,24 @@ namespace SelvoVel
             {
                 AttemptDownload(activityName, tcs, pathObject);
             }
+        }
+
+        /// <summary>
+        /// Whether the list ships with the program (embedded in its resources), so no media server
+        /// is needed to read it.
+        /// </summary>
+        public bool IsEmbedded(IMLPath pathObject)
+        {
+            return LoadEmbeddedIml(pathObject) != null;
+        }
+
+        private ITextAsset LoadEmbeddedIml(IMLPath pathObject)
+        {
+            // Md5 may use backslash separators, but resource keys need forward slashes. For
+            // example, "ab\cd" becomes "MediaLookups/ab/cd".
+            var textAsset = _resourceLoader.LoadTextAsset("MediaLookups/" + pathObject.Md5.Replace("\\", "/"));
+            // An asset of one byte or less counts as absent, so lookup falls through to the cache.
+            return textAsset != null && textAsset.Bytes != null && textAsset.Bytes.Length > 1 ? textAsset : null;
         }
 
         private void AttemptDownload(string activityName, TaskCompletionSource<byte[]> tcs, IMLPath pathObject)

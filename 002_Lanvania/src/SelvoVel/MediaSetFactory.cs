@@ -12,7 +12,8 @@ namespace SelvoVel
     /// Builds media sets from their media lists (IMLs), which come, as their media do, from the
     /// media server that the program's settings set. A media set the IML file list does not name,
     /// or any set while no media server is set, is empty, so every name looked up in it gives the
-    /// stub records.
+    /// stub records. A list that ships with the program (embedded in its resources) needs no
+    /// server; its media do not ship here, and load as blank placeholders.
     /// </summary>
     public class MediaSetFactory : IMediaSetFactory
     {
@@ -57,14 +58,16 @@ namespace SelvoVel
 
             _imlFileList.GetIMLFileList().ContinueWith(list =>
             {
-                if (list.IsFaulted || list.Result.All(path => path.ActivityName.ToLower() != fixedName))
+                var imlPath = list.IsFaulted ? null : list.Result.FirstOrDefault(path => path.ActivityName.ToLower() == fixedName);
+                if (imlPath == null)
                 {
                     _logger.Warning(string.Format("No media list for {0}; its media are stubs", mediaSetName));
                     tcs.SetResult(CreateMediaSet(dataSet, new MediaRecord[0]));
                     return;
                 }
 
-                if (!_sessionData.MediaServerInfo.MediaServers.Any())
+                var embedded = _imlFileFactory.IsEmbedded(imlPath);
+                if (!embedded && !_sessionData.MediaServerInfo.MediaServers.Any())
                 {
                     _logger.Warning(string.Format("No media server is set for the media of {0}; they are stubs", mediaSetName));
                     tcs.SetResult(CreateMediaSet(dataSet, new MediaRecord[0]));
@@ -72,7 +75,7 @@ namespace SelvoVel
                 }
 
                 _imlFileFactory.CreateImlFile(mediaSetName, lookupActivityType).ContinueWith(iml =>
-                    tcs.SetResult(CreateMediaSet(dataSet, iml.Result.GetMediaRecords(dataSet))));
+                    tcs.SetResult(CreateMediaSet(dataSet, iml.Result.GetMediaRecords(dataSet, !embedded))));
             });
 
             return tcs.Task;
