@@ -127,15 +127,15 @@ namespace SelvoVel.PhonicsCommercials
                     switch (_timesThroough)
                     {
                         case 0:
-                            NavBar.EnableButton(NavBarButton.Play, false);
+                            NavBar.EnableButton(NavBarButton.PlayAgain, false);
                             sequence = new AudioSequence(_playAgain);
                             break;
                         case 1:
-                            NavBar.EnableButton(NavBarButton.Forward, false);
+                            NavBar.EnableButton(NavBarButton.LetsGo, false);
                             sequence = new AudioSequence(_playAgain, _letsGo);
                             break;
                         default:
-                            NavBar.DisableButton(NavBarButton.Play, true);
+                            NavBar.DisableButton(NavBarButton.PlayAgain, true);
                             sequence = new AudioSequence(_letsGoCut);
                             break;
                     }
@@ -164,15 +164,15 @@ namespace SelvoVel.PhonicsCommercials
 
         public override void AudioManager_AudioStarted(object sender, AudioEventArgs e)
         {
-            // The Play button flashes while "see_again" plays and the Forward button flashes
+            // The Play Again button flashes while "see_again" plays and the Lets Go button flashes
             // during either "lets_go" prompt, so the cue follows the spoken prompt.
             if (e.AudioRecord.Name == "see_again")
             {
-                NavBar.StartFlashing(NavBarButton.Play);
+                NavBar.StartFlashing(NavBarButton.PlayAgain);
             }
             if (e.AudioRecord.Name == "lets_go" || e.AudioRecord.Name == "lets_go_cut")
             {
-                NavBar.StartFlashing(NavBarButton.Forward);
+                NavBar.StartFlashing(NavBarButton.LetsGo);
             }
         }
 
@@ -180,11 +180,11 @@ namespace SelvoVel.PhonicsCommercials
         {
             if (e.AudioRecord.Name == "see_again")
             {
-                NavBar.StopFlashing(NavBarButton.Play);
+                NavBar.StopFlashing(NavBarButton.PlayAgain);
             }
             if (e.AudioRecord.Name == "lets_go" || e.AudioRecord.Name == "lets_go_cut")
             {
-                NavBar.StopFlashing(NavBarButton.Forward);
+                NavBar.StopFlashing(NavBarButton.LetsGo);
             }
         }
 
