@@ -33,6 +33,8 @@ namespace SelvoVel.Tests
                 var book = (IBook)bookField.GetValue(activity);
                 Assert.Equal(0, book.CurrentPage);
                 Assert.Equal(4, book.HighestAvailablePage);
+                // The activity disposes its book when the reading ends; stopped before that, the test does.
+                book.Dispose();
             }
         }
     }

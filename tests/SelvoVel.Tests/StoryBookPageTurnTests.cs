@@ -31,6 +31,8 @@ namespace SelvoVel.Tests
                     .GetField("_book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
 
                 Assert.True(book.ForwardPageTurnIndicatorGraphic.IsClickable);
+                // The activity disposes its book when the story ends; stopped before that, the test does.
+                book.Dispose();
             }
         }
     }
