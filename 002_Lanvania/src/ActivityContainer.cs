@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Assets.Source.Framework;
 using Lanvania.Automation.Interface;
 using Lanvania.Framework;
@@ -10,7 +11,9 @@ using SelvoVel;
 using ValneRex;
 using ValneRex.Enum;
 using ValneRex.Framework;
+using ValneRex.Manager;
 using ValneRex.Primitives;
+using ValneRex.Sprites;
 using ValneRex.Static;
 using UnityEngine;
 using Zenject;
@@ -35,11 +38,13 @@ public class ActivityContainer : MonoBehaviour, IActivityLoader
     [Inject] private ISettingsProcessor _settingsProcessor;
     [Inject] private IAuthenticationInfo _authenticationInfo;
     [Inject] private IServerCommunication _serverCommunication;
+    [Inject] private ILayoutManager _layoutManager;
 
     private ActivityFactory _activityFactory;
     private IActivity _activity;
     private ActivityOrchestrator _orchestrator;
     private Action _loadNextActivity;
+    private HashSet<ISprite> _spritesBeforeActivity = new HashSet<ISprite>();
 
     private void Start()
     {
@@ -144,6 +149,12 @@ public class ActivityContainer : MonoBehaviour, IActivityLoader
         {
             _logger.Info("ActivityContainer: Ending activity " + _activity.ActivityName);
             _activity.Dispose();
+            // As the next level's load did, the sprites made while the activity ran go with it;
+            // the bars and screens there before it (and what is added to them) stay.
+            foreach (var sprite in _layoutManager.Sprites.Where(s => s.ParentSprite == null && !_spritesBeforeActivity.Contains(s)).ToList())
+            {
+                sprite.Dispose();
+            }
             _activity = null;
         }
 
@@ -154,6 +165,7 @@ public class ActivityContainer : MonoBehaviour, IActivityLoader
 
         _logger.InfoFormat("ActivityContainer: Starting activity {0}, data set {1}", activityName, dataSet);
         _activity = _activityFactory.Create(activityName, dataSet);
+        _spritesBeforeActivity = new HashSet<ISprite>(_layoutManager.Sprites);
 
         // The orchestrator gets the activity from a container of its own and the rest from the scene's.
         // A logged-in student's activity is reported to the server, which chooses the next one (by

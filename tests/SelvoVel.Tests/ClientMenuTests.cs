@@ -60,6 +60,28 @@ namespace SelvoVel.Tests
         }
 
         /// <summary>
+        /// A click the last test left under way (a press with no sprite, which no release clears)
+        /// does not hold up the next run.
+        /// </summary>
+        [Fact]
+        public void ARunStartsWithNoClickUnderWay()
+        {
+            var container = Program.LoadScene("http://localhost/?activity=AutomationClientMenu&dataset=0").GetComponent<CompositionRoot>().Container;
+            var stateManager = container.Resolve<IStateManager>();
+            for (var frame = 0; !(stateManager.Activity is AutomationClientMenu.AutomationClientMenu); frame++)
+            {
+                Assert.True(frame < 300, "The client menu did not start within 300 frames");
+                Program.RunFrame();
+            }
+            var automation = container.Resolve<Lanvania.Automation.IAutomation>();
+            automation.Controller.ClickOnPoint(new Point(1, 1));
+            automation.Controller.ReleaseMouseButton();
+            automation.SetupAutomation((Activity)stateManager.Activity, false);
+            Assert.False(automation.Controller.IsProcessingClick);
+            Assert.False(automation.Controller.IsMouseButtonPressed());
+        }
+
+        /// <summary>
         /// Destroys every root object the program made.
         /// </summary>
         public void Dispose()

@@ -5,6 +5,7 @@ using SelvoVel;
 using UnityEngine;
 using UnityPlayer;
 using ValneRex.Enum;
+using ValneRex.Factory;
 using ValneRex.Manager;
 using ValneRex.Static;
 using Xunit;
@@ -42,6 +43,22 @@ namespace SelvoVel.Tests
 
             Assert.Equal(1, ended);
             Assert.Equal("ActivityMenu", Persistent.NextActivity);
+        }
+
+        [Fact]
+        public void ASpriteMadeWhileAnActivityRunsGoesWithItAndTheNavBarStays()
+        {
+            var container = Program.LoadScene("http://localhost/?activity=EndOfProduct&dataset=0").GetComponent<CompositionRoot>().Container;
+            var stateManager = container.Resolve<IStateManager>();
+            RunUntil(() => IsRunning(stateManager, "EndOfProduct") && stateManager.State == 1);
+            var navBar = container.Resolve<NavBar>();
+            RunUntil(() => navBar.IsButtonEnabled(NavBarButton.Check));
+            var leftOver = container.Resolve<IFactory>().RectangleFactory.Create(null);
+            var check = navBar.GetButtonSprite(NavBarButton.Check);
+            Program.Click(string.Format(CultureInfo.InvariantCulture, "{0} {1}", check.ScreenX + check.Width / 2, check.ScreenY + check.Height / 2));
+            RunUntil(() => IsRunning(stateManager, "ActivityMenu"));
+            Assert.True(leftOver.IsDisposed);
+            Assert.False(check.IsDisposed);
         }
 
         [Fact]

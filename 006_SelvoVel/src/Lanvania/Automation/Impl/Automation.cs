@@ -342,6 +342,12 @@ namespace Lanvania.Automation
             EndTest = false;
             IsActive = true;
             TestStarted = _dateTime.Now;
+            // As a new level's controls would, each run starts with the pointer up and no click
+            // under way, whatever the last test left held.
+            if (Controller.IsProcessingClick || Controller.IsMouseButtonPressed(0))
+            {
+                Controller.ReleaseMouseButton(0, true);
+            }
 
             if (setupTimeOutEvent)
             {
