@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Lanvania.Framework.Components.Factory;
 using SelvoVel.Sprites;
 using Xunit;
 
@@ -27,6 +29,21 @@ namespace SelvoVel.Tests
                 pane.AddItem(text, 0, 0);
 
                 Assert.True(text.Width <= 200);
+                Assert.True(pane.IsScrollbarVisible);
+            }
+        }
+
+        [Fact]
+        public void AParagraphTallerThanThePaneMakesItScroll()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var pane = new VerticalScrollPaneFactory(activity.Factory.RectangleFactory).Create(200, 200);
+                var paragraph = new ParagraphWithBoxesFactory(activity.Factory.TextFactory, activity.Factory.RectangleFactory, activity.LoggingManager)
+                    .Create("Sam sat on a _ near the pond.", 14, 180, 1000, new List<string> { "rock" });
+
+                pane.AddItem(paragraph, 0, 0);
+
                 Assert.True(pane.IsScrollbarVisible);
             }
         }

@@ -406,7 +406,9 @@ namespace SelvoVel.Sprites
             {
                 return _items.Count == 0 ? 0 : _items.Max(item =>
                 {
-                    var sprite = item.Key as ISprite;
+                    // A paragraph component is as tall as its text.
+                    var paragraph = item.Key as IParagraphWithHotspots;
+                    var sprite = paragraph != null ? paragraph.CurrentParagraph : item.Key as ISprite;
                     return item.Value.Y + (sprite != null ? sprite.Height : 0);
                 });
             }
