@@ -291,7 +291,9 @@ namespace SelvoVel.Sprites
 
         private static double HeightOf(IVisibleComponent item)
         {
-            var sprite = item as ISprite;
+            // A paragraph component is as tall as its text.
+            var paragraph = item as IParagraphWithHotspots;
+            var sprite = paragraph != null ? paragraph.CurrentParagraph : item as ISprite;
             return sprite != null ? sprite.Height : 0;
         }
 
