@@ -567,9 +567,10 @@ namespace SelvoVel.CoolCars
                     {
                         StateManager.GoToState((int)States.CarShow);
                     }
-                    break;
-                case 3:
-                    ShowLetsGo();
+                    else
+                    {
+                        ShowLetsGo();
+                    }
                     break;
                 default:
                     StateManager.RepeatInteraction();
