@@ -47,6 +47,25 @@ namespace SelvoVel.Tests
             }
         }
 
+        /// <summary>
+        /// A container hidden by ElementVisible hides itself alone: its children stay shown and
+        /// take presses (MonitorYourProgress' third bar graph).
+        /// </summary>
+        [Fact]
+        public void ElementVisibleHidesTheSpriteNotItsChildren()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var container = activity.Factory.RectangleFactory.Create();
+                var child = activity.InitializeGraphic("Graphic", container);
+                child.Enable();
+
+                container.ElementVisible = false;
+
+                Assert.True(child.IsClickable);
+            }
+        }
+
         [Fact]
         public void AJiggableSpriteStillEndsItsMove()
         {

@@ -37,7 +37,7 @@ namespace SelvoVel
 
             _background = rectangleFactory.Create(Persistent.DebugStatusWindowRect);
             _text = textFactory.Create(string.Empty, _background);
-            _background.ElementVisible = false;
+            _background.Visible = false;
         }
 
         public bool IsVisible { get; private set; }
@@ -47,14 +47,14 @@ namespace SelvoVel
             IsVisible = true;
             Persistent.DebugStatusWindowShowing = true;
             Refresh();
-            _background.ElementVisible = true;
+            _background.Visible = true;
         }
 
         public void Hide()
         {
             IsVisible = false;
             Persistent.DebugStatusWindowShowing = false;
-            _background.ElementVisible = false;
+            _background.Visible = false;
         }
 
         protected override void Update()

@@ -357,14 +357,20 @@ namespace SelvoVel.Sprites
         }
 
         /// <summary>
-        /// Shown on the stage: itself and every parent visible.
+        /// Shown on the stage: itself and every parent visible. A parent's ElementVisible hides
+        /// that parent alone, not its children.
         /// </summary>
         public bool IsShown
+        {
+            get { return _elementVisible && ShowsChildren; }
+        }
+
+        private bool ShowsChildren
         {
             get
             {
                 var parent = ParentSprite as Sprite;
-                return _visible && _elementVisible && (ParentSprite == null || (parent != null ? parent.IsShown : ParentSprite.Visible));
+                return _visible && (ParentSprite == null || (parent != null ? parent.ShowsChildren : ParentSprite.Visible));
             }
         }
 
