@@ -60,7 +60,10 @@ namespace ValneRex.Components
         Default = 0x100,
         Enabled = 0x200,
         LeftPage = 0x400,
-        OnlyCurrentAndNext = 0x800,
+        /// <summary>
+        /// The pager's own pages: the current one and its neighbours are loaded, and the user turns.
+        /// </summary>
+        OnlyCurrentAndNext = Pager,
         RightPage = 0x1000,
         ShowLeftRightBorders = 0x2000,
         VisiblePages = 0x4000
