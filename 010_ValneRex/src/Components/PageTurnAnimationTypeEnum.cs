@@ -60,6 +60,9 @@ namespace ValneRex.Components
         Default = 0x100,
         Enabled = 0x200,
         LeftPage = 0x400,
+        /// <summary>
+        /// The pager's own pages: the current one and its neighbours are loaded, and the user turns.
+        /// </summary>
         OnlyCurrentAndNext = Pager | 0x800,
         RightPage = 0x1000,
         /// <summary>
