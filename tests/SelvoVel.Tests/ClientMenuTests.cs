@@ -60,11 +60,12 @@ namespace SelvoVel.Tests
         }
 
         /// <summary>
-        /// A click the last test left under way (a press with no sprite, which no release clears)
-        /// does not hold up the next run.
+        /// A run starts clean: a click the last test left under way (a press with no sprite, which no
+        /// release clears) does not hold up the next run, and the test's own step counter is at zero
+        /// whatever the test before it left there (Test_Newsbreak posts its result when it goes 0, 1, 2).
         /// </summary>
         [Fact]
-        public void ARunStartsWithNoClickUnderWay()
+        public void ARunStartsWithNoClickUnderWayAndItsStepCounterAtZero()
         {
             var container = Program.LoadScene("http://localhost/?activity=AutomationClientMenu&dataset=0").GetComponent<CompositionRoot>().Container;
             var stateManager = container.Resolve<IStateManager>();
@@ -76,9 +77,13 @@ namespace SelvoVel.Tests
             var automation = container.Resolve<Lanvania.Automation.IAutomation>();
             automation.Controller.ClickOnPoint(new Point(1, 1));
             automation.Controller.ReleaseMouseButton();
+            automation.State = 3;
+
             automation.SetupAutomation((Activity)stateManager.Activity, false);
+
             Assert.False(automation.Controller.IsProcessingClick);
             Assert.False(automation.Controller.IsMouseButtonPressed());
+            Assert.Equal(0, automation.State);
         }
 
         /// <summary>
