@@ -1,5 +1,6 @@
 using QuaviTix;
 using SelvoVel.Sprites;
+using UnityEngine.StandIn;
 using ValneRex.Manager;
 using Xunit;
 
@@ -35,6 +36,39 @@ namespace SelvoVel.Tests
 
                 Assert.Equal(taken, car.Location);
             }
+        }
+        /// <summary>
+        /// A card dragged and let go in the frame the pointer makes its last step (StoryCircles'
+        /// cards dropped on a region) lies under the point where it was let go.
+        /// </summary>
+        [Fact]
+        public void ADraggedSpriteLetGoAsThePointerMovesEndsUnderThePoint()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var card = activity.InitializeGraphic("Graphic");
+                card.Location = new Point(100, 100);
+                card.Dragging.IsEnabled = true;
+                card.Enable();
+                activity.EnableUserInput();
+                _host.Frames(2);
+
+                MoveMouse(new Point(105, 105));
+                PlayerLoop.SetMouseButton(0, true);
+                _host.Frames(1);
+                MoveMouse(new Point(155, 125));
+                _host.Frames(1);
+                MoveMouse(new Point(205, 145));
+                PlayerLoop.SetMouseButton(0, false);
+                _host.Frames(1);
+
+                Assert.True(card.HitTest(new Point(205, 145)));
+            }
+        }
+
+        private static void MoveMouse(Point point)
+        {
+            PlayerLoop.SetMousePosition(new UnityEngine.Vector3((float)(point.X * UnityEngine.Screen.width / 800), (float)(UnityEngine.Screen.height - point.Y * UnityEngine.Screen.height / 600), 0));
         }
     }
 }

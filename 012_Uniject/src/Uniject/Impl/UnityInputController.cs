@@ -49,6 +49,12 @@ namespace Uniject.Impl
             }
             else if (!pressed && _wasPressed)
             {
+                // A release where the pointer has just moved ends a drag there: the dragged sprite
+                // follows to the release point first.
+                if (moved)
+                {
+                    InputPressMoved.RaiseEvent(this, args);
+                }
                 InputEnded.RaiseEvent(this, args);
             }
             else if (moved)
