@@ -11,7 +11,7 @@ namespace SelvoVel.Sprites
     /// the GUI text box of the controller over the background. Until something is typed it shows
     /// its start text in the inactive colour.
     /// </summary>
-    public class TextArea : ITextArea
+    public class TextArea : ITextArea, IVisibleComponent
     {
         private readonly ITextAreaController _controller;
         private readonly IRectangleSprite _border;
