@@ -234,7 +234,9 @@ namespace SelvoVel.Test_LasLetrasYSusSonidosII
                         }
                         break;
                     case 10:
-                        _automation.Controller.ReleaseMouseButton();
+                        // The stroke's press was made on a point, with no sprite to end it, so
+                        // the release ends the click (processClicks, true unless named false).
+                        _automation.Controller.ReleaseMouseButton(0, true);
                         startDraw = false;
                         break;
                     case 14:
