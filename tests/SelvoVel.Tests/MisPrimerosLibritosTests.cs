@@ -1,5 +1,8 @@
+using System;
 using System.Reflection;
+using System.Threading;
 using ValneRex.Components;
+using ValneRex.Enum;
 using Xunit;
 
 namespace SelvoVel.Tests
@@ -33,6 +36,34 @@ namespace SelvoVel.Tests
                 var book = (IBook)bookField.GetValue(activity);
                 Assert.Equal(0, book.CurrentPage);
                 Assert.Equal(4, book.HighestAvailablePage);
+            }
+        }
+
+        /// <summary>
+        /// On the book's last page the Let's Go button, the one "let's go" (MPL_3) tells the child
+        /// to press, is offered to finish.
+        /// </summary>
+        [Fact]
+        public void TheLastPageOffersLetsGo()
+        {
+            var bookField = typeof(MisPrimerosLibritos.MisPrimerosLibritos).GetField("Book", BindingFlags.Instance | BindingFlags.NonPublic);
+            using (var activity = _host.Start("MisPrimerosLibritos"))
+            {
+                for (int frame = 0; frame < 2000 && activity.StateManager.State != 2; frame++)
+                {
+                    _host.Frames(1);
+                }
+
+                ((IBook)bookField.GetValue(activity)).TurnToPage(4);
+                // The page turn runs on the clock, so the frames are spread over real time.
+                var end = DateTime.Now.AddSeconds(30);
+                while (!activity.NavBar.IsButtonEnabled(NavBarButton.LetsGo) && DateTime.Now < end)
+                {
+                    _host.Frames(1);
+                    Thread.Sleep(5);
+                }
+
+                Assert.True(activity.NavBar.IsButtonEnabled(NavBarButton.LetsGo));
             }
         }
     }

@@ -139,11 +139,11 @@ namespace SelvoVel.MisPrimerosLibritos
 					break;
 
 				case 1:
-					// On the last page of a read-aloud book the Back button becomes the way to
+					// On the last page of a read-aloud book the Let's Go button becomes the way to
 					// finish.
 					if (Book.CurrentPage == Book.HighestAvailablePage && BookMode != BookMode.Recording)
 					{
-						NavBar.EnableButton(NavBarButton.Back, false);
+						NavBar.EnableButton(NavBarButton.LetsGo, false);
 						StateManager.WaitFor(AudioManager.PlayInstruction(_letsGo));
 					}
 					else if (Book.CurrentPage == 0)
@@ -267,7 +267,7 @@ namespace SelvoVel.MisPrimerosLibritos
 			switch (StateManager.Interaction)
 			{
 				case FirstInteraction:
-					NavBar.DisableButton(NavBarButton.Back);
+					NavBar.DisableButton(NavBarButton.LetsGo);
 					AudioManager.InterruptAllAudio();
 					DisableUserInput();
 					_recordingPlaybacks = 0;
@@ -385,7 +385,7 @@ namespace SelvoVel.MisPrimerosLibritos
 						}
 						else
 						{
-							NavBar.EnableButton(NavBarButton.Back, false);
+							NavBar.EnableButton(NavBarButton.LetsGo, false);
 							if (!(NavBar.IsShowing ?? false))
 							{
 								NavBar.LegacyShow(false, false);
@@ -445,7 +445,7 @@ namespace SelvoVel.MisPrimerosLibritos
 					}
 					else
 					{
-						NavBar.EnableButton(NavBarButton.Back, false);
+						NavBar.EnableButton(NavBarButton.LetsGo, false);
 						if (!(NavBar.IsShowing ?? false))
 						{
 							NavBar.LegacyShow(false, false);
@@ -515,7 +515,7 @@ namespace SelvoVel.MisPrimerosLibritos
 
 		/// <summary>
 		/// Each prompt drives a visual cue for as long as it plays: turn-page prompts blink the
-		/// page arrows, finish prompts flash Back.
+		/// page arrows, finish prompts flash Let's Go.
 		/// </summary>
 		public override void AudioManager_AudioStarted(object sender, AudioEventArgs e)
 		{
@@ -529,7 +529,7 @@ namespace SelvoVel.MisPrimerosLibritos
 					break;
 				case "MPL_3":
 				case "GMPL_13":
-					NavBar.StartFlashing(NavBarButton.Back);
+					NavBar.StartFlashing(NavBarButton.LetsGo);
 					break;
 			}
 
@@ -548,7 +548,7 @@ namespace SelvoVel.MisPrimerosLibritos
 					break;
 				case "MPL_3":
 				case "GMPL_13":
-					NavBar.StopFlashing(NavBarButton.Back);
+					NavBar.StopFlashing(NavBarButton.LetsGo);
 					break;
 			}
 

@@ -242,7 +242,7 @@ namespace SelvoVel.Test_RimasIntroduccion
                         break;
                     case 6:
                         // need to wait for asset review icons to be created, then tap one, if available
-                        if (!base.NavBar.IsButtonEnabled(NavBarButton.NextArrow)) {
+                        if (!base.NavBar.IsButtonEnabled(NavBarButton.LetsGo)) {
                             if (_automation.Controller.IsProcessingClick) {
                                 _automation.Controller.ReleaseMouseButton(0, true);
                             } else {
