@@ -56,7 +56,8 @@ namespace SelvoVel.Tests
                     _host.Frames(1);
                 }
 
-                ((IBook)bookField.GetValue(activity)).TurnToPage(4);
+                var book = (IBook)bookField.GetValue(activity);
+                book.TurnToPage(4);
                 // The page turn runs on the clock, so the frames are spread over real time.
                 var end = DateTime.Now.AddSeconds(30);
                 while (!activity.NavBar.IsButtonEnabled(NavBarButton.LetsGo) && DateTime.Now < end)
@@ -66,6 +67,7 @@ namespace SelvoVel.Tests
                 }
 
                 Assert.True(activity.NavBar.IsButtonEnabled(NavBarButton.LetsGo));
+                book.Dispose();
             }
         }
     }
