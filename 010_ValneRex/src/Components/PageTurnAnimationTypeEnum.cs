@@ -60,9 +60,16 @@ namespace ValneRex.Components
         Default = 0x100,
         Enabled = 0x200,
         LeftPage = 0x400,
-        OnlyCurrentAndNext = 0x800,
+        /// <summary>
+        /// The pager's own pages: the current one and its neighbours are loaded, and the user turns.
+        /// </summary>
+        OnlyCurrentAndNext = Pager | 0x800,
         RightPage = 0x1000,
-        ShowLeftRightBorders = 0x2000,
+        /// <summary>
+        /// A single-page book with its cover, its left and right borders shown (MisPrimerosLibritos'
+        /// book, which opens on the cover and turns a page at a time up to its last).
+        /// </summary>
+        ShowLeftRightBorders = Cover | Single | 0x2000,
         VisiblePages = 0x4000
     }
 }

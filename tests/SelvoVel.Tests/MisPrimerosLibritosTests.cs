@@ -1,0 +1,74 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using ValneRex.Components;
+using ValneRex.Enum;
+using Xunit;
+
+namespace SelvoVel.Tests
+{
+    [Collection("ActivityHost")]
+    public class MisPrimerosLibritosTests
+    {
+        private readonly ActivityHost _host;
+
+        public MisPrimerosLibritosTests(ActivityHost host)
+        {
+            _host = host;
+        }
+
+        /// <summary>
+        /// MisPrimerosLibritos' book (ShowLeftRightBorders) opens on its cover, read as audio only,
+        /// and holds all its pages, so the book's last page (4) is the highest it can turn to.
+        /// </summary>
+        [Fact]
+        public void TheBookOpensOnItsCoverWithAllItsPages()
+        {
+            var bookField = typeof(MisPrimerosLibritos.MisPrimerosLibritos).GetField("Book", BindingFlags.Instance | BindingFlags.NonPublic);
+            using (var activity = _host.Start("MisPrimerosLibritos"))
+            {
+                // State 2 (ReadPage) comes once the book is made.
+                for (int frame = 0; frame < 2000 && activity.StateManager.State != 2; frame++)
+                {
+                    _host.Frames(1);
+                }
+
+                var book = (IBook)bookField.GetValue(activity);
+                Assert.Equal(0, book.CurrentPage);
+                Assert.Equal(4, book.HighestAvailablePage);
+                // The activity disposes its book when the reading ends; stopped before that, the test does.
+                book.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// On the book's last page the Let's Go button, the one "let's go" (MPL_3) tells the child
+        /// to press, is offered to finish.
+        /// </summary>
+        [Fact]
+        public void TheLastPageOffersLetsGo()
+        {
+            var bookField = typeof(MisPrimerosLibritos.MisPrimerosLibritos).GetField("Book", BindingFlags.Instance | BindingFlags.NonPublic);
+            using (var activity = _host.Start("MisPrimerosLibritos"))
+            {
+                for (int frame = 0; frame < 2000 && activity.StateManager.State != 2; frame++)
+                {
+                    _host.Frames(1);
+                }
+
+                var book = (IBook)bookField.GetValue(activity);
+                book.TurnToPage(4);
+                // The page turn runs on the clock, so the frames are spread over real time.
+                var end = DateTime.Now.AddSeconds(30);
+                while (!activity.NavBar.IsButtonEnabled(NavBarButton.LetsGo) && DateTime.Now < end)
+                {
+                    _host.Frames(1);
+                    Thread.Sleep(5);
+                }
+
+                Assert.True(activity.NavBar.IsButtonEnabled(NavBarButton.LetsGo));
+                book.Dispose();
+            }
+        }
+    }
+}
