@@ -102,5 +102,28 @@ namespace SelvoVel.Tests
                 Persistent.ActivitySpecific = null;
             }
         }
+
+        /// <summary>
+        /// ListenToAStory's book (current and next pages, turned by the child) shows its forward
+        /// page curl once its first page is read, so the child can turn it.
+        /// </summary>
+        [Fact]
+        public void AListenToAStoryBookShowsItsForwardCurl()
+        {
+            using (var activity = _host.Start("ListenToAStory", 0))
+            {
+                _host.Frames(2);
+                activity.StateManager.GoToState(300);
+                var end = DateTime.Now.AddSeconds(30);
+                while (!(activity.StateManager.State == 300 && activity.StateManager.Interaction > 5) && DateTime.Now < end)
+                {
+                    _host.Frames(1);
+                    Thread.Sleep(5);
+                }
+
+                var book = (IBook)typeof(ListenToAStory.ListenToAStory).GetField("_book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
+                Assert.True(book.ForwardPageTurnIndicatorGraphic.Visible);
+            }
+        }
     }
 }
