@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Lanvania.Framework.Components.Factory;
 using SelvoVel.Sprites;
 using Xunit;
 
@@ -27,6 +29,45 @@ namespace SelvoVel.Tests
                 pane.AddItem(text, 0, 0);
 
                 Assert.True(text.Width <= 200);
+                Assert.True(pane.IsScrollbarVisible);
+            }
+        }
+
+        [Fact]
+        public void ItemsStandOneBelowTheOtherAsTheirSizesAreWhenThePaneIsUpdated()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var rectangles = activity.Factory.RectangleFactory;
+                var pane = new VerticalScrollPaneFactory(rectangles).Create(200, 150);
+                var first = rectangles.Create(new QuaviTix.Rect(0, 0, 100, 0));
+                var second = rectangles.Create(new QuaviTix.Rect(0, 0, 100, 50));
+
+                pane.AddItem(first, 0, 0);
+                pane.AddItem(second, 0, 10);
+                Assert.Equal(10, second.Location.Y);
+                Assert.False(pane.IsScrollbarVisible);
+
+                // The first item grows after it was added, as a question does when it is laid out.
+                first.Height = 100;
+                pane.UpdateMaxScrollLoc();
+
+                Assert.Equal(110, second.Location.Y);
+                Assert.True(pane.IsScrollbarVisible);
+            }
+        }
+
+        [Fact]
+        public void AParagraphTallerThanThePaneMakesItScroll()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var pane = new VerticalScrollPaneFactory(activity.Factory.RectangleFactory).Create(200, 200);
+                var paragraph = new ParagraphWithBoxesFactory(activity.Factory.TextFactory, activity.Factory.RectangleFactory, activity.LoggingManager)
+                    .Create("Sam sat on a _ near the pond.", 14, 180, 1000, new List<string> { "rock" });
+
+                pane.AddItem(paragraph, 0, 0);
+
                 Assert.True(pane.IsScrollbarVisible);
             }
         }
