@@ -125,5 +125,28 @@ namespace SelvoVel.Tests
                 Assert.True(book.ForwardPageTurnIndicatorGraphic.Visible);
             }
         }
+
+        /// <summary>
+        /// At the end of ListenToAStory's book the nav bar offers Move On, the button its Move On
+        /// handler answers (to read the book again, then to end).
+        /// </summary>
+        [Fact]
+        public void AListenToAStoryBookEndsOnMoveOn()
+        {
+            using (var activity = _host.Start("ListenToAStory", 0))
+            {
+                _host.Frames(2);
+                activity.StateManager.GoToState(300);
+                var end = DateTime.Now.AddSeconds(30);
+                while (!(activity.StateManager.State == 300 && activity.StateManager.Interaction > 5) && DateTime.Now < end)
+                {
+                    _host.Frames(1);
+                    Thread.Sleep(5);
+                }
+
+                typeof(ListenToAStory.ListenToAStory).GetMethod("BookDone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(activity, null);
+                Assert.True(activity.NavBar.IsButtonEnabled(ValneRex.Enum.NavBarButton.MoveOn));
+            }
+        }
     }
 }

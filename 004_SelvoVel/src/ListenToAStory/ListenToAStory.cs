@@ -779,7 +779,7 @@ namespace SelvoVel.ListenToAStory
                 {
                     NavBar.EnableButton(NavBarButton.Listen, false);
                 }
-                NavBar.EnableButton(NavBarButton.Play, false);
+                NavBar.EnableButton(NavBarButton.MoveOn, false);
                 NavBar.LegacyShow(false);
                 // Print is shown when printing is enabled and the book is not one of 22 to 26. The
                 // audio prompt in SetUpPrinting is narrower, so a button can appear without a
@@ -810,15 +810,15 @@ namespace SelvoVel.ListenToAStory
             switch (StateManager.Interaction)
             {
                 case 0:
-                    NavBar.EnableButton(NavBarButton.Play, false);
+                    NavBar.EnableButton(NavBarButton.MoveOn, false);
                     NavBar.LegacyShow(false);
 
                     _letsGo = new AudioSequence(InitializeAudio("LTAS_click", AudioType.Vocal, AudioRequirement.Mandatory, true),
                                                      InitializeAudio("LTAS_lets_go", AudioType.Vocal, AudioRequirement.Mandatory, true),
                                                      InitializeAudio("LTAS_to_go_on", AudioType.Sfx, AudioRequirement.Mandatory, true)
                                                     );
-                    _letsGo.Started += (s, e) => NavBar.Highlight(NavBarButton.Play);
-                    _letsGo.Stopped += (s, e) => NavBar.Unhighlight(NavBarButton.Play);
+                    _letsGo.Started += (s, e) => NavBar.Highlight(NavBarButton.MoveOn);
+                    _letsGo.Stopped += (s, e) => NavBar.Unhighlight(NavBarButton.MoveOn);
 
                     break;
 
@@ -958,7 +958,7 @@ namespace SelvoVel.ListenToAStory
         public override void OnMoveOnButton()
         {
             NavBar.DisableButton(NavBarButton.Listen);
-            NavBar.DisableButton(NavBarButton.Play);
+            NavBar.DisableButton(NavBarButton.MoveOn);
             NavBar.DisableButton(NavBarButton.Print);
 
             DisableUserInput(true);
@@ -1043,7 +1043,7 @@ namespace SelvoVel.ListenToAStory
             {
                 if (_isStandAlone)
                 {
-                    NavBar.Highlight(NavBarButton.Play);
+                    NavBar.Highlight(NavBarButton.MoveOn);
                     AudioManager.Play(new AudioSequence(InitializeAudio("LTAS_click", AudioType.Sfx, AudioRequirement.Mandatory, true),
                                                         InitializeAudio("LTAS_lets_go", AudioType.Sfx, AudioRequirement.Mandatory, true)
                                         ), false);
@@ -1095,10 +1095,10 @@ namespace SelvoVel.ListenToAStory
                     NavBar.Highlight(NavBarButton.Listen);
                     break;
                 case "LTAS_lets_go":
-                    NavBar.Highlight(NavBarButton.Play);
+                    NavBar.Highlight(NavBarButton.MoveOn);
                     break;
                 case "LTAS_lets_go2":
-                    NavBar.Highlight(NavBarButton.Play);
+                    NavBar.Highlight(NavBarButton.MoveOn);
                     break;
 
             }
@@ -1137,10 +1137,10 @@ namespace SelvoVel.ListenToAStory
                     NavBar.Unhighlight(NavBarButton.Listen);
                     break;
                 case "LTAS_lets_go":
-                    NavBar.Unhighlight(NavBarButton.Play);
+                    NavBar.Unhighlight(NavBarButton.MoveOn);
                     break;
                 case "LTAS_lets_go2":
-                    NavBar.Unhighlight(NavBarButton.Play);
+                    NavBar.Unhighlight(NavBarButton.MoveOn);
                     break;
             }
             base.AudioManager_AudioStopped(sender, e);
