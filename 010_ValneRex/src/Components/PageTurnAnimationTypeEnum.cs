@@ -61,9 +61,10 @@ namespace ValneRex.Components
         Enabled = 0x200,
         LeftPage = 0x400,
         /// <summary>
-        /// The pager's own pages: the current one and its neighbours are loaded, and the user turns.
+        /// A paged book that opens on its cover (ListenToAStory's): the current page and its
+        /// neighbours are loaded, and the user turns.
         /// </summary>
-        OnlyCurrentAndNext = Pager | 0x800,
+        OnlyCurrentAndNext = Cover | Pager | 0x800,
         RightPage = 0x1000,
         /// <summary>
         /// A single-page book with its cover, its left and right borders shown (MisPrimerosLibritos'
