@@ -909,7 +909,7 @@ namespace SelvoVel.UnderwaterAdventure
         private void BubbleMoveCompleted(object sender, EventArgs e)
         {
             var bubble = (IGraphic)sender;
-            bubble.Visible = false;
+            bubble.ElementVisible = false;
         }
 
         protected void BubblePressBegan(object sender, PressEventArgs e)
@@ -1156,7 +1156,7 @@ namespace SelvoVel.UnderwaterAdventure
                 BubblePopAnim.ChangeParentTo(BubbleGraphic);
                 BubbleText.ChangeParentTo(BubbleGraphic);
 
-                BubbleGraphic.Visible = false;
+                BubbleGraphic.ElementVisible = false;
                 CreatureIndex = index;
 
                 // Bubbles (40+) always draw above every creature (30..34) and the chest front
