@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Lanvania.Framework.Components.Factory;
 using SelvoVel.Sprites;
 using Xunit;
 
@@ -51,6 +53,21 @@ namespace SelvoVel.Tests
                 pane.UpdateMaxScrollLoc();
 
                 Assert.Equal(110, second.Location.Y);
+                Assert.True(pane.IsScrollbarVisible);
+            }
+        }
+
+        [Fact]
+        public void AParagraphTallerThanThePaneMakesItScroll()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var pane = new VerticalScrollPaneFactory(activity.Factory.RectangleFactory).Create(200, 200);
+                var paragraph = new ParagraphWithBoxesFactory(activity.Factory.TextFactory, activity.Factory.RectangleFactory, activity.LoggingManager)
+                    .Create("Sam sat on a _ near the pond.", 14, 180, 1000, new List<string> { "rock" });
+
+                pane.AddItem(paragraph, 0, 0);
+
                 Assert.True(pane.IsScrollbarVisible);
             }
         }

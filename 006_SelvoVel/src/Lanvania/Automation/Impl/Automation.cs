@@ -336,12 +336,20 @@ namespace Lanvania.Automation
             _activity = activity;
             _endedActivity = null;
             Flow = new Dictionary<string, bool>();
+            // The test's own step counter starts again with each test.
+            State = 0;
             _errors.Clear();
             _unreached.Clear();
             Passed = true;
             EndTest = false;
             IsActive = true;
             TestStarted = _dateTime.Now;
+            // As a new level's controls would, each run starts with the pointer up and no click
+            // under way, whatever the last test left held.
+            if (Controller.IsProcessingClick || Controller.IsMouseButtonPressed(0))
+            {
+                Controller.ReleaseMouseButton(0, true);
+            }
 
             if (setupTimeOutEvent)
             {
