@@ -34,6 +34,21 @@ namespace SelvoVel.Tests
         }
 
         [Fact]
+        public void APaneWhoseItemsFitIsAtItsBottom()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var rectangles = activity.Factory.RectangleFactory;
+                var pane = new VerticalScrollPaneFactory(rectangles).Create(200, 150);
+
+                pane.AddItem(rectangles.Create(new QuaviTix.Rect(0, 0, 100, 50)), 0, 0);
+
+                Assert.False(pane.IsScrollbarVisible);
+                Assert.Equal(1, pane.ScrollPercentage);
+            }
+        }
+
+        [Fact]
         public void ItemsStandOneBelowTheOtherAsTheirSizesAreWhenThePaneIsUpdated()
         {
             using (var activity = _host.Start("EndOfProduct"))

@@ -149,11 +149,11 @@ namespace SelvoVel.Sprites
         public int ScrollIncrement { get; set; }
 
         /// <summary>
-        /// From 0 (top) to 1 (bottom).
+        /// From 0 (top) to 1 (bottom). A pane whose items all fit shows its bottom: 1.
         /// </summary>
         public double ScrollPercentage
         {
-            get { return _maxScrollLocation > 0 ? _scrollLocation / _maxScrollLocation : 0; }
+            get { return _maxScrollLocation > 0 ? _scrollLocation / _maxScrollLocation : 1; }
         }
 
         /// <summary>
