@@ -50,6 +50,27 @@ namespace SelvoVel.Tests
         }
 
         [Fact]
+        public void GoToInteractionAfterGoToStateInAStepStartsTheStateThere()
+        {
+            using (var activity = _host.Start(d => new TwoStates(d)))
+            {
+                // As WordATron's WordTranslation returns to the state and step it interrupted.
+                activity.One = a =>
+                {
+                    if (a.StateManager.Interaction == 1)
+                    {
+                        a.StateManager.GoToState(2);
+                        a.StateManager.GoToInteraction(5);
+                    }
+                };
+
+                _host.Frames(3);
+
+                Assert.Equal(new[] { "1:0", "1:1", "2:5" }, activity.Steps);
+            }
+        }
+
+        [Fact]
         public void AStepThatMovesOnAndAlsoRepeatsMovesOn()
         {
             using (var activity = _host.Start(d => new TwoStates(d)))

@@ -407,6 +407,8 @@ namespace SelvoVel
         public void GoToInteraction(int interaction)
         {
             _interaction = interaction;
+            // After a GoToState queued in the same step, the interaction is where that state starts.
+            _queuedInteraction = interaction;
             _interactionSet = true;
         }
 
