@@ -50,6 +50,9 @@ namespace SelvoVel.HowToReadAStory
                     AddMediaFromAnotherMediaSet("Books_Global");
                     var bookType = IsTouchScreen ? BookOperations.BookTouchScreenMode : BookOperations.None;
                     bookType |= BookOperations.BookDisableVideoHintIfNotStartable;
+                    // Its pages make their hotspots (the pictures the tutorial has pressed) only
+                    // when the book is asked to.
+                    bookType |= BookOperations.DownloadHotspots;
                     _book = _bookFactory.Create(DataSet, bookType, PageVisibilityOptions.VisiblePages, BookSegment.Narration, true,
                         BookData, MediaSet, 1f, null, 0);
 
