@@ -146,8 +146,13 @@ namespace SelvoVel.GoForTheGold
             _box.Disable();
         }
 
+        /// <summary>
+        /// Shows the play button beside the box, to its right, so that a press on the box still
+        /// picks the word.
+        /// </summary>
         public void ShowVideoButton()
         {
+            _play.Location = new Point(_box.Width, 0);
             _play.Visible = true;
             _play.Enable();
         }
