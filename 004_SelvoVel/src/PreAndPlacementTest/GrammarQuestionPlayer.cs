@@ -20,6 +20,8 @@ namespace SelvoVel.PreAndPlacementTest
         protected int BoxMargin = 100;
         protected int TextMargin = 50;
         protected int OptionGap = 20;
+        private IGraphic _pictureFrame;
+        private IGraphic _picture;
 
         protected GrammarQuestionPlayer(QuestionPlayerDependencies dependencies) : base(dependencies, false) { }
 
@@ -55,9 +57,31 @@ namespace SelvoVel.PreAndPlacementTest
             WhiteBox.SetColor(BoxBackgoundColor);
             QuestionDisposables.Add(WhiteBox);
 
+            if (_pictureFrame != null)
+            {
+                _pictureFrame.ZIndex = ContentZIndex;
+                _picture.ChangeParentTo(_pictureFrame);
+                _picture.Resize(FrameGraphicSize, FrameGraphicSize);
+                _picture.Location = GetIconPointInFrame(_pictureFrame, _picture);
+                // Left of the answer box, level with its middle.
+                _pictureFrame.Location = new Point(WhiteBox.X - _pictureFrame.Width - WhiteBoxMargin, WhiteBox.Y + WhiteBox.Height / 2 - _pictureFrame.Height / 2);
+            }
 
             QuestionAudio.Started += QuestionAudioStarted;
             QuestionAudio.Stopped += QuestionAudioStopped;
+        }
+
+        /// <summary>
+        /// Shows the named picture in a frame left of the answer box (laid out in SetUp); call from
+        /// Initialize and wait on the returned downloads.
+        /// </summary>
+        protected WaitEvent[] AddFramedPicture(string pictureName)
+        {
+            _pictureFrame = Factory.GraphicFactory.Create(MediaSet, "image_icon_frame");
+            _picture = Factory.GraphicFactory.Create(MediaSet, pictureName);
+            QuestionDisposables.Add(_pictureFrame);
+            QuestionDisposables.Add(_picture);
+            return new WaitEvent[] { new DownloadWaitEvent(_pictureFrame), new DownloadWaitEvent(_picture) };
         }
 
         private void QuestionAudioStopped(object s, AudioEventArgs e)
