@@ -723,6 +723,7 @@ namespace SelvoVel.TuneIn {
                if(_selectableQuestion != null) {
                     _selectableQuestion.ChoicePressed -= QuestionSentenceOnPressed;
                     _selectableQuestion.Dispose();
+                    _selectableQuestion = null;
                }
                _importantWords.Clear();
                var currQuestionData = _tuneInData.QuestionDatas[_currQuestionNum];
