@@ -190,7 +190,13 @@ namespace SelvoVel.Sprites
 
             for (int i = 0; i < _text.Length; i++)
             {
-                if (_breakBefore[i])
+                // A wrap puts its line break where the space was (after a newline of the text
+                // there is nothing to add), so the mesh text's indices are the text's.
+                if (_breakBefore[i] && _text[i - 1] == ' ')
+                {
+                    builder[builder.Length - 1] = '\n';
+                }
+                else if (_breakBefore[i] && _text[i - 1] != '\n')
                 {
                     builder.Append('\n');
                 }
