@@ -885,7 +885,7 @@ namespace SelvoVel.TutorialScrollAndMultipleCorrect
       {
         case SCROLL_TUTORIAL_1_STATE:
           var a = _paragraphText.GetTextInstanceAtPoint(e.Point);
-          if (a.Text == "real" && a.Instance == 1)
+          if (a.Text == "Real" && a.Instance == 1)
           {
             StateManager.GoToState(SCROLL_TUTORIAL_2_STATE);
           }
