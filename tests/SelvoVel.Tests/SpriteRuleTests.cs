@@ -81,5 +81,29 @@ namespace SelvoVel.Tests
                 Assert.Equal(new Point(100, 100), text.Location);
             }
         }
+
+        /// <summary>
+        /// A new turn stops the sprite's last turn alone: its move goes on to its end (BrilliantBugs'
+        /// bug rocks as it crawls in, and the rocking stops when the move completes).
+        /// </summary>
+        [Fact]
+        public void ANewTurnLeavesTheMoveRunning()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var graphic = activity.InitializeGraphic("Graphic");
+                var moved = false;
+                graphic.MoveCompleted += (sender, e) => moved = true;
+
+                var move = graphic.MoveTo(new Point(100, 100), 300);
+                graphic.RotateToAroundPoint(8, 200, new Point(0, 0));
+                _host.Frames(1);
+                graphic.RotateToAroundPoint(0, 50, new Point(0, 0));
+                _host.Frames(30);
+
+                Assert.True(moved);
+                Assert.True(move.IsFinished);
+            }
+        }
     }
 }

@@ -77,6 +77,11 @@ namespace ValneRex.Primitives
 
         void StopTween(string tweenType);
 
+        /// <summary>
+        /// Stops the tweens of that name alone (StopTween stops every tween of the type).
+        /// </summary>
+        void StopTweenByName(string name);
+
         void PauseTween(string tweenType);
 
         void ResumeTween(string tweenType);

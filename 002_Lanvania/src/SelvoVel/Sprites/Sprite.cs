@@ -820,7 +820,9 @@ namespace SelvoVel.Sprites
         }
 
         /// <summary>
-        /// Stops the tweens where they are and lets them go.
+        /// Stops the tweens where they are and lets them go. A named tween is stopped by its name:
+        /// every tween is of type "valuefloat", and stopping the type would stop the sprite's other
+        /// tweens too (a new turn ended the move under it).
         /// </summary>
         private void EndTweens(List<PausableTween> tweens)
         {
@@ -828,7 +830,14 @@ namespace SelvoVel.Sprites
             {
                 if (!tween.IsCompleted)
                 {
-                    tween.Stop();
+                    if (tween.Name != null)
+                    {
+                        SpriteController.StopTweenByName(tween.Name);
+                    }
+                    else
+                    {
+                        tween.Stop();
+                    }
                 }
                 tween.Dispose();
             }

@@ -137,6 +137,11 @@ namespace Uniject.ActivityFramework
             Tween.Stop(GameObject, tweenType);
         }
 
+        public void StopTweenByName(string name)
+        {
+            Tween.StopByName(GameObject, name);
+        }
+
         public void PauseTween(string tweenType)
         {
             Tween.Pause(GameObject, tweenType);
