@@ -64,7 +64,7 @@ namespace SelvoVel.Sprites
             _rectangleFactory = rectangleFactory;
             _color = new Color(0, 0, 0);
 
-            PressEventRegionType = TextPressEventRegionType.Sprite;
+            PressEventRegionType = TextPressEventRegionType.FullRegion;
             this.SetHighlightEffectToDefault();
             this.SetGrayEffectToDefault();
             SetDefaultBlinkAction();
