@@ -12,15 +12,18 @@ namespace SelvoVel.Tests
     public class PalabrasFrecuentesIntroduccionDataTests
     {
         /// <summary>
-        /// The word (item type 0) stands in its sentence (type 4) written as it is: its test finds
-        /// the word in the sentence by its exact text ("La casa es roja." hid "la").
+        /// A data set holds three words (the activity makes three sentence audios, three end places
+        /// and a progress of "1 2 3"), and each word (item type 0) stands in its sentence (type 4)
+        /// written as it is: its test finds the word in the sentence by its exact text ("La casa es
+        /// roja." hid "la").
         /// </summary>
         [Fact]
-        public void EachWordStandsInItsSentenceAsWritten()
+        public void EachDataSetHoldsThreeWordsInTheirSentencesAsWritten()
         {
             var root = new DirectoryInfo(AppContext.BaseDirectory).Parent.Parent.Parent.Parent.FullName;
             var data = JObject.Parse(File.ReadAllText(Path.Combine(root, "Resources", "DynamicData", "PalabrasFrecuentesIntroduccion.json")));
 
+            Assert.All(data["Datasets"], dataset => Assert.Equal(3, dataset["QuestionInfos"].Count()));
             foreach (var question in data["Datasets"].SelectMany(dataset => dataset["QuestionInfos"]))
             {
                 var items = question["QuestionItems"];
