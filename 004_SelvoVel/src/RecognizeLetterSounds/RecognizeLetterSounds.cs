@@ -1509,17 +1509,17 @@ namespace SelvoVel.RecognizeLetterSounds
 			{
 				_eyebrows[_selectedBackground][0].Visible = true;
 				_eyebrowTimer = InitializeActivityTimer(
-					MIN_TIME_TRANSITION + _generator.Next(RAND_TRANSITION_TIME), PlayEyebrows);
+					MIN_TIME_TRANSITION + _generator.Next(RAND_TRANSITION_TIME), PlayEyebrows, false);
 				_timers.Add(_eyebrowTimer);
 				_eyebrowTimer.Start();
 			}
 			
-			_blinkTimer = InitializeActivityTimer(MIN_TIME_BLINK + _generator.Next(RAND_BLINK_TIME), PlayBlink);
+			_blinkTimer = InitializeActivityTimer(MIN_TIME_BLINK + _generator.Next(RAND_BLINK_TIME), PlayBlink, false);
 			_timers.Add(_blinkTimer);
 			_blinkTimer.Start();
 			
 			_eyeTimer = InitializeActivityTimer(
-				MIN_TIME_TRANSITION + _generator.Next(RAND_TRANSITION_TIME), PlayEyes);
+				MIN_TIME_TRANSITION + _generator.Next(RAND_TRANSITION_TIME), PlayEyes, false);
 			_timers.Add(_eyeTimer);
 			_eyeTimer.Start();
 		}
@@ -1546,7 +1546,7 @@ namespace SelvoVel.RecognizeLetterSounds
 				// Each wait is drawn fresh, e.g. 900 + Next(1200) gives 900..2099 ms; blinks use
 				// 2800..5799 ms.
 				var wait = MIN_TIME_TRANSITION + _generator.Next(RAND_TRANSITION_TIME);
-				_playEyebrowsTimer = InitializeActivityTimer(wait, PlayEyebrows);
+				_playEyebrowsTimer = InitializeActivityTimer(wait, PlayEyebrows, false);
 				// Every rescheduled timer is kept so OnLetsGoButton can dispose all of them; the
 				// list grows for the whole session.
 				_timers.Add(_playEyebrowsTimer);
@@ -1569,7 +1569,7 @@ namespace SelvoVel.RecognizeLetterSounds
 				_eyeBlinkAnimation.Completed += EyeAnimation_CompletedHandler;
 				
 				var wait = MIN_TIME_BLINK + _generator.Next(RAND_BLINK_TIME);
-				_playBlinkTimer = InitializeActivityTimer(wait, PlayBlink);
+				_playBlinkTimer = InitializeActivityTimer(wait, PlayBlink, false);
 				_timers.Add(_playBlinkTimer);
 				_playBlinkTimer.Start();
 			}
@@ -1624,7 +1624,7 @@ namespace SelvoVel.RecognizeLetterSounds
 			
 			// timer for this function after if statement so that animations will run concomitantly with initial expression
 			var wait = MIN_TIME_TRANSITION + _generator.Next(RAND_TRANSITION_TIME);
-			_playEyesTimer = InitializeActivityTimer(wait, PlayEyes);
+			_playEyesTimer = InitializeActivityTimer(wait, PlayEyes, false);
 			_timers.Add(_playEyesTimer);
 			_playEyesTimer.Start();
 		}
