@@ -1168,14 +1168,17 @@ namespace SelvoVel.Sprites
         }
 
         /// <summary>
-        /// Places the text leftMargin from its parent's left edge, halfway down it, left-aligned.
+        /// Lays the text leftMargin from its parent's left edge in a box as high as its parent,
+        /// left-aligned, its lines centred in the box.
         /// </summary>
         public void CenterAndLeftJustifyOnParent(int leftMargin = 0)
         {
             TextAlignment = TextAlignment.Left;
+            VerticalContentAlignment = VerticalContentAlignment.Center;
             if (ParentSprite != null)
             {
-                Location = new Point(leftMargin + RegPoint.X, (ParentSprite.Height - Height) / 2 + RegPoint.Y);
+                Height = ParentSprite.Height;
+                Location = new Point(leftMargin + RegPoint.X, RegPoint.Y);
             }
         }
 
