@@ -1174,17 +1174,14 @@ namespace SelvoVel.Sprites
         }
 
         /// <summary>
-        /// Lays the text leftMargin from its parent's left edge in a box as high as its parent,
-        /// left-aligned, its lines centred in the box.
+        /// Places the text leftMargin from its parent's left edge, halfway down it, left-aligned.
         /// </summary>
         public void CenterAndLeftJustifyOnParent(int leftMargin = 0)
         {
             TextAlignment = TextAlignment.Left;
-            VerticalContentAlignment = VerticalContentAlignment.Center;
             if (ParentSprite != null)
             {
-                Height = ParentSprite.Height;
-                Location = new Point(leftMargin + RegPoint.X, RegPoint.Y);
+                Location = new Point(leftMargin + RegPoint.X, (ParentSprite.Height - Height) / 2 + RegPoint.Y);
             }
         }
 
