@@ -64,7 +64,7 @@ namespace SelvoVel.Sprites
             _rectangleFactory = rectangleFactory;
             _color = new Color(0, 0, 0);
 
-            PressEventRegionType = TextPressEventRegionType.FullRegion;
+            PressEventRegionType = TextPressEventRegionType.Sprite;
             this.SetHighlightEffectToDefault();
             this.SetGrayEffectToDefault();
             SetDefaultBlinkAction();
