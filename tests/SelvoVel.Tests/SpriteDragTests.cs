@@ -66,6 +66,36 @@ namespace SelvoVel.Tests
             }
         }
 
+        /// <summary>
+        /// A draggable sprite pressed and held still, let go in the frame the pointer moves
+        /// (Test_SpellBall puts the pointer back on the tutorial ball's middle as it lets go), is
+        /// tapped: it has no press move, so SpellBall takes the tap and does not drop the ball.
+        /// </summary>
+        [Fact]
+        public void ASpritePressedStillAndLetGoAsThePointerMovesIsTapped()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var ball = activity.InitializeGraphic("Graphic");
+                ball.Location = new Point(100, 100);
+                ball.Dragging.IsEnabled = true;
+                ball.Enable();
+                activity.EnableUserInput();
+                var moves = 0;
+                ball.PressMoved += (sender, args) => moves++;
+                _host.Frames(2);
+
+                MoveMouse(new Point(101, 101));
+                PlayerLoop.SetMouseButton(0, true);
+                _host.Frames(1);
+                MoveMouse(new Point(110, 110));
+                PlayerLoop.SetMouseButton(0, false);
+                _host.Frames(1);
+
+                Assert.Equal(0, moves);
+            }
+        }
+
         private static void MoveMouse(Point point)
         {
             PlayerLoop.SetMousePosition(new UnityEngine.Vector3((float)(point.X * UnityEngine.Screen.width / 800), (float)(UnityEngine.Screen.height - point.Y * UnityEngine.Screen.height / 600), 0));

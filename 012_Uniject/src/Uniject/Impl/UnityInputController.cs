@@ -17,6 +17,7 @@ namespace Uniject.Impl
         private readonly IInput _input;
         private Point _lastPosition;
         private bool _wasPressed;
+        private bool _pressMoved;
 
         public UnityInputController(GameObjectBase gameObject, IInput input)
             : base(gameObject)
@@ -45,13 +46,15 @@ namespace Uniject.Impl
 
             if (pressed && !_wasPressed)
             {
+                _pressMoved = false;
                 InputBegan.RaiseEvent(this, args);
             }
             else if (!pressed && _wasPressed)
             {
                 // A release where the pointer has just moved ends a drag there: the dragged sprite
-                // follows to the release point first.
-                if (moved)
+                // follows to the release point first. A press held still is a tap wherever the
+                // pointer is let go (SpellBall's tutorial ball, tapped by its test).
+                if (moved && _pressMoved)
                 {
                     InputPressMoved.RaiseEvent(this, args);
                 }
@@ -61,6 +64,7 @@ namespace Uniject.Impl
             {
                 if (pressed)
                 {
+                    _pressMoved = true;
                     InputPressMoved.RaiseEvent(this, args);
                 }
                 else
