@@ -2,7 +2,7 @@ namespace QuaviTix
 {
     /// <summary>
     /// A keyboard key. Uniject converts to and from the engine's key codes by member name, so
-    /// the names follow the engine's.
+    /// the names follow the engine's; UP_ARROW, DOWN_ARROW and SPACE are other names of the same keys.
     /// </summary>
     public enum KeyCode
     {
@@ -47,8 +47,8 @@ namespace QuaviTix
         KeyUp,
         KeyDown,
         KeyRight,
-        UP_ARROW,
-        DOWN_ARROW,
-        SPACE
+        UP_ARROW = UpArrow,
+        DOWN_ARROW = DownArrow,
+        SPACE = Space
     }
 }
