@@ -31,5 +31,21 @@ namespace SelvoVel.Tests
                 Assert.Equal(passage.IndexOf("helpful"), text.GetTextMeshText().IndexOf("helpful"));
             }
         }
+
+        /// <summary>
+        /// The first commit finds a text's object by "Sprite_" and its text: SilabasRepaso takes
+        /// its syllable's TextMesh by GameObject.Find, the TextExpert and TextExplorer tests look
+        /// for their headings as "Sprite_Land".
+        /// </summary>
+        [Fact]
+        public void ATextsObjectIsNamedSpriteAndItsText()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                activity.InitializeText("Land");
+
+                Assert.NotNull(UnityEngine.GameObject.Find("Sprite_Land").GetComponent<UnityEngine.TextMesh>());
+            }
+        }
     }
 }

@@ -142,7 +142,7 @@ namespace SelvoVel.Sprites
             _text = plain.ToString();
             _marks = marks.ToArray();
             MediaName = _text;
-            SpriteController.Name = "Sprite_Text_" + _text;
+            SpriteController.Name = "Sprite_" + _text;
             Layout();
         }
 
