@@ -272,8 +272,8 @@ namespace Servers
         }
 
         /// <summary>
-        /// Takes the completed activity, if one came, and hands out the next of the student's sequence; after the last
-        /// one the session ends with EndOfSession.
+        /// Takes the completed activity, if one came, and hands out the next of the student's sequence, with the step's
+        /// activity-specific data; after the last one the session ends with EndOfSession.
         /// </summary>
         private ServerReply NextActivity(StudentSession session, JsonNode completed)
         {
@@ -292,7 +292,15 @@ namespace Servers
             var step = session.Next < sequence.Count ? sequence[session.Next] : new SequenceStep { Activity = "EndOfSession" };
             session.Next++;
             var selected = new JsonObject { ["Activity"] = step.Activity, ["DataSetNum"] = step.DataSet, ["TimesPlayed"] = 0 };
-            return ServerReply.Json(200, selected.ToJsonString(), call + " next " + step.Activity + " (data set " + step.DataSet + ")");
+            var specific = string.Empty;
+            if (step.ActivitySpecific != null && step.ActivitySpecific.Count > 0)
+            {
+                // As the engine's SelectedContent carries them: a list of name and value pairs.
+                selected["ActivitySpecificDatas"] = new JsonArray(step.ActivitySpecific
+                    .Select(x => (JsonNode)new JsonObject { ["Name"] = x.Key, ["Value"] = x.Value }).ToArray());
+                specific = ", " + string.Join(", ", step.ActivitySpecific.Select(x => x.Key + "=" + x.Value));
+            }
+            return ServerReply.Json(200, selected.ToJsonString(), call + " next " + step.Activity + " (data set " + step.DataSet + specific + ")");
         }
 
         private ServerReply InSession(StudentSession session, string what)
