@@ -1,6 +1,7 @@
 // Stand-in for the automation lab server: on loopback it registers lab devices, hands out its jobs one by one, takes
 // the log lines and the screenshots the devices send (an image is compared with the first one saved under its name),
-// and collects one result per job. The program's servers (stubs/Servers, with its students.json) run beside it.
+// and collects one result per job. The program's servers (stubs/Servers) run beside it, with the lab's student
+// (lab-students.json).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,7 +24,7 @@ namespace LabServer
         private readonly Dictionary<string, string> _machineNames = new Dictionary<string, string>();
         private readonly Dictionary<string, byte[]> _savedImages = new Dictionary<string, byte[]>();
         private readonly List<LabResult> _results = new List<LabResult>();
-        private readonly Roster _roster = Roster.Read(Path.Combine(AppContext.BaseDirectory, "students.json"));
+        private readonly Roster _roster = Roster.Read(Path.Combine(AppContext.BaseDirectory, "lab-students.json"));
         private readonly ProgramServers _servers;
         private readonly object _lock = new object();
         private int _handedOut;
@@ -217,19 +218,19 @@ namespace LabServer
         }
 
         /// <summary>
-        /// A sequence test (TestSequence) logs in to the servers beside the lab as the first student of their file;
-        /// the other tests have the script their job names, if any.
+        /// A sequence test (TestSequence, TestSequence__Cloud) logs in to the servers beside the lab as the first
+        /// student of the lab's file (lab-students.json), and the pairs its job names go after these, so they win
+        /// ("password=wrong"); the other tests have the script their job names, if any.
         /// </summary>
         private string ScriptOf(LabJob job)
         {
-            if (job.Script.Length > 0)
+            var student = _roster.Students.FirstOrDefault();
+            if (!job.Test.StartsWith("TestSequence", StringComparison.Ordinal) || student == null)
             {
                 return job.Script;
             }
-            var student = _roster.Students.FirstOrDefault();
-            return job.Test == "TestSequence" && student != null
-                ? string.Format("server={0};username={1};password={2}", _servers.Address, student.UserName, student.Password)
-                : string.Empty;
+            var script = string.Format("server={0};username={1};password={2}", _servers.Address, student.UserName, student.Password);
+            return job.Script.Length > 0 ? script + ";" + job.Script : script;
         }
 
         private string TakeResult(XElement result)

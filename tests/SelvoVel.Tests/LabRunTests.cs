@@ -99,17 +99,46 @@ namespace SelvoVel.Tests
         }
 
         /// <summary>
-        /// Without a script the cloud sequence test logs in as the lab's own user, whom the servers
-        /// beside the lab do not know: the refused login fails the sequence test.
+        /// The sequence test logs in as the lab's student and runs the session the server hands out
+        /// (lab-students.json); each test activity's result goes into the history, and the one
+        /// result is posted at the end the server names (TestSequence with "Test" = "end"), which
+        /// ends the session.
+        /// </summary>
+        [Fact]
+        public void TheSequenceTestRunsTheSessionAndPostsOneResultAtItsEnd()
+        {
+            var history = new string[0];
+            var result = Run(new LabJob("TestSequence"), activity =>
+            {
+                if (_automation.GetHistory.Count > 0)
+                {
+                    history = _automation.GetHistory.ToArray();
+                }
+            });
+
+            Assert.True(result.Passed, result.ToString());
+            Assert.Equal(new[]
+            {
+                "TestSequence,0,Default",
+                "Test_Initial,0,CorrectAnswersTest Passed",
+                "Test_EndOfProduct,0,CorrectAnswersTest Passed",
+                "Test_CongratulationsScreen,0,CorrectAnswersTest Passed"
+            }, history);
+            // The end ends the student's session too.
+            RunUntil(() => !Persistent.SessionVariables.ContainsKey("StartStudentResponse"));
+        }
+
+        /// <summary>
+        /// The cloud sequence test gets the lab's script too; with a wrong password in its job the
+        /// refused login ends the run through TestSequence's end, which fails it.
         /// </summary>
         [Fact]
         public void ARefusedLoginFailsTheSequenceTest()
         {
-            var result = Run(new LabJob("TestSequence__Cloud"));
-            // A run without a script leaves the client menu waiting for a person (watchdog mode).
-            AutomationClientMenu.AutomationClientMenu.Manualmode = false;
+            var result = Run(new LabJob("TestSequence__Cloud", 0, "Default", "password=wrong"));
 
             Assert.False(result.Passed);
+            Assert.False(result.TimedOut);
         }
 
         [Fact]

@@ -55,6 +55,12 @@ namespace SelvoVel
         /// </summary>
         protected bool _nonSequencedActivity;
 
+        /// <summary>
+        /// Set once the activity has ended: it ends once, however often it is asked to (a test asks
+        /// each frame until the next activity comes, which the server may take a while to name).
+        /// </summary>
+        private bool _ended;
+
         protected Activity(ActivityDependencies dependencies)
         {
             _dependencies = dependencies;
@@ -735,6 +741,12 @@ namespace SelvoVel
 
         private void End(ActivityEndedEventArgs activityEndedEventArgs)
         {
+            if (_ended)
+            {
+                return;
+            }
+
+            _ended = true;
             FinalActivityActions();
             Ended.RaiseEvent(this, activityEndedEventArgs);
         }

@@ -25,6 +25,9 @@ namespace Lanvania.Automation
     /// errors and time-out of the test that runs, and posts its result. The lab is reached over
     /// REST at the address in the AutomationLab preference. One instance serves the whole program,
     /// so the job outlives the activities: the client menu, then the test, then the menu again.
+    /// A sequence test (TestSequence) runs a whole session as one job: each test activity of the
+    /// session goes on with the session at its end, its result goes into GetHistory, and the job's
+    /// one result is posted at TestSequence's end.
     /// </summary>
     public class Automation : IAutomation
     {
@@ -64,6 +67,8 @@ namespace Lanvania.Automation
         private Activity _activity;
         private Activity _endedActivity;
         private IActivityTimer _timeOutTimer;
+        private Activity _sequenceActivity;
+        private bool _passedAtStart;
 
         public Automation(IRestClientFactory restClientFactory, IPreferences preferences, IApplication application,
             IDateTime dateTime, ILogger logger, AutomationTestLogger testLogger, IAutomationControl controller)
@@ -183,11 +188,16 @@ namespace Lanvania.Automation
         }
 
         /// <summary>
-        /// The first mode of the job's order: a job runs one test in one mode.
+        /// The first mode of the job's order: a job runs one test in one mode. In a sequence run the
+        /// session's activities run in the sequence's mode (SequenceTestMode).
         /// </summary>
         public TestModes TestMode
         {
-            get { return _testOrder.Length > 0 ? _testOrder[0] : TestModes.Default; }
+            get
+            {
+                var order = IsSequenceMode && SequenceTestMode != null ? SequenceTestMode : _testOrder;
+                return order.Length > 0 ? order[0] : TestModes.Default;
+            }
         }
 
         public bool HaveJob
@@ -289,10 +299,18 @@ namespace Lanvania.Automation
         /// <summary>
         /// Posts the verdict of the job's test once: it passes only when the test says so, no
         /// error was logged, every checkpoint was reached and it did not time out. Later calls
-        /// for the same job are logged and dropped. The test is then asked to end.
+        /// for the same job are logged and dropped. The test is then asked to end. In a sequence
+        /// run nothing is posted: the activity's verdict goes into the history and the sequence's.
         /// </summary>
         public void PostFinalResult(bool passed)
         {
+            if (IsSequenceMode)
+            {
+                AddToHistory(passed);
+                EndTest = true;
+                return;
+            }
+
             if (_posted)
             {
                 _logger.Warning(string.Format("Automation: result {0} for {1} ignored, one was posted already", passed, CurrentTestName));
@@ -332,9 +350,15 @@ namespace Lanvania.Automation
                 PostFinalResult(false);
             }
 
+            // In a sequence run the activity before is done: its result goes into the history, as a
+            // failure if it turned the sequence's verdict to one.
+            AddToHistory(!_passedAtStart || TestPassed);
+
             UnwireTimeOutEvent(_activity);
             _activity = activity;
             _endedActivity = null;
+            _sequenceActivity = IsSequenceMode ? activity : null;
+            _passedAtStart = TestPassed;
             Flow = new Dictionary<string, bool>();
             // The test's own step counter starts again with each test.
             State = 0;
@@ -343,7 +367,11 @@ namespace Lanvania.Automation
             Passed = true;
             EndTest = false;
             IsActive = true;
-            TestStarted = _dateTime.Now;
+            // A sequence's clock runs from its start (TestSequence's state 2) to its end.
+            if (!IsSequenceMode)
+            {
+                TestStarted = _dateTime.Now;
+            }
             // As a new level's controls would, each run starts with the pointer up and no click
             // under way, whatever the last test left held.
             if (Controller.IsProcessingClick || Controller.IsMouseButtonPressed(0))
@@ -451,8 +479,9 @@ namespace Lanvania.Automation
         }
 
         /// <summary>
-        /// Ends the activity and goes back to the client menu, telling it how the test went. An
-        /// activity is ended once, however often this is called.
+        /// Ends the activity and goes back to the client menu, telling it how the test went; in a
+        /// sequence run the session goes on instead. An activity is ended once, however often this
+        /// is called.
         /// </summary>
         public void LetsGo(Activity activity)
         {
@@ -463,6 +492,15 @@ namespace Lanvania.Automation
 
             _endedActivity = activity;
             UnwireTimeOutEvent(activity);
+            if (IsSequenceMode)
+            {
+                // The activity ends as its own LetsGo ends it, naming no next activity, so the
+                // orchestrator asks the server for the session's next. (A test's LetsGo override
+                // comes back here.)
+                activity.LetsGo(null, activity.DataSet, activity.ActivitySpecific);
+                return;
+            }
+
             var activitySpecific = GetAutomationData();
             if (HaveJob)
             {
@@ -662,6 +700,24 @@ namespace Lanvania.Automation
                 int dataset;
                 return HaveJob && int.TryParse(_test[1], out dataset) ? dataset : (_activity != null ? _activity.DataSet : 0);
             }
+        }
+
+        /// <summary>
+        /// In a sequence run, the result of the session's activity that runs, once: "name,dataset,mode
+        /// Passed" or "Failed", in the history and in the sequence's verdict (TestPassed).
+        /// </summary>
+        private void AddToHistory(bool passed)
+        {
+            if (_sequenceActivity == null || !IsSequenceMode)
+            {
+                return;
+            }
+
+            var activityPassed = passed && Passed && !TimedOut && _errors.Count == 0 && _unreached.Count == 0;
+            _history.Add(string.Format("{0},{1},{2} {3}", _sequenceActivity.ActivityName, _sequenceActivity.DataSet, TestMode, activityPassed ? "Passed" : "Failed"));
+            _logger.Info(string.Format("Automation: {0} dataset {1} {2} {3} in the sequence", _sequenceActivity.ActivityName, _sequenceActivity.DataSet, TestMode, activityPassed ? "PASS" : "FAIL"));
+            TestPassed = TestPassed && activityPassed;
+            _sequenceActivity = null;
         }
 
         private static Point CenterOf(Rect rect)
