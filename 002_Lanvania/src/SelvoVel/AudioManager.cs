@@ -428,6 +428,16 @@ namespace SelvoVel
             }
         }
 
+        public void PopoutMomet()
+        {
+            PauseAllSfx();
+        }
+
+        public void DropMomet()
+        {
+            ResumeAllSfx();
+        }
+
         #endregion
 
         #region Interrupt

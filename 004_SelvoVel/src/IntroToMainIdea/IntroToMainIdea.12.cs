@@ -174,35 +174,35 @@ namespace SelvoVel.IntroToMainIdea
                     StateManager.WaitFor(AudioManager.Play(_imiq54));
                     break;
                 case 16:
-                    _imiq55.Started += (audio) =>
+                    _imiq55.Started += (audio, e) =>
                     {
                         // While the instruction plays, the box is moved by (283, -322), and the
                         // Stopped handler moves it back by the same amount. The two offsets must
                         // stay equal, or the box ends up somewhere other than (50, 225).
                         _sandMapDetail1Empty.Location += new Point(283, -322);
                     };
-                    _imiq55.Stopped += (audio) =>
+                    _imiq55.Stopped += (audio, e) =>
                     {
                         // This undoes the Started shift, so the box returns from (333, -97) to
-                        // (50, 225). Unpress clears any press that was in progress when the audio
-                        // ended.
+                        // (50, 225). ResetInput clears any press that was in progress when the
+                        // audio ended.
                         _sandMapDetail1Empty.Location -= new Point(283, -322);
-                        _sandMapDetail1Empty.Unpress();
+                        InputManager.ResetInput();
                     };
                     _sandMapDetail1Empty.PressBegan += (sender, e) =>
                     {
                         // A touch on the box cuts off the instruction, so it does not overlap the
                         // feedback line played on release.
-                        AudioManager.Stop(_imiq55);
-                        AudioManager.StopInstruction();
+                        _imiq55.Stop();
+                        AudioManager.InterruptAudio();
                     };
                     _sandMapDetail1Empty.PressEnded += (sender, e) =>
                     {
                         // A release only counts when the first touch is still over the box.
                         // Releasing after dragging off the box plays no feedback.
-                        if (_sandMapDetail1Empty.WouldBePressed(e.Touches[0]))
+                        if (_sandMapDetail1Empty.HitTest(e.Point))
                         {
-                            AudioManager.PlayFeedback(_imiq55);
+                            AudioManager.Play(_imiq55);
                             DisableUserInput();
 
                             // The next interaction waits for both the 2500 ms delay and the 500 ms
@@ -317,28 +317,28 @@ namespace SelvoVel.IntroToMainIdea
                     // The label is placed at the button's position plus (28, 46), which gives
                     // (223, 76).
                     _mostlyAboutText.Location = _mostlyAbout.Location + new Point(28,46);
-                    _imiq57.Started += (audio) =>
+                    _imiq57.Started += (audio, e) =>
                     {
                         // While the instruction plays, the button is moved by (272, 91), and the
                         // Stopped handler subtracts the same offset. Both values must change
                         // together, or the button will not return to (195, 30).
                         _mostlyAbout.Location += new Point(272, 91);
                     };
-                    _imiq57.Stopped += (audio) =>
+                    _imiq57.Stopped += (audio, e) =>
                     {
                         _mostlyAbout.Location -= new Point(272, 91);
-                        _mostlyAbout.Unpress();
+                        InputManager.ResetInput();
                     };
                     _mostlyAbout.PressBegan += (sender, e) =>
                     {
-                        AudioManager.Stop(_imiq57);
-                        AudioManager.StopInstruction();
+                        _imiq57.Stop();
+                        AudioManager.InterruptAudio();
                     };
                     _mostlyAbout.PressEnded += (sender, e) =>
                     {
-                        if (_mostlyAbout.WouldBePressed(e.Touches[0]))
+                        if (_mostlyAbout.HitTest(e.Point))
                         {
-                            AudioManager.PlayFeedback(_imiq57);
+                            AudioManager.Play(_imiq57);
 
                         }
                     };

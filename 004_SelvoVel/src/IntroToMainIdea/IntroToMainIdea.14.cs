@@ -143,7 +143,7 @@ namespace SelvoVel.IntroToMainIdea
 				case 4:
 					// The hint button is enabled only after the instruction's full duration has
 					// passed, counted from when it starts, in seconds converted to milliseconds.
-					_imiq89.Started += (s, e) => Delay((int)(e.Duration * 1000)).OnComplete += (s2, e2) => NavBar.EnableButton(NavBarButton.ShowHint);
+					_imiq89.Started += (s, e) => InitializeActivityTimer((int)(e.Audio.TotalTime * 1000), (s2, e2) => NavBar.EnableButton(NavBarButton.ShowHint), false, true);
 					// Input is re-enabled on stop as well as below, so the learner can answer
 					// during and after the instruction.
 					_imiq89.Stopped += (s, e) => EnableUserInput(15000);
@@ -621,6 +621,20 @@ namespace SelvoVel.IntroToMainIdea
 		}
 
 		private void _imiq97_Stopped(object sender, AudioEventArgs e)
+		{
+			_sorry2Box2.StopFlashing();
+		}
+
+		/// <summary>
+		/// While the second try's instruction plays (state 6), the one box left to pick flashes:
+		/// box 1 was grayed by the wrong pick.
+		/// </summary>
+		private void bet(object sender, AudioEventArgs e)
+		{
+			_sorry2Box2.StartFlashing();
+		}
+
+		private void beu(object sender, AudioEventArgs e)
 		{
 			_sorry2Box2.StopFlashing();
 		}

@@ -21,7 +21,7 @@ namespace SelvoVel.IntroToMainIdea
         {
 
 
-            switch (Interaction)
+            switch (StateManager.Interaction)
             {
                 case 0:
                     {
@@ -278,7 +278,7 @@ namespace SelvoVel.IntroToMainIdea
         {
 
 
-            switch (Interaction)
+            switch (StateManager.Interaction)
             {
                 case 0:
                     {
@@ -486,7 +486,7 @@ namespace SelvoVel.IntroToMainIdea
         {
 
 
-            switch (Interaction)
+            switch (StateManager.Interaction)
             {
                 case 0:
                     {

@@ -4,6 +4,7 @@ using ValneRex.Event;
 using ValneRex.Manager;
 using ValneRex.Sprites;
 using QuaviTix;
+using ValneRex.Static;
 namespace SelvoVel.IntroToMainIdea
 {
     public partial class IntroToMainIdea : Activity
@@ -19,8 +20,8 @@ namespace SelvoVel.IntroToMainIdea
             switch (StateManager.Interaction)
             {
 
-                // Narration clips are made with manualLoad, so this case only creates them. The
-                // sound effect has no such flag.
+                // Narration clips are made with loadImmediately false, so this case only creates
+                // them. The sound effect has no such flag.
                 case 0:
                     
                     _background = InitializeGraphic("Main_background");
@@ -54,33 +55,33 @@ namespace SelvoVel.IntroToMainIdea
                     _answerBox2.HighlightSprite = InitializeGraphic("answerBoxLongHi", _answerBox2);
 
                     _fillingMiBox = InitializeAudio("FillingMIBox");
-                    _imiq33 = InitializeAudio("IMIQ_33", manualLoad:true);
-                    _imiq45 = InitializeAudio("IMIQ_45",manualLoad:true);
-                    _imiq46 = InitializeAudio("IMIQ_46",manualLoad:true);
-                    _imiq47 = InitializeAudio("IMIQ_47",manualLoad:true);
-                    _imiq48 = InitializeAudio("IMIQ_48",manualLoad:true);
-                    _imiq49 = InitializeAudio("IMIQ_49",manualLoad:true);
-                    _imiq50 = InitializeAudio("IMIQ_50",manualLoad:true);
-                    _imiq51 = InitializeAudio("IMIQ_51",manualLoad:true);
-                    _imiq52 = InitializeAudio("IMIQ_52",manualLoad:true);
-                    _imiq53 = InitializeAudio("IMIQ_53",manualLoad:true);
-                    _imiq54 = InitializeAudio("IMIQ_54",manualLoad:true);
-                    _imiq55 = InitializeAudio("IMIQ_55",manualLoad:true);
-                    _imiq56 = InitializeAudio("IMIQ_56",manualLoad:true);
-                    _imiq57 = InitializeAudio("IMIQ_57",manualLoad:true);
+                    _imiq33 = InitializeAudio("IMIQ_33", loadImmediately:false);
+                    _imiq45 = InitializeAudio("IMIQ_45",loadImmediately:false);
+                    _imiq46 = InitializeAudio("IMIQ_46",loadImmediately:false);
+                    _imiq47 = InitializeAudio("IMIQ_47",loadImmediately:false);
+                    _imiq48 = InitializeAudio("IMIQ_48",loadImmediately:false);
+                    _imiq49 = InitializeAudio("IMIQ_49",loadImmediately:false);
+                    _imiq50 = InitializeAudio("IMIQ_50",loadImmediately:false);
+                    _imiq51 = InitializeAudio("IMIQ_51",loadImmediately:false);
+                    _imiq52 = InitializeAudio("IMIQ_52",loadImmediately:false);
+                    _imiq53 = InitializeAudio("IMIQ_53",loadImmediately:false);
+                    _imiq54 = InitializeAudio("IMIQ_54",loadImmediately:false);
+                    _imiq55 = InitializeAudio("IMIQ_55",loadImmediately:false);
+                    _imiq56 = InitializeAudio("IMIQ_56",loadImmediately:false);
+                    _imiq57 = InitializeAudio("IMIQ_57",loadImmediately:false);
                     // The clips marked AudioType.Instruction include the two given to
                     // AudioManager.PlayInstruction, _imiq55 and _imiq57.
-                    _imiq58 = InitializeAudio("IMIQ_58",manualLoad:true, audioType: AudioType.Instruction );
-                    _imiq59 = InitializeAudio("IMIQ_59",manualLoad:true);
-                    _imiq60 = InitializeAudio("IMIQ_60",manualLoad:true);
-                    _imiq61 = InitializeAudio("IMIQ_61",manualLoad:true, audioType: AudioType.Instruction );
-                    _imiq62 = InitializeAudio("IMIQ_62",manualLoad:true);
-                    _imiq63 = InitializeAudio("IMIQ_63",manualLoad:true);
-                    _imiq64 = InitializeAudio("IMIQ_64",manualLoad:true, audioType: AudioType.Instruction );
-                    _imiq65 = InitializeAudio("IMIQ_65",manualLoad:true);
-                    _imiq66 = InitializeAudio("IMIQ_66",manualLoad:true);
-                    _imiq67 = InitializeAudio("IMIQ_67",manualLoad:true, audioType: AudioType.Instruction );
-                    _imiq68 = InitializeAudio("IMIQ_68",manualLoad:true, audioType: AudioType.Instruction );
+                    _imiq58 = InitializeAudio("IMIQ_58",loadImmediately:false, audioType: AudioType.Instruction );
+                    _imiq59 = InitializeAudio("IMIQ_59",loadImmediately:false);
+                    _imiq60 = InitializeAudio("IMIQ_60",loadImmediately:false);
+                    _imiq61 = InitializeAudio("IMIQ_61",loadImmediately:false, audioType: AudioType.Instruction );
+                    _imiq62 = InitializeAudio("IMIQ_62",loadImmediately:false);
+                    _imiq63 = InitializeAudio("IMIQ_63",loadImmediately:false);
+                    _imiq64 = InitializeAudio("IMIQ_64",loadImmediately:false, audioType: AudioType.Instruction );
+                    _imiq65 = InitializeAudio("IMIQ_65",loadImmediately:false);
+                    _imiq66 = InitializeAudio("IMIQ_66",loadImmediately:false);
+                    _imiq67 = InitializeAudio("IMIQ_67",loadImmediately:false, audioType: AudioType.Instruction );
+                    _imiq68 = InitializeAudio("IMIQ_68",loadImmediately:false, audioType: AudioType.Instruction );
 
                     break;
 
@@ -248,11 +249,11 @@ namespace SelvoVel.IntroToMainIdea
                 // work is in Pressed.
                 case 16:
                     
-                    _imiq55.Started += (object caller) =>
+                    _imiq55.Started += (object caller, AudioEventArgs e) =>
                                           {
                                           };
                     
-                    _imiq55.Stopped += (object caller) =>
+                    _imiq55.Stopped += (object caller, AudioEventArgs e) =>
                                        {
                                        };
 
@@ -274,12 +275,12 @@ namespace SelvoVel.IntroToMainIdea
                                                             // than the box. Input is turned off for 1000, and
                                                             // the state repeats. A press that does not count
                                                             // draws a 4-thick frame 4 pixels wider.
-                                                            if (IsPressed(_seahorseMapDetail1Empty))
+                                                            if (InputManager.IsSpriteUnderInput(_seahorseMapDetail1Empty))
                                                             {
 
-                                                                if (!UserInputDisabled())
+                                                                if (UserInput.IsEnabled)
                                                                 {
-                                                                    _seahorseMapDetail1Empty.AddFrame(new Rectangle(-4, -4, (int)(_seahorseMapDetail1Empty.Width + 8), (int)(_seahorseMapDetail1Empty.Height + 8)), new Color4(255f / 255, 216f / 255, 0 / 255, 255f / 255, 0f));
+                                                                    _seahorseMapDetail1Empty.AddFrame(new Rect(-4, -4, (int)(_seahorseMapDetail1Empty.Width + 8), (int)(_seahorseMapDetail1Empty.Height + 8)), new Color(255, 216, 0, 255), 0f);
 
                                                                     DisableUserInput();
                                                                     EnableUserInput(1000);
@@ -289,7 +290,7 @@ namespace SelvoVel.IntroToMainIdea
                                                             }
                                                             else
                                                             {
-                                                                _seahorseMapDetail1Empty.AddFrame(new Rectangle(-4, -4, (int)(_seahorseMapDetail1Empty.Width + 4), (int)(_seahorseMapDetail1Empty.Height + 4)), new Color4(255f / 255, 216f / 255, 0 / 255, 255f / 255), thickness: 4);
+                                                                _seahorseMapDetail1Empty.AddFrame(new Rect(-4, -4, (int)(_seahorseMapDetail1Empty.Width + 4), (int)(_seahorseMapDetail1Empty.Height + 4)), new Color(255, 216, 0, 255), thickness: 4);
                                                             }
 
                                                         };
@@ -439,7 +440,7 @@ namespace SelvoVel.IntroToMainIdea
 
                     // When the instruction clip starts, both answer boxes are turned off, so only
                     // mostlyAbout can be tapped.
-                    _imiq57.Started += (object caller) =>
+                    _imiq57.Started += (object caller, AudioEventArgs e) =>
                                           {
                     
                     _answerBox1.Disable();
@@ -447,7 +448,7 @@ namespace SelvoVel.IntroToMainIdea
 
                                           };
 
-                    _imiq57.Stopped += (object caller) =>
+                    _imiq57.Stopped += (object caller, AudioEventArgs e) =>
                     {
                     };
                     
@@ -458,18 +459,18 @@ namespace SelvoVel.IntroToMainIdea
                     _mostlyAbout.PressBegan += (object sender, PressEventArgs args) =>
                                           {
 
-                                              if (IsPressed(_mostlyAbout))
+                                              if (InputManager.IsSpriteUnderInput(_mostlyAbout))
                                               {
 
-                                                  if (!UserInputDisabled())
+                                                  if (UserInput.IsEnabled)
                                                   {
-                                                      _mostlyAbout.HighlightSprite.AddFrame(new Rectangle(-4, -4, (int)(_mostlyAbout.Width + 8), (int)(_mostlyAbout.Height + 8)), new Color4(255f / 255, 216f / 255, 0 / 255, 255f / 255,0 ));
+                                                      _mostlyAbout.HighlightSprite.AddFrame(new Rect(-4, -4, (int)(_mostlyAbout.Width + 8), (int)(_mostlyAbout.Height + 8)), new Color(255, 216, 0, 255), 0);
                                                   }
 
                                               }
                                               else
                                               {
-                                                  _mostlyAbout.HighlightSprite.AddFrame(new Rectangle(-4, -4, (int)(_mostlyAbout.Width + 4), (int)(_mostlyAbout.Height + 4)), new Color4(255f / 255, 216f / 255, 0 / 255, 255f / 255), thickness: 4);
+                                                  _mostlyAbout.HighlightSprite.AddFrame(new Rect(-4, -4, (int)(_mostlyAbout.Width + 4), (int)(_mostlyAbout.Height + 4)), new Color(255, 216, 0, 255), thickness: 4);
                                               }
                                               
                                           };
@@ -478,9 +479,9 @@ namespace SelvoVel.IntroToMainIdea
                     _mostlyAbout.PressEnded += (object sender, PressEventArgs args) =>
                     {
 
-                        if (IsReleased(_mostlyAbout))
+                        if (InputManager.IsSpriteUnderInput(_mostlyAbout))
                         {
-                            if (!UserInputDisabled())
+                            if (UserInput.IsEnabled)
                             {
                                 DisableUserInput();
                                 EnableUserInput(1000);

@@ -194,29 +194,27 @@ namespace SelvoVel.IntroToMainIdea
                 _topicBubble1.Enable();
                 _sorry1Box1.PressBegan += delegate { _sorry1Box1.Highlight(); };
                 _sorry1Box1.PressEnded += delegate { _sorry1Box1.Unhighlight(); };
-                // Every box sends the flow to interaction 1, wherever it is raised. The check
-                // button then uses _answerSelected as the target interaction, so its value must
-                // match the interaction numbers State 3 expects.
-                _sorry1Box1.Pressed += delegate { StateManager.GoToInteraction(1); };
+                // A pick is taken by the box's own handler (Events region): it sets
+                // _answerSelected and arms the check button, or after a wrong check box 1 goes
+                // straight on to State 4.
+                _sorry1Box1.Pressed += _sorry1Box1_Clicked;
                 _sorry1Box1.Enable();
                 _sorry1Box2.PressBegan += delegate { _sorry1Box2.Highlight(); };
                 _sorry1Box2.PressEnded += delegate { _sorry1Box2.Unhighlight(); };
-                // Choosing a wrong box clears the first-try flag, and only State 4 reads it, to
-                // decide whether the praise sequence plays. Box 1 leaves the flag as it is, so a
-                // learner who picks it first keeps the praise.
-                _sorry1Box2.Pressed += delegate { _isCorrectOnFirstAnswer = false; StateManager.GoToInteraction(1); };
+                _sorry1Box2.Pressed += _sorry1Box2_Clicked;
                 _sorry1Box2.Enable();
                 _sorry1Box3.PressBegan += delegate { _sorry1Box3.Highlight(); };
                 _sorry1Box3.PressEnded += delegate { _sorry1Box3.Unhighlight(); };
-                _sorry1Box3.Pressed += delegate { _isCorrectOnFirstAnswer = false; StateManager.GoToInteraction(1); };
+                _sorry1Box3.Pressed += _sorry1Box3_Clicked;
                 _sorry1Box3.Enable();
                 // The flag is reset to true here, after the press handlers are attached, so each
                 // pass through interaction 12 starts a fresh first attempt.
                 _isCorrectOnFirstAnswer = true;
                 _checkButton.PressBegan += (s, e) => { _sorry1Box1.Unhighlight(); _sorry1Box2.Unhighlight(); _sorry1Box3.Unhighlight(); };
-                // _answerSelected is used directly as an interaction number. It has to hold 1, 2
-                // or 3 for State 3 to route to the correct feedback path.
-                _checkButton.Pressed += delegate { StateManager.GoToInteraction(_answerSelected); };
+                // The check sends a pick of box 1 to State 4 and any other, with the incorrect
+                // sound, to State 3, which routes on _answerSelected; a wrong check clears the
+                // first-try flag that State 4 reads to decide whether the praise plays.
+                _checkButton.Pressed += _checkButton_Clicked;
                 // The popout moment is raised and dropped for each option prompt as it plays, so
                 // it lasts only as long as that clip.
                 _imiq8.Started += (s, e) => AudioManager.PopoutMomet();
@@ -225,6 +223,14 @@ namespace SelvoVel.IntroToMainIdea
                 _imiq9.Stopped += (s, e) => AudioManager.DropMomet();
                 _imiq10.Started += (s, e) => AudioManager.PopoutMomet();
                 _imiq10.Stopped += (s, e) => AudioManager.DropMomet();
+                // Each option prompt brings its box out, a tenth smaller, onto the row under the
+                // story, lit while it plays.
+                _imiq8.Started += _imiq53_Started;
+                _imiq8.Stopped += _imiq53_Stopped;
+                _imiq9.Started += _sorry1Box2_Started;
+                _imiq9.Stopped += _sorry1Box2_Stopped;
+                _imiq10.Started += imi8_3_m_sorry1Box3_Started;
+                _imiq10.Stopped += _sorry1Box3_Stopped;
                 // The sequence plays the instructions first, then the three option prompts in box
                 // order, then the closing instruction.
                 StateManager.WaitFor(AudioManager.Play(InitializeAudioSequence(_imiq6, _imiq8, _imiq9, _imiq10, _imiq6b)));

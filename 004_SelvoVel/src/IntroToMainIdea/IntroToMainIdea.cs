@@ -597,7 +597,13 @@ namespace SelvoVel.IntroToMainIdea
 
         public IntroToMainIdea(ActivityDependencies dependencies) : base(dependencies)
         {
+            ActivityManager = new ActivityManager(new Curriculum(dependencies.Logger));
         }
+
+        /// <summary>
+        /// Data set 6 goes on to the next activity through it (state 602).
+        /// </summary>
+        private ActivityManager ActivityManager { get; set; }
 
         /// <summary>
         /// Entry state. Interaction 0 either jumps to the section for the current DataSet or, for

@@ -95,7 +95,7 @@ namespace SelvoVel.IntroToMainIdea
             // The 3.25 scale matches the large size of 650 / 200 = 3.25, so the text stays in the
             // same place relative to the page.
             page.IText.Width = page.OriginalTextWidth / 3.25;
-            page.IText.Location = page.OriginalTextLoc / 3.25;
+            page.IText.Location = page.OriginalTextLoc.Scale(1 / 3.25);
             
             page.PageNumberText.FontSize = 4;
             // The page number is set after the font size changes because its width and height

@@ -323,6 +323,11 @@ namespace SelvoVel.MegaMazels
             return _button.RotateToAroundPoint(rotation, milliseconds, point, easeType, delayMs, axis);
         }
 
+        public void AddFrame(Rect rectangle, Color color, float thickness)
+        {
+            _button.AddFrame(rectangle, color, thickness);
+        }
+
         public Point Location { get { return _button.Location; } set { _button.Location = value; } }
         public bool Visible { get { return _button.Visible; } set { _button.Visible = value; } }
         public int ZIndex { get { return _button.ZIndex; } set { _button.ZIndex = value; } }

@@ -131,6 +131,13 @@ namespace SelvoVel
         void PauseAllSfx();
         void ResumeAllSfx();
 
+        /// <summary>
+        /// A popout moment: the narration that starts it is heard alone, the sound effects paused
+        /// until DropMomet resumes them, as pauseAllSfxWhilePlaying does for one play.
+        /// </summary>
+        void PopoutMomet();
+        void DropMomet();
+
         #endregion
 
         #region Events

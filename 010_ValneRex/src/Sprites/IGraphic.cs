@@ -45,6 +45,21 @@ namespace ValneRex.Sprites
 
         void SetDefaultBlinkAction();
 
+        /// <summary>
+        /// The CMYK tint of the graphic's colour, each from 0 to 1: Alpha the colour's opacity,
+        /// Blue the key channel, Cyan, Magenta and Yellow the inks. Alpha 1 and the others 0 leave
+        /// the graphic's colours as they are.
+        /// </summary>
+        double Alpha { get; set; }
+
+        double Blue { get; set; }
+
+        double Cyan { get; set; }
+
+        double Magenta { get; set; }
+
+        double Yellow { get; set; }
+
         WaitEvent RotateTo(int rotation, float milliseconds, EaseType easeType = EaseType.Linear, int delayMs = 0, Axis axis = Axis.Z);
     }
 }

@@ -154,5 +154,11 @@ namespace ValneRex.Sprites
         WaitEvent ResizeToAroundCenter(double width, double height, float milliseconds, EaseType easeType = EaseType.Linear, int delayMs = 0);
 
         WaitEvent RotateToAroundPoint(int rotation, float milliseconds, Point point, EaseType easeType = EaseType.Linear, int delayMs = 0, Axis axis = Axis.Z);
+
+        /// <summary>
+        /// Draws a frame of the colour, thickness pixels wide, inside the edges of the rectangle,
+        /// which is placed from the sprite's top left.
+        /// </summary>
+        void AddFrame(Rect rectangle, Color color, float thickness);
     }
 }

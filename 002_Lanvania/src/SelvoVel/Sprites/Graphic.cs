@@ -559,6 +559,58 @@ namespace SelvoVel.Sprites
 
         #endregion
 
+        #region CMYK tint
+
+        private double _tintAlpha = 1;
+        private double _tintBlue;
+        private double _tintCyan;
+        private double _tintMagenta;
+        private double _tintYellow;
+
+        public double Alpha
+        {
+            get { return _tintAlpha; }
+            set { _tintAlpha = value; ApplyTint(); }
+        }
+
+        public double Blue
+        {
+            get { return _tintBlue; }
+            set { _tintBlue = value; ApplyTint(); }
+        }
+
+        public double Cyan
+        {
+            get { return _tintCyan; }
+            set { _tintCyan = value; ApplyTint(); }
+        }
+
+        public double Magenta
+        {
+            get { return _tintMagenta; }
+            set { _tintMagenta = value; ApplyTint(); }
+        }
+
+        public double Yellow
+        {
+            get { return _tintYellow; }
+            set { _tintYellow = value; ApplyTint(); }
+        }
+
+        /// <summary>
+        /// Each ink takes its share of one channel from white (cyan of red, magenta of green,
+        /// yellow of blue), the key channel Blue darkens all three, and Alpha is the colour's
+        /// opacity.
+        /// </summary>
+        private void ApplyTint()
+        {
+            var key = 1 - _tintBlue;
+            SetColor(new Common.Color((int)(255 * (1 - _tintCyan) * key), (int)(255 * (1 - _tintMagenta) * key),
+                (int)(255 * (1 - _tintYellow) * key), (int)(255 * _tintAlpha)));
+        }
+
+        #endregion
+
         #region IDisposable implementation
 
         private bool _disposed;

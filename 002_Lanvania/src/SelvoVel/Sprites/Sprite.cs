@@ -942,5 +942,29 @@ namespace SelvoVel.Sprites
         }
 
         #endregion
+
+        #region Frame
+
+        /// <summary>
+        /// The frame is four rectangles of the activity, one along each edge, children of the
+        /// sprite, so they move, show and go with it.
+        /// </summary>
+        public void AddFrame(Rect rectangle, Color color, float thickness)
+        {
+            var activity = (Activity)StateManager.Activity;
+            var edges = new[]
+            {
+                new Rect(rectangle.X, rectangle.Y, rectangle.Width, thickness),
+                new Rect(rectangle.X, rectangle.Y + rectangle.Height - thickness, rectangle.Width, thickness),
+                new Rect(rectangle.X, rectangle.Y, thickness, rectangle.Height),
+                new Rect(rectangle.X + rectangle.Width - thickness, rectangle.Y, thickness, rectangle.Height)
+            };
+            foreach (var edge in edges)
+            {
+                activity.InitializeRectangleSprite(edge, this).SetColor(color);
+            }
+        }
+
+        #endregion
     }
 }
