@@ -309,6 +309,7 @@ namespace SelvoVel.IntroToMainIdea
 					_sharkMapDetail1Empty.Pressed += (sender, arg) =>
 					{
 					};
+					_sharkMapDetail1Empty.Pressed += SharkDetailContinuePressed;
 					// Only the first detail box is enabled, so it is the one map box the student
 					// can press here.
 					_sharkMapDetail1Empty.Enable();

@@ -184,10 +184,10 @@ namespace SelvoVel.IntroToMainIdea
                     _imiq55.Stopped += (audio, e) =>
                     {
                         // This undoes the Started shift, so the box returns from (333, -97) to
-                        // (50, 225). ResetInput clears any press that was in progress when the
-                        // audio ended.
+                        // (50, 225). Unhighlight clears the pressed look of a press that was in
+                        // progress when the audio ended.
                         _sandMapDetail1Empty.Location -= new Point(283, -322);
-                        InputManager.ResetInput();
+                        _sandMapDetail1Empty.Unhighlight();
                     };
                     _sandMapDetail1Empty.PressBegan += (sender, e) =>
                     {
@@ -213,11 +213,8 @@ namespace SelvoVel.IntroToMainIdea
                                 );
                         }
                     };
-                    _sandMapDetail1Empty.Pressed += (sender, e) =>
-                    {
-                        // A successful press sets the next interaction to 1.
-                        StateManager.SetNextInteraction(1);
-                    };
+                    // A successful press goes on to State 602.
+                    _sandMapDetail1Empty.Pressed += SandDetailContinuePressed;
                     _sandMapDetail1Empty.Enable();
                     AudioManager.PlayInstruction(_imiq55);
                     EnableUserInput(15000, false);
@@ -327,7 +324,7 @@ namespace SelvoVel.IntroToMainIdea
                     _imiq57.Stopped += (audio, e) =>
                     {
                         _mostlyAbout.Location -= new Point(272, 91);
-                        InputManager.ResetInput();
+                        _mostlyAbout.Unhighlight();
                     };
                     _mostlyAbout.PressBegan += (sender, e) =>
                     {

@@ -191,6 +191,7 @@ namespace SelvoVel.IntroToMainIdea
                     {
                         _hibernationMapDetail1Empty.Disable();
                     };
+                    _hibernationMapDetail1Empty.Pressed += HibernationDetailContinuePressed;
 
                     // The box is enabled only after its handlers are in place. Pressed disables it
                     // again, so one tap counts once.
@@ -320,6 +321,7 @@ namespace SelvoVel.IntroToMainIdea
                     {
                         _mostlyAbout.Disable();
                     };
+                    _mostlyAbout.Pressed += HibernationMainIdeaContinuePressed;
 
                     // The button only becomes pressable here, after its handlers are attached. Its
                     // Pressed handler then disables it, so each press is counted only once.

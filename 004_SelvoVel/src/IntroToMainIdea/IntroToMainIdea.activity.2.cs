@@ -265,16 +265,15 @@ namespace SelvoVel.IntroToMainIdea
                                                            {
                                                            };
 
-                    // Case 16 adds these handlers each time it runs. If a repeated state runs case
-                    // 16 again, the box gets one more set of handlers.
+                    // Case 16 adds these handlers each time it runs.
                     _seahorseMapDetail1Empty.Pressed += (object sender, PressEventArgs args) =>
                                                         {
 
                                                             // When the detail box is pressed and input is on, a
                                                             // frame with 0 thickness is drawn 8 pixels wider
                                                             // than the box. Input is turned off for 1000, and
-                                                            // the state repeats. A press that does not count
-                                                            // draws a 4-thick frame 4 pixels wider.
+                                                            // the flow goes on to State 11. A press that does
+                                                            // not count draws a 4-thick frame 4 pixels wider.
                                                             if (InputManager.IsSpriteUnderInput(_seahorseMapDetail1Empty))
                                                             {
 
@@ -284,7 +283,7 @@ namespace SelvoVel.IntroToMainIdea
 
                                                                     DisableUserInput();
                                                                     EnableUserInput(1000);
-                                                                    StateManager.RepeatState();
+                                                                    OnSeahorseMapDetail2Empty_Clicked(sender, args);
                                                                 }
 
                                                             }
@@ -455,7 +454,7 @@ namespace SelvoVel.IntroToMainIdea
                     
                     // The frame is drawn on the highlight sprite when the press begins. The press
                     // only counts in PressEnded, when the release is on the button. That turns
-                    // input off for 1000 and repeats the state.
+                    // input off for 1000 and goes on to State 12.
                     _mostlyAbout.PressBegan += (object sender, PressEventArgs args) =>
                                           {
 
@@ -485,7 +484,7 @@ namespace SelvoVel.IntroToMainIdea
                             {
                                 DisableUserInput();
                                 EnableUserInput(1000);
-                                StateManager.RepeatState();
+                                IntroContinuePressed(sender, args);
                             }
 
                         }
