@@ -619,6 +619,16 @@ namespace SelvoVel.MapItOut
                 // Continue is cleared so the press does not go on to other handlers after the
                 // state change.
                 e.Continue = false;
+                _selectedIndex = index;
+                // While a round waits for a piece to explain, the pressed piece is explained (each
+                // round's explain state is its choose state + 10).
+                var state = StateManager.State;
+                if (state == ISMQ_CHOOSE_PIECE_TO_EXPLAIN || state == ISMQ2_CHOOSE_PIECE_TO_EXPLAIN
+                    || state == ISMQ3_CHOOSE_PIECE_TO_EXPLAIN || state == ISMQ4_CHOOSE_PIECE_TO_EXPLAIN)
+                {
+                    StateManager.GoToState(state + 10);
+                    return;
+                }
                 HideStoryScreen();
                 PlacePieces();
                 switch (DataSet)
