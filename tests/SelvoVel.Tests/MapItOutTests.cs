@@ -23,25 +23,51 @@ namespace SelvoVel.Tests
         [Fact]
         public void APressedPieceIsExplained()
         {
-            var type = typeof(MapItOut.MapItOut);
-            var pieces = type.GetField("_smallPieces", BindingFlags.Instance | BindingFlags.NonPublic);
-            var explained = type.GetField("_explained", BindingFlags.Instance | BindingFlags.NonPublic);
+            var explained = typeof(MapItOut.MapItOut).GetField("_explained", BindingFlags.Instance | BindingFlags.NonPublic);
             using (var activity = _host.Start("MapItOut", 1))
             {
-                // State 200 takes input from its interaction 2 on, after the intro's videos.
-                var end = DateTime.Now.AddSeconds(30);
-                while (!(activity.StateManager.State == 200 && activity.StateManager.Interaction > 1) && DateTime.Now < end)
-                {
-                    _host.Frames(1);
-                }
-
-                var piece = ((IGraphic[])pieces.GetValue(activity))[2];
-                _host.Click(new Point(piece.ScreenX + piece.Width / 2, piece.ScreenY + piece.Height / 2));
-                _host.Frames(1);
+                PressPieceWhenTakingInput(activity, 200, 2);
 
                 Assert.Equal(210, activity.StateManager.State);
                 Assert.Equal(new[] { false, false, true, false, false }, (bool[])explained.GetValue(activity));
             }
+        }
+
+        /// <summary>
+        /// While the story map waits for a piece to answer (state 400), a press on a piece opens its
+        /// test screen and waits for the answer (state 500, whose prompt is the pressed piece's).
+        /// </summary>
+        [Fact]
+        public void APressedPieceInTheAnswerRoundOpensItsTestScreen()
+        {
+            var testingBackground = typeof(MapItOut.MapItOut).GetField("_testingBackground", BindingFlags.Instance | BindingFlags.NonPublic);
+            using (var activity = _host.Start("MapItOut", 1))
+            {
+                PressPieceWhenTakingInput(activity, 200, 0);
+                activity.StateManager.GoToState(400);
+                PressPieceWhenTakingInput(activity, 400, 3);
+
+                Assert.Equal(500, activity.StateManager.State);
+                Assert.True(((IGraphic)testingBackground.GetValue(activity)).Visible);
+            }
+        }
+
+        /// <summary>
+        /// Waits until the state takes input (from its interaction 2 on, after its prompt), then
+        /// clicks the middle of the small piece of that index.
+        /// </summary>
+        private void PressPieceWhenTakingInput(Activity activity, int state, int index)
+        {
+            var end = DateTime.Now.AddSeconds(30);
+            while (!(activity.StateManager.State == state && activity.StateManager.Interaction > 1) && DateTime.Now < end)
+            {
+                _host.Frames(1);
+            }
+
+            var pieces = typeof(MapItOut.MapItOut).GetField("_smallPieces", BindingFlags.Instance | BindingFlags.NonPublic);
+            var piece = ((IGraphic[])pieces.GetValue(activity))[index];
+            _host.Click(new Point(piece.ScreenX + piece.Width / 2, piece.ScreenY + piece.Height / 2));
+            _host.Frames(1);
         }
     }
 }

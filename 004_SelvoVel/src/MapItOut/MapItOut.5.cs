@@ -629,6 +629,15 @@ namespace SelvoVel.MapItOut
                     StateManager.GoToState(state + 10);
                     return;
                 }
+                // While a round waits for a piece to answer, the pressed piece's test screen opens
+                // and the round waits for its answer (its choose state + 100).
+                if (state == ISMQ_CHOOSE_PIECE_TO_ANSWER || state == ISMQ2_CHOOSE_PIECE_TO_ANSWER
+                    || state == ISMQ3_CHOOSE_PIECE_TO_ANSWER || state == ISMQ4_CHOOSE_PIECE_TO_ANSWER)
+                {
+                    ShowTestPieceScreen();
+                    StateManager.GoToState(state + 100);
+                    return;
+                }
                 HideStoryScreen();
                 PlacePieces();
                 switch (DataSet)
