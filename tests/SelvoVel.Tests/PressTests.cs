@@ -34,5 +34,32 @@ namespace SelvoVel.Tests
                 Assert.Equal(1, ended);
             }
         }
+
+        /// <summary>
+        /// StopTheTimeBugs enables its question box and listens on it; the question is a text
+        /// made in the box and never enabled. The text takes a press on its characters beyond the
+        /// box (the automation finds its click point) and the box is pressed with it; on the box's
+        /// own art the box stays the sprite pressed (SpellBall's ball under its letter).
+        /// </summary>
+        [Fact]
+        public void APressOnATextInAnEnabledSpriteIsThatSpritesPress()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var box = activity.InitializeGraphic("question_box");
+                var question = activity.InitializeText("Which bug is fast?", box);
+                question.Location = new Point(5, 1);
+                box.Enable();
+                activity.EnableUserInput();
+                var pressed = 0;
+                box.Pressed += (s, e) => pressed++;
+                _host.Frames(2);
+
+                var onBox = new Point(box.ScreenX + 10, box.ScreenY + 10);
+                Assert.False(question.IsClickable && question.HitTest(onBox));
+                _host.Click(new Point(box.ScreenX + box.Width + 10, box.ScreenY + 10));
+                Assert.Equal(1, pressed);
+            }
+        }
     }
 }

@@ -14,8 +14,9 @@ namespace SelvoVel
 {
     /// <summary>
     /// Brings the presses of the input controller to the sprites. A press goes to the topmost
-    /// sprite under it that takes presses (enabled and shown), and on to the ones below while the
-    /// one above passes its events through; those sprites then get the moves and the end of that
+    /// sprite under it that takes presses (enabled and shown, or a text in a sprite that takes
+    /// them, which brings that sprite the press too), and on to the ones below while the one above
+    /// passes its events through; those sprites then get the moves and the end of that
     /// press, and the end raises Pressed on a sprite it ends over. Sprites get presses only while
     /// user input is enabled; the manager's own events are raised for every press, with the
     /// sprites under the point.
@@ -193,14 +194,22 @@ namespace SelvoVel
 
         /// <summary>
         /// The topmost sprite, and those below it for as long as each one above passes its events
-        /// through.
+        /// through; a text that takes its parent's presses brings the parent with it.
         /// </summary>
         private static List<ISprite> Targets(ISprite[] spritesUnderPoint)
         {
             var targets = new List<ISprite>();
             foreach (var sprite in spritesUnderPoint)
             {
-                targets.Add(sprite);
+                if (!targets.Contains(sprite))
+                {
+                    targets.Add(sprite);
+                }
+                var part = sprite as Sprite;
+                if (part != null && part.TakesPressesForParent && !targets.Contains(part.ParentSprite))
+                {
+                    targets.Add(part.ParentSprite);
+                }
                 if (!sprite.PassthroughEvents)
                 {
                     break;

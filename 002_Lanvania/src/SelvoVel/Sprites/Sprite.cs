@@ -499,11 +499,22 @@ namespace SelvoVel.Sprites
         public bool PassthroughEvents { get; set; }
 
         /// <summary>
-        /// Takes presses: enabled and shown.
+        /// Takes presses: enabled and shown, or a text shown in a sprite that takes presses.
         /// </summary>
         public bool IsClickable
         {
-            get { return IsEnabled && IsShown && !IsDisposed; }
+            get { return (IsEnabled || TakesPressesForParent) && IsShown && !IsDisposed; }
+        }
+
+        /// <summary>
+        /// A text not enabled itself is part of the sprite it lies in: while that sprite takes
+        /// presses, the text takes them on its characters beyond the sprite's own art and hands
+        /// them on to it (StopTheTimeBugs' question in its box); on the art the sprite takes them
+        /// itself (SpellBall's ball under its letter).
+        /// </summary>
+        public bool TakesPressesForParent
+        {
+            get { return !IsEnabled && this is IText && ParentSprite != null && ParentSprite.IsClickable; }
         }
 
         public virtual void Enable()
@@ -594,7 +605,7 @@ namespace SelvoVel.Sprites
                 }
             }
 
-            e.PressIsInside = HitTest(e.Point);
+            e.PressIsInside = IsPressedAt(e.Point);
             e.PressLeft = _pressInside && !e.PressIsInside;
             e.PressEntered = !_pressInside && e.PressIsInside;
             _pressInside = e.PressIsInside;
@@ -607,7 +618,7 @@ namespace SelvoVel.Sprites
         /// </summary>
         public virtual void OnPressEnded(PressEventArgs e)
         {
-            e.PressIsInside = HitTest(e.Point);
+            e.PressIsInside = IsPressedAt(e.Point);
             if (IsJiggable)
             {
                 StopJig();
@@ -618,6 +629,14 @@ namespace SelvoVel.Sprites
             {
                 FirePressed(this, e);
             }
+        }
+
+        /// <summary>
+        /// The point is on the sprite or on a text of it that takes its presses.
+        /// </summary>
+        private bool IsPressedAt(Point point)
+        {
+            return HitTest(point) || _children.OfType<Sprite>().Any(child => child.TakesPressesForParent && child.HitTest(point));
         }
 
         private static double Clamp(double value, double min, double max)

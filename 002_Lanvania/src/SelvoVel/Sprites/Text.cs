@@ -1196,10 +1196,11 @@ namespace SelvoVel.Sprites
 
         /// <summary>
         /// With the Sprite region only the characters take presses; with FullRegion the whole box.
+        /// A text that takes its parent's presses leaves the parent's own art to the parent.
         /// </summary>
         public override bool HitTest(Point point)
         {
-            if (!base.HitTest(point))
+            if (!base.HitTest(point) || (TakesPressesForParent && ParentSprite.HitTest(point)))
             {
                 return false;
             }
