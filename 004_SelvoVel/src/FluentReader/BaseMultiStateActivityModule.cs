@@ -32,6 +32,11 @@ namespace SelvoVel.FluentReader {
 		//  that every interaction is repeated.
 		private const int FINISH = int.MinValue;
 		#endregion
+
+		// The interactions of a state that does its work in one step: the step, and the
+		// interaction after it, where the state is done.
+		protected const int STATE_BEGIN = 0;
+		protected const int STATE_DONE = 1;
 		#endregion
 
 		#region Modules

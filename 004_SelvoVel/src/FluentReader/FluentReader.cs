@@ -25,6 +25,10 @@ namespace SelvoVel.FluentReader
         protected const int STATE_BEGIN = 1;
         protected const int STATE_RUN_MODULES = 2;
 
+        // The interactions of State1: where it enters, and where it is done.
+        protected const int STATE_ENTER = FirstInteraction;
+        protected const int STATE_DONE = FirstInteraction + 1;
+
         private readonly ModuleDeserializer _moduleDeserializer;
         private readonly FluentReaderDataProvider _dataProvider;
         private readonly IResourceLoader _resourceLoader;
@@ -38,7 +42,7 @@ namespace SelvoVel.FluentReader
             // The deserializer gets the activity's managers and factories so the modules it builds
             // can use them.
             _moduleDeserializer = new ModuleDeserializer(DynamicDataProvider, Factory.GraphicFactory, Factory.AudioFactory, Factory.VideoFactory, Factory.TextFactory,
-                MediaSet, StateManager, AudioManager, RecordingManager, _recordingsUploader, Factory.ActivityTimerFactory, TimeOutManager, NavBar, DataSet);
+                MediaSet, StateManager, AudioManager, RecordingManager, dependencies.RecordingsUploader, Factory.ActivityTimerFactory, TimeOutManager, NavBar, DataSet);
 
             _dataProvider = new FluentReaderDataProvider(DynamicDataProvider, LoggingManager);
         }
