@@ -1,12 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using QuaviTix;
 using SelvoVel.FluentReader;
+using Uniject.Impl;
+using UnityEngine;
 using ValneRex.Enum;
+using ValneRex.Manager;
+using ValneRex.Primitives;
 using ValneRex.Sprites;
 using Xunit;
+using Zenject;
 
 namespace SelvoVel.Tests
 {
@@ -16,6 +22,7 @@ namespace SelvoVel.Tests
         private static readonly FieldInfo CurrentModule = typeof(FluentReader.FluentReader).GetField("_currModule", BindingFlags.Instance | BindingFlags.NonPublic);
 
         private readonly ActivityHost _host;
+        private UnityInputController _controller;
 
         public FluentReaderTests(ActivityHost host)
         {
@@ -31,6 +38,8 @@ namespace SelvoVel.Tests
         [Fact]
         public void TheModuleChainRunsFromTheSplashToTheEnd()
         {
+            var layoutManager = Container.Resolve<ILayoutManager>();
+            var spritesBefore = new HashSet<ISprite>(layoutManager.Sprites);
             using (var activity = _host.Start("FluentReader", 1))
             {
                 var seen = new List<string>();
@@ -65,6 +74,104 @@ namespace SelvoVel.Tests
                 Assert.Equal(new[] { "m_SplashScreen", "m_DisplayPassage", "m_PressEnvelopeBtn", "m_PlayVideo", "m_PressRecordBtn", "m_RecordReading", "m_PlayRecording", "m_ShowLetsGoBtn", "m_ActivityEnd" }, seen);
                 Assert.Equal(1, ended);
             }
+            // As ActivityContainer does at an activity's end: the sprites the modules made go.
+            foreach (var sprite in layoutManager.Sprites.Where(sprite => sprite.ParentSprite == null && !spritesBefore.Contains(sprite)).ToList())
+            {
+                sprite.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// A press that no sprite took, let go of and made again within one frame by the
+        /// automation (Test_FluentReader's first click falls before the envelope is shown, and it
+        /// lets go and clicks the envelope in one step), begins anew on the sprite under it.
+        /// </summary>
+        [Fact]
+        public void APressMadeAgainInOneFrameAfterNoSpriteTookItBeginsOnTheSpriteUnderIt()
+        {
+            var pressed = 0;
+            WithAutomationInput((input, envelope) =>
+            {
+                envelope.Pressed += (s, e) => pressed++;
+                Press(input, new Point(700, 400));
+                Press(input, new Point(610, 110));
+                Release(input);
+            });
+
+            Assert.Equal(1, pressed);
+        }
+
+        /// <summary>
+        /// A press that a sprite took, let go of and made again within one frame by the automation
+        /// (Test_MultiDecoder as it starts to drag a tile), stays that sprite's one press.
+        /// </summary>
+        [Fact]
+        public void APressMadeAgainInOneFrameWhileASpriteHoldsItStaysItsPress()
+        {
+            var began = 0;
+            var ended = 0;
+            WithAutomationInput((input, tile) =>
+            {
+                tile.PressBegan += (s, e) => began++;
+                tile.PressEnded += (s, e) => ended++;
+                Press(input, new Point(610, 110));
+                Press(input, new Point(612, 112));
+                Release(input);
+            });
+
+            Assert.Equal(1, began);
+            Assert.Equal(1, ended);
+        }
+
+        /// <summary>
+        /// The automation's input, as a lab run binds it, through an input controller and manager
+        /// of their own, over an enabled graphic at 600,100 (20 by 20).
+        /// </summary>
+        private void WithAutomationInput(Action<AutomationInput, IGraphic> act)
+        {
+            var gameObject = new GameObject("AutomationInputController");
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var graphic = activity.InitializeGraphic("Graphic");
+                graphic.Location = new Point(600, 100);
+                graphic.Enable();
+                activity.EnableUserInput();
+                _host.Frames(2);
+
+                var container = Container;
+                var input = new AutomationInput(new UnityInput(), new NoopLogger());
+                _controller = new UnityInputController(new UnityGameObject(gameObject, new UnityComponentProvider(container), false), input);
+                using (new InputManager(_controller, container.Resolve<ILayoutManager>(), container.Resolve<ITime>()))
+                {
+                    act(input, graphic);
+                }
+            }
+            UnityEngine.Object.DestroyImmediate(gameObject);
+        }
+
+        /// <summary>
+        /// Lets go of the press held (if any) and presses at the point, within one frame.
+        /// </summary>
+        private void Press(AutomationInput input, Point point)
+        {
+            if (input.GetMouseButton(0))
+            {
+                input.ReleaseMouseButton(0);
+            }
+            input.SetMousePosition(new Point(point.X * Screen.width / 800, Screen.height - point.Y * Screen.height / 600));
+            input.PressMouseButton(0);
+            _controller.OnUpdate();
+        }
+
+        private void Release(AutomationInput input)
+        {
+            input.ReleaseMouseButton(0);
+            _controller.OnUpdate();
+        }
+
+        private static DiContainer Container
+        {
+            get { return GameObject.Find("InjectionRoot").GetComponent<CompositionRoot>().Container; }
         }
 
         private void Click(ISprite sprite)

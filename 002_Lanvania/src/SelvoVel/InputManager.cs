@@ -78,6 +78,13 @@ namespace SelvoVel
 
         private void OnInputBegan(object sender, InputControllerEventArgs e)
         {
+            // A press begun again while sprites hold this one (the automation let go and pressed
+            // within one frame: Test_MultiDecoder as it starts a drag) stays theirs; one that no
+            // sprite took (Test_FluentReader's click before the envelope shows) begins anew.
+            if (_pressedSprites.Count > 0)
+            {
+                return;
+            }
             var point = e.Position;
             InputPoint = point;
             _lastPoint = point;

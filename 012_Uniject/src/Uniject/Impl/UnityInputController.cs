@@ -43,6 +43,11 @@ namespace Uniject.Impl
             var moved = position != _lastPosition;
             var pressed = _input.GetMouseButton(0);
             var args = new InputControllerEventArgs(position);
+            // A touch begun anew while the button stays held: the automation let go of its press
+            // and pressed again within one frame. It is reported as a press begun, after the move;
+            // the input manager tells whether it is a new press.
+            var touch = _input.TouchCount > 0 ? _input.Touches[0] : null;
+            var pressedAgain = touch != null && touch.Phase == TouchPhase.Began && pressed && _wasPressed;
 
             if (pressed && !_wasPressed)
             {
@@ -73,6 +78,15 @@ namespace Uniject.Impl
                 }
             }
 
+            if (pressedAgain)
+            {
+                InputBegan.RaiseEvent(this, args);
+            }
+            // A touch has begun for one frame only, as Unity moves a touch on after its first frame.
+            if (touch != null && touch.Phase == TouchPhase.Began)
+            {
+                touch.Phase = TouchPhase.Stationary;
+            }
             _lastPosition = position;
             _wasPressed = pressed;
         }
