@@ -198,9 +198,17 @@ public class ClientInstaller : MonoInstaller
         Container.Bind<IPopupWindowManager>().ToSingle<PopupWindowManager>();
         Container.Bind<ProtectedKeysManager>().ToSingle<ProtectedKeysManager>();
         Container.Bind<IProtectedKeysManager>().ToSingle<ProtectedKeysManager>();
-        Container.Bind<ITimeOutManager>().ToSingle<NoopTimeOutManager>();
-        Container.Bind<IRewardInterceptor>().ToSingle<NoopRewardInterceptor>();
-        Container.Bind<IRewardManager>().ToSingle<NoopRewardManager>();
+        // One time-out manager for the program; its teacher time-out screen is global media.
+        TimeOutManager timeOutManager = null;
+        Container.Bind<ITimeOutManager>().ToMethod(c => timeOutManager ?? (timeOutManager = new TimeOutManager(c.Resolve<IAudioManager>(),
+            c.Resolve<GlobalMediaContainer>().MediaSet, c.Resolve<IFactory>(), c.Resolve<INavBar>(), c.Resolve<IPauseManager>(),
+            c.Resolve<ProductConfigurator>(), c.Resolve<IInputController>())));
+        Container.Bind<IRewardInterceptor>().ToSingle<RewardInterceptor>();
+        // Each activity gets a reward manager of its own (ActivityFactory resolves one per
+        // activity, and the activity disposes it), with its own reward screen and booster bits.
+        Container.Bind<IRewardManager>().ToTransient<RewardManager>();
+        Container.Bind<IRewardScreen>().ToTransient<RewardScreen>();
+        Container.Bind<IBoosterBitFactory>().ToTransient<BoosterBitFactory>();
         Container.Bind<ILayoutManager>().ToSingle<LayoutManager>();
         Container.Bind<BlinkManager>().ToSingle<BlinkManager>();
         Container.Bind<IBlinkManager>().ToSingle<BlinkManager>();

@@ -33,7 +33,7 @@ namespace SelvoVel.Tests
         /// <summary>
         /// From its launch URL the activity reaches the state after its intro (AvatarCustomization
         /// its wait for the scene, and past the wait's ten seconds; Sandbox, the 2D reward game,
-        /// ends into the menu).
+        /// ends into the reward screen of the bits it awarded).
         /// </summary>
         [Theory]
         [InlineData("VocabDash", 0, "VocabDash", 3, 0)]
@@ -43,7 +43,7 @@ namespace SelvoVel.Tests
         [InlineData("MouseTutorial", 0, "MouseTutorial", 9000, 0)]
         [InlineData("AvatarCustomization", 0, "AvatarCustomization", 32164, 2)]
         [InlineData("DeLoreanLessonSelection", 0, "DeLoreanLessonSelection", 200, 3)]
-        [InlineData("Sandbox", 0, "ActivityMenu", 2, 0)]
+        [InlineData("Sandbox", 0, "Sandbox", -9999, 0)]
         public void ItStartsFromItsUrlAndGoesPastItsIntro(string activity, int dataSet, string runningActivity, int state, int interaction)
         {
             var stateManager = Start(activity, dataSet);

@@ -705,10 +705,18 @@ namespace SelvoVel
         }
 
         /// <summary>
-        /// Ends the activity; skippedType tells how it was skipped, or is null for a normal end.
+        /// Ends the activity; skippedType tells how it was skipped, or is null for a normal end. A
+        /// normal end with rewards to display shows the reward screen first (its states run as
+        /// state -9999); the next LetsGo, its Let's Go, ends the activity.
         /// </summary>
         public virtual void LetsGo(SkipType? skippedType)
         {
+            if (skippedType == null && RewardManager.NeedToDisplayRewards && !RewardManager.RewardScreenIsShowing)
+            {
+                RewardManager.ShowRewardScreen();
+                return;
+            }
+
             End(new ActivityEndedEventArgs
             {
                 DataSet = DataSet,
@@ -844,6 +852,19 @@ namespace SelvoVel
         public void RewardScreenState()
         {
             RewardManager.RewardScreenState();
+        }
+
+        /// <summary>
+        /// The student chose a museum exhibit: the activity ends, and the orchestrator starts the
+        /// reward visit when it is time for one.
+        /// </summary>
+        [State((int)RewardScreenStates.MuseumExhibitSelected)]
+        public void MuseumExhibitSelectedState()
+        {
+            if (StateManager.Interaction == FirstInteraction)
+            {
+                LetsGo();
+            }
         }
 
         #endregion
@@ -1058,6 +1079,9 @@ namespace SelvoVel
 
             _dependencies.MediaSet.Dispose();
             RecordingManager.Dispose();
+            // The time-out period and the reward screen end with the activity.
+            TimeOutManager.Stop();
+            RewardManager.Dispose();
 
             // Ends this activity's run on the shared state manager, which then waits for the next
             // activity's Start.

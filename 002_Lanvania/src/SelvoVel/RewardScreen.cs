@@ -449,7 +449,7 @@ namespace SelvoVel
         {
             _rewardInterceptor.StudentChoseToVisitRewards(e.Selection);
             // The selection goes to the interceptor before the state changes.
-            _stateManager.GoToState(-9998);
+            _stateManager.GoToState((int)RewardScreenStates.MuseumExhibitSelected);
         }
 
         #endregion

@@ -15,11 +15,13 @@ using ValneRex.UI;
 namespace SelvoVel
 {
     /// <summary>
-    /// The state value that DoRewardPresentation and ShowMuseumMenu pass to GoToState.
+    /// The state value that DoRewardPresentation and ShowMuseumMenu pass to GoToState, and the one
+    /// a chosen museum exhibit goes to.
     /// </summary>
     enum RewardScreenStates
     {
         StartScreen = -9999,
+        MuseumExhibitSelected = -9998,
     }
 
     /// <summary>

@@ -29,6 +29,7 @@ namespace Assets.Source.Framework.RewardScreen
 
         private const double ExhibitTop = 200;
         private const double ExhibitSpacing = 20;
+        private const int ExhibitZIndex = 1000;
 
         private readonly IGraphicFactory _graphicFactory;
         private readonly IAudioFactory _audioFactory;
@@ -48,7 +49,9 @@ namespace Assets.Source.Framework.RewardScreen
         }
 
         /// <summary>
-        /// The sprite the exhibits are placed on.
+        /// The sprite the exhibits are placed on while it is there. The reward screen disposes its
+        /// background before it shows the museum, and the menu's museum button has none: the
+        /// exhibits then stand on their own, above the activity as the reward screen was.
         /// </summary>
         public ISprite Parent { get; set; }
 
@@ -58,7 +61,12 @@ namespace Assets.Source.Framework.RewardScreen
         {
             foreach (var exhibit in Exhibits)
             {
-                var graphic = _graphicFactory.Create(_mediaSet, "MuseumExhibit_" + exhibit, Parent);
+                var onParent = Parent != null && !Parent.IsDisposed;
+                var graphic = _graphicFactory.Create(_mediaSet, "MuseumExhibit_" + exhibit, onParent ? Parent : null);
+                if (!onParent)
+                {
+                    graphic.ZIndex = ExhibitZIndex;
+                }
                 _stateManager.WaitFor(graphic.Download());
                 graphic.ElementVisible = false;
                 graphic.Pressed += ExhibitPressed;
@@ -73,7 +81,8 @@ namespace Assets.Source.Framework.RewardScreen
         }
 
         /// <summary>
-        /// Lays the exhibits out side by side, shows them and asks the student to choose.
+        /// Lays the exhibits out side by side, shows them, lets them be pressed and asks the student
+        /// to choose.
         /// </summary>
         public void Show()
         {
@@ -83,6 +92,7 @@ namespace Assets.Source.Framework.RewardScreen
                 graphic.X = x;
                 graphic.Y = ExhibitTop;
                 graphic.ElementVisible = true;
+                graphic.Enable();
                 x += graphic.Width + ExhibitSpacing;
             }
 

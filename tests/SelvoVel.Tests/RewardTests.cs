@@ -1,0 +1,153 @@
+using System;
+using System.Globalization;
+using SelvoVel.Framework;
+using UnityEngine;
+using UnityPlayer;
+using ValneRex.Enum;
+using ValneRex.Manager;
+using ValneRex.Primitives;
+using Xunit;
+using Zenject;
+
+namespace SelvoVel.Tests
+{
+    /// <summary>
+    /// The rewards as the player runs them: the reward screen at an activity's end, and the museum.
+    /// Sandbox awards six bits and one orange bit worth 6003 and ends. Each test leaves an empty
+    /// scene and the program's preferences as they were.
+    /// </summary>
+    public class RewardTests : IDisposable
+    {
+        /// <summary>
+        /// Twenty seconds of frames: the reward screen collects the bits itself after three.
+        /// </summary>
+        private const int MaxFrames = 600;
+        private const int RewardScreenState = -9999;
+        private const int RewardScreenFinished = 53;
+        private const int MuseumShown = 102;
+
+        private DiContainer _container;
+        private IStateManager _stateManager;
+
+        [Fact]
+        public void TheRewardScreenCollectsTheBitsAwardedAndItsLetsGoStartsTheNextActivity()
+        {
+            Load("Sandbox");
+            RunUntil(() => IsRunning("Sandbox") && _stateManager.State == RewardScreenState);
+            var activity = (Activity)_stateManager.Activity;
+            Assert.Equal(6009, activity.RewardManager.BoosterBitsEarnedInThisActivity);
+
+            RunUntil(() => _stateManager.Interaction == RewardScreenFinished);
+            Assert.Equal(6009, _container.Resolve<IStudentData>().BoosterBits);
+            var navBar = _container.Resolve<NavBar>();
+            Assert.True(navBar.IsButtonEnabled(NavBarButton.LetsGo));
+            var letsGo = navBar.GetButtonSprite(NavBarButton.LetsGo).ScreenRect;
+            Program.Click(string.Format(CultureInfo.InvariantCulture, "{0} {1}", letsGo.X + letsGo.Width / 2, letsGo.Y + letsGo.Height / 2));
+
+            RunUntil(() => IsRunning("ActivityMenu"));
+        }
+
+        /// <summary>
+        /// The lab's tests end their activity with LetsGo once their result is posted, whatever
+        /// state it is in.
+        /// </summary>
+        [Fact]
+        public void ALetsGoWhileTheRewardScreenShowsEndsTheActivity()
+        {
+            Load("Sandbox");
+            RunUntil(() => IsRunning("Sandbox") && _stateManager.State == RewardScreenState);
+
+            ((Activity)_stateManager.Activity).LetsGo();
+
+            RunUntil(() => IsRunning("ActivityMenu"));
+        }
+
+        /// <summary>
+        /// In cloud mode the menu shows its museum button, the first of its sidebar's icons. A demo
+        /// user has a reward visit earned, so the exhibit chosen is visited.
+        /// </summary>
+        [Fact]
+        public void TheMenusMuseumButtonShowsTheMuseumAndTheExhibitChosenIsVisited()
+        {
+            Load("ActivityMenu");
+            var preferences = _container.Resolve<IPreferences>();
+            preferences.SetString(PreferenceKeys.CloudSiteCode, "lab");
+            preferences.SetBoolean(PreferenceKeys.DemoActivated, true);
+            preferences.SetString(PreferenceKeys.LoggedInUser, AuthenticationManager.DemoUser);
+            // The menu takes input once its tiles are shown (state 2, interaction 6).
+            RunUntil(() => IsRunning("ActivityMenu") && _stateManager.State == 2 && _stateManager.Interaction > 6);
+
+            Program.Click("27 504");
+
+            VisitTheFirstExhibit();
+        }
+
+        /// <summary>
+        /// In cloud mode the bits Sandbox awards earn a reward visit (one each thousand), so the
+        /// reward screen shows its museum button once they are collected.
+        /// </summary>
+        [Fact]
+        public void TheBitsEarnAVisitAndTheRewardScreensMuseumButtonShowsTheMuseum()
+        {
+            Load("Sandbox");
+            _container.Resolve<IPreferences>().SetString(PreferenceKeys.CloudSiteCode, "lab");
+            RunUntil(() => IsRunning("Sandbox") && _stateManager.State == RewardScreenState && _stateManager.Interaction == RewardScreenFinished);
+
+            // The button, 62 % of its art, stands over the booster bit meter.
+            Program.Click("693 293");
+
+            VisitTheFirstExhibit();
+        }
+
+        public void Dispose()
+        {
+            if (_container != null)
+            {
+                var preferences = _container.Resolve<IPreferences>();
+                preferences.DeleteKey(PreferenceKeys.CloudSiteCode);
+                preferences.DeleteKey(PreferenceKeys.DemoActivated);
+                preferences.DeleteKey(PreferenceKeys.LoggedInUser);
+            }
+
+            foreach (var transform in UnityEngine.Object.FindObjectsOfType<Transform>())
+            {
+                if (transform != null && transform.parent == null)
+                {
+                    UnityEngine.Object.DestroyImmediate(transform.gameObject);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The museum's exhibits stand in a row from the left, AvatarCustomization first; the one
+        /// chosen ends the activity and is visited.
+        /// </summary>
+        private void VisitTheFirstExhibit()
+        {
+            RunUntil(() => _stateManager.State == RewardScreenState && _stateManager.Interaction == MuseumShown);
+            Program.Click("30 210");
+
+            RunUntil(() => IsRunning("AvatarCustomization"));
+        }
+
+        private void Load(string activity)
+        {
+            _container = Program.LoadScene("http://localhost/?activity=" + activity + "&dataset=0").GetComponent<CompositionRoot>().Container;
+            _stateManager = _container.Resolve<IStateManager>();
+        }
+
+        private bool IsRunning(string activityName)
+        {
+            return _stateManager.Activity != null && _stateManager.Activity.ActivityName == activityName;
+        }
+
+        private static void RunUntil(Func<bool> condition)
+        {
+            for (var frame = 0; !condition(); frame++)
+            {
+                Assert.True(frame < MaxFrames, "The condition did not hold within " + MaxFrames + " frames");
+                Program.RunFrame();
+            }
+        }
+    }
+}
