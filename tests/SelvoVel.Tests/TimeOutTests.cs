@@ -26,11 +26,12 @@ namespace SelvoVel.Tests
         private ITimeOutManager _timeOutManager;
 
         [Fact]
-        public void AnIdleWaitReplaysTheLastInstructionAndFromTheThirdPausesBehindTheTeacherScreen()
+        public void AnIdleWaitReplaysTheLastInstructionAndFromTheThirdShowsTheTeacherScreen()
         {
             var container = Load();
             var audioManager = container.Resolve<IAudioManager>();
-            var pauseManager = container.Resolve<IPauseManager>();
+            var teacherScreenPressed = 0;
+            _timeOutManager.TimeOutScreenClicked += (s, e) => teacherScreenPressed++;
             var replays = new List<AudioSequence>();
             audioManager.AudioSequenceStarted += (s, e) =>
             {
@@ -43,15 +44,13 @@ namespace SelvoVel.Tests
             TimeOut();
             TimeOut();
             Assert.Equal(new[] { audioManager.GetLastInstruction(), audioManager.GetLastInstruction() }, replays);
-            Assert.False(pauseManager.IsPaused);
 
             TimeOut();
             Assert.Equal(2, replays.Count);
-            Assert.True(pauseManager.IsPaused);
 
-            // The teacher time-out screen covers the stage; a press on it resumes and replays.
+            // The teacher time-out screen covers the stage; a press on it closes it and replays.
             Program.Click("400 300");
-            Assert.False(pauseManager.IsPaused);
+            Assert.Equal(1, teacherScreenPressed);
             Assert.Equal(3, replays.Count);
         }
 

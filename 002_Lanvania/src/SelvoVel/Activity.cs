@@ -922,8 +922,9 @@ namespace SelvoVel
         }
 
         /// <summary>
-        /// The first time-outs replay the last instruction; from the third on the activity pauses
-        /// behind the teacher time-out screen.
+        /// The first time-outs replay the last instruction; from the third on the teacher time-out
+        /// screen covers the activity, which pauses what it needs to itself (LetterShapesAndSounds
+        /// its timers) until the screen is pressed away.
         /// </summary>
         public virtual void TimedOut(int timedOutTimes)
         {
@@ -933,7 +934,6 @@ namespace SelvoVel
             }
             else
             {
-                PauseManager.Pause();
                 TimeOutManager.ShowTeacherTimeOutScreen(ContentLevel);
             }
         }
