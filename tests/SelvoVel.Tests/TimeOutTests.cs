@@ -54,21 +54,29 @@ namespace SelvoVel.Tests
             Assert.Equal(3, replays.Count);
         }
 
+        /// <summary>
+        /// The first activity ends behind its teacher time-out screen, its time-out running.
+        /// </summary>
         [Fact]
-        public void TheNextActivityTimesOutTooAfterOneEndedWaitingForInput()
+        public void TheTimeOutEndsWithTheActivityAndTheNextOneTimesOutAfresh()
         {
             Load();
-            // Its instruction over, the first activity's time-out period runs when it ends.
-            RunUntil(() => !_timeOutManager.IsPaused());
+            TimeOut();
+            TimeOut();
+            TimeOut();
             var first = _stateManager.Activity;
             ((Activity)first).LetsGo("CongratulationsScreen");
             RunUntil(() => _stateManager.Activity != first && WaitsForInput());
-            var timedOut = 0;
-            _timeOutManager.TimedOut += (s, e) => timedOut++;
+            var timedOut = new List<int>();
+            _timeOutManager.TimedOut += (s, e) => timedOut.Add(e.Times);
+            var teacherScreenPressed = 0;
+            _timeOutManager.TimeOutScreenClicked += (s, e) => teacherScreenPressed++;
 
             TimeOut();
+            Program.Click("400 300");
 
-            Assert.Equal(1, timedOut);
+            Assert.Equal(new[] { 1 }, timedOut);
+            Assert.Equal(0, teacherScreenPressed);
         }
 
         public void Dispose()

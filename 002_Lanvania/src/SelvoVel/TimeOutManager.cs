@@ -136,11 +136,18 @@ namespace SelvoVel
 			_timer.Start();
 		}
 
+		/// <summary>
+		/// The teacher time-out screen belongs to the period and goes with it, so it does not outlast
+		/// the activity that timed out.
+		/// </summary>
 		public void Stop()
 		{
 			_isStarted = false;
 			_timedOutTimes = 0;
             _timer.Stop();
+			TeacherTimeOutScreen.Visible = false;
+			TeacherTimeOutScreenL1.Visible = false;
+			TeacherTimeOutScreenL1.Disable();
 		}
 
 	    public void Resume()
