@@ -711,10 +711,18 @@ namespace SelvoVel
         }
 
         /// <summary>
-        /// Ends the activity; skippedType tells how it was skipped, or is null for a normal end.
+        /// Ends the activity; skippedType tells how it was skipped, or is null for a normal end. A
+        /// normal end with rewards to display shows the reward screen first (its states run as
+        /// state -9999); the next LetsGo, its Let's Go, ends the activity.
         /// </summary>
         public virtual void LetsGo(SkipType? skippedType)
         {
+            if (skippedType == null && RewardManager.NeedToDisplayRewards && !RewardManager.RewardScreenIsShowing)
+            {
+                RewardManager.ShowRewardScreen();
+                return;
+            }
+
             End(new ActivityEndedEventArgs
             {
                 DataSet = DataSet,
@@ -858,6 +866,19 @@ namespace SelvoVel
             RewardManager.RewardScreenState();
         }
 
+        /// <summary>
+        /// The student chose a museum exhibit: the activity ends, and the orchestrator starts the
+        /// reward visit when it is time for one.
+        /// </summary>
+        [State((int)RewardScreenStates.MuseumExhibitSelected)]
+        public void MuseumExhibitSelectedState()
+        {
+            if (StateManager.Interaction == FirstInteraction)
+            {
+                LetsGo();
+            }
+        }
+
         #endregion
 
         #region Hooks
@@ -913,8 +934,9 @@ namespace SelvoVel
         }
 
         /// <summary>
-        /// The first time-outs replay the last instruction; from the third on the activity pauses
-        /// behind the teacher time-out screen.
+        /// The first time-outs replay the last instruction; from the third on the teacher time-out
+        /// screen covers the activity, which pauses what it needs to itself (LetterShapesAndSounds
+        /// its timers) until the screen is pressed away.
         /// </summary>
         public virtual void TimedOut(int timedOutTimes)
         {
@@ -924,7 +946,6 @@ namespace SelvoVel
             }
             else
             {
-                PauseManager.Pause();
                 TimeOutManager.ShowTeacherTimeOutScreen(ContentLevel);
             }
         }
@@ -1070,6 +1091,9 @@ namespace SelvoVel
 
             _dependencies.MediaSet.Dispose();
             RecordingManager.Dispose();
+            // The time-out period and the reward screen end with the activity.
+            TimeOutManager.Stop();
+            RewardManager.Dispose();
 
             // Ends this activity's run on the shared state manager, which then waits for the next
             // activity's Start.
