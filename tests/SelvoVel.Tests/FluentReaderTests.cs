@@ -93,7 +93,8 @@ namespace SelvoVel.Tests
             WithAutomationInput((input, envelope) =>
             {
                 envelope.Pressed += (s, e) => pressed++;
-                Press(input, new Point(700, 400));
+                // Right of the stage, where no sprite lies (other tests of the host leave theirs).
+                Press(input, new Point(900, 400));
                 Press(input, new Point(610, 110));
                 Release(input);
             });
