@@ -449,7 +449,7 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
             DisableCheckMark();
             if (InForceCorrectMode)
             {
-                EndForceCorrectMode(LastSelectedAssessmentItem);
+                EndForceCorrectMode(LastSelectedAssessmentItem, true);
                 return;
             }
 
@@ -956,6 +956,15 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
         /// </summary>
         public void EndForceCorrectMode(IAssessmentItem item = null)
         {
+            EndForceCorrectMode(item, false);
+        }
+
+        /// <summary>
+        /// As above; finishComponent tells the listeners that the answer which ends the mode
+        /// finishes the component too (the last ball of Sort Court put in its basket).
+        /// </summary>
+        private void EndForceCorrectMode(IAssessmentItem item, bool finishComponent)
+        {
             var option = item as IDragAndDropOption;
             if (option != null && option.TargetID != null && option.SelectedTargetID != option.TargetID && ShouldAutoPlaceOptionsOnTargets())
             {
@@ -977,7 +986,8 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
             {
                 CorrectItems = items,
                 CorrectSkills = new List<string>(),
-                IncorrectAttempts = IncorrectAttempts
+                IncorrectAttempts = IncorrectAttempts,
+                FinishComponent = finishComponent
             });
         }
 
