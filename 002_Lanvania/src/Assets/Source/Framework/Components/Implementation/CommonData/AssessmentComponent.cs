@@ -257,7 +257,8 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
         public string ForceCorrectOptionId { get; set; }
 
         /// <summary>
-        /// How many submissions were wrong.
+        /// How many submissions were wrong; with each option a question of its own, since the last
+        /// option answered right (the next one starts afresh: its first wrong answer gets the help).
         /// </summary>
         public int IncorrectAttempts { get; private set; }
 
@@ -437,6 +438,10 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
             }
 
             _correctSubmitted.RaiseEvent(this, args);
+            if (EachOptionAsQuestion)
+            {
+                IncorrectAttempts = 0;
+            }
         }
 
         /// <summary>
@@ -989,6 +994,10 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
                 IncorrectAttempts = IncorrectAttempts,
                 FinishComponent = finishComponent
             });
+            if (EachOptionAsQuestion)
+            {
+                IncorrectAttempts = 0;
+            }
         }
 
         /// <summary>
