@@ -257,7 +257,8 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
         public string ForceCorrectOptionId { get; set; }
 
         /// <summary>
-        /// How many submissions were wrong.
+        /// How many submissions were wrong; with each option a question of its own, since the last
+        /// option answered right (the next one starts afresh: its first wrong answer gets the help).
         /// </summary>
         public int IncorrectAttempts { get; private set; }
 
@@ -437,6 +438,10 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
             }
 
             _correctSubmitted.RaiseEvent(this, args);
+            if (EachOptionAsQuestion)
+            {
+                IncorrectAttempts = 0;
+            }
         }
 
         /// <summary>
@@ -449,7 +454,7 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
             DisableCheckMark();
             if (InForceCorrectMode)
             {
-                EndForceCorrectMode(LastSelectedAssessmentItem);
+                EndForceCorrectMode(LastSelectedAssessmentItem, true);
                 return;
             }
 
@@ -956,6 +961,15 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
         /// </summary>
         public void EndForceCorrectMode(IAssessmentItem item = null)
         {
+            EndForceCorrectMode(item, false);
+        }
+
+        /// <summary>
+        /// As above; finishComponent tells the listeners that the answer which ends the mode
+        /// finishes the component too (the last ball of Sort Court put in its basket).
+        /// </summary>
+        private void EndForceCorrectMode(IAssessmentItem item, bool finishComponent)
+        {
             var option = item as IDragAndDropOption;
             if (option != null && option.TargetID != null && option.SelectedTargetID != option.TargetID && ShouldAutoPlaceOptionsOnTargets())
             {
@@ -977,8 +991,13 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
             {
                 CorrectItems = items,
                 CorrectSkills = new List<string>(),
-                IncorrectAttempts = IncorrectAttempts
+                IncorrectAttempts = IncorrectAttempts,
+                FinishComponent = finishComponent
             });
+            if (EachOptionAsQuestion)
+            {
+                IncorrectAttempts = 0;
+            }
         }
 
         /// <summary>
