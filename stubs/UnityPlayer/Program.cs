@@ -2,7 +2,9 @@
 // ClientInstaller and CompositionRoot), which get Awake as they are added, then runs one frame after another (Start
 // comes with the first) until the program calls Application.Quit or standard input ends. Its argument is the launch URL,
 // Application.absoluteURL. Each line "x y" of standard input is a click of the left mouse button at that point of the
-// 800 by 600 window, counted from its top left; a line "type <text>" types the text into the focused field and presses Enter.
+// 800 by 600 window, counted from its top left; a line "drag x1 y1 x2 y2" holds the button down at the first point, moves
+// the mouse to the second over a few frames and lets it go there; a line "type <text>" types the text into the focused
+// field and presses Enter.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -17,6 +19,11 @@ namespace UnityPlayer
     public static class Program
     {
         private const float FrameSeconds = 1f / 30f;
+
+        /// <summary>
+        /// The frames a drag takes to move the mouse from its first point to its second.
+        /// </summary>
+        private const int DragFrames = 5;
 
         /// <summary>
         /// Unity's longest frame: a slower one advances the game's time by this much only.
@@ -50,6 +57,10 @@ namespace UnityPlayer
                     if (line.StartsWith("type ", StringComparison.Ordinal))
                     {
                         Type(line.Substring(5));
+                    }
+                    else if (line.StartsWith("drag ", StringComparison.Ordinal))
+                    {
+                        Drag(line.Substring(5));
                     }
                     else
                     {
@@ -92,20 +103,68 @@ namespace UnityPlayer
         /// </summary>
         public static void Click(string line)
         {
-            var parts = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            float x, y;
-            if (parts.Length != 2 || !float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
-                || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+            var numbers = Numbers(line);
+            if (numbers == null || numbers.Length != 2)
             {
                 return;
             }
 
-            // Unity counts the mouse position from the bottom left.
-            PlayerLoop.SetMousePosition(new Vector3(x, Screen.height - y, 0f));
+            MoveMouse(numbers[0], numbers[1]);
             PlayerLoop.SetMouseButton(0, true);
             RunFrame();
             PlayerLoop.SetMouseButton(0, false);
             RunFrame();
+        }
+
+        /// <summary>
+        /// Holds the button down for a frame at the first point, moves the mouse to the second
+        /// over a few frames with the button held, then lets it go there for a frame. A line that
+        /// is not four numbers is ignored.
+        /// </summary>
+        public static void Drag(string line)
+        {
+            var numbers = Numbers(line);
+            if (numbers == null || numbers.Length != 4)
+            {
+                return;
+            }
+
+            MoveMouse(numbers[0], numbers[1]);
+            PlayerLoop.SetMouseButton(0, true);
+            RunFrame();
+            for (var frame = 1; frame <= DragFrames; frame++)
+            {
+                MoveMouse(numbers[0] + (numbers[2] - numbers[0]) * frame / DragFrames, numbers[1] + (numbers[3] - numbers[1]) * frame / DragFrames);
+                RunFrame();
+            }
+            PlayerLoop.SetMouseButton(0, false);
+            RunFrame();
+        }
+
+        /// <summary>
+        /// The line's numbers, or null if one of its words is not a number.
+        /// </summary>
+        private static float[] Numbers(string line)
+        {
+            var parts = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            var numbers = new float[parts.Length];
+            for (var i = 0; i < parts.Length; i++)
+            {
+                if (!float.TryParse(parts[i], NumberStyles.Float, CultureInfo.InvariantCulture, out numbers[i]))
+                {
+                    return null;
+                }
+            }
+            return numbers;
+        }
+
+        /// <summary>
+        /// Puts the mouse at the point of the window, counted from its top left.
+        /// </summary>
+        private static void MoveMouse(float x, float y)
+        {
+            // Unity counts the mouse position from the bottom left.
+            PlayerLoop.SetMousePosition(new Vector3(x, Screen.height - y, 0f));
         }
 
         /// <summary>
