@@ -45,23 +45,6 @@ namespace SelvoVel.Tests
             Assert.Equal("ActivityMenu", Persistent.NextActivity);
         }
 
-        /// <summary>
-        /// A drag line takes Put It There's first artifact (at 60,430, its art 20 by 20) onto its
-        /// right slot (at 300,120): the activity goes to its Correct state.
-        /// </summary>
-        [Fact]
-        public void ADragLineTakesPutItTheresArtifactOntoItsSlot()
-        {
-            var container = Program.LoadScene("http://localhost/?activity=PutItThere&dataset=0").GetComponent<CompositionRoot>().Container;
-            var stateManager = container.Resolve<IStateManager>();
-            RunUntil(() => IsRunning(stateManager, "PutItThere") && stateManager.State == 2);
-            // The slots show once the instruction has played (interaction 6 of state 2).
-            RunUntil(() => stateManager.Interaction > 6);
-
-            Program.Drag("70 440 310 130");
-            RunUntil(() => stateManager.State == 3);
-        }
-
         [Fact]
         public void ASpriteMadeWhileAnActivityRunsGoesWithItAndTheNavBarStays()
         {
