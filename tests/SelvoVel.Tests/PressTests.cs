@@ -1,5 +1,6 @@
 using QuaviTix;
 using ValneRex.Enum;
+using ValneRex.Sprites;
 using Xunit;
 
 namespace SelvoVel.Tests
@@ -58,6 +59,33 @@ namespace SelvoVel.Tests
                 var onBox = new Point(box.ScreenX + 10, box.ScreenY + 10);
                 Assert.False(question.IsClickable && question.HitTest(onBox));
                 _host.Click(new Point(box.ScreenX + box.Width + 10, box.ScreenY + 10));
+                Assert.Equal(1, pressed);
+            }
+        }
+
+        /// <summary>
+        /// ComicTalk enables its character's outline and listens on it; the outline's highlight
+        /// overlay is never enabled. Shown while the outline is highlighted, the overlay takes a
+        /// press (the automation finds its click point) and the outline is pressed with it.
+        /// </summary>
+        [Fact]
+        public void APressOnAShownHighlightOverlayIsItsGraphicsPress()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var outline = activity.InitializeGraphic("character_outline");
+                var overlay = activity.InitializeGraphic("character_outline_hi");
+                outline.HighlightSprite = overlay;
+                overlay.Location = new Point(40, 0);
+                outline.Enable();
+                activity.EnableUserInput();
+                var pressed = 0;
+                outline.Pressed += (s, e) => pressed++;
+                _host.Frames(2);
+
+                Assert.False(overlay.IsClickable);
+                outline.Highlight();
+                _host.Click(new Point(overlay.ScreenX + 5, overlay.ScreenY + 5));
                 Assert.Equal(1, pressed);
             }
         }

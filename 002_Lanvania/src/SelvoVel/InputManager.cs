@@ -14,12 +14,12 @@ namespace SelvoVel
 {
     /// <summary>
     /// Brings the presses of the input controller to the sprites. A press goes to the topmost
-    /// sprite under it that takes presses (enabled and shown, or a text in a sprite that takes
-    /// them, which brings that sprite the press too), and on to the ones below while the one above
-    /// passes its events through; those sprites then get the moves and the end of that
-    /// press, and the end raises Pressed on a sprite it ends over. Sprites get presses only while
-    /// user input is enabled; the manager's own events are raised for every press, with the
-    /// sprites under the point.
+    /// sprite under it that takes presses (enabled and shown, or a text or highlight overlay of a
+    /// sprite that takes them, which brings that sprite the press too), and on to the ones below
+    /// while the one above passes its events through; those sprites then get the moves and the
+    /// end of that press, and the end raises Pressed on a sprite it ends over. Sprites get
+    /// presses only while user input is enabled; the manager's own events are raised for every
+    /// press, with the sprites under the point.
     /// </summary>
     public class InputManager : IInputManager
     {
@@ -201,7 +201,7 @@ namespace SelvoVel
 
         /// <summary>
         /// The topmost sprite, and those below it for as long as each one above passes its events
-        /// through; a text that takes its parent's presses brings the parent with it.
+        /// through; a text or overlay that takes a sprite's presses brings that sprite with it.
         /// </summary>
         private static List<ISprite> Targets(ISprite[] spritesUnderPoint)
         {
@@ -213,9 +213,9 @@ namespace SelvoVel
                     targets.Add(sprite);
                 }
                 var part = sprite as Sprite;
-                if (part != null && part.TakesPressesForParent && !targets.Contains(part.ParentSprite))
+                if (part != null && part.TakesPressesForParent && !targets.Contains(part.PressOwner))
                 {
-                    targets.Add(part.ParentSprite);
+                    targets.Add(part.PressOwner);
                 }
                 if (!sprite.PassthroughEvents)
                 {

@@ -194,11 +194,13 @@ namespace SelvoVel.Sprites
             {
                 // An overlay gets the same z-index. It is moved to this graphic's location only if
                 // it has no parent. Its visibility follows the current highlight state, so
-                // assigning one while highlighted shows it immediately.
+                // assigning one while highlighted shows it immediately. Shown, it takes this
+                // graphic's presses.
                 _highlightSprite = value;
                 if (_highlightSprite != null)
                 {
                     _highlightSprite.ZIndex = ZIndex;
+                    ((Sprite)_highlightSprite).HighlightedGraphic = this;
 
                     if (_highlightSprite.ParentSprite == null)
                     {

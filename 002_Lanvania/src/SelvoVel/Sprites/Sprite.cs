@@ -499,7 +499,8 @@ namespace SelvoVel.Sprites
         public bool PassthroughEvents { get; set; }
 
         /// <summary>
-        /// Takes presses: enabled and shown, or a text shown in a sprite that takes presses.
+        /// Takes presses: enabled and shown, or a text or highlight overlay shown for a sprite that
+        /// takes presses.
         /// </summary>
         public bool IsClickable
         {
@@ -510,12 +511,27 @@ namespace SelvoVel.Sprites
         /// A text not enabled itself is part of the sprite it lies in: while that sprite takes
         /// presses, the text takes them on its characters beyond the sprite's own art and hands
         /// them on to it (StopTheTimeBugs' question in its box); on the art the sprite takes them
-        /// itself (SpellBall's ball under its letter).
+        /// itself (SpellBall's ball under its letter). A highlight overlay not enabled itself takes
+        /// the presses of the graphic it highlights the same way, wherever it is shown (ComicTalk's
+        /// character outline, highlighted by its instruction).
         /// </summary>
         public bool TakesPressesForParent
         {
-            get { return !IsEnabled && this is IText && ParentSprite != null && ParentSprite.IsClickable; }
+            get { return !IsEnabled && PressOwner != null && PressOwner.IsClickable; }
         }
+
+        /// <summary>
+        /// The sprite a press on this one goes to as well: a text's parent, an overlay's graphic.
+        /// </summary>
+        public ISprite PressOwner
+        {
+            get { return this is IText ? ParentSprite : HighlightedGraphic; }
+        }
+
+        /// <summary>
+        /// The graphic whose HighlightSprite this sprite is.
+        /// </summary>
+        public ISprite HighlightedGraphic { get; set; }
 
         public virtual void Enable()
         {
@@ -632,11 +648,11 @@ namespace SelvoVel.Sprites
         }
 
         /// <summary>
-        /// The point is on the sprite or on a text of it that takes its presses.
+        /// The point is on the sprite or on a text or overlay of it that takes its presses.
         /// </summary>
         private bool IsPressedAt(Point point)
         {
-            return HitTest(point) || _children.OfType<Sprite>().Any(child => child.TakesPressesForParent && child.HitTest(point));
+            return HitTest(point) || _layoutManager.Sprites.OfType<Sprite>().Any(part => part.PressOwner == this && part.TakesPressesForParent && part.HitTest(point));
         }
 
         private static double Clamp(double value, double min, double max)
