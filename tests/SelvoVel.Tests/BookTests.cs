@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
 using ValneRex.Components;
+using ValneRex.Manager;
 using SelvoVel.DecodableBooks;
 using ValneRex.Static;
 using Xunit;
@@ -43,6 +44,65 @@ namespace SelvoVel.Tests
                     }
 
                     Assert.Equal(pageState, activity.StateManager.State);
+                }
+            }
+            finally
+            {
+                Persistent.ActivitySpecific = null;
+            }
+        }
+
+        /// <summary>
+        /// In record mode the child presses Record on the first page and Stop once the page's
+        /// minimum time has passed: the microphone hands RecordingManager the recording, the
+        /// play-back state plays it back, and the page curl then turns to page 2. The buttons and
+        /// the curl are pressed through their own events, as other tests of the host leave sprites
+        /// over them.
+        /// </summary>
+        [Fact]
+        public void ADecodableBookPlaysBackThePageRecordedAndTurnsToTheNext()
+        {
+            Persistent.ActivitySpecific = new Dictionary<string, string> { { "Mode", "Record" } };
+            try
+            {
+                using (var activity = _host.Start("DecodableBooks", 1))
+                {
+                    var end = DateTime.Now.AddSeconds(30);
+                    while (!(activity.StateManager.State == DecodableBooks.DecodableBooks.REC_STATE_DISPLAY_PAGE && activity.StateManager.Interaction > 4) && DateTime.Now < end)
+                    {
+                        _host.Frames(1);
+                        Thread.Sleep(5);
+                    }
+
+                    var panel = (RecordButtonPanel)typeof(DecodableBooks.DecodableBooks).GetField("_buttonPanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
+                    panel.Record.Button.FirePressEnded(panel.Record.Button, new PressEventArgs());
+                    end = DateTime.Now.AddSeconds(3);
+                    while (DateTime.Now < end)
+                    {
+                        _host.Frames(1);
+                        Thread.Sleep(5);
+                    }
+                    panel.Stop.Button.FirePressEnded(panel.Stop.Button, new PressEventArgs());
+                    end = DateTime.Now.AddSeconds(30);
+                    while (!(activity.StateManager.State == DecodableBooks.DecodableBooks.REC_STATE_PLAY_BACK && activity.StateManager.Interaction > 10) && DateTime.Now < end)
+                    {
+                        _host.Frames(1);
+                        Thread.Sleep(5);
+                    }
+
+                    Assert.Equal(DecodableBooks.DecodableBooks.REC_STATE_PLAY_BACK, activity.StateManager.State);
+                    Assert.True(activity.StateManager.Interaction > 10);
+                    var book = (IBook)typeof(DecodableBooks.DecodableBooks).GetField("Book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
+                    book.ForwardPageTurnIndicatorGraphic.FirePressed(book.ForwardPageTurnIndicatorGraphic, new PressEventArgs());
+                    end = DateTime.Now.AddSeconds(30);
+                    while (!(activity.StateManager.State == DecodableBooks.DecodableBooks.REC_STATE_DISPLAY_PAGE && book.CurrentPage == 2) && DateTime.Now < end)
+                    {
+                        _host.Frames(1);
+                        Thread.Sleep(5);
+                    }
+
+                    Assert.Equal(2, book.CurrentPage);
+                    Assert.Equal(DecodableBooks.DecodableBooks.REC_STATE_DISPLAY_PAGE, activity.StateManager.State);
                 }
             }
             finally
