@@ -61,5 +61,42 @@ namespace SelvoVel.Tests
                 Assert.Equal(1, pressed);
             }
         }
+
+        /// <summary>
+        /// A text takes presses on its whole box as the code widened it (the table of contents'
+        /// page numbers, x4); on the art of an enabled sprite it lies in only on its characters, so
+        /// the sprite stays pressable around them (LetsBounce's card under its word).
+        /// </summary>
+        [Fact]
+        public void ATextTakesPressesOnItsWidenedBoxButLeavesItsSpritesArtToIt()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var number = activity.InitializeText("4", 20.0);
+                number.Location = new Point(300, 200);
+                number.Width *= 4;
+                number.ZIndex = 1000;
+                number.Enable();
+                var card = activity.InitializeGraphic("card");
+                card.Resize(100, 100);
+                card.Location = new Point(100, 300);
+                card.ZIndex = 1000;
+                card.Enable();
+                var word = activity.InitializeText("b", card);
+                word.Width = card.Width;
+                word.Height = card.Height;
+                word.Center();
+                word.Enable();
+                var pressed = 0;
+                number.Pressed += (s, e) => pressed++;
+                word.Pressed += (s, e) => pressed += 10;
+                _host.Frames(2);
+
+                _host.Click(new Point(number.ScreenX + number.Width * 0.75, 210));
+                _host.Click(new Point(card.ScreenX + 5, card.ScreenY + 5));
+
+                Assert.Equal(1, pressed);
+            }
+        }
     }
 }

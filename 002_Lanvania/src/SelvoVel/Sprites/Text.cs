@@ -64,7 +64,7 @@ namespace SelvoVel.Sprites
             _rectangleFactory = rectangleFactory;
             _color = new Color(0, 0, 0);
 
-            PressEventRegionType = TextPressEventRegionType.Sprite;
+            PressEventRegionType = TextPressEventRegionType.FullRegion;
             this.SetHighlightEffectToDefault();
             this.SetGrayEffectToDefault();
             SetDefaultBlinkAction();
@@ -1195,8 +1195,11 @@ namespace SelvoVel.Sprites
         }
 
         /// <summary>
-        /// With the Sprite region only the characters take presses; with FullRegion the whole box.
-        /// A text that takes its parent's presses leaves the parent's own art to the parent.
+        /// With the Sprite region only the characters take presses; with FullRegion (the default)
+        /// the whole box as the code sized or widened it (the table of contents' page numbers),
+        /// but on the art of an enabled sprite the text lies in only the characters (LetsBounce's
+        /// card under its word). A text that takes its parent's presses leaves the parent's own
+        /// art to the parent; a disabled word takes none.
         /// </summary>
         public override bool HitTest(Point point)
         {
@@ -1205,16 +1208,16 @@ namespace SelvoVel.Sprites
                 return false;
             }
 
-            if (PressEventRegionType == TextPressEventRegionType.FullRegion)
-            {
-                return true;
-            }
-
             var relative = new Point(point.X - ScreenX, point.Y - ScreenY);
             var index = ConvertLocationToCharacterPosition(relative);
             if (index >= 0 && _marks[index].Disabled && CharacterRect(index).Contains(relative))
             {
                 return false;
+            }
+
+            if (PressEventRegionType == TextPressEventRegionType.FullRegion && !(ParentSprite != null && ParentSprite.IsClickable && ParentSprite.HitTest(point)))
+            {
+                return true;
             }
 
             for (int line = 0; line < _lineWidths.Count; line++)
