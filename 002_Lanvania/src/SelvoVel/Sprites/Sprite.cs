@@ -509,7 +509,7 @@ namespace SelvoVel.Sprites
 
         /// <summary>
         /// A text not enabled itself is part of the sprite it lies in: while that sprite takes
-        /// presses, the text takes them on its characters beyond the sprite's own art and hands
+        /// presses, the text takes them on its press region beyond the sprite's own art and hands
         /// them on to it (StopTheTimeBugs' question in its box); on the art the sprite takes them
         /// itself (SpellBall's ball under its letter). A highlight overlay not enabled itself takes
         /// the presses of the graphic it highlights the same way, wherever it is shown (ComicTalk's
