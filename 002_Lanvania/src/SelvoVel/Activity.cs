@@ -97,6 +97,7 @@ namespace SelvoVel
         public void StartActivityProcessing()
         {
             StateManager.Activity = this;
+            ((AudioManager)AudioManager).MediaSet = MediaSet;
 
             AudioManager.AudioStarted += AudioManager_AudioStarted;
             AudioManager.AudioStopped += AudioManager_AudioStopped;

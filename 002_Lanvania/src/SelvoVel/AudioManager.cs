@@ -24,7 +24,7 @@ namespace SelvoVel
     /// </summary>
     public class AudioManager : ComponentBase, IAudioManager
     {
-        private readonly IMediaSet _mediaSet;
+        private IMediaSet _mediaSet;
         private readonly IAudioFactory _audioFactory;
         private readonly MediaElementLoaderFactory _mediaElementLoaderFactory;
         private readonly ISoundChannelFactory _soundChannelFactory;
@@ -68,6 +68,15 @@ namespace SelvoVel
         }
 
         public bool IsFinished { get; set; }
+
+        /// <summary>
+        /// The media set that audio played by name is looked up in: the running activity's, where
+        /// its RecordingManager files its recordings.
+        /// </summary>
+        public IMediaSet MediaSet
+        {
+            set { _mediaSet = value; }
+        }
 
         #region Play
 

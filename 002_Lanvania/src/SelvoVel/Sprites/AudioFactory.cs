@@ -46,11 +46,15 @@ namespace SelvoVel.Sprites
             return new Audio(soundChannel, mediaName);
         }
 
+        /// <summary>
+        /// Sound effects and recordings (RecordingManager files them so) have no language.
+        /// </summary>
         private static Language? GetLanguage(AudioType audioType)
         {
             switch (audioType)
             {
                 case AudioType.Sfx:
+                case AudioType.Recording:
                     return null;
                 case AudioType.L1:
                 case AudioType.L1Fade:
