@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading;
 using ValneRex.Components;
 using ValneRex.Manager;
+using ValneRex.Media;
 using SelvoVel.DecodableBooks;
 using ValneRex.Static;
 using Xunit;
@@ -55,9 +56,9 @@ namespace SelvoVel.Tests
         /// <summary>
         /// In record mode the child presses Record on the first page and Stop once the page's
         /// minimum time has passed: the microphone hands RecordingManager the recording, the
-        /// play-back state plays it back, and the page curl then turns to page 2. The buttons and
-        /// the curl are pressed through their own events, as other tests of the host leave sprites
-        /// over them.
+        /// play-back state plays that recording back (not a stub), and the page curl then turns to
+        /// page 2. The buttons and the curl are pressed through their own events, as other tests of
+        /// the host leave sprites over them.
         /// </summary>
         [Fact]
         public void ADecodableBookPlaysBackThePageRecordedAndTurnsToTheNext()
@@ -74,6 +75,8 @@ namespace SelvoVel.Tests
                         Thread.Sleep(5);
                     }
 
+                    AudioRecord playedBack = null;
+                    activity.AudioManager.AudioStarted += (s, e) => playedBack = e.AudioRecord.Name.StartsWith(RecordingManager.RecordingPrefix) ? e.AudioRecord : playedBack;
                     var panel = (RecordButtonPanel)typeof(DecodableBooks.DecodableBooks).GetField("_buttonPanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
                     panel.Record.Button.FirePressEnded(panel.Record.Button, new PressEventArgs());
                     end = DateTime.Now.AddSeconds(3);
@@ -92,6 +95,7 @@ namespace SelvoVel.Tests
 
                     Assert.Equal(DecodableBooks.DecodableBooks.REC_STATE_PLAY_BACK, activity.StateManager.State);
                     Assert.True(activity.StateManager.Interaction > 10);
+                    Assert.False(playedBack.IsStubbed);
                     var book = (IBook)typeof(DecodableBooks.DecodableBooks).GetField("Book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
                     book.ForwardPageTurnIndicatorGraphic.FirePressed(book.ForwardPageTurnIndicatorGraphic, new PressEventArgs());
                     end = DateTime.Now.AddSeconds(30);
