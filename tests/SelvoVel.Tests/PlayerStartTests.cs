@@ -33,11 +33,11 @@ namespace SelvoVel.Tests
             RunUntil(() => IsRunning(stateManager, "EndOfProduct") && stateManager.State == 1);
             // The nav bar is made once the global media has loaded.
             var navBar = container.Resolve<NavBar>();
-            RunUntil(() => navBar.IsButtonEnabled(NavBarButton.Check));
+            RunUntil(() => navBar.IsButtonEnabled(NavBarButton.LetsGo));
             var ended = 0;
             stateManager.Activity.Ended += (s, e) => ended++;
 
-            var check = navBar.GetButtonSprite(NavBarButton.Check).ScreenRect;
+            var check = navBar.GetButtonSprite(NavBarButton.LetsGo).ScreenRect;
             Program.Click(string.Format(CultureInfo.InvariantCulture, "{0} {1}", check.X + check.Width / 2, check.Y + check.Height / 2));
             RunUntil(() => IsRunning(stateManager, "ActivityMenu"));
 
@@ -52,9 +52,9 @@ namespace SelvoVel.Tests
             var stateManager = container.Resolve<IStateManager>();
             RunUntil(() => IsRunning(stateManager, "EndOfProduct") && stateManager.State == 1);
             var navBar = container.Resolve<NavBar>();
-            RunUntil(() => navBar.IsButtonEnabled(NavBarButton.Check));
+            RunUntil(() => navBar.IsButtonEnabled(NavBarButton.LetsGo));
             var leftOver = container.Resolve<IFactory>().RectangleFactory.Create(null);
-            var check = navBar.GetButtonSprite(NavBarButton.Check);
+            var check = navBar.GetButtonSprite(NavBarButton.LetsGo);
             Program.Click(string.Format(CultureInfo.InvariantCulture, "{0} {1}", check.ScreenX + check.Width / 2, check.ScreenY + check.Height / 2));
             RunUntil(() => IsRunning(stateManager, "ActivityMenu"));
             Assert.True(leftOver.IsDisposed);

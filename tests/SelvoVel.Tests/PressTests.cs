@@ -23,14 +23,14 @@ namespace SelvoVel.Tests
                 var ended = 0;
                 activity.Ended += (s, e) => ended++;
                 _host.Frames(2);
-                var check = activity.NavBar.GetButtonSprite(NavBarButton.Check);
+                var check = activity.NavBar.GetButtonSprite(NavBarButton.LetsGo);
                 var centre = new Point(check.ScreenX + check.Width / 2, check.ScreenY + check.Height / 2);
 
-                activity.NavBar.DisableButton(NavBarButton.Check);
+                activity.NavBar.DisableButton(NavBarButton.LetsGo);
                 _host.Click(centre);
                 Assert.Equal(0, ended);
 
-                activity.NavBar.EnableButton(NavBarButton.Check);
+                activity.NavBar.EnableButton(NavBarButton.LetsGo);
                 _host.Click(centre);
                 Assert.Equal(1, ended);
             }

@@ -32,7 +32,7 @@ namespace SelvoVel.Tests
                 // 0 made the background, 1 set up the nav bar, from 2 on it repeats.
                 Assert.Equal(new[] { 1, 2, 2, 2 }, interactions);
                 Assert.Equal(1, activity.StateManager.State);
-                Assert.True(activity.NavBar.IsButtonEnabled(NavBarButton.Check));
+                Assert.True(activity.NavBar.IsButtonEnabled(NavBarButton.LetsGo));
             }
         }
 

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using SelvoVel.Sprites;
 using QuaviTix;
 using QuaviTix.Extensions;
@@ -110,9 +112,13 @@ namespace SelvoVel
 
         #region Buttons
 
+        /// <summary>
+        /// Named after the button's first name in NavBarButton: its other names (Forward, Skip, ...)
+        /// have the same value, and the value's ToString may give any of them.
+        /// </summary>
         protected string BuildGraphicName(NavBarButton button)
         {
-            return "NavBar_" + button;
+            return "NavBar_" + typeof(NavBarButton).GetFields(BindingFlags.Public | BindingFlags.Static).First(f => (NavBarButton)f.GetValue(null) == button).Name;
         }
 
         protected string BuildHighlightedGraphicName(NavBarButton button)
@@ -171,7 +177,8 @@ namespace SelvoVel
         }
 
         /// <summary>
-        /// Null for a button this bar does not have.
+        /// Null for a button this bar does not have: enabling, disabling, highlighting or flashing
+        /// it does nothing.
         /// </summary>
         public IButtonSprite GetButtonSprite(NavBarButton button)
         {
@@ -229,22 +236,26 @@ namespace SelvoVel
 
         public void Highlight(NavBarButton button)
         {
-            GetButtonSprite(button).Highlight();
+            var sprite = GetButtonSprite(button);
+            if (sprite != null) sprite.Highlight();
         }
 
         public void Unhighlight(NavBarButton button)
         {
-            GetButtonSprite(button).Unhighlight();
+            var sprite = GetButtonSprite(button);
+            if (sprite != null) sprite.Unhighlight();
         }
 
         public void StartFlashing(NavBarButton button)
         {
-            GetButtonSprite(button).StartFlashing();
+            var sprite = GetButtonSprite(button);
+            if (sprite != null) sprite.StartFlashing();
         }
 
         public void StopFlashing(NavBarButton button)
         {
-            GetButtonSprite(button).StopFlashing();
+            var sprite = GetButtonSprite(button);
+            if (sprite != null) sprite.StopFlashing();
         }
 
         #endregion

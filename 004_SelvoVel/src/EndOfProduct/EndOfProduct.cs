@@ -42,9 +42,9 @@ namespace SelvoVel.EndOfProduct
                     // Disable back button
                     NavBar.DisableButton(NavBarButton.Back, true);
                     // Enable the nav bar check arrow button
-                    NavBar.EnableButton(NavBarButton.Check, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     // Start the nav bar check arrow button flashing
-                    NavBar.StartFlashing(NavBarButton.Check);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     // Show the nav bar
                     NavBar.LegacyShow(false);
                     // Enable user input

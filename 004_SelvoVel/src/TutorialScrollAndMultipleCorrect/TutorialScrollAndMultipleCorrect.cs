@@ -1122,13 +1122,13 @@ namespace SelvoVel.TutorialScrollAndMultipleCorrect
 
     private void ShowMoveOn()
     {
-      NavBar.EnableButton(NavBarButton.Check, false);
+      NavBar.EnableButton(NavBarButton.MoveOn, false);
       NavBar.LegacyShow(false, false);
     }
 
     private void HideMoveOn()
     {
-      NavBar.DisableButton(NavBarButton.Check, true);
+      NavBar.DisableButton(NavBarButton.MoveOn, true);
     }
     #endregion
 

@@ -378,7 +378,7 @@ namespace SelvoVel.Velosilabas
 					StateManager.WaitFor(AudioManager.Play(_rewardScreen.PlayAudio(), false));
 					break;
 				case 3:
-					NavBar.EnableButton(NavBarButton.Check, false);
+					NavBar.EnableButton(NavBarButton.LetsGo, false);
 					NavBar.LegacyShow(false);
 					StateManager.WaitFor(AudioManager.PlayInstruction(_avanzar, false));
 					break;
@@ -455,12 +455,12 @@ namespace SelvoVel.Velosilabas
 		
 		private void AvanzarOnStopped(object sender, AudioEventArgs audioEventArgs)
 		{
-			NavBar.Unhighlight(NavBarButton.Check);
+			NavBar.Unhighlight(NavBarButton.LetsGo);
 		}
 
 		private void AvanzarOnStarted(object sender, AudioEventArgs audioEventArgs)
 		{
-			NavBar.Highlight(NavBarButton.Check);
+			NavBar.Highlight(NavBarButton.LetsGo);
 		}
 
 		private void ResizeObjects()
