@@ -62,6 +62,27 @@ namespace SelvoVel.Tests
         }
 
         [Fact]
+        public void ANameAFileGivesANavBarButtonReachesTheButtonOfItsJob()
+        {
+            var container = Program.LoadScene("http://localhost/?activity=EndOfProduct&dataset=0").GetComponent<CompositionRoot>().Container;
+            var stateManager = container.Resolve<IStateManager>();
+            RunUntil(() => IsRunning(stateManager, "EndOfProduct") && stateManager.State == 1);
+            var navBar = container.Resolve<NavBar>();
+            RunUntil(() => navBar.IsButtonEnabled(NavBarButton.LetsGo));
+            var movedOn = 0;
+            navBar.MoveOnButtonPressed += (s, e) => movedOn++;
+
+            // TimeSeekers2 offers its move-on as PlayPause.
+            navBar.EnableButton(NavBarButton.PlayPause);
+            var moveOn = navBar.GetButtonSprite(NavBarButton.MoveOn);
+            Assert.True(moveOn.Visible);
+            Assert.Equal("NavBar_MoveOn", moveOn.ButtonNormal.MediaName);
+            Program.Click(string.Format(CultureInfo.InvariantCulture, "{0} {1}", moveOn.ScreenX + moveOn.Width / 2, moveOn.ScreenY + moveOn.Height / 2));
+            Program.RunFrame();
+            Assert.Equal(1, movedOn);
+        }
+
+        [Fact]
         public void AnUnknownActivityInTheUrlFailsInActivityFactory()
         {
             var errors = new StringWriter();

@@ -177,8 +177,7 @@ namespace SelvoVel
         }
 
         /// <summary>
-        /// Null for a button this bar does not have: enabling, disabling, highlighting or flashing
-        /// it does nothing.
+        /// Null for a button this bar does not have.
         /// </summary>
         public IButtonSprite GetButtonSprite(NavBarButton button)
         {
@@ -236,26 +235,22 @@ namespace SelvoVel
 
         public void Highlight(NavBarButton button)
         {
-            var sprite = GetButtonSprite(button);
-            if (sprite != null) sprite.Highlight();
+            GetButtonSprite(button).Highlight();
         }
 
         public void Unhighlight(NavBarButton button)
         {
-            var sprite = GetButtonSprite(button);
-            if (sprite != null) sprite.Unhighlight();
+            GetButtonSprite(button).Unhighlight();
         }
 
         public void StartFlashing(NavBarButton button)
         {
-            var sprite = GetButtonSprite(button);
-            if (sprite != null) sprite.StartFlashing();
+            GetButtonSprite(button).StartFlashing();
         }
 
         public void StopFlashing(NavBarButton button)
         {
-            var sprite = GetButtonSprite(button);
-            if (sprite != null) sprite.StopFlashing();
+            GetButtonSprite(button).StopFlashing();
         }
 
         #endregion
