@@ -442,7 +442,7 @@ namespace SelvoVel.ClozePassage
                     _reward1.Visible = false;
                     break;
                 case 5:
-                    NavBar.EnableButton(NavBarButton.Submit);
+                    NavBar.EnableButton(NavBarButton.MoveOn);
                     NavBar.LegacyShow(false, false);
                     AudioManager.Play(_instructCheckAnswers);
                     _timeOutState = 3;
@@ -467,8 +467,8 @@ namespace SelvoVel.ClozePassage
                     DisableUserInput();
 
                     AudioManager.InterruptAllAudio();
-                    NavBar.DisableButton(NavBarButton.Submit);
-                    NavBar.EnableButton(NavBarButton.Next);
+                    NavBar.DisableButton(NavBarButton.MoveOn);
+                    NavBar.EnableButton(NavBarButton.LetsGo);
                     _instructLetsGo = InitializeAudio("letsGo");
 
                     _percentageDatas = new Dictionary<string, ActivityPercentageData>();
@@ -969,7 +969,7 @@ namespace SelvoVel.ClozePassage
             }
             else if (e.Audio == _instruct7)
             {
-                NavBar.StartFlashing(NavBarButton.Submit);
+                NavBar.StartFlashing(NavBarButton.MoveOn);
             }
             base.AudioManager_AudioStarted(sender, e);
         }
@@ -994,7 +994,7 @@ namespace SelvoVel.ClozePassage
             }
             else if (e.Audio == _instruct7)
             {
-                NavBar.StopFlashing(NavBarButton.Submit);
+                NavBar.StopFlashing(NavBarButton.MoveOn);
             }
             base.AudioManager_AudioStopped(sender, e);
         }
