@@ -1048,7 +1048,7 @@ namespace SelvoVel.AlphabetAction
                     InitSprite(_graphics["titlescreen"], ORIGIN, Z_ITEM);
                     break;
                 case 2:
-                    NavBar.EnableButton(NavBarButton.Done, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     break;
                 case 3:
                     EnableUserInput(15000);
@@ -1113,7 +1113,7 @@ namespace SelvoVel.AlphabetAction
             }
             else if (s == "instr_letsgo")
             {
-                NavBar.StartFlashing( NavBarButton.Done );
+                NavBar.StartFlashing( NavBarButton.LetsGo );
             }
             base.AudioManager_AudioStarted(sender, e);
         }
@@ -1163,7 +1163,7 @@ namespace SelvoVel.AlphabetAction
             }
             else if (s == "instr_letsgo")
             {
-                NavBar.StopFlashing(NavBarButton.Done);
+                NavBar.StopFlashing(NavBarButton.LetsGo);
             }
             base.AudioManager_AudioStopped(sender, e);
         }

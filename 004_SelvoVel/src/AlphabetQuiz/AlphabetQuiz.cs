@@ -698,7 +698,7 @@ namespace SelvoVel.AlphabetQuiz
 
                     break;
                 case 2:
-                    NavBar.EnableButton(NavBarButton.Continue, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     break;                
                 case 3:                                        
                     EnableUserInput();
@@ -794,10 +794,10 @@ namespace SelvoVel.AlphabetQuiz
 
         public override void AudioManager_AudioStarted(object sender, AudioEventArgs e)
         {
-            // The Continue button flashes only while the "let's go" prompt plays.
+            // The Let's Go button flashes only while the "let's go" prompt plays.
             if (e.AudioRecord.Name == "instr_letsgo")
             {
-                NavBar.StartFlashing(NavBarButton.Continue);
+                NavBar.StartFlashing(NavBarButton.LetsGo);
             }
         }
 
@@ -805,7 +805,7 @@ namespace SelvoVel.AlphabetQuiz
         {
             if (e.AudioRecord.Name == "instr_letsgo")
             {
-                NavBar.StopFlashing(NavBarButton.Continue);
+                NavBar.StopFlashing(NavBarButton.LetsGo);
             }
         }
         #endregion

@@ -903,7 +903,7 @@ namespace SelvoVel.AnimatedEverydayWords
                     // buttons and moves on to State 6.
                     if (_mwbfPlayed)
                     {
-                        NavBar.DisableButton (NavBarButton.Help, true);
+                        NavBar.DisableButton (NavBarButton.LetsGo, true);
                         NavBar.DisableButton (NavBarButton.Undo, true);
                         NavBar.DisableButton (NavBarButton.Redo, true);
                         StateManager.GoToState (6);
@@ -912,7 +912,7 @@ namespace SelvoVel.AnimatedEverydayWords
                     {
                         DisableUserInput ( true );
                         _count = 0;
-                        NavBar.DisableButton (NavBarButton.Help, true);
+                        NavBar.DisableButton (NavBarButton.LetsGo, true);
                         NavBar.DisableButton (NavBarButton.Undo, true);
                         NavBar.DisableButton (NavBarButton.Redo, true);
                         NavBar.LegacyHide(false);
@@ -1071,7 +1071,7 @@ namespace SelvoVel.AnimatedEverydayWords
 
                 #region Interaction 1
                 case 1:
-                    NavBar.EnableButton (NavBarButton.Help, false);
+                    NavBar.EnableButton (NavBarButton.LetsGo, false);
                     NavBar.EnableButton (NavBarButton.Undo, false);
                     NavBar.EnableButton (NavBarButton.Redo, false);
                     NavBar.LegacyShow(false, false);
@@ -1109,7 +1109,7 @@ namespace SelvoVel.AnimatedEverydayWords
                 case 0:
                     NavBar.DisableButton (NavBarButton.Redo, true);
                     NavBar.EnableButton (NavBarButton.Undo, false);
-                    NavBar.EnableButton (NavBarButton.Help, false);
+                    NavBar.EnableButton (NavBarButton.LetsGo, false);
                     NavBar.LegacyShow ( false , false );
                     break;
                 #endregion
@@ -1139,9 +1139,9 @@ namespace SelvoVel.AnimatedEverydayWords
             if (_animPlaying)
                 AudioManager.InterruptAudio ();
             else if (e.Audio == _instruct15)
-                NavBar.Unhighlight (NavBarButton.Help);
+                NavBar.Unhighlight (NavBarButton.LetsGo);
             else if (e.Audio == _instruct14)
-                NavBar.Unhighlight (NavBarButton.Help);
+                NavBar.Unhighlight (NavBarButton.LetsGo);
             else if (e.Audio == _instruct13)
                 NavBar.Unhighlight (NavBarButton.Redo);
 
@@ -1149,15 +1149,15 @@ namespace SelvoVel.AnimatedEverydayWords
         }
 
         /// <summary>
-        /// Help or Redo is highlighted while the audio that mentions it plays and unhighlighted by
+        /// Let's Go or Redo is highlighted while the audio that mentions it plays and unhighlighted by
         /// the matching branch in AudioManager_AudioStopped; the two lists must stay paired.
         /// </summary>
         public override void AudioManager_AudioStarted (object sender, AudioEventArgs e)
         {
             if (e.Audio == _instruct15)
-                NavBar.Highlight (NavBarButton.Help);
+                NavBar.Highlight (NavBarButton.LetsGo);
             else if (e.Audio == _instruct14)
-                NavBar.Highlight (NavBarButton.Help);
+                NavBar.Highlight (NavBarButton.LetsGo);
             else if (e.Audio == _instruct13)
                 NavBar.Highlight (NavBarButton.Redo);
 
@@ -1262,7 +1262,7 @@ namespace SelvoVel.AnimatedEverydayWords
 
             AudioManager.InterruptAudio ();
 
-            NavBar.DisableButton ( NavBarButton.Help, true );
+            NavBar.DisableButton ( NavBarButton.LetsGo, true );
             NavBar.DisableButton ( NavBarButton.Redo, true );
 
             for (int i = 0; i < NUM_ICONS; i++)

@@ -971,7 +971,7 @@ namespace SelvoVel.AnswerOnYourOwn
                 case 1:
                     ScoreActivity();
                     _book.Disable();
-                    NavBar.EnableButton(NavBarButton.Submit, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     UserInput.Enable();
                     break;
@@ -1675,7 +1675,7 @@ namespace SelvoVel.AnswerOnYourOwn
             }
             if (e.AudioRecord.Name == "instruct16")
             {
-                NavBar.StartFlashing(NavBarButton.Submit);
+                NavBar.StartFlashing(NavBarButton.LetsGo);
             }
             if (e.AudioRecord.Name == "instruct24")
             {
@@ -1697,7 +1697,7 @@ namespace SelvoVel.AnswerOnYourOwn
             }
             if (e.AudioRecord.Name == "instruct16")
             {
-                NavBar.StopFlashing(NavBarButton.Submit);
+                NavBar.StopFlashing(NavBarButton.LetsGo);
             }
             if (e.AudioRecord.Name == "instruct24")
             {

@@ -432,12 +432,12 @@ namespace SelvoVel.AssessmentTemplate
 					{
 	                    _letsGoAudio = InitializeAudio(_activityData.LetsGoAudio, AudioType.Foreground, AudioRequirement.NotRequired);
 	                    
-	                    // The Replay button flashes while the closing audio plays and stops
+	                    // The Let's Go button flashes while the closing audio plays and stops
 	                    // flashing when the audio stops.
-	                    _letsGoAudio.Started += delegate{ NavBar.StartFlashing(NavBarButton.Replay); };
-	                    _letsGoAudio.Stopped += delegate{ NavBar.StopFlashing(NavBarButton.Replay); };
+	                    _letsGoAudio.Started += delegate{ NavBar.StartFlashing(NavBarButton.LetsGo); };
+	                    _letsGoAudio.Stopped += delegate{ NavBar.StopFlashing(NavBarButton.LetsGo); };
                     }
-                    NavBar.EnableButton(NavBarButton.Replay, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     
                     if (_letsGoAudio != null)
                     {

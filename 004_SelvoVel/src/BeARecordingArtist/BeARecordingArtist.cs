@@ -500,20 +500,20 @@ namespace SelvoVel.BeARecordingArtist
 					StateManager.WaitFor( AudioManager.Play( _instruct11, false ) );
 				break;
 				case 3:
-					// Passing false to EnableButton for Home comes before the prompts that make
-					// Home or Record flash.
-					NavBar.EnableButton( NavBarButton.Home, false );
+					// Passing false to EnableButton for Let's Go comes before the prompts that make
+					// Let's Go or Record flash.
+					NavBar.EnableButton( NavBarButton.LetsGo, false );
 					if( _initialRecording )
 					{
 						// These handlers are attached once on the first take; they run again on
 						// every later take because the same audio objects are reused.
 						_instruct17.Started += ( o,e ) =>
 						{
-							NavBar.StartFlashing( NavBarButton.Home );
+							NavBar.StartFlashing( NavBarButton.LetsGo );
 						};
 						_instruct17.Stopped += ( o,e ) =>
 						{
-							NavBar.StopFlashing( NavBarButton.Home );
+							NavBar.StopFlashing( NavBarButton.LetsGo );
 						};
 						_instruct18.Started += ( o,e ) =>
 						{
@@ -525,7 +525,7 @@ namespace SelvoVel.BeARecordingArtist
 						};
 					}
 					// The counter counts completed takes: after takes one and two the child may
-					// record again, and after the third only the Home route is offered.
+					// record again, and after the third only the Let's Go route is offered.
 					if( ++_timesRecorded < 3 )
 					{
 						// From here on, later passes skip attaching the flashing handlers again.
@@ -535,7 +535,7 @@ namespace SelvoVel.BeARecordingArtist
 					}
 					else
 					{
-						NavBar.StartFlashing( NavBarButton.Home );
+						NavBar.StartFlashing( NavBarButton.LetsGo );
 						StateManager.WaitFor( AudioManager.PlayInstruction( _instruct19, false ) );
 					}
 					NavBar.LegacyShow( false, false );

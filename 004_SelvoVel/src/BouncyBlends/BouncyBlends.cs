@@ -422,7 +422,7 @@ namespace SelvoVel.BouncyBlends
                     }
                     break;
                 case 6:
-                    NavBar.EnableButton(NavBarButton.Replay, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false);
                     EnableUserInput(15000, false);
                     StateManager.WaitFor(AudioManager.PlayInstruction(_letsGo));

@@ -947,9 +947,9 @@ namespace SelvoVel.BrilliantBugs
 				case 2:
 					AudioManager.PlayInstruction(_letsGoAudio, false);
 					EnableUserInput (15000, false);
-					NavBar.EnableButton(NavBarButton.Home, false);
+					NavBar.EnableButton(NavBarButton.LetsGo, false);
 					NavBar.LegacyShow(false, false);
-					NavBar.StartFlashing(NavBarButton.Home);
+					NavBar.StartFlashing(NavBarButton.LetsGo);
 					break;
 					
 				default:

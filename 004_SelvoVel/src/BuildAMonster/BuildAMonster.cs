@@ -538,7 +538,7 @@ namespace SelvoVel.BuildAMonster
       }
       else
         this._instruct11 = this.InitializeAudioSequence((IAudio) this.InitializeAudio("Instruct5", AudioType.Letter, AudioRequirement.Required, true), (IAudio) this.InitializeAudio("letsgo", AudioType.Letter, AudioRequirement.Required, true));
-      this.NavBar.EnableButton(NavBarButton.Home, false);
+      this.NavBar.EnableButton(NavBarButton.LetsGo, false);
     }
 
     /// <summary>
@@ -553,7 +553,7 @@ namespace SelvoVel.BuildAMonster
       switch (name)
       {
         case "letsgo":
-          this.NavBar.Unhighlight(NavBarButton.Home);
+          this.NavBar.Unhighlight(NavBarButton.LetsGo);
           break;
         case "Instruct7":
           // Single throws unless exactly one letter holder carries CorrectLetter.
@@ -574,7 +574,7 @@ namespace SelvoVel.BuildAMonster
       switch (name)
       {
         case "letsgo":
-          this.NavBar.Highlight(NavBarButton.Home);
+          this.NavBar.Highlight(NavBarButton.LetsGo);
           break;
         case "Instruct7":
           IText holder = ((IEnumerable<IText>) this._letterHolders).Where<IText>((Func<IText, bool>) (lh => (string) lh.Vars["Letter"] == this._data.CorrectLetter)).Single<IText>();
@@ -638,7 +638,7 @@ namespace SelvoVel.BuildAMonster
       }
       this.DisposeFinalLetter();
       this.NavBar.DisableButton(NavBarButton.Info, true);
-      this.NavBar.DisableButton(NavBarButton.Home, true);
+      this.NavBar.DisableButton(NavBarButton.LetsGo, true);
       this.NavBar.LegacyHide(false);
       ++this._playThrough;
       this.AudioManager.InterruptNonSingleChannelSfx();

@@ -934,7 +934,7 @@ namespace SelvoVel.ContextClues {
                 case 3:
                     EnableUserInput();
 
-                    NavBar.EnableButton(NavBarButton.Replay, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
 
                     AudioManager.PlayInstruction(_audio["instruct_letsgo"]);
@@ -1039,7 +1039,7 @@ namespace SelvoVel.ContextClues {
                     NavBar.StartFlashing(NavBarButton.Advance);
                 break;
                 case "instruct_letsgo":
-                    NavBar.StartFlashing(NavBarButton.Replay);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                 break;
             }
 
@@ -1070,7 +1070,7 @@ namespace SelvoVel.ContextClues {
                     NavBar.StopFlashing(NavBarButton.Advance);
                 break;
                 case "instruct_letsgo":
-                    NavBar.StopFlashing(NavBarButton.Replay);
+                    NavBar.StopFlashing(NavBarButton.LetsGo);
                 break;
             }
 

@@ -754,7 +754,7 @@ namespace SelvoVel.ContractionCreation
                     break;
 
                 case 1://Starts animation
-                    NavBar.EnableButton(NavBarButton.Continue, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     break;
 
                 case 2://Starts animation
@@ -1748,9 +1748,9 @@ namespace SelvoVel.ContractionCreation
 
         private void WrongTone_Stopped(object sender, AudioEventArgs args) => StateManager.GoToState(IncorrectState);
 
-        private void LetsGo_Started(object sender, AudioEventArgs args) => NavBar.StartFlashing(NavBarButton.Continue);
+        private void LetsGo_Started(object sender, AudioEventArgs args) => NavBar.StartFlashing(NavBarButton.LetsGo);
 
-        private void LetsGo_Stopped(object sender, AudioEventArgs args) => NavBar.StopFlashing(NavBarButton.Continue);
+        private void LetsGo_Stopped(object sender, AudioEventArgs args) => NavBar.StopFlashing(NavBarButton.LetsGo);
         #endregion
     }
 }
