@@ -298,7 +298,7 @@ namespace SelvoVel.Blaster
             {
                 case (0):
                     // Respond
-                    NavBar.DisableButton(NavBarButton.Repeat, true);
+                    NavBar.DisableButton(NavBarButton.Listen, true);
                     NavBar.LegacyShow(false, true);
 					// One bullet graphic is created per laser mount on the chosen ship. Indexes in
 					// _bullets line up with LaserLocations.
@@ -458,7 +458,7 @@ namespace SelvoVel.Blaster
                 case (2):
                     AudioManager.Play(_targetAudios[_currentTarget]);
                     SetClickInstruction();
-                    NavBar.EnableButton(NavBarButton.Repeat, false);
+                    NavBar.EnableButton(NavBarButton.Listen, false);
                     NavBar.LegacyShow(false, false);
                     _repeatTargetWordTimer.Start();
                     StateManager.GoToInteraction(GameLoopInteractionIndex);
@@ -482,8 +482,8 @@ namespace SelvoVel.Blaster
                     InitializeWrapUpStateAudios();
                     _takeOff = InitializeAudio("TakeOffSFX", AudioType.Effect);
                     _letsgo = InitializeAudio("PSW_letsgo_jordan", AudioType.Narration);
-                    _letsgo.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.Done);
-                    _letsgo.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.Done);
+                    _letsgo.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.LetsGo);
+                    _letsgo.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.LetsGo);
                     _gameOverAnimation = InitializeAnimation("AsteroidGameOver");
                     _wordMasteryFrame = InitializeGraphic("B_secondary_frame");
                     _wordMasteryDivider = InitializeGraphic("B_secondary_frame_divider", _wordMasteryFrame);
@@ -583,7 +583,7 @@ namespace SelvoVel.Blaster
                     }
                     break;
                 case (9):
-                    NavBar.EnableButton(NavBarButton.Done, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     StateManager.WaitFor(AudioManager.PlayInstruction(_letsgo));
                     break;
