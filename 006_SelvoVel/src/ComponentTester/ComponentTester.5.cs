@@ -410,12 +410,12 @@ namespace SelvoVel.ComponentTester
         }
 
         /// <summary>
-        /// Hides the nav bar and disables its next-activity button while user input is turned on
+        /// Shows the nav bar and enables its Let's Go button while user input is turned on
         /// for the exercise.
         /// </summary>
         private void ShowLetsGo()
         {
-            NavBar.EnableButton(NavBarButton.NextActivity, false);
+            NavBar.EnableButton(NavBarButton.LetsGo, false);
             NavBar.LegacyShow(false, false);
             EnableUserInput(15000, false);
         }
