@@ -803,8 +803,6 @@ namespace SelvoVel.Newsbreak
             _articleBodyText                = InitializeText(_articleBody);
             _articleBodyText.FontSize       = ARTICLE_BODY_FONT_SIZE;
             _articleBodyText.Width          = ARTICLE_BODY_WIDTH;
-            // The body wraps in its column, left of the photo.
-            _articleBodyText.WordWrap       = true;
             _articleBodyText.FontFamily     = DEFAULT_FONT;
             _articleBodyText.SetHighlightColor(_orangeHighlightColor);
 

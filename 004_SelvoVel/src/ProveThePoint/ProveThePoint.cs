@@ -279,8 +279,6 @@ namespace SelvoVel.ProveThePoint
                         _paragraphText.AddChoice(choice, 1, false, false, false, true);
                     }
                     _paragraphText.Width = 400;
-                    // The passage wraps in its 400-wide box beside the instructions.
-                    _paragraphText.TextObject.WordWrap = true;
                     _paragraphText.TextObject.FontSize = 18;
                     _paragraphText.TextObject.FontFamily = FontFamily.Arial;
                     _paragraphText.TextObject.FitTextToHeight(400);

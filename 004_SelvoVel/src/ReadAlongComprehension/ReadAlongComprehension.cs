@@ -256,9 +256,6 @@ namespace SelvoVel.ReadAlongComprehension
                     _currentQuestionText = InitializeText("");
                     _currentQuestionText.FontFamily = FontFamily.DejaVuSans;
                     _currentQuestionText.FontSize = 28;
-                    // The question wraps in the width its type gives it; its blank is split
-                    // to wrap with it.
-                    _currentQuestionText.WordWrap = true;
                     _currentQuestionText.Pressed += _currentQuestionText_Pressed;
                     break;
                 case SECONDARY_USER_INTERACTION:

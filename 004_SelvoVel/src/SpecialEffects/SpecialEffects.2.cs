@@ -66,7 +66,6 @@ namespace SelvoVel.SpecialEffects
 					_selectCauseEffectText_3.Location = new Point (10, 10);
 					_selectCauseEffectText_3.TextObject.FontFamily = FontFamily.DejaVuSans;
 					_selectCauseEffectText_3.TextObject.Width = 720;
-					_selectCauseEffectText_3.TextObject.WordWrap = true;
 					_selectCauseEffectText_3.TextObject.FitTextToHeight (80);
 
 					_causeBox_3.Location = new Point (30, _textBackdropGraphic_3.Y + _textBackdropGraphic_3.Height + 10);

@@ -55,7 +55,6 @@ namespace SelvoVel.SpecialEffects
                     _selectSignalInSwapping_3.Location = new Point(10, 10);
                     _selectSignalInSwapping_3.TextObject.FontFamily = FontFamily.UbuntuRegular;
                     _selectSignalInSwapping_3.TextObject.Width = 720;
-                    _selectSignalInSwapping_3.TextObject.WordWrap = true;
                     _selectSignalInSwapping_3.TextObject.FitTextToHeight(80);
 
                     foreach (var text in _swappableTexts_3)
@@ -251,7 +250,6 @@ namespace SelvoVel.SpecialEffects
                     _passageText_3.Location = new Point(10, 5);
                     _passageText_3.TextObject.FontFamily = FontFamily.UbuntuRegular;
                     _passageText_3.TextObject.Width = 720;
-                    _passageText_3.TextObject.WordWrap = true;
                     _passageText_3.TextObject.FitTextToHeight(80);
 
                     _progressDots_3.Initialize();

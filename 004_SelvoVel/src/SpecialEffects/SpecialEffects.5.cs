@@ -298,7 +298,6 @@ namespace SelvoVel.SpecialEffects
                     _passageText_4.Location = new Point(10, 10);
                     _passageText_4.TextObject.FontFamily = FontFamily.ChildrensJunicode;
                     _passageText_4.TextObject.Width = 300;
-                    _passageText_4.TextObject.WordWrap = true;
                     _passageText_4.TextObject.FitTextToHeight(483);
                     // The button sits at the bottom-right corner of the backdrop and hangs halfway
                     // below its edge.

@@ -63,7 +63,6 @@ namespace SelvoVel.SpecialEffects
 				// The text is inset by its X offset on both sides and fitted into the height left
 				// below its Y offset, less the same margin.
 				Text.Width = ContainerSprite.Width - Text.X * 2;
-				Text.WordWrap = true;
 				Text.FitTextToHeight(ContainerSprite.Height - Text.Y - Text.X);
 				Text.Center();
 			}

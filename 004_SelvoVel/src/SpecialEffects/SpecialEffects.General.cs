@@ -47,7 +47,6 @@ namespace SelvoVel.SpecialEffects {
 					_causeEffectText_3.FontFamily = FontFamily.OpenDyslexic;
 					// Note: Forcing width and separately fitting to height in order to achieve larger text
 					_causeEffectText_3.Width = 720;
-					_causeEffectText_3.WordWrap = true;
 					_causeEffectText_3.FitTextToHeight(80);
 
 					FadeInElements();

@@ -589,8 +589,6 @@ namespace SelvoVel.UnderstandingContext
                     _pgraphTxt.ZIndex = Z_TEXT;
                     _pgraphTxt.Visible = true;
                     _pgraphTxt.Width = 710;
-                    // The sentence and the clues added to it wrap in the 710-wide box.
-                    _pgraphTxt.WordWrap = true;
 
                     _pgraphTxt.SetHighlightColor(new Color(50, 160, 190));
                     _pgraphTxt.Pressed += Sentence_Pressed;

@@ -16,10 +16,11 @@ namespace SelvoVel.Sprites
 {
     /// <summary>
     /// A text sprite. It lays its text out itself, from the character widths and line height of
-    /// its controller: lines break at newlines and, with WordWrap and a width set, before the word
-    /// that would overflow. Width and Height, once set, give the box the lines are aligned in;
-    /// until then they are the text's own size. Each character keeps its marks (highlight, audio
-    /// highlight, bold, gray, underline, colour), which become rich text tags on the mesh.
+    /// its controller: lines break at newlines and, once a width is set, before the word that
+    /// would overflow (WordWrap starts on; code that wants one long line turns it off). Width
+    /// and Height, once set, give the box the lines are aligned in; until then they are the
+    /// text's own size. Each character keeps its marks (highlight, audio highlight, bold, gray,
+    /// underline, colour), which become rich text tags on the mesh.
     /// </summary>
     public class Text : Sprite, IText
     {
@@ -37,7 +38,7 @@ namespace SelvoVel.Sprites
         private FontFamily _fontFamily = FontFamily.Default;
         private TextAlignment _textAlignment = TextAlignment.Left;
         private VerticalContentAlignment _verticalContentAlignment = VerticalContentAlignment.Top;
-        private bool _wordWrap;
+        private bool _wordWrap = true;
         private double _scale = 1;
         private double _boxWidth;
         private double _boxHeight;
@@ -1127,8 +1128,8 @@ namespace SelvoVel.Sprites
         }
 
         /// <summary>
-        /// Makes the font smaller until the text is no wider than width (0: the box width);
-        /// returns the font size it ends at.
+        /// Makes the font smaller until the text is no wider than width (0: the box width) and
+        /// its box width wraps none of its lines; returns the font size it ends at.
         /// </summary>
         public double FitTextToWidth(double width = 0)
         {
@@ -1137,7 +1138,7 @@ namespace SelvoVel.Sprites
                 width = Width;
             }
 
-            while (NaturalWidth > width && _fontSize > 1)
+            while ((NaturalWidth > width || IsWrapped) && _fontSize > 1)
             {
                 FontSize = _fontSize - 1;
             }
