@@ -302,8 +302,9 @@ namespace SelvoVel
 
         /// <summary>
         /// The graphic starts hidden when visible or isVisible is false or startHidden or hide is
-        /// true, and grayed when gray is true. A hidden one (isHidden) is created invisible until it
-        /// is placed (its Location set) or shown; one not enabled takes no presses until the
+        /// true. gray marks a graphic the activity grays at times (MyKindOfArt's Venn regions, on a
+        /// miss); it starts ungrayed all the same. A hidden one (isHidden) is created invisible until
+        /// it is placed (its Location set) or shown; one not enabled takes no presses until the
         /// activity enables it.
         /// </summary>
         public IGraphic InitializeGraphic(string mediaName, ISprite parent = null, bool readable = false, bool waitForDownload = true, bool visible = true, bool startHidden = false, bool isVisible = true, bool gray = false, bool isHidden = false, bool enabled = true, bool hide = false)
@@ -312,10 +313,6 @@ namespace SelvoVel
             if (!visible || startHidden || !isVisible || hide)
             {
                 graphic.Visible = false;
-            }
-            if (gray)
-            {
-                graphic.Gray();
             }
             if (isHidden)
             {

@@ -1120,8 +1120,8 @@ namespace SelvoVel.MyKindOfArt
         }
 
         /// <summary>
-        /// Builds the Venn screen. The three regions start grayed, and EnableVennRegions enables
-        /// only ungrayed ones.
+        /// Builds the Venn screen. The three regions start ungrayed (a miss grays one), and
+        /// EnableVennRegions enables only ungrayed ones.
         /// </summary>
         private void DownloadState7Objects()
         {
