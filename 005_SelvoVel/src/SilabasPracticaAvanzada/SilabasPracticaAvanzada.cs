@@ -481,7 +481,7 @@ namespace SelvoVel.SilabasPracticaAvanzada
                     if (_audioPattern.Count == 1)
                     {
                         AudioManager.SetLastInstruction(audioSequence);
-                        NavBar.EnableButton(NavBarButton.Replay, false);
+                        NavBar.EnableButton(NavBarButton.Listen, false);
                     }
                     else
                         AudioManager.SetLastInstruction(_incorrectAudio);
@@ -516,7 +516,7 @@ namespace SelvoVel.SilabasPracticaAvanzada
                     TimeOutManager.Start(TIMEOUT);
                     if (_audioPattern.Count > 1)
                     {
-                        NavBar.DisableButton(NavBarButton.Replay, true);
+                        NavBar.DisableButton(NavBarButton.Listen, true);
                         NavBar.LegacyShow(false, true);
                     }
 
