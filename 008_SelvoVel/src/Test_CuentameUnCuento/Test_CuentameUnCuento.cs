@@ -136,7 +136,7 @@ namespace SelvoVel.Test_CuentameUnCuento
 						// Registers the "emptyaudio" sound as not required, so its absence is not
 						// treated as an error.
 						AccountForSpecialAudioFilesThatAreNotUsedYet();
-						NavBar.GetButtonSprite(NavBarButton.PlayAgain).Pressed += MoveOnOnPressed;
+						NavBar.GetButtonSprite(NavBarButton.MoveOn).Pressed += MoveOnOnPressed;
 						break;
 				}
 			}
@@ -154,7 +154,7 @@ namespace SelvoVel.Test_CuentameUnCuento
 		{
 			// Unsubscribes on the first press, so _playAgainDone is set only once and the handler
 			// does not stay attached across passes.
-			NavBar.GetButtonSprite(NavBarButton.PlayAgain).Pressed -= MoveOnOnPressed;
+			NavBar.GetButtonSprite(NavBarButton.MoveOn).Pressed -= MoveOnOnPressed;
 			_playAgainDone = true;
 		}
 
@@ -212,9 +212,9 @@ namespace SelvoVel.Test_CuentameUnCuento
 
 		private void ClickLetsGo()
 		{
-			if (NavBar.IsButtonEnabled(NavBarButton.Home))
+			if (NavBar.IsButtonEnabled(NavBarButton.LetsGo))
 			{
-				// The first time Home is enabled, the flow is verified and the result posted.
+				// The first time Let's Go is enabled, the flow is verified and the result posted.
 				// Later passes only repeat the Lets Go click, so the result is never posted twice.
 				if (!_posted)
 				{
@@ -431,12 +431,12 @@ namespace SelvoVel.Test_CuentameUnCuento
 
 		private void ClickMoveOn()
 		{
-			if (NavBar.IsButtonEnabled(NavBarButton.PlayAgain))
+			if (NavBar.IsButtonEnabled(NavBarButton.MoveOn))
 			{
 				if (_automation.Controller.IsMouseButtonPressed())
 					_automation.Controller.ReleaseMouseButton(0, false);
 				else
-					_automation.Controller.ClickOnSprite(NavBar.GetButtonSprite(NavBarButton.PlayAgain), true);
+					_automation.Controller.ClickOnSprite(NavBar.GetButtonSprite(NavBarButton.MoveOn), true);
 			}
 		}
 
@@ -448,7 +448,7 @@ namespace SelvoVel.Test_CuentameUnCuento
 				ProcessHotspotClicks();
 			else
 			{
-				// Reaching the last page triggers Play Again once; on the repeat pass, when
+				// Reaching the last page triggers Move On once; on the repeat pass, when
 				// _playAgainDone is set, the script goes to LetsGo, where the final result is
 				// posted.
 				if (Book.CurrentPage == Book.PageCount)
