@@ -703,7 +703,7 @@ namespace SelvoVel.CognadosIntroduccion
 
                 case 2:
                     EnableUserInput(15000);
-                    // The repeat button is turned off for the end screen while the nav bar is
+                    // The Let's Go button is turned on for the end screen while the nav bar is
                     // shown again.
                     NavBar.EnableButton(NavBarButton.RepeatInstructions, false);
 
