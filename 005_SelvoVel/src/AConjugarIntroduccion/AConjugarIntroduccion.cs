@@ -1040,7 +1040,7 @@ namespace SelvoVel.AConjugarIntroduccion
                     StateManager.WaitFor(AudioManager.Play(_instruct26));
                     break;
                 case 1:
-                    NavBar.EnableButton(Enum::NavBarButton.Continue, false);
+                    NavBar.EnableButton(Enum::NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     // Starting and stopping this audio also starts and stops the Continue button
                     // flashing (see AudioManager_AudioStarted).
@@ -1732,7 +1732,7 @@ namespace SelvoVel.AConjugarIntroduccion
 
             // The Continue button flashes only while the last instruction plays, and the done
             // button only while "click here" plays.
-            if (name == _instruct27.AudioName) NavBar.StartFlashing(Enum::NavBarButton.Continue);
+            if (name == _instruct27.AudioName) NavBar.StartFlashing(Enum::NavBarButton.LetsGo);
             if (name == _clickHere.AudioName) _doneButton.StartFlashing();
         }
 
@@ -1740,7 +1740,7 @@ namespace SelvoVel.AConjugarIntroduccion
         {
             var name = e.Audio.AudioName;
 
-            if (name == _instruct27.AudioName) NavBar.StopFlashing(Enum::NavBarButton.Continue);
+            if (name == _instruct27.AudioName) NavBar.StopFlashing(Enum::NavBarButton.LetsGo);
             if (name == _clickHere.AudioName) _doneButton.StopFlashing();
         }
     }   

@@ -176,12 +176,12 @@ namespace SelvoVel.Canciones
    
                     if (IsLetsGoCriteriaMet())
                     {   
-                        NavBar.EnableButton (NavBarButton.NextActivity, false);
+                        NavBar.EnableButton (NavBarButton.LetsGo, false);
                         NavBar.LegacyShow (false, false);
                         // These handlers are attached on every pass through this case once the
                         // criteria are met, so later passes run the flashing calls more than once.
-                        _instructClickLetsGo.Started += (param0, param1) => NavBar.StartFlashing (NavBarButton.NextActivity);
-                        _instructClickLetsGo.Stopped += (param0, param1) => NavBar.StopFlashing (NavBarButton.NextActivity);
+                        _instructClickLetsGo.Started += (param0, param1) => NavBar.StartFlashing (NavBarButton.LetsGo);
+                        _instructClickLetsGo.Stopped += (param0, param1) => NavBar.StopFlashing (NavBarButton.LetsGo);
                         clicksLeftSeq.Audios.Add (_instructClickLetsGo);
                     }
                     

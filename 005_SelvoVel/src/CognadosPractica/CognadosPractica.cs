@@ -646,7 +646,7 @@ namespace SelvoVel.CognadosPractica
                     {
                         item.Enable();
                     }
-                    NavBar.EnableButton(NavBarButton.Home, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false);
                     EnableUserInput(15000, false);
                     // Starting "letsGo" makes AudioManager_AudioStarted flash the Home button
@@ -846,7 +846,7 @@ namespace SelvoVel.CognadosPractica
             switch (e.Audio.AudioName)
             {
                 case "letsGo":
-                    NavBar.StartFlashing(NavBarButton.Home);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     break;
                 case "instruct3":
                     _backgroundHi.Visible = true;
@@ -873,7 +873,7 @@ namespace SelvoVel.CognadosPractica
             switch (e.Audio.AudioName)
             {
                 case "letsGo":
-                    NavBar.StopFlashing(NavBarButton.Home);
+                    NavBar.StopFlashing(NavBarButton.LetsGo);
                     break;
                 case "instruct3":
                     _backgroundHi.StopBlinking();

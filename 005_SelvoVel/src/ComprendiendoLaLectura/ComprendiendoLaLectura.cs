@@ -779,7 +779,7 @@ namespace SelvoVel.ComprendiendoLaLectura
                     StateManager.WaitFor(AudioManager.Play(_rewardScreen.PlayAudio()));
                     break;
                 case 3:
-                    NavBar.EnableButton(NavBarButton.Next, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     StateManager.WaitFor(AudioManager.PlayInstruction(_instruct2));
                     // Scores are submitted while the final instruction plays.
@@ -906,7 +906,7 @@ namespace SelvoVel.ComprendiendoLaLectura
                 _leftArrow.StartFlashing();
             }
             else if (sound == "CDMC_line_17")
-                NavBar.StartFlashing(NavBarButton.Next);
+                NavBar.StartFlashing(NavBarButton.LetsGo);
         }
 
         public override void AudioManager_AudioStopped(object sender, AudioEventArgs e)
@@ -928,7 +928,7 @@ namespace SelvoVel.ComprendiendoLaLectura
                 _leftArrow.StopFlashing();
             }
             else if (sound == "CDMC_line_17")
-                NavBar.StopFlashing(NavBarButton.Next);
+                NavBar.StopFlashing(NavBarButton.LetsGo);
         }
 
         /// <summary>

@@ -558,7 +558,7 @@ namespace SelvoVel.ConectandoLaLectura
                     break;
 
                 case 3:
-                    NavBar.EnableButton(NavBarButton.Next);
+                    NavBar.EnableButton(NavBarButton.LetsGo);
                     NavBar.LegacyShow(false, false);
                     StateManager.WaitFor(AudioManager.PlayInstruction(_instruct2));
 
@@ -675,7 +675,7 @@ namespace SelvoVel.ConectandoLaLectura
 
                 // The Next button flashes only while the closing line plays.
                 case "CDMC_line_17":
-                    NavBar.StartFlashing(NavBarButton.Next);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     break;
             }
         }
@@ -690,7 +690,7 @@ namespace SelvoVel.ConectandoLaLectura
                     break;
 
                 case "CDMC_line_17":
-                    NavBar.StopFlashing(NavBarButton.Next);
+                    NavBar.StopFlashing(NavBarButton.LetsGo);
                     break;
             }
         }

@@ -1144,8 +1144,8 @@ namespace SelvoVel.FiccionYNoFiccionPractica
 
                     AudioManager.PlayInstruction(_instruct22, false);
 
-                    NavBar.EnableButton(NavBarButton.Replay, false);
-                    NavBar.StartFlashing(NavBarButton.Replay);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
 
                     NavBar.LegacyShow(false, false);
 

@@ -571,7 +571,7 @@ namespace SelvoVel.FrasesDeLugarPrueba
                 case 2:
                     // The Next button is disabled first and then shown, while "letsGo" makes it
                     // flash through the audio events.
-                    NavBar.EnableButton(NavBarButton.Next, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
 
                     EnableUserInput(15000);
@@ -716,7 +716,7 @@ namespace SelvoVel.FrasesDeLugarPrueba
             {
                 // Next flashes only while the closing "letsGo" prompt plays.
                 case "letsGo":
-                    NavBar.StartFlashing(NavBarButton.Next);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
 
                     break;
             }
@@ -727,7 +727,7 @@ namespace SelvoVel.FrasesDeLugarPrueba
             switch (e.Audio.AudioName)
             {
                 case "letsGo":
-                    NavBar.StopFlashing(NavBarButton.Next);
+                    NavBar.StopFlashing(NavBarButton.LetsGo);
 
                     break;
             }

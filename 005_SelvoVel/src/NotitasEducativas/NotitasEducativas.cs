@@ -45,11 +45,11 @@ namespace SelvoVel.NotitasEducativas
 					break;
 
 				case 4:
-					// The prompt is not waited on, so Back is enabled and flashing while the audio
+					// The prompt is not waited on, so Let's Go is enabled and flashing while the audio
 					// plays.
 					AudioManager.PlayInstruction(_letsGoAudio);
-					NavBar.EnableButton(NavBarButton.Back, false);
-					NavBar.StartFlashing(NavBarButton.Back);
+					NavBar.EnableButton(NavBarButton.LetsGo, false);
+					NavBar.StartFlashing(NavBarButton.LetsGo);
 					NavBar.LegacyShow(false);
 					EnableUserInput();
 					break;

@@ -684,7 +684,7 @@ namespace SelvoVel.OrdenandoLaLectura
                     StateManager.WaitFor(AudioManager.Play(_rewardScreen.PlayAudio()));
                     break;
                 case 4:
-                    NavBar.EnableButton(NavBarButton.Replay, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     StateManager.WaitFor(AudioManager.PlayInstruction(_instruct3));
                     // Scores are recorded once, at the final step of the activity.
@@ -1185,7 +1185,7 @@ namespace SelvoVel.OrdenandoLaLectura
             else if (audioName == "CR_17_esp") _targetBoxes[1].StartFlashing();
             else if (audioName == "CR_18_esp") _targetBoxes[2].StartFlashing();
 
-            else if (audioName == "CR_15_esp") NavBar.StartFlashing(NavBarButton.Replay);
+            else if (audioName == "CR_15_esp") NavBar.StartFlashing(NavBarButton.LetsGo);
             else if (audioName == "CR_19_esp") _bookPages[0].StartFlashing();
 
         }
@@ -1221,7 +1221,7 @@ namespace SelvoVel.OrdenandoLaLectura
                 _bottomArrow.StopFlashing();
                 _topArrow.ShowNormal();
             }
-            else if (audioName == "CR_15_esp") NavBar.StopFlashing(NavBarButton.Replay);
+            else if (audioName == "CR_15_esp") NavBar.StopFlashing(NavBarButton.LetsGo);
             else if (audioName == "CR_19_esp") _bookPages[0].StopFlashing();
         }
     }

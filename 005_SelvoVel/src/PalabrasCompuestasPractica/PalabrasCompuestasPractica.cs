@@ -243,7 +243,7 @@ namespace SelvoVel.PalabrasCompuestasPractica
                     }
                     else
                     {
-                        NavBar.EnableButton(NavBarButton.Continue, false);
+                        NavBar.EnableButton(NavBarButton.LetsGo, false);
                         NavBar.LegacyShow(false, false);
                         AudioManager.PlayInstruction(_letsGoAudio);
                         EnableUserInput();
@@ -275,8 +275,8 @@ namespace SelvoVel.PalabrasCompuestasPractica
             _clickFirstAudio = InitializeAudio("PCP_instruct_2_esp", AudioType.Instruction);
             _clickSecondAudio = InitializeAudio("PCP_instruct_3_esp", AudioType.Instruction);
             _letsGoAudio = InitializeAudio("PCP_letsgo_esp", AudioType.Instruction);
-            _letsGoAudio.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.Continue);
-            _letsGoAudio.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.Continue);
+            _letsGoAudio.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.LetsGo);
+            _letsGoAudio.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.LetsGo);
         }
 
         /// <summary>

@@ -176,12 +176,12 @@ namespace SelvoVel.PalabrasFrecuentesIntroduccion
                     _wordTexts[2].Unhighlight();
                     AudioManager.PlayInstruction(_letsGoAudio);
                     AudioManager.SetLastInstruction(_letsGoLastInst);
-                    // Input is enabled for 15000 ms, and the NextActivity button flashes to direct
+                    // Input is enabled for 15000 ms, and the Let's Go button flashes to direct
                     // the learner onward.
                     EnableUserInput(15000, false);
-                    NavBar.EnableButton(NavBarButton.NextActivity, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false);
-                    NavBar.StartFlashing(NavBarButton.NextActivity);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     break;
                 default:
                     StateManager.RepeatInteraction();

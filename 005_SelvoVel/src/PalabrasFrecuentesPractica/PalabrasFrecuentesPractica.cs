@@ -67,8 +67,8 @@ namespace SelvoVel.PalabrasFrecuentesPractica
             if (interaction == 0)
             {
                 _letsgo = InitializeAudio("PFP_letsgo_esp", AudioType.Narration);
-                _letsgo.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.Done);
-                _letsgo.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.Done);
+                _letsgo.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.LetsGo);
+                _letsgo.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.LetsGo);
             }
         }
 

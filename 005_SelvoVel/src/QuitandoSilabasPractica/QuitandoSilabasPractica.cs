@@ -594,7 +594,7 @@ namespace SelvoVel.QuitandoSilabasPractica
 			{
 				case 0:
 					SendScores();
-					NavBar.EnableButton(NavBarButton.Continue, false);
+					NavBar.EnableButton(NavBarButton.LetsGo, false);
 					_letsGo = InitializeAudio("LetsGo");
 					break;
 				case 1:
@@ -1176,7 +1176,7 @@ namespace SelvoVel.QuitandoSilabasPractica
 			// The Continue button flashes only while the closing "LetsGo" audio plays and stops
 			// when it ends.
 			if (e.Audio.AudioName.Equals ("LetsGo")) {
-                NavBar.StartFlashing(NavBarButton.Continue);
+                NavBar.StartFlashing(NavBarButton.LetsGo);
 			}
 
 			// Stars highlight by matching audio names, so any playing audio with the same name as
@@ -1215,7 +1215,7 @@ namespace SelvoVel.QuitandoSilabasPractica
 		public override void AudioManager_AudioStopped(object sender, AudioEventArgs e) {
 			base.AudioManager_AudioStopped (sender, e);
             if (e.Audio.AudioName.Equals("LetsGo")) {
-                NavBar.StopFlashing(NavBarButton.Continue);
+                NavBar.StopFlashing(NavBarButton.LetsGo);
             }
 
 			if (_stars != null) {

@@ -1551,9 +1551,9 @@ namespace SelvoVel.ReboteDeSilabas
                 #region Disable Return Icon
 
                 case 2:
-                    // The repeat button is disabled and then highlighted when instruction 21
+                    // The Let's Go button is enabled and then highlighted when instruction 21
                     // starts. The highlight serves as the cue to end the activity.
-                    NavBar.EnableButton(NavBarButton.Repeat, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false,false);
                     StateManager.WaitFor(AudioManager.PlayInstruction(_instruct21Audio));
 
@@ -1623,7 +1623,7 @@ namespace SelvoVel.ReboteDeSilabas
             }
             else if (e.Audio == _instruct21Audio)
             {
-                NavBar.Highlight(NavBarButton.Repeat);
+                NavBar.Highlight(NavBarButton.LetsGo);
             }
         }
 
@@ -1656,7 +1656,7 @@ namespace SelvoVel.ReboteDeSilabas
             }
             else if (e.Audio == _instruct21Audio)
             {
-                NavBar.Unhighlight(NavBarButton.Repeat);
+                NavBar.Unhighlight(NavBarButton.LetsGo);
             }
         }
 

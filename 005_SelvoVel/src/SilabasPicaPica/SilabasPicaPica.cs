@@ -1419,7 +1419,7 @@ namespace SelvoVel.SilabasPicaPica
                 case 3:
                     // The Home button is now the only way to continue. "letsgo" makes it flash
                     // through AudioManager_AudioStarted.
-                    NavBar.EnableButton(NavBarButton.Home, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false);
 
                     break;
@@ -1485,7 +1485,7 @@ namespace SelvoVel.SilabasPicaPica
 
                 case "letsgo":
                     // Draws attention to the Home button while the closing prompt plays.
-                    NavBar.StartFlashing(NavBarButton.Home);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     break;
             }
         }
@@ -1515,7 +1515,7 @@ namespace SelvoVel.SilabasPicaPica
                     break;
 
                 case "letsgo":
-                    NavBar.StopFlashing(NavBarButton.Home);
+                    NavBar.StopFlashing(NavBarButton.LetsGo);
                     break;
             }
         }

@@ -245,7 +245,7 @@ namespace SelvoVel.SuperLaboratorioDeLetras
                 _instruct11 = InitializeAudioSequence(new[] {letsGo});
                 _instruct11.Started += FlashLetsGo;
                 _instruct11.Stopped += StopFlashingLetsGo;
-                NavBar.EnableButton(NavBarButton.Next, false);
+                NavBar.EnableButton(NavBarButton.LetsGo, false);
                 foreach (var key in _totalsForScoring.Keys)
                 {
                     // Letters never answered on the first try have no correct count, so they get 0
@@ -303,12 +303,12 @@ namespace SelvoVel.SuperLaboratorioDeLetras
 
         private void StopFlashingLetsGo(object sender, AudioSequenceEventArgs e)
         {
-            NavBar.StopFlashing(NavBarButton.Next);
+            NavBar.StopFlashing(NavBarButton.LetsGo);
         }
 
         private void FlashLetsGo(object sender, AudioSequenceEventArgs audioSequenceEventArgs)
         {
-            NavBar.StartFlashing(NavBarButton.Next);
+            NavBar.StartFlashing(NavBarButton.LetsGo);
         }
         #endregion
 

@@ -155,15 +155,15 @@ namespace SelvoVel.TesoroDeLetrasSubmarinas
                 _lg37.Stopped += (s, e) => NavBar.Unhighlight(NavBarButton.Right);
 
                 _letsgo = InitializeAudio("TS_8");
-                _letsgo.Started += (s, e) => NavBar.Highlight(NavBarButton.Next);
-                _letsgo.Stopped += (s, e) => NavBar.Unhighlight(NavBarButton.Next);
+                _letsgo.Started += (s, e) => NavBar.Highlight(NavBarButton.LetsGo);
+                _letsgo.Stopped += (s, e) => NavBar.Unhighlight(NavBarButton.LetsGo);
                 LetsGoAudioSequence = new AudioSequence(_lg37, _letsgo);
             }
             else
             {
                 _lg313 = InitializeAudio("TS_8");
-                _lg313.Started += (s, e) => NavBar.Highlight(NavBarButton.Next);
-                _lg313.Stopped += (s, e) => NavBar.Unhighlight(NavBarButton.Next);
+                _lg313.Started += (s, e) => NavBar.Highlight(NavBarButton.LetsGo);
+                _lg313.Stopped += (s, e) => NavBar.Unhighlight(NavBarButton.LetsGo);
             }
         }
 

@@ -878,7 +878,7 @@ namespace SelvoVel.VocabularioAcademicoPractica
                     StateManager.WaitFor(_introVid.Play());
                     break;
                 case 3:
-                    NavBar.EnableButton(NavBarButton.Next, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     EnableUserInput(15000, false);
                     break;
                 case 4:
@@ -902,12 +902,12 @@ namespace SelvoVel.VocabularioAcademicoPractica
         // for instruction 18
         private void LetsGoStopped(object sender, AudioEventArgs audioEventArgs)
         {
-            NavBar.Unhighlight(NavBarButton.Next);
+            NavBar.Unhighlight(NavBarButton.LetsGo);
         }
 
         private void LetsGoStarted(object sender, AudioEventArgs audioEventArgs)
         {
-            NavBar.Highlight(NavBarButton.Next);
+            NavBar.Highlight(NavBarButton.LetsGo);
         }
 
         public override void PressBegan(Point pressPoint, ISprite sprite)

@@ -795,7 +795,7 @@ namespace SelvoVel.VocabularioDeLecturaIntroduccion {
                     }
                     break;
                 case 105:
-                    NavBar.EnableButton(NavBarButton.Next, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
 
                     AudioManager.PlayInstruction(_letsGo);
@@ -846,11 +846,11 @@ namespace SelvoVel.VocabularioDeLecturaIntroduccion {
         }
 
         private void LetsGoOnStopped(object sender, AudioEventArgs audioEventArgs) {
-            NavBar.StopFlashing(NavBarButton.Next);
+            NavBar.StopFlashing(NavBarButton.LetsGo);
         }
 
         private void LetsGoOnStarted(object sender, AudioEventArgs audioEventArgs) {
-            NavBar.StartFlashing(NavBarButton.Next);
+            NavBar.StartFlashing(NavBarButton.LetsGo);
         }
 
 
