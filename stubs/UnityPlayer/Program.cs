@@ -23,7 +23,7 @@ namespace UnityPlayer
         /// <summary>
         /// The frames a drag takes to move the mouse from its first point to its second.
         /// </summary>
-        private const int DragFrames = 5;
+        private const int DragFrames = 30;
 
         /// <summary>
         /// Unity's longest frame: a slower one advances the game's time by this much only.
