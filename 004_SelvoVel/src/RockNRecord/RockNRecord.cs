@@ -870,10 +870,10 @@ namespace SelvoVel.RockNRecord
 						_stars.ForEach( star => star.Disable( ));
 
 						_instruct15 = InitializeAudio( "RNR_15" );
-						// Not the last phrase: offer Next. Last phrase: offer LetsGo.
+						// Not the last phrase: offer MoveOn. Last phrase: offer LetsGo.
 						if(_timesThrough < _rockData.PhraseDatas.Count-1)
 						{
-							NavBar.EnableButton( NavBarButton.Next, false );
+							NavBar.EnableButton( NavBarButton.MoveOn, false );
 
 							_instruct16 = InitializeAudio( "RNR_16" );
 							_finalInstruct = new AudioSequence( _instruct15, _instruct16 );
@@ -978,7 +978,7 @@ namespace SelvoVel.RockNRecord
 
 				case "RNR_16":
 				{
-					NavBar.Highlight( NavBarButton.Next );
+					NavBar.Highlight( NavBarButton.MoveOn );
 					break;
 				}
 
@@ -1042,7 +1042,7 @@ namespace SelvoVel.RockNRecord
 
 				case "RNR_16":
 				{
-					NavBar.Unhighlight(  NavBarButton.Next );
+					NavBar.Unhighlight(  NavBarButton.MoveOn );
 					break;
 				}
 
@@ -1060,7 +1060,7 @@ namespace SelvoVel.RockNRecord
 			// points at the next phrase.
 			_phraseStills[_timesThrough].Visible = false;
 
-			// Valid only while a next phrase exists; FinishState offers the Next button only when
+			// Valid only while a next phrase exists; FinishState offers the MoveOn button only when
 			// _timesThrough < PhraseDatas.Count - 1, otherwise LetsGo, so the increment cannot run
 			// past the last still.
 			_timesThrough++;
@@ -1080,7 +1080,7 @@ namespace SelvoVel.RockNRecord
 
 			_stop.Visible = false;
 
-			NavBar.DisableButton( NavBarButton.Next, true );
+			NavBar.DisableButton( NavBarButton.MoveOn, true );
 			DisableUserInput( true );
 
 			// Saved before entering IntroducePhrase so the stored name still matches this phrase's
@@ -1148,7 +1148,7 @@ namespace SelvoVel.RockNRecord
 			_micUsePermission = RecordingManager.HasPermission();
 			_timesRecorded++;
 			NavBar.DisableButton( NavBarButton.LetsGo, true );
-			NavBar.DisableButton( NavBarButton.Next, true );
+			NavBar.DisableButton( NavBarButton.MoveOn, true );
 			AudioManager.InterruptAllAudio();
 			_record.StopFlashing();
 			_record.Disable();

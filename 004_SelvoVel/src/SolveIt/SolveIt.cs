@@ -258,11 +258,11 @@ namespace SelvoVel.SolveIt
 					// Each subscription adds a handler permanently. PassageTimeout adds more on
 					// every timeout, so repeated timeouts run several highlight or flash handlers
 					// per play.
-					_activityAudio["I8"].Started += (sender, args) => NavBar.Highlight(NavBarButton.Next);
-					_activityAudio["I8"].Stopped += (sender, args) => NavBar.Unhighlight(NavBarButton.Next);
+					_activityAudio["I8"].Started += (sender, args) => NavBar.Highlight(NavBarButton.MoveOn);
+					_activityAudio["I8"].Stopped += (sender, args) => NavBar.Unhighlight(NavBarButton.MoveOn);
 					TimeOutManager.TimedOut += PassageTimeout;
 					EnableUserInput(15000);
-					NavBar.EnableButton(NavBarButton.Next, false);
+					NavBar.EnableButton(NavBarButton.MoveOn, false);
 					NavBar.LegacyShow(false);
 
 					StateManager.WaitFor(AudioManager.Play(_activityAudio["I8"]));
@@ -304,8 +304,8 @@ namespace SelvoVel.SolveIt
 			_textGraphic.Dispose();
 			_listenButton.Visible = false;
 			TimeOutManager.TimedOut -= PassageTimeout;
-			NavBar.DisableButton(NavBarButton.Next);
-			NavBar.StopFlashing(NavBarButton.Next);
+			NavBar.DisableButton(NavBarButton.MoveOn);
+			NavBar.StopFlashing(NavBarButton.MoveOn);
 			NavBar.ListenButtonPressed -= NavBarOnListenButtonPressed;
 			DisableUserInput(true);
 			// GoToState comes before base.OnMoveOnButton, so the base handling runs after the next
@@ -316,18 +316,18 @@ namespace SelvoVel.SolveIt
 
 		private void PassageTimeout(object sender, TimedOutEventArgs timedOutEventArgs)
 		{
-			// The first timeout only highlights Next while I8 plays. Later timeouts make it flash.
+			// The first timeout only highlights MoveOn while I8 plays. Later timeouts make it flash.
 			if (timedOutEventArgs.Times <= 1)
 			{
 				AudioManager.SetLastInstruction(_activityAudio["I8"]);
-				_activityAudio["I8"].Started += (send, args) => NavBar.Highlight(NavBarButton.Next);
-				_activityAudio["I8"].Stopped += (send, args) => NavBar.Unhighlight(NavBarButton.Next);
+				_activityAudio["I8"].Started += (send, args) => NavBar.Highlight(NavBarButton.MoveOn);
+				_activityAudio["I8"].Stopped += (send, args) => NavBar.Unhighlight(NavBarButton.MoveOn);
 			}
 			else
 			{
 				AudioManager.SetLastInstruction(_activityAudio["I8"]);
-				_activityAudio["I8"].Started += (send, args) => NavBar.StartFlashing(NavBarButton.Next);
-				_activityAudio["I8"].Stopped += (send, args) => NavBar.StopFlashing(NavBarButton.Next);
+				_activityAudio["I8"].Started += (send, args) => NavBar.StartFlashing(NavBarButton.MoveOn);
+				_activityAudio["I8"].Stopped += (send, args) => NavBar.StopFlashing(NavBarButton.MoveOn);
 			}
 
 			TimedOut(timedOutEventArgs.Times);
