@@ -206,11 +206,11 @@ namespace SelvoVel.ReadAlongComprehension
                     _letsGo = InitializeAudio("LetsGo");
                     _letsGo.Started += (s, e) =>
                     {
-                        NavBar.StartFlashing(NavBarButton.Repeat);
+                        NavBar.StartFlashing(NavBarButton.LetsGo);
                     };
                     _letsGo.Stopped += (s, e) =>
                     {
-                        NavBar.StopFlashing(NavBarButton.Repeat);
+                        NavBar.StopFlashing(NavBarButton.LetsGo);
                     };
                     _correctSfx = InitializeAudio("CorrectSFX", AudioType.Sfx);
                     _incorrectSfx = InitializeAudio("IncorrectSFX", AudioType.Sfx);
@@ -492,7 +492,7 @@ namespace SelvoVel.ReadAlongComprehension
                 case PRIMARY_USER_INTERACTION:
                     break;
                 case SECONDARY_USER_INTERACTION:
-                    NavBar.EnableButton(NavBarButton.Repeat, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false);
 
                     StateManager.WaitFor(AudioManager.Play(_instruct7));

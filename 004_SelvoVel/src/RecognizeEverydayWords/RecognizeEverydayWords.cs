@@ -850,7 +850,7 @@ namespace SelvoVel.RecognizeEverydayWords
 
                     SetPercentageScoresData(scores);
                     SetMasteryScoresData(_masteryData);
-                    NavBar.EnableButton(NavBarButton.Home, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     StateManager.WaitFor(AudioManager.PlayInstruction(_instruct24));
                     break;
@@ -2210,10 +2210,10 @@ namespace SelvoVel.RecognizeEverydayWords
         {
             switch (e.AudioRecord.Name)
             {
-                // The Home button is highlighted only while the closing instruction plays. The
+                // The Let's Go button is highlighted only while the closing instruction plays. The
                 // matching stop handler below removes the highlight.
                 case "instruct24":
-                    NavBar.Highlight(NavBarButton.Home);
+                    NavBar.Highlight(NavBarButton.LetsGo);
                     break;
             }
             base.AudioManager_AudioStarted(sender, e);
@@ -2221,12 +2221,12 @@ namespace SelvoVel.RecognizeEverydayWords
 
         public override void AudioManager_AudioStopped(object sender, AudioEventArgs e)
         {
-            // This mirrors the start handler: the Home highlight ends when the closing instruction
+            // This mirrors the start handler: the Let's Go highlight ends when the closing instruction
             // ends.
             switch (e.AudioRecord.Name)
             {
                 case "instruct24":
-                    NavBar.Unhighlight(NavBarButton.Home);
+                    NavBar.Unhighlight(NavBarButton.LetsGo);
                     break;
             }
             base.AudioManager_AudioStopped(sender, e);

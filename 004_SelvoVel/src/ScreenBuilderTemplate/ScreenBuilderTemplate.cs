@@ -309,7 +309,7 @@ namespace SelvoVel.ScreenBuilderTemplate
                     OverrideTimeOut = false;
                     DisableUserInput();
 
-                    // Audio is built only when a LetsGo screen has audio; the Next button flashes
+                    // Audio is built only when a LetsGo screen has audio; the Let's Go button flashes
                     // only while it plays.
                     if (_currentScreenData.LetsGo && _currentScreenData.LetsGoAudio != null)
                     {
@@ -319,15 +319,15 @@ namespace SelvoVel.ScreenBuilderTemplate
                             AudioRequirement.Mandatory,
                             true);
 
-                        _letsGoAudio.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.Next);
-                        _letsGoAudio.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.Next);
+                        _letsGoAudio.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.LetsGo);
+                        _letsGoAudio.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.LetsGo);
                     }
 
                     if (_currentScreenData.LetsGo)
                     {
-                        // On a LetsGo screen Next stays disabled, which waits for the audio and
+                        // On a LetsGo screen Let's Go is enabled, which waits for the audio and
                         // user; otherwise LetsGo() runs at once.
-                        NavBar.EnableButton(NavBarButton.Next, false);
+                        NavBar.EnableButton(NavBarButton.LetsGo, false);
                     }
                     else
                     {

@@ -552,7 +552,7 @@ namespace SelvoVel.ShowWhatYouKnow
             switch (StateManager.Interaction)
             {
                 case 0:
-                    NavBar.EnableButton(NavBarButton.Next, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     break;
                 case 1:
                     StateManager.WaitFor(AudioManager.PlayInstruction(_letsgo));
@@ -731,10 +731,10 @@ namespace SelvoVel.ShowWhatYouKnow
 
         public override void AudioManager_AudioStarted(object sender, AudioEventArgs e)
         {
-            // The Next button flashes only while the "let's go" prompt is playing.
+            // The Let's Go button flashes only while the "let's go" prompt is playing.
             if (e.AudioRecord.Name == "VT_letsgo")
             {
-                NavBar.StartFlashing(NavBarButton.Next);
+                NavBar.StartFlashing(NavBarButton.LetsGo);
             }
         }
 
@@ -742,7 +742,7 @@ namespace SelvoVel.ShowWhatYouKnow
         {
             if (e.AudioRecord.Name == "VT_letsgo")
             {
-                NavBar.StopFlashing(NavBarButton.Next);
+                NavBar.StopFlashing(NavBarButton.LetsGo);
             }
         }
     }

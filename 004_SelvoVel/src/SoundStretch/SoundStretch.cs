@@ -135,10 +135,10 @@ namespace SelvoVel.SoundStretch
             _reward = InitializeAudio(string.Format("SST_reward{0}", rewardIndex), AudioType.SoundEffect);
             
             _letsGo = InitializeAudio("SST_letsgo", AudioType.Voiceover);
-            // The Repeat nav button stays lit only while "let's go" plays, which steers the child
-            // toward replaying the activity.
-            _letsGo.Started += (s, e) => NavBar.Highlight(NavBarButton.Repeat);
-            _letsGo.Stopped += (s, e) => NavBar.Unhighlight(NavBarButton.Repeat);
+            // The Let's Go nav button stays lit only while "let's go" plays, which steers the child
+            // toward ending the activity.
+            _letsGo.Started += (s, e) => NavBar.Highlight(NavBarButton.LetsGo);
+            _letsGo.Stopped += (s, e) => NavBar.Unhighlight(NavBarButton.LetsGo);
 
             _introVideo = InitializeVideo("SST_Intro_Animation", null);
         }
@@ -582,9 +582,9 @@ namespace SelvoVel.SoundStretch
                     break;
                 case 5:
                     StateManager.WaitFor(AudioManager.PlayInstruction(_letsGo));
-                    // The Continue nav button is turned off, leaving Repeat as the highlighted way
+                    // The Let's Go nav button is turned on, the highlighted way
                     // forward.
-                    NavBar.EnableButton(NavBarButton.Continue, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     EnableUserInput();
             
                     // EnableUserInput turns on the green button, so it is turned off again here

@@ -320,7 +320,7 @@ namespace SelvoVel.SpecialEffects {
                     FadeOutElements();
                     EnableUserInput(15000, false);
                     AudioManager.PlayInstruction(_clickLetsGoAudio_3, false);
-                    // The Forward button is shown disabled; the student is prompted to click to
+                    // The Forward button is shown enabled; the student is prompted to click to
                     // continue.
                     NavBar.EnableButton(NavBarButton.Forward, false);
                     NavBar.LegacyShow(false, false);

@@ -1214,15 +1214,15 @@ namespace SelvoVel.StopTheTimeBugs
 			switch (StateManager.Interaction)
 			{
 				case 0:
-					NavBar.EnableButton(NavBarButton.Next, false);
+					NavBar.EnableButton(NavBarButton.LetsGo, false);
 					_letsGo = InitializeAudio("letsgo", AudioType.Long);
 					_letsGo.Started += (object sender, AudioEventArgs e) =>
 					{
-						NavBar.StartFlashing(NavBarButton.Next);
+						NavBar.StartFlashing(NavBarButton.LetsGo);
 					};
 					_letsGo.Stopped += (object sender, AudioEventArgs e) =>
 					{
-						NavBar.StopFlashing(NavBarButton.Next);
+						NavBar.StopFlashing(NavBarButton.LetsGo);
 					};
 					// Scores are recorded only when the dataset names a target skill.
 					if (!String.IsNullOrEmpty(_datasetData.TargetSkill))

@@ -347,9 +347,9 @@ namespace SelvoVel.StoryCircles
                     var n1 = StateManager;
                     WaitEvent[] v1 = { AudioManager.PlayInstruction(_finalCongrats, false) };
                     n1.WaitFor(v1);
-                    // The Next Activity button is enabled once the final congratulation has been
+                    // The Let's Go button is enabled once the final congratulation has been
                     // queued.
-                    NavBar.EnableButton(NavBarButton.NextActivity, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     break;
                 case 2:
                     // The handler must be attached before the clip is played in the next step, or
@@ -372,7 +372,7 @@ namespace SelvoVel.StoryCircles
         private void AlexLetsGoOnStarted(object sender, AudioEventArgs args)
         {
             // Flashing starts together with the spoken prompt rather than after it.
-            NavBar.StartFlashing(NavBarButton.NextActivity);
+            NavBar.StartFlashing(NavBarButton.LetsGo);
         }
 
 

@@ -832,8 +832,8 @@ namespace SelvoVel.SyllableCount
 
                 case 1:
                     AudioManager.PlayInstruction(_letsgoAudio);
-                    NavBar.EnableButton(NavBarButton.Continue);
-                    NavBar.StartFlashing(NavBarButton.Continue);
+                    NavBar.EnableButton(NavBarButton.LetsGo);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     NavBar.LegacyShow();
                     break;
 
