@@ -487,9 +487,9 @@ namespace SelvoVel.Test_ReadingAce
                             break;
 
                         case 5:
-                            // With the help button disabled the lesson expects another try on the
+                            // With the move-on button disabled the lesson expects another try on the
                             // same screen. Otherwise it is moved on with the move-on button.
-                            if (!NavBar.IsButtonEnabled(NavBarButton.Help))
+                            if (!NavBar.IsButtonEnabled(NavBarButton.MoveOn))
                             {
                                 AnswerQuestions();
                             }
