@@ -675,8 +675,8 @@ namespace SelvoVel.IntroToFablesAndFolktales
                     _lessonIconGraphic.Unhighlight();
                     EnableUserInput(15000);
                     AudioManager.PlayInstruction(_letsGoAudio);
-                    NavBar.EnableButton(NavBarButton.Next);
-                    NavBar.StartFlashing(NavBarButton.Next);
+                    NavBar.EnableButton(NavBarButton.LetsGo);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     NavBar.LegacyShow(false,false);
                     break;
                 default:
@@ -831,22 +831,22 @@ namespace SelvoVel.IntroToFablesAndFolktales
         }
         #endregion // View Story Helper Methods
         /// <summary>
-        /// Enables input with a 15000 timeout, plays the cue and flashes the Previous button. The
+        /// Enables input with a 15000 timeout, plays the cue and flashes the Move On button. The
         /// nav bar is what triggers OnMoveOnButton.
         /// </summary>
         private void ShowNavBar(string audioToPlay)
         {
             EnableUserInput(15000);
             AudioManager.PlayInstruction(_instructAudios[audioToPlay]);
-            NavBar.EnableButton(NavBarButton.Previous);
-            NavBar.StartFlashing(NavBarButton.Previous);
+            NavBar.EnableButton(NavBarButton.MoveOn);
+            NavBar.StartFlashing(NavBarButton.MoveOn);
             NavBar.LegacyShow(false, false);
         }
         private void HideNavBar()
         {
             DisableUserInput();
             NavBar.LegacyHide(false);
-            NavBar.DisableButton(NavBarButton.Previous);
+            NavBar.DisableButton(NavBarButton.MoveOn);
         }
         #endregion // Main State Helper Methods
 
