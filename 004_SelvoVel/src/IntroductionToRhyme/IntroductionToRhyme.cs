@@ -685,11 +685,11 @@ namespace SelvoVel.IntroductionToRhyme
                         icon.Disable();
                     }
                     // On the last pass, L2.2, the floating menu button is the way forward. On the
-                    // other passes the Repeat button is. The matching button is driven in case 8.
+                    // other passes the Move On button is. The matching button is driven in case 8.
                     if (_passPrefix == PRE_L22)
                         NavBar.EnableButton(NavBarButton.FloatingMenuButton, false);
                     else
-                        NavBar.EnableButton(NavBarButton.Repeat, false);
+                        NavBar.EnableButton(NavBarButton.MoveOn, false);
 
                     NavBar.LegacyShow(false, false);
                     
@@ -719,7 +719,7 @@ namespace SelvoVel.IntroductionToRhyme
                 case 8:
                     EnableUserInput(15000);
                     // Instruct9 highlights the floating menu button through its own Started and
-                    // Stopped handlers. Instruct8 highlights the Repeat button through
+                    // Stopped handlers. Instruct8 highlights the Move On button through
                     // AudioManager_AudioStarted and AudioManager_AudioStopped.
                     if (_passPrefix == PRE_L22)
                         AudioManager.PlayInstruction(_instruct9);
@@ -1055,7 +1055,7 @@ namespace SelvoVel.IntroductionToRhyme
             _sRollovers.Clear();
             _sSceneBackground.Dispose();
             AudioManager.InterruptAudio();
-            NavBar.DisableButton(NavBarButton.Repeat, true);
+            NavBar.DisableButton(NavBarButton.MoveOn, true);
             DisableUserInput(true);
             // The next pass must start indexing icons and clips from 0.
             _timesThrough = 0;
@@ -1104,7 +1104,7 @@ namespace SelvoVel.IntroductionToRhyme
 
             if (e.AudioRecord.Name == "Instruct8")
             {
-                NavBar.Highlight(NavBarButton.Repeat);
+                NavBar.Highlight(NavBarButton.MoveOn);
             }
         }
 
@@ -1129,7 +1129,7 @@ namespace SelvoVel.IntroductionToRhyme
             }
             if (e.AudioRecord.Name == "Instruct8")
             {
-                NavBar.Unhighlight(NavBarButton.Repeat);
+                NavBar.Unhighlight(NavBarButton.MoveOn);
             }
         }
 
