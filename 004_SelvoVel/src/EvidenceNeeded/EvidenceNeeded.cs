@@ -1931,9 +1931,9 @@ namespace SelvoVel.EvidenceNeeded {
                 }
                 case 1:
                 {
-                    // The help button is turned off and the nav bar shown while the closing line
+                    // The Let's Go button is turned on and the nav bar shown while the closing line
                     // plays.
-                    NavBar.EnableButton(NavBarButton.Help, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     AudioManager.PlayInstruction(_letsgo);
                     EnableUserInput(15000);
@@ -1960,7 +1960,7 @@ namespace SelvoVel.EvidenceNeeded {
             {
                 case "letsgo":
                 {
-                    NavBar.StartFlashing(NavBarButton.Help);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     break;
                 }
                 case "instruct31":
@@ -2002,7 +2002,7 @@ namespace SelvoVel.EvidenceNeeded {
             {
                 case "letsgo":
                 {
-                    NavBar.StopFlashing(NavBarButton.Help);
+                    NavBar.StopFlashing(NavBarButton.LetsGo);
                     break;
                 }
                 case "instruct4":
