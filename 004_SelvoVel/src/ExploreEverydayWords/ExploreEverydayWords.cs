@@ -280,7 +280,7 @@ namespace SelvoVel.ExploreEverydayWords
             switch (StateManager.Interaction)
             {
                 case 0:
-                    NavBar.EnableButton(NavBarButton.Replay, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     foreach (var item in _stampGroups)
                     {
@@ -410,7 +410,7 @@ namespace SelvoVel.ExploreEverydayWords
         }
 
         /// <summary>
-        /// Visual cues follow audio by name: Replay for Instruct5, icons for the scene talk, eraser
+        /// Visual cues follow audio by name: Let's Go for Instruct5, icons for the scene talk, eraser
         /// for Instruct3.
         /// </summary>
         public override void AudioManager_AudioStarted(object sender, AudioEventArgs e)
@@ -418,7 +418,7 @@ namespace SelvoVel.ExploreEverydayWords
             switch (e.AudioRecord.Name)
             {
                 case "Instruct5":
-                    NavBar.StartFlashing(NavBarButton.Replay);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     break;
                 case "Instruct24":
                 case "Instruct1.2":
@@ -439,7 +439,7 @@ namespace SelvoVel.ExploreEverydayWords
             switch (e.AudioRecord.Name)
             {
                 case "Instruct5":
-                    NavBar.Unhighlight(NavBarButton.Replay);
+                    NavBar.Unhighlight(NavBarButton.LetsGo);
                     break;
                 case "Instruct24":
                 case "Instruct1.2":
