@@ -604,13 +604,13 @@ namespace SelvoVel.FreeTheAliens
                     UserInput.Enable();
                     
                     // After the third round, Play Again is disabled and the "letsgo" prompt points
-                    // to Submit instead.
+                    // to Let's Go instead.
                     if (_timesThrough < 3)
                         NavBar.EnableButton(NavBarButton.PlayAgain, false);
                     else
                         NavBar.DisableButton(NavBarButton.PlayAgain, true);
 
-                    NavBar.EnableButton(NavBarButton.Submit, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
 
                     NavBar.LegacyShow(false, false);
 
@@ -841,7 +841,7 @@ namespace SelvoVel.FreeTheAliens
                     NavBar.Unhighlight(NavBarButton.PlayAgain);
                     break;
                 case "letsgo":
-                    NavBar.Unhighlight(NavBarButton.Submit);
+                    NavBar.Unhighlight(NavBarButton.LetsGo);
                     break;
                 default:
                     break;
@@ -860,7 +860,7 @@ namespace SelvoVel.FreeTheAliens
                     NavBar.Highlight(NavBarButton.PlayAgain);
                     break;
                 case "letsgo":
-                    NavBar.Highlight(NavBarButton.Submit);
+                    NavBar.Highlight(NavBarButton.LetsGo);
                     break;
                 default:
                     break;
