@@ -804,13 +804,13 @@ namespace SelvoVel.GoForTheGold
 
                     break;
                 case 2:
-                    //Sets the next button to be DISABLED:
-                    NavBar.EnableButton(NavBarButton.NextActivity, false);
+                    //Sets the Let's Go button to be ENABLED:
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     break;
                 case 3:
                     // The handler is attached before the audio plays in the next interaction, so
                     // flashing starts with the audio.
-                    _letsGo.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.NextActivity);
+                    _letsGo.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.LetsGo);
                     break;
                 case 4:
                     StateManager.WaitFor(AudioManager.PlayInstruction(_letsGo));
