@@ -246,10 +246,10 @@ namespace SelvoVel.HowToReadAStory
                     StateManager.WaitFor(Delay(1000));
                     break;
                 case 1:
-                    // The final state hides the nav bar and replay button while the closing prompt
-                    // plays. Replay flashes after LetsGo, and the timeout is 15000 ms, which is 15
+                    // The final state shows the nav bar and Let's Go button while the closing prompt
+                    // plays. Let's Go flashes with LetsGo, and the timeout is 15000 ms, which is 15
                     // seconds.
-                    NavBar.EnableButton(NavBarButton.Replay, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false);
 
                     StateManager.WaitFor(AudioManager.Play(_audio["Instruct4"]));
@@ -257,11 +257,11 @@ namespace SelvoVel.HowToReadAStory
                 case 2:
                     StateManager.WaitFor(AudioManager.Play(_audio["LetsGo"]));
                     TimeOutManager.Start(15000);
-                    NavBar.StartFlashing(NavBarButton.Replay);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     break;
                 case 3:
                     EnableUserInput();
-                    NavBar.StopFlashing(NavBarButton.Replay);
+                    NavBar.StopFlashing(NavBarButton.LetsGo);
                     break;
                 default:
                     StateManager.RepeatInteraction();
