@@ -475,14 +475,14 @@ namespace SelvoVel.IdentifyRhymingWords
 						{ "Phonemic_Rhyming", new short[] { _masteredWords, TotalTimesThrough} }
 					};
 					SetPercentageScoresData(activityVars);
-					// The print prompt plays only when printing is enabled. Help is offered either
+					// The print prompt plays only when printing is enabled. Let's Go is offered either
 					// way.
 					if(IsPrintingEnabled)
 					{
 						NavBar.EnableButton(NavBarButton.Print, false);
 						StateManager.WaitFor(AudioManager.PlayInstruction(_instruct13));
 					}
-					NavBar.EnableButton(NavBarButton.Help, false);
+					NavBar.EnableButton(NavBarButton.LetsGo, false);
 					EnableUserInput(15000, false);
 					break;
 
@@ -654,7 +654,7 @@ namespace SelvoVel.IdentifyRhymingWords
 			if(e.Audio == _instruct13)
 				NavBar.Highlight(NavBarButton.Print);
 			if(e.Audio == _instruct14)
-				NavBar.Highlight(NavBarButton.Help);
+				NavBar.Highlight(NavBarButton.LetsGo);
 		}
 
 		public override void AudioManager_AudioStopped(object sender, AudioEventArgs e)
@@ -671,7 +671,7 @@ namespace SelvoVel.IdentifyRhymingWords
 			if(e.Audio == _instruct13)
 				NavBar.Unhighlight(NavBarButton.Print);
 			if(e.Audio == _instruct14)
-				NavBar.Unhighlight(NavBarButton.Help);
+				NavBar.Unhighlight(NavBarButton.LetsGo);
 		}
 		#endregion Audio Handlers
 
