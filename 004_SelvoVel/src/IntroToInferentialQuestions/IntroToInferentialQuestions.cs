@@ -2174,7 +2174,7 @@ namespace SelvoVel.IntroToInferentialQuestions
 
                 case 6:
                     // Show the nav bar
-                    NavBar.EnableButton(NavBarButton.Next, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
 
                     // Delay just a bit.
@@ -2294,8 +2294,8 @@ namespace SelvoVel.IntroToInferentialQuestions
 
                 case "ITIQ_letsgo":
                     EnableUserInput(15000);
-                    NavBar.EnableButton(NavBarButton.Next, false);
-                    NavBar.StartFlashing(NavBarButton.Next);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     break;
             }
         }
@@ -2319,7 +2319,7 @@ namespace SelvoVel.IntroToInferentialQuestions
                     break;
 
                 case "ITIQ_letsgo":
-                    NavBar.StopFlashing(NavBarButton.Next);
+                    NavBar.StopFlashing(NavBarButton.LetsGo);
                     break;
             }
         }
