@@ -149,7 +149,7 @@ namespace SelvoVel.IntroToMainIdea
 					_imiq89.Stopped += (s, e) => EnableUserInput(15000);
 
 					AudioManager.PlayInstruction(_imiq89);
-					NavBar.EnableButton(NavBarButton.Help, false);
+					NavBar.EnableButton(NavBarButton.LetsGo, false);
 					EnableUserInput(15000);
 					break;
 				default:

@@ -277,16 +277,16 @@ namespace SelvoVel.IntroToMainIdea
         #region Navigation
 
         /// <summary>
-        /// The Help button on the nav bar is lit only for the length of the audio that mentions it.
+        /// The Let's Go button on the nav bar is lit only for the length of the audio that mentions it.
         /// </summary>
         private void HelpButtonAudioStarted(object s, AudioEventArgs e)
         {
-            NavBar.Highlight(NavBarButton.Help);
+            NavBar.Highlight(NavBarButton.LetsGo);
         }
 
         private void HelpButtonAudioEnded(object s, AudioEventArgs e)
         {
-            NavBar.Unhighlight(NavBarButton.Help);
+            NavBar.Unhighlight(NavBarButton.LetsGo);
         }
 
         #endregion
