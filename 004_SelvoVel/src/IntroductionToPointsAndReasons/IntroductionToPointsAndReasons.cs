@@ -159,15 +159,15 @@ namespace SelvoVel.IntroductionToPointsAndReasons
 						// hidden activity screen.
 						_introPartTwoVideo.ZIndex = 100;
 						_introPartTwoVideo.Location = new Point(0, 0);
-						NavBar.EnableButton(NavBarButton.NextActivity, false);
+						NavBar.EnableButton(NavBarButton.LetsGo, false);
 						_letsGoAudio = this.InitializeAudio("InstructLetsGo", AudioType.WAV, AudioRequirement.Mandatory, true);
 					}
 					break;
 				case 6:
 					// Handlers go on before the audio is played in interaction 7 so the
 					// next-activity button flashes exactly while the prompt is heard.
-					_letsGoAudio.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.NextActivity);
-					_letsGoAudio.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.NextActivity);
+					_letsGoAudio.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.LetsGo);
+					_letsGoAudio.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.LetsGo);
 					StateManager.WaitFor(_introPartTwoVideo.Play());
 					break;
 				case 7:
