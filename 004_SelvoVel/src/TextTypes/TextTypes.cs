@@ -475,11 +475,11 @@ namespace SelvoVel.TextTypes
 					_infoShelf.Unhighlight();
 					break;
 				case 8:
-					// This instruction is not awaited, so the Next button becomes usable while it
-					// is still playing. Pressing Next goes through OnMoveOnButton to State9.
+					// This instruction is not awaited, so the Move On button becomes usable while it
+					// is still playing. Pressing Move On goes through OnMoveOnButton to State9.
 					AudioManager.PlayInstruction(_klak19);
-					NavBar.EnableButton(NavBarButton.Next, false);
-					NavBar.StartFlashing(NavBarButton.Next);
+					NavBar.EnableButton(NavBarButton.MoveOn, false);
+					NavBar.StartFlashing(NavBarButton.MoveOn);
 					EnableUserInput();
 					break;
 				default:
@@ -501,7 +501,7 @@ namespace SelvoVel.TextTypes
 																   ? InitializeAudio("klak20", AudioType.Response, AudioRequirement.OneMustExist, true)
 																   : InitializeAudio("klak21", AudioType.Response, AudioRequirement.OneMustExist, true),
 														   InitializeAudio("klak22", AudioType.Response, AudioRequirement.OneMustExist, true));
-					NavBar.DisableButton(NavBarButton.Next, true);
+					NavBar.DisableButton(NavBarButton.MoveOn, true);
 					break;
 				case 1:
 					StateManager.WaitFor(_answered == 0
@@ -697,11 +697,11 @@ namespace SelvoVel.TextTypes
 					break;
 				case 3:
 					TimeOutManager.Start(15000);
-					// After the closing video only Repeat is left active and flashing. It replays
-					// klak27, which is set as the last instruction.
-					NavBar.EnableButton(NavBarButton.Repeat, false);
+					// After the closing video only Let's Go is left active and flashing. klak27 is
+					// set as the last instruction, which a time-out replays.
+					NavBar.EnableButton(NavBarButton.LetsGo, false);
 					EnableUserInput();
-					NavBar.StartFlashing(NavBarButton.Repeat);
+					NavBar.StartFlashing(NavBarButton.LetsGo);
 					AudioManager.SetLastInstruction(_klak27);
 					break;
 				default:
@@ -723,14 +723,14 @@ namespace SelvoVel.TextTypes
 
 		#region Non-Standard Implementations
 		/// <summary>
-		/// The Next button enabled at the end of State8 leads here. It hides and disables Next
+		/// The Move On button enabled at the end of State8 leads here. It hides and disables Move On
 		/// before the sorting round in State9 begins.
 		/// </summary>
 		public override void OnMoveOnButton()
 		{
 			NavBar.LegacyHide();
-			NavBar.StopFlashing(NavBarButton.Next);
-			NavBar.DisableButton(NavBarButton.Next, true);
+			NavBar.StopFlashing(NavBarButton.MoveOn);
+			NavBar.DisableButton(NavBarButton.MoveOn, true);
 			StateManager.GoToState(9);
 		}
 		#endregion
