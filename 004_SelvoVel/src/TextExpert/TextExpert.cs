@@ -1525,7 +1525,7 @@ namespace SelvoVel.TextExpert
           StateManager.WaitFor(AudioManager.PlayInstruction(_ending));
           break;
         case 2:
-          NavBar.EnableButton(NavBarButton.Continue);
+          NavBar.EnableButton(NavBarButton.LetsGo);
           EnableUserInput(showNavBarMinimized: false);
           StateManager.WaitFor(AudioManager.PlayInstruction(_letsgo));
           break;
@@ -1567,7 +1567,7 @@ namespace SelvoVel.TextExpert
       // cue.
       if (e.Audio.AudioName == "Instruct28")
       {
-        NavBar.StartFlashing(NavBarButton.Help);
+        NavBar.StartFlashing(NavBarButton.Listen);
       }
       else if (e.Audio.AudioName == "Instruct10" || e.Audio.AudioName == "Instruct12")
       {
@@ -1608,7 +1608,7 @@ namespace SelvoVel.TextExpert
       }
       else if (e.Audio.AudioName == "letsgo")
       {
-        NavBar.StartFlashing(NavBarButton.Continue);
+        NavBar.StartFlashing(NavBarButton.LetsGo);
       }
     }
 
@@ -1616,7 +1616,7 @@ namespace SelvoVel.TextExpert
     {
       if (e.Audio.AudioName == "Instruct28")
       {
-        NavBar.StopFlashing(NavBarButton.Help);
+        NavBar.StopFlashing(NavBarButton.Listen);
       }
       else if (e.Audio.AudioName == "Instruct10" || e.Audio.AudioName == "Instruct12")
       {
@@ -1634,7 +1634,7 @@ namespace SelvoVel.TextExpert
       }
       else if (e.Audio.AudioName == "letsgo")
       {
-        NavBar.StopFlashing(NavBarButton.Continue);
+        NavBar.StopFlashing(NavBarButton.LetsGo);
       }
     }
 
