@@ -859,7 +859,7 @@ namespace SelvoVel.TutorialScrollAndMultipleCorrect
         case 1:
           //Tell player to click lets go
           WaitForInstruction(_clickLetsGoAudio);
-          NavBar.EnableButton(NavBarButton.Done, false);
+          NavBar.EnableButton(NavBarButton.LetsGo, false);
           NavBar.LegacyShow(false, false);
           break;
         case 2:
@@ -1135,7 +1135,7 @@ namespace SelvoVel.TutorialScrollAndMultipleCorrect
     #region Activity Overrides
 
     /// <summary>
-    /// Every disable also hides the ready button and the check button. States must set the ready
+    /// Every disable also hides the ready button and the Move On button. States must set the ready
     /// button visible again after calling this.
     /// </summary>
     public override void DisableUserInput(bool hideNavBar = true)

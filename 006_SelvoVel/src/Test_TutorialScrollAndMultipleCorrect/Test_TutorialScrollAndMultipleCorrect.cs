@@ -671,14 +671,14 @@ namespace SelvoVel.Test_TutorialScrollAndMultipleCorrect
                         }
                         break;
 
-                    case (int)INTERACTION.INTERACTION4:  //If picked correct answers, then press 'continue' button to continue
+                    case (int)INTERACTION.INTERACTION4:  //If picked correct answers, then press 'move on' button to continue
 
                         if (_debug)
                         {
                             _logger.Debug(string.Format("@@@@ DEBUG @@@@ Current Question: {0}", _questionNumPractice));
                         }
 
-                        if (NavBar.IsButtonEnabled(NavBarButton.Continue))
+                        if (NavBar.IsButtonEnabled(NavBarButton.MoveOn))
                         {
                             OnMoveOnButton();
                         }
