@@ -893,8 +893,8 @@ namespace SelvoVel.TimeSeekers
                 case 6:
                     StateManager.WaitFor(AudioManager.PlayInstruction(_clickHere));
                     // Dataset 30 offers Move On, which leads to the pronouns video through
-                    // OnMoveOnButton. All other datasets offer only Repeat.
-                    var buttonToEnable = DataSet == 30 ? NavBarButton.MoveOn : NavBarButton.Repeat;
+                    // OnMoveOnButton. All other datasets offer only Let's Go.
+                    var buttonToEnable = DataSet == 30 ? NavBarButton.MoveOn : NavBarButton.LetsGo;
                     NavBar.EnableButton(buttonToEnable, false);
                     NavBar.StartFlashing(buttonToEnable);
                     EnableUserInput(15000, false);
@@ -972,8 +972,8 @@ namespace SelvoVel.TimeSeekers
                 case 3:
                     StateManager.WaitFor(AudioManager.PlayInstruction(_clickHere));
                     NavBar.DisableButton(NavBarButton.MoveOn);
-                    NavBar.EnableButton(NavBarButton.Repeat, false);
-                    NavBar.StartFlashing(NavBarButton.Repeat);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     EnableUserInput(15000, false);
                     break;
 

@@ -402,14 +402,14 @@ namespace SelvoVel.TimeToRead
                     StateManager.WaitFor( AudioManager.PlayInstruction( _instruct9 ) );
                     break;
                 case 3:
-                    NavBar.EnableButton( NavBarButton.Next, false );
+                    NavBar.EnableButton( NavBarButton.LetsGo, false );
                     NavBar.LegacyShow( false, false );
                     break;
                 case 4:
-                    // These handlers are added each time step 4 runs; the Next button is
+                    // These handlers are added each time step 4 runs; the Let's Go button is
                     // highlighted only while ClickLetsGo plays.
-                    _clickLetsGo.Started += ( s, e ) => NavBar.Highlight( NavBarButton.Next );
-                    _clickLetsGo.Stopped += ( s, e ) => NavBar.Unhighlight( NavBarButton.Next );
+                    _clickLetsGo.Started += ( s, e ) => NavBar.Highlight( NavBarButton.LetsGo );
+                    _clickLetsGo.Stopped += ( s, e ) => NavBar.Unhighlight( NavBarButton.LetsGo );
                     StateManager.WaitFor( AudioManager.PlayInstruction( _clickLetsGo ) );
                     // Set only after the wait is queued, so a later visit to this state skips the
                     // instructions.

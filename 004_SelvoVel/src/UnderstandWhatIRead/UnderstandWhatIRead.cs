@@ -1071,7 +1071,7 @@ namespace SelvoVel.UnderstandWhatIRead
                     _submitQuestionButton.Disable();
                     _tablet.Disable();
                     _book.Disable();
-                    NavBar.EnableButton(NavBarButton.Replay, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     break;
                 case 1:
                     AudioManager.PlayInstruction(_letsGoAudio, false);
@@ -2116,12 +2116,12 @@ namespace SelvoVel.UnderstandWhatIRead
 
         private void LetsGoAudioOnStopped(object sender, AudioEventArgs audioEventArgs)
         {
-            NavBar.StopFlashing(NavBarButton.Replay);
+            NavBar.StopFlashing(NavBarButton.LetsGo);
         }
 
         private void LetsGoAudioOnStarted(object sender, AudioEventArgs audioEventArgs)
         {
-            NavBar.StartFlashing(NavBarButton.Replay);
+            NavBar.StartFlashing(NavBarButton.LetsGo);
         }
 
         private void InterruptQaAudio(object sender, PressEventArgs args)

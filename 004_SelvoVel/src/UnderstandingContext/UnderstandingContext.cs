@@ -1140,7 +1140,7 @@ namespace SelvoVel.UnderstandingContext
                     break;
                 case 44:
                     WaitForInstruction(_audio, "instr_letsgo");
-                    NavBar.EnableButton(NavBarButton.Continue, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     EnableUserInput(15000, false);
                     break;
@@ -1359,7 +1359,7 @@ namespace SelvoVel.UnderstandingContext
                     break;
                 case 5:
                     WaitForInstruction(_audio, "instr_letsgo");
-                    NavBar.EnableButton(NavBarButton.Continue, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     EnableUserInput(15000, false);
                     break;
@@ -1549,7 +1549,7 @@ namespace SelvoVel.UnderstandingContext
             }
             if (audio == "instr_letsgo")
             {
-                NavBar.StartFlashing(NavBarButton.Continue);
+                NavBar.StartFlashing(NavBarButton.LetsGo);
             }
             if (audio == "reward_howyoudid")
             {
@@ -1592,7 +1592,7 @@ namespace SelvoVel.UnderstandingContext
             }
             if (audio == "instr_letsgo")
             {
-                NavBar.StopFlashing(NavBarButton.Continue);
+                NavBar.StopFlashing(NavBarButton.LetsGo);
             }
             if (audio == "reward_howyoudid")
             {

@@ -368,9 +368,9 @@ namespace SelvoVel.VocabDrop
                     break;
                 case (int)Interaction.Input:
                     EnableUserInput(15000);
-                    NavBar.EnableButton(NavBarButton.Replay, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
-                    NavBar.StartFlashing(NavBarButton.Replay);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     break;
                 default:
                     StateManager.RepeatInteraction();

@@ -1815,13 +1815,13 @@ namespace SelvoVel.VocrabIsland
                     StateManager.WaitFor(Delay(1000));
                     break;
                 case 4:
-                    // After the fourth bottle, scores are submitted and the Next button is
+                    // After the fourth bottle, scores are submitted and the Let's Go button is
                     // enabled. For earlier words, progress is saved and the next bottle opens.
                     _currentWord++;
                     if (_currentWord > 4)
                     {
                         _letsGoAudio = InitializeAudio("instruct_29", AudioType.Instruction, AudioRequirement.Required);
-                        NavBar.EnableButton(NavBarButton.Next, false);
+                        NavBar.EnableButton(NavBarButton.LetsGo, false);
                         SubmitScores();
                     }
                     else
@@ -1845,8 +1845,8 @@ namespace SelvoVel.VocrabIsland
                     }
                     break;
                 case 5:
-                    _letsGoAudio.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.Next);
-                    _letsGoAudio.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.Next);
+                    _letsGoAudio.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.LetsGo);
+                    _letsGoAudio.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.LetsGo);
                     break;
                 case 6:
                     NavBar.LegacyShow(false, false);

@@ -612,10 +612,10 @@ namespace SelvoVel.WhatsYourEvidence
                     break;
                 case 3:
                     AudioManager.PlayInstruction(_letsgoAudio);
-                    // Once the final narration is done, the child moves on with the flashing Next
+                    // Once the final narration is done, the child moves on with the flashing Let's Go
                     // button.
-                    NavBar.EnableButton(NavBarButton.Next, false);
-                    NavBar.StartFlashing(NavBarButton.Next);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     // Shown only at the end, after all clues are found.
                     NavBar.LegacyShow(false, false);
                     break;

@@ -730,9 +730,9 @@ namespace SelvoVel.WordSurvivor
                     break;
                 case 3:
                     StateManager.WaitFor(AudioManager.PlayInstruction(_instruct8));
-                    // Repeat is turned off during the reward scene. The 30 s timer then ends the
-                    // scene.
-                    NavBar.EnableButton(NavBarButton.Repeat, false);
+                    // Let's Go is offered during the reward scene too; otherwise the 30 s timer
+                    // ends the scene.
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     EnableUserInput(15000, false);
                     _allowedRewardTimer = InitializeActivityTimer(30000, RewardComplete, false);
                     _allowedRewardTimer.Start();
@@ -767,7 +767,7 @@ namespace SelvoVel.WordSurvivor
             {
                 case 0:
                     EnableUserInput(15000, false);
-                    NavBar.EnableButton(NavBarButton.Repeat, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     StateManager.WaitFor(AudioManager.PlayInstruction(_letsGo));
                     break;
@@ -920,7 +920,7 @@ namespace SelvoVel.WordSurvivor
 
                 // If this is the let's go button highlight the nav bar incase it can't be seen behind the advance button
                 case "RW_letsgo":
-                    NavBar.Highlight(NavBarButton.Repeat);
+                    NavBar.Highlight(NavBarButton.LetsGo);
                     break;
             }
         }
@@ -929,7 +929,7 @@ namespace SelvoVel.WordSurvivor
         {
             if (e.AudioRecord.Name == "RW_letsgo")
             {
-                NavBar.Unhighlight(NavBarButton.Repeat);
+                NavBar.Unhighlight(NavBarButton.LetsGo);
             }
 
             // If the kid has clicked on all the items on screen, move on.

@@ -496,15 +496,15 @@ namespace SelvoVel.WordVideos
                     break;
 
                 case 10:
-                    NavBar.EnableButton(NavBarButton.Continue, false);
-                    // Continue is disabled here, and Lets_Go_Started and Lets_Go_Stopped only
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
+                    // Let's Go is enabled here, and Lets_Go_Started and Lets_Go_Stopped only
                     // highlight and unhighlight it.
                     EnableUserInput(15000, false); //Careful setting times initially, report times were often wrong which caused us to experience a null reference that wasn't helpful
                     break;
 
                 case 11:
                     // This is not awaited. The following interactions hit the default case and
-                    // repeat, so the state stays here until the learner presses Continue.
+                    // repeat, so the state stays here until the learner presses Let's Go.
                     AudioManager.PlayInstruction(_letsGo);
                     break;
 
@@ -722,12 +722,12 @@ namespace SelvoVel.WordVideos
 
 		void Lets_Go_Started(object sender, AudioEventArgs e)
 		{
-			NavBar.Highlight (NavBarButton.Continue);
+			NavBar.Highlight (NavBarButton.LetsGo);
 		}
 
 		void Lets_Go_Stopped(object sender, AudioEventArgs e)
 		{
-			NavBar.Unhighlight (NavBarButton.Continue);
+			NavBar.Unhighlight (NavBarButton.LetsGo);
 		}
 
 		void _ITV_5_Started(object sender, AudioEventArgs e)
