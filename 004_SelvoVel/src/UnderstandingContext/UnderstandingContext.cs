@@ -1138,7 +1138,7 @@ namespace SelvoVel.UnderstandingContext
                     break;
                 case 44:
                     WaitForInstruction(_audio, "instr_letsgo");
-                    NavBar.EnableButton(NavBarButton.Continue, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     EnableUserInput(15000, false);
                     break;
@@ -1357,7 +1357,7 @@ namespace SelvoVel.UnderstandingContext
                     break;
                 case 5:
                     WaitForInstruction(_audio, "instr_letsgo");
-                    NavBar.EnableButton(NavBarButton.Continue, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     EnableUserInput(15000, false);
                     break;
@@ -1547,7 +1547,7 @@ namespace SelvoVel.UnderstandingContext
             }
             if (audio == "instr_letsgo")
             {
-                NavBar.StartFlashing(NavBarButton.Continue);
+                NavBar.StartFlashing(NavBarButton.LetsGo);
             }
             if (audio == "reward_howyoudid")
             {
@@ -1590,7 +1590,7 @@ namespace SelvoVel.UnderstandingContext
             }
             if (audio == "instr_letsgo")
             {
-                NavBar.StopFlashing(NavBarButton.Continue);
+                NavBar.StopFlashing(NavBarButton.LetsGo);
             }
             if (audio == "reward_howyoudid")
             {
