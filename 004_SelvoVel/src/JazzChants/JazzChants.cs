@@ -289,7 +289,7 @@ namespace SelvoVel.JazzChants
             switch (StateManager.Interaction)
             {
                 case 0:
-                    NavBar.EnableButton(NavBarButton.Next, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     // After the 1st and 2nd plays, a replay is offered. After the 3rd, only the
                     // move-on prompt is given and the chant is released.
                     if (_timesPlayed < 3)
@@ -388,7 +388,7 @@ namespace SelvoVel.JazzChants
                 case 4:
                     _instruct4.Started += clickLetsGoAudioStarted;
                     _instruct4.Stopped += clickLetsGoAudioStopped;
-                    NavBar.EnableButton(NavBarButton.Next, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     break;
 
 
@@ -425,12 +425,12 @@ namespace SelvoVel.JazzChants
         /// </summary>
         private void clickLetsGoAudioStopped(object sender, AudioEventArgs e)
         {
-            NavBar.StopFlashing(NavBarButton.Next);
+            NavBar.StopFlashing(NavBarButton.LetsGo);
         }
 
         private void clickLetsGoAudioStarted(object sender, AudioEventArgs e)
         {
-             NavBar.StartFlashing(NavBarButton.Next);
+             NavBar.StartFlashing(NavBarButton.LetsGo);
         }
 
         #region Debugging
