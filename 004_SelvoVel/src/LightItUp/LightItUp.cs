@@ -419,14 +419,14 @@ namespace SelvoVel.LightItUp
                         NumPossible = (short) _quesPoss,
                         Responses = SetResponses(_choiceOrder)
                     });
-                    NavBar.EnableButton(NavBarButton.NextActivity, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     StateManager.WaitFor(AudioManager.Play(new AudioSequence(_greatJobAudio,
                         _wayToLightUpAudio)));
                     break;
                 case 2:
                     SetPercentageScoresData(_skillDict);
-                    _letsGoAudio.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.NextActivity);
-                    _letsGoAudio.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.NextActivity);
+                    _letsGoAudio.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.LetsGo);
+                    _letsGoAudio.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.LetsGo);
                     break;
                 case 3:
                     _progressBar.Dispose();
