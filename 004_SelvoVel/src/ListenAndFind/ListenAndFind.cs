@@ -461,13 +461,12 @@ namespace SelvoVel.ListenAndFind
                     EnableUserInput(15000);
                     break;
                 case 1: // Let's Go
-                    // Replay is disabled and flashed so the child is pointed toward leaving rather
-                    // than replaying.
-                    NavBar.EnableButton(NavBarButton.Replay, false);       
+                    // Let's Go is enabled and flashed so the child is pointed toward leaving.
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);       
                     NavBar.LegacyShow(false);
 
                     
-                    NavBar.StartFlashing(NavBarButton.Replay);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                    StateManager.WaitFor(AudioManager.PlayInstruction(letsgoAudio));
                     break;
                 default:
