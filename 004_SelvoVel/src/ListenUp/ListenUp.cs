@@ -1396,8 +1396,8 @@ namespace SelvoVel.ListenUp
                         if (IsScoring) SendScore();
                         _finishUp = false;
                     }
-                    NavBar.EnableButton(NavBarButton.Previous, false);
-                    NavBar.StartFlashing(NavBarButton.Previous);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     break;
 
                 case 1:
