@@ -1388,7 +1388,7 @@ namespace SelvoVel.MakingMusic
 
                 case 12:
                     NavBar.EnableButton(NavBarButton.ReplayButton, false);
-                    NavBar.EnableButton(NavBarButton.ListenButton, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     StateManager.WaitFor(Delay(COMPLETION_DELAY));
                     break;
 
@@ -1404,12 +1404,12 @@ namespace SelvoVel.MakingMusic
 
                 case 15:
                     NavBar.StopFlashing(NavBarButton.ReplayButton);
-                    NavBar.StartFlashing(NavBarButton.ListenButton);
+                    NavBar.StartFlashing(NavBarButton.LetsGo);
                     StateManager.WaitFor(AudioManager.PlayInstruction(_lilyInstructionAudios.Instruction20));
                     break;
 
                 case 16:
-                    NavBar.StopFlashing(NavBarButton.ListenButton);
+                    NavBar.StopFlashing(NavBarButton.LetsGo);
                     break;
 
                 default:
@@ -2450,9 +2450,9 @@ namespace SelvoVel.MakingMusic
 
         public override void OnPlayAgainButton()
         {
-            NavBar.DisableButton(NavBarButton.ListenButton, true);
+            NavBar.DisableButton(NavBarButton.LetsGo, true);
             NavBar.DisableButton(NavBarButton.ReplayButton, true);
-            NavBar.StopFlashing(NavBarButton.ListenButton);
+            NavBar.StopFlashing(NavBarButton.LetsGo);
             NavBar.StopFlashing(NavBarButton.ReplayButton);
             NavBar.LegacyHide();
 
