@@ -649,8 +649,8 @@ namespace SelvoVel.MatchItUp
                     break;
                 case 5:
                     EnableUserInput();
-                    // The back button and nav bar stay off once the activity ends.
-                    NavBar.EnableButton(NavBarButton.Back, false);
+                    // Let's Go and the nav bar are shown once the activity ends.
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     break;
                 default:
