@@ -360,12 +360,12 @@ namespace SelvoVel.MovingClickableObjectTemplate
                     }
                     // The Continue button flashes only while the closing audio plays.
                     _letsGoAudio = InitializeAudio("letsgo");
-                    _letsGoAudio.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.Continue);
-                    _letsGoAudio.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.Continue);
+                    _letsGoAudio.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.LetsGo);
+                    _letsGoAudio.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.LetsGo);
                     StateManager.WaitFor(Delay(100));
                     break;
                 case 1:
-                    NavBar.EnableButton(NavBarButton.Continue, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     StateManager.WaitFor(AudioManager.PlayInstruction(_letsGoAudio));
                     break;
