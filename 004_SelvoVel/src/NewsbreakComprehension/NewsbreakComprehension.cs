@@ -412,12 +412,12 @@ namespace SelvoVel.NewsbreakComprehension
                 case 0:
                     _submitQuestionButton.Gray();
                     _submitQuestionButton.Disable();
-                    NavBar.EnableButton(NavBarButton.Play);
+                    NavBar.EnableButton(NavBarButton.LetsGo);
                     break;
                 case 1:
                     // The Play button starts flashing when the prompt begins rather than when the
                     // state is entered.
-                    _instruct6.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.Play);
+                    _instruct6.Started += (sender, args) => NavBar.StartFlashing(NavBarButton.LetsGo);
                     AudioManager.PlayInstruction(_instruct6);
                     break;
                 case 2:
