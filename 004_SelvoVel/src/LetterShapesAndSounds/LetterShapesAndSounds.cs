@@ -351,7 +351,7 @@ namespace SelvoVel.LetterShapesAndSounds
             _aLSAS_19 = InitializeAudio("LSAS_19", AudioType.INSTRUCTION, AudioRequirement.REQUIRED);
 
             // The replay button is highlighted only while LSAS_19 plays and unhighlighted when it
-            // stops; LSAS_20 does the same for the second replay button.
+            // stops; LSAS_20 does the same for the move-on button.
             _aLSAS_19.Started += OnShowReplayButton;
             _aLSAS_19.Stopped += OnHideReplayButton;
 
@@ -398,7 +398,7 @@ namespace SelvoVel.LetterShapesAndSounds
                 case 2:
                     // Play again comes in here, so the buttons offered after the last trace go.
                     NavBar.DisableButton(NavBarButton.REPLAY, true);
-                    NavBar.DisableButton(NavBarButton.REPLAY_2, true);
+                    NavBar.DisableButton(NavBarButton.MoveOn, true);
                     break;
                 case 3:
                     _drawingArea.Erase();
@@ -458,7 +458,7 @@ namespace SelvoVel.LetterShapesAndSounds
                 case 13:
                     // LSAS_19 and LSAS_20 highlight the two buttons while they name them.
                     NavBar.EnableButton(NavBarButton.REPLAY);
-                    NavBar.EnableButton(NavBarButton.REPLAY_2);
+                    NavBar.EnableButton(NavBarButton.MoveOn);
                     StateManager.WaitFor(AudioManager.PlayInstruction(_playAgainOrMoveOn));
                     break;
                 case 14:
@@ -486,7 +486,7 @@ namespace SelvoVel.LetterShapesAndSounds
                     // Both replay buttons are disabled so the tracing step cannot be restarted
                     // from here.
                     NavBar.DisableButton(NavBarButton.REPLAY, true);
-                    NavBar.DisableButton(NavBarButton.REPLAY_2, true);
+                    NavBar.DisableButton(NavBarButton.MoveOn, true);
                     NavBar.LegacyShow(false, false);
                     break;
                 case 1:
@@ -713,7 +713,7 @@ namespace SelvoVel.LetterShapesAndSounds
                     // A found correct button is hidden so it cannot be pressed again.
                     _gClickedButton.Visible = false;
                     // Once every correct button is found, all buttons are disabled and hidden, the
-                    // letter is shown again, and the move-on button is enabled with LSAS_18
+                    // letter is shown again, and Let's Go is enabled with LSAS_18
                     // highlighting it in case 4.
                     if (_correctClicks >= CORRECT_FEEDBACK_MAXIMUM)
                     {
@@ -722,11 +722,11 @@ namespace SelvoVel.LetterShapesAndSounds
                             if (button != null) button.Disable(true);
                         }
 
-                        NavBar.EnableButton(NavBarButton.MOVE_ON, false);
+                        NavBar.EnableButton(NavBarButton.LetsGo, false);
                         // These handlers are added each time this branch runs, so they can pile up
                         // if the branch is reached more than once.
-                        _aLSAS_18.Started += (o, s) => NavBar.Highlight(NavBarButton.MOVE_ON);
-                        _aLSAS_18.Stopped += (o, s) => NavBar.Unhighlight(NavBarButton.MOVE_ON);
+                        _aLSAS_18.Started += (o, s) => NavBar.Highlight(NavBarButton.LetsGo);
+                        _aLSAS_18.Stopped += (o, s) => NavBar.Unhighlight(NavBarButton.LetsGo);
 
                         foreach (var button in _gButtons)
                         {
@@ -1124,12 +1124,12 @@ namespace SelvoVel.LetterShapesAndSounds
         }
         private void OnShowReplay2Button(object sender, AudioEventArgs args)
         {
-            NavBar.Highlight(NavBarButton.REPLAY_2);
+            NavBar.Highlight(NavBarButton.MoveOn);
         }
 
         private void OnHideReplay2Button(object sender, AudioEventArgs args)
         {
-            NavBar.Unhighlight(NavBarButton.REPLAY_2);
+            NavBar.Unhighlight(NavBarButton.MoveOn);
         }
         #endregion Private Methods
     }
