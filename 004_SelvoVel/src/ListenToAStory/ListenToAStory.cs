@@ -428,6 +428,7 @@ namespace SelvoVel.ListenToAStory
                     _phraseOneText.Enable();
                     _phraseTwoText.Enable();
                     NavBar.EnableButton(NavBarButton.Listen, false);
+                    NavBar.EnableButton(NavBarButton.MoveOn, false);
                     NavBar.LegacyShow(false);
                     // 15000 is the input timeout passed in each time input is re-enabled in this
                     // activity.
@@ -810,15 +811,15 @@ namespace SelvoVel.ListenToAStory
             switch (StateManager.Interaction)
             {
                 case 0:
-                    NavBar.EnableButton(NavBarButton.MoveOn, false);
+                    NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false);
 
                     _letsGo = new AudioSequence(InitializeAudio("LTAS_click", AudioType.Vocal, AudioRequirement.Mandatory, true),
                                                      InitializeAudio("LTAS_lets_go", AudioType.Vocal, AudioRequirement.Mandatory, true),
                                                      InitializeAudio("LTAS_to_go_on", AudioType.Sfx, AudioRequirement.Mandatory, true)
                                                     );
-                    _letsGo.Started += (s, e) => NavBar.Highlight(NavBarButton.MoveOn);
-                    _letsGo.Stopped += (s, e) => NavBar.Unhighlight(NavBarButton.MoveOn);
+                    _letsGo.Started += (s, e) => NavBar.Highlight(NavBarButton.LetsGo);
+                    _letsGo.Stopped += (s, e) => NavBar.Unhighlight(NavBarButton.LetsGo);
 
                     break;
 
@@ -934,10 +935,9 @@ namespace SelvoVel.ListenToAStory
                 }
                 else if (_timesBookPlayed == 2)
                 {
-                    // This calls the LetsGo state method directly, in whatever interaction is
-                    // current, rather than changing state. With any other play count nothing
-                    // happens here.
-                    LetsGo();
+                    // The activity ends (Activity's LetsGo: this class's LetsGo is the LetsGoState
+                    // method). With any other play count nothing happens here.
+                    base.LetsGo();
                 }
             }
         }
@@ -1043,7 +1043,7 @@ namespace SelvoVel.ListenToAStory
             {
                 if (_isStandAlone)
                 {
-                    NavBar.Highlight(NavBarButton.MoveOn);
+                    NavBar.Highlight(NavBarButton.LetsGo);
                     AudioManager.Play(new AudioSequence(InitializeAudio("LTAS_click", AudioType.Sfx, AudioRequirement.Mandatory, true),
                                                         InitializeAudio("LTAS_lets_go", AudioType.Sfx, AudioRequirement.Mandatory, true)
                                         ), false);
