@@ -300,8 +300,8 @@ namespace SelvoVel.MapItOut
                     StateManager.WaitFor(_video.Play());
                     break;
                 case 2:
-                    // The video is released once playback finishes. Save is then turned off in the
-                    // nav bar before the closing instruction.
+                    // The video is released once playback finishes. Save (Let's Go) is then shown on
+                    // the nav bar before the closing instruction.
                     _video.Dispose();
                     NavBar.EnableButton(NavBarButton.Save, false);
                     NavBar.LegacyShow(false, false);

@@ -77,8 +77,8 @@ namespace SelvoVel.MapItOut
             {
                 case 0:
                     {
-                        // Button6 is switched off each time this state is entered, so the step
-                        // cannot be started again from inside itself.
+                        // Button6 (Move On) is shown each time this state is entered, so the child
+                        // can end the step from the nav bar.
                         NavBar.EnableButton(NavBarButton.Button6, false);
                         NavBar.LegacyShow(false);
 

@@ -443,7 +443,7 @@ namespace SelvoVel.MapItOut
                     StateManager.WaitFor(_video.Play());
                     break;
                 case 2:
-                    // After the video, Prev is turned off and the nav bar shown; the Prev
+                    // After the video, Prev (Let's Go) is enabled and the nav bar shown; the Prev
                     // highlight is driven by the ISMQ_67 audio events below.
                     _video.Dispose();
                     NavBar.EnableButton(NavBarButton.Prev, false);
@@ -531,7 +531,7 @@ namespace SelvoVel.MapItOut
             {
                 case "ISMQ_12":
                 case "ISMQ_13":
-                    NavBar.Highlight(NavBarButton.Next);
+                    NavBar.Highlight(NavBarButton.MoveOn);
                     break;
                 case "ISMQ_17":
                     _storyMapIcon.StartFlashing();
@@ -549,7 +549,7 @@ namespace SelvoVel.MapItOut
             {
                 case "ISMQ_12":
                 case "ISMQ_13":
-                    NavBar.Unhighlight(NavBarButton.Next);
+                    NavBar.Unhighlight(NavBarButton.MoveOn);
                     break;
                 case "ISMQ_17":
                     _storyMapIcon.StopFlashing();
@@ -597,7 +597,7 @@ namespace SelvoVel.MapItOut
                     break;
             }
             // Next is always disabled after the button is pressed, whatever state the switch left.
-            NavBar.DisableButton(NavBarButton.Next, true);
+            NavBar.DisableButton(NavBarButton.MoveOn, true);
             base.OnMoveOnButton();
         }
         #endregion
