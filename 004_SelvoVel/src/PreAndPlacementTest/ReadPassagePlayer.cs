@@ -59,7 +59,7 @@ namespace SelvoVel.PreAndPlacementTest
 				if (_pressedButton2)
 				{
 					// Next is disabled before answering so it cannot fire twice.
-					NavBar.DisableButton(NavBarButton.Next, true);
+					NavBar.DisableButton(NavBarButton.MoveOn, true);
 					FireAnswered(this, new System.EventArgs());
 				}
 				else
@@ -67,7 +67,7 @@ namespace SelvoVel.PreAndPlacementTest
 			}
 			else
 			{
-				NavBar.DisableButton(NavBarButton.Next, true);
+				NavBar.DisableButton(NavBarButton.MoveOn, true);
 				FireAnswered(this, new System.EventArgs());
 			}
 		}

@@ -203,13 +203,13 @@ namespace SelvoVel.PreAndPlacementTest
         }
 
         /// <summary>
-        /// Continue is shown, though disabled, and flashes while the prompt plays.
+        /// Move On is shown and flashes while the prompt plays.
         /// </summary>
         private void ClickHereWhenDoneStarted(object sender, AudioEventArgs audioEventArgs)
         {
-            NavBar.EnableButton(NavBarButton.Continue, false);
+            NavBar.EnableButton(NavBarButton.MoveOn, false);
             NavBar.LegacyShow(false, false);
-            NavBar.StartFlashing(NavBarButton.Continue);
+            NavBar.StartFlashing(NavBarButton.MoveOn);
         }
 
         private void ClickHereWhenDoneStopped(object sender, AudioEventArgs e)
@@ -219,7 +219,7 @@ namespace SelvoVel.PreAndPlacementTest
             {
                 EnableUserInput();
             }
-            NavBar.StopFlashing(NavBarButton.Continue);
+            NavBar.StopFlashing(NavBarButton.MoveOn);
         }
 
 

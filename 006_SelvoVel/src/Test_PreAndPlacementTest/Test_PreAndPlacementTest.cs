@@ -225,7 +225,7 @@ namespace SelvoVel.Test_PreAndPlacementTest
                         // go to the branches below.
                         if (ValneRex.Static.UserInput.IsEnabled && test_currentPlayerOptions != null && _listOfCorrectAnswers.Count <= 1
                             && _answerOptionIndex < test_currentPlayerOptions.Count
-                            && !NavBar.IsButtonEnabled(NavBarButton.Done) && !_isSyllableCountQuestion)
+                            && !NavBar.IsButtonEnabled(NavBarButton.MoveOn) && !_isSyllableCountQuestion)
                         {
                             // Select list of options that are "Visible" by player and single answer.
                             if (test_theExcerptText == null)
@@ -256,7 +256,7 @@ namespace SelvoVel.Test_PreAndPlacementTest
                         }
 
                         // Check if Passage button is available. If so have button scroll into view then click button
-                        else if (ValneRex.Static.UserInput.IsEnabled && NavBar.IsButtonEnabled(NavBarButton.Done) && _mouseReleased)
+                        else if (ValneRex.Static.UserInput.IsEnabled && NavBar.IsButtonEnabled(NavBarButton.MoveOn) && _mouseReleased)
                         {
                             // Re-implemented little hack to get the spacing operational between the buttons to preseve play on iPad
                             if (test_passageButton2 != null && !_pressedButton2)
