@@ -1468,7 +1468,7 @@ namespace SelvoVel.ReadyToSpell
                     StateManager.WaitFor(AudioManager.PlayInstruction(_instruct50));
                     break;
                 case 2:
-                    NavBar.EnableButton(NavBarButton.MOVE_ON, false);
+                    NavBar.EnableButton(NavBarButton.MoveOn, false);
                     NavBar.LegacyShow();
                     StateManager.WaitFor(AudioManager.PlayInstruction(_instruct11));
                     EnableUserInput();
@@ -1496,7 +1496,7 @@ namespace SelvoVel.ReadyToSpell
         /// </summary>
         public override void OnMoveOnButton()
         {
-            NavBar.DisableButton(NavBarButton.MOVE_ON,true);
+            NavBar.DisableButton(NavBarButton.MoveOn,true);
             NavBar.LegacyShow();
             ShowStickys(false);
             ResetStickyNotes();
@@ -1544,7 +1544,7 @@ namespace SelvoVel.ReadyToSpell
             }
             if (e.AudioRecord.Name == "RTS_11")
             {
-                NavBar.StartFlashing(NavBarButton.MOVE_ON);
+                NavBar.StartFlashing(NavBarButton.MoveOn);
             }
             if (e.AudioRecord.Name == "RTS_22")
             {
@@ -1576,7 +1576,7 @@ namespace SelvoVel.ReadyToSpell
             }
             if (e.AudioRecord.Name == "RTS_11")
             {
-                NavBar.StopFlashing(NavBarButton.MOVE_ON);
+                NavBar.StopFlashing(NavBarButton.MoveOn);
             }
             if (e.AudioRecord.Name == "RTS_22")
             {

@@ -325,7 +325,7 @@ namespace SelvoVel.Test_ContextClues
                         }
                         // Move On is pressed only once the nav bar enables it. On earlier ticks
                         // nothing is done, so the test waits.
-                        if(NavBar.IsButtonEnabled(NavBarButton.MOVE_ON))
+                        if(NavBar.IsButtonEnabled(NavBarButton.MoveOn))
                         OnMoveOnButton();
                         
                         break;
@@ -376,7 +376,7 @@ namespace SelvoVel.Test_ContextClues
                         break;
                     case 3:
                         
-                        if(NavBar.IsButtonEnabled(NavBarButton.MOVE_ON))
+                        if(NavBar.IsButtonEnabled(NavBarButton.MoveOn))
                         OnMoveOnButton();
 
                         break;
@@ -499,7 +499,7 @@ namespace SelvoVel.Test_ContextClues
                         break;
                     case 4:
 
-                        if(NavBar.IsButtonEnabled(NavBarButton.MOVE_ON))
+                        if(NavBar.IsButtonEnabled(NavBarButton.MoveOn))
                         OnMoveOnButton();
 
 
@@ -595,7 +595,7 @@ namespace SelvoVel.Test_ContextClues
 
                         // Here the reset happens only when Move On can really be pressed, so the
                         // next question starts with an empty wrong-answer list.
-                        if (NavBar.IsButtonEnabled(NavBarButton.MOVE_ON))
+                        if (NavBar.IsButtonEnabled(NavBarButton.MoveOn))
                         {
                             wrongAnswers.Clear();
                             useOnce = true;

@@ -52,6 +52,7 @@ namespace ValneRex.Enum
         Levels,
         Options,
         Check,
+        MOVE_ON,
 
         /// <summary>
         /// Names the files give the Let's Go button: the same button, whichever file names it.
@@ -144,7 +145,6 @@ namespace ValneRex.Enum
         ContinueComprehensionActivity = MoveOn,
         MESSAGE = MoveOn,
         move_on = MoveOn,
-        MOVE_ON = MoveOn,
         MoveOnArrow = MoveOn,
         NextPage = MoveOn,
         OptionalButton = MoveOn,
