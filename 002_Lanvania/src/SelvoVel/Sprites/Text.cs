@@ -246,7 +246,7 @@ namespace SelvoVel.Sprites
             {
                 color = _grayColor;
             }
-            else if (IsHighlighted || marks.Highlighted || marks.AudioHighlighted)
+            else if (_highlighted || marks.Highlighted || marks.AudioHighlighted)
             {
                 color = _highlightColor;
             }
@@ -1236,7 +1236,12 @@ namespace SelvoVel.Sprites
 
         #region IHighlightable, IGrayable, IBlinkable
 
-        public bool IsHighlighted { get; set; }
+        private bool _highlighted;
+
+        /// <summary>
+        /// The whole text is highlighted, or some of its characters are (HighlightText and the like).
+        /// </summary>
+        public bool IsHighlighted { get { return _highlighted || _marks.Any(m => m.Highlighted); } set { _highlighted = value; } }
 
         public bool IsFlashing { get; set; }
 
