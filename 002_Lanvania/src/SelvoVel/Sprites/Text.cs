@@ -142,7 +142,6 @@ namespace SelvoVel.Sprites
 
             _text = plain.ToString();
             _marks = marks.ToArray();
-            MediaName = _text;
             SpriteController.Name = "Sprite_" + _text;
             Layout();
         }
