@@ -46,7 +46,7 @@ namespace Lanvania.Automation
     private Point _walkingPoint;
     private Point _dropSpot;
     private bool _verbose;
-    private bool _pointClick;
+    private bool _pressNotTaken;
     private readonly IAutomationDetector _automationDetector;
     public bool ShowMouseIndicator = false;
     public bool Trace = true;
@@ -292,10 +292,12 @@ namespace Lanvania.Automation
     public void ReleaseMouseButton(int buttonid = 0, bool overrideProcessingFlag = false)
     {
       _input.ReleaseMouseButton(buttonid);
-      // A press at a point with no sprite has no press end to wait for: its release ends it.
-      if (overrideProcessingFlag || _pointClick)
+      // A press that no sprite of the click took (a press at a point, or one that missed its
+      // sprite: hidden, or under another that takes the press) has no press end to wait for: its
+      // release ends it.
+      if (overrideProcessingFlag || _pressNotTaken)
       {
-        _pointClick = false;
+        _pressNotTaken = false;
         IsProcessingClick = false;
       }
     }
@@ -638,12 +640,12 @@ namespace Lanvania.Automation
     }
 
     /// <summary>
-    /// The sprite is optional. Without it, no handlers are attached, so only a release with
-    /// overrideProcessingFlag clears IsProcessingClick.
+    /// The sprite is optional. Without it, no handlers are attached, so the release clears
+    /// IsProcessingClick.
     /// </summary>
     public void ClickOnPoint(Point p, ISprite sprite = null, int mouseButton = 0)
     {
-      _pointClick = sprite == null;
+      _pressNotTaken = true;
       if (sprite != null)
       {
         sprite.PressBegan += sprite_PressBegan;
@@ -672,9 +674,10 @@ namespace Lanvania.Automation
     public Point ClickOnSprite(ISprite sprite, bool findCenter = false, int buttonid = 0, float xoffset = 0, float yoffset = 0, int maxFindSteps = 10, Activity a = null)
     {
       // The flag is set before the search and cleared again if no point is found. Otherwise it
-      // stays set until a PressEnded event clears it.
+      // stays set until a PressEnded event clears it, or the release if the sprite never took the
+      // press.
       IsProcessingClick = true;
-      _pointClick = false;
+      _pressNotTaken = true;
       if (Verbose) _logger.Debug(string.Format("* sprite: X {0} Y {1} Height {2}  Width {3} Loc {4}", sprite.ScreenX, sprite.ScreenY, sprite.Height, sprite.Width, sprite.Location));
 
       Point p;
@@ -842,6 +845,7 @@ namespace Lanvania.Automation
       ISprite s = (ISprite)sender;
       if (Verbose) _logger.Debug(string.Format("* Began Click on sprite: {0}", s.MediaName));
       s.PressBegan -= sprite_PressBegan;
+      _pressNotTaken = false;
     }
 
     private void sprite_PressEnded(object sender, PressEventArgs e)
