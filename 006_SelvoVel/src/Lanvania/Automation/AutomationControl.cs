@@ -297,7 +297,7 @@ namespace Lanvania.Automation
       // release ends it.
       if (overrideProcessingFlag || _pressNotTaken)
       {
-        _pressNotTaken = false;
+        _pressNotTaken &= !overrideProcessingFlag;
         IsProcessingClick = false;
       }
     }
@@ -845,6 +845,9 @@ namespace Lanvania.Automation
       ISprite s = (ISprite)sender;
       if (Verbose) _logger.Debug(string.Format("* Began Click on sprite: {0}", s.MediaName));
       s.PressBegan -= sprite_PressBegan;
+      // The sprite took the press, so its press end ends the click, even where a handler before
+      // this one has released the button already.
+      if (_pressNotTaken) IsProcessingClick = true;
       _pressNotTaken = false;
     }
 
