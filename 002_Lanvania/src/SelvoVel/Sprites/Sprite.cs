@@ -38,6 +38,7 @@ namespace SelvoVel.Sprites
         private bool _elementVisible = true;
         private double _opacity = 1;
         private Point _pressStart;
+        private Point _dragPoint;
         private bool _pressInside;
 
         private List<PausableTween> _moveTweens = new List<PausableTween>();
@@ -583,6 +584,7 @@ namespace SelvoVel.Sprites
         public virtual void OnPressBegan(PressEventArgs e)
         {
             _pressStart = e.Point;
+            _dragPoint = e.Point;
             _pressInside = true;
             if (IsJiggable)
             {
@@ -599,13 +601,15 @@ namespace SelvoVel.Sprites
 
         /// <summary>
         /// The press that began on this sprite moved; a draggable sprite follows it, inside its
-        /// drag bounds when it has them.
+        /// drag bounds when it has them, from the point it last followed: dragging turned on
+        /// during the press (by a press-moved handler) takes up the moves made before it.
         /// </summary>
         public virtual void OnPressMoved(PressEventArgs e, Point delta)
         {
             if (Dragging.IsEnabled)
             {
-                var location = Location + delta;
+                var location = Location + (e.Point - _dragPoint);
+                _dragPoint = e.Point;
                 var bounds = Dragging.Rect;
                 if (bounds.Width > 0 && bounds.Height > 0)
                 {
