@@ -450,6 +450,9 @@ namespace SelvoVel.Test_SillyAnimals
                     }
                     switch (_currentInteraction)
                     {
+                        case 0:
+                            _automation.VerifyFlow(StateManager.State, _currentInteraction);
+                            break;
                         case 2:
                             // The animal to choose follows DataSet in a cycle of three: 1→0, 2→1,
                             // 3→2, 4→0, 5→1, 6→2.
