@@ -18,8 +18,9 @@ namespace SelvoVel
     /// sprite that takes them, which brings that sprite the press too), and on to the ones below
     /// while the one above passes its events through; those sprites then get the moves and the
     /// end of that press, and the end raises Pressed on a sprite it ends over. Sprites get
-    /// presses only while user input is enabled; the manager's own events are raised for every
-    /// press, with the sprites under the point.
+    /// presses only while user input is enabled (a press held while it is off begins on them once
+    /// it is on); the manager's own events are raised for every press, with the sprites under the
+    /// point.
     /// </summary>
     public class InputManager : IInputManager
     {
@@ -33,6 +34,7 @@ namespace SelvoVel
         private readonly ILayoutManager _layoutManager;
         private readonly ITime _time;
         private List<ISprite> _pressedSprites = new List<ISprite>();
+        private bool _pressWaitsForInput;
         private Point _lastPoint;
         private Point _lastPressPoint;
         private float _lastPressTime = float.MinValue;
@@ -75,6 +77,7 @@ namespace SelvoVel
         public void ResetInput()
         {
             _pressedSprites = new List<ISprite>();
+            _pressWaitsForInput = false;
         }
 
         private void OnInputBegan(object sender, InputControllerEventArgs e)
@@ -101,7 +104,21 @@ namespace SelvoVel
             _lastPressTime = now;
             _lastPressPoint = point;
 
-            _pressedSprites = UserInput.IsEnabled ? Targets(spritesUnderPoint.AllSprites) : new List<ISprite>();
+            _pressedSprites = new List<ISprite>();
+            _pressWaitsForInput = true;
+            if (UserInput.IsEnabled)
+            {
+                BeginPress(point, spritesUnderPoint);
+            }
+        }
+
+        /// <summary>
+        /// The press begins on the sprites that take it under the point.
+        /// </summary>
+        private void BeginPress(Point point, SpritesUnderPoint spritesUnderPoint)
+        {
+            _pressWaitsForInput = false;
+            _pressedSprites = Targets(spritesUnderPoint.AllSprites);
             foreach (var sprite in _pressedSprites)
             {
                 var args = CreateArgs(point, spritesUnderPoint);
@@ -136,6 +153,15 @@ namespace SelvoVel
                     concrete.OnPressMoved(CreateArgs(point, spritesUnderPoint), delta);
                 }
             }
+
+            // A press held while user input was off begins where it is once input is on (the
+            // automation's input reports a held button as pressed down every frame):
+            // Test_WordMaze presses its word during the prompt and drags it once the prompt is
+            // over.
+            if (_pressWaitsForInput && UserInput.IsEnabled)
+            {
+                BeginPress(point, spritesUnderPoint);
+            }
         }
 
         private void OnInputEnded(object sender, InputControllerEventArgs e)
@@ -145,6 +171,11 @@ namespace SelvoVel
             _lastPoint = point;
 
             var spritesUnderPoint = SpritesUnder(point);
+            if (_pressWaitsForInput && UserInput.IsEnabled)
+            {
+                BeginPress(point, spritesUnderPoint);
+            }
+            _pressWaitsForInput = false;
             var pressedSprites = _pressedSprites;
             _pressedSprites = new List<ISprite>();
 
