@@ -521,11 +521,12 @@ namespace SelvoVel.Sprites
         }
 
         /// <summary>
-        /// The sprite a press on this one goes to as well: a text's parent, an overlay's graphic.
+        /// The sprite a press on this one goes to as well: a text's parent, an overlay's graphic
+        /// (an overlay that is its graphic's child lies on its art and leaves the presses to it).
         /// </summary>
         public ISprite PressOwner
         {
-            get { return this is IText ? ParentSprite : HighlightedGraphic; }
+            get { return this is IText ? ParentSprite : HighlightedGraphic != ParentSprite ? HighlightedGraphic : null; }
         }
 
         /// <summary>
