@@ -32,6 +32,7 @@ namespace SelvoVel.Sprites
         private readonly RectangleFactory _rectangleFactory;
 
         private string _text = string.Empty;
+        private string _textAsSet = string.Empty;
         private CharacterMarks[] _marks = new CharacterMarks[0];
 
         private double _fontSize = 20;
@@ -100,11 +101,12 @@ namespace SelvoVel.Sprites
 
         public string GetText()
         {
-            return _text;
+            return _textAsSet;
         }
 
         /// <summary>
-        /// Rich text tags in the text (bold, colour) become marks of the characters they enclose.
+        /// Rich text tags in the text (bold, colour) become marks of the characters they enclose;
+        /// GetText gives the text as set, its tags kept.
         /// </summary>
         public void SetText(string text)
         {
@@ -114,6 +116,7 @@ namespace SelvoVel.Sprites
             var colors = new Stack<Color>();
             var position = 0;
             text = text ?? string.Empty;
+            _textAsSet = text;
 
             foreach (Match match in Regex.Matches(text, TagPattern))
             {
