@@ -185,13 +185,13 @@ namespace Lanvania.Framework.Components.Implementation
         }
 
         /// <summary>
-        /// Grades every selected answer by whether it is correct; the selection stays as it was.
+        /// Grades every selected answer by whether it is correct; a wrong one is deselected.
         /// </summary>
         public void GradeSelectedAnswers(bool disableSelected = true)
         {
             foreach (var index in _selected.ToList())
             {
-                GradeAnswer(index, AnswerAt(index).IsCorrect, false);
+                GradeAnswer(index, AnswerAt(index).IsCorrect);
                 if (disableSelected)
                 {
                     DisableAnswer(index);
