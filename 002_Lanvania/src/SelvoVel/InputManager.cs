@@ -35,7 +35,6 @@ namespace SelvoVel
         private readonly ITime _time;
         private List<ISprite> _pressedSprites = new List<ISprite>();
         private bool _pressWaitsForInput;
-        private Point _lastPoint;
         private Point _lastPressPoint;
         private float _lastPressTime = float.MinValue;
 
@@ -91,7 +90,6 @@ namespace SelvoVel
             }
             var point = e.Position;
             InputPoint = point;
-            _lastPoint = point;
 
             var spritesUnderPoint = SpritesUnder(point);
             PressBegan.RaiseEvent(this, CreateArgs(point, spritesUnderPoint));
@@ -137,9 +135,7 @@ namespace SelvoVel
         private void OnInputPressMoved(object sender, InputControllerEventArgs e)
         {
             var point = e.Position;
-            var delta = point - _lastPoint;
             InputPoint = point;
-            _lastPoint = point;
 
             var spritesUnderPoint = SpritesUnder(point);
             PressMoved.RaiseEvent(this, CreateArgs(point, spritesUnderPoint));
@@ -150,7 +146,7 @@ namespace SelvoVel
                 var concrete = sprite as Sprite;
                 if (concrete != null && !concrete.IsDisposed)
                 {
-                    concrete.OnPressMoved(CreateArgs(point, spritesUnderPoint), delta);
+                    concrete.OnPressMoved(CreateArgs(point, spritesUnderPoint));
                 }
             }
 
@@ -168,7 +164,6 @@ namespace SelvoVel
         {
             var point = e.Position;
             InputPoint = point;
-            _lastPoint = point;
 
             var spritesUnderPoint = SpritesUnder(point);
             if (_pressWaitsForInput && UserInput.IsEnabled)
@@ -208,7 +203,6 @@ namespace SelvoVel
         private void OnInputMoved(object sender, InputControllerEventArgs e)
         {
             InputPoint = e.Position;
-            _lastPoint = e.Position;
             InputMoved.RaiseEvent(this, CreateArgs(e.Position, SpritesUnder(e.Position)));
         }
 

@@ -605,7 +605,7 @@ namespace SelvoVel.Sprites
         /// drag bounds when it has them, from the point it last followed: dragging turned on
         /// during the press (by a press-moved handler) takes up the moves made before it.
         /// </summary>
-        public virtual void OnPressMoved(PressEventArgs e, Point delta)
+        public virtual void OnPressMoved(PressEventArgs e)
         {
             if (Dragging.IsEnabled)
             {
