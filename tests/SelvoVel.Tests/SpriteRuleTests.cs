@@ -48,6 +48,28 @@ namespace SelvoVel.Tests
         }
 
         /// <summary>
+        /// A fade changes the opacity alone: a hidden sprite faded in stays hidden until it is shown
+        /// (CognadosPractica fades in every card back, and turns back over only those still hidden).
+        /// </summary>
+        [Fact]
+        public void AHiddenSpriteFadedInStaysHidden()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var graphic = activity.InitializeGraphic("Graphic");
+                graphic.Visible = false;
+                graphic.Opacity = 0;
+
+                var fade = graphic.FadeIn(100);
+                _host.Frames(10);
+
+                Assert.True(fade.IsFinished);
+                Assert.Equal(1, graphic.Opacity);
+                Assert.False(graphic.Visible);
+            }
+        }
+
+        /// <summary>
         /// A container hidden by ElementVisible hides itself alone: its children stay shown and
         /// take presses (MonitorYourProgress' third bar graph).
         /// </summary>

@@ -733,7 +733,6 @@ namespace SelvoVel.Sprites
 
         public WaitEvent FadeIn(float duration = 1000, int delayMs = 0)
         {
-            Visible = true;
             return FadeTo(duration, 1, delayMs);
         }
 
