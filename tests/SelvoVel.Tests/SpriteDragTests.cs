@@ -96,6 +96,41 @@ namespace SelvoVel.Tests
             }
         }
 
+        /// <summary>
+        /// A sprite bounded to a line (a bound with a zero side) keeps its point on the line and
+        /// within its length: ArtWithAPurpose's slider, bounded to 305-445 on its track, dragged far
+        /// off it stays at the track's end, and brought back it is again under the point it was
+        /// taken by.
+        /// </summary>
+        [Fact]
+        public void ASpriteBoundedToALineStaysOnIt()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var slider = activity.InitializeGraphic("Graphic");
+                slider.Location = new Point(375, 547);
+                slider.Dragging.Rect = new Rect(305, 547, 140, 0);
+                slider.Dragging.IsEnabled = true;
+                slider.Enable();
+                activity.EnableUserInput();
+                _host.Frames(2);
+
+                MoveMouse(new Point(380, 552));
+                PlayerLoop.SetMouseButton(0, true);
+                _host.Frames(1);
+                MoveMouse(new Point(540, 426));
+                _host.Frames(1);
+                MoveMouse(new Point(700, 300));
+                _host.Frames(1);
+                Assert.Equal(new Point(445, 547), slider.Location);
+                MoveMouse(new Point(420, 552));
+                PlayerLoop.SetMouseButton(0, false);
+                _host.Frames(1);
+
+                Assert.Equal(new Point(415, 547), slider.Location);
+            }
+        }
+
         private static void MoveMouse(Point point)
         {
             PlayerLoop.SetMousePosition(new UnityEngine.Vector3((float)(point.X * UnityEngine.Screen.width / 800), (float)(UnityEngine.Screen.height - point.Y * UnityEngine.Screen.height / 600), 0));

@@ -13,7 +13,8 @@ namespace SelvoVel.Sprites
         public bool IsEnabled { get; set; }
 
         /// <summary>
-        /// The area (parent coordinates) the sprite stays inside; empty for no limit.
+        /// The area (parent coordinates) the sprite stays inside, or with one side zero the line its
+        /// point stays on; both sides zero for no limit.
         /// </summary>
         public Rect Rect { get; set; }
 

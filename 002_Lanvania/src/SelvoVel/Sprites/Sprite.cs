@@ -603,14 +603,15 @@ namespace SelvoVel.Sprites
         /// <summary>
         /// The press that began on this sprite moved; a draggable sprite follows it, inside its
         /// drag bounds when it has them, from the point it last followed: dragging turned on
-        /// during the press (by a press-moved handler) takes up the moves made before it.
+        /// during the press (by a press-moved handler) takes up the moves made before it, and a
+        /// move its bounds held back is taken up as the press comes back, so the sprite keeps the
+        /// point it was taken by under the pointer.
         /// </summary>
         public virtual void OnPressMoved(PressEventArgs e)
         {
             if (Dragging.IsEnabled)
             {
                 var location = Location + (e.Point - _dragPoint);
-                _dragPoint = e.Point;
                 var bounds = Dragging.Rect;
                 if (bounds.Width > 0 && bounds.Height > 0)
                 {
@@ -618,6 +619,13 @@ namespace SelvoVel.Sprites
                         Clamp(location.X, bounds.X + RegPoint.X, bounds.X + bounds.Width - Width + RegPoint.X),
                         Clamp(location.Y, bounds.Y + RegPoint.Y, bounds.Y + bounds.Height - Height + RegPoint.Y));
                 }
+                else if (bounds.Width > 0 || bounds.Height > 0)
+                {
+                    // A line bounds the sprite's point: its callers give it the point's travel
+                    // (a slider's, a scroll box's), the sprite's size already taken off.
+                    location = new Point(Clamp(location.X, bounds.X, bounds.X + bounds.Width), Clamp(location.Y, bounds.Y, bounds.Y + bounds.Height));
+                }
+                _dragPoint = _dragPoint + (location - Location);
                 Location = location;
 
                 if (e.Point.DistanceFrom(_pressStart) > DragDistanceThatCancelsPress)
