@@ -1,3 +1,4 @@
+using QuaviTix;
 using Xunit;
 
 namespace SelvoVel.Tests
@@ -31,6 +32,27 @@ namespace SelvoVel.Tests
                 Assert.True(paragraph.IsWrapped);
                 Assert.False(header.IsWrapped);
                 Assert.True(header.NaturalWidth <= 150);
+            }
+        }
+
+        /// <summary>
+        /// CenterAndLeftJustifyOnParent gives the text its parent's box less the margin at each
+        /// side: the lines wrap at that width and stand in the middle of the parent's height
+        /// (WhatsTheProblem's passage in its text background).
+        /// </summary>
+        [Fact]
+        public void CenterAndLeftJustifyOnParentWrapsTheTextInItsParentsBox()
+        {
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var box = activity.InitializeRectangleSprite(new Rect(0, 0, 300, 200));
+                var passage = activity.InitializeText("Many people think that bats are creepy. But, bats can be helpful.", box);
+                passage.CenterAndLeftJustifyOnParent(20);
+
+                Assert.True(passage.IsWrapped);
+                Assert.Equal(260, passage.Width);
+                Assert.Equal(20, passage.X);
+                Assert.Equal((200 - passage.NaturalHeight) / 2.0, passage.ConvertPositionToLocation(0).Y);
             }
         }
     }

@@ -1177,13 +1177,17 @@ namespace SelvoVel.Sprites
         }
 
         /// <summary>
-        /// Places the text leftMargin from its parent's left edge, halfway down it, left-aligned.
+        /// Gives the text its parent's box, less leftMargin at each side: the lines wrap at that
+        /// width, left-aligned, and stand in the middle of the parent's height.
         /// </summary>
         public void CenterAndLeftJustifyOnParent(int leftMargin = 0)
         {
             TextAlignment = TextAlignment.Left;
+            VerticalContentAlignment = VerticalContentAlignment.Center;
             if (ParentSprite != null)
             {
+                Width = ParentSprite.Width - 2 * leftMargin;
+                Height = ParentSprite.Height;
                 Location = new Point(leftMargin + RegPoint.X, (ParentSprite.Height - Height) / 2 + RegPoint.Y);
             }
         }
