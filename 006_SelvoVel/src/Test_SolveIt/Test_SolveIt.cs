@@ -796,9 +796,9 @@ namespace SelvoVel.Test_SolveIt
             // The click lands inside the sentence: its start index plus a fraction of its length.
             // For example, a sentence at index 40 with length 90 gives 40 + 90/3 = 70, or 40 +
             // 90/2 = 85 with divisor 2. Integer division drops remainders, and the text location
-            // is shifted by the background's origin.
+            // is shifted by the passage's place in the background and the background's origin.
             return test_textDragAndDrop.Passage.ConvertPositionToLocation(test_textDragAndDrop.Passage.GetText().IndexOf(choice) + choice.Length / textPos) +
-                   test_textBackground.Location;
+                   test_textDragAndDrop.Passage.Location + test_textBackground.Location;
         }
 
         private void SetFlow()
