@@ -97,6 +97,26 @@ namespace SelvoVel.Tests
         }
 
         [Fact]
+        public void AStepThatWaitsAndAlsoRepeatsMovesOnAfterItsWait()
+        {
+            using (var activity = _host.Start(d => new TwoStates(d)))
+            {
+                // As Test_ComponentTester's progress timer: the activity's step waits for a
+                // download, then the test's default case asks to repeat it.
+                activity.One = a =>
+                {
+                    if (a.StateManager.Interaction == 0) return;
+                    if (a.StateManager.Interaction == 1) a.StateManager.WaitFor(new WaitEvent.EmptyWaitEvent());
+                    a.StateManager.RepeatInteraction();
+                };
+
+                _host.Frames(4);
+
+                Assert.Equal(new[] { "1:0", "1:1", "1:2", "1:2" }, activity.Steps);
+            }
+        }
+
+        [Fact]
         public void AFaultyStepDoesNotStopTheLoop()
         {
             using (var activity = _host.Start(d => new TwoStates(d)))

@@ -18,7 +18,8 @@ namespace SelvoVel
     /// queued GoToState moves to that state at interaction 0 (or the one given), otherwise
     /// RepeatInteraction keeps the interaction, otherwise an interaction set by GoToInteraction
     /// stands, otherwise the interaction goes up by one. WaitFor does not block: the next step runs
-    /// only once every event it was given has finished.
+    /// only once every event it was given has finished, and a step that waits moves on after its
+    /// wait even if it also asked to repeat (a test's default case repeating its activity's step).
     /// </summary>
     public class StateManager : ComponentBase, IStateManager
     {
@@ -353,10 +354,10 @@ namespace SelvoVel
             {
                 ChangeState(_queuedState, _queuedInteraction);
             }
-            else if (!_interactionSet && !_repeatInteraction)
+            else if (!_interactionSet && (!_repeatInteraction || _waitEvents.Count > 0))
             {
                 // A repeated interaction runs again; one the step moved to (even a step that also
-                // asked to repeat) runs next.
+                // asked to repeat, or waited) runs next.
                 _interaction = interaction + 1;
             }
         }
