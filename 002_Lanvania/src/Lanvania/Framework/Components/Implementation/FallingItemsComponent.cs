@@ -190,6 +190,8 @@ namespace Lanvania.Framework.Components.Implementation
                     var item = _animationFactory.Create(mediaSet, backgroundMediaNames[FallingItems.Count % backgroundMediaNames.Count], _container);
                     item.Vars["name"] = name;
                     item.Visible = false;
+                    // An item waits where a landed one lies, below the area, until it drops.
+                    item.Location = new Point(MinCoordinates.X + XOffset, MaxCoordinates.Y + YOffset);
                     item.SetColor(Initial);
                     if (width != 0 && height != 0)
                     {
