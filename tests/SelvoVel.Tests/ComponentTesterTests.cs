@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using ValneRex.Components;
+using ValneRex.Components.MultipleChoiceComponent;
 using Xunit;
 
 namespace SelvoVel.Tests
@@ -35,6 +36,24 @@ namespace SelvoVel.Tests
                 var waiting = fallingItems.FallingItems.Where(item => !item.Visible).ToList();
                 Assert.NotEmpty(waiting);
                 Assert.All(waiting, item => Assert.Equal(800, item.ScreenY));
+            }
+        }
+
+        /// <summary>
+        /// The answers of a multiple choice whose data asks for radio buttons
+        /// (SelectorButtonType.RadioButton, the Radio of Answer) have them: ComponentTester's data
+        /// set 19 threw as each answer was made, and every frame after as it laid them out.
+        /// </summary>
+        [Fact]
+        public void RadioButtonAnswersHaveTheirButtons()
+        {
+            using (var activity = _host.Start("ComponentTester", 19))
+            {
+                RunUntil(() => activity.StateManager.State == 19 && activity.StateManager.Interaction > 2);
+
+                var component = (IMultipleChoiceComponent)typeof(ComponentTester.ComponentTester).GetProperty("test_multipleChoiceComponentForTest", Flags).GetValue(activity);
+                Assert.NotEmpty(component.TestAnswers);
+                Assert.All(component.TestAnswers, answer => Assert.NotNull(answer.TestSelectorButton));
             }
         }
 

@@ -8,7 +8,7 @@ namespace ValneRex.Enum
         None = 0,
         RadioButton = 1,
         Checkbox = 2,
-        Check,
-        Radio
+        Check = Checkbox,
+        Radio = RadioButton
     }
 }
