@@ -57,6 +57,27 @@ namespace SelvoVel.Tests
             }
         }
 
+        /// <summary>
+        /// A book of PageVisibilityOptions.Default opens on its cover and offers its forward page
+        /// curl, as ComponentTester's test (data set 16) turns it from the cover to its last page.
+        /// </summary>
+        [Fact]
+        public void ADefaultBookOpensOnItsCoverAndTurns()
+        {
+            using (var activity = _host.Start("ComponentTester", 16))
+            {
+                IBook book = null;
+                RunUntil(() =>
+                {
+                    book = (IBook)typeof(ComponentTester.ComponentTester).GetField("Book", Flags).GetValue(activity);
+                    return book != null && book.IsDownloaded && book.ForwardPageTurnIndicatorGraphic != null && book.ForwardPageTurnIndicatorGraphic.Visible;
+                });
+
+                Assert.Equal(0, book.CurrentPage);
+                Assert.True(book.ForwardPageTurnIndicatorGraphic.Visible);
+            }
+        }
+
         private void RunUntil(Func<bool> condition, int seconds = 30)
         {
             var end = DateTime.Now.AddSeconds(seconds);

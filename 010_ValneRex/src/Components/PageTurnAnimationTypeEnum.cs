@@ -57,7 +57,11 @@ namespace ValneRex.Components
         Single = 0x20,
         Double = 0x40,
         BufferEnabled = 0x80,
-        Default = 0x100,
+        /// <summary>
+        /// A book that opens on its cover and turns a page at a time to its last and back
+        /// (ComponentTester's book).
+        /// </summary>
+        Default = Cover | Single | 0x100,
         Enabled = 0x200,
         LeftPage = 0x400,
         /// <summary>
