@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Threading;
 using QuaviTix;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -62,6 +63,20 @@ namespace SelvoVel.Tests
             for (int i = 0; i < count; i++)
             {
                 PlayerLoop.RunFrame(FrameSeconds);
+            }
+        }
+
+        /// <summary>
+        /// Runs frames spread over real time (page turns, recordings and timers run on the clock)
+        /// until the condition holds or the seconds have passed.
+        /// </summary>
+        public void RunUntil(Func<bool> condition, int seconds = 30)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!condition() && DateTime.Now < end)
+            {
+                Frames(1);
+                Thread.Sleep(5);
             }
         }
 

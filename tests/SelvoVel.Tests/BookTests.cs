@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Threading;
 using ValneRex.Components;
 using ValneRex.Manager;
 using ValneRex.Media;
@@ -36,7 +35,7 @@ namespace SelvoVel.Tests
             {
                 using (var activity = _host.Start("DecodableBooks", 1))
                 {
-                    RunUntil(() => activity.StateManager.State == pageState);
+                    _host.RunUntil(() => activity.StateManager.State == pageState);
 
                     Assert.Equal(pageState, activity.StateManager.State);
                 }
@@ -62,22 +61,22 @@ namespace SelvoVel.Tests
             {
                 using (var activity = _host.Start("DecodableBooks", 1))
                 {
-                    RunUntil(() => activity.StateManager.State == DecodableBooks.DecodableBooks.REC_STATE_DISPLAY_PAGE && activity.StateManager.Interaction > 4);
+                    _host.RunUntil(() => activity.StateManager.State == DecodableBooks.DecodableBooks.REC_STATE_DISPLAY_PAGE && activity.StateManager.Interaction > 4);
 
                     AudioRecord playedBack = null;
                     activity.AudioManager.AudioStarted += (s, e) => playedBack = e.AudioRecord.Name.StartsWith(RecordingManager.RecordingPrefix) ? e.AudioRecord : playedBack;
                     var panel = (RecordButtonPanel)typeof(DecodableBooks.DecodableBooks).GetField("_buttonPanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
                     panel.Record.Button.FirePressEnded(panel.Record.Button, new PressEventArgs());
-                    RunUntil(() => false, 3);
+                    _host.RunUntil(() => false, 3);
                     panel.Stop.Button.FirePressEnded(panel.Stop.Button, new PressEventArgs());
-                    RunUntil(() => activity.StateManager.State == DecodableBooks.DecodableBooks.REC_STATE_PLAY_BACK && activity.StateManager.Interaction > 10);
+                    _host.RunUntil(() => activity.StateManager.State == DecodableBooks.DecodableBooks.REC_STATE_PLAY_BACK && activity.StateManager.Interaction > 10);
 
                     Assert.Equal(DecodableBooks.DecodableBooks.REC_STATE_PLAY_BACK, activity.StateManager.State);
                     Assert.True(activity.StateManager.Interaction > 10);
                     Assert.False(playedBack.IsStubbed);
                     var book = (IBook)typeof(DecodableBooks.DecodableBooks).GetField("Book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
                     book.ForwardPageTurnIndicatorGraphic.FirePressed(book.ForwardPageTurnIndicatorGraphic, new PressEventArgs());
-                    RunUntil(() => activity.StateManager.State == DecodableBooks.DecodableBooks.REC_STATE_DISPLAY_PAGE && book.CurrentPage == 2);
+                    _host.RunUntil(() => activity.StateManager.State == DecodableBooks.DecodableBooks.REC_STATE_DISPLAY_PAGE && book.CurrentPage == 2);
 
                     Assert.Equal(2, book.CurrentPage);
                     Assert.Equal(DecodableBooks.DecodableBooks.REC_STATE_DISPLAY_PAGE, activity.StateManager.State);
@@ -120,7 +119,7 @@ namespace SelvoVel.Tests
             {
                 using (var activity = _host.Start("DecodableBooks", 1))
                 {
-                    RunUntil(() => activity.StateManager.State == DecodableBooks.DecodableBooks.DECODABLE_FTW_STATE_PROMPT);
+                    _host.RunUntil(() => activity.StateManager.State == DecodableBooks.DecodableBooks.DECODABLE_FTW_STATE_PROMPT);
 
                     var book = (IBook)typeof(DecodableBooks.DecodableBooks).GetField("Book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
                     var sam = book.Pages[1].GetWordRects("Sam");
@@ -147,7 +146,7 @@ namespace SelvoVel.Tests
             {
                 _host.Frames(2);
                 activity.StateManager.GoToState(300);
-                RunUntil(() => activity.StateManager.State == 300 && activity.StateManager.Interaction > 5);
+                _host.RunUntil(() => activity.StateManager.State == 300 && activity.StateManager.Interaction > 5);
 
                 var book = (IBook)typeof(ListenToAStory.ListenToAStory).GetField("_book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
                 Assert.True(book.ForwardPageTurnIndicatorGraphic.Visible);
@@ -165,24 +164,10 @@ namespace SelvoVel.Tests
             {
                 _host.Frames(2);
                 activity.StateManager.GoToState(300);
-                RunUntil(() => activity.StateManager.State == 300 && activity.StateManager.Interaction > 5);
+                _host.RunUntil(() => activity.StateManager.State == 300 && activity.StateManager.Interaction > 5);
 
                 typeof(ListenToAStory.ListenToAStory).GetMethod("BookDone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(activity, null);
                 Assert.True(activity.NavBar.IsButtonEnabled(ValneRex.Enum.NavBarButton.MoveOn));
-            }
-        }
-
-        /// <summary>
-        /// Runs frames spread over real time (page turns and recordings run on the clock) until the
-        /// condition holds or the seconds have passed.
-        /// </summary>
-        private void RunUntil(Func<bool> condition, int seconds = 30)
-        {
-            var end = DateTime.Now.AddSeconds(seconds);
-            while (!condition() && DateTime.Now < end)
-            {
-                _host.Frames(1);
-                Thread.Sleep(5);
             }
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using ValneRex.Components;
 using ValneRex.Components.MultipleChoiceComponent;
 using Xunit;
@@ -30,7 +29,7 @@ namespace SelvoVel.Tests
         {
             using (var activity = _host.Start("ComponentTester", 9))
             {
-                RunUntil(() => activity.StateManager.State == 9 && activity.StateManager.Interaction > 5);
+                _host.RunUntil(() => activity.StateManager.State == 9 && activity.StateManager.Interaction > 5);
 
                 var fallingItems = (IFallingItemsComponent)typeof(ComponentTester.ComponentTester).GetField("_fallingItems", Flags).GetValue(activity);
                 var waiting = fallingItems.FallingItems.Where(item => !item.Visible).ToList();
@@ -49,7 +48,7 @@ namespace SelvoVel.Tests
         {
             using (var activity = _host.Start("ComponentTester", 19))
             {
-                RunUntil(() => activity.StateManager.State == 19 && activity.StateManager.Interaction > 2);
+                _host.RunUntil(() => activity.StateManager.State == 19 && activity.StateManager.Interaction > 2);
 
                 var component = (IMultipleChoiceComponent)typeof(ComponentTester.ComponentTester).GetProperty("test_multipleChoiceComponentForTest", Flags).GetValue(activity);
                 Assert.NotEmpty(component.TestAnswers);
@@ -67,7 +66,7 @@ namespace SelvoVel.Tests
             using (var activity = _host.Start("ComponentTester", 16))
             {
                 IBook book = null;
-                RunUntil(() =>
+                _host.RunUntil(() =>
                 {
                     book = (IBook)typeof(ComponentTester.ComponentTester).GetField("Book", Flags).GetValue(activity);
                     return book != null && book.IsDownloaded && book.ForwardPageTurnIndicatorGraphic != null && book.ForwardPageTurnIndicatorGraphic.Visible;
@@ -75,16 +74,6 @@ namespace SelvoVel.Tests
 
                 Assert.Equal(0, book.CurrentPage);
                 Assert.True(book.ForwardPageTurnIndicatorGraphic.Visible);
-            }
-        }
-
-        private void RunUntil(Func<bool> condition, int seconds = 30)
-        {
-            var end = DateTime.Now.AddSeconds(seconds);
-            while (!condition() && DateTime.Now < end)
-            {
-                _host.Frames(1);
-                Thread.Sleep(5);
             }
         }
     }
