@@ -23,10 +23,8 @@ namespace SelvoVel.Tests
             var field = typeof(Newsbreak.Newsbreak).GetField("_articleBodyText", BindingFlags.Instance | BindingFlags.NonPublic);
             using (var activity = _host.Start("Newsbreak"))
             {
-                for (var frame = 0; field.GetValue(activity) == null && frame < 4000; frame++)
-                {
-                    _host.Frames(1);
-                }
+                // The article is made after the introduction's half-second delay, which runs on the clock.
+                _host.RunUntil(() => field.GetValue(activity) != null);
                 var body = (IText)field.GetValue(activity);
 
                 Assert.InRange(body.NaturalWidth, 1, 410);

@@ -21,17 +21,17 @@ namespace SelvoVel.Tests
         {
             using (var activity = _host.Start("UnderwaterAdventure", 0))
             {
-                // The creatures blow bubbles once the game starts; a bubble shows its letter until
-                // it is pressed or rises off the screen.
+                // The creatures blow bubbles once the game starts, on a timer that runs on the
+                // clock; a bubble shows its letter until it is pressed or rises off the screen.
                 IGraphic blown = null;
-                for (var i = 0; i < 3000 && blown == null; i++)
+                _host.RunUntil(() =>
                 {
-                    _host.Frames(1);
                     var creatures = (IEnumerable)activity.GetType().GetProperty("SCreatures", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
                     blown = creatures?.Cast<object>()
                         .Select(c => (IGraphic)c.GetType().GetField("BubbleGraphic").GetValue(c))
                         .FirstOrDefault(b => b.ElementVisible);
-                }
+                    return blown != null;
+                });
 
                 Assert.NotNull(blown);
                 Assert.True(blown.IsClickable);
