@@ -1,8 +1,6 @@
-using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using ValneRex.Sprites;
 using Xunit;
 
@@ -29,12 +27,7 @@ namespace SelvoVel.Tests
         {
             using (var activity = _host.Start("AffixAction"))
             {
-                var end = DateTime.Now.AddSeconds(30);
-                while ((activity.StateManager.State != 2 || activity.StateManager.Interaction < 3) && DateTime.Now < end)
-                {
-                    _host.Frames(1);
-                    Thread.Sleep(5);
-                }
+                _host.RunUntil(() => activity.StateManager.State == 2 && activity.StateManager.Interaction >= 3);
 
                 var type = typeof(AffixAction.AffixAction);
                 var columns = ((IEnumerable)type.GetField("_columns", Private).GetValue(activity)).Cast<object>().ToList();

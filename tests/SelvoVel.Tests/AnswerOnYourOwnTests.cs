@@ -1,6 +1,4 @@
-using System;
 using System.Reflection;
-using System.Threading;
 using SelvoVel.Passage;
 using Xunit;
 
@@ -25,12 +23,7 @@ namespace SelvoVel.Tests
         {
             using (var activity = _host.Start("AnswerOnYourOwn", 1))
             {
-                var end = DateTime.Now.AddSeconds(30);
-                while ((activity.StateManager.State != 13 || activity.StateManager.Interaction < 2) && DateTime.Now < end)
-                {
-                    _host.Frames(1);
-                    Thread.Sleep(5);
-                }
+                _host.RunUntil(() => activity.StateManager.State == 13 && activity.StateManager.Interaction >= 2);
                 Assert.Equal(13, activity.StateManager.State);
 
                 var book = (ResizablePassageBook)activity.GetType().GetProperty("Test_Book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);

@@ -1,6 +1,4 @@
-using System;
 using System.Reflection;
-using System.Threading;
 using ValneRex.Enum;
 using Xunit;
 
@@ -25,12 +23,7 @@ namespace SelvoVel.Tests
         {
             using (var activity = _host.Start("ContextClues"))
             {
-                var end = DateTime.Now.AddSeconds(30);
-                while (activity.StateManager.State < 2 && DateTime.Now < end)
-                {
-                    _host.Frames(1);
-                    Thread.Sleep(5);
-                }
+                _host.RunUntil(() => activity.StateManager.State >= 2);
                 activity.NavBar.DisableButton(NavBarButton.MoveOn);
 
                 activity.GetType().GetMethod("MoveOnSequence", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(activity, null);

@@ -1,5 +1,3 @@
-using System;
-using System.Threading;
 using Xunit;
 
 namespace SelvoVel.Tests
@@ -26,25 +24,15 @@ namespace SelvoVel.Tests
         {
             using (var activity = _host.Start("CoolCars"))
             {
-                Run(() => activity.StateManager.State == WaitForAnswer);
+                _host.RunUntil(() => activity.StateManager.State == WaitForAnswer);
                 Assert.Equal(WaitForAnswer, activity.StateManager.State);
 
                 activity.StateManager.GoToState(RewardTransition);
-                Run(() => activity.StateManager.Interaction >= 3);
+                _host.RunUntil(() => activity.StateManager.Interaction >= 3);
                 _host.Frames(10);
 
                 Assert.Equal(RewardTransition, activity.StateManager.State);
                 Assert.Equal(3, activity.StateManager.Interaction);
-            }
-        }
-
-        private void Run(Func<bool> until)
-        {
-            var end = DateTime.Now.AddSeconds(30);
-            while (!until() && DateTime.Now < end)
-            {
-                _host.Frames(1);
-                Thread.Sleep(5);
             }
         }
     }

@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Threading;
 using SelvoVel.GoForTheGold;
 using Xunit;
 
@@ -26,12 +24,7 @@ namespace SelvoVel.Tests
         {
             using (var activity = _host.Start("GoForTheGold"))
             {
-                var end = DateTime.Now.AddSeconds(60);
-                while ((activity.StateManager.State != 3 || activity.StateManager.Interaction < 13) && DateTime.Now < end)
-                {
-                    _host.Frames(1);
-                    Thread.Sleep(5);
-                }
+                _host.RunUntil(() => activity.StateManager.State == 3 && activity.StateManager.Interaction >= 13, 60);
                 Assert.Equal(3, activity.StateManager.State);
 
                 var button = ((List<GFGVideoButton>)activity.GetType().GetProperty("test_wordButtons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity))[0];

@@ -1,6 +1,4 @@
-using System;
 using System.Reflection;
-using System.Threading;
 using ValneRex.Components;
 using Xunit;
 
@@ -25,12 +23,7 @@ namespace SelvoVel.Tests
         {
             using (var activity = _host.Start("HowToReadAStory"))
             {
-                var end = DateTime.Now.AddSeconds(30);
-                while ((activity.StateManager.State != 1 || activity.StateManager.Interaction < 1) && DateTime.Now < end)
-                {
-                    _host.Frames(1);
-                    Thread.Sleep(5);
-                }
+                _host.RunUntil(() => activity.StateManager.State == 1 && activity.StateManager.Interaction >= 1);
 
                 var book = (IBook)typeof(ListenToAStory.ListenToAStory).GetField("_book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
                 Assert.Equal(3, book.Pages[1].HotSpots.Count);

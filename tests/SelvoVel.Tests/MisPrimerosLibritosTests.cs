@@ -1,6 +1,4 @@
-using System;
 using System.Reflection;
-using System.Threading;
 using ValneRex.Components;
 using ValneRex.Enum;
 using Xunit;
@@ -59,12 +57,7 @@ namespace SelvoVel.Tests
                 var book = (IBook)bookField.GetValue(activity);
                 book.TurnToPage(4);
                 // The page turn runs on the clock, so the frames are spread over real time.
-                var end = DateTime.Now.AddSeconds(30);
-                while (!activity.NavBar.IsButtonEnabled(NavBarButton.LetsGo) && DateTime.Now < end)
-                {
-                    _host.Frames(1);
-                    Thread.Sleep(5);
-                }
+                _host.RunUntil(() => activity.NavBar.IsButtonEnabled(NavBarButton.LetsGo));
 
                 Assert.True(activity.NavBar.IsButtonEnabled(NavBarButton.LetsGo));
                 book.Dispose();
