@@ -45,9 +45,9 @@ namespace QuaviTix.DynamicDataPOCOs
 		public const string P4_S2_TYPE = "Paragraph 4 Section 2 Evidence Type";
 
 		/// <summary>
-		/// That makes 35 columns: 7 fixed ones plus 3 paragraphs of 1 + 2×4 each. Adding or
+		/// That makes 34 columns: 7 fixed ones plus 3 paragraphs of 1 + 2×4 each. Adding or
 		/// removing a header constant means changing this count.
 		/// </summary>
-		public const int COLUMN_COUNT = 35;
+		public const int COLUMN_COUNT = 34;
 	}
 }
