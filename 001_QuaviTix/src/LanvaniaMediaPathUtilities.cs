@@ -100,6 +100,7 @@ namespace QuaviTix
                 throw new ArgumentException(string.Format("Invalid media path: '{0}'.", path));
             }
 
+            path = path.TrimEnd('/', '\\');
             var fileName = Path.GetFileName(path);
             // Removes every occurrence of the file name text and keeps the trailing separator. For
             // example, "/mediafiles/05/0512.png" becomes "/mediafiles/05/".
