@@ -146,6 +146,12 @@ namespace QuaviTix
             // temp path. _writeLock serializes this only within one instance.
             var tempDestFileName = Path.Combine(lanvaniaArtifactsFolderPath, Path.GetFileName(destFile));
 
+            // OpenWrite does not truncate, so remove any leftover temp file before writing.
+            if (_file.Exists(tempDestFileName))
+            {
+                _file.Delete(tempDestFileName);
+            }
+
 
             if (lookupFileType == LookupFileType.IML)
             {
