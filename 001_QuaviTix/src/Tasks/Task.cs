@@ -42,7 +42,9 @@ namespace QuaviTix.Tasks {
         /// </summary>
         public Task ContinueWith(Action<Task> continuationAction, TaskContinuationOptions options = TaskContinuationOptions.ExecuteSynchronously) {
             var continuationTask = new Task();
+            var ran = 0;
             OnResult = () => {
+                if (Interlocked.Exchange(ref ran, 1) != 0) { return; }
                 continuationAction(this);
                 continuationTask.SetResult();
             };
@@ -62,13 +64,16 @@ namespace QuaviTix.Tasks {
             foreach (var task in tasks) {
                 task.ContinueWith(
                     x => {
-                        // Interlocked makes sure exactly one continuation sees the final count; an
-                        // empty array never completes.
+                        // Interlocked makes sure exactly one continuation sees the final count.
                         if (Interlocked.Increment(ref completedCount) == total) {
                             tcs.SetResult(new object());
                         }
                     }, TaskContinuationOptions.ExecuteSynchronously
                 );
+            }
+
+            if (total == 0) {
+                tcs.SetResult(new object());
             }
 
             return tcs.Task;
@@ -88,7 +93,9 @@ namespace QuaviTix.Tasks {
 
         public new Task<TNewResult> ContinueWith<TNewResult>(Func<Task<TResult>, TNewResult> continuationFunction, TaskContinuationOptions options = TaskContinuationOptions.ExecuteSynchronously) {
             var continuationTask = new Task<TNewResult>();
+            var ran = 0;
             OnResult = () => {
+                if (Interlocked.Exchange(ref ran, 1) != 0) { return; }
                 var result = continuationFunction(this);
                 // The exception checked is this task's, which is passed on to the continuation
                 // task.
@@ -108,7 +115,9 @@ namespace QuaviTix.Tasks {
 
         public new Task ContinueWith(Action<Task<TResult>> continuationAction, TaskContinuationOptions options = TaskContinuationOptions.ExecuteSynchronously) {
             var continuationTask = new Task();
+            var ran = 0;
             OnResult = () => {
+                if (Interlocked.Exchange(ref ran, 1) != 0) { return; }
                 continuationAction(this);
                 if (Exception != null) {
                     continuationTask.SetException(Exception);
