@@ -19,9 +19,13 @@ namespace QuaviTix.Tasks {
         }
 
         private void FireActionIfAllTasksAreComplete() {
-            if (_tasks.All(t => t.IsCompleted) && _allTasksAdded) {
-                SetResult();
+            lock (_tasks) {
+                if (_resultSet || !(_tasks.All(t => t.IsCompleted) && _allTasksAdded)) {
+                    return;
+                }
+                _resultSet = true;
             }
+            SetResult();
         }
 
         public void DoneCollectingTasks()
@@ -32,5 +36,6 @@ namespace QuaviTix.Tasks {
 
         private readonly List<Task> _tasks = new List<Task>();
         private bool _allTasksAdded;
+        private bool _resultSet;
     }
 }
