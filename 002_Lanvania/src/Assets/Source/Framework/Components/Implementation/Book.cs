@@ -655,7 +655,7 @@ namespace Assets.Source.Framework.Components.Implementation
             {
                 // An entry with no pages matches on any page. The first matching entry in data
                 // order wins, and null means no entry applies to the current page.
-                if (entry.Pages.Count == 0)
+                if (entry.Pages == null || entry.Pages.Count == 0)
                 {
                     return entry;
                 }
