@@ -512,7 +512,7 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
         public void Highlight(float glow = -1f)
         {
             _isHighlighted = true;
-            _Highlight(Container.Children);
+            _Highlight(Container.Children, glow);
         }
 
         private void _Highlight(IList<ISprite> children, float glow = -1f)
@@ -533,7 +533,7 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
                 if ((sprite is IRectangleSprite && !(sprite is IButtonSprite))
                     || sprite.Equals(_backgroundSprite))
                 {
-                    _Highlight(sprite.Children);
+                    _Highlight(sprite.Children, glow);
                 }
                 else if (sprite is IHighlightable)
                 {
@@ -938,8 +938,8 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
                 {
                     Text.Location = new Point(0, y);
                 }
-                y += Text.Y + Text.Height + BufferSize;
-                x += Text.X + Text.Width + BufferSize;
+                y = Text.Y + Text.Height + BufferSize;
+                x = Text.X + Text.Width + BufferSize;
             }
             if (AdditionalText != null)
             {
@@ -984,7 +984,7 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
             if (_backgroundSprite != null)
             {
                 // With a 300x200 background and 170x130 content, the offset is (65, 35). It is
-                // added to the locations of _graphic and Text.
+                // added to the locations of the sprite and both texts.
                 if (_centerInBackgroundSprite)
                 {
                     // Position the background cell centered behind the container
@@ -997,6 +997,14 @@ namespace Assets.Source.Framework.Components.Implementation.CommonData
                     if (Text != null)
                     {
                         Text.Location += backgroundOffset;
+                    }
+                    if (_animation != null)
+                    {
+                        _animation.Location += backgroundOffset;
+                    }
+                    if (AdditionalText != null)
+                    {
+                        AdditionalText.Location += backgroundOffset;
                     }
                 }
 
