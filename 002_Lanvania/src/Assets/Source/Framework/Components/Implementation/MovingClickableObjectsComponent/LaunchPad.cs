@@ -21,6 +21,7 @@ namespace Assets.Source.Framework.Components.Implementation.MovingClickableObjec
         private readonly LaunchPadData _launchPadData;
         private readonly IAnimation _animation;
         private bool _downloadSignaled;
+        private bool _completedSubscribed;
         private bool _disposing;
         private Point _launchPadLocation;
 
@@ -84,12 +85,16 @@ namespace Assets.Source.Framework.Components.Implementation.MovingClickableObjec
                 _animation.Play();
                 // The object becomes visible and starts moving only when the animation completes,
                 // and the animation is rewound to its first frame at that point.
-                _animation.Completed += (sender, args) =>
+                if (!_completedSubscribed)
                 {
-                    _animation.Seek(0, true);
-                    _movingClickableObject.Visible = true;
-                    _movingClickableObject.StartMoving(Velocity, ObjectStartLocation, ObjectEndLocation);
-                };
+                    _completedSubscribed = true;
+                    _animation.Completed += (sender, args) =>
+                    {
+                        _animation.Seek(0, true);
+                        _movingClickableObject.Visible = true;
+                        _movingClickableObject.StartMoving(Velocity, ObjectStartLocation, ObjectEndLocation);
+                    };
+                }
             }
             else
             {
