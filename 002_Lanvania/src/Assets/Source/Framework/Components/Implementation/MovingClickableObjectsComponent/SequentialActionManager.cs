@@ -142,6 +142,7 @@ namespace Assets.Source.Framework.Components.Implementation.MovingClickableObjec
                {
                   _logger.ErrorFormat("No ActionParameter on action: {0}. It requires a parameter.",
                                       action.ActionName); 
+                  break;
                }
                _sequentialActions.PlayAudio(action.ActionParameter.Value);
                break;
@@ -150,6 +151,7 @@ namespace Assets.Source.Framework.Components.Implementation.MovingClickableObjec
                {
                   _logger.ErrorFormat("No ActionParameter on action: {0}. It requires a parameter.",
                                       action.ActionName);
+                  break;
                }
                _sequentialActions.PlaySfx(action.ActionParameter.Value);
                break;
