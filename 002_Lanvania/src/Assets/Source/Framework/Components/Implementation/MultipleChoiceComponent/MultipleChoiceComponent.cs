@@ -498,11 +498,13 @@ namespace Assets.Source.Framework.Components.Implementation.MultipleChoiceCompon
 			{
 				maxWidth = _multipleChoiceComponentData.Size.X;
 				currentHeight = _multipleChoiceComponentData.Size.Y;
+				yPos = currentHeight + 5;
 
 				List<IAssessmentItem> answerItems = _answers.Select(target => (IAssessmentItem)target).ToList();
 				AssessmentItem.LayoutAssessmentItemsInRect(answerItems, _multipleChoiceComponentData.ComponentOptionsData.OptionsRect, 
 					_multipleChoiceComponentData.ComponentOptionsData.CenterItemsInRectangle, 0,
 					_multipleChoiceComponentData.ComponentOptionsData.MaxItemColumns, false);
+				_answers.ForEach(answer => answer.Visible = true);
 			}
 			else
 			{
@@ -530,7 +532,7 @@ namespace Assets.Source.Framework.Components.Implementation.MultipleChoiceCompon
 				if (!_multipleChoiceComponentData.ComponentOptionsData.CheckMarkLocation.HasValue)
 				{
 					// Centres the button horizontally. For example, width 200 and button width 40
-					// give x=80. In rectangle layout yPos is still the question height plus 5.
+					// give x=80. In rectangle layout yPos is the configured height plus 5.
 					CheckMarkButtonSprite.Location = new Point(Container.Width / 2 - CheckMarkButtonSprite.Width / 2, yPos + Padding);
 				}
             }
