@@ -338,7 +338,8 @@ namespace Assets.Source.Framework.Components.Implementation.SentenceBuilder
                 {
                     // If there is branching data for the blank we need to get the correct branching data and option group
                     var blankBranchingData = branchingOptionsForNewSegment.Find(b => b.BlankId.Equals(blankData.ID));
-                    optionBox = optionBoxes.Find(gd => gd.OptionGroup.Id.Equals(blankBranchingData.NewOptionGroupId));
+                    if (blankBranchingData != null)
+                        optionBox = optionBoxes.Find(gd => gd.OptionGroup.Id.Equals(blankBranchingData.NewOptionGroupId));
                 }
 
                 if (optionBox == null)
@@ -479,9 +480,8 @@ namespace Assets.Source.Framework.Components.Implementation.SentenceBuilder
             }
 
             // Everything else needs to shift to accommodate the new width
-            for (var i = blankIndex; i < box.SentenceBlanks.Count; i++)
+            foreach (var sentenceBlank in _currentSegmentItem.OptionsBoxes.SelectMany(b => b.SentenceBlanks).Where(b => b.BlankTextIndex >= blank.BlankTextIndex).OrderBy(b => b.BlankTextIndex).ToList())
             {
-                var sentenceBlank = box.SentenceBlanks[i];
                 AdjustBlank(sentenceBlank, ref formattedIndex, ref unformattedIndex);
             }
 
@@ -490,8 +490,6 @@ namespace Assets.Source.Framework.Components.Implementation.SentenceBuilder
                 var adjBox = _currentSegmentItem.OptionsBoxes[i];
                 foreach (var blnk in adjBox.SentenceBlanks)
                 {
-                    AdjustBlank(blnk, ref formattedIndex, ref unformattedIndex);
-
                     if(!adjBox.BoxContainer.IsDisposed)
                         adjBox.BoxContainer.Location = new Point(blnk.BlankPosition.X, adjBox.BoxContainer.Location.Y);
                 }
@@ -599,7 +597,7 @@ namespace Assets.Source.Framework.Components.Implementation.SentenceBuilder
 
                         // In drag mode the option was already placed into the sentence when it was
                         // dropped.
-                        if (UseCheckMark && !_allowDragAndDrop)
+                        if (UseCheckMark && !_allowDragAndDrop && blank.BlankString.Equals(blank.InitialBlankString))
                         {
                             AdjustSentenceOption(blankBox, blank, option, true);
                         }
@@ -713,6 +711,8 @@ namespace Assets.Source.Framework.Components.Implementation.SentenceBuilder
             // Click mode fills the first unsubmitted blank in the option's box. Which blank gets
             // filled depends on the order of the list.
             var target = blankBox.SentenceBlanks.Find(b => !b.IsSubmitted);
+            if (target == null)
+                return;
 
             // The option needs to know what its target is
             target.Option = option;
