@@ -52,8 +52,8 @@ namespace Assets.Source.Framework.Components.Implementation
         {
             var animations = new List<WaitEvent>
             {
-                Item.ResizeTo(scalar, milliseconds, easeType, 0, true),
-                Item.MoveTo(InitialElementLocation.Scale(scalar), milliseconds, easeType, 0)
+                Item.ResizeTo(scalar * _defaultScale, milliseconds, easeType, 0, true),
+                Item.MoveTo(InitialElementLocation.Scale(scalar * _defaultScale), milliseconds, easeType, 0)
             };
 
             return animations;
