@@ -394,6 +394,7 @@ namespace Assets.Source.Framework.Components.Implementation
                         {
                             continue;
                         }
+                        matches.Clear();
                         matches.Add(wordOccurrence);
                         for (int phraseWordsIndex = 1; phraseWordsIndex < phraseWords.Length; phraseWordsIndex++)
                         {
@@ -606,6 +607,11 @@ namespace Assets.Source.Framework.Components.Implementation
             }
             foreach (var audio in _lineAudio.Values)
             {
+                audio.Dispose();
+            }
+            foreach (var audio in _wordAudio.Values)
+            {
+                audio.Stopped -= OnWordStopped;
                 audio.Dispose();
             }
             Text.Dispose();
