@@ -54,12 +54,12 @@ public class BananaManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Called when the meter fills. Restores the count to the clip size and recolours every image,
+    /// Called when the meter fills. Restores the count to the clip size, capped at the number of images, and recolours every image,
     /// including hidden ones.
     /// </summary>
     private void Reload()
     {
-        BananaCount = _clipCapacity;
+        BananaCount = Mathf.Min(_clipCapacity, DisplayBananas.Length);
         foreach (Image i in DisplayBananas)
         {
             i.sprite = BananaColor;
