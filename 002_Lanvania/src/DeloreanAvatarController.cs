@@ -37,7 +37,7 @@ public class DeloreanAvatarController : MonoBehaviour {
             return;
         }
 
-        if (WalkAudioSource != null)
+        if (WalkAudioSource != null && _isMoving)
         {
             _walkSoundDelay -= Time.deltaTime;
             if (_walkSoundDelay <= 0)
@@ -57,7 +57,10 @@ public class DeloreanAvatarController : MonoBehaviour {
         {
             if (_usingElevator)
             {
-                _elevator.BeginElevator(CurrentLevel, _desiredLevel, this);
+                if (_isMoving)
+                {
+                    _elevator.BeginElevator(CurrentLevel, _desiredLevel, this);
+                }
                 _isMoving = false;
             }
             else
@@ -120,6 +123,8 @@ public class DeloreanAvatarController : MonoBehaviour {
             }
 
         }
+        _usingElevator = false;
+        _desiredPoint = targetPoint;
         SelectDestination(targetPoint.transform.position);
 
 
