@@ -145,8 +145,14 @@ namespace Lanvania.Framework
 
         private void SetStudentDetails(string response) {
             Dictionary<string, object> studentData = _dynamicDataProvider.ToDictionary(response);
-            global::ValneRex.Static.Student.L1 = (Language)Enum.Parse(typeof(Language), studentData["firstLanguage"].ToString());
-            global::ValneRex.Static.Student.WrittenLanguage = (WrittenLanguage)Enum.Parse(typeof(WrittenLanguage), studentData["writtenLanguage"].ToString());
+            // A missing or unknown language leaves the student's current one, as the engine's login does.
+            object value;
+            Language l1;
+            if (studentData.TryGetValue("firstLanguage", out value) && value != null && value.ToString().ToEnum(out l1))
+                global::ValneRex.Static.Student.L1 = l1;
+            WrittenLanguage writtenLanguage;
+            if (studentData.TryGetValue("writtenLanguage", out value) && value != null && value.ToString().ToEnum(out writtenLanguage))
+                global::ValneRex.Static.Student.WrittenLanguage = writtenLanguage;
             if (studentData.ContainsKey("sessionTime") && studentData["sessionTime"] is long)
                 _sessionTimes.SessionPrescribedTime = TimeSpan.FromMinutes((long)studentData["sessionTime"]);
             else
