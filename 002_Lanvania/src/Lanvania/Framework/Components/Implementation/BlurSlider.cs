@@ -129,7 +129,10 @@ namespace Lanvania.Framework.Components.Implementation
         {
             get { return _slider; }
 
-            set { _slider = value;
+            set { _slider.PressMoved -= OnSliderMoved;
+                _slider = value;
+                _slider.Dragging.IsEnabled = true;
+                _slider.PressMoved += OnSliderMoved;
                 Layout();
             }
         }
