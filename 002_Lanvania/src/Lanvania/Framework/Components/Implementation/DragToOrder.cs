@@ -476,9 +476,9 @@ namespace Lanvania.Framework.Components.Implementation
         {
             var successfulShuffle = false;
             // The loop repeats until at least one text is out of place, so the activity never
-            // starts already solved. A single text is always at index 0, so this relies on there
-            // being at least two texts.
-            while (!successfulShuffle)
+            // starts already solved. A single text is always at index 0, so with fewer than two
+            // texts no shuffling is attempted.
+            while (!successfulShuffle && _draggableOrderedTexts.Count > 1)
             {
                 _draggableOrderedTexts.Shuffle(new RandomFactory());
                 if (_draggableOrderedTexts.Where((t, i) => t.CorrectIndex != i).Any())
