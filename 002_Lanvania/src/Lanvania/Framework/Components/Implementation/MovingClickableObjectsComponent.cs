@@ -120,16 +120,19 @@ namespace Lanvania.Framework.Components.Implementation
          {
             ++_actionsPendingCount;
          }
-            clickable.SequentialActionManager.CompletedAllActions += (o, eventArgs) =>
-            {
-               if (ActionsCompleted != null)
-               {
-                  ActionsCompleted.RaiseEvent(this, eventArgs);
-               }
-            };
+            clickable.SequentialActionManager.CompletedAllActions -= RaiseActionsCompleted;
+            clickable.SequentialActionManager.CompletedAllActions += RaiseActionsCompleted;
             clickable.SequentialActionManager.AddRangeOfSequentialActions(actions);
             clickable.SequentialActionManager.ExecuteSequenceOfActions();
          ObjectClicked.RaiseEvent(sender, EventArgs.Empty);
+      }
+
+      private void RaiseActionsCompleted(object o, EventArgs eventArgs)
+      {
+         if (ActionsCompleted != null)
+         {
+            ActionsCompleted.RaiseEvent(this, eventArgs);
+         }
       }
 
       public event EventHandler<EventArgs> Stopped;
@@ -201,6 +204,7 @@ namespace Lanvania.Framework.Components.Implementation
       /// </summary>
       public void Start()
       {
+         _stopActivity = false;
          if (_activityTimer.HasStartBeenCalled)
          {
             _activityTimer.Resume();
