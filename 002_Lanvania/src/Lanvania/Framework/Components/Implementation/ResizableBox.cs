@@ -337,8 +337,8 @@ namespace Lanvania.Framework.Components.Implementation
         {
             var mediaSetTask = _mediaSetFactory.LookupMedia(mediaSetName, dataset, false);
             // ExecuteSynchronously runs the merge on the thread that completes the lookup task.
-            mediaSetTask.ContinueWith(t => UpdateMediaSet(t.Result), TaskContinuationOptions.ExecuteSynchronously);
-            return new TaskWaitEvent<IMediaSet>(mediaSetTask);
+            var mergeTask = mediaSetTask.ContinueWith(t => { UpdateMediaSet(t.Result); return t.Result; }, TaskContinuationOptions.ExecuteSynchronously);
+            return new TaskWaitEvent<IMediaSet>(mergeTask);
         }
 
         private TaskWaitEvent<IMediaSet>[] LoadMediaSets()
@@ -944,23 +944,26 @@ namespace Lanvania.Framework.Components.Implementation
         {
             _disposing = true;
 
-            foreach (var normalGraphic in GetAllNormalGraphics())
+            if (_cornerDimGraphics != null)
             {
-                normalGraphic.Dispose();
-            }
-            foreach (var highLightGraphic in GetAllHighlightGraphics())
-            {
-                highLightGraphic.Dispose();
-            }
-            foreach (var grayGraphic in GetAllGrayGraphics())
-            {
-                grayGraphic.Dispose();
-            }
+                foreach (var normalGraphic in GetAllNormalGraphics())
+                {
+                    normalGraphic.Dispose();
+                }
+                foreach (var highLightGraphic in GetAllHighlightGraphics())
+                {
+                    highLightGraphic.Dispose();
+                }
+                foreach (var grayGraphic in GetAllGrayGraphics())
+                {
+                    grayGraphic.Dispose();
+                }
 
-            BaseRectGraphic.PressBegan -= BaseRectPressBegan;
-            BaseRectGraphic.PressEnded -= BaseRectPressEnded;
-            BaseRectGraphic.Pressed -= BaseRectPressed;
-            BaseRectGraphic.Dispose();
+                BaseRectGraphic.PressBegan -= BaseRectPressBegan;
+                BaseRectGraphic.PressEnded -= BaseRectPressEnded;
+                BaseRectGraphic.Pressed -= BaseRectPressed;
+                BaseRectGraphic.Dispose();
+            }
             
             base.Dispose();
         }

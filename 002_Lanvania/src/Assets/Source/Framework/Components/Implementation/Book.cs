@@ -1673,8 +1673,8 @@ namespace Assets.Source.Framework.Components.Implementation
             var findWordMediaSetTask = _mediaSetFactory.LookupMedia(mediaSetName, _bookData.BookNumber, false);
             // With ExecuteSynchronously, the merge runs as soon as each lookup completes.
             // Whichever set completes first becomes _mediaSet, and later sets are merged into it.
-            findWordMediaSetTask.ContinueWith(t => UpdateMediaSet(t.Result), TaskContinuationOptions.ExecuteSynchronously);
-            return new TaskWaitEventIMediaSet(findWordMediaSetTask);
+            var mergeTask = findWordMediaSetTask.ContinueWith(t => { UpdateMediaSet(t.Result); return t.Result; }, TaskContinuationOptions.ExecuteSynchronously);
+            return new TaskWaitEventIMediaSet(mergeTask);
         }
 
         private void UpdateMediaSet(IMediaSet mediaSet)

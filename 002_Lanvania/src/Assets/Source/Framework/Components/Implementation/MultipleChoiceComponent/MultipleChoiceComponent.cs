@@ -201,9 +201,9 @@ namespace Assets.Source.Framework.Components.Implementation.MultipleChoiceCompon
 
 			// Runs synchronously on whichever thread completes the lookup. The lock in Update
 			// guards the stage flags, not this merge.
-			mediaByMediaSetNameTask.ContinueWith(t => UpdateMediaSet(t.Result), TaskContinuationOptions.ExecuteSynchronously);
+			var mergeTask = mediaByMediaSetNameTask.ContinueWith(t => { UpdateMediaSet(t.Result); return t.Result; }, TaskContinuationOptions.ExecuteSynchronously);
 			
-			return new TaskWaitEvent<IMediaSet>(mediaByMediaSetNameTask);
+			return new TaskWaitEvent<IMediaSet>(mergeTask);
 		}
 
 		private TaskWaitEvent<IMediaSet>[] LoadMediaSets()
