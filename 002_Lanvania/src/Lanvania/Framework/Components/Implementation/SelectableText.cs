@@ -456,6 +456,7 @@ namespace Lanvania.Framework.Components.Implementation
         /// words individually.</param>
         public void AddAllWordsAsChoices(bool includePunctuation = false, List<string> selectablePhrases = null)
         {
+            RemoveAllChoices();
             var passage = _text.GetText() + " ";
             var words = includePunctuation
                             ? passage.StripHtmlFormatting().SplitSentence()
