@@ -164,6 +164,7 @@ namespace Lanvania.Framework.Components.Implementation
                 // The width grows 41 per total point. With 10 points it is 410 wide, so the ends
                 // sit at x 195 and 605 around the center at 400.
                 ProgressBox.Width = _pointsTotal * 41;
+                ProgressBox.RegPoint = new Point(ProgressBox.Width / 2, ProgressBox.Height / 2);
                 // The middle box draws above the end caps (2 over 1), so any overlap at the joins
                 // is covered by the middle piece.
                 ProgressBox.ZIndex = 2;
