@@ -113,7 +113,7 @@ namespace Lanvania.Framework.Components.Implementation
                 index = _wordInstances[wordToDisplay];
             }
             _wordInstances[wordToDisplay] = ++index;
-            bool isMatch = _text.ShowWord(wordToDisplay, 1, false, true, _startIndex, true);
+            bool isMatch = _text.ShowWord(wordToDisplay, index, false, true, _startIndex, true);
             if (!isMatch)
             {
                 _loggingManager.WarnFormat("Was not able to show word: {0} index: {1}",
