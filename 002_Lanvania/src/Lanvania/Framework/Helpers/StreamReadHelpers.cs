@@ -69,7 +69,7 @@ namespace Lanvania.Framework.Helpers
 
         public static int ReadInt(Stream stream)
         {
-            var data = new byte[8];
+            var data = new byte[4];
             var size = stream.Read(data, 0, data.Length);
             if (size != data.Length)
                 throw new IOException("EOF reached before expected.");
