@@ -35,6 +35,7 @@ namespace Lanvania.Framework.ServerCommunication
         private DateTime _pausedAt = default(DateTime);
         private readonly float _heartbeatInterval;
         private static bool _shouldSendHeartbeat;
+        private static bool _heartbeatQueued;
 
         public SessionTimes(
             IDateTime dateTime,
@@ -218,14 +219,26 @@ namespace Lanvania.Framework.ServerCommunication
 
         private void EnqueueHeartbeatAction(int interval = -1)
         {
-            // -1 stands for the configured HeartbeatInterval.
-            _delayHandler.EnqueueAction(SendHeartbeat, interval == -1 ? _heartbeatInterval : interval);
+            // -1 stands for the configured HeartbeatInterval. At most one heartbeat is pending at a time.
+            if (_heartbeatQueued)
+            {
+                return;
+            }
+
+            _heartbeatQueued = true;
+            _delayHandler.EnqueueAction(() => { _heartbeatQueued = false; SendHeartbeat(); }, interval == -1 ? _heartbeatInterval : interval);
         }
 
         private void SendHeartbeat()
         {
             // The next heartbeat is queued before sending, so the chain continues even if this
-            // send throws. Periodic heartbeats pass a default end time.
+            // send throws. Periodic heartbeats pass a default end time. The chain stops once no
+            // session with heartbeats is running.
+            if (_sessionStartTime == default(DateTime) || !_shouldSendHeartbeat)
+            {
+                return;
+            }
+
             EnqueueHeartbeatAction();
             _heartbeat.SendHeartbeat((int)SessionElapsedTime.TotalSeconds, null, _sessionStartTime, default(DateTime), (int)_sessionPrescribedTime.TotalSeconds, _productTag);
         }
