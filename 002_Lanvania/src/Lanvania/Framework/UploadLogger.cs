@@ -179,7 +179,7 @@ namespace Lanvania.Framework
             // means no wait at all.
             var retryWaitPeriodStart = _preferences.GetString("LogUploadRetryWaitStart");
             DateTime retryStart;
-            if (!String.IsNullOrEmpty(retryWaitPeriodStart) && DateTime.TryParse(retryWaitPeriodStart, out retryStart))
+            if (!String.IsNullOrEmpty(retryWaitPeriodStart) && DateTime.TryParse(retryWaitPeriodStart, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out retryStart))
             {
                 retryWaitPeriodStep = _preferences.GetInt("LogUploadRetryStep");
                 TimeSpan wait;
@@ -261,7 +261,7 @@ namespace Lanvania.Framework
                     x.Message, x.StackTrace);
                 // Covers transmitters that throw before returning a task; the backoff state is
                 // recorded as for a faulted task.
-                SaveRetryWaitPeriodInfo(DateTime.Now.ToString(), retryWaitPeriodStep);
+                SaveRetryWaitPeriodInfo(DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture), retryWaitPeriodStep);
             }
         }
 
