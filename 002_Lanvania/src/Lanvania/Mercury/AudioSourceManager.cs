@@ -84,6 +84,7 @@ namespace Lanvania.Mercury
 		/// </summary>
 		public void Pause()
 		{
+			_audioSources.RemoveAll(s => s.AudioSource == null);
 			for (int i = 0; i < _audioSources.Count; ++i)
 			{
 				if (_audioSources[i].AudioSource.clip != null)
@@ -101,6 +102,7 @@ namespace Lanvania.Mercury
 
 		public void Unpause()
 		{
+			_audioSources.RemoveAll(s => s.AudioSource == null);
 			for (int i = 0; i < _audioSources.Count; ++i)
 			{
 				if (_audioSources[i].AudioSource.clip != null)
@@ -189,6 +191,7 @@ namespace Lanvania.Mercury
 
 		private void DuckingOff()
 		{
+			_audioSources.RemoveAll(s => s.AudioSource == null);
 			for (int i = 0; i < _audioSources.Count; i++)
 			{
 				_audioSources[i].AudioSource.volume = 1.0f;
