@@ -186,7 +186,7 @@ namespace Lanvania.Mercury
             if (ShirtColor2 != data.ShirtColor2)
             {
                 _shirtColor2 = data.ShirtColor2;
-                _shirtColorSet.RaiseEvent(null, new ColorEventArgs(_shirtColor2.ToUnityColor(), TwoToneColorType.Color2));
+                _shirtColor2Set.RaiseEvent(null, new ColorEventArgs(_shirtColor2.ToUnityColor(), TwoToneColorType.Color2));
             }
 
             if (ShirtPattern != data.ShirtPattern)
@@ -204,7 +204,7 @@ namespace Lanvania.Mercury
             if (PantsColor2 != data.PantsColor2)
             {
                 _pantsColor2 = data.PantsColor2;
-                _pantsColorSet.RaiseEvent(null, new ColorEventArgs(_pantsColor2.ToUnityColor(), TwoToneColorType.Color2));
+                _pantsColor2Set.RaiseEvent(null, new ColorEventArgs(_pantsColor2.ToUnityColor(), TwoToneColorType.Color2));
             }
 
             if (PantsPattern != data.PantsPattern)
@@ -274,7 +274,7 @@ namespace Lanvania.Mercury
             if (HatColor2 != data.HatColor2)
             {
                 _hatColor2 = data.HatColor2;
-                _hatColorSet.RaiseEvent(null, new ColorEventArgs(_hatColor2.ToUnityColor(), TwoToneColorType.Color2));
+                _hatColor2Set.RaiseEvent(null, new ColorEventArgs(_hatColor2.ToUnityColor(), TwoToneColorType.Color2));
             }
 
             if (!Utilities.ApproximatelyEqual(PantsThickness, data.PantsThickness))
