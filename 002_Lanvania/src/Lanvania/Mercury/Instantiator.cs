@@ -24,9 +24,9 @@ namespace Lanvania.Mercury
 		public GameObject Instantiate(GameObject gameObject)
 		{
 			var liveGameObject = GameObject.Instantiate(gameObject);
-			// GetComponentsInChildren without includeInactive skips inactive children, so their
-			// components are not injected.
-			InjectThese(liveGameObject.GetComponentsInChildren<MonoBehaviour>());
+			// GetComponentsInChildren with includeInactive also returns components on inactive
+			// children, so they are injected too.
+			InjectThese(liveGameObject.GetComponentsInChildren<MonoBehaviour>(true));
 			return liveGameObject;
 		}
 
