@@ -287,11 +287,11 @@ namespace Lanvania.Mercury.JungleHabitat
                     .ToSingle<Colors>();
 
 
-                // Found by name with GameObject.Find, not through the canvas path. uStoreMenu must
-                // therefore be active when this is first resolved.
+                // Taken from the store menu found through the canvas path, so uStoreMenu may still
+                // be inactive when this is first resolved.
                 Container
                     .Bind<IItemManager>("Store")
-                    .ToMethod(x => GameObject.Find("uStoreMenu").GetComponent<ItemManager>());
+                    .ToMethod(x => JungleHabitatStoreMenu.GetComponent<ItemManager>());
 
                 Container
                     .Bind<ISellbackManager>()
