@@ -140,6 +140,8 @@ namespace Lanvania.Mercury.JungleHabitat
             _eventBus.OnPlaceableItemPurchased -= ItemPurchased;
             _studentDataProvider.OnGetValueCompleted -= GetStudentDataValueCompleted;
             _eventBus.OnBananasLoaded -= BananasLoaded;
+            _eventBus.OnItemPlaced -= ItemPlaced;
+            _eventBus.OnItemBeingPlaced -= ItemBeingPlaced;
         }
 
         public bool PlacementsAvailable(PlaceableType placeableType)
