@@ -25,6 +25,7 @@ namespace Lanvania.Mercury
             // Acts only on a deferred press; a ride stopping on its own does nothing here.
             if (_waitingToFinish)
             {
+                _waitingToFinish = false;
                 LetsGo();
             }
         }
