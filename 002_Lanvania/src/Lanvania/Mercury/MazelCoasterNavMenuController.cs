@@ -63,8 +63,8 @@ namespace Lanvania.Mercury
                 return;
             }
 
-            // Below 100 bits, a message is shown and no menu opens.
-            if (_studentData.BoosterBits < PAY_TO_RIDE_PRICE)
+            // Off the ride, below 100 bits, a message is shown and no menu opens.
+            if (!_trackManager.IsPlaying && _studentData.BoosterBits < PAY_TO_RIDE_PRICE)
             {
                 _booster.NotEnoughMoneyToRide();
                 return;
