@@ -378,7 +378,7 @@ namespace Lanvania.Mercury
 
                         // A saved name may match an item's Name or its prefab's name. Unknown
                         // names are skipped, and that slot keeps its current piece.
-                        var data = itemDataList.Find(x => x.Name == studentsTrackPieces[i] || x.Prefab.name == studentsTrackPieces[i]);
+                        var data = itemDataList.Find(x => x.Name == studentsTrackPieces[i] || (x.Prefab != null && x.Prefab.name == studentsTrackPieces[i]));
                         if (data == null)
                             continue;
             
