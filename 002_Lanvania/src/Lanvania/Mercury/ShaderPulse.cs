@@ -102,7 +102,7 @@ namespace Lanvania.Mercury
                 _timer = 0f;
             }
 
-            _materials[0].Material.color = Color.white;
+            if (_materials.Count > 0) { _materials[0].Material.color = Color.white; }
         }
 
         public void Stop()
