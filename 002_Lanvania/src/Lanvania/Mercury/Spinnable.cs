@@ -37,6 +37,8 @@ namespace Lanvania.Mercury
 		public void Reset()
 		{
 			// Restores the rotation captured in Start.
+			if ( _defaultRotation.Equals( default( Quaternion ) ) )
+				return;
 			transform.localRotation = _defaultRotation;
 		}
 	}
