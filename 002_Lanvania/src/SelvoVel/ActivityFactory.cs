@@ -116,9 +116,17 @@ namespace SelvoVel
             // dependencies include the data provider those loads fill.
             LoadActivityAndDatasetData(activityData, dynamicDataProvider).ContinueWith(loadDataTask =>
             {
-                var createdActivity = CompletePostDatasetDataSetup(scope, activityData, dynamicDataProvider);
+                try
+                {
+                    var loaded = loadDataTask.Result;
+                    var createdActivity = CompletePostDatasetDataSetup(scope, activityData, dynamicDataProvider);
 
-                tcs.SetResult(createdActivity);
+                    tcs.SetResult(createdActivity);
+                }
+                catch (Exception e)
+                {
+                    tcs.SetException(e);
+                }
             }, TaskContinuationOptions.ExecuteSynchronously);
 
             return tcs.Task;
@@ -135,10 +143,26 @@ namespace SelvoVel
             // only completion is awaited.
             LoadActivityData(dataProvider, activityData, activityFilename).ContinueWith(x =>
             {
-                LoadDatasetData(dataProvider, activityData, activityFilename).ContinueWith(y =>
+                try
                 {
-                    loadingTask.SetResult(string.Empty);
-                }, TaskContinuationOptions.ExecuteSynchronously);
+                    var activityResult = x.Result;
+                    LoadDatasetData(dataProvider, activityData, activityFilename).ContinueWith(y =>
+                    {
+                        try
+                        {
+                            var datasetResult = y.Result;
+                            loadingTask.SetResult(string.Empty);
+                        }
+                        catch (Exception e)
+                        {
+                            loadingTask.SetException(e);
+                        }
+                    }, TaskContinuationOptions.ExecuteSynchronously);
+                }
+                catch (Exception e)
+                {
+                    loadingTask.SetException(e);
+                }
             }, TaskContinuationOptions.ExecuteSynchronously);
 
             return loadingTask.Task;
@@ -167,12 +191,18 @@ namespace SelvoVel
 
                     retriever.RetrievePreviewData(fileName).ContinueWith(task =>
                     {
-                        dataProvider.LoadTemplatedActivityJson(task.Result);
-                        // The result here is the retrieved preview text, whereas the bundled-file
-                        // branch completes with an empty string.
-                        activityDataTask.SetResult(task.Result);
-
-                        EnsureActivityDataExists(dataProvider, activityFilename);
+                        try
+                        {
+                            dataProvider.LoadTemplatedActivityJson(task.Result);
+                            EnsureActivityDataExists(dataProvider, activityFilename);
+                            // The result here is the retrieved preview text, whereas the bundled-file
+                            // branch completes with an empty string.
+                            activityDataTask.SetResult(task.Result);
+                        }
+                        catch (Exception e)
+                        {
+                            activityDataTask.SetException(e);
+                        }
                     }, TaskContinuationOptions.ExecuteSynchronously);
                 }
                 else
@@ -211,10 +241,16 @@ namespace SelvoVel
 
                     retriever.RetrievePreviewData(fileName).ContinueWith(task =>
                     {
-                        dataProvider.LoadJson(task.Result);
-                        datasetDataTask.SetResult(task.Result);
-
-                        EnsureDatasetDataExists(dataProvider, activityFilename);
+                        try
+                        {
+                            dataProvider.LoadJson(task.Result);
+                            EnsureDatasetDataExists(dataProvider, activityFilename);
+                            datasetDataTask.SetResult(task.Result);
+                        }
+                        catch (Exception e)
+                        {
+                            datasetDataTask.SetException(e);
+                        }
                     }, TaskContinuationOptions.ExecuteSynchronously);
                 }
                 else
