@@ -53,6 +53,7 @@ namespace SelvoVel
         private HashSet<ImlEntry> _commonMedia;
         private int _archiveTotalCount;
         private int _archivesExtracted;
+        private int _pendingDiffs;
         private bool _restarting;
         private IDirectory _dirUtility;
         private int _existingLanguageAudio;
@@ -136,6 +137,7 @@ namespace SelvoVel
             _commonMedia.Clear();
             _activityNames.Clear();
             _activityMediaDownloadProgresses.Clear();
+            _filesToDelete.Clear();
             _orphanedImls.Clear();
             _downloadHash.Clear();
             _restarting = true;
@@ -216,6 +218,8 @@ namespace SelvoVel
                 }
                 return;
             }
+
+            BytesToDownload -= args.BytesDownloaded;
 
             if (isArchive)
             {
@@ -392,7 +396,7 @@ namespace SelvoVel
             }
 
             // figure out required media
-            if (_activityNames.Count > 0)
+            if (_activityNames.Count > 0 && _commonMedia != null)
             {
                 var activityName = _activityNames.Dequeue();
                 var hasValidArchive = !_badArchives.Contains(activityName);
@@ -405,9 +409,17 @@ namespace SelvoVel
 				}
 				else
 				{
+                Interlocked.Increment(ref _pendingDiffs);
                 _mediaLocator.GetDiffForMediaSet(activityName, cachableLanguages, newLanguages, hasValidArchive)
                 .ContinueWith(x =>
                 {
+                    try
+                    {
+                    if (x.IsFaulted)
+                    {
+                        _logger.WarnFormat("Unable to get the media diff for {0}: {1}", activityName, x.Exception.Message);
+                        return;
+                    }
                     var diff = x.Result;
 
 					if (diff == null)
@@ -435,6 +447,11 @@ namespace SelvoVel
                     if (diff.Adds.Any() || diff.Deletes.Any() || unchanged)
                     {
                         QueueNewAndDeprecatedMediaFromDiff(activityName, diff);
+                    }
+                    }
+                    finally
+                    {
+                        Interlocked.Decrement(ref _pendingDiffs);
                     }
                 }, TaskContinuationOptions.AttachedToParent);
 				}
@@ -478,7 +495,7 @@ namespace SelvoVel
                     _requiredMedia[media] = true;
 
                     var filename = GetFilenameWithExtension(media);
-                    // A running total of everything queued, compared against free space.
+                    // A running total of queued bytes not yet saved, compared against free space.
                     BytesToDownload += media.FileSize;
                     
                     if(media.CompressionType == CompressionType.ZipLzma)
@@ -582,7 +599,7 @@ namespace SelvoVel
                 }
 
                 // check if IML has been transfered, meaning the loop is done!
-                var retVal = (!_downloadQueue.IsRunning || _downloadQueue.Count == 0) && !unarchiveThreadsActive && !hasImlsToProcess && !_activityNames.Any() && !_orphanedImls.Any();
+                var retVal = (!_downloadQueue.IsRunning || _downloadQueue.Count == 0) && !unarchiveThreadsActive && !hasImlsToProcess && !_activityNames.Any() && !_orphanedImls.Any() && _filesToDelete.Count == 0 && !_requiredMedia.ContainsValue(false) && Interlocked.CompareExchange(ref _pendingDiffs, 0, 0) == 0;
                 if (retVal)
                 {
                     _downloadHash.Clear();
