@@ -72,9 +72,9 @@ namespace SelvoVel
 				}
 
 				// Exactly one Content-Length header is required, or Single throws. Names match
-				// case-sensitively, and the leading space kept in the value is accepted by
+				// case-insensitively, and the leading space kept in the value is accepted by
 				// int.Parse.
-				TotalBytes = int.Parse(result.Single(x => x.Key == "Content-Length").Value);
+				TotalBytes = int.Parse(result.Single(x => string.Equals(x.Key, "Content-Length", StringComparison.OrdinalIgnoreCase)).Value);
 
 				var data = new byte[4096];
 				int bytesread;
