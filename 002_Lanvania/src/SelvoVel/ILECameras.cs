@@ -11,6 +11,7 @@ namespace SelvoVel
     {
         private ICamera _camera2D;
         private ICamera _cameraUI;
+        private ICamera _cameraOverlayScreen;
 
         public ILECameras()
         {
@@ -45,11 +46,11 @@ namespace SelvoVel
         {
             get
             {
-                if (_cameraUI == null)
+                if (_cameraOverlayScreen == null)
                 {
-                    _cameraUI = new UnityCamera("OverlayScreen Camera");
+                    _cameraOverlayScreen = new UnityCamera("OverlayScreen Camera");
                 }
-                return _cameraUI;
+                return _cameraOverlayScreen;
             }
         }
 
