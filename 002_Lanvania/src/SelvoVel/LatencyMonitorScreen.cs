@@ -162,9 +162,10 @@ namespace SelvoVel
                 foreach (var item in _items)
                 {
                     // Set before Stop so that the later Dispose in HideWindow also disposes this
-                    // monitor, even for rows not flagged temporary. The rows leave the pane here
-                    // but stay in _items until then.
-                    item.ShuttingDown = true;
+                    // monitor, even for rows not flagged temporary, except monitors shared from the
+                    // latency monitor's Networks. The rows leave the pane here but stay in _items
+                    // until then.
+                    item.ShuttingDown = !_latencyMonitor.Networks.Any(n => n == item.Monitor);
                     item.Monitor.Stop();
                     _scrollPane.RemoveItem(item);
                 }
@@ -425,6 +426,7 @@ namespace SelvoVel
             if (_items != null)
                 foreach (var item in _items)
                 {
+                    _scrollPane.RemoveItem(item);
                     item.Dispose();
                 }
         }
