@@ -144,6 +144,10 @@ namespace SelvoVel.Media
         private void MakeServerRequests(string fileToDownload)
         {
             _logger.Info("Searching for best media server");
+            foreach (var oldRequest in _requests)
+            {
+                oldRequest.WebClient.Dispose();
+            }
             _requests.Clear();
 
             var now = _dateTime.Now;
@@ -186,7 +190,7 @@ namespace SelvoVel.Media
                     return; // A media server has already been found, no need to continue
                 }
 
-                if (!_requests.Any())
+                if (!_requests.Any() && !_callbacks.Any())
                 {
                     return;
                 }
