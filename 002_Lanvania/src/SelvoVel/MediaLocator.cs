@@ -44,7 +44,7 @@ namespace SelvoVel
         /// <param name="newLanguages">Any language pack that is added with this change</param>
         public Task<IMLEntryDiff> GetDiffForMediaSet(string activityName, HashSet<Language> cachableLanguages, HashSet<Language> newLanguages, bool allowArchive = true)
         {
-            // The returned task completes only when a continuation calls SetResult.
+            // The returned task completes only when a continuation sets its result or its fault.
             var tcs = new TaskCompletionSource<IMLEntryDiff>();
 
 
@@ -129,9 +129,19 @@ namespace SelvoVel
                     _imlFileFactory.CreateBytes(activityName, true)
                         .ContinueWith(x =>
                         {
-                            // When the MD5s match and newLanguages is null, no result is set and
-                            // the returned task does not complete.
-                            var processedBytes = _file.ReadAllBytes(processedFile);
+                            // When the MD5s match and newLanguages is null, the result is null:
+                            // nothing to add or delete. A processed file that cannot be read
+                            // faults the returned task.
+                            byte[] processedBytes;
+                            try
+                            {
+                                processedBytes = _file.ReadAllBytes(processedFile);
+                            }
+                            catch (Exception e)
+                            {
+                                tcs.SetException(e);
+                                return;
+                            }
 
                             // Check that the processed IML does not have the same MD5 as the bundled IML
                             if (_md5Utility.Bytes(processedBytes) != _md5Utility.Bytes(x.Result) || newLanguages != null)
@@ -145,6 +155,10 @@ namespace SelvoVel
                                     imlDiff = GetImlDiff(processedMs, bundledMs, activityName, cachableLanguages, newLanguages);
                                 }
                                 tcs.SetResult(imlDiff);
+                            }
+                            else
+                            {
+                                tcs.SetResult(null);
                             }
                         }, TaskContinuationOptions.NotOnFaulted);
                 }
