@@ -599,6 +599,7 @@ namespace SelvoVel
                 _yesButton,
                 _noButton,
                 _exitTextGraphic,
+                _areYouSureGraphic,
                 _expandPauseScreenButton,
                 _hidePauseScreenButton,
                 _continueButton,
