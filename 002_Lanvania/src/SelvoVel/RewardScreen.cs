@@ -252,6 +252,8 @@ namespace SelvoVel
                     // BoosterBitAppeared advances this index, so it must start at zero for each
                     // new set.
                     _boosterBitsAppearedIndex = 0;
+                    _boosterBitsCollected = 0;
+                    _forcedCollection = false;
 
                     break;
                 case int i when (i == (int)RewardScreenInteractions.YouEarnedTeacherBitsAudio):
