@@ -187,6 +187,10 @@ namespace SelvoVel
 			// while the arrow is held.
 			SlideScroll(_arrowDown == Arrow.UP ? 1 : -1);
 
+			if (_arrowTimer != null)
+			{
+				_arrowTimer.Stop();
+			}
 			_arrowTimer = _activity.InitializeActivityTimer(500, ButtonDownTimerHandler, true);
 			_arrowTimer.Start();
 		}
@@ -358,6 +362,11 @@ namespace SelvoVel
 			{
 				if (disposing)
 				{
+					if (_arrowTimer != null)
+					{
+						_arrowTimer.Stop();
+						_arrowTimer = null;
+					}
 					_container = null;
 					_view = null;
 
