@@ -378,7 +378,7 @@ namespace SelvoVel.Sprites
                     }
                     if (Loop && CurrentFrame < 0)
                     {
-                        CurrentFrame = LastFrame - (CurrentFrame%TotalFrames);
+                        CurrentFrame = ((CurrentFrame%TotalFrames) + TotalFrames)%TotalFrames;
                     }
                 }
 
