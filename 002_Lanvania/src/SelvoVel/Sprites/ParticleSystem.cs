@@ -69,7 +69,7 @@ namespace SelvoVel.Sprites
             get { return base.Location; }
             set
             {
-                if (ScreenRect.Contains(value))
+                if (!new Rect(0, 0, Width, Height).Contains(value))
                 {
                     throw new ArgumentException("EmitterLocation must be" +
                         " within the bounds of the ParticleSystem.");
