@@ -83,9 +83,9 @@ namespace SelvoVel.Sprites
             get { return _numDots; }
             set
             {
-                // Above MAX_DOTS the dots are hidden and _numDots keeps its previous value. The
-                // value must not exceed the pool size, or SetDotsNumber indexes past _dots.
-                if (value > MAX_DOTS)
+                // Above MAX_DOTS or the pool size the dots are hidden and _numDots keeps its
+                // previous value, so SetDotsNumber never indexes past _dots.
+                if (value > MAX_DOTS || value > _dots.Length)
                 {
                     Hide();
                 }
