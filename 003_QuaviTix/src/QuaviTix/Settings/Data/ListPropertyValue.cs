@@ -27,7 +27,7 @@ namespace QuaviTix.Settings.Data
         {
             get
             {
-                return Values.ToString();
+                return string.Join(", ", Values.Select(x => x is SimpleValue ? ((SimpleValue)x).Value : x.ToString()).ToArray());
             }
         }
 
