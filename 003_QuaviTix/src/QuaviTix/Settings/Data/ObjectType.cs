@@ -32,6 +32,7 @@ namespace QuaviTix.Settings.Data
             {
                 newValue.PropertyValues.Add(prop.CreateValueInstance());
             }
+            newValue.PropertyValues = newValue.PropertyValues;
             return newValue;
         }
 

@@ -74,6 +74,7 @@ namespace QuaviTix.Settings.Data
             {
                 newValue.PropertyValues.Add(prop.Copy());
             }
+            newValue.PropertyValues = newValue.PropertyValues;
             return newValue;
         }
 
