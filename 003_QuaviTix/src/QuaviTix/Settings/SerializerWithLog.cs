@@ -330,7 +330,8 @@ namespace QuaviTix.Settings
 				Description = description
 			};
 
-			PopulateObjectValue(val, value);
+			if (value != null)
+				PopulateObjectValue(val, value);
 
 			parentValue.PropertyValues.Add(new ObjectPropertyValue
 			{
@@ -344,7 +345,7 @@ namespace QuaviTix.Settings
 
 		private static void CreateListProperty(MemberAccessor member, object value, ObjectValue parentValue, string description)
 		{
-			var collection = ((IList) value);
+			var collection = ((IList) value) ?? new ArrayList();
 			var listType = CreateListType(member.Type);
 
 			var result = new ListPropertyValue
