@@ -31,8 +31,8 @@ namespace QuaviTix.Settings.Validation {
                 return AllowEmpty;
 
             // Validate allowed extensions
-            // Remove all commas from the beginning of the "Filter Extension"
-            if (!AllowedExtensions.Any(extension => extension.TrimStart(',').Equals(
+            // Remove all dots from the beginning of the "Filter Extension"
+            if (!AllowedExtensions.Any(extension => extension.TrimStart('.').Equals(
                     Path.GetExtension(path).TrimStart('.'), StringComparison.InvariantCultureIgnoreCase)))
                 return false;
 
