@@ -24,6 +24,7 @@ namespace SelvoVel.ActivityTemplates
         /// </summary>
         private int _previousIndex;
         private InstructionSetSegment _previousSegment;
+        private IAssessmentComponent _clickToListenSubscribedComponent;
         public AssessmentInstructionComponent(
             GameObjectBase gameObjectBase,
             InstructionSet instructionSet,
@@ -135,8 +136,8 @@ namespace SelvoVel.ActivityTemplates
                 CompleteAction();
                 return;
             }
-            // When the last selected answer is used, TargetID still drives the highlight below, so
-            // the highlighted target can differ from the one heard.
+            // The highlight below follows the target whose audio plays, including when the last
+            // selected answer is used.
             var target = instruction.UseLastSelectedAnswer ? AssessmentComponent.GetTargetFromLastSelected() : AssessmentComponent.GetTarget(instruction.TargetID);
             if (target == null)
             {
@@ -163,8 +164,8 @@ namespace SelvoVel.ActivityTemplates
             AudioSequence playAudio = new AudioSequence(audioList.ToArray());
             if (instruction.Highlight)
             {
-                playAudio.Started += (object sender, AudioSequenceEventArgs args) => AssessmentComponent.HighlightTarget(instruction.TargetID);
-                playAudio.Stopped += (object sender, AudioSequenceEventArgs args) => AssessmentComponent.UnhighlightTarget(instruction.TargetID);
+                playAudio.Started += (object sender, AudioSequenceEventArgs args) => AssessmentComponent.HighlightTarget(target.ID);
+                playAudio.Stopped += (object sender, AudioSequenceEventArgs args) => AssessmentComponent.UnhighlightTarget(target.ID);
             }
             _waitEvent = AudioManager.Play(playAudio);
             _currentAudio = playAudio;
@@ -252,8 +253,12 @@ namespace SelvoVel.ActivityTemplates
                 return;
             }
             var option = AssessmentComponent.GetAnswer(instruction.TargetID, instruction.IdNum, instruction.UseLastSelectedAnswer);
-            // Unlike the audio and move steps, the returned option is not checked for null before
-            // use.
+            // As in the audio and move steps, a missing option completes the step at once.
+            if (option == null)
+            {
+                CompleteAction();
+                return;
+            }
             option.Highlight(instruction.Glow);
             CompleteAction();
         }
@@ -266,6 +271,11 @@ namespace SelvoVel.ActivityTemplates
                 return;
             }
             var option = AssessmentComponent.GetAnswer(instruction.TargetID, instruction.IdNum, instruction.UseLastSelectedAnswer);
+            if (option == null)
+            {
+                CompleteAction();
+                return;
+            }
             option.Unhighlight();
             CompleteAction();
         }
@@ -519,8 +529,10 @@ namespace SelvoVel.ActivityTemplates
             _previousIndex = _currentInstructionIndex;
             _previousSegment = instruction.InstructionSetSegment;
             AssessmentComponent.BeginClickToListenMode(instruction.UseTargets);
-            // The handler is added on every entry into the mode and never removed, so repeated
-            // entries stack handlers and each end event restarts the script once per handler.
+            // The handler is added once per component, so each end event restarts the script once.
+            if (_clickToListenSubscribedComponent == AssessmentComponent)
+                return;
+            _clickToListenSubscribedComponent = AssessmentComponent;
             AssessmentComponent.ClickToListenModeEnded += (sender, args) =>
             {
                 _currentInstructionIsMode = false;
