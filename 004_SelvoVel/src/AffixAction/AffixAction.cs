@@ -858,6 +858,7 @@ namespace SelvoVel.AffixAction
                 column.AffixList[i].Affix.Ungray();
                 column.AffixList[i].Affix.PressBegan += (s, e) => (s as IText).Highlight();
                 column.AffixList[i].Affix.PressEnded += (s, e) => (s as IText).Unhighlight();
+                column.AffixList[i].Affix.Pressed -= AffixPressed;
                 column.AffixList[i].Affix.Pressed += AffixPressed;
                 column.AffixList[i].Affix.Enable();
             }
@@ -1219,6 +1220,7 @@ namespace SelvoVel.AffixAction
                         // marked one.
                         _createWordText.HighlightText(spellingMarks.Replace("|", "").Substring(_wordClickRange[0], _wordClickRange[1] - _wordClickRange[0] - 1), num);
                         _createWordText.Enable();
+                        _createWordText.Pressed -= CreateWordTextPressed;
                         _createWordText.Pressed += CreateWordTextPressed;
                     }
                     break;
@@ -1247,6 +1249,8 @@ namespace SelvoVel.AffixAction
             if (num >= _wordClickRange[0] && num < _wordClickRange[1])
             {
                 // The spelled target word replaces the marked display before the reward steps.
+                _createWordText.Pressed -= CreateWordTextPressed;
+                _createWordText.Disable();
                 _createWordText.SetText(_affixData.Words[_wordCount].TargetWord);
                 StateManager.GoToState(CorrectState);
             }
