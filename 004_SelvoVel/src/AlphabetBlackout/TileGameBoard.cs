@@ -243,10 +243,10 @@ namespace SelvoVel.AlphabetBlackout
             {
                 var tile = Tiles[i];
                 currentX = (i % NumColumns == 0) ? 2.85 : currentX + 130 + 2.85;
-                // A new row starts whenever the index is a multiple of NumRows, while the x reset
-                // uses NumColumns. On a 6x6 board, tile 7 sits at x = 2.85 + 130 + 2.85 = 135.7
+                // A new row starts whenever the index is a multiple of NumColumns, the same point
+                // where x resets. On a 6x6 board, tile 7 sits at x = 2.85 + 130 + 2.85 = 135.7
                 // and y = 2.85 + 88 + 2.85 = 93.7.
-                currentY = (i != 0 && i % NumRows == 0) ? currentY + 88 + 2.85 : currentY;
+                currentY = (i != 0 && i % NumColumns == 0) ? currentY + 88 + 2.85 : currentY;
                 tile.TileNormal.ZIndex = 6;
                 var loc = new Common.Point(currentX, currentY);
                 tile.TileNormal.Location = loc;
