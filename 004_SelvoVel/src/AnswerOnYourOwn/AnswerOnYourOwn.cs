@@ -1540,6 +1540,7 @@ namespace SelvoVel.AnswerOnYourOwn
         private void GraphicFeedback_DownloadMedia()
         {
             _overlayGraphic = InitializeGraphic(_questionBoxes[_currentQuestion].Data.GraphicOverlay.GraphicName, null, false, true);
+            _overlayAudio = null;
             if (_questionBoxes[_currentQuestion].Data.GraphicOverlay.AudioName != null)
             {
                 _overlayAudio = InitializeAudio(_questionBoxes[_currentQuestion].Data.GraphicOverlay.AudioName, AudioType.Narration, AudioRequirement.Required, true);
