@@ -672,6 +672,7 @@ namespace SelvoVel.AssessmentTemplate
             InstructionComponent.InstructionSetSegment = InstructionSetSegment.Congratulate;
 
             // Player's answer was correct.
+            _correctCount++;
             _startNewQuestion = true;
             // _startNewQuestion is set before the instructions play, so their completion advances
             // to the next question.
