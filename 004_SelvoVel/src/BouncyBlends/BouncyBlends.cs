@@ -629,10 +629,9 @@ namespace SelvoVel.BouncyBlends
         {
             get
             {
-                // The skill is looked up with _questionNumber, which is the position within the
-                // current pass. In review passes that position is not the question being asked,
-                // which is _actualQuestionNumber.
-                var Skill = _activityData.Questions[_questionNumber].Skill;
+                // The skill is looked up with _actualQuestionNumber, the question being asked. In
+                // review passes _questionNumber is only the position within the current pass.
+                var Skill = _activityData.Questions[_actualQuestionNumber].Skill;
 
                 if (!_scoreResponses.ContainsKey(Skill))
                 {
@@ -649,7 +648,7 @@ namespace SelvoVel.BouncyBlends
             {
                 Response = Convert.ToInt16(response),
                 AttemptNumber = Convert.ToInt16(attemptNumber),
-                QuestionNumber = Convert.ToInt16(_questionNumber+1)
+                QuestionNumber = Convert.ToInt16(_actualQuestionNumber+1)
             };
 
             SkillsScores.Responses.Add(question);
