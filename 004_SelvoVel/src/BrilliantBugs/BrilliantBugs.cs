@@ -335,6 +335,8 @@ namespace SelvoVel.BrilliantBugs
 					_spellWordCloze.Visible = true;
 					
 					_keyboardSprite.Location = new Point(ACTIVITY_WIDTH / 2 - _keyboardSprite.Width / 2, _leaf.Y + _leaf.Height);
+					_keyboardSprite.KeyPressBegan -= KeyPressBegan;
+					_keyboardSprite.KeyPressed -= KeyPressed;
 					_keyboardSprite.KeyPressBegan += KeyPressBegan;
 					_keyboardSprite.KeyPressed += KeyPressed;
 					_keyboardSprite.Scale(1);
@@ -664,7 +666,7 @@ namespace SelvoVel.BrilliantBugs
 
 					foreach(var text in _sentenceWords)
 					{
-						if(text.GetText() == _wordTexts[_currentWordIndex].GetText())
+						if(text.GetText().ToLower().Contains(_wordTexts[_currentWordIndex].GetText()))
 							continue;
 
 						text.Disable();
@@ -1229,9 +1231,10 @@ namespace SelvoVel.BrilliantBugs
 
 			int index = 0;
 			foreach (string word in chunks) {
-				// Contains rather than equality, so the target can carry punctuation or be part of
-				// a longer token. If several tokens match, the last one wins.
-				if (word.Contains (_wordTexts [_currentWordIndex].GetText ())) {
+				// Contains rather than equality, and in lower case as WordPressed compares, so the
+				// target can carry punctuation, start the sentence or be part of a longer token. If
+				// several tokens match, the last one wins.
+				if (word.ToLower ().Contains (_wordTexts [_currentWordIndex].GetText ())) {
 
 					_correctWordIndex = index;
 				}
@@ -1251,6 +1254,7 @@ namespace SelvoVel.BrilliantBugs
 				else if (word.Contains (".")) {
 						// Only the text before the first period is kept, so anything after it in
 						// the same token is dropped.
+						index++;
 						string[] period = word.Split (new char[] { '.' });
 						IText letter = InitializeText(".");
 						_sentenceWords.Add(InitializeText(period[0]));
