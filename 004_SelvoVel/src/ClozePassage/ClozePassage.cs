@@ -311,7 +311,9 @@ namespace SelvoVel.ClozePassage
                     // sprite, so this removal does not detach it. _finishedDim is instead hidden
                     // and disabled in interaction 4.
                     _finishedButtonSprite.ButtonDepressed.Pressed -= FinishedBtn_Disabled_AnswerState_Handler;
+                    _finishedButtonSprite.ButtonNormal.Pressed -= CheckAnswersState;
                     _finishedButtonSprite.ButtonNormal.Pressed += CheckAnswersState;
+                    _finishedReg.Pressed -= CheckAnswersState;
                     _finishedReg.Pressed += CheckAnswersState;
                     break;
                 case 1:
