@@ -499,6 +499,8 @@ namespace SelvoVel.ComicTalk
 				_soundMeterFill.Visible = true;
 				
 				_stopButton.Pressed += (s,e) => {				
+					if(!_recording)
+						return;
 					// Once recording ends, the static character's bubble is enabled again so its
 					// line can be replayed.
 					if(_choosableSide == Utilities.CharacterLocation.Left)
@@ -639,7 +641,13 @@ namespace SelvoVel.ComicTalk
 				}
 				else {			
 					_rNewSpeechBubble.Highlight();
-					StateManager.WaitFor(RecordingManager.PlayRecording(_sanitizedPhrase));
+					if(_sanitizedPhrase == null || !RecordingManager.Contains(_sanitizedPhrase)) {
+						_recordButton.Disable();
+						StateManager.GoToInteraction(ListenState_CheckPromptListen);
+					}
+					else {
+						StateManager.WaitFor(RecordingManager.PlayRecording(_sanitizedPhrase));
+					}
 				}						
 				break;
 			case 2:
