@@ -1096,7 +1096,7 @@ namespace SelvoVel.ContextClues {
             var parts = phrase.Trim().Split(' ');
             // The search starts where the whole phrase begins, so a repeated word earlier in the
             // passage is not targeted. A missing phrase gives -1, and the search then starts at 0.
-            var minIndex = _articleText.GetText().IndexOf(phrase);
+            var minIndex = Math.Max(0, _articleText.GetText().IndexOf(phrase));
             foreach(var part in parts) {
                 var index = _articleText.GetText().IndexOf(part, minIndex);
                 var length = part.Length;
