@@ -408,6 +408,7 @@ namespace SelvoVel.ContractionCreation
                         _apostrophe.PressEnded += ApostropheOnPressEnded;
                         }
                     }
+                    _checkBox.Pressed -= CheckBox_Pressed;
                     _checkBox.Pressed += CheckBox_Pressed;
 
                     // The number is the input timeout in milliseconds. TimedOut gives the
@@ -444,10 +445,13 @@ namespace SelvoVel.ContractionCreation
                     // checked and the count of pads already right. Case 3 loops back here until
                     // the count reaches _targetFilled, and a wrong tone leaves through
                     // WrongTone_Stopped instead.
+                    _dropSpots[_spacesCorrect].TheTone.Started -= RightTone_Started;
                     _dropSpots[_spacesCorrect].TheTone.Started += RightTone_Started;
 
+                    _wrongTone.Started -= WrongTone_Started;
                     _wrongTone.Started += WrongTone_Started;
 
+                    _wrongTone.Stopped -= WrongTone_Stopped;
                     _wrongTone.Stopped += WrongTone_Stopped;
 
                     StateManager.WaitFor(AudioManager.Play(CheckAnswers(_spacesCorrect)));
@@ -639,9 +643,9 @@ namespace SelvoVel.ContractionCreation
                     {
                         if (_currentSkillQuest == _targetSkillQuest)
                         {
-                            // ResetWrongs already counted this attempt and added its 0. The index
-                            // guard covers the case where _timesThru is still 0.
-                            _answerDict.Add(_timesThru >= 1 ? _leData[_timesThru - 1].Skill : _leData[_timesThru].Skill, new ActivityPercentageData { NumCorrect = DetermineCorrect(_choices), NumPossible = (short)_targetSkillQuest, Responses = SetResponses(_choices) });
+                            // ResetWrongs already counted this attempt and added its 0. On this
+                            // path _timesThru still points at the current item.
+                            _answerDict.Add(_leData[_timesThru].Skill, new ActivityPercentageData { NumCorrect = DetermineCorrect(_choices), NumPossible = (short)_targetSkillQuest, Responses = SetResponses(_choices) });
                             _currentSkillQuest = 0;
                             // The next skill's quota is loaded from the following item, because on
                             // this path _timesThru has not been advanced yet.
