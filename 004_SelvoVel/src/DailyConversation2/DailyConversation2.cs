@@ -887,6 +887,7 @@ namespace SelvoVel.DailyConversation2
             _stopButton.Disable();
             DisableUserInput(true);
             RecordingManager.Stop();
+            _stopButton.Pressed -= StopButtonPressed;
             _recordTimer.Stop();
             _recordTimer.Dispose();
             StateManager.GoToState(Playback);
