@@ -301,10 +301,20 @@ namespace SelvoVel.DecodableBooks
 
                         if (IsTouchScreen)
                         {
+                            if (!AUDIO.ContainsKey("DBS131"))
+                            {
+                                AUDIO.Add("DBS131", "DBS_131", AudioType.Narration);
+                                AUDIO["DBS131"].Started += (sender, args) => Book.StartBlinkingPageTurnIndicators();
+                                AUDIO["DBS131"].Stopped += (sender, args) => Book.StopBlinkingPageTurnIndicators();
+                            }
                             AudioManager.SetLastInstruction(AUDIO["DBS131"]);
                         }
                         else
                         {
+                            if (!AUDIO.ContainsKey("DBS1"))
+                            {
+                                LoadClickHereToTurnPageAudio();
+                            }
                             AudioManager.SetLastInstruction(AUDIO["DBS1"]);
                         }
                     }
@@ -1710,9 +1720,20 @@ namespace SelvoVel.DecodableBooks
         public override void OnLetsGoButton()
         {
             // In record mode, the current page's recording is stored before the canvas and book
-            // are disposed.
+            // are disposed. Only a decodable book goes through REC_STATE_END, which stores its
+            // other pages as it plays them back; for any other book they are stored here too.
             if (_bookMode == BookMode.Record)
             {
+                if (_bookType != BookType.Decodable)
+                {
+                    foreach (int page in _validRecordings.Keys)
+                    {
+                        if (page != Book.CurrentPage)
+                        {
+                            StoreCurrentPageRecording(page);
+                        }
+                    }
+                }
                 StoreCurrentPageRecording();
             }
 
