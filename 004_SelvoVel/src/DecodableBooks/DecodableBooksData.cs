@@ -167,7 +167,7 @@ namespace SelvoVel.DecodableBooks
 
 				if(instruction.Clue != null && !string.IsNullOrEmpty(instruction.Clue.Word))
 				{
-					findWordString += GetPropertyXML("clue", instruction.Clue);
+					findWordString += GetPropertyXML("clue", instruction.Clue.Word);
 				}
 
 				findWordString = GetPropertyXML("pageInstruction", findWordString);
