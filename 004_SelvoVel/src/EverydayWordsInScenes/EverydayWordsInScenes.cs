@@ -512,8 +512,15 @@ namespace SelvoVel.EverydayWordsInScenes
             // art. Other data sets recolour the hotspot with the icon's colour at full opacity.
             if (_isSpecialCase)
             {
-              _hotspots[_clickedIndex].Dispose();
+              IGraphic oldHotspot = _hotspots[_clickedIndex];
+              Point oldRegPoint = oldHotspot.RegPoint;
+              Point oldLocation = oldHotspot.Location;
+              int oldZIndex = oldHotspot.ZIndex;
+              oldHotspot.Dispose();
               _hotspots[_clickedIndex] = InitializeGraphic(_icons[_clickedIndex].Picture.MediaName);
+              _hotspots[_clickedIndex].RegPoint = oldRegPoint;
+              _hotspots[_clickedIndex].Location = oldLocation;
+              _hotspots[_clickedIndex].ZIndex = oldZIndex;
               _receivingHotspot = _hotspots[_clickedIndex];
             }
             else
