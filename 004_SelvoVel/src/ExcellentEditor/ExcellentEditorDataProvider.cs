@@ -45,7 +45,8 @@ namespace SelvoVel.ExcellentEditor
             {
                 var retQuestion = new ExcellentEditorQuestionData();
                 var questionItems = _dynamicDataProvider.ToArrayOfDictionaries(question["QuestionItems"]);
-                // Unlike QuestionInfos, QuestionItems is not checked for null before the loop.
+                // With no QuestionItems list the question is still added, with every field null.
+                if (questionItems != null)
                 foreach (var questionItem in questionItems)
                 {
                     var type = questionItem["QuestionItemType"];
