@@ -95,6 +95,9 @@ namespace SelvoVel.ExploreEverydayWords
 		public void EnableDragging()
 		{
 			_graphic.Dragging.IsEnabled = true;
+			_graphic.PressBegan -= OnPressBegan;
+			_graphic.PressEnded -= OnPressEnded;
+			_graphic.PressMoved -= OnPressMoved;
 			_graphic.PressBegan += OnPressBegan;
 			_graphic.PressEnded += OnPressEnded;
 			_graphic.PressMoved += OnPressMoved;
