@@ -865,12 +865,6 @@ namespace SelvoVel.FireBall
             {
                 case 0: // get stuff together
 
-                    // Mastery data is built once per run. OnPlayAgainButton clears it, so a replay
-                    // starts with every word marked mastered again.
-                    if (_masteryScoresData == null)
-                    {
-                        _masteryScoresData = GetMasterySkills();
-                    }
                     if (_percentageData == null)
                     {
                         _percentageData = GetPercentageSkills();
@@ -885,6 +879,12 @@ namespace SelvoVel.FireBall
 
                     _missedQuestions = new List<FireBallQuestion>();
                     _questions = _fireBallData.GetQuestions();
+                    // Mastery data is built once per run. OnPlayAgainButton clears it, so a replay
+                    // starts with every word marked mastered again.
+                    if (_masteryScoresData == null)
+                    {
+                        _masteryScoresData = GetMasterySkills();
+                    }
                     for (int i = 0; i < _questions.Count; i++)
                         StateManager.WaitFor(_questions[i].Download());
                     _currentQuestionNum = 0;
@@ -1594,16 +1594,17 @@ namespace SelvoVel.FireBall
 				var data = _masteryScoresData[skillKey];
 				if (!isCorrect)
 				{
-					// The comparison is by reference, so IncorrectWordSelected must be one of this
+					// The comparison is by reference, so the selected card's word must be one of this
 					// question's distractor objects.
-					responseNum = _currentQuestion.DistractorWords.FindIndex(item => item == _currentQuestion.IncorrectWordSelected);
+					var pickedWord = (Sprites.IText)_selectedCard.Vars["word"];
+					responseNum = _currentQuestion.DistractorWords.FindIndex(item => item == pickedWord);
 					responseNum++;
 				}
 				// A retry reuses the question number from that word's first response, so all
 				// attempts at one word share one number. The attempt number keeps counting from
 				// the responses already stored.
 				if (!isFirstAttempt)
-					questionNum = (short)data.Responses[0].QuestionNumber;
+					questionNum = (short)(data.Responses[0].QuestionNumber - 1);
 				var skillInfo = new ActivityQuestionInfo()
 				{
 					Response = (short)responseNum,
