@@ -135,7 +135,7 @@ namespace SelvoVel.FluentReader {
             base.Dispose();
             // Removes all four handlers, since removing a handler that was never added has no
             // effect.
-            foreach (var audio in Audios.Where(a => a != null)) {
+            foreach (var audio in (Audios ?? new IAudio[0]).Where(a => a != null)) {
                 audio.Started -= OnHighlightStarted;
                 audio.Started -= OnFlashStarted;
                 audio.Stopped -= OnHighlightStopped;
