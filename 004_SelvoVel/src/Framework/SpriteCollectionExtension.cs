@@ -124,11 +124,11 @@ namespace SelvoVel.Framework
             {
                 sprites[i].Location = begin + new Point(totalWidthOfItems + ((i + 1) * horizontalSpaceBetweenItems), totalHeightOfItems + ((i + 1) * verticalSpaceBetweenItems));
 
-                // Item widths are added to the running offset only when there is no positive free
+                // Item widths are added to the running offset only when there is positive free
                 // space on that axis. Otherwise each position is begin plus a whole number of
                 // gaps.
-                totalWidthOfItems += !unoccupiedXNegative && unoccupiedX != 0 ? 0.0 : sprites[i].Width;
-                totalHeightOfItems += !unoccupiedYNegative && unoccupiedY != 0 ? 0.0 : sprites[i].Height;
+                totalWidthOfItems += !unoccupiedXNegative && unoccupiedX != 0 ? sprites[i].Width : 0.0;
+                totalHeightOfItems += !unoccupiedYNegative && unoccupiedY != 0 ? sprites[i].Height : 0.0;
             }
         }
 
