@@ -522,8 +522,9 @@ namespace SelvoVel.GoForTheGold
                                 {
                                     newMap = RandomFactory.Next(0, _dataProvider.Maps.Length);
                                 }
-                                while (newMap == _currentMap);
+                                while (_dataProvider.Maps[newMap] == _currentMap);
                                 GoToMap(_dataProvider.Maps[newMap]);
+                                break;
                             }
                         }
 
@@ -1427,6 +1428,7 @@ namespace SelvoVel.GoForTheGold
                         _wordButtons[i].Location = _buttonLocs[i];
                         _wordButtons[i].ZIndex = _background.ZIndex + 1;
                         _wordButtons[i].Index = i;
+                        _wordButtons[i].Pressed -= ButtonOnPressed;
                         _wordButtons[i].Pressed += ButtonOnPressed;
                         _wordButtons[i].Enable();
                     }
