@@ -37,9 +37,9 @@ namespace SelvoVel.HiddenObjectsTemplate
             // A dataset with no QuestionInfos returns an empty dataset instead of failing.
             if (questionInfos == null) return datasetData;
 
-            // The screen is created up front, so rows before the first QuestionNum still have a
-            // screen to write to. That screen is only added to the dataset once a number change is
-            // seen.
+            // The first row read always starts a screen that is added to the dataset, so rows
+            // before the first QuestionNum still have a screen to write to. Later screens are
+            // added when a number change is seen.
             var prevQuestionNum = -1;
             var screenData = new HiddenObjectScreenData();
             foreach (var questionInfo in questionInfos)
@@ -53,7 +53,7 @@ namespace SelvoVel.HiddenObjectsTemplate
                     : int.Parse(questionItemQuestionNum["Text"].ToString());
                 // A number that reappears after a different one starts a new screen. For example,
                 // 1,1,2,1 gives three screens.
-                if (questionNum != prevQuestionNum)
+                if (questionNum != prevQuestionNum || datasetData.HiddenObjectScreenData.Count == 0)
                 {
                     screenData = new HiddenObjectScreenData();
                     datasetData.HiddenObjectScreenData.Add(screenData);
