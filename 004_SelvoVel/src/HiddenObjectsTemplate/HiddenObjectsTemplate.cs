@@ -703,7 +703,7 @@ namespace SelvoVel.HiddenObjectsTemplate
 
                     // Update Question Text
                     string txt = _datasetData.HiddenObjectScreenData[_sceneNum].AnswerText;
-                    if (!String.IsNullOrEmpty(txt)) _questionText.SetText(txt);
+                    if (!String.IsNullOrEmpty(txt) && _questionText != null) _questionText.SetText(txt);
 
                     // Find and Move Object
                     _selectedObj.IsEnabled = false;
@@ -897,6 +897,7 @@ namespace SelvoVel.HiddenObjectsTemplate
                     _questionTimer.SafeDispose();
                     _hintTimer.SafeDispose();
                     _questionText.SafeDispose();
+                    _questionText = null;
                     // Scene state is cleared before the next scene loads, because FindObjectsState
                     // adds its objects to these same collections.
                     _correctObjects.Clear();
@@ -1030,7 +1031,7 @@ namespace SelvoVel.HiddenObjectsTemplate
             _selectedObj = hobj;
             // Any valid pick restarts the hint countdown, so a hint shows only after HintInterval
             // with no picks.
-            _hintTimer.Restart();
+            if (_hintTimer != null) _hintTimer.Restart();
             if (!_correctObjects.ContainsKey(hobj)) StateManager.GoToState(STATE_REWARD);
             else if (_correctObjects[hobj]) StateManager.GoToState(STATE_CORRECT);
             else StateManager.GoToState(STATE_INCORRECT);
