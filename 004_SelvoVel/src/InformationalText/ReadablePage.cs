@@ -1350,6 +1350,7 @@ namespace SelvoVel.InformationalText
             }
             else
             {
+                Sidebar.StopFlashingGraphic();
                 Sidebar.Heading.StopFlashing();
                 Sidebar.Content.StopFlashing();
             }
