@@ -2016,10 +2016,10 @@ namespace SelvoVel.IntroToInferentialQuestions
                     break;
 
                 case 11:
-                    // Ungray and Enable are needed because the submit handler disabled the button
-                    // on the wrong submit.
+                    // Ungray is needed because the submit handler disabled the button on the
+                    // wrong submit. It stays disabled until AnswerSelected enables it.
                     _submitButton.Ungray();
-                    _submitButton.Enable();
+                    _submitButton.Disable();
                     AudioManager.PlayInstruction(InitializeAudioSequence(_chooseTheRightAnswerAudio, _clickHereWhenDoneAudio));
 
                     _selectedAnswer = -1;
