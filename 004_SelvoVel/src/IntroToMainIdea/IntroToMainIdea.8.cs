@@ -176,11 +176,11 @@ namespace SelvoVel.IntroToMainIdea
                     // one would be attached a second time and fire twice.
                     _imiq55.Started += delegate
                     {
-                        _background.Unhighlight();
+                        _hibernationMapDetail1Empty.Unhighlight();
                     };
                     _imiq55.Stopped += delegate
                     {
-                        _background.Highlight();
+                        _hibernationMapDetail1Empty.Highlight();
                     };
                     _hibernationMapDetail1Empty.PressBegan += delegate
                     {
