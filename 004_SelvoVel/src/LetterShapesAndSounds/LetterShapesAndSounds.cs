@@ -732,6 +732,7 @@ namespace SelvoVel.LetterShapesAndSounds
                         {
                             button.Visible = false;
                         }
+                        _gLetter.ZIndex = _gBackground5.ZIndex + 1;
                         _gLetter.Visible = true;
 
                         // The print prompt and its highlight are offered only when printing is
