@@ -736,8 +736,8 @@ namespace SelvoVel.LexileTests
                 // Ignore practice question and incorrect responses
                 if (questionIndex != 0)
                 {
-                    // Only a stored response index of 0 adds to NumCorrect.
-                    scoreData.NumCorrect += (short)(responseIndex == 0 ? 1 : 0);
+                    // Only a stored response number of 1 (pre-shuffle index 0) adds to NumCorrect.
+                    scoreData.NumCorrect += (short)(responseIndex == 1 ? 1 : 0);
                     scoreData.NumPossible += 1;
                     scoreData.Responses.Add(new ActivityQuestionInfo(1, questionIndex, responseIndex));
                 }
