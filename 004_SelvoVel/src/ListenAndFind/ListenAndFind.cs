@@ -198,6 +198,7 @@ namespace SelvoVel.ListenAndFind
                     break;
                 case 1: //Enable Input During Conversation
                     _dragAndDrop.EnableClickingOnAllItems();
+                    _dragAndDrop.OnItemPickedUpHandler -= OnItemPickedUp;
                     _dragAndDrop.OnItemPickedUpHandler += OnItemPickedUp;
 
                     if (removedConversationPart != null)
@@ -517,6 +518,7 @@ namespace SelvoVel.ListenAndFind
                 // Dragging and answer checking are switched on only after the right item is
                 // picked.
                 _dragAndDrop.EnableDraggingOnAllItems();
+                _dragAndDrop.OnAnswerSelectedHandler -= OnAnswerSelected;
                 _dragAndDrop.OnAnswerSelectedHandler += OnAnswerSelected;
             }
         }
