@@ -49,6 +49,7 @@ namespace SelvoVel.ListenAndFind
                     if (items != null)
                     {
                         bool foundHotSpot = false;
+                        bool foundDistractor = false;
                         // step through each item of the dictionary 
                         foreach (var item in items)
                         {
@@ -80,6 +81,7 @@ namespace SelvoVel.ListenAndFind
                                         question.CorrectAudio = "Q" + questionNumber.ToString() + "CorrectAudio";
                                     break;
                                 case (int)ListenAndFindDataProvider.MediaItemType.Distractor:
+                                    foundDistractor = true;
                                     var distractorItem = item;
                                     // ItemIndex is zero-based, so question 1 maps to index 0.
                                     distractorHotSpot.ItemIndex = questionNumber - 1;
@@ -118,7 +120,7 @@ namespace SelvoVel.ListenAndFind
                         // question order.
                         if (foundHotSpot)
                             fillinData.HotSpots.Add(hotSpot);
-                        if ((object)distractorHotSpot != (object)new ListenAndFindDistractorData())
+                        if (foundDistractor)
                             fillinData.Distractors.Add(distractorHotSpot);
                     }
                 }
