@@ -18,7 +18,7 @@ namespace SelvoVel.LookInTheBook
 		        if (_pageNum >= 0)
 				{
 					Pages[_pageNum].PageBackground.Location = _location;
-                    Pages[_pageNum].PageNumber.Location = new Point(_location.X + Width, _location.Y + Height);
+                    Pages[_pageNum].PageNumber.Location = new Point(_location.X + Width - Pages[_pageNum].PageNumber.Width, _location.Y + Height - Pages[_pageNum].PageNumber.Height);
                 }
             } }
         public Page[] Pages { get; set; }
