@@ -520,8 +520,8 @@ namespace SelvoVel.LostCause
                     // effect box. The Single calls below throw if its data has any other count.
                     _isOpenLayout = _gradeSuffix == "_3rd";
 
-                    // Find audios are loaded only for the first question's counts. Later questions
-                    // with more effects or causes would index past the end of these lists.
+                    // Find audios are topped up to this question's counts. The other grade audios
+                    // are loaded once.
                     LoadGradeAudios();
 
                     // The previous question's passage audio is disposed before the new file is
@@ -1532,21 +1532,23 @@ namespace SelvoVel.LostCause
 
         private void LoadGradeAudios()
         {
+            for (var i = _effectFindAudios.Count; i < _questionData.EffectCount; i++)
+            {
+                _effectFindAudios.Add(InitializeAudio("effectFind" + (i + 1) + _gradeSuffix));
+            }
+
+            for (var i = _causeFindAudios.Count; i < _questionData.CauseCount; i++)
+            {
+                _causeFindAudios.Add(InitializeAudio("causeFind" + (i + 1) + _gradeSuffix));
+            }
+
             if (!_loadedGradeAudios)
             {
-                for (var i = 0; i < _questionData.EffectCount; i++)
-                {
-                    _effectFindAudios.Add(InitializeAudio("effectFind" + (i + 1) + _gradeSuffix));
-                }
                 _effectFirstIncorrectAudio = InitializeAudio("effectFirstIncorrect" + _gradeSuffix);
                 _effectSecondIncorrectAudio = InitializeAudio("effectSecondIncorrect" + _gradeSuffix);
                 _effectSelectTimeoutAudio = InitializeAudio("effectSelectTimeout" + _gradeSuffix);
                 _effectDragTimeoutAudio = InitializeAudio("effectDragTimeout" + _gradeSuffix);
 
-                for (var i = 0; i < _questionData.CauseCount; i++)
-                {
-                    _causeFindAudios.Add(InitializeAudio("causeFind" + (i + 1) + _gradeSuffix));
-                }
                 _causeFirstIncorrectAudio = InitializeAudio("causeFirstIncorrect" + _gradeSuffix);
                 _causeSecondIncorrectAudio = InitializeAudio("causeSecondIncorrect" + _gradeSuffix);
                 _causeSelectTimeoutAudio = InitializeAudio("causeSelectTimeout" + _gradeSuffix);
