@@ -520,6 +520,7 @@ namespace SelvoVel.MakingMusic
                     _miscGraphics.MouthStill.Width = 300;
                     _miscGraphics.MouthStill.Height = 230;
                     _miscGraphics.MouthStill.ZIndex = _miscGraphics.MouthFrame.ZIndex + 1;
+                    _miscGraphics.MouthStill.Pressed -= MouthPressedAgainHandler;
                     _miscGraphics.MouthStill.Pressed += MouthPressedHandler;
                     _miscGraphics.MouthStill.PressBegan +=
                         (sender, args) => _miscGraphics.MouthFrame.Highlight();
@@ -1371,6 +1372,7 @@ namespace SelvoVel.MakingMusic
                     _playbackGraphics.OnButton.Unhighlight();
                     _equalizerTimer.Stop();
                     ((IActivityTimer)_equalizerTimer).Dispose();
+                    _equalizerTimer = InitializeActivityTimer(100, (sender, args) => _eq.BarsToShow = RandomFactory.Next(0, 15), true);
                     _eq.Visible = false;
                     StateManager.WaitFor(Delay(COMPLETION_DELAY));
 
@@ -1511,6 +1513,7 @@ namespace SelvoVel.MakingMusic
                     _musicSelection.GreenLighting.Lighting.Unhighlight();
                     _equalizerTimer.Stop();
                     ((IActivityTimer)_equalizerTimer).Dispose();
+                    _equalizerTimer = InitializeActivityTimer(100, (sender, args) => _eq.BarsToShow = RandomFactory.Next(0, 15), true);
                     _eq.Visible = false;
 
                     _musicSelection.Hide();
@@ -2462,6 +2465,7 @@ namespace SelvoVel.MakingMusic
             _chantsPlayed = 0;
             RestartTimeOut();
             _afterFirstTime = true;
+            _timesPlayed++;
             _data.Reset();
             _playbackGraphics.Dispose();
             _targetLetters.Dispose();
