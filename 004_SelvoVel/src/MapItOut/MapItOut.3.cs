@@ -351,8 +351,10 @@ namespace SelvoVel.MapItOut
                 case 2:
                     {
                         _testText[_selectedIndex].StartFlashing();
-                        // The handlers are attached again here, so the target keeps exactly one
-                        // subscription even if it was unsubscribed earlier.
+                        // The handlers are removed and attached again here, so the target keeps
+                        // exactly one subscription even if it was unsubscribed earlier.
+                        _testText[_selectedIndex].PressBegan -= TestTextPressBegan;
+                        _testText[_selectedIndex].Pressed -= TestTextPressed;
                         _testText[_selectedIndex].PressBegan += TestTextPressBegan;
                         _testText[_selectedIndex].Pressed += TestTextPressed;
                         _testText[_selectedIndex]._Ungray();
