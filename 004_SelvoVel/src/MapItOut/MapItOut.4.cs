@@ -202,6 +202,8 @@ namespace SelvoVel.MapItOut
 					// Handlers are re-attached here after the hint plays. Case 0 only detached
 					// them from the other pieces, so the selected piece should not end up with a
 					// second handler through this line.
+					_testText[_selectedIndex].PressBegan -= TestTextPressBegan;
+					_testText[_selectedIndex].Pressed -= TestTextPressed;
 					_testText[_selectedIndex].PressBegan += TestTextPressBegan;
 					_testText[_selectedIndex].Pressed += TestTextPressed;
 					_testText[_selectedIndex]._Ungray();
