@@ -194,8 +194,10 @@ namespace SelvoVel.MapItOut
                     break;
                 case 2:
                     _testText[_selectedIndex].StartFlashing();
-                    // The selected piece gets its handlers added again; if it still held them from
-                    // setup, presses would now fire twice.
+                    // The selected piece has its handlers detached and added again, so it holds
+                    // exactly one pair whether or not it still held them from setup.
+                    _testText[_selectedIndex].PressBegan -= new EventHandler<PressEventArgs>(this.TestTextPressBegan);
+                    _testText[_selectedIndex].Pressed -= new EventHandler<PressEventArgs>(this.TestTextPressed);
                     _testText[_selectedIndex].PressBegan += new EventHandler<PressEventArgs>(this.TestTextPressBegan);
                     _testText[_selectedIndex].Pressed += new EventHandler<PressEventArgs>(this.TestTextPressed);
                     _testText[_selectedIndex]._Ungray();
