@@ -433,6 +433,8 @@ namespace SelvoVel.MapItOut
 						// responding, so they cannot be picked again.
 						if (!_answered[i])
 						{
+							_testText[i].PressBegan -= TestTextPressBegan;
+							_testText[i].Pressed -= TestTextPressed;
 							_testText[i].PressBegan += TestTextPressBegan;
 							_testText[i].Pressed += TestTextPressed;
 							_testText[i]._Ungray();
