@@ -1850,6 +1850,9 @@ namespace SelvoVel.MegaMazels
 					StateManager.WaitFor(Delay(1500));
 					break;
 				case 5:
+					// The faded-out normals were consumed into the new mega mazel.
+					_mazelsInEnvironment.Clear();
+					_newMazelsInEnvironment.Clear();
 					StateManager.GoToState(LetsGoState);
 					break;
 				default:
@@ -1904,11 +1907,10 @@ namespace SelvoVel.MegaMazels
 		{
 
 			var mazelsEarnedNames = new StringBuilder();
-			// Union drops duplicate names, so repeated creatures are saved once while the count
-			// above includes them.
+			// Repeated creatures are saved once per mazel, so the names match the count below.
 			foreach (var mazelName in
 				_mazelsInEnvironment.Select(mazel => mazel.ButtonNormal.MediaName.Replace("_normal", ""))
-					.Union(_newMazelsInEnvironment.Select(mazel => mazel.ButtonNormal.MediaName.Replace("_normal", ""))))
+					.Concat(_newMazelsInEnvironment.Select(mazel => mazel.ButtonNormal.MediaName.Replace("_normal", ""))))
 			{
 				mazelsEarnedNames.AppendFormat("{0},", mazelName);
 			}
@@ -1921,8 +1923,7 @@ namespace SelvoVel.MegaMazels
 			SendScores();
 
 			var dictionary = new Dictionary<string, string>();
-			// The count is saved from what is on the shelf, so a level-up that faded out normals
-			// is not reflected in this sum.
+			// The count is saved from the normals still on the shelf.
 			dictionary.Add("MazelsEarned", (_mazelsInEnvironment.Count + _newMazelsInEnvironment.Count).ToString(CultureInfo.InvariantCulture));
 			dictionary.Add("MazelsEarnedNames", mazelsEarnedNames.ToString().TrimEnd(','));
 			dictionary.Add("MegaMazelsEarned", _megaMazelsInEnvironment.Count.ToString());
