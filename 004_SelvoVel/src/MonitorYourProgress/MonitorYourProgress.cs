@@ -1115,7 +1115,7 @@ namespace SelvoVel.MonitorYourProgress
                     if (!IsStrandComplete())
                     {
                         StateManager.WaitFor(_gt1Correct == _gt1Possible ? 
-                            AudioManager.PlayInstruction(_rewards[RandomFactory.Next(9, 12) - 9], false) : // student got all correct
+                            AudioManager.PlayInstruction(_rewards[RandomFactory.Next(9, 12) - 1], false) : // student got all correct
                             AudioManager.PlayInstruction(_rewards[RandomFactory.Next(1, 6) - 1], false));  // student did not get all correct
                     }
                     break;
