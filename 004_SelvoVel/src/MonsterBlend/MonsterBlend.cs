@@ -323,6 +323,7 @@ namespace SelvoVel.MonsterBlend
                     if (_currentStage.StageNumber == 1)
                         StateManager.WaitFor(AudioManager.Play(_monsterIsHungry));
 
+                    _monster.Pressed -= MonsterPressed;
                     _monster.Pressed += MonsterPressed;
                     _monster.Enable();
                     break;
@@ -774,6 +775,8 @@ namespace SelvoVel.MonsterBlend
 
         private void ClickMonsterStopped(object sender, EventArgs args)
         {
+            _clickMonster.Started -= ClickMonsterStarted;
+            _clickMonster.Stopped -= ClickMonsterStopped;
             StopFlashingMonster();
         }
         
