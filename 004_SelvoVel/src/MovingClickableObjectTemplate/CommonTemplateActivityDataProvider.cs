@@ -191,7 +191,7 @@ namespace SelvoVel.MovingClickableObjectTemplate
                         case "resetSegmentInstructionActions":
                             instructionActions.Add(
                                 GetResetSegmentInstructionActions(
-                                    _dynamicDataProvider.LoadJson<Dictionary<string, object>>(rawInstructionAction.Value.ToString())));
+                                    _dynamicDataProvider.LoadJson<Dictionary<string, object>>(rawInstructionAction.Value.ToString()), dataset));
                             break;
                         
                         case "playAudio":
@@ -510,7 +510,7 @@ namespace SelvoVel.MovingClickableObjectTemplate
         /// <summary>
         /// Reads a block of actions together with the segment it runs in and the segment it resets.
         /// </summary>
-        private ResetSegmentInstructionActions GetResetSegmentInstructionActions(Dictionary<string, object> dictionary)
+        private ResetSegmentInstructionActions GetResetSegmentInstructionActions(Dictionary<string, object> dictionary, int? dataset = null)
         {
             InstructionSetSegment instructionSetSegment = InstructionSetSegment.Controller;
 
@@ -527,11 +527,11 @@ namespace SelvoVel.MovingClickableObjectTemplate
                     dictionary["targetInstructionSetSegment"].ToString(), true);
             }
 
-            // Inner actions are read with no dataset, so they are never filtered by dataset. The
+            // Inner actions are read with the same dataset as the enclosing set. The
             // cast writes InstructionSetSegment as declared on InstructionAction. Both segments
             // default to Controller when their key is absent.
             ResetSegmentInstructionActions resetSegmentInstructionActions = new ResetSegmentInstructionActions();
-            resetSegmentInstructionActions.InstructionActions = GetInstructionActions(dictionary);
+            resetSegmentInstructionActions.InstructionActions = GetInstructionActions(dictionary, dataset);
             ((InstructionAction)resetSegmentInstructionActions).InstructionSetSegment = instructionSetSegment;
             resetSegmentInstructionActions.TargetInstructionSetSegment = targetInstructionSetSegment;
             return resetSegmentInstructionActions;
