@@ -196,6 +196,7 @@ namespace SelvoVel.MovingClickableObjectTemplate
 
                     var questionIncorrectFeedbackInstructions = _movingClickableObjectActivityData.CommonData.AudioInstructionBundles.Where(a => a.Key.StartsWith(KnownAudioBundleIDs.QuestionIncorrect.ToString()));
                     _questionIncorrectAudios = new Dictionary<string, AudioSequence>();
+                    var questionIncorrectIndex = KnownAudioBundleIDs.QuestionIncorrect.ToString().Length;
                     foreach (var groupedFeedback in questionIncorrectFeedbackInstructions)
                     {
                         var feedbackBundle = groupedFeedback;
@@ -205,10 +206,14 @@ namespace SelvoVel.MovingClickableObjectTemplate
                             itemNameList.Add(InitializeAudio(audioData.Name, audioData.AudioType));
                         }
 
-                        // Unlike the correct bundles, incorrect bundles are stored under their
-                        // full key with the prefix, so a name lookup by target name only matches
-                        // if a bundle key equals the item name exactly.
-                        _questionIncorrectAudios[groupedFeedback.Key] = new AudioSequence(itemNameList.ToArray());
+                        // Like the correct bundles, incorrect bundles are stored under the key
+                        // suffix after the QuestionIncorrect prefix and its separator.
+                        var key = feedbackBundle.Key.Length <= questionIncorrectIndex ? feedbackBundle.Key : feedbackBundle.Key.Substring(questionIncorrectIndex);
+                        if (key[0] == '_')
+                        {
+                            key = key.Substring(1);
+                        }
+                        _questionIncorrectAudios[key] = new AudioSequence(itemNameList.ToArray());
                     }
 
                     if (_progress != null && _progress is IDownloadable)
@@ -476,8 +481,8 @@ namespace SelvoVel.MovingClickableObjectTemplate
         /// <summary>
         /// Builds the per-item feedback list in fixed order, correct sequence first and incorrect
         /// second; the moving object receives them in that order. As a side effect it rebuilds the
-        /// pre-question sequence, so after the loop in ChangeQuestion it reflects the last item
-        /// processed.
+        /// pre-question sequence for targets only, so after the loop in ChangeQuestion it reflects
+        /// the last target processed.
         /// </summary>
         private IList<AudioSequence> ConfigureQuestionAudio(int questionIndex, SelectableItem selectableItem)
         {
@@ -485,7 +490,8 @@ namespace SelvoVel.MovingClickableObjectTemplate
             audios.Add(CongfigureQuestionFeedbackAudio(questionIndex, _questionCorrectAudios, selectableItem));
             audios.Add(CongfigureQuestionFeedbackAudio(questionIndex, _questionIncorrectAudios, selectableItem));
 
-            if (_preQuestionAudios != null && _preQuestionAudios.Any())
+            if (_preQuestionAudios != null && _preQuestionAudios.Any()
+                && _movingClickableObjectDatasetData.Questions[questionIndex].Targets.Any(t => ReferenceEquals(t, selectableItem)))
             {
                 // Copies the shared clips so the supplemental clip is appended to a new list and
                 // the base list stays unchanged across questions.
