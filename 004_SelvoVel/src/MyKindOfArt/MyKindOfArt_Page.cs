@@ -169,6 +169,7 @@ namespace SelvoVel.MyKindOfArt
             // This index is captured by the local handler and only moves forward, so each call to
             // PlayTextAudio restarts highlighting from the first box.
             int boxNum = 0;
+            _textWordInstances.Clear();
 
             void OnTextAudioOnCuePointReached(object s, Interface.Primitives.CuePointReachedEventArgs e)
             {
@@ -196,14 +197,17 @@ namespace SelvoVel.MyKindOfArt
             }
 
             TextAudio.CuePointReached += OnTextAudioOnCuePointReached;
-            TextAudio.Stopped +=
-                delegate(object s, Interface.Sprites.AudioEventArgs e)
-                {
-                    // Only the first two boxes are cleared when the audio stops.
-                    // UnhighlightAllWords ignores any index that is out of range.
-                    UnhighlightAllWords(0);
-                    UnhighlightAllWords(1);
-                };
+            TextAudio.Stopped += OnTextAudioStopped;
+
+            void OnTextAudioStopped(object s, Interface.Sprites.AudioEventArgs e)
+            {
+                TextAudio.CuePointReached -= OnTextAudioOnCuePointReached;
+                TextAudio.Stopped -= OnTextAudioStopped;
+                // Only the first two boxes are cleared when the audio stops.
+                // UnhighlightAllWords ignores any index that is out of range.
+                UnhighlightAllWords(0);
+                UnhighlightAllWords(1);
+            }
             _activity.StateManager.WaitFor(_activity.AudioManager.PlayInstruction(TextAudio, false));
         }
 
