@@ -298,8 +298,9 @@ namespace SelvoVel.MyWordBookReview
         /// <param name="eventArgs"></param>
         protected void Shrink_MoveToCompleted(object sender, EventArgs eventArgs)
         {
-            // Shrink_MoveToCompleted is never unsubscribed. Reusing a bubble for another move
-            // after a shrink would raise ShrinkCompleted again.
+            // Shrink_MoveToCompleted is unsubscribed here, so a later move of a reused bubble
+            // does not raise ShrinkCompleted again.
+            Bubble.MoveCompleted -= Shrink_MoveToCompleted;
             _shrinkCompleted.RaiseEvent(this, new EventArgs());
             Disable();
         }
