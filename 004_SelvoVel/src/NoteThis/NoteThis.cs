@@ -1473,7 +1473,7 @@ namespace SelvoVel.NoteThis
                     NavBar.EnableButton(NavBarButton.LetsGo, false);
                     NavBar.LegacyShow(false, false);
                     AudioManager.PlayInstruction(_instruction19);
-                    _stickerArrangementTimer = InitializeActivityTimer(_stickerArrangeTime, (s, e) => StateManager.GoToState(ConclusionState));
+                    _stickerArrangementTimer = InitializeActivityTimer(_stickerArrangeTime, (s, e) => StateManager.GoToState(ConclusionState), false);
                     break;
                 case 1:
                     _stickerArrangementTimer.Start();
@@ -2017,13 +2017,14 @@ namespace SelvoVel.NoteThis
         }
 
         /// <summary>
-        /// Also disposes the timer, so StartFlashingWord afterwards depends on a disposed timer
-        /// still restarting.
+        /// Also disposes the timer and creates a fresh one, so StartFlashingWord afterwards
+        /// starts a new timer.
         /// </summary>
         protected void StopFlashingWord()
         {
             _flashTimer.Stop();
             _flashTimer.Dispose();
+            _flashTimer = InitializeActivityTimer(300, FlashHighlightSelection, true);
             _blankSentence.Unhighlight();
         }
         #endregion
@@ -2110,6 +2111,7 @@ namespace SelvoVel.NoteThis
             if (StateManager.State == PlaceStickerState)
             {
                 _letsGoClicked = true;
+                _stickerArrangementTimer.Stop();
                 StateManager.GoToState(ConclusionState);
             }
             else
