@@ -101,7 +101,7 @@ namespace SelvoVel.Passage
 				{
 					// With a flourish, only the first text box is kept. It is moved 40 pixels
 					// below the ornament, and the rest are hidden and removed from the list.
-					TextBoxes[0].Location = new Point(RIGHT_PAGE_POINT.X, Flourish.Location.Y + Flourish.Height + 40);
+					TextBoxes[0].Location = new Point(IsLeftPage ? LEFT_PAGE_POINT.X : RIGHT_PAGE_POINT.X, Flourish.Location.Y + Flourish.Height + 40);
 
 					for (var i = 1; i < TextBoxes.Count; i++)
 					{
@@ -507,11 +507,12 @@ namespace SelvoVel.Passage
 				else
 				{
 					// This is a plain if, not part of the else chain. After a superscript is
-					// handled, the tag checks below still run in the same pass, testing
-					// remainderString as it was captured before the superscript.
+					// handled, the pass ends so the tag checks below see the updated remainder
+					// on the next pass.
 					if (parsingVariables.Remainder.Length > 12 && remainderString.Substring(0, 13).StartsWith("<superscript>"))
 					{
 						HandleSuperscript(ref parsingVariables);
+						continue;
 					}
 					if (parsingVariables.Remainder.Length > 2 && remainderString.Substring(0, 3).StartsWith("<p>"))
 					{
@@ -551,7 +552,7 @@ namespace SelvoVel.Passage
 						// The marker is removed and the text is trimmed before the bullet is
 						// placed. The bullet is positioned from the previous box, so AddTextBox
 						// must run first.
-						parsingVariables.Remainder.Remove(0, 5);
+						parsingVariables.Remainder.Remove(0, 4);
 						parsingVariables.Remainder = new StringBuilder(parsingVariables.Remainder.ToString().Trim());
 
 						//Toggle indent on
