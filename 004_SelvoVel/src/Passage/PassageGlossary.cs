@@ -107,17 +107,19 @@ namespace SelvoVel.Passage {
             GlossaryGraphics.Glossary.Visible = false;
             GlossaryGraphics.CloseGlossary.Visible = false;
             GlossaryGraphics.CloseGlossary.Disable();
-            // The texts are disposed but the fields keep their references, so a later Enable or
-            // Highlight call before the next Open acts on disposed texts. Open replaces the word
-            // and definition texts each time.
+            // The word and definition texts are disposed but their fields keep their references, so
+            // a later Enable or Highlight call before the next Open acts on disposed texts. Open
+            // replaces the word and definition texts each time.
             if (_wordText != null)
                 _wordText.Dispose();
             if (_definitionText != null)
                 _definitionText.Dispose();
-            // The part-of-speech field is not cleared here or in Open, so if the next word has no
-            // part of speech, this same disposed text is disposed again on the following Close.
-            if (_partOfSpeechText != null)
+            // The part-of-speech field is cleared here, so a word with no part of speech leaves it
+            // null.
+            if (_partOfSpeechText != null) {
                 _partOfSpeechText.Dispose();
+                _partOfSpeechText = null;
+            }
         }
         /// <summary>
         /// Opens the glossary.
