@@ -404,7 +404,8 @@ namespace SelvoVel.Passage
 					if (textString.Contains(word.ToLower()))
 					{
 						int currentWordInstanceLoc = 0;
-						while ((loc = textString.WholeWordIndexOf(word, loc)) != -1)
+						loc = 0;
+						while ((loc = textString.WholeWordIndexOf(word.ToLower(), loc)) != -1)
 						{
 							currentWordInstanceLoc ++;
 							// The instance count runs across all text boxes in order, so instance
@@ -423,8 +424,8 @@ namespace SelvoVel.Passage
 
 								return wordRects;
 							}
-							// Skipping past the match keeps the search moving; loc is not reset
-							// between boxes.
+							// Skipping past the match keeps the search moving; loc restarts at 0
+							// for each box.
 							loc += word.Length;
 						}
 					}
