@@ -427,15 +427,23 @@ namespace SelvoVel.PointsAndReasons
                     {
                         foreach (var choice in _theChoiceBoxes)
                         {
+                            choice.TheBox.PressMoved -= TextOnPressMoved;
+                            choice.TheBox.PressEnded -= TextOnPressEnded;
+                            choice.TheBox.PressBegan -= TextOnPressBegan;
                             choice.TheBox.PressMoved += TextOnPressMoved;
                             choice.TheBox.PressEnded += TextOnPressEnded;
                             choice.TheBox.PressBegan += TextOnPressBegan;
                         }
+                        _tableTopText.PressBegan -= PointTextOnPressBegan;
                         _tableTopText.PressBegan += PointTextOnPressBegan;
                         _tableTopText.Enable();
                     }
                     else
                     {
+                        _catPicGraphic.PressEnded -= TextOnPressEnded;
+                        _catPicGraphic.PressMoved -= TextOnPressMoved;
+                        _dogPicGraphic.PressEnded -= TextOnPressEnded;
+                        _dogPicGraphic.PressMoved -= TextOnPressMoved;
                         _catPicGraphic.PressEnded += TextOnPressEnded;
                         _catPicGraphic.PressMoved += TextOnPressMoved;
                         _dogPicGraphic.PressEnded += TextOnPressEnded;
