@@ -71,7 +71,7 @@ namespace SelvoVel.PreAndPlacementTest
             var pageBuilder = new StringBuilder();
 
             // Lines are added until the sprite reaches the height; a line that reaches it is taken
-            // back out, so it starts the next page.
+            // back out, so it starts the next page, unless it is the first line of the page.
             while (_page.Height <= _height)
             {
                 if (wordIndex >= words.Count()) return pageBuilder.ToString();
@@ -79,7 +79,7 @@ namespace SelvoVel.PreAndPlacementTest
                 pageBuilder.Append(words[wordIndex]);
                 _page.SetText(pageBuilder.ToString());
 
-                if (_page.Height >= _height)
+                if (_page.Height >= _height && wordIndex > 0)
                 {
                     // Only the line text is removed; the newline before it stays, and the line is
                     // also skipped by wordIndex.
