@@ -537,9 +537,11 @@ namespace SelvoVel.PreAndPlacementTest
                 _radioButtons[index].Location = new Point(Options[index].Location.X - 33, Options[index].Location.Y);
                 _radioHis[index].Location = new Point();
                 _radioButtons[index].HighlightSprite = _radioHis[index];
-                // Handlers are added on every call without being removed first. Calling this twice
-                // would make one press fire them twice, while Dispose removes only one copy.
+                // Handlers are removed before being added, so repeated calls leave exactly one
+                // copy of each for Dispose to remove.
+                Options[index].Pressed -= OnOptionPressed;
                 Options[index].Pressed += OnOptionPressed;
+                _radioButtons[index].Pressed -= RadioButtonPressed;
                 _radioButtons[index].Pressed += RadioButtonPressed;
                 _radioButtons[index].Enable();
             }
