@@ -631,8 +631,8 @@ namespace SelvoVel.PreAndPlacementTest
                                 for (var i = 1; i < QUESTIONS_PER_PASSAGE; i++)
                                 {
                                     var q_index = i + q_begin * QUESTIONS_PER_PASSAGE;
-                                    if (_testQuestions[q_index - 1].TestPassage != null &&
-                                        _testQuestions[q_index].TestPassage == null)
+                                    if (_testQuestions[q_index - 1].TestPassage == null &&
+                                        _testQuestions[q_index].TestPassage != null)
                                     {
                                         var temp = _testQuestions[q_index];
                                         _testQuestions[q_index] = _testQuestions[q_index - 1];
