@@ -196,7 +196,7 @@ namespace SelvoVel.PreAndPlacementTest
                 {
                     // UnitNumber is compared as text, so theUnit must match its string form
                     // exactly.
-                    if (curData["Form"].ToString() == form && curData["UnitNumber"].ToString() == theUnit)
+                    if (curData["Form"].ToString() == form && curData["UnitNumber"] != null && curData["UnitNumber"].ToString() == theUnit)
                     {
                         int numberOfQuestions = (_dynamicDataProvider.ToArrayOfDictionaries(curData["TestQuestions"])).Count();
                         returnDict.Add(i.ToString(), numberOfQuestions);
