@@ -98,8 +98,13 @@ namespace SelvoVel.PreAndPlacementTest
                 AudioType.Effect,
                 AudioRequirement.Required);
 
-            // Only these four sounds are queued for download here; the scene waits on them before
-            // it is ready.
+            // Every sound this question plays is queued for download here; the scene waits on them
+            // before it is ready.
+            downloadEvents.Add(_clickForEachSoundAudio.Download());
+            if (IsFirstTime)
+            {
+                downloadEvents.Add(_clickHereSubmitAnswerAudio.Download());
+            }
             downloadEvents.Add(_howManySoundsInWordAudio.Download());
             downloadEvents.Add(_clickHereAudio.Download());
             downloadEvents.Add(_targetWordAudio.Download());
