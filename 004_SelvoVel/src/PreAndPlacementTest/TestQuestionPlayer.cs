@@ -687,7 +687,7 @@ namespace SelvoVel.PreAndPlacementTest
             // In single selection only one option can be selected, so more than one is treated as
             // an error.
             var count = Options.Count(opt => (bool) opt.Vars["Selected"]);
-            if (count > 1)
+            if (!AllowsMultipleCorrects && count > 1)
                 throw new ArgumentException("Too many options");
             QuestionAnswered(Options.Where(opt => (bool)opt.Vars["Selected"]).ToArray());
 
