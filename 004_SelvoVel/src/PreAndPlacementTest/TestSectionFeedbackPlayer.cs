@@ -105,7 +105,8 @@ namespace SelvoVel.PreAndPlacementTest
             QuestionDisposables.Add(_sectionText);
             QuestionDisposables.Add(_titleText);
 
-            // The "you've finished" clip is not queued for download here, unlike the other clips.
+            // Every clip, including the "you've finished" clip, is queued for download here.
+            queue.Add(_youveFinishedAudio.Download());
             queue.Add(_numTotalAudio.Download());
             queue.Add(_clickHereWhenDone.Download());
             queue.Add(_numCorrectAudio.Download());
