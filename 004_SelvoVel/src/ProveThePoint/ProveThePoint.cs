@@ -394,9 +394,9 @@ namespace SelvoVel.ProveThePoint
                     _congratsOnHighlight = _congratsOnHighlight ?? InitializeAudioSequence(_awesomeAudio, _moveOnAudio);
                     break;
                 case 1:
-                    // This counts a correct point for the passage whatever the number of tries
-                    // before it.
-                    _identifyPointPercentageScoring++;
+                    // This counts a correct point for the passage only when it came on the first
+                    // try.
+                    if (_highlightAttempts == 1) _identifyPointPercentageScoring++;
                     StateManager.WaitFor(AudioManager.Play(_congratsOnHighlight, false));
                     break;
                 case 2:
@@ -665,7 +665,7 @@ namespace SelvoVel.ProveThePoint
                     _reasonDropZone.Visible = false;
                     _readyButton.Visible = false;
                     _hintButton.Visible = false;
-                    _identifyReasonPercentageScoring++;
+                    if (_addReasonAttempts == 1) _identifyReasonPercentageScoring++;
                     StateManager.WaitFor(AudioManager.Play(_goodReasonAudio, false));
                     break;
                 case 2:
