@@ -656,9 +656,9 @@ namespace SelvoVel.ReadAlongComprehension
                 // leaving "______ ____".
                 var indexOfModification = _currentQuestionUnderline.Length - (overflowingUnderscores + 1);
 
-                // When the blank is too short for that index, the space goes at position 4, which
-                // assumes the blank is longer than 4 characters; otherwise Insert throws.
-                indexOfModification = indexOfModification > 0 ? indexOfModification : 4;
+                // When the blank is too short for that index, the space goes at position 4, or
+                // before the last character when the blank is 4 characters or shorter.
+                indexOfModification = indexOfModification > 0 ? indexOfModification : Math.Max(0, Math.Min(4, _currentQuestionUnderline.Length - 1));
                 _currentQuestionUnderline =
                     _currentQuestionUnderline.Insert(indexOfModification, " ");
                 questionText =
