@@ -2,11 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Lanvania.Framework;
+using Lanvania.Framework.ServerCommunication;
 using Servers;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Program = UnityPlayer.Program;
 using ValneRex.Enum;
+using ValneRex.Framework;
 using ValneRex.Manager;
 using ValneRex.Primitives;
 using ValneRex.Static;
@@ -39,8 +42,10 @@ namespace SelvoVel.Tests
             ana.Sequence.Add(new SequenceStep { Activity = "CongratulationsScreen", DataSet = 0 });
             var roster = new Roster
             {
-                Students = new List<RosterStudent> { ana, new RosterStudent { UserName = "ben", Password = "river", StudentName = "Ben Okafor", FirstLanguage = "English" } },
-                Teachers = new List<RosterUser> { new RosterUser { UserName = "mr.lee", Password = "apple" } }
+                Students = new List<RosterStudent> { ana, new RosterStudent { UserName = "ben", Password = "river", StudentName = "Ben Okafor", FirstLanguage = "English" },
+                    new RosterStudent { UserName = "olena", Password = "birch", StudentName = "Olena Koval", FirstLanguage = "Ukrainian" } },
+                Teachers = new List<RosterUser> { new RosterUser { UserName = "mr.lee", Password = "apple" } },
+                SiteCode = "lab"
             };
             _servers = new ProgramServers(roster);
             _servers.Start();
@@ -100,8 +105,30 @@ namespace SelvoVel.Tests
             Assert.Equal(LoginScreenState, _stateManager.State);
         }
 
+        [Fact]
+        public void ACloudStudentWhoseFirstLanguageTheProgramDoesNotHaveLogsIn()
+        {
+            StartOnTheLoginScreen();
+            var preferences = _container.Resolve<IPreferences>();
+            // The site code's environment is reached over http, through the program's web proxy (the servers' stand-in).
+            preferences.SetString(PreferenceKeys.CloudSiteCode, "lab@dev_http");
+            // This player's platform has no cloud client id; the login takes the editor's.
+            var cloudLogin = new CloudLogin(_container.Resolve<IRestClientFactory>(), _container.Resolve<ISessionData>(), preferences,
+                _container.Resolve<ICloudUrlProvider>(), new EditorClientId(), _container.Resolve<IOAuthTokenInfo>(),
+                _container.Resolve<IDynamicDataProvider>(), _container.Resolve<ISessionTimes>(), _container.Resolve<ICloudSiteCodeProvider>());
+
+            // The cloud's student details name Ukrainian, which is not one of the program's languages.
+            var login = cloudLogin.Login("olena", "birch", LoginType.Student);
+            RunUntil(() => login.IsCompleted);
+
+            Assert.Contains("cloud: details of olena", _servers.Calls);
+            Assert.True(login.Result.Success);
+            Assert.Equal(LoginType.Student, login.Result.LoginType);
+        }
+
         public void Dispose()
         {
+            _container?.Resolve<IPreferences>().DeleteKey(PreferenceKeys.CloudSiteCode);
             foreach (var transform in UnityEngine.Object.FindObjectsOfType<Transform>())
             {
                 if (transform != null && transform.parent == null)
@@ -119,18 +146,36 @@ namespace SelvoVel.Tests
         /// </summary>
         private void LogIn(string userName, string password)
         {
-            PlayerLoop.SetAbsoluteUrl(string.Empty);
-            Persistent.NextActivity = "Initial";
-            Persistent.DataSet = 0;
-            _container = Program.LoadScene(null).GetComponent<CompositionRoot>().Container;
-            _stateManager = _container.Resolve<IStateManager>();
-            RunUntil(() => IsRunning("Initial") && _stateManager.State == LoginScreenState && _stateManager.Interaction > 5);
+            StartOnTheLoginScreen();
 
             var initial = (Initial.Initial)_stateManager.Activity;
             Click(initial.test_UsernameTextInput.ParentSprite.ScreenRect);
             Program.Type(userName);
             Click(initial.test_PasswordTextInput.ParentSprite.ScreenRect);
             Program.Type(password);
+        }
+
+        private void StartOnTheLoginScreen()
+        {
+            PlayerLoop.SetAbsoluteUrl(string.Empty);
+            Persistent.NextActivity = "Initial";
+            Persistent.DataSet = 0;
+            _container = Program.LoadScene(null).GetComponent<CompositionRoot>().Container;
+            _stateManager = _container.Resolve<IStateManager>();
+            RunUntil(() => IsRunning("Initial") && _stateManager.State == LoginScreenState && _stateManager.Interaction > 5);
+        }
+
+        private class EditorClientId : ICloudClientIdProvider
+        {
+            public string Id
+            {
+                get { return "UnityEditor"; }
+            }
+
+            public string Secret
+            {
+                get { return "EDITOR_CLIENT_SECRET"; }
+            }
         }
 
         private static void Click(QuaviTix.Rect rect)
