@@ -1,3 +1,7 @@
+using System.Linq;
+using System.Reflection;
+using QuaviTix.DynamicDataPOCOs;
+using ValneRex.Media;
 using Xunit;
 
 namespace SelvoVel.Tests
@@ -22,6 +26,28 @@ namespace SelvoVel.Tests
             using (var activity = _host.Start("CompoundBreakdown"))
             {
                 Assert.IsType<ScreenBuilderTemplate.ScreenBuilderTemplate>(activity);
+            }
+        }
+
+        /// <summary>
+        /// SoundTrain (MovingClickableObjectTemplate, its pre-question clips resolved by target
+        /// audio) asks the first question with its target's word after the shared prompt, also
+        /// though the question has distractors.
+        /// </summary>
+        [Fact]
+        public void AQuestionsPromptEndsWithItsTargetsWord()
+        {
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var type = typeof(MovingClickableObjectTemplate.MovingClickableObjectTemplate);
+            using (var activity = _host.Start("SoundTrain", 0))
+            {
+                _host.RunUntil(() => type.GetField("_preQuestionAudioSequence", flags).GetValue(activity) != null);
+
+                var data = (MovingClickableObjectDatasetData)type.GetField("_movingClickableObjectDatasetData", flags).GetValue(activity);
+                var question = data.Questions[(int)type.GetField("_currentQuestion", flags).GetValue(activity)];
+                var prompt = (AudioSequence)type.GetField("_preQuestionAudioSequence", flags).GetValue(activity);
+                Assert.NotEmpty(question.Distractors);
+                Assert.Equal(question.Targets[0].AudioName, prompt.Audios.Last().AudioName);
             }
         }
     }
