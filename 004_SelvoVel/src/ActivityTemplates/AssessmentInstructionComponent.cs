@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValneRex.Components.CommonData;
@@ -24,7 +25,6 @@ namespace SelvoVel.ActivityTemplates
         /// </summary>
         private int _previousIndex;
         private InstructionSetSegment _previousSegment;
-        private IAssessmentComponent _clickToListenSubscribedComponent;
         public AssessmentInstructionComponent(
             GameObjectBase gameObjectBase,
             InstructionSet instructionSet,
@@ -529,18 +529,18 @@ namespace SelvoVel.ActivityTemplates
             _previousIndex = _currentInstructionIndex;
             _previousSegment = instruction.InstructionSetSegment;
             AssessmentComponent.BeginClickToListenMode(instruction.UseTargets);
-            // The handler is added once per component, so each end event restarts the script once.
-            if (_clickToListenSubscribedComponent == AssessmentComponent)
-                return;
-            _clickToListenSubscribedComponent = AssessmentComponent;
-            AssessmentComponent.ClickToListenModeEnded += (sender, args) =>
-            {
-                _currentInstructionIsMode = false;
-                // Resumes from the saved index rather than the current one, since other
-                // instructions may have moved the current index while the mode was running.
-                _currentInstructionIndex = _previousIndex + 1;
-                Start();
-            };
+            // The handler is removed before it is added, so each end event restarts the script once.
+            AssessmentComponent.ClickToListenModeEnded -= ClickToListenModeEnded;
+            AssessmentComponent.ClickToListenModeEnded += ClickToListenModeEnded;
+        }
+
+        private void ClickToListenModeEnded(object sender, EventArgs args)
+        {
+            _currentInstructionIsMode = false;
+            // Resumes from the saved index rather than the current one, since other
+            // instructions may have moved the current index while the mode was running.
+            _currentInstructionIndex = _previousIndex + 1;
+            Start();
         }
 
         public void StartBounceOptions()

@@ -303,9 +303,7 @@ namespace SelvoVel.DecodableBooks
                         {
                             if (!AUDIO.ContainsKey("DBS131"))
                             {
-                                AUDIO.Add("DBS131", "DBS_131", AudioType.Narration);
-                                AUDIO["DBS131"].Started += (sender, args) => Book.StartBlinkingPageTurnIndicators();
-                                AUDIO["DBS131"].Stopped += (sender, args) => Book.StopBlinkingPageTurnIndicators();
+                                LoadTapToTurnPageAudio();
                             }
                             AudioManager.SetLastInstruction(AUDIO["DBS131"]);
                         }
@@ -628,10 +626,7 @@ namespace SelvoVel.DecodableBooks
 
                         if (IsTouchScreen)
                         {
-                            AUDIO.Add("DBS131", "DBS_131", AudioType.Narration);
-
-                            AUDIO["DBS131"].Started += (sender, args) => Book.StartBlinkingPageTurnIndicators();
-                            AUDIO["DBS131"].Stopped += (sender, args) => Book.StopBlinkingPageTurnIndicators();
+                            LoadTapToTurnPageAudio();
                         }
 
                         if (_bookType == BookType.Readable)
@@ -1454,6 +1449,14 @@ namespace SelvoVel.DecodableBooks
             AUDIO.Add("DBS1", "DBS_1", AudioType.Narration);
             AUDIO["DBS1"].Started += (sender, args) => Book.ForwardPageTurnIndicatorGraphic.StartBlinking();
             AUDIO["DBS1"].Stopped += (sender, args) => Book.ForwardPageTurnIndicatorGraphic.StopBlinking();
+        }
+
+        private void LoadTapToTurnPageAudio()
+        {
+            AUDIO.Add("DBS131", "DBS_131", AudioType.Narration);
+
+            AUDIO["DBS131"].Started += (sender, args) => Book.StartBlinkingPageTurnIndicators();
+            AUDIO["DBS131"].Stopped += (sender, args) => Book.StopBlinkingPageTurnIndicators();
         }
 
         #region Find The Word

@@ -1371,8 +1371,6 @@ namespace SelvoVel.MakingMusic
                     AudioManager.InterruptAllAudio();
                     _playbackGraphics.OnButton.Unhighlight();
                     _equalizerTimer.Stop();
-                    ((IActivityTimer)_equalizerTimer).Dispose();
-                    _equalizerTimer = InitializeActivityTimer(100, (sender, args) => _eq.BarsToShow = RandomFactory.Next(0, 15), true);
                     _eq.Visible = false;
                     StateManager.WaitFor(Delay(COMPLETION_DELAY));
 
@@ -1512,8 +1510,6 @@ namespace SelvoVel.MakingMusic
                     _mainInstrument.InstrumentType.Unhighlight();
                     _musicSelection.GreenLighting.Lighting.Unhighlight();
                     _equalizerTimer.Stop();
-                    ((IActivityTimer)_equalizerTimer).Dispose();
-                    _equalizerTimer = InitializeActivityTimer(100, (sender, args) => _eq.BarsToShow = RandomFactory.Next(0, 15), true);
                     _eq.Visible = false;
 
                     _musicSelection.Hide();

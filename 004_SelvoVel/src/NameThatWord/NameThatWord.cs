@@ -155,9 +155,6 @@ namespace SelvoVel.NameThatWord
 		private IButtonSprite _clueButton1;
 		private IButtonSprite _clueButton2;
 		private IButtonSprite _clueButton3;
-		private bool _clueButton1HandlersAdded;
-		private bool _clueButton2HandlersAdded;
-		private bool _clueButton3HandlersAdded;
 
 		private int? _wordPressedIndex;
 		private IActivityTimer _clickHereTimer;
@@ -299,6 +296,17 @@ namespace SelvoVel.NameThatWord
 					_clueButton1.Visible =				false;
 					_clueButton2.Visible =				false;
 					_clueButton3.Visible =				false;
+					// The clue buttons' handlers are added here, once, so a single press calls
+					// GoToState once.
+					_clueButton1.PressBegan += (s, e) => _clueButton1.Highlight();
+					_clueButton1.Pressed += (sender, args) => StateManager.GoToState(CLUE1_PRESSED_STATE);
+					_clueButton1.PressEnded += (s, e) => _clueButton1.Unhighlight();
+					_clueButton2.PressBegan += (s, e) => _clueButton2.Highlight();
+					_clueButton2.Pressed += (sender, args) => StateManager.GoToState(CLUE2_PRESSED_STATE);
+					_clueButton2.PressEnded += (s, e) => _clueButton2.Unhighlight();
+					_clueButton3.PressBegan += (s, e) => _clueButton3.Highlight();
+					_clueButton3.Pressed += (sender, args) => StateManager.GoToState(CLUE3_PRESSED_STATE);
+					_clueButton3.PressEnded += (s, e) => _clueButton3.Unhighlight();
 					_checkmark =						InitializeButtonSprite("checkmark_off",
 							"checkmark_hi", "checkmark_pressed", _screenStill);
 					_checkmarkOff =						InitializeGraphic("checkmark_off",
@@ -650,16 +658,6 @@ namespace SelvoVel.NameThatWord
 					_clueButton1.ZIndex = ConsoleZIndex + 1;
 					_clueButton1.Visible = true;
 					
-					// These handlers are added only the first time the state runs, so a single
-					// press calls GoToState once. Clue buttons 2 and 3 are set up the same way.
-					if (!_clueButton1HandlersAdded)
-					{
-						_clueButton1.PressBegan += (s, e) => _clueButton1.Highlight();
-						_clueButton1.Pressed += (sender, args) => StateManager.GoToState(CLUE1_PRESSED_STATE);
-						_clueButton1.PressEnded += (s, e) => _clueButton1.Unhighlight();
-						_clueButton1HandlersAdded = true;
-					}
-					
 					_clueButton1.Enable();
 					
 					if (_timesThrough == 0)
@@ -954,13 +952,6 @@ namespace SelvoVel.NameThatWord
 					_clueButton2.Visible = true;
 					_clueButton2.Location = new Point(382, 47);
 					_clueButton2.ZIndex = ConsoleZIndex + 1;
-					if (!_clueButton2HandlersAdded)
-					{
-						_clueButton2.PressBegan += (s, e) => _clueButton2.Highlight();
-						_clueButton2.Pressed += (sender, args) => StateManager.GoToState(CLUE2_PRESSED_STATE);
-						_clueButton2.PressEnded += (s, e) => _clueButton2.Unhighlight();
-						_clueButton2HandlersAdded = true;
-					}
 					
 					_clueButton2.Enable();
 					break;
@@ -1080,14 +1071,6 @@ namespace SelvoVel.NameThatWord
 					_clueButton3.Visible = true;
 					_clueButton3.Location = new Point(438, 47);
 					_clueButton3.ZIndex = ConsoleZIndex + 1;
-					
-					if (!_clueButton3HandlersAdded)
-					{
-						_clueButton3.PressBegan += (s, e) => _clueButton3.Highlight();
-						_clueButton3.Pressed += (sender, args) => StateManager.GoToState(CLUE3_PRESSED_STATE);
-						_clueButton3.PressEnded += (s, e) => _clueButton3.Unhighlight();
-						_clueButton3HandlersAdded = true;
-					}
 					
 					_clueButton3.Enable();
 					break;

@@ -2017,14 +2017,11 @@ namespace SelvoVel.NoteThis
         }
 
         /// <summary>
-        /// Also disposes the timer and creates a fresh one, so StartFlashingWord afterwards
-        /// starts a new timer.
+        /// Only stops the timer (the activity disposes it), so StartFlashingWord starts it again.
         /// </summary>
         protected void StopFlashingWord()
         {
             _flashTimer.Stop();
-            _flashTimer.Dispose();
-            _flashTimer = InitializeActivityTimer(300, FlashHighlightSelection, true);
             _blankSentence.Unhighlight();
         }
         #endregion

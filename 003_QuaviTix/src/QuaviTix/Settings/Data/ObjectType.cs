@@ -26,13 +26,8 @@ namespace QuaviTix.Settings.Data
             var newValue = new ObjectValue()
                 {
                     Type = this,
-                    PropertyValues = new List<PropertyValue>()
+                    PropertyValues = Properties.Select(prop => prop.CreateValueInstance()).ToList()
                 };
-            foreach (var prop in Properties)
-            {
-                newValue.PropertyValues.Add(prop.CreateValueInstance());
-            }
-            newValue.PropertyValues = newValue.PropertyValues;
             return newValue;
         }
 

@@ -66,15 +66,10 @@ namespace QuaviTix.Settings.Data
             var newValue = new ObjectValue()
             {                                
                 Type = Type.CopyObjectType(),
-                PropertyValues = new List<PropertyValue>(),
+                PropertyValues = PropertyValues.Select(prop => prop.Copy()).ToList(),
                 Version = Version,
                 Description = Description
             };
-            foreach (var prop in PropertyValues)
-            {
-                newValue.PropertyValues.Add(prop.Copy());
-            }
-            newValue.PropertyValues = newValue.PropertyValues;
             return newValue;
         }
 

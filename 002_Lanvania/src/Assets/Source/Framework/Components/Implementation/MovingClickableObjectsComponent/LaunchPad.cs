@@ -21,7 +21,6 @@ namespace Assets.Source.Framework.Components.Implementation.MovingClickableObjec
         private readonly LaunchPadData _launchPadData;
         private readonly IAnimation _animation;
         private bool _downloadSignaled;
-        private bool _completedSubscribed;
         private bool _disposing;
         private Point _launchPadLocation;
 
@@ -44,6 +43,14 @@ namespace Assets.Source.Framework.Components.Implementation.MovingClickableObjec
                 // The download starts at once. Update raises Downloaded after it finishes.
                 _animation.Download();
                 _animation.Location = loc;
+                // Only Launch plays the animation. The object becomes visible and starts moving
+                // only when it completes, and the animation is rewound to its first frame then.
+                _animation.Completed += (sender, args) =>
+                {
+                    _animation.Seek(0, true);
+                    _movingClickableObject.Visible = true;
+                    _movingClickableObject.StartMoving(Velocity, ObjectStartLocation, ObjectEndLocation);
+                };
             }
         }
 
@@ -83,18 +90,6 @@ namespace Assets.Source.Framework.Components.Implementation.MovingClickableObjec
             {
                 _animation.Seek(0, true);
                 _animation.Play();
-                // The object becomes visible and starts moving only when the animation completes,
-                // and the animation is rewound to its first frame at that point.
-                if (!_completedSubscribed)
-                {
-                    _completedSubscribed = true;
-                    _animation.Completed += (sender, args) =>
-                    {
-                        _animation.Seek(0, true);
-                        _movingClickableObject.Visible = true;
-                        _movingClickableObject.StartMoving(Velocity, ObjectStartLocation, ObjectEndLocation);
-                    };
-                }
             }
             else
             {
