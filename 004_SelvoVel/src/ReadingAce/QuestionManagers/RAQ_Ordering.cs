@@ -110,10 +110,10 @@ namespace SelvoVel.ReadingAce.QuestionManagers
 			{
 				for (var j = i + 1; j < ResponseAnswers.Count; j++)
 				{
-					// Counts pairs where the earlier slot holds the larger reported value; a fully
+					// Counts pairs where the earlier slot holds the smaller reported value; a fully
 					// correct order is expected to score the maximum, so the values from
-					// ReportCurrentOrder must run in descending order when right.
-					if (ResponseAnswers[i] > ResponseAnswers[j])
+					// ReportCurrentOrder run in ascending order when right.
+					if (ResponseAnswers[i] < ResponseAnswers[j])
 					{
 						numCorrect++;
 					}
