@@ -739,7 +739,7 @@ namespace SelvoVel.ResponseToText
 
         /// <summary>
         /// Updates the word count, prompt, elapsed time and every input in _saveData, and the
-        /// interrupted copy in _finalSavedData.
+        /// elapsed time and interrupted copy in _finalSavedData.
         /// </summary>
         private void SaveData()
         {
@@ -758,6 +758,7 @@ namespace SelvoVel.ResponseToText
             // Elapsed time adds the stored total from earlier sessions to this session's used
             // time. Example: stored 60000, total 900000, left 600000 gives 360000.
             _saveData[TIME_ELAPSED] = (int.Parse(GetActivitySpecific(TIME_ELAPSED, "0")) + _totalTime - _userTimeLeft).ToString();
+            _finalSavedData[TIME_ELAPSED] = _saveData[TIME_ELAPSED];
         }
 
         private void SaveEachInput()
