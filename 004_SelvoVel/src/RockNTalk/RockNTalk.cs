@@ -256,6 +256,8 @@ namespace SelvoVel.RockNTalk
 					}
 					else
 					{
+						_introVideoStill.Dispose();
+						_introVideoStill = InitializeGraphic(_rockData.StillShot);
 						_phraseVidStill = _introVideoStill;
 					}
 					break;
@@ -274,7 +276,7 @@ namespace SelvoVel.RockNTalk
 					StateManager.WaitFor(AudioManager.PlayInstruction(_instructionalAudios[1]));
 					RelocateSprite(_phraseVidStill);
 					// A new set of handlers is added on each pass, and _phraseVidStill is a fresh
-					// graphic except on the last pass.
+					// graphic on every pass.
 					_phraseVidStill.PressBegan += (s, e) => { _background.Highlight(); };
 					_phraseVidStill.PressEnded += (s, e) => { _background.Unhighlight(); };
 					_phraseVidStill.Pressed += (s, e) =>
