@@ -311,7 +311,7 @@ namespace SelvoVel.ScreenBuilderTemplate
 
                     // Audio is built only when a LetsGo screen has audio; the Let's Go button flashes
                     // only while it plays.
-                    if (_currentScreenData.LetsGo && _currentScreenData.LetsGoAudio != null)
+                    if (_currentScreenData != null && _currentScreenData.LetsGo && _currentScreenData.LetsGoAudio != null)
                     {
                         _letsGoAudio = InitializeAudio(
                             _currentScreenData.LetsGoAudio,
@@ -323,7 +323,7 @@ namespace SelvoVel.ScreenBuilderTemplate
                         _letsGoAudio.Stopped += (sender, args) => NavBar.StopFlashing(NavBarButton.LetsGo);
                     }
 
-                    if (_currentScreenData.LetsGo)
+                    if (_currentScreenData != null && _currentScreenData.LetsGo)
                     {
                         // On a LetsGo screen Let's Go is enabled, which waits for the audio and
                         // user; otherwise LetsGo() runs at once.
