@@ -347,10 +347,9 @@ namespace SelvoVel.ShowWhatYouKnow
                     foreach (IText iText in _textWords)
                     {
                         text = iText;
-                        // Here the raw TargetWord is compared, while Correct and the audio lookup
-                        // below replace underscores with spaces and ignore case; a target
-                        // containing "_" would not match its shown word here and would also be
-                        // greyed.
+                        // Here the raw TargetWord is compared with the raw shown word, while
+                        // Correct and the audio lookup below replace underscores with spaces in
+                        // both and ignore case.
                         if (_data[_currentQuestion].TargetWord == (string)text.Vars["word"])
                         {
                             continue;
@@ -372,7 +371,7 @@ namespace SelvoVel.ShowWhatYouKnow
                         // Underscores in the data stand for spaces and case is ignored, so the
                         // shown word matches the target. The case label is the word index, so
                         // _words1 is the target's audio in practice.
-                        if (Regex.Replace(_data[_currentQuestion].TargetWord, "_", " ").ToLower().Equals(((string)text.Vars["word"]).ToLower()))
+                        if (Regex.Replace(_data[_currentQuestion].TargetWord, "_", " ").ToLower().Equals(Regex.Replace((string)text.Vars["word"], "_", " ").ToLower()))
                         {
                             index = (int)text.Vars["index"];
                             switch (index)
@@ -434,7 +433,7 @@ namespace SelvoVel.ShowWhatYouKnow
                     foreach (IText text in _textWords)
                     {
                         text.Disable();
-                        if (Regex.Replace(_data[_currentQuestion].TargetWord, "_", " ").ToLower().Equals(((string)text.Vars["word"]).ToLower()))
+                        if (Regex.Replace(_data[_currentQuestion].TargetWord, "_", " ").ToLower().Equals(Regex.Replace((string)text.Vars["word"], "_", " ").ToLower()))
                         {
                             continue;
                         }
@@ -624,15 +623,18 @@ namespace SelvoVel.ShowWhatYouKnow
                 _textWords[i].Vars["index"] = i;
                 int x1 = i;
 
-                // Handlers are added each time SetTextWords runs and the speakers are never
-                // recreated between questions, so earlier handlers stay attached; every one calls
-                // GetIndex, which reads the current _shuffleArray.
-                _speakers[i].PressBegan += (s, e) =>
+                // Handlers are added only on the first question because the speakers are never
+                // recreated between questions; each one calls GetIndex, which reads the current
+                // _shuffleArray.
+                if (_currentQuestion == 0)
                 {
-                    // x1 is a per-iteration copy; capturing the loop variable i would leave every
-                    // handler seeing 3 after the loop.
-                    PlayIndex(GetIndex(x1), false);
-                };
+                    _speakers[i].PressBegan += (s, e) =>
+                    {
+                        // x1 is a per-iteration copy; capturing the loop variable i would leave every
+                        // handler seeing 3 after the loop.
+                        PlayIndex(GetIndex(x1), false);
+                    };
+                }
 
                 if (i == 0)
                 {
