@@ -264,6 +264,9 @@ namespace SelvoVel.SillyAnimals
 		private IGraphic _chooseOneText;
 		private List<IGraphic> _animalsToChooseFrom;
 		private List<IGraphic> _savedAnimals;
+		private List<Animal> _completedSceneAnimals = new List<Animal>();
+		private List<int> _completedSceneVariants = new List<int>();
+		private List<Point> _completedScenePoints = new List<Point>();
 
 		// IAudios
 		private IAudio _sillyAnimalEarnedAudio;
@@ -749,7 +752,7 @@ namespace SelvoVel.SillyAnimals
 
 					for (int i = 0; i < _totalQuestionsCorrect; ++i)
 					{
-						string animalName = AnimalMediaName((Animal)animalSpan[i], variantSpan[i]);
+						string animalName = AnimalMediaName((Animal)animalSpan[i], variantSpan[i % variantSpan.Count]);
 						IGraphic animal = InitializeGraphic(animalName, waitForDownload: false);
 						_animalsToChooseFrom.Add(animal);
 					}
@@ -875,6 +878,10 @@ namespace SelvoVel.SillyAnimals
 					// 23 / 11 = 2 full scenes, so the first 22 are skipped and one sticker is
 					// shown on "reward3".
 					int numScenesCompleted = animals.Count/MaxAnimalsInScene;
+
+					_completedSceneAnimals = animals.Take(numScenesCompleted*MaxAnimalsInScene).ToList();
+					_completedSceneVariants = variants.Take(numScenesCompleted*MaxAnimalsInScene).ToList();
+					_completedScenePoints = points.Take(numScenesCompleted*MaxAnimalsInScene).ToList();
 
 					animals = animals.Skip(numScenesCompleted*MaxAnimalsInScene).ToList();
 					variants = variants.Skip(numScenesCompleted*MaxAnimalsInScene).ToList();
@@ -1144,6 +1151,11 @@ namespace SelvoVel.SillyAnimals
 				var dict = new Dictionary<string, string>();
 
 				var sbAnimals = new StringBuilder();
+				for (int i = 0; i < _completedSceneAnimals.Count; i++)
+				{
+					sbAnimals.Append(_completedSceneAnimals[i]);
+					sbAnimals.Append(ListSeparatorChar);
+				}
 				for (int i = 0; i < _savedAnimals.Count; i++)
 				{
 					var mediaName = _savedAnimals[i].MediaName;
@@ -1163,6 +1175,11 @@ namespace SelvoVel.SillyAnimals
 				dict.Add("animals", sbAnimals.ToString());
 
 				var sbVariants = new StringBuilder();
+				for (int i = 0; i < _completedSceneVariants.Count; i++)
+				{
+					sbVariants.Append(_completedSceneVariants[i]);
+					sbVariants.Append(ListSeparatorChar);
+				}
 				for (int i = 0; i < _savedAnimals.Count; i++)
 				{
 					var mediaName = _savedAnimals[i].MediaName;
@@ -1173,6 +1190,11 @@ namespace SelvoVel.SillyAnimals
 				dict.Add("variants", sbVariants.ToString());
 
 				var sbPoints = new StringBuilder();
+				for (int i = 0; i < _completedScenePoints.Count; i++)
+				{
+					sbPoints.Append(_completedScenePoints[i]);
+					sbPoints.Append(ListSeparatorChar);
+				}
 				for (int i = 0; i < _savedAnimals.Count; i++)
 				{
 					var pt = _savedAnimals[i].Location;
