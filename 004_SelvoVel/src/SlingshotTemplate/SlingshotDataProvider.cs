@@ -35,13 +35,13 @@ namespace SelvoVel.SlingshotTemplate
             var questionInfos = _dynamicDataProvider.ToArrayOfDictionaries(json["QuestionInfos"]);
             if (questionInfos == null) return datasetData;
 
-            // Starting at -1 means the first info without a "QuestionNum" entry joins the initial
-            // question object, which has not yet been added to the list.
+            // Starting at -1 means the first info without a "QuestionNum" entry opens the first
+            // question, which is created and added to the list when that info is read.
             var itemId = -1;
             // Kept across infos and items, so an "ItemText", "AudioName" or "GraphicName" that
             // comes before any "ItemID" in an info is applied to the kind seen last.
             var itemKind = "";
-            var question = new SlingshotQuestionData();
+            SlingshotQuestionData question = null;
 
             foreach (var questionInfo in questionInfos)
             {
@@ -57,7 +57,7 @@ namespace SelvoVel.SlingshotTemplate
                 var questionId = questionIdEntry != null
                     ? int.Parse(questionIdEntry["Text"].ToString())
                     : itemId;
-                if (questionId != itemId)
+                if (question == null || questionId != itemId)
                 {
                     question = new SlingshotQuestionData();
                     datasetData.QuestionData.Add(question);
