@@ -982,9 +982,8 @@ namespace SelvoVel.SlingshotTemplate
                     case CommonTemplateActivityData.AudioPlayMethod.PlayOnePerSceneInOrder:
                         // Picks the bundle entry matching the question number and then that
                         // entry's audio for the same question. With 3 entries and question 4
-                        // (index 3), nothing plays. A negative index passes this check, since
-                        // Count is never below -1.
-                        if (resolvedAudioList.Count() > questionIndex)
+                        // (index 3), nothing plays. A negative index also plays nothing.
+                        if (questionIndex >= 0 && resolvedAudioList.Count() > questionIndex)
                         {
                             return new AudioSequence(resolvedAudioList[questionIndex][questionIndex]);
                         }
