@@ -59,7 +59,7 @@ namespace SelvoVel.SolveIt.Utilities
         public ISprite CurrentPopupExitButton
         {
             // Throws if no popup has been created yet.
-            get { return _currentPopup.Children[0]; }
+            get { return _currentPopup.Children[1]; }
         }
 
         public bool AreaOneEnabled
@@ -292,7 +292,7 @@ namespace SelvoVel.SolveIt.Utilities
             _areaTwoBackground.Dispose();
             _textAreaBackground.Dispose();
             _selectableText.Dispose();
-            _areaAnimation.Dispose();
+            _areaAnimation.SafeDispose();
             _arrowIcon.Dispose();
             _listenButton.Dispose();
         }
@@ -503,8 +503,7 @@ namespace SelvoVel.SolveIt.Utilities
             _currentSelectedText = null;
             _popupText = null;
             _currentPopup.Visible = false;
-            // Index 0 is the exit button in the normal case, so the hidden card's exit button is
-            // shown again.
+            // Index 0 is the popup's text.
             _currentPopup.Children[0].Visible = true;
         }
 
@@ -632,9 +631,9 @@ namespace SelvoVel.SolveIt.Utilities
             var args = new DropOnAreaArgs {TextDropped = _currentSelectedText};
             if (!_showCorrectAnswerState)
             {
-                // Popup children are the exit button at index 0 and the text at index 1. The exit
+                // Popup children are the text at index 0 and the exit button at index 1. The exit
                 // button is only added when not showing the correct answer, so in the normal case
-                // index 1 is the text, which is disposed here and leaves only the exit button on
+                // index 1 is the exit button, which is disposed here and leaves only the text on
                 // the placed card.
                 _currentPopup.Children[1].Dispose();
             }
@@ -675,9 +674,8 @@ namespace SelvoVel.SolveIt.Utilities
                         currentChild.Height = newHeight;
                         currentChild.Location = new Point((parent.Width - currentChild.Width)/2,
                             topMargin + padding*i + i*currentChild.Height);
-                        // Assumes each child's first child is an IText. A placed card whose text
-                        // was disposed on drop breaks this cast, so it holds only for children
-                        // that still carry their text.
+                        // Assumes each child's first child is an IText, as a placed card keeps
+                        // its text at index 0.
                         var currentValueText = (IText)currentChild.Children[0];
                         currentValueText.FitTextToHeight(currentChild.Height);
                         currentValueText.CenterAndLeftJustifyOnParent(0);
