@@ -123,7 +123,7 @@ namespace SelvoVel.Songs
                     break;
                 case 2:
                     // Centres the video on the 800x600 stage. A 640x480 video lands at (80, 60).
-                    _songVideo.Location = new Point((800 - _songVideo.NaturalWidth) / 2f, (600 - _songVideo.NaturalHeight) / 2f);
+                    _songVideo.Location = (DataSet == 6 || DataSet == 9) ? new Point(0, 0) : new Point((800 - _songVideo.NaturalWidth) / 2f, (600 - _songVideo.NaturalHeight) / 2f);
                     StateManager.WaitFor(_songVideo.Play());
                     break;
                 case 3:
