@@ -1090,7 +1090,8 @@ namespace SelvoVel.SortItOut
 
     /// <summary>
     /// Every call adds handlers and never removes them. IntroToContrast calls this again on the
-    /// same pictures, so each picture then holds handlers for both rounds.
+    /// same pictures, so each picture then holds handlers for both rounds; a press changes state
+    /// only through the handlers set in the current state.
     /// </summary>
     private void SetPressEventsOnPicturePair( IGraphic sprite1, IGraphic sprite2, int switchToState )
     {
@@ -1119,14 +1120,19 @@ namespace SelvoVel.SortItOut
 
       // Both pictures in a pair record the same order, sprite1 then sprite2. Later states can then
       // compare _clicked1 against the first-of-pair graphics, whichever picture was tapped.
+      var ownerState = this.StateManager.State;
       sprite1.Pressed += ( s, e ) =>
       {
+        if ( this.StateManager.State != ownerState )
+          return;
         _clicked1 = sprite1;
         _clicked2 = sprite2;
         this.StateManager.GoToState( switchToState );
       };
       sprite2.Pressed += ( s, e ) =>
       {
+        if ( this.StateManager.State != ownerState )
+          return;
         _clicked1 = sprite1;
         _clicked2 = sprite2;
         this.StateManager.GoToState( switchToState );
@@ -1200,7 +1206,7 @@ namespace SelvoVel.SortItOut
       // Only the sprite directly under the dragged item is checked, so the item must pass press
       // events through to it. SortObjects sets PassthroughEvents on every sortable for this
       // reason.
-      var hovered = (IGraphic) pressEventArgs.SpritesUnderPoint.NextSprite;
+      var hovered = pressEventArgs.SpritesUnderPoint.NextSprite as IGraphic;
       foreach ( IGraphic i in _venn )
       {
         // Any other section that is still highlighted is cleared, so at most the hovered section
