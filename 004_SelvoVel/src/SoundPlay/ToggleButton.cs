@@ -84,8 +84,7 @@ namespace SelvoVel.SoundPlay
 
         public void Enable()
         {
-            _inactiveButton.Enable();
-            _activeButton.Enable();
+            _currentlyShowingButton.Enable();
         }
 
         public void Disable()
