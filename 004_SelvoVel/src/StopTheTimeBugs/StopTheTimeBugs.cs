@@ -566,8 +566,9 @@ namespace SelvoVel.StopTheTimeBugs
 		private void InitializeCorrectFeedbackAudios(int questionNumber)
 		{
 			_correctFdbk1 = InitializeAudio("q" + questionNumber + "correctFdbk1");
-			// The second feedback clip is optional and is looked up in L2. _correctFdbk2 is not
-			// cleared here, so it keeps the last loaded clip when the next question has none.
+			// The second feedback clip is optional and is looked up in L2. _correctFdbk2 is
+			// cleared here, so a question with none plays no second clip.
+			_correctFdbk2 = null;
 			if (MediaSet.Audios.ContainsKey(new AudioLookup("q" + questionNumber + "correctFdbk2", Student.L2)))
 			{
 				_correctFdbk2 = InitializeAudio("q" + questionNumber + "correctFdbk2");
