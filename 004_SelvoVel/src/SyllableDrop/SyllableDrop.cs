@@ -308,7 +308,7 @@ namespace SelvoVel.SyllableDrop
             switch (StateManager.Interaction)
             {
                 case 0:
-                    _currentState = FirstQuestionInstructionState;
+                    _currentState = InstructionState;
                     StateManager.WaitFor(
                         AudioManager.Play(InitializeAudioSequence(_instruct3, _answerAudio)));
                     break;
@@ -756,8 +756,8 @@ namespace SelvoVel.SyllableDrop
 
                 case CorrectState:
                     _currentWord++;
-                    // Seven words are played before the final state.
-                    StateManager.GoToState(_currentWord >= 7 ? FinalState : QuestionSetupState);
+                    // Every word in the dataset is played before the final state.
+                    StateManager.GoToState(_currentWord >= _numScorableQuestions ? FinalState : QuestionSetupState);
                     break;
 
                 case SecondIncorrectState:
