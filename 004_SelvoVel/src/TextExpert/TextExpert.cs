@@ -83,6 +83,7 @@ namespace SelvoVel.TextExpert
     private bool _initialInstructionHeard;
     private bool _glossaryHeard;
     private bool _pageEventsSetUp;
+    private bool _glossaryEventsSetUp;
     private AudioSequence _instruct11;
     private IAudio _instruct11a;
     private IAudio _instruct11b;
@@ -845,17 +846,21 @@ namespace SelvoVel.TextExpert
         case 1:
           _book.TurnTo(ContentType.Glossary);
           SetupBackArrow();
-          _book.Glossary.GlossaryDefinitionPressBegan += (s, e) =>
+          if (!_glossaryEventsSetUp)
           {
-            var visText = s as IText;
-            visText.Highlight();
-            _book.Glossary.PlayGlossaryAndDefinition(visText);
-          };
-          _book.Glossary.GlossaryDefinitionPressEnded += (sender, args) =>
-          {
-            var visibleText = sender as IText;
-            visibleText.Unhighlight();
-          };
+            _book.Glossary.GlossaryDefinitionPressBegan += (s, e) =>
+            {
+              var visText = s as IText;
+              visText.Highlight();
+              _book.Glossary.PlayGlossaryAndDefinition(visText);
+            };
+            _book.Glossary.GlossaryDefinitionPressEnded += (sender, args) =>
+            {
+              var visibleText = sender as IText;
+              visibleText.Unhighlight();
+            };
+            _glossaryEventsSetUp = true;
+          }
           _book.Glossary.Enable();
           StateManager.WaitFor(AudioManager.PlayInstruction(_instruct11));
           AudioManager.SetLastInstruction(_clickHere);
