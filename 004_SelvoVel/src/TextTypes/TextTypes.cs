@@ -519,12 +519,14 @@ namespace SelvoVel.TextTypes
 					{
 						_litShelf.Pressed += (s, e) =>
 						{
+							if (_answered != 0) return;
 							_infoShelf.StopFlashing();
 							_litShelf.StopFlashing();
 							StateManager.GoToState(10);
 						};
 						_infoShelf.Pressed += (s, e) =>
 						{
+							if (_answered != 0) return;
 							_infoShelf.StopFlashing();
 							_litShelf.StopFlashing();
 							StateManager.GoToState(11);
@@ -534,12 +536,14 @@ namespace SelvoVel.TextTypes
 					{
 						_infoShelf.Pressed += (s, e) =>
 						{
+							if (_answered == 0) return;
 							_infoShelf.StopFlashing();
 							_litShelf.StopFlashing();
 							StateManager.GoToState(10);
 						};
 						_litShelf.Pressed += (s, e) =>
 						{
+							if (_answered == 0) return;
 							_infoShelf.StopFlashing();
 							_litShelf.StopFlashing();
 							StateManager.GoToState(11);
@@ -636,6 +640,7 @@ namespace SelvoVel.TextTypes
 					{
 						_klak28.Started += delegate
 												{
+													if (_answered != 0) return;
 													_infoShelf.Unhighlight();
 													_litShelf.Highlight();
 													_litShelf.Enable();
@@ -645,6 +650,7 @@ namespace SelvoVel.TextTypes
 					{
 						_klak28.Started += delegate
 												{
+													if (_answered == 0) return;
 													_litShelf.Unhighlight();
 													_infoShelf.Highlight();
 													_infoShelf.Enable();
