@@ -183,7 +183,7 @@ namespace SelvoVel.TimeSeekers {
     public Boolean IsBlankCollidingWith(ISprite sprite) {
       // The cheaper whole-text test runs first; only then is the blank's own rectangle tested.
       if (_textWithBlank.IsCollidingWith(sprite))
-        return _textWithBlank.IsCollidingWith(GetBlankRectInWorldCoords());
+        return sprite.IsCollidingWith(GetBlankRectInWorldCoords());
       return false;
     }
 
