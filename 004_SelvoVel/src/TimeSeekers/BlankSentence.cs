@@ -153,7 +153,7 @@ namespace SelvoVel.TimeSeekers {
         // occurs more than once.
         int instance = 1;
         for (int i = 0; i < _currIndex - 1; i++) {
-          if (textWithBlankWords[i] == textToHighlightNoPunctuation)
+          if (textWithBlankWords[i].StripBeginningAndEndingPunctuation() == textToHighlightNoPunctuation)
             instance++;
         }
         _textWithBlank.HighlightText(textToHighlightNoPunctuation, instance);

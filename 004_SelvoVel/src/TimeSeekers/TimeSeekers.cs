@@ -299,11 +299,11 @@ namespace SelvoVel.TimeSeekers
             var words = _storyPageText.GetText().SplitWords();
             var word = words[_storyWordHighlightIndex].StripHtmlFormatting().StripBeginningAndEndingPunctuation();
             var occurrence = 1;
-            // The loop stops two short of the current index and compares raw split words against
-            // the stripped word. Copies carrying punctuation or formatting are not counted.
+            // The loop stops two short of the current index and compares stripped split words against
+            // the stripped word. Copies carrying punctuation or formatting are counted too.
             for (var i = 0; i < _storyWordHighlightIndex - 1; i++)
             {
-                if (words[i] == word)
+                if (words[i].StripHtmlFormatting().StripBeginningAndEndingPunctuation() == word)
                     occurrence++;
             }
             // Advanced before highlighting. Each cue point moves one word forward, so cue points
