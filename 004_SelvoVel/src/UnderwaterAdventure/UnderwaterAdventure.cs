@@ -395,6 +395,7 @@ namespace SelvoVel.UnderwaterAdventure
                     #region In play
                     // Play again jumps straight to this interaction, skipping media creation and
                     // positioning in interactions 0 to 3.
+                    InitializeClickAudio();
                     if (IsFirstTimeEver)
                     {
                         StateManager.WaitFor(AudioManager.PlayInstruction(ClickBubbleAudioSequence, false));
@@ -459,8 +460,15 @@ namespace SelvoVel.UnderwaterAdventure
             _lg33 = InitializeAudio("LG3_3",
                                     AudioType.VoiceOver, AudioRequirement.NotRequired, true);
 
-            // Both sequences fix the target letter at setup time; a letter set chosen later is not
-            // reflected here.
+            InitializeClickAudio();
+        }
+
+        /// <summary>
+        /// Both sequences name the current target letter; State 1, interaction 4 rebuilds them, so
+        /// a play again names the letter set chosen during the last game.
+        /// </summary>
+        protected virtual void InitializeClickAudio()
+        {
             ClickBubbleAudioSequence = new AudioSequence(
                 _lg310,
                 _letterAudios[_currLetterSet.TargetAudio],

@@ -132,6 +132,11 @@ namespace SelvoVel.TesoroDeLetrasSubmarinas
             }
             _noAudio = InitializeAudio("TS_10");
 
+            InitializeClickAudio();
+        }
+
+        protected override void InitializeClickAudio()
+        {
             // _currLetterSet must already be set, and its TargetAudio key must exist in
             // _letterAudios, or the lookup throws.
             ClickBubbleAudioSequence = DataSet == 53 || DataSet == 54 ? new AudioSequence(_lg310) : new AudioSequence(_lg310, _letterAudios[_currLetterSet.TargetAudio]);
