@@ -504,6 +504,7 @@ namespace SelvoVel.VocabDrop
             // Ends one word's round. It removes the text and the falling items, advances the word
             // index, and then either re-enters WordLoopState to build a new component for the next
             // word or ends once every word has been dropped.
+            _wordTimer.Stop();
             _wordText.FadeOut(500);
             _progressTimer.Pause();
             _progressTimer.Hide();
