@@ -108,7 +108,6 @@ namespace SelvoVel.VowelExplorer
         private IAudio _instruct10;
         private IAudio _instruct13;
         private IAudio _instruct15;
-        private IAudio _instruct16;
         private IAudio _instruct21;
         private IAudio _instruct42;
         private IAudio _instruct53;
@@ -884,7 +883,7 @@ namespace SelvoVel.VowelExplorer
                     if(_correctSoundInstructionAudio != null) _correctSoundInstructionAudio.Dispose();
                     if(_correctSoundSelectedInstructionAudio != null)   _correctSoundSelectedInstructionAudio.Dispose();
                     if(_correctTargetLetterAudio != null)  _correctTargetLetterAudio.Dispose();
-                    if(_multipleChoice != null)       _multipleChoice.Dispose();
+                    if(_multipleChoice != null && _questionNumber < _vowelExplorerData.QuestionDatas.Count) _multipleChoice.Dispose();
 
                     // The old wait event is dropped along with the disposed component.
                     _multipleChoiceWaitEvent = null;
@@ -1143,8 +1142,9 @@ namespace SelvoVel.VowelExplorer
                 case 2:
                     if (_incorrectCount < 2)
                     {
-                        // This uses _correctSoundAudio, which was set during Demo step 10.
-                        var sq = new AudioSequence(new IAudio[] {_instruct16, _correctSoundAudio});
+                        // This uses _correctLetterAudio and _correctSoundAudio, which were set
+                        // during Demo step 10.
+                        var sq = new AudioSequence(new IAudio[] {_correctLetterAudio, _correctSoundAudio});
 						StateManager.WaitFor(AudioManager.PlayInstruction(sq, false));
                     }
                     break;
@@ -1172,7 +1172,7 @@ namespace SelvoVel.VowelExplorer
             {
                 case 0:
                     // The component from the last question is still live here, because Correct
-                    // disposed it before this state was entered. Its answers are turned off.
+                    // does not dispose it after the last question. Its answers are turned off.
                     _multipleChoice.DisableAnswers();
                     EnableUserInput(15000);
                     // Scores are handed over once, when the activity completes.
@@ -1388,9 +1388,7 @@ namespace SelvoVel.VowelExplorer
                     _correctSoundSelectedInstructionAudio = InitializeAudio("Instruct75");
                     _correctTargetLetterAudio             = InitializeAudio("Instruct99");
                     _correctTargetLetterAnimation         = "Instruct99";
-                    // _instruct16 is also set here. IncorrectDemo plays it as the hint before
-                    // _correctSoundAudio.
-                    _correctLetterAudio = _instruct16     = InitializeAudio("Instruct16");
+                    _correctLetterAudio                   = InitializeAudio("Instruct16");
                     break;
                 case "/ĕ/":
                     _correctSoundAudio                    = InitializeAudio("Instruct38");
