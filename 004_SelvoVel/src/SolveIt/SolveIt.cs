@@ -846,10 +846,11 @@ namespace SelvoVel.SolveIt
 					ScoreData();
 					break;
 				case 1:
-					// TimeOutManager.TimedOut and NavBar listen handlers from SolutionState are
-					// removed or outlived here. Only SolutionTimeout is unsubscribed explicitly.
+					// The timeout and NavBar listen handlers of SolutionState are removed here,
+					// with the drag-and-drop they read.
 					_textDragAndDrop.Dispose();
 					TimeOutManager.TimedOut -= SolutionTimeout;
+					NavBar.ListenButtonPressed -= SoluitonStateListenButtonPressed;
 					_listenButton.Dispose();
 					_progressDots.Dispose();
 

@@ -1301,12 +1301,13 @@ namespace SelvoVel.WhatsTheProblem
             switch (StateManager.Interaction)
             {
                 case 0:
-                    // The practice round's highlight sprites and drag-and-drop are released. Only
-                    // the solution timeout handler was still attached at this point.
+                    // The practice round's highlight sprites and drag-and-drop are released, and
+                    // the solution-round timeout and listen handlers are detached.
                     _areaOneBackgournd.HighlightSprite.Dispose();
                     _areaTwoBackground.HighlightSprite.Dispose();
                     _textDragAndDrop.Dispose();
                     TimeOutManager.TimedOut -= SolutionTimeout;
+                    NavBar.ListenButtonPressed -= SoluitonStateListenButtonPressed;
 
                     _largeProblembox = InitializeGraphic("LargeProblemBox");
                     _largeProblembox.HighlightSprite = InitializeGraphic("LargeProblemBoxHi");
