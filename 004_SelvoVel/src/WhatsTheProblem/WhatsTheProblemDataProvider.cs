@@ -74,9 +74,8 @@ namespace SelvoVel.WhatsTheProblem
                             break;
                         case "Passage1Solution":
                             p[0].Solutions.Add(item["Text"] as string);
-                            // Each simplified solution is keyed by the first solution text of its
-                            // passage.
-                            p[0].SimplifiedSolutions.Add(p[0].Solutions[0], item["Text"] as string);
+                            // Each simplified solution is keyed by its own solution text.
+                            p[0].SimplifiedSolutions.Add(p[0].Solutions[p[0].Solutions.Count - 1], item["Text"] as string);
                             break;
 
                         case "Passage2Title":
@@ -94,7 +93,7 @@ namespace SelvoVel.WhatsTheProblem
                             break;
                         case "Passage2Solution":
                             p[1].Solutions.Add(item["Text"] as string);
-                            p[1].SimplifiedSolutions.Add(p[1].Solutions[0], item["Text"] as string);
+                            p[1].SimplifiedSolutions.Add(p[1].Solutions[p[1].Solutions.Count - 1], item["Text"] as string);
                             break;
 
                         case "Passage3Title":
@@ -112,7 +111,7 @@ namespace SelvoVel.WhatsTheProblem
                             break;
                         case "Passage3Solution":
                             p[2].Solutions.Add(item["Text"] as string);
-                            p[2].SimplifiedSolutions.Add(p[2].Solutions[0], item["Text"] as string);
+                            p[2].SimplifiedSolutions.Add(p[2].Solutions[p[2].Solutions.Count - 1], item["Text"] as string);
                             break;
                     }
 
