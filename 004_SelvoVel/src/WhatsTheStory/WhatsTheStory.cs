@@ -1199,9 +1199,17 @@ namespace SelvoVel.WhatsTheStory
                     {
                         // Copies the loop variable so that each lambda captures its own button.
                         var button = storyMapButton; //entrapment
+                        // The same three graphics are reused for every question, so their handlers
+                        // are attached once and look up the current choice by its index.
+                        var index = _buttons.IndexOf(storyMapButton);
+                        if (_numTimesVisitedState6 > 1)
+                        {
+                            button.Button.Enable();
+                            continue;
+                        }
                         button.Button.PressBegan += (s, e) =>
                                                   {
-                                                      _clickedButton = button;
+                                                      _clickedButton = _buttons[index];
                                                       button.Button.ZIndex = 100;   //make sure button is above translucent background
                                                       // While dragging, the button is moved to the root so
                                                       // it draws above the overlay. On release it goes
@@ -1209,7 +1217,7 @@ namespace SelvoVel.WhatsTheStory
                                                       button.Button.ChangeParentTo(null, true);
                                                       button.Button.Highlight();
                                                       _lastBoxPoint = button.Button.Location;
-                                                      _currentTextBox = button.IText;
+                                                      _currentTextBox = _clickedButton.IText;
                                                   };
 
                         button.Button.PressEnded += (s, e) =>
@@ -1259,7 +1267,7 @@ namespace SelvoVel.WhatsTheStory
                                                 };
 
                         button.Button.Pressed +=
-                            (s, e) => AudioManager.Play(button.IAudio);
+                            (s, e) => AudioManager.Play(_buttons[index].IAudio);
 
                         button.Button.Enable();
                     }
