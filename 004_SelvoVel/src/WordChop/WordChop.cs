@@ -579,6 +579,14 @@ namespace SelvoVel.WordChop
 					_findTheSuffix.Dispose();
 					_chopSuffix = InitializeVideo("WC_chopitoff_2");
 					_suffixDot = InitializeGraphic("WC_dot_hilite");
+					// A timeout goes back to interaction 10, so the press handler is attached here, once.
+					_dotClickAreas[0].Pressed += (s, e) =>
+					{
+						DisableUserInput(true);
+						_suffixDot.Visible = false;
+						_suffixDot.Disable();
+						StateManager.GoToState(CorrectSuffix);
+					};
 					break;
 				case 10:
 					UserInput.Disable();
@@ -596,13 +604,6 @@ namespace SelvoVel.WordChop
 					_suffixDot.Width = 30;
 					_dotClickAreas[0].Location = new Point(_suffixDot.Location.X - 15, _suffixDot.Location.Y - 30);
 					_dotClickAreas[0].ZIndex = Z_Overlay;
-					_dotClickAreas[0].Pressed += (s, e) =>
-					{
-						DisableUserInput(true);
-						_suffixDot.Visible = false;
-						_suffixDot.Disable();
-						StateManager.GoToState(CorrectSuffix);
-					};
 					break;
 				case 12:
 					EnableUserInput(15000, false);
