@@ -955,10 +955,12 @@ namespace SelvoVel.WordCup
 						};
 					}
 					
-					// On replays, only clip index 23 plays and the Menu button is left as it is.
+					// On replays, only clip index 23 plays and the Menu button is enabled.
 					// The first run plays indices 26 and 27 and enables Menu.
 					if(_timesThrough >= 1)
 					{
+						NavBar.EnableButton(NavBarButton.Menu, false);
+						
 						StateManager.WaitFor(AudioManager.PlayInstruction(InitializeAudioSequence(_instructions[23]), false));
 					}
 					else
