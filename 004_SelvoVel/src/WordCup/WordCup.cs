@@ -662,8 +662,9 @@ namespace SelvoVel.WordCup
 					break;
 					
 				case 5:
-					_currentQuestion.RedoSentenceWithBlank.Opacity = 0;
-					_currentQuestion.RedoSentenceWithBlank.Location = SENTENCEPOINT;
+					var redoSentence = _currentQuestion.RedoSentenceWithBlank ?? _currentQuestion.SentenceWithBlank;
+					redoSentence.Opacity = 0;
+					redoSentence.Location = SENTENCEPOINT;
 					_currentQuestion.FadeInSentence(FADE_TIME);
 					break;
 					

@@ -54,8 +54,8 @@ namespace SelvoVel.WordCup
                 CompletedSentenceAudio = CreateAudio(audioFactory, mediaSet, "question" + questionNumber + "FullSentence", AudioType.Mp3);
             TargetDefinitionAudio = CreateAudio(audioFactory, mediaSet, "question" + questionNumber + "TargetDef", AudioType.Mp3);
 
-            // Without a redo sentence, RedoSentenceWithBlank stays null, and Setup and
-            // FadeInSentence dereference it whenever AnsweredIncorrectly is set.
+            // Without a redo sentence, RedoSentenceWithBlank stays null, and the retry
+            // falls back to SentenceWithBlank whenever AnsweredIncorrectly is set.
             if (redoSentenceWithBlank != null)
             {
                 RedoSentenceWithBlank = CreateText(textFactory,
@@ -82,9 +82,10 @@ namespace SelvoVel.WordCup
             List<WaitEvent> waitList = new List<WaitEvent>();
             if (AnsweredIncorrectly)
             {
-                RedoSentenceWithBlank.Visible = false;
-                RedoSentenceWithBlank.Location = sentencePoint;
-                FormatText(RedoSentenceWithBlank);
+                var redoSentence = RedoSentenceWithBlank ?? SentenceWithBlank;
+                redoSentence.Visible = false;
+                redoSentence.Location = sentencePoint;
+                FormatText(redoSentence);
             }
             else
             {
@@ -112,7 +113,7 @@ namespace SelvoVel.WordCup
         {
             if (AnsweredIncorrectly)
             {
-                return RedoSentenceWithBlank.GetText();
+                return (RedoSentenceWithBlank ?? SentenceWithBlank).GetText();
             }
             return SentenceWithBlank.GetText();
         }
@@ -230,7 +231,7 @@ namespace SelvoVel.WordCup
 
         public Rect GetBlankRect()
         {
-            var sentence = AnsweredIncorrectly ? RedoSentenceWithBlank : SentenceWithBlank;
+            var sentence = AnsweredIncorrectly ? (RedoSentenceWithBlank ?? SentenceWithBlank) : SentenceWithBlank;
             // The rect is measured once per Setup and then reused. A zero width or height means it
             // has not been measured yet.
             if (_blankRect.Height == 0 || _blankRect.Width == 0)
@@ -253,7 +254,7 @@ namespace SelvoVel.WordCup
 
         public Rect GetSentenceRect()
         {
-            var sentence = AnsweredIncorrectly ? RedoSentenceWithBlank : SentenceWithBlank;
+            var sentence = AnsweredIncorrectly ? (RedoSentenceWithBlank ?? SentenceWithBlank) : SentenceWithBlank;
             Rect sentenceRect = new Rect();
             var text = sentence.GetText();
             var firstCharacterLocation = sentence.ConvertPositionToLocation(0);
@@ -281,7 +282,7 @@ namespace SelvoVel.WordCup
             }
             if(AnsweredIncorrectly)
             {
-                RedoSentenceWithBlank.Visible = true;
+                (RedoSentenceWithBlank ?? SentenceWithBlank).Visible = true;
             }
             else
             {
@@ -358,7 +359,7 @@ namespace SelvoVel.WordCup
             List<WaitEvent> waitList = new List<WaitEvent>();
             if(AnsweredIncorrectly)
             {
-                waitList.Add(RedoSentenceWithBlank.FadeIn(miliseconds));
+                waitList.Add((RedoSentenceWithBlank ?? SentenceWithBlank).FadeIn(miliseconds));
             }
             else
             {
