@@ -782,7 +782,7 @@ namespace SelvoVel.WordWarehouse
                     _instruct7 = InitializeAudio("WW_7", AudioType.Content, AudioRequirement.Mandatory, true);
                     _moveOnAudio = InitializeAudio("WW_moveon", AudioType.Content, AudioRequirement.Mandatory, true);
                     // Only for dataset 29, crate 2 and the second viewing: the video is reloaded,
-                    // and from the crate-1 asset name.
+                    // and from the crate-2 asset name.
                     RedownloadProblemVideoIfNeeded();
                     break;
                 case 1:
@@ -1389,7 +1389,7 @@ namespace SelvoVel.WordWarehouse
             {
                 if (_video != null)
                     _video.Dispose();
-                _video = InitializeVideo("TargetVideo" + indexSuffix[0]);
+                _video = InitializeVideo("TargetVideo" + indexSuffix[1]);
                 _video.ZIndex = VideoZIndex;
             }
         }
