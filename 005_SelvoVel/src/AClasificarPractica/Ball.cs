@@ -177,11 +177,12 @@ namespace SelvoVel.AClasificarPractica
         }
         public void SlowDown()
         {
-            // Unlike SpeedUp, the timer interval is not updated here, so only the tween duration
-            // grows until the interval is set elsewhere.
+            // Ceiling of 1500 ms per segment; like SpeedUp, each step updates the timer interval
+            // at once.
             if (MovingMillis < 1500)
             {
                 MovingMillis += 200f;
+                MoveBallTimer.Interval = (int)MovingMillis;
             }
         }
         public void AddMovingPoints(Point[] points, Interface.Enum.EaseType[] eTypes)
@@ -234,11 +235,12 @@ namespace SelvoVel.AClasificarPractica
             return _background.FadeOut(millis, delay);
         }
         /// <summary>
-        /// Text is not faded in, unlike FadeOut; the returned event tracks only the background.
+        /// Text is faded in, as in FadeOut; the returned event tracks only the background.
         /// </summary>
         public WaitEvent FadeIn(float millis, int delay = 0)
         {
             _icon.FadeIn(millis, delay);
+            Text.FadeIn(millis, delay);
             return _background.FadeIn(millis, delay);
         }
         public void StartFlashing()
