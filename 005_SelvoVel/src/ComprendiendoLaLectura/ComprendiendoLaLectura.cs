@@ -541,6 +541,7 @@ namespace SelvoVel.ComprendiendoLaLectura
                     _instruct2 = InitializeAudio("CDMC_line_8");
                     _instruct3 = InitializeAudio("CDMC_line_11");
 
+                    _topArrow.Pressed -= MoveArrowTop;
                     _topArrow.Pressed += MoveArrowTop;
 
                     _firstTimeInBook = false;
