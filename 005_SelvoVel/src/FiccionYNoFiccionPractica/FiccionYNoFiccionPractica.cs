@@ -458,8 +458,15 @@ namespace SelvoVel.FiccionYNoFiccionPractica
                     _activityBooks[_currentBookIndex].ObjectToClick.PressEnded += BookOnPressEnded;
                     _activityBooks[_currentBookIndex].ObjectToClick.PressMoved += BookOnPressMoved;
 
-                    _page1Audio.CuePointReached += OnCuePointReached;
-                    _page2Audio.CuePointReached += OnCuePointReached;
+                    if (_data.Books[_currentBookIndex].SentenceOne != "")
+                    {
+                        _page1Audio.CuePointReached += OnCuePointReached;
+                    }
+
+                    if (_data.Books[_currentBookIndex].SentenceTwo != "")
+                    {
+                        _page2Audio.CuePointReached += OnCuePointReached;
+                    }
 
                     break;
 
@@ -891,8 +898,15 @@ namespace SelvoVel.FiccionYNoFiccionPractica
                     // Handlers are detached before DisposeInternals disposes ObjectToClick and the
                     // pages. The cover, book art and Rectangle stay alive so the shelved book
                     // remains visible on its cart.
-                    _page1Audio.CuePointReached -= OnCuePointReached;
-                    _page2Audio.CuePointReached -= OnCuePointReached;
+                    if (_data.Books[_currentBookIndex].SentenceOne != "")
+                    {
+                        _page1Audio.CuePointReached -= OnCuePointReached;
+                    }
+
+                    if (_data.Books[_currentBookIndex].SentenceTwo != "")
+                    {
+                        _page2Audio.CuePointReached -= OnCuePointReached;
+                    }
 
                     _activityBooks[_currentBookIndex].ObjectToClick.PressBegan -= BookOnPressBegan;
                     _activityBooks[_currentBookIndex].ObjectToClick.PressEnded -= BookOnPressEnded;
