@@ -1136,7 +1136,7 @@ namespace SelvoVel.FiccionYNoFiccionPrueba
 
         public override void AudioManager_AudioStopped(object sender, AudioEventArgs e)
         {
-            base.AudioManager_AudioStarted(sender, e);
+            base.AudioManager_AudioStopped(sender, e);
             
             switch (e.Audio.AudioName)
             {
