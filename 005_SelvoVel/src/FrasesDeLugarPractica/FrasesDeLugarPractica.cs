@@ -734,10 +734,7 @@ namespace SelvoVel.FrasesDeLugarPractica
     private void InitializeAssets()
     {
       // Handles special case where a distractor object overlaps the target hotspot
-      if ( DataSet == 11 && _targetObjectIndex == 3 )
-      {
-        _specialCase = true;
-      }
+      _specialCase = DataSet == 11 && _targetObjectIndex == 3;
       // In datasets 5 to 8, item 3 has a second hotspot graphic, named TargetHotspotGraphic + "1".
       // It is treated the same as the target area for hover, blinking and disposal.
       if ( _targetObjectIndex == 3 && ( DataSet == 5 || DataSet == 6 || DataSet == 7 || DataSet == 8 ) )
