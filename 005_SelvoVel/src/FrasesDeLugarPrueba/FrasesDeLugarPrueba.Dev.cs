@@ -589,6 +589,8 @@ namespace SelvoVel.FrasesDeLugarPrueba
 
         private void ItemGraphicOnPressBegan(object sender, PressEventArgs pressEventArgs)
         {
+            _selectedHotspot = null;
+
             // Every press clears all icon-box highlights, including the one set by
             // ForceCorrectItem.
             for (var i = 0; i < _itemSprites.Count; i++)
