@@ -555,14 +555,14 @@ namespace SelvoVel.JuegoDePalabras
             _targetGraphicMediaName = InitializeGraphic(_targetGraphicName).MediaName;
 
             // Three extra target pictures are appended so the target is more frequent than any
-            // distractor; ResetMovingObjects removes exactly this many from the end.
+            // distractor; ResetMovingObjects removes exactly this many target copies.
             for (int i = 0; i < NumExtraCorrectAnswers; i++)
             {
                 _movingItemForegrounds.Add(InitializeGraphic(_targetGraphicName));
             }
             // The shuffle places the extra copies among the balloons. Because every foreground
-            // with the target's media name is wired as correct, removal from the end later can
-            // still take any three graphics.
+            // with the target's media name is wired as correct, removal later can take any
+            // three copies of the target.
             _movingItemForegrounds.Shuffle(RandomFactory);
             _currMovingItemIndex = 0;
         }
@@ -602,12 +602,13 @@ namespace SelvoVel.JuegoDePalabras
                 movingItemFg.Pressed -= CorrectGraphicOnPressed;
             }
 
-            // Removes from the end of the shuffled list, which keeps the count at NumCopiesOfWords
+            // Removes the last target copies from the shuffled list, which keeps the count at NumCopiesOfWords
             // per word without tracking which items were the extras.
             for (int i = 0; i < NumExtraCorrectAnswers; i++)
             {
-                var lastMovingObject = _movingItemForegrounds[_movingItemForegrounds.Count - 1];
-                _movingItemForegrounds.RemoveAt(_movingItemForegrounds.Count - 1);
+                var lastIndex = _movingItemForegrounds.FindLastIndex(g => g.MediaName == _targetGraphicMediaName);
+                var lastMovingObject = _movingItemForegrounds[lastIndex];
+                _movingItemForegrounds.RemoveAt(lastIndex);
                 lastMovingObject.Dispose();
             }
         }
