@@ -15,7 +15,7 @@ namespace Lanvania.Espanol.Espanol_Activity.VocabularioAcademicoPractica
     /// </summary>
     internal class AnimatedBlob : IDisposable
     {
-        private bool _visible;
+        private bool _visible = true;
         private readonly IAudioManager _audioManager;
 
         private readonly IAnimation _hop;
