@@ -735,7 +735,7 @@ namespace SelvoVel.MapaDelCuentoPractica
                     }
                     else
                     {
-                        SetScore(_currentTramaScore);
+                        SetScore(_currentTramaScore == 3 ? 1 : 0);
                         _currQuestionNum++;
                         StateManager.GoToState(_currQuestionNum < _numQuestions ? StoryMap : End);
                     }
