@@ -1199,6 +1199,8 @@ namespace SelvoVel.PalabrasYSorpresas
 
                     for (int i = _iconNumLeft; i < _coloredIconHolderList.Count; i++)
                     {
+                        _coloredIconHolderList[i].PressBegan -= IconIsPickedUp;
+                        _coloredIconHolderList[i].PressEnded -= CorrectBoxIsChosen;
                         _coloredIconHolderList[i].PressBegan += IconIsPickedUp;
                         _coloredIconHolderList[i].PressEnded += CorrectBoxIsChosen;
                     }
