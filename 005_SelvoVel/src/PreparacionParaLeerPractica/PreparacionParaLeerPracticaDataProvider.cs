@@ -60,9 +60,9 @@ namespace SelvoVel.PreparacionParaLeerPractica
                                     // Syllables receives the whole target word, with no split into
                                     // syllables.
                                     ficha.Syllables = targetWord["Text"] as string;
-                                    // Add throws if the same target word appears twice in one
-                                    // dataset.
-                                    _scoreStrings.Add(ficha.TargetWord, skillName);
+                                    // A target word that appears twice in one dataset keeps the
+                                    // skill name of its last occurrence.
+                                    _scoreStrings[ficha.TargetWord] = skillName;
                                     break;
                                 case "Distractor1":
                                     ficha.Distractor1 = targetWord["Text"] as string;
