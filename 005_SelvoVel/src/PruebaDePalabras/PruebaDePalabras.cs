@@ -292,7 +292,7 @@ namespace SelvoVel.PruebaDePalabras
             {
                 case 0:
                     //checks for end of data
-                    if (_start == _numOfWords)
+                    if (_start + 3 > _numOfWords)
                     {
                         StateManager.GoToState(EndState);
                         break;
@@ -418,6 +418,11 @@ namespace SelvoVel.PruebaDePalabras
                         }
                     }
                     _answerBoxHighlight.Visible = false;
+                    break;
+                case 2:
+                    StateManager.WaitFor(FadeAway());
+                    break;
+                case 3:
                     // Per-round graphics and the text are recreated by InitializeHolders in the
                     // next round. The shared boxes are kept.
                     foreach (var item in _graphicHolderList)
@@ -425,11 +430,6 @@ namespace SelvoVel.PruebaDePalabras
                         item.Dispose();
                     }
                     _targetWordHolder.Dispose();
-                    break;
-                case 2:
-                    StateManager.WaitFor(FadeAway());
-                    break;
-                case 3:
                     StateManager.GoToState(MainAssessment); 
                     break;
 
