@@ -1011,9 +1011,8 @@ namespace SelvoVel.QuitandoSilabasPractica
 		}
 
 		/// <summary>
-		/// NumCorrect is set to 1, not incremented, so a skill shared by several questions records
-		/// at most 1 however many are answered first time; every try, right or wrong, appends a
-		/// Response with a 1-based QuestionNumber.
+		/// NumCorrect counts the questions of a skill answered first time and NumPossible its
+		/// questions; every try, right or wrong, appends a Response with a 1-based QuestionNumber.
 		/// </summary>
 		protected virtual void AddScore(int chosenAnswer) {
             string skillName = _data.Data[_currQuestionNum].SkillName;
@@ -1021,11 +1020,16 @@ namespace SelvoVel.QuitandoSilabasPractica
             {
                 _scoring.Add(skillName, new ActivityPercentageData());
             }
+            // A later question of the same skill adds one to the possible count on its first try.
+            else if (!_scoring[skillName].Responses.Exists(r => r.QuestionNumber == _currQuestionNum + 1))
+            {
+                _scoring[skillName].NumPossible++;
+            }
 			// Only a first-try correct answer counts as correct; AddScore is called after
 			// _incorrectCount is incremented on a miss, so a later correct answer leaves
 			// NumCorrect unset.
 			if (_incorrectCount == 0) {
-                _scoring[skillName].NumCorrect = 1;
+                _scoring[skillName].NumCorrect++;
 			}
 			_scoring[skillName].Responses.Add(new ActivityQuestionInfo() {Response = (short)chosenAnswer, QuestionNumber = (short)(_currQuestionNum + 1), AttemptNumber = _attempt}); 
 		}
@@ -1134,6 +1138,9 @@ namespace SelvoVel.QuitandoSilabasPractica
 						DisableAndGrayButton ();
 						StateManager.GoToState (SecondIncorrect);
 					}
+				} else {
+					EnableUserInput();
+					_doneButton.Enable();
 				}
 			};
 		}
