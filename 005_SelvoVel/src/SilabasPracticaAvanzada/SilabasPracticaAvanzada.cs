@@ -523,6 +523,7 @@ namespace SelvoVel.SilabasPracticaAvanzada
                     break;
 
                 case 1:
+                    TimeOutManager.TimedOut -= TimeOutManagerOnTimedOut;
                     TimeOutManager.TimedOut += TimeOutManagerOnTimedOut;
                     break;
 
