@@ -490,6 +490,7 @@ namespace SelvoVel.SpanishActivityMenu
                         // Tiles whose Spanish subheading is one of these two syllable headings
                         // have their sprites raised by 10.
                         if ((submenu != null)
+                            && (name == submenu.DisplayText)
                             && ((submenu.SubHeadingSpanish
                                     == "Sílabas con <b><i>s</i></b>, <b><i>m</i></b>, <b><i>l</i></b>, <b><i>p</i></b>")
                                 || (submenu.SubHeadingSpanish
