@@ -642,7 +642,8 @@ namespace SelvoVel.VocabularioAcademicoIntroduccion
                     DisposeOldToRecord();
                     // Shows the noun with its article while recording, and ThinkAboutQuestion puts
                     // the bare word back.
-                    _wordText.SetText(_data.Data[0].NounWithArticle);
+                    if (!String.IsNullOrEmpty(_data.Data[0].NounWithArticle))
+                        _wordText.SetText(_data.Data[0].NounWithArticle);
                     StateManager.WaitFor(_wordGraphic.FadeIn(400));
                     StateManager.WaitFor(Delay(500));
                     break;
