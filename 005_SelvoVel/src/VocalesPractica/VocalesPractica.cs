@@ -583,6 +583,7 @@ namespace SelvoVel.VocalesPractica {
     /// button is pressed. _numTries tells a first miss (0) apart from later misses.
     /// </summary>
     private void CheckmarkButtonOnPressBegan(Object sender, PressEventArgs pressEventArgs) {
+      if (_selectedVowelIndex < 0) return;
       if (_selectedVowelIndex == _correctVowelIndex) {
         StateManager.GoToState(CorrectState);
       }
