@@ -1037,9 +1037,10 @@ namespace SelvoVel.ActivityFrameworkTester
 
                         if (_currentFontFamily > LastFontFamily)
                         {
-                            // Jumps past the last scripted interaction, which leaves the loop. The
-                            // dispatcher then waits for a button or the timeout.
-                            StateManager.GoToInteraction(10);
+                            // Jumps to the appended enable step after the scripted interactions,
+                            // which leaves the loop. The dispatcher then waits for a button or the
+                            // timeout.
+                            StateManager.GoToInteraction(CurrentTestRecord.InteractionActions.Count - 1);
                         }
                     },
                     () =>
