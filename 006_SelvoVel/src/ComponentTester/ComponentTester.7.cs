@@ -296,9 +296,8 @@ namespace SelvoVel.ComponentTester
                         {
                             ""playOptionAudio"": {
                                 ""instructionSetSegment"": ""SecondIncorrectAnswer"",
-                                ""IdNum"": 2,
                                 ""wait"": true,
-                                ""targetID"": ""no""
+                                ""targetID"": ""correct""
                             }
                         },
                         {
