@@ -1653,6 +1653,7 @@ namespace SelvoVel.AffixAction
                     if (_replayCount < 2)
                     {
                         _replayButton.Visible = true;
+                        _replayButton.Enable();
                     }
                     NavBar.EnableButton(NavBarButton.COMPLETE_EXIT, false);
                     break;

@@ -725,7 +725,7 @@ namespace SelvoVel.Test_AffixAction {
 				break;
 			case 11:
 				if ( state == 9 ) {	// On reward page, replay the video
-					_automation.State = 15;
+					_automation.State = 12;
 					_replayCount = 0;
 				}
 				else {
