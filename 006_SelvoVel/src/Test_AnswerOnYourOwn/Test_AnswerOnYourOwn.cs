@@ -267,7 +267,8 @@ namespace SelvoVel.Test_AnswerOnYourOwn
 
                             // Set once the first wrong answer lands. From then on
                             // FindAnswerToClick picks the correct answer, and AllIncorrect accepts
-                            // the later correct state. Nothing shown resets it between questions.
+                            // the later correct state. SetupBetweenQuestions resets it for the next
+                            // question.
                             _forcedCorrect = true;
                             Test_TestModeCheck(true, _forcedCorrect);
                             break;
@@ -747,6 +748,10 @@ namespace SelvoVel.Test_AnswerOnYourOwn
                         // The step advances only on Stopped, so a clip that never ends stalls the
                         // speaker pass until the timeout.
                         _counter_AudioEnd++;
+                        Test_Question.Stopped -= Speaker_AudioStopped;
+                        Test_Answers[0].Stopped -= Speaker_AudioStopped;
+                        Test_Answers[1].Stopped -= Speaker_AudioStopped;
+                        Test_Answers[2].Stopped -= Speaker_AudioStopped;
                         Test_Question.Stopped += Speaker_AudioStopped;
                         Test_Answers[0].Stopped += Speaker_AudioStopped;
                         Test_Answers[1].Stopped += Speaker_AudioStopped;
@@ -1018,6 +1023,7 @@ namespace SelvoVel.Test_AnswerOnYourOwn
             // does not fire on later questions.
             _counter_AudioStart = 0;
             _counter_AudioEnd = 0;
+            _forcedCorrect = false;
             _counter_AnswerClick = 0;
             _counter_SubmitClick = 0;
             _switch_QuestionSwitch = 0;
