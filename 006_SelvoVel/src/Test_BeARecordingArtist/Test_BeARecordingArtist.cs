@@ -366,9 +366,11 @@ namespace SelvoVel.Test_BeARecordingArtist
                             // the one that fails.
                             if (Test_RecordButton.IsClickable)
                             {
-                                ClickPic(Test_RecordButton);
-                                Test_AmountOfRepeats(_repeatCount);
-                                _repeatCount++;
+                                if (ClickPic(Test_RecordButton))
+                                {
+                                    Test_AmountOfRepeats(_repeatCount);
+                                    _repeatCount++;
+                                }
                             }
                             else
                             {
