@@ -424,6 +424,7 @@ namespace SelvoVel.Test_ComicTalk
                     }
                     else
                     {
+                        _characterIndex++;
                         _automation.State = 0; 
                     }
                     break;
