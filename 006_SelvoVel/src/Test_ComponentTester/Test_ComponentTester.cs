@@ -2161,6 +2161,7 @@ namespace SelvoVel.Test_ComponentTester
 					if (!flag)
 					{
 						_logger.Error("List is not in correct order! ");
+						_passed = false;
 					}
 					break;
 				}
@@ -2524,7 +2525,7 @@ namespace SelvoVel.Test_ComponentTester
 		private void gradeThis()
 		{
 			// Each of the five answers must show either the correct graphic or the incorrect
-			// graphic. A grade failure is logged but does not clear _passed.
+			// graphic. A grade failure is logged and clears _passed.
 			for (int i = 0; i < 5; i++)
 			{
 				if (Test_multileCorrect.CorrectSprites.ElementAt(i).Visible)
@@ -2538,6 +2539,7 @@ namespace SelvoVel.Test_ComponentTester
 				else
 				{
 					_logger.Error("   ---------- Grade, FAIL ----------");
+					_passed = false;
 				}
 			}
 			_doneGrading = true;
@@ -2880,6 +2882,7 @@ namespace SelvoVel.Test_ComponentTester
 							if (test_wordSplitter.X < 272.54 || test_wordSplitter.X > 373.0)
 							{
 								_logger.Error("Word splitter is not in the correct end locations  Expected X= 272.54" + "Actual X= " + test_wordSplitter.Location.X);
+								_passed = false;
 							}
 						}
 						// The clock restarts on every frame the button is held, so allDone fires
@@ -3300,10 +3303,11 @@ namespace SelvoVel.Test_ComponentTester
 
 		/// <summary>
 		/// The slider counts as moved when the position read before the click differs from the
-		/// computed half-width click point.
+		/// slider's actual position after the click.
 		/// </summary>
 		private void validateClickAndMoveTheSliderAround()
 		{
+			movedsliderlocation = Test_audioPlayer1.Slider.ScreenLocation;
 			if (currentsliderlocation != movedsliderlocation)
 			{
 				_logger.Info(string.Format("    @@@@@@ **AUTOMATION TEST PASSED**  - The slider moved - currentsliderlocation (start location) = ({0}), movedsliderlocation = ({1})  @@@@@@@@@@", currentsliderlocation, movedsliderlocation));
