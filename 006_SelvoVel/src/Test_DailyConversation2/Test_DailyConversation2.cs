@@ -28,6 +28,7 @@ namespace SelvoVel.Test_DailyConversation2
         private int _currentInteraction = -1;
         private bool _passed = true;
         private bool _recordStarted;
+        private bool _recordStopped;
 
         public Test_DailyConversation2(ActivityDependencies dependencies, IAutomation auto, IDateTime dateTime, IAutomationDetector automationDetector) : base(dependencies)
 		{
@@ -147,6 +148,7 @@ namespace SelvoVel.Test_DailyConversation2
 					case 0:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
 					    _recordStarted = false;
+					    _recordStopped = false;
 						break;
 					case 5:
 					    _automation.VerifyFlow(StateManager.State, _currentInteraction);
@@ -164,9 +166,10 @@ namespace SelvoVel.Test_DailyConversation2
                         // never pressed twice in one visit.
                         if (_recordStarted)
 					    {
-                            if ((_dateTime.Now - _started).TotalMilliseconds > 5000)
+                            if (!_recordStopped && (_dateTime.Now - _started).TotalMilliseconds > 5000)
 					        {
                                 _automation.Controller.ClickOnSprite(StopButton);
+                                _recordStopped = true;
                                 _automation.State = -1;
 					            _recordStarted = true;
 					        }
