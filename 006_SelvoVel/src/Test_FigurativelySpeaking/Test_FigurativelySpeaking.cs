@@ -859,14 +859,21 @@ namespace SelvoVel.Test_FigurativelySpeaking
                             }
                             else
                             {
-                                // This branch has no check-button press. It clicks the correct
-                                // sentence only while the passage is enabled.
-                                if (test_readPassageText.IsEnabled)
+                                // This branch clicks the correct sentence until the check button
+                                // enables, and then presses the check button on a later tick.
+                                if (!test_checkButton.IsEnabled && test_readPassageText.IsEnabled)
                                 {
                                     _clickPoint = GetSentencePointToClick(test_readPassageText, _sentenceObject, _correctSelection);
                                     _pointToClick = new Point(_clickPoint.X + _xOffset, _clickPoint.Y + _yOffset);
                                     _automation.Controller.ClickOnPoint(_pointToClick);
                                     _startTime = _dateTime.Now;
+                                }
+                                else
+                                {
+                                    if (test_checkButton.IsEnabled)
+                                    {
+                                        _automation.Controller.ClickOnSprite(test_checkButton);
+                                    }
                                 }
                             }
                             break;
