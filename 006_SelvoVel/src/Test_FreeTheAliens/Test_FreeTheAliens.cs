@@ -247,10 +247,11 @@ namespace SelvoVel.Test_FreeTheAliens
                 _logger.Error("StackTrace: " + ex.StackTrace);
                 _automation.PostFinalResult(false);
                 _automationLetsGo = true;
+                posted = true;
             }
 
             // This switch runs even after a product exception in the end state, so the last
-            // interaction can still post a result.
+            // interaction can still release automation.
             switch (_currentInteraction)
             {
 
