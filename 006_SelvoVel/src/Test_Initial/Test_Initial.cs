@@ -249,7 +249,7 @@ namespace SelvoVel.Test_Initial
 
                                 // A mismatch loops back to the wait step after clearing the box,
                                 // up to 11 retries. When the text matches, or the retries are used
-                                // up, State stays here and nothing else happens on this tick.
+                                // up, State moves on to the Connect click step.
                                 if (!string.Equals(test_EngineTextInput.Text, (string)_automation.Script["engineAddress"]) && _retryCount < 11)
                                 {
                                     _automation.State = Steps.WaitingForScreenToLoad;
@@ -258,6 +258,11 @@ namespace SelvoVel.Test_Initial
                                     // the outer catch then logs a script error.
                                     _logger.Info(string.Format("Engine address Field did not type in correctly ({0} != {1}).. Retrying", test_EngineTextInput.Text, _automation.Script["engineAddress"]));
                                     test_EngineTextInput.SetText("");
+                                    _started = _dateTime.Now;
+                                }
+                                else
+                                {
+                                    _automation.State = Steps.ClickedOnPassword;
                                     _started = _dateTime.Now;
                                 }
                                 break;
