@@ -190,9 +190,10 @@ namespace SelvoVel.Test_IntroductionToRhyme
                     case 0:
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
                         break;
-                    // The second capture takes the top 800x525 of the screen. _activityHalf is not
-                    // bumped here, so the name is built from whatever value it already holds.
+                    // The second capture takes the top 800x525 of the screen. _activityHalf is
+                    // bumped here so the baseline name ends in _2.
                     case 5:
+                        _activityHalf++;
                         ScreenShotCoordinates.x = 0;
                         ScreenShotCoordinates.y = 0;
                         ScreenShotCoordinates.width = 800;
