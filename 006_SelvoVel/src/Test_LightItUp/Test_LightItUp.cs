@@ -266,7 +266,7 @@ namespace SelvoVel.Test_LightItUp {
             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 
             // check for TestMode that should have incorrect answer selected and this is the first time
-            if (_automation.TestMode == TestModes.Extra_Credit && _choiceIndex == FOUR && !_firstTimeIncorrect) {
+            if (_automation.TestMode == TestModes.Extra_Credit && !_firstTimeIncorrect) {
               _logger.Error(string.Format("Test FAILED in TestMode = {0}. All answers selected were correct and there should have been at least one incorrect answer selected. State = {1} -- QuestionNum = {2} -- Dataset = {3} -- ",
                 _automation.TestMode, StateManager.State, test_timesThru, DataSet));
               _passed = false;
