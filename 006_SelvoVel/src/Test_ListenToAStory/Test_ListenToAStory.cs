@@ -596,14 +596,14 @@ namespace SelvoVel.Test_ListenToAStory
                     wordCount = 0;
                     groupIndex = 0;
                     playedWordList.Clear();
-                    // Only the first group seeds the per-word occurrence counters, and wordCount
-                    // is that group's size. Later groups rely on these same values when
-                    // ClickOnWord advances groupIndex.
-                    foreach(var word in wordList[groupIndex])
+                    // Every group seeds the per-word occurrence counters, and wordCount is the
+                    // first group's size. ClickOnWord uses the size of the current group when it
+                    // advances groupIndex.
+                    foreach(var word in wordList.SelectMany(g => g))
                     {
                         if (!playedWordList.ContainsKey(word.ToLower())) playedWordList.Add(word.ToLower(), 0);
                     }
-                    wordCount = wordList[groupIndex].Count;
+                    wordCount = wordList.Count > 0 ? wordList[groupIndex].Count : 0;
                     _automation.State += 1;
                     break;
                 case (int)AutomationState.ProcessInput: // includes gettting the page and reading from it!
@@ -746,7 +746,7 @@ namespace SelvoVel.Test_ListenToAStory
             // Once every word in the current group has been tried, this call only advances to the
             // next group and resets the word index; the click resumes on a later tick.
             // ProcessInput sees groupIndex reach wordList.Count and moves on to the hotspots.
-            if (wordIndex > wordCount - 1 && groupIndex < wordList.Count)
+            if (wordIndex > wordList[groupIndex].Count - 1 && groupIndex < wordList.Count)
             {
                 groupIndex++;
                 wordIndex = 0;
@@ -823,6 +823,7 @@ namespace SelvoVel.Test_ListenToAStory
             }
 
             _automation.Controller.ClickOnPoint(point);
+            wordIndex++;
             // The state is set to the caller's negative wait state (-3 from ProcessInput). That
             // state releases the mouse and after 750 ms steps back to ProcessInput for the next
             // word.
