@@ -1335,6 +1335,7 @@ namespace SelvoVel.Test_ListeningWithAPurpose
                             }
                             break;
                         case (int)States.INTERACTION_INCORRECTCLICK:
+                            string secondWord = incorrectFirstWord;
                             foreach (string choice in Test_selText.GetChoices())
                             {
                                 // This takes the last unimportant choice that differs from both
@@ -1342,13 +1343,13 @@ namespace SelvoVel.Test_ListeningWithAPurpose
                                 // clicks a different word. Index 2 is used here directly.
                                 if (!Test_data.Questions[2].ImportantWordsArray.Contains(choice) && choice != correctFirstWord && choice != incorrectFirstWord)
                                 {
-                                    incorrectFirstWord = choice;
+                                    secondWord = choice;
                                 }
                             }
-                            _wordInSentence = _automation.GetCenterOfFirstWordWithin(Test_selText.TextObject, incorrectFirstWord, 1) + Test_selText.TextObject.ScreenLocation;
+                            _wordInSentence = _automation.GetCenterOfFirstWordWithin(Test_selText.TextObject, secondWord, 1) + Test_selText.TextObject.ScreenLocation;
                             if (printDebug)
                             {
-                                _logger.Warning(string.Format("STATE_QWORD_INCORRECT ============ SECOND ATTEMPT --question word:  {0}\t", incorrectFirstWord));
+                                _logger.Warning(string.Format("STATE_QWORD_INCORRECT ============ SECOND ATTEMPT --question word:  {0}\t", secondWord));
                             }   
                             // This is a press on one tick and a release on the next. The point is
                             // recalculated on every tick from the same rule, so it stays the same.
@@ -1654,6 +1655,7 @@ namespace SelvoVel.Test_ListeningWithAPurpose
                                      // The state change is requested directly, so the driver does
                                      // not wait for the activity to move on.
                                      StateManager.GoToState((int)States.STATE_KEYWORDSCORRECT);
+                                     break;
                                 }
                             }
                             if(_automation.Controller.IsMouseButtonPressed(0))
@@ -1736,6 +1738,7 @@ namespace SelvoVel.Test_ListeningWithAPurpose
                                      correctFirstWord = "";
                                      setWordsToUse();
                                      StateManager.GoToState((int)States.STATE_QUESTIONTWO);
+                                     break;
                                   }
                             }
                             if(_automation.Controller.IsMouseButtonPressed(0))
