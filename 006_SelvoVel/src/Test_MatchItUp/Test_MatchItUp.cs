@@ -83,8 +83,8 @@ namespace SelvoVel.Test_MatchItUp
         private int _questionNum = 0;
 
         /// <summary>
-        /// This field is static, so every instance of this class in the process shares it. A
-        /// failure recorded by one run stays visible to any later instance that reads it.
+        /// This field is static, so every instance of this class in the process shares it. The
+        /// constructor resets it, so each run starts from a passing result.
         /// </summary>
         private static bool _passed = true;
 
@@ -98,6 +98,7 @@ namespace SelvoVel.Test_MatchItUp
             _logger = dependencies.Logger;
             _dateTime = dateTime;
             _started = _dateTime.Now;
+            _passed = true;
             _automation.SetupAutomation(this, true);
 
             // add these to the flow
@@ -414,9 +415,8 @@ namespace SelvoVel.Test_MatchItUp
                         case 0:
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
 #pragma warning disable CS0472
-                            // These checks run only when a balloon has been pressed and the test
-                            // is in script mode.
-                            if (test_PressedBalloon != null && _automation.TestMode == TestModes.Script)
+                            // These checks run only when a balloon has been pressed.
+                            if (test_PressedBalloon != null)
                             {
                                 _logger.Info("@@@@ DEBUG @@@@ test_PressedBalloon was NOT Null!");
                                 //Check if a correct balloon was pressed
@@ -496,6 +496,7 @@ namespace SelvoVel.Test_MatchItUp
                     {
                         case 0:
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
+                            _automation.State = 0;
                             break;
 
                         case 6:
