@@ -950,7 +950,7 @@ namespace SelvoVel.Test_MultiDecoder
         {
             if (mode == TestModes.Base)
             {
-                if (currentState == (int)StateTitles.WrapUpQuestion || currentState == (int)StateTitles.IncorrectResponse1)
+                if (currentState == (int)StateTitles.IncorrectResponse2 || currentState == (int)StateTitles.TutorialNubResponse)
                 {
                     _logger.Error("Chose an incorrect answer on an \"all correct\" passthrough.");
                     passed = false;
@@ -981,7 +981,7 @@ namespace SelvoVel.Test_MultiDecoder
                     passed = false;
                 }
             }
-            else if (currentState == (int)StateTitles.WrapUpQuestion || currentState == (int)StateTitles.IncorrectResponse1)
+            else if (currentState == (int)StateTitles.IncorrectResponse2 || currentState == (int)StateTitles.TutorialNubResponse)
             {
                 if (index == 0)
                 {
