@@ -508,7 +508,7 @@ namespace SelvoVel.Test_MyWordBook
 
         /// <summary>
         /// Until EXPLORATORY_TIMER runs out, clicks enabled tabs by index. Once the time is up it
-        /// stops clicking without setting _exploratoryTabsClicked.
+        /// stops clicking and sets _exploratoryTabsClicked.
         /// </summary>
         private void ExploratoryClicking()
         {
@@ -542,9 +542,9 @@ namespace SelvoVel.Test_MyWordBook
                     case 1:
                         if (ClickPic(_picToClick, true))
                         {
-                            // The index goes up to _numOfEnabledTabs, and the next pass after that
+                            // The index goes up to _numOfEnabledTabs - 1, and the click at that index
                             // sets the done flag.
-                            if (_exploratoryClicking_index < _numOfEnabledTabs)
+                            if (_exploratoryClicking_index < _numOfEnabledTabs - 1)
                             { 
                                 _exploratoryClicking_index++;
                             }
@@ -557,6 +557,10 @@ namespace SelvoVel.Test_MyWordBook
                         }
                         break;
                 }
+            }
+            else
+            {
+                _exploratoryTabsClicked = true;
             }
         }
 
