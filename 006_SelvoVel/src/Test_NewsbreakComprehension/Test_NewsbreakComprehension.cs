@@ -261,11 +261,10 @@ namespace SelvoVel.Test_NewsbreakComprehension
                     case 0:
                         //When you are back into the interaction that you do your automation work, stop the state manager
                         _automation.VerifyFlow(StateManager.State, _currentInteraction);
-                        // In FailDefault, reaching Correct without first passing through an
-                        // incorrect state fails the test. Nothing in this class sets
-                        // _passedThroughIncorrectFirst outside AllIncorrect, so in FailDefault
-                        // this check always fails.
-                        if (_automation.TestMode == TestModes.FailDefault && _passedThroughIncorrectFirst == false)
+                        // In AllIncorrect, reaching Correct without first passing through an
+                        // incorrect state fails the test. State_FirstIncorrect sets
+                        // _passedThroughIncorrectFirst for that mode.
+                        if (_automation.TestMode == TestModes.AllIncorrect && _passedThroughIncorrectFirst == false)
                         {
                             _logger.Error(string.Format("Test FAILED in TestMode = {0}. The selected answer was correct and should have been selected incorrectly first. " +
                                                        "State = {1} -- QuestionNum = {2} -- Dataset = {3} -- " +
@@ -906,6 +905,7 @@ namespace SelvoVel.Test_NewsbreakComprehension
                                     else
                                     {
                                         _currentQuestionDone = true;
+                                        _switchMulitpleCorrect = 0;
                                     }
                                     break;
                             }
