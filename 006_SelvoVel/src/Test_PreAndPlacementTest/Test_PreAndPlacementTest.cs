@@ -154,6 +154,10 @@ namespace SelvoVel.Test_PreAndPlacementTest
                                     _isSyllableCountIntroduction = true;
                                 }
                             }
+                            else
+                            {
+                                _isSyllableCountQuestion = false;
+                            }
                         }
 
                         _numOfIncorrectsAttempts = 0;
@@ -177,7 +181,7 @@ namespace SelvoVel.Test_PreAndPlacementTest
                                         // The pop-up close click was counted by nothing else, so
                                         // stepping the option index back keeps the next option
                                         // click from skipping an entry.
-                                        _answerOptionIndex--;
+                                        if (_answerOptionIndex > 0) _answerOptionIndex--;
                                         _clearedPopUp = true;
                                         // Restarts the reading timer from the moment the pop-up
                                         // closes, so the passage wait in the else branch below
@@ -490,7 +494,7 @@ namespace SelvoVel.Test_PreAndPlacementTest
                                     _toPoint.X = _toPoint.X + (test_DragToOrderList.Width * .5);
                                     for (int dragPoint = 0; dragPoint <= _currentOrderIndex; dragPoint++)
                                     {
-                                        if (dragPoint == _currentAnswer)
+                                        if (dragPoint == _currentOrderIndex)
                                             _toPoint.Y = _toPoint.Y + (test_DragToOrderList.TextList()[dragPoint].test_text.Height * .5);
                                         else
                                             _toPoint.Y = _toPoint.Y + test_DragToOrderList.TextList()[dragPoint].test_text.Height;
