@@ -152,10 +152,9 @@ namespace SelvoVel.Test_ProveThePoint
 
                         if (_automation.TestMode == TestModes.Scripted)
                         {
-                            // Scripted mode reads Count even when the copy above was skipped. In
-                            // that case listScriptString is still null, and the exception is
-                            // caught and logged by the outer handler.
-                            if (listScriptString.Count > 1)
+                            // Scripted mode reads Count only when the copy above was made. In
+                            // that case listScriptString is not null.
+                            if (listScriptString != null && listScriptString.Count > 1)
                             {
                                 if (printDebug)
                                 {
@@ -686,7 +685,7 @@ namespace SelvoVel.Test_ProveThePoint
 						_hintState_reasons = 0;
 						_letterOffset = 0;
 						_clickOnTheCheck = false;
-						_firstQuestion = true;
+						_firstQuestion = false;
 						_mousePressed  = false;
 						_mouseWalkDone = false;
 						_useHintsForIncorrectMode = false;
