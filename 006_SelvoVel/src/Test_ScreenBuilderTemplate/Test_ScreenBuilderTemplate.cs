@@ -162,6 +162,8 @@ namespace SelvoVel.Test_ScreenBuilderTemplate
                                         {
                                             _automation.Controller.ClickOnSprite(Test_dragAndDropComponent.CheckMark, true, 0);
                                             _dragCount = 0;
+                                            if (_incorrectCount == 9)
+                                                _incorrectCount = 0;
                                         }
                                         
                                     }
@@ -248,9 +250,9 @@ namespace SelvoVel.Test_ScreenBuilderTemplate
                                             if (_automation.TestMode == TestModes.GeneralAccuracyTest)
                                             {
                                                 // Each finished drag advances the accuracy sequence;
-                                                // it wraps from 9 to 0.
+                                                // it returns to 0 once the check mark is pressed at 9.
                                                 _incorrectCount++;
-                                                if (_incorrectCount == 9)
+                                                if (_incorrectCount > 9)
                                                     _incorrectCount = 0;
                                             }
                                         }
