@@ -325,7 +325,7 @@ namespace SelvoVel.Test_SpellBall {
                                         // In wrong-spelling mode, the first unused ball whose
                                         // letter differs from the expected one is clicked. That
                                         // makes the spelled word different from CurrentWord.
-                                        if ((!_used [index]) && (ballletter != curr.ToString())) {
+                                        if ((!_used [index]) && (ballletter.ToLower() != curr.ToString().ToLower())) {
                                             _spell = "incorrect";
                                             _used [index] = true;
                                             _automation.Controller.SetMousePosition(_automation.Controller.GetCenterPoint(ball));
