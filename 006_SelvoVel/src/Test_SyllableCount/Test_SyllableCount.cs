@@ -297,6 +297,40 @@ namespace SelvoVel.Test_SyllableCount
                                 this.ClickSubmit();
                             }
                         }
+                        if (_automation.TestMode == TestModes.DataDrivenTest)
+                        {
+                            if (_automation.GetAnswer(_questionNum.ToString()))
+                            {
+                                if (_numberTimesClickButton < _numCorrectClicks)
+                                {
+                                    this.ClickButton(_numberTimesClickButton);
+                                }
+                                else
+                                {
+                                    this.ClickSubmit();
+                                }
+                            }
+                            else
+                            {
+                                if (_numberTimesClickButton < _numInCorrectClicks)
+                                {
+                                    this.ClickButton(_numberTimesClickButton);
+                                }
+                                else
+                                {
+                                    this.ClickSubmit();
+                                }
+
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 60)))
+                                    _automation.Flow.Add(string.Format("{0}.0", 60), false);
+
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 70)))
+                                    _automation.Flow.Add(string.Format("{0}.0", 70), false);
+
+                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 80)))
+                                    _automation.Flow.Add(string.Format("{0}.0", 80), false);
+                            }
+                        }
                         break;
                     default:
                         //do nothing
