@@ -420,6 +420,7 @@ namespace SelvoVel.Test_TimeSeekers
                         // I'm done now.  Wrong because of Loop state forever.
                         if (!_posted)
                         {
+                            _passed = _automation.VerifyFlowAtEnd(_passed);
                             _posted = true;
                             _logger.Info("Automation PostFinalResult - _passed = (" + _passed + ")");
                             _automation.PostFinalResult(_passed);
