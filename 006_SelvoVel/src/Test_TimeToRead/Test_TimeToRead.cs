@@ -553,7 +553,10 @@ namespace SelvoVel.Test_TimeToRead
                 case 12:
                     _automation.AutomationLetsGo(this);
                     break;
-                // Any state without a case here, such as -1, -3, 9 or one past 12, turns
+                // The screenshot is still pending, so wait for ScreenshotDone to move the state.
+                case -1:
+                    break;
+                // Any state without a case here, such as -3, 9 or one past 12, turns
                 // automation off. ProcessPage is therefore only meaningful while _automation.State
                 // holds one of the listed values.
                 default:
