@@ -1028,10 +1028,13 @@ namespace SelvoVel.Test_TuneIn
 					{
 						if (_debug) { _logger.Warning(string.Format("@@@@ DEBUG @@@@ QuestionSection Case 0 -- Release Mouse From Answer ")); }
                         _automation.Controller.ReleaseMouseButton();
-						// Each click consumes one entry. In AllIncorrect mode the next wrong
+						// Each unforced click consumes one entry. In AllIncorrect mode the next wrong
 						// choice is used after each miss, until SecondIncorrect forces the correct
 						// answer.
-						_workingAnswerList.RemoveAt(0);
+						if (!_forcedToAnswerCorrects)
+						{
+							_workingAnswerList.RemoveAt(0);
+						}
 						_submitAnswer = true;
 
 						// The question ends once a correct answer is submitted. Wrong answers
