@@ -330,6 +330,8 @@ namespace SelvoVel.Test_TutorialSelectableTable
                             // Arms a one-time counter reset if this question leads into
                             // IncorrectState.
                             _firstTimeThroughIncorrectFromStateSix = true;
+                            if (_automation.TestMode == TestModes.AllIncorrect)
+                                _selectAnswerTimesThrough = 0;
                             break;
                         case 2:
                             if (_automation.TestMode == TestModes.AllCorrect)
