@@ -164,6 +164,7 @@ namespace SelvoVel.Test_VocabDash {
         private void SelectAnswer(IGraphic answer) {
             // Clicks the answer once; the next call, or a disabled answer, clicks the check box
             // instead and clears the flag, so answer and check clicks alternate over frames.
+            if (answer == null) answer = test_correctChoice;
             if (!_wasAnswerSelected && answer.IsEnabled) {
                 _automation.Controller.ClickOnSprite(answer, true);
                 _wasAnswerSelected = true;
@@ -176,8 +177,8 @@ namespace SelvoVel.Test_VocabDash {
         }
 
         private IGraphic GetNextIncorrectAnswer() {
-            // Returns null when every other choice is disabled, and SelectAnswer then reads
-            // IsEnabled on it.
+            // Returns null when every other choice is disabled, and SelectAnswer then uses
+            // the correct choice instead.
             IGraphic nextIncorrect = null;
 
             // Takes the first enabled choice that is not the correct one, in button order.
