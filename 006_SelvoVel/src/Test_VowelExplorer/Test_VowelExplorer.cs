@@ -2276,9 +2276,9 @@ namespace SelvoVel.Test_VowelExplorer
                 _automation.Flow.Add(string.Format("{0}.0", 60), false);
             }
 
-            // For TeacherCorrect this only applies to DataSet 6. Other data sets get 80, 90 and
-            // 100 from the TeacherCorrect block near the top of this method.
-            if (_automation.TestMode == TestModes.RandomCorrect || DataSet == 6 && _automation.TestMode == TestModes.TeacherCorrect)
+            // TeacherCorrect gets 80, 90 and 100 from the TeacherCorrect block near the top of
+            // this method.
+            if (_automation.TestMode == TestModes.RandomCorrect)
             {
                 _automation.Flow.Add(string.Format("{0}.0", 80), false);
                 _automation.Flow.Add(string.Format("{0}.0", 90), false);
