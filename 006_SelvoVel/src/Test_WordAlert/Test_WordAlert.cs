@@ -323,10 +323,10 @@ namespace SelvoVel.Test_WordAlert
 
                         _automation.State = 4;
                         _states_index++;
-                        // word is taken from MediaName itself and the result of Replace is not
-                        // kept, so this Contains check is always true.
-                        string word = test_contextVid.MediaName;
-                        if (word.Contains(" ")) word.Replace(" ", "");
+                        // word is the current word with its spaces removed, and the context
+                        // video's MediaName must contain it.
+                        string word = test_currentData.Word;
+                        if (word.Contains(" ")) word = word.Replace(" ", "");
                         if (!test_contextVid.MediaName.Contains(word))
                         {
                             _logger.Error("Video #" + _videos + " (of 3) is the wrong context video for the current word *" + test_currentData.Word + "*");
