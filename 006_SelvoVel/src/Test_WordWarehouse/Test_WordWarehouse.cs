@@ -376,7 +376,6 @@ namespace SelvoVel.Test_WordWarehouse
                                                 // the key code text.
                                                 char letter = tmp.ToLower()[0];
                                                 _logger.Info("              @@@@@@@@@@   SendKey - (" + letter + ")  @@@@@@@@");
-                                                _letterIndex++;
                                                 _automation.Controller.SendKey(letter, KeyboardEvent.Changed);
                                             }
                                             // Moving on to sub-state 1 happens only after a real
