@@ -42,7 +42,7 @@ namespace UnityEngine
         /// </summary>
         public static float unscaledDeltaTime { get; private set; }
 
-        internal static int frameCount { get; private set; }
+        public static int frameCount { get; private set; }
 
         internal static void Advance(float frameLength)
         {

@@ -286,7 +286,7 @@ namespace Lanvania.Automation
 
     public bool IsMouseButtonPressed(int buttonid = 0)
     {
-      return _input.GetMouseButtonDown(buttonid);
+      return _input.GetMouseButton(buttonid);
     }
 
     public void ReleaseMouseButton(int buttonid = 0, bool overrideProcessingFlag = false)

@@ -42,6 +42,10 @@ namespace Uniject.Impl
         private readonly Dictionary<string, bool> _keyDown = new Dictionary<string, bool>();
         private readonly Dictionary<string, bool> _keyUp = new Dictionary<string, bool>();
         private readonly Dictionary<int, bool> _mouseButton;
+        private readonly HashSet<int> _pendingMouseDown = new HashSet<int>();
+        private readonly HashSet<int> _pendingMouseUp = new HashSet<int>();
+        private readonly Dictionary<int, int> _mouseDownFrame = new Dictionary<int, int>();
+        private readonly Dictionary<int, int> _mouseUpFrame = new Dictionary<int, int>();
         private readonly Dictionary<int, AccelerationEvent> _accelerationEvent = new Dictionary<int, AccelerationEvent>();
 
         public AutomationInput(IInput input, ILogger logger)
@@ -275,7 +279,7 @@ namespace Uniject.Impl
             if (UseAutomation)
             {
                 // An unset axis reads as 0 here. The raw-axis, button and key-down getters below
-                // index their dictionaries directly and throw for a name that was never set.
+                // fall back to the real input for a name that was never set.
                 return _axis.ContainsKey(name) ? _axis[name] : 0;
             }
             return _input.GetAxis(name);
@@ -283,25 +287,29 @@ namespace Uniject.Impl
 
         public float GetAxisRaw(string name)
         {
-            if (UseAutomation) return _axisRaw[name];
+            float result;
+            if (UseAutomation && _axisRaw.TryGetValue(name, out result)) return result;
             return _input.GetAxisRaw(name);
         }
 
         public bool GetButton(string name)
         {
-            if (UseAutomation) return _button[name];
+            bool result;
+            if (UseAutomation && _button.TryGetValue(name, out result)) return result;
             return _input.GetButton(name);
         }
 
         public bool GetButtonDown(string name)
         {
-            if (UseAutomation) return _buttonDown[name];
+            bool result;
+            if (UseAutomation && _buttonDown.TryGetValue(name, out result)) return result;
             return _input.GetButtonDown(name);
         }
 
         public bool GetButtonUp(string name)
         {
-            if (UseAutomation) return _buttonUp[name];
+            bool result;
+            if (UseAutomation && _buttonUp.TryGetValue(name, out result)) return result;
             return _input.GetButtonUp(name);
         }
 
@@ -327,9 +335,10 @@ namespace Uniject.Impl
 
         public bool GetKeyDown(string name)
         {
-            if (UseAutomation)
+            bool result;
+            if (UseAutomation && _keyDown.TryGetValue(name, out result))
             {
-                return _keyDown[name];
+                return result;
             }
             return _input.GetKeyDown(name);
         }
@@ -368,16 +377,15 @@ namespace Uniject.Impl
 
         public bool GetMouseButtonDown(int button)
         {
-            // Down reports the held state, not a transition, so it stays true every frame until
-            // the button is released.
-            if (UseAutomation) return _mouseButton[button];
+            // Down reports a transition: it is true only in the frame a scripted press is first read.
+            if (UseAutomation) return ReadMouseEdge(_pendingMouseDown, _mouseDownFrame, button);
             return _input.GetMouseButtonDown(button);
         }
 
         public bool GetMouseButtonUp(int button)
         {
-            // Up is the inverse of held, so every button that is not held reads as just released.
-            if (UseAutomation) return !_mouseButton[button];
+            // Up is true only in the frame a scripted release is first read.
+            if (UseAutomation) return ReadMouseEdge(_pendingMouseUp, _mouseUpFrame, button);
             return _input.GetMouseButtonUp(button);
         }
 
@@ -464,8 +472,18 @@ namespace Uniject.Impl
             if (!UseAutomation) UseAutomation = true;
         }
 
+        private bool ReadMouseEdge(HashSet<int> pending, Dictionary<int, int> frames, int button)
+        {
+            if (pending.Remove(button)) frames[button] = UnityEngine.Time.frameCount;
+            int frame;
+            return frames.TryGetValue(button, out frame) && frame == UnityEngine.Time.frameCount;
+        }
+
         private void SetMouseButton(int button, bool value)
         {
+            bool previous;
+            _mouseButton.TryGetValue(button, out previous);
+            if (previous != value) (value ? _pendingMouseDown : _pendingMouseUp).Add(button);
             _mouseButton[button] = value;
             if (!UseAutomation) UseAutomation = true;
         }
