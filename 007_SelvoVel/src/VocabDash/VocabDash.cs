@@ -414,7 +414,8 @@ namespace SelvoVel.VocabDash {
                             g.Pressed += PressedButton;
                         }
                     }
-                    CheckBox.Pressed += (sender, args) => StateManager.GoToState(CheckState);
+                    CheckBox.Pressed -= CheckBoxPressed;
+                    CheckBox.Pressed += CheckBoxPressed;
                     PlayAnotherQuestionInstructionAudio();
                     EnableUserInput(15000);
                 }
@@ -1235,7 +1236,7 @@ namespace SelvoVel.VocabDash {
                     if(theChangeX < 0) {	//left
                         dirPressed = KeyCode.LeftArrow;
                     }
-                    else {	//right
+                    else if(theChangeX > 0) {	//right
                         dirPressed = KeyCode.RightArrow;
                     }
                 }
@@ -1304,6 +1305,10 @@ namespace SelvoVel.VocabDash {
 
         protected virtual void PressedRightAfterWrongs(object sender, PressEventArgs e) {
             StateManager.GoToState(CheckState, 2);
+        }
+
+        private void CheckBoxPressed(object sender, PressEventArgs e) {
+            StateManager.GoToState(CheckState);
         }
 
         private void PlaceArrows() {
