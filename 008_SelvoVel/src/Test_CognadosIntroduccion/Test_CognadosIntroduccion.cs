@@ -592,6 +592,8 @@ namespace SelvoVel.Test_CognadosIntroduccion
                             if (!_clickedOnAllWordsAtEnd)
                             {
                                 _clickedOnAllWordsAtEnd = ClickOnAllWordsAtEnd();
+                                if (_clickedOnAllWordsAtEnd)
+                                    _automation.State = 0;
                             }
                             else
                             {
