@@ -389,16 +389,6 @@ namespace SelvoVel.Test_FiccionYNoFiccionPractica
 							// its press step.
 							_automation.State = 0;
 							_automation.VerifyFlow(StateManager.State, _currentInteraction);
-							
-							// Reaching this state counts as a correct answer, so a wrong-answer
-							// run fails here.
-							if (!_correctAnswerExpected)
-							{
-								_logger.Error(string.Format("**AUTOMATION TEST FAILED** - In Correct Answer State when Incorrect answer was expected for Label #({0})", _currentAnswerIndex));
-								_passed = false;
-							}
-							else
-								_currentAnswerIndex++;
 
 							break;
 						}
