@@ -532,6 +532,7 @@ namespace SelvoVel.Test_VocabularioDeLecturaPractica
                 if (Application.IsTouchScreen)
                 {
                     SwipePlayer((int)MoveDirection.Left);
+                    _playerInPosition = false;
                 }
                 else
                 {
@@ -543,6 +544,7 @@ namespace SelvoVel.Test_VocabularioDeLecturaPractica
                 if (Application.IsTouchScreen)
                 {
                     SwipePlayer((int)MoveDirection.Right);
+                    _playerInPosition = false;
                 }
                 else
                 {
