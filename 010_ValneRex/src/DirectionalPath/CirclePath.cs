@@ -58,7 +58,7 @@ namespace ValneRex.DirectionalPath
             
             // Projects the position radially onto the circle. At the exact centre radDist is zero,
             // so the division yields NaN.
-            var closestPoint = new Vector3(_centerX + ((deltaX / radDist) * _radius), _centerY + ((deltaY / radDist) * _radius));
+            var closestPoint = new Vector3(_centerX + ((deltaX / radDist) * Mathf.Abs(_radius)), _centerY + ((deltaY / radDist) * Mathf.Abs(_radius)));
 
             return Vector3.Distance(currentPosition, closestPoint);
         }
