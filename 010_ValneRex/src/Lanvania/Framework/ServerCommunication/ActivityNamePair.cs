@@ -41,7 +41,7 @@ namespace Lanvania.Framework.ServerCommunication
         {
             if (obj == null) return false;
             if (obj as ActivityNamePair == null) return false;
-            return this.GetHashCode() == obj.GetHashCode();
+            return this.CompareTo(obj) == 0;
         }
     }
 }
