@@ -36,7 +36,7 @@ namespace ValneRex.WireEntities.SupportedActivities
         }
 
         /// <summary>
-        /// Equal whenever hashes match, even if fields differ.
+        /// Equal when activity, description and data set numbers all match.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -46,7 +46,14 @@ namespace ValneRex.WireEntities.SupportedActivities
             if ((obj as SupportedActivity) == null)
                 return false;
 
-            return GetHashCode() == obj.GetHashCode();
+            var other = (SupportedActivity)obj;
+            if (Activity != other.Activity || ActivityDescription != other.ActivityDescription)
+                return false;
+
+            if (SupportedDataSetNums == null || other.SupportedDataSetNums == null)
+                return SupportedDataSetNums == other.SupportedDataSetNums;
+
+            return System.Linq.Enumerable.SequenceEqual(SupportedDataSetNums, other.SupportedDataSetNums);
         }
     }
 }
