@@ -93,7 +93,7 @@ namespace Assets.Plugins.Uniject.Implementation
 
                     if (!restResponse.IsSuccess)
                     {
-                        _lastError = restResponse.ErrorDetails;
+                        _lastError = string.IsNullOrEmpty(restResponse.ErrorDetails) ? responseCode.ToString() : restResponse.ErrorDetails;
                     }
                 }
             }            
