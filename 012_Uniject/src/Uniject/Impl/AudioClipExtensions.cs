@@ -19,8 +19,8 @@ namespace Uniject.Impl
             // Clips with a frequency of 0 or 1 produce an empty array instead of a WAV.
             if (clip.Frequency > 1)
             {
-                // Sample data is written first and the header then overwrites the start of the
-                // stream.
+                // Space for the header is reserved before the sample data and filled in
+                // afterwards.
                 using (var writer = ConvertToMemoryStream(clip))
                 {
                     WriteHeader(writer, clip);
@@ -34,7 +34,7 @@ namespace Uniject.Impl
         /// Converts only the audio data to a MemoryStream
         /// </summary>
         /// <returns>
-        /// A MemoryStream instance containing only the audio data.
+        /// A MemoryStream instance with space reserved for the header, followed by the audio data.
         /// </returns>
         /// <param name='clip'>
         /// the clip containing the audio
@@ -60,6 +60,7 @@ namespace Uniject.Impl
             // Write the audio clip data to a MemoryStream and returns 
             // the MemoryStream
             var stream = new MemoryStream();
+            stream.Write(new byte[HEADER_SIZE], 0, HEADER_SIZE);
             stream.Write(bytes, 0, bytes.Length);
             return stream;
         }
@@ -129,7 +130,7 @@ namespace Uniject.Impl
             stream.Write(data, 0, 4);
 
             // Subchunk2Size
-            var subChunk2 = BitConverter.GetBytes(samples * channels * 2 - HEADER_SIZE);
+            var subChunk2 = BitConverter.GetBytes(samples * channels * 2);
             stream.Write(subChunk2, 0, 4);
         }
 
@@ -188,8 +189,8 @@ namespace Uniject.Impl
                 samples.Add(0);
             }
 
-            // The sample count passed here is the total across channels, not per channel.
-            UnityEngine.AudioClip result = UnityEngine.AudioClip.Create("TempClip", samples.Count, channels, hz, stream);
+            // The sample count passed here is per channel.
+            UnityEngine.AudioClip result = UnityEngine.AudioClip.Create("TempClip", samples.Count / channels, channels, hz, stream);
 
             result.SetData(samples.ToArray(), 0);
 
@@ -199,8 +200,8 @@ namespace Uniject.Impl
         public static IAudioClip ConvertToAUnityAudioClip(this IAudioClip audioClip)
         {
             var data = audioClip.GetData();
-            // data.Length includes all channels but is passed as the per-channel sample count.
-            var unityAudioClip = UnityEngine.AudioClip.Create("TempClip", data.Length,
+            // data.Length includes all channels, so it is divided to get the per-channel sample count.
+            var unityAudioClip = UnityEngine.AudioClip.Create("TempClip", data.Length / audioClip.Channels,
                 audioClip.Channels, audioClip.Frequency, false);
             unityAudioClip.SetData(data, 0);
             return new UnityAudioClip(unityAudioClip, false);
