@@ -63,9 +63,9 @@ namespace Uniject.Impl
         {
             var shorts = SampleConverter.Convert(bytes);
             var convertedSamples = SampleConverter.Convert(shorts);
-            // The length given is the total sample count across all channels, as read from the
-            // converted array.
-            var clip = AudioClip.Create("AudioClip", convertedSamples.Length, channels, frequency, false);
+            // The length given is the per-channel sample count, derived from the converted array's
+            // total sample count.
+            var clip = AudioClip.Create("AudioClip", convertedSamples.Length / channels, channels, frequency, false);
 
             clip.SetData(convertedSamples, 0);
 
