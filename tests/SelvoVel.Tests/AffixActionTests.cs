@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using ValneRex.Sprites;
@@ -46,6 +47,27 @@ namespace SelvoVel.Tests
                     .First(t => t.GetText() == (string)Get(flashed, "CorrectEntry"));
                 Assert.True(correct.IsEnabled);
                 Assert.False(correct.IsGrayed);
+            }
+        }
+
+        /// <summary>
+        /// At the reward's end the replay button is shown for the child to press (Test_AffixAction
+        /// presses it on the reward page; it never took the press).
+        /// </summary>
+        [Fact]
+        public void TheRewardsReplayButtonCanBePressed()
+        {
+            using (var activity = _host.Start("AffixAction"))
+            {
+                _host.RunUntil(() => activity.StateManager.State == 2 && activity.StateManager.Interaction >= 3);
+                var type = typeof(AffixAction.AffixAction);
+                // Six words solved with no move chosen (0): the show is the two bows.
+                ((List<int>)type.GetField("_chosenActionNumbers", Private).GetValue(activity)).AddRange(new int[6]);
+
+                activity.StateManager.GoToState(9);
+                _host.RunUntil(() => activity.StateManager.State == 9 && activity.StateManager.Interaction > 8);
+
+                Assert.True(((IGraphic)type.GetProperty("ReplyButton", Private).GetValue(activity)).IsClickable);
             }
         }
 
