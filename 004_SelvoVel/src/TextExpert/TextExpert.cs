@@ -83,7 +83,6 @@ namespace SelvoVel.TextExpert
     private bool _initialInstructionHeard;
     private bool _glossaryHeard;
     private bool _pageEventsSetUp;
-    private bool _glossaryEventsSetUp;
     private AudioSequence _instruct11;
     private IAudio _instruct11a;
     private IAudio _instruct11b;
@@ -216,6 +215,17 @@ namespace SelvoVel.TextExpert
         case 4:
           _book.BuildAllPages();
           _book.GlossaryTab.DisablePressEvents();
+          _book.Glossary.GlossaryDefinitionPressBegan += (s, e) =>
+          {
+            var visText = s as IText;
+            visText.Highlight();
+            _book.Glossary.PlayGlossaryAndDefinition(visText);
+          };
+          _book.Glossary.GlossaryDefinitionPressEnded += (sender, args) =>
+          {
+            var visibleText = sender as IText;
+            visibleText.Unhighlight();
+          };
           BuildReverseLookupDictionary();
           break;
         case 5:
@@ -846,21 +856,6 @@ namespace SelvoVel.TextExpert
         case 1:
           _book.TurnTo(ContentType.Glossary);
           SetupBackArrow();
-          if (!_glossaryEventsSetUp)
-          {
-            _book.Glossary.GlossaryDefinitionPressBegan += (s, e) =>
-            {
-              var visText = s as IText;
-              visText.Highlight();
-              _book.Glossary.PlayGlossaryAndDefinition(visText);
-            };
-            _book.Glossary.GlossaryDefinitionPressEnded += (sender, args) =>
-            {
-              var visibleText = sender as IText;
-              visibleText.Unhighlight();
-            };
-            _glossaryEventsSetUp = true;
-          }
           _book.Glossary.Enable();
           StateManager.WaitFor(AudioManager.PlayInstruction(_instruct11));
           AudioManager.SetLastInstruction(_clickHere);

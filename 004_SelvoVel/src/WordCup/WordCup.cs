@@ -662,9 +662,8 @@ namespace SelvoVel.WordCup
 					break;
 					
 				case 5:
-					var redoSentence = _currentQuestion.RedoSentenceWithBlank ?? _currentQuestion.SentenceWithBlank;
-					redoSentence.Opacity = 0;
-					redoSentence.Location = SENTENCEPOINT;
+					_currentQuestion.RedoSentence.Opacity = 0;
+					_currentQuestion.RedoSentence.Location = SENTENCEPOINT;
 					_currentQuestion.FadeInSentence(FADE_TIME);
 					break;
 					

@@ -26,6 +26,14 @@ namespace SelvoVel.WordCup
         public IText RedoSentenceWithBlank { get; set; }
 
         /// <summary>
+        /// The sentence of a retry: the redo sentence, or the first one when the data gives none.
+        /// </summary>
+        public IText RedoSentence
+        {
+            get { return RedoSentenceWithBlank ?? SentenceWithBlank; }
+        }
+
+        /// <summary>
         /// Blanks are sized to this word, so every blank becomes 12 underscores whatever the target
         /// is.
         /// </summary>
@@ -82,10 +90,9 @@ namespace SelvoVel.WordCup
             List<WaitEvent> waitList = new List<WaitEvent>();
             if (AnsweredIncorrectly)
             {
-                var redoSentence = RedoSentenceWithBlank ?? SentenceWithBlank;
-                redoSentence.Visible = false;
-                redoSentence.Location = sentencePoint;
-                FormatText(redoSentence);
+                RedoSentence.Visible = false;
+                RedoSentence.Location = sentencePoint;
+                FormatText(RedoSentence);
             }
             else
             {
@@ -113,7 +120,7 @@ namespace SelvoVel.WordCup
         {
             if (AnsweredIncorrectly)
             {
-                return (RedoSentenceWithBlank ?? SentenceWithBlank).GetText();
+                return RedoSentence.GetText();
             }
             return SentenceWithBlank.GetText();
         }
@@ -231,7 +238,7 @@ namespace SelvoVel.WordCup
 
         public Rect GetBlankRect()
         {
-            var sentence = AnsweredIncorrectly ? (RedoSentenceWithBlank ?? SentenceWithBlank) : SentenceWithBlank;
+            var sentence = AnsweredIncorrectly ? RedoSentence : SentenceWithBlank;
             // The rect is measured once per Setup and then reused. A zero width or height means it
             // has not been measured yet.
             if (_blankRect.Height == 0 || _blankRect.Width == 0)
@@ -254,7 +261,7 @@ namespace SelvoVel.WordCup
 
         public Rect GetSentenceRect()
         {
-            var sentence = AnsweredIncorrectly ? (RedoSentenceWithBlank ?? SentenceWithBlank) : SentenceWithBlank;
+            var sentence = AnsweredIncorrectly ? RedoSentence : SentenceWithBlank;
             Rect sentenceRect = new Rect();
             var text = sentence.GetText();
             var firstCharacterLocation = sentence.ConvertPositionToLocation(0);
@@ -282,7 +289,7 @@ namespace SelvoVel.WordCup
             }
             if(AnsweredIncorrectly)
             {
-                (RedoSentenceWithBlank ?? SentenceWithBlank).Visible = true;
+                RedoSentence.Visible = true;
             }
             else
             {
@@ -359,7 +366,7 @@ namespace SelvoVel.WordCup
             List<WaitEvent> waitList = new List<WaitEvent>();
             if(AnsweredIncorrectly)
             {
-                waitList.Add((RedoSentenceWithBlank ?? SentenceWithBlank).FadeIn(miliseconds));
+                waitList.Add(RedoSentence.FadeIn(miliseconds));
             }
             else
             {

@@ -299,37 +299,7 @@ namespace SelvoVel.Test_SyllableCount
                         }
                         if (_automation.TestMode == TestModes.DataDrivenTest)
                         {
-                            if (_automation.GetAnswer(_questionNum.ToString()))
-                            {
-                                if (_numberTimesClickButton < _numCorrectClicks)
-                                {
-                                    this.ClickButton(_numberTimesClickButton);
-                                }
-                                else
-                                {
-                                    this.ClickSubmit();
-                                }
-                            }
-                            else
-                            {
-                                if (_numberTimesClickButton < _numInCorrectClicks)
-                                {
-                                    this.ClickButton(_numberTimesClickButton);
-                                }
-                                else
-                                {
-                                    this.ClickSubmit();
-                                }
-
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 60)))
-                                    _automation.Flow.Add(string.Format("{0}.0", 60), false);
-
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 70)))
-                                    _automation.Flow.Add(string.Format("{0}.0", 70), false);
-
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 80)))
-                                    _automation.Flow.Add(string.Format("{0}.0", 80), false);
-                            }
+                            ClickDataDrivenAnswer();
                         }
                         break;
                     default:
@@ -411,42 +381,9 @@ namespace SelvoVel.Test_SyllableCount
                             }
 
                         }
-                        // A key of false for this question makes a miss expected. The incorrect
-                        // screens 60, 70 and 80 are then added to the flow to be verified, and
-                        // ContainsKey keeps a later miss from adding the same keys twice.
                         if(_automation.TestMode == TestModes.DataDrivenTest)
                         {
-                            if(_automation.GetAnswer(_questionNum.ToString()))
-                            {
-                                if (_numberTimesClickButton < _numCorrectClicks)
-                                {
-                                    this.ClickButton(_numberTimesClickButton);
-                                }
-                                else
-                                {
-                                    this.ClickSubmit();
-                                }
-                            }
-                            else
-                            {
-                                if (_numberTimesClickButton < _numInCorrectClicks)
-                                {
-                                    this.ClickButton(_numberTimesClickButton);
-                                }
-                                else
-                                {
-                                    this.ClickSubmit();
-                                }
-
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 60)))
-                                    _automation.Flow.Add(string.Format("{0}.0", 60), false);
-
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 70)))
-                                    _automation.Flow.Add(string.Format("{0}.0", 70), false);
-
-                                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 80)))
-                                    _automation.Flow.Add(string.Format("{0}.0", 80), false);
-                            }
+                            ClickDataDrivenAnswer();
                         }
                         break;
                     default:
@@ -871,6 +808,46 @@ namespace SelvoVel.Test_SyllableCount
         #endregion
 
         #region methods
+
+        /// <summary>
+        /// A key of false for this question makes a miss expected. The incorrect
+        /// screens 60, 70 and 80 are then added to the flow to be verified, and
+        /// ContainsKey keeps a later miss from adding the same keys twice.
+        /// </summary>
+        private void ClickDataDrivenAnswer()
+        {
+            if(_automation.GetAnswer(_questionNum.ToString()))
+            {
+                if (_numberTimesClickButton < _numCorrectClicks)
+                {
+                    this.ClickButton(_numberTimesClickButton);
+                }
+                else
+                {
+                    this.ClickSubmit();
+                }
+            }
+            else
+            {
+                if (_numberTimesClickButton < _numInCorrectClicks)
+                {
+                    this.ClickButton(_numberTimesClickButton);
+                }
+                else
+                {
+                    this.ClickSubmit();
+                }
+
+                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 60)))
+                    _automation.Flow.Add(string.Format("{0}.0", 60), false);
+
+                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 70)))
+                    _automation.Flow.Add(string.Format("{0}.0", 70), false);
+
+                if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 80)))
+                    _automation.Flow.Add(string.Format("{0}.0", 80), false);
+            }
+        }
 
         /// <summary>
         /// Presses and releases a syllable button over two calls. If the controller is still
