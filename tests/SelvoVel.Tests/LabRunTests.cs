@@ -29,15 +29,15 @@ namespace SelvoVel.Tests
         private IAutomation _automation;
 
         [Theory]
-        // The activities built with the start (issue 7). BuildAMonster's and LetterShapesAndSounds'
+        // The activities built with the start. BuildAMonster's and LetterShapesAndSounds'
         // datasets count from 1.
         [InlineData("Test_EndOfProduct", 0)]
         [InlineData("Test_CongratulationsScreen", 0)]
         [InlineData("Test_BuildAMonster", 1)]
         [InlineData("Test_LetterShapesAndSounds", 1)]
-        // Issue 11: the English activities St-Y.
+        // The English activities St-Y.
         [InlineData("Test_SyllableFun", 0)]
-        // Issue 8: the English activities A-I whose tests pass in Default mode. AnimatedEverydayWords'
+        // The English activities A-I whose tests pass in Default mode. AnimatedEverydayWords'
         // data sets count from 1, CreateAComic's are 3, 6, 9, ...
         [InlineData("Test_AlphabetAction", 0)]
         [InlineData("Test_AnimatedEverydayWords", 1)]
@@ -45,17 +45,17 @@ namespace SelvoVel.Tests
         [InlineData("Test_BouncyBlends", 0)]
         [InlineData("Test_CreateAComic", 3)]
         [InlineData("Test_DiscoverSimilarSounds", 0)]
-        // Issue 12: the Spanish activities A (the quickest; the others that pass are run by the lab command).
+        // The Spanish activities A (the quickest; the others that pass are run by the lab command).
         [InlineData("Test_AConjugarIntroduccion", 0)]
         [InlineData("Test_ALeer", 0)]
         [InlineData("Test_FiccionYNoFiccionIntroduccion", 0)]
-        // Issue 13: the Spanish activities B whose test passes in Default mode well within a minute
+        // The Spanish activities B whose test passes in Default mode well within a minute
         // (the others' tests act only in the modes their [AutomationMode] attributes name).
         [InlineData("Test_MapaDelCuentoIntroduccion", 0)]
         [InlineData("Test_NotitasEducativas", 0)]
-        // Issue 9: the English activities I-N whose tests pass in Default mode well within a minute.
+        // The English activities I-N whose tests pass in Default mode well within a minute.
         [InlineData("Test_JazzChants", 0)]
-        // Issue 10: the English activities N-Sp whose tests pass in well under a minute.
+        // The English activities N-Sp whose tests pass in well under a minute.
         [InlineData("Test_CompoundBreakdown", 0)]
         [InlineData("Test_ProveThePoint", 0)]
         public void TheActivityPassesItsTestInDefaultMode(string test, int dataset)
