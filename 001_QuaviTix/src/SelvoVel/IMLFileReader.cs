@@ -148,7 +148,7 @@ namespace SelvoVel
                 CompressionType assetType = (CompressionType)binaryReader.ReadByte();
                 // This is a length-prefixed string, as written by BinaryWriter.Write(string).
                 string name = binaryReader.ReadString();
-                string mediaType = null;
+                string mediaSkill = null;
 
                 // Only version 4 has skill, width and height. Older versions leave them null.
                 if (version == 4)
@@ -156,7 +156,7 @@ namespace SelvoVel
                     var skill = binaryReader.ReadString();
                     if (!string.IsNullOrEmpty(skill))
                     {
-                        mediaType = skill;
+                        mediaSkill = skill;
                     }
                 }
 
@@ -184,16 +184,16 @@ namespace SelvoVel
 
                 // The 16 raw bytes become 32 lowercase hex characters, e.g. bytes 0A 1B give
                 // "0a1b".
-                byte[] Md5 = binaryReader.ReadBytes(16);
-                string MD5 = BitConverter.ToString(Md5).Replace("-", "").ToLowerInvariant();
+                byte[] md5Bytes = binaryReader.ReadBytes(16);
+                string md5 = BitConverter.ToString(md5Bytes).Replace("-", "").ToLowerInvariant();
 
                 Language? language = null;
                 // 0 means not language-specific. Any other byte is cast to Language without a
                 // range check.
-                var foo = binaryReader.ReadByte();
-                if (foo != 0)
+                var languageByte = binaryReader.ReadByte();
+                if (languageByte != 0)
                 {
-                    language = (Language)foo;
+                    language = (Language)languageByte;
                 }
 
                 // Version 1 records have no size field, so FileSize is 0.
@@ -231,13 +231,13 @@ namespace SelvoVel
                         CompressionType = assetType,
                         DataSet = dataset,
                         Language = language,
-                        MD5 = MD5,
+                        MD5 = md5,
                         MediaName = name,
                         Priority = priority,
                         FileSize = fileSize,
                         Width = mediaWidth,
                         Height = mediaHeight,
-                        Skill = mediaType,
+                        Skill = mediaSkill,
                     });
                 }
             }

@@ -19,7 +19,7 @@ namespace Lanvania.BuildTools
 
             while (binaryReader.BaseStream.Position < binaryReader.BaseStream.Length)
             {
-                byte[] Md5 = binaryReader.ReadBytes(16);
+                byte[] md5Bytes = binaryReader.ReadBytes(16);
 
                 byte compressionType = binaryReader.ReadByte();
 
@@ -27,7 +27,7 @@ namespace Lanvania.BuildTools
 
                 results.Add(new ImlEntry()
                 {
-                    MD5 = BitConverter.ToString(Md5).Replace("-", "").ToLowerInvariant(),
+                    MD5 = BitConverter.ToString(md5Bytes).Replace("-", "").ToLowerInvariant(),
                     CompressionType = (CompressionType)compressionType,
                     Language = (langCode != 0) ? (Language)langCode : (Language?)null
                 });
