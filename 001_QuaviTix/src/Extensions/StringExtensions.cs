@@ -317,9 +317,9 @@ namespace QuaviTix.Extensions {
 				}
 			}
 
-			string flanBlogWithHttpFormat = "http://" + str;
-			if (Uri.IsWellFormedUriString(flanBlogWithHttpFormat, UriKind.Absolute)) {
-				return new Uri(flanBlogWithHttpFormat);
+			string urlWithHttp = "http://" + str;
+			if (Uri.IsWellFormedUriString(urlWithHttp, UriKind.Absolute)) {
+				return new Uri(urlWithHttp);
 			}
 
 			return null;
