@@ -145,7 +145,7 @@ namespace QuaviTix.Settings
 			return serializedValue;
 		}
 
-		public static object Deserialize(Type targetType, ObjectValue serializedData, IPreLogger _log = null)
+		public static object Deserialize(Type targetType, ObjectValue serializedData, IPreLogger log = null)
 		{
 			// Accepts either an exact full-name match or a match on the last dot-separated segment
 			// alone, so data written as "A.B.Config" still loads into any type named Config in
@@ -156,7 +156,7 @@ namespace QuaviTix.Settings
 			}
 
 			var deserializedValue = Activator.CreateInstance(targetType);
-			PopulateObject(targetType, deserializedValue, serializedData, _log);
+			PopulateObject(targetType, deserializedValue, serializedData, log);
 
 			return deserializedValue;
 		}
@@ -401,13 +401,13 @@ namespace QuaviTix.Settings
 
 		private static MemberAccessor GetMember(Type targetType, PropertyValue property, IPreLogger log)
 		{
-			var md = targetType.GetProperty(property.PropertyName);
-			if (md != null)
-				return new PropertyAccessor(md);
+			var propertyInfo = targetType.GetProperty(property.PropertyName);
+			if (propertyInfo != null)
+				return new PropertyAccessor(propertyInfo);
 
-			var fd = targetType.GetField(property.PropertyName);
-			if (fd != null)
-				return new FieldAccessor(fd);
+			var fieldInfo = targetType.GetField(property.PropertyName);
+			if (fieldInfo != null)
+				return new FieldAccessor(fieldInfo);
 
 			if (log != null)
 			{
