@@ -49,9 +49,7 @@ namespace QuaviTix
                 throw new ArgumentException(string.Format("Invalid media path: '{0}'.  Multiple md5s found.", path));
             }
 
-            var md5 = m[0].Groups["md5"].Value;
-
-            return md5;
+            return m[0].Groups["md5"].Value;
         }
 
         /// <summary>

@@ -361,11 +361,10 @@ namespace QuaviTix.Settings
 			switch (listType.StoredType.Classification)
 			{
 				case TypeClassification.Simple:
-					foreach (var i in collection)
+					foreach (var itemToSerialize in collection)
 					{
 						// Simple items are stored with ToString, so each item is read back through
 						// GetSimpleValue using the list's shared element type.
-						var itemToSerialize = i;
 						result.Values.Add(new SimpleValue
 						{
 							Type = listType.StoredType as SimpleType,
@@ -374,9 +373,8 @@ namespace QuaviTix.Settings
 					}
 					break;
 				case TypeClassification.Object:
-					foreach (var i in collection)
+					foreach (var itemToSerialize in collection)
 					{
-						object itemToSerialize = i;
 						// Object items go through the public Serialize, so each element's runtime
 						// type must carry SettingAttribute or this throws ArgumentException.
 						result.Values.Add(Serialize(itemToSerialize));

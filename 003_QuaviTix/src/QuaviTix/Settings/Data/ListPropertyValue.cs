@@ -60,7 +60,7 @@ namespace QuaviTix.Settings.Data
         /// </summary>
         public override PropertyValue Copy()
         {
-            var newList = new ListPropertyValue()
+            return new ListPropertyValue()
                 {
                     Behavior = Behavior,
                     Debug = Debug,
@@ -69,7 +69,6 @@ namespace QuaviTix.Settings.Data
                     Type = Type.CopyListType(),
                     Values = Values.Select(x=>x.Copy()).ToList()
                 };
-            return newList;
         }
     }
 }

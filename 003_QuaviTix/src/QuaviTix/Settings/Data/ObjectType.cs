@@ -23,12 +23,11 @@ namespace QuaviTix.Settings.Data
         /// </summary>
         public override Value CreateValueInstance()
         {
-            var newValue = new ObjectValue()
+            return new ObjectValue()
                 {
                     Type = this,
                     PropertyValues = Properties.Select(prop => prop.CreateValueInstance()).ToList()
                 };
-            return newValue;
         }
 
         public override SettingType Copy()
@@ -38,7 +37,7 @@ namespace QuaviTix.Settings.Data
 
         public ObjectType CopyObjectType()
         {
-            var newObj = new ObjectType()
+            return new ObjectType()
             {
                 AssemblyName = AssemblyName,
                 Classification = Classification,
@@ -47,7 +46,6 @@ namespace QuaviTix.Settings.Data
                 ValidValues = ValidValues == null ? ValidValues : new List<string>(ValidValues),
                 Properties = Properties.Select(x => x.Copy()).ToList()
             };
-            return newObj;
         }
     }
 }

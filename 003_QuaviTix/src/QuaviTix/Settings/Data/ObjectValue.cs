@@ -63,14 +63,13 @@ namespace QuaviTix.Settings.Data
         /// </summary>
         public ObjectValue CopyObjectValue()
         {
-            var newValue = new ObjectValue()
+            return new ObjectValue()
             {                                
                 Type = Type.CopyObjectType(),
                 PropertyValues = PropertyValues.Select(prop => prop.Copy()).ToList(),
                 Version = Version,
                 Description = Description
             };
-            return newValue;
         }
 
         static readonly Type[] _knownTypes = new[] 

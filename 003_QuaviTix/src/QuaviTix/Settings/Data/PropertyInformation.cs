@@ -73,14 +73,13 @@ namespace QuaviTix.Settings.Data
         /// </summary>
         public PropertyInformation Copy()
         {
-            var propInfo = new PropertyInformation()
+            return new PropertyInformation()
             {
                 Description = Description,
                 PropertyName = PropertyName,
                 PropertyType = PropertyType.Copy(),
                 Validators = Validators.Select(x => x.Copy()).ToList()
             };
-            return propInfo;
         }
     }
 }

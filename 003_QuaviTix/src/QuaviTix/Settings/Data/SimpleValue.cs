@@ -38,12 +38,11 @@ namespace QuaviTix.Settings.Data
         /// </summary>
         public SimpleValue CopySimpleValue()
         {
-            var newValue = new SimpleValue()
+            return new SimpleValue()
             {
                 Value = this.Value,
                 Type = this.Type.CopySimpleType()
             };
-            return newValue;
         }
     }
 }
