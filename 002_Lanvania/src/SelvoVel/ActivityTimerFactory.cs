@@ -22,8 +22,7 @@ namespace SelvoVel
 
         public IActivityTimer Create()
         {
-            var timer = new ActivityTimer(_dateTime, _stateManager, _pauseManager);
-            return timer;
+            return new ActivityTimer(_dateTime, _stateManager, _pauseManager);
         }
 
         /// <summary>
@@ -32,8 +31,7 @@ namespace SelvoVel
         /// </summary>
         public IActivityTimer Create(int interval, ActivityTimerEventHandler activityTimerEventHandler, bool repeats = false)
         {
-            var timer = new ActivityTimer(_dateTime, _stateManager, interval, activityTimerEventHandler, repeats, _pauseManager);
-            return timer;
+            return new ActivityTimer(_dateTime, _stateManager, interval, activityTimerEventHandler, repeats, _pauseManager);
         }
     }
 }

@@ -37,8 +37,7 @@ namespace SelvoVel
         {
             // Serialized without _settings, so enums are written as numbers and nulls are kept,
             // unlike GetJson.
-            var text = JsonConvert.SerializeObject(obj);
-            return text;
+            return JsonConvert.SerializeObject(obj);
         }
 
         public void LoadJson(string json)
@@ -57,9 +56,7 @@ namespace SelvoVel
             // from a type mismatch still reaches the caller.
             try
             {
-                var objects = JsonConvert.DeserializeObject<T>(json, _settings);
-
-                return objects;
+                return JsonConvert.DeserializeObject<T>(json, _settings);
             }
             catch (JsonReaderException ex)
             {

@@ -18,7 +18,7 @@ namespace SelvoVel
 
         public MoveTween CreateMoveTween(ISpriteController spriteController, Action<object> updateCallback, string name, double startPosition, double endPosition, float time, bool isLocal, bool ignoreZ, EaseType easeType)
         {
-            var moveTween = new MoveTween(spriteController, _pauseManager, updateCallback)
+            return new MoveTween(spriteController, _pauseManager, updateCallback)
             {
                 Name = name,
                 StartPosition = startPosition,
@@ -28,8 +28,6 @@ namespace SelvoVel
                 IgnoreZ = ignoreZ,
                 EaseType = easeType
             };
-
-            return moveTween;
         }
 
         /// <summary>
@@ -38,7 +36,7 @@ namespace SelvoVel
         /// </summary>
         public ResizeTween CreateResizeTween(ISpriteController spriteController, Action<object> updateCallback, float time, double startSize, double endSize, EaseType easeType, bool ignoreZ)
         {
-            var resizeTween = new ResizeTween(spriteController, _pauseManager, updateCallback)
+            return new ResizeTween(spriteController, _pauseManager, updateCallback)
             {
                 Time = time,
                 StartSize = startSize,
@@ -46,8 +44,6 @@ namespace SelvoVel
                 EaseType = easeType,
                 IgnoreZ = ignoreZ
             };
-
-            return resizeTween;
         }
 
         /// <summary>
@@ -56,14 +52,13 @@ namespace SelvoVel
         /// </summary>
         public OpacityTween CreateOpacityTween(ISpriteController spriteController, Action<object> updateCallback, string name, float time, double startOpacity, double endOpacity)
         {
-            var tween = new OpacityTween(spriteController, _pauseManager, updateCallback)
+            return new OpacityTween(spriteController, _pauseManager, updateCallback)
             {
                 Name = name,
                 Time = time,
                 StartAlphaValue = startOpacity,
                 EndAlphaValue = endOpacity
             };
-            return tween;
         }
     }
 }

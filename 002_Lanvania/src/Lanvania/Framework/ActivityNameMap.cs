@@ -237,9 +237,7 @@ namespace Lanvania.Framework
             // Returns null when no name matches. Throws InvalidOperationException when two
             // activities share a name, such as two types with the same simple name in different
             // namespaces.
-            var activity = GetBothActivityAndTestActivityDetails().SingleOrDefault(a => a.ActivityName == activityName);
-
-            return activity;
+            return GetBothActivityAndTestActivityDetails().SingleOrDefault(a => a.ActivityName == activityName);
         }
 
         /// <summary>

@@ -102,9 +102,7 @@ namespace Lanvania.Mercury
                 // The timer resets whether or not the roll succeeds, so checks happen at a fixed
                 // pace.
                 _spawnTimer = SpawnWaitTime;
-                var check = UnityEngine.Random.Range(0f, 1f) < 0.65f;
-
-                return check;
+                return UnityEngine.Random.Range(0f, 1f) < 0.65f;
             }
             else
             {

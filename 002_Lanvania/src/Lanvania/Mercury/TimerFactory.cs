@@ -28,8 +28,7 @@ namespace Lanvania.Mercury
                 _timerTicker = go.AddComponent<TimerTicker>();
             }
             
-            var timer = new Timer(_timerTicker, _pauseableManager, action, timeInterval, repeat, pauseable);
-            return timer;
+            return new Timer(_timerTicker, _pauseableManager, action, timeInterval, repeat, pauseable);
         }
     }
 }

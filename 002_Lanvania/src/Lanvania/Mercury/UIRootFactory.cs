@@ -16,9 +16,7 @@ namespace Lanvania.Mercury
 		/// </summary>
 		public GameObject Create()
 		{
-			var uiRoot = Object.Instantiate(_assetLoader.UIRootPrefab);
-      
-			return uiRoot;
+			return Object.Instantiate(_assetLoader.UIRootPrefab);
 		}
 	}
 }

@@ -418,13 +418,11 @@ namespace SelvoVel.PopupWindow
 
         private List<Tuple<object, string>> GetProductModes()
         {
-            var productModes = new List<Tuple<object, string>>
+            return new List<Tuple<object, string>>
             {
                 new Tuple<object, string>(Product.English, Product.English.ToString()),
                 new Tuple<object, string>(Product.Spanish, Product.Spanish.ToString())
             };
-
-            return productModes;
         }
 
         /// <summary>
@@ -466,14 +464,12 @@ namespace SelvoVel.PopupWindow
 
         public static List<Tuple<object, string>> GetLanguageSupportOptions()
         {
-            var options = new List<Tuple<object, string>>
+            return new List<Tuple<object, string>>
             {
                 new Tuple<object, string>(LanguageSupportOptions.Immersion, "Immersion"), 
                 new Tuple<object, string>(LanguageSupportOptions.AutotranslateFade, "Autotranslate Fade"), 
                 new Tuple<object, string>(LanguageSupportOptions.L1Fade, "L1 Fade"), 
             };
-
-            return options;
         }
 
         /// <summary>

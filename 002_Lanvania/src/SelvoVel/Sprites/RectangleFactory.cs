@@ -36,19 +36,17 @@ namespace SelvoVel.Sprites
         /// </summary>
         public IRectangleSprite Create(Common.Rect rect, ISprite parent = null)
         {
-            var rectangle = new RectangleSprite(parent, _rectangleControllerFactory.Create(), LayoutManager, _flashManager, TweenFactory, StateManager)
+            return new RectangleSprite(parent, _rectangleControllerFactory.Create(), LayoutManager, _flashManager, TweenFactory, StateManager)
             {
                 Width = rect.Width,
                 Height = rect.Height,
                 Location = new Point(rect.X, rect.Y)
             };
-            return rectangle;
         }
 
         public IRectangleSprite Create(ISprite parent = null)
         {
-            IRectangleSprite rectangle = new RectangleSprite(parent, _rectangleControllerFactory.Create(), LayoutManager, _flashManager, TweenFactory, StateManager);
-            return rectangle;
+            return new RectangleSprite(parent, _rectangleControllerFactory.Create(), LayoutManager, _flashManager, TweenFactory, StateManager);
         }
 
         /// <summary>
@@ -57,8 +55,7 @@ namespace SelvoVel.Sprites
         /// </summary>
         public IDrawableRectangle CreateDrawable(ISprite parent = null)
         {
-            IDrawableRectangle rectangle = new DrawableRectangle(parent, _rectangleControllerFactory.CreateDrawable(), LayoutManager, TweenFactory, StateManager);
-            return rectangle;
+            return new DrawableRectangle(parent, _rectangleControllerFactory.CreateDrawable(), LayoutManager, TweenFactory, StateManager);
         }
     }
 }

@@ -20,8 +20,7 @@ namespace SelvoVel.Sprites
 
         public ITextArea Create()
         {
-            ITextArea textArea = new TextArea(_textAreaControllerFactory, _rectangleFactory);
-            return textArea;
+            return new TextArea(_textAreaControllerFactory, _rectangleFactory);
         }
     }
 }

@@ -60,8 +60,7 @@ namespace SelvoVel.Sprites
                 text = string.Empty;
             }
 
-            var sprite = new Text(text, parentSprite, _textControllerFactory.Create(), _layoutManager, _blinkManager, _flashManager, _rectangleFactory, TweenFactory, StateManager);
-            return sprite;
+            return new Text(text, parentSprite, _textControllerFactory.Create(), _layoutManager, _blinkManager, _flashManager, _rectangleFactory, TweenFactory, StateManager);
         }
 
         /// <summary>
@@ -69,8 +68,7 @@ namespace SelvoVel.Sprites
         /// </summary>
         public ISeparableText CreateSeparableText(string text, int fontSize)
         {
-            var sprite = new SeparableText(this, text, fontSize);
-            return sprite;
+            return new SeparableText(this, text, fontSize);
         }
     }
 }

@@ -35,8 +35,7 @@ namespace SelvoVel.Sprites
         {
             // The input's name is the enum member name, SpriteType.TextInput.ToString(). Each call
             // gets its own keyboard controller.
-            ITextInput sprite = new TextInput(SpriteType.TextInput.ToString(), parent, KeyboardControllerFactory.Create(), TextFactory, RectangleFactory, LayoutManager, TweenFactory, StateManager);
-            return sprite;
+            return new TextInput(SpriteType.TextInput.ToString(), parent, KeyboardControllerFactory.Create(), TextFactory, RectangleFactory, LayoutManager, TweenFactory, StateManager);
         }
     }
 }

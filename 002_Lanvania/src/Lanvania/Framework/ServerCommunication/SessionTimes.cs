@@ -157,8 +157,7 @@ namespace Lanvania.Framework.ServerCommunication
                 return TimeSpan.Zero;
             }
 
-            var result = _dateTime.Now - _pausedAt;
-            return result;
+            return _dateTime.Now - _pausedAt;
         }
 
         /// <summary>

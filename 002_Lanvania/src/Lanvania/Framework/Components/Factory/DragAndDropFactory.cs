@@ -33,8 +33,7 @@ namespace Lanvania.Framework.Components.Factory
         {
             // dropScales is indexed in step with droppableLocations, so entry i of each list
             // describes the same drop area. Their lengths are not compared here.
-            var dragAndDrop = new Implementation.DragAndDrop(droppableLocations, droppableAreaRadius, dropScales, items, itemContainer, numRows);
-            return dragAndDrop;
+            return new Implementation.DragAndDrop(droppableLocations, droppableAreaRadius, dropScales, items, itemContainer, numRows);
         }
     }
 }

@@ -48,8 +48,7 @@ namespace Lanvania.Framework.Components.Factory
             // The cast is needed because a task of DragToOrder is not a task of IDragToOrder. The
             // lambda captures stringOrderPairs by reference, so changes the caller makes to the
             // list before the lookup completes are seen by the DragToOrder.
-            var dragToOrderTask = MediaSetFactory.LookupMedia(DefaultMediaSet, 1, true).ContinueWith(x => (IDragToOrder) new DragToOrder(GraphicFactory, RectangleFactory, TextFactory, stringOrderPairs, x.Result, location, width, "CorrectMark", "IncorrectMark", fontSize, fontFamily), TaskContinuationOptions.ExecuteSynchronously);
-            return dragToOrderTask;
+            return MediaSetFactory.LookupMedia(DefaultMediaSet, 1, true).ContinueWith(x => (IDragToOrder) new DragToOrder(GraphicFactory, RectangleFactory, TextFactory, stringOrderPairs, x.Result, location, width, "CorrectMark", "IncorrectMark", fontSize, fontFamily), TaskContinuationOptions.ExecuteSynchronously);
         }
 
         /// <summary>

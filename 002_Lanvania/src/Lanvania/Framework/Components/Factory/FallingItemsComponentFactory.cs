@@ -55,14 +55,12 @@ namespace Lanvania.Framework.Components.Factory
         /// </summary>
         public IFallingItemsComponent CreateWithGraphicForeground()
         {
-            FallingItemsComponent fallingItemsComponent = new FallingItemsComponent(
+            return new FallingItemsComponent(
                                                                 this.TimerFactory,
                                                                 this.AnimationFactory,
                                                                 this.RandomFactory,
                                                                 this.GraphicFactory,
                                                                 this.RectFactory);
-
-            return fallingItemsComponent;
         }
 
         /// <summary>
@@ -71,14 +69,12 @@ namespace Lanvania.Framework.Components.Factory
         /// </summary>
         public IFallingItemsComponent CreateWithTextForeground()
         {
-            FallingItemsComponent fallingItemsComponent = new FallingItemsComponent(
+            return new FallingItemsComponent(
                                                                 this.TimerFactory,
                                                                 this.AnimationFactory,
                                                                 this.RandomFactory,
                                                                 this.TextFactory,
                                                                 this.RectFactory);
-
-            return fallingItemsComponent;
         }
 
         /// <summary>
@@ -86,13 +82,11 @@ namespace Lanvania.Framework.Components.Factory
         /// </summary>
         public IFallingItemsComponent CreateWithAnimationForeground()
         {
-            FallingItemsComponent fallingItemsComponent = new FallingItemsComponent(
+            return new FallingItemsComponent(
                                                                 this.TimerFactory,
                                                                 this.AnimationFactory,
                                                                 this.RandomFactory,
                                                                 this.RectFactory);
-
-            return fallingItemsComponent;
         }
 
 		#region Test Factories
@@ -143,14 +137,12 @@ namespace Lanvania.Framework.Components.Factory
             /// </summary>
             public IFallingItemsComponent CreateWithGraphicForeground()
             {
-                FallingItemsComponent fallingItemsComponent = new FallingItemsComponent(
+                return new FallingItemsComponent(
                                                                     this.TimerFactory,
                                                                     this.AnimationFactory,
                                                                     this.RandomFactory,
                                                                     this.GraphicFactory,
                                                                     this.RectFactory);
-
-                return fallingItemsComponent;
             }
 
             /// <summary>
@@ -158,14 +150,12 @@ namespace Lanvania.Framework.Components.Factory
             /// </summary>
             public IFallingItemsComponent CreateWithTextForeground()
             {
-                FallingItemsComponent fallingItemsComponent = new FallingItemsComponent(
+                return new FallingItemsComponent(
                                                                     this.TimerFactory,
                                                                     this.AnimationFactory,
                                                                     this.RandomFactory,
                                                                     this.TextFactory,
                                                                     this.RectFactory);
-
-                return fallingItemsComponent;
             }
 
             /// <summary>
@@ -173,13 +163,11 @@ namespace Lanvania.Framework.Components.Factory
             /// </summary>
             public IFallingItemsComponent CreateWithAnimationForeground()
             {
-                FallingItemsComponent fallingItemsComponent = new FallingItemsComponent(
+                return new FallingItemsComponent(
                                                                     this.TimerFactory,
                                                                     this.AnimationFactory,
                                                                     this.RandomFactory,
                                                                     this.RectFactory);
-
-                return fallingItemsComponent;
             }
         }
         #endregion Test Factories

@@ -77,8 +77,7 @@ namespace Lanvania.Framework.Components.Factory
                 emptyAnswers.Add(string.Empty);
             }
 
-            var para = new ParagraphWithBoxes(_textFactory, _rectangleFactory, _logger, sentenceWithBlanks, correctAnswers, emptyAnswers, fontSize, width, height);
-            return para;
+            return new ParagraphWithBoxes(_textFactory, _rectangleFactory, _logger, sentenceWithBlanks, correctAnswers, emptyAnswers, fontSize, width, height);
         }
     }
 }

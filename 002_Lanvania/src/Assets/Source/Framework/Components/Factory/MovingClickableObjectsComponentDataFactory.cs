@@ -124,7 +124,7 @@ namespace Assets.Source.Framework.Components.Factory
             // negative value makes Convert.ToUInt32 throw OverflowException. AllTargetsAreCorrect
             // is false when absent. attachedSpriteFrequency is matched ignoring case, so "never"
             // gives Never, and an unknown name makes Enum.Parse throw.
-            var componentData = new MovingClickableObjectsComponentData()
+            return new MovingClickableObjectsComponentData()
             {
                 SeedObject = movingClickableObjectSeed,
                 DistributionBehavior = distributionBehavior,
@@ -141,8 +141,6 @@ namespace Assets.Source.Framework.Components.Factory
                 AllTargetsAreCorrect = keyValueResult.ContainsKey("allTargetsAreCorrect") && Convert.ToBoolean(keyValueResult["allTargetsAreCorrect"]),
 	            AttachedSpriteFrequency = keyValueResult.ContainsKey("attachedSpriteFrequency") ? (AttachedSpriteFrequency)(Enum.Parse(typeof(AttachedSpriteFrequency), keyValueResult["attachedSpriteFrequency"].ToString(), true)) : AttachedSpriteFrequency.Never,
             };
-
-            return componentData;
         }
     }
 }

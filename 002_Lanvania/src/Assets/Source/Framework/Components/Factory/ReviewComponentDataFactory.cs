@@ -96,15 +96,13 @@ namespace Assets.Source.Framework.Components.Factory
 				}).Cast<IReviewBlockData>().ToList());
 			}
 
-			var reviewComponentData = new ReviewComponentData
+			return new ReviewComponentData
 			{
 				TextFormattingData = textFormattingData,
 				AdditionalTextFormattingData = additionalTextFormattingData,
 				GeneralReviewBlockData = generalReviewBlockData,
 				ReviewBlocks = reviewBlocks
 			};
-
-			return reviewComponentData;
 		}
 	}
 }

@@ -50,13 +50,11 @@ namespace Assets.Source.Framework.Components.Implementation
         /// </summary>
         public override List<WaitEvent> ScaleTo(double scalar, int milliseconds, EaseType easeType)
         {
-            var animations = new List<WaitEvent>
+            return new List<WaitEvent>
             {
                 Item.ResizeTo(scalar * _defaultScale, milliseconds, easeType, 0, true),
                 Item.MoveTo(InitialElementLocation.Scale(scalar * _defaultScale), milliseconds, easeType, 0)
             };
-
-            return animations;
         }
 
         public override void Dispose()

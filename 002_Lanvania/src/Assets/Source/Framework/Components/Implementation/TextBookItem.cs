@@ -35,13 +35,11 @@ namespace Assets.Source.Framework.Components.Implementation
         /// </summary>
         public override List<WaitEvent> ScaleTo(double scalar, int milliseconds, EaseType easeType)
         {
-            var animations = new List<WaitEvent>
+            return new List<WaitEvent>
             {
                 ((IText)Item).ScaleTo(scalar, milliseconds, easeType),
                 Item.MoveTo(InitialElementLocation.Scale(scalar), milliseconds, easeType, 0)
             };
-
-            return animations;
         }
         public override void Dispose()
         {

@@ -770,8 +770,7 @@ namespace Assets.Source.Framework.Components.Implementation
 
         public DownloadWaitEvent Download()
         {
-            var downloadWaitEvent = new DownloadWaitEvent(this);
-            return downloadWaitEvent;
+            return new DownloadWaitEvent(this);
         }
 
         public IMediaElementLoader MediaElementLoader

@@ -60,7 +60,7 @@ namespace Assets.Source.Framework.Components.Factory.DragAndDropComponent
 
             IDragAndDropOptionData options = CreateOptionsDataItem(_dynamicDataProvider.GetFromJson<DragAndDropOptionPOCO>(jsonObject["optionOptions"].ToString()));
 
-            var component = new DragAndDropComponentData()
+            return new DragAndDropComponentData()
             {
                 TextFormattingData = textFormattingData,
                 AdditionalTextFormattingData = additionalTextFormattingData,
@@ -70,8 +70,6 @@ namespace Assets.Source.Framework.Components.Factory.DragAndDropComponent
                 TargetOptions = targets,
                 OptionOptions = options,
             };
-
-            return component;
         }
 
         /// <summary>
@@ -118,7 +116,7 @@ namespace Assets.Source.Framework.Components.Factory.DragAndDropComponent
         /// <returns>The converted data object.</returns>
         private IDragAndDropOptionData CreateOptionsDataItem(DragAndDropOptionPOCO optionPoco)
         {
-            var option = new DragAndDropOptionData
+            return new DragAndDropOptionData
                             {
                                 ID = optionPoco.ID,
                                 AdditionalText = optionPoco.AdditionalText,
@@ -141,8 +139,6 @@ namespace Assets.Source.Framework.Components.Factory.DragAndDropComponent
                                 LayoutBufferSize = optionPoco.LayoutBufferSize,
                                 CenterInBackgroundSprite = optionPoco.CenterInBackgroundSprite,
                             };
-
-            return option;
         }
 
         /// <summary>
@@ -152,7 +148,7 @@ namespace Assets.Source.Framework.Components.Factory.DragAndDropComponent
         /// <returns>The converted data object.</returns>
         private IDragAndDropTargetData CreateTargetsDataItem(DragAndDropTargetPOCO targetPoco)
         {
-            var target = new DragAndDropTargetData
+            return new DragAndDropTargetData
                             {
                                 ID = targetPoco.ID,
                                 AdditionalText = targetPoco.AdditionalText,
@@ -175,8 +171,6 @@ namespace Assets.Source.Framework.Components.Factory.DragAndDropComponent
                                 CenterInBackgroundSprite = targetPoco.CenterInBackgroundSprite,
                                 DroppedOptionLocation = targetPoco.DroppedOptionLocation
                             };
-
-            return target;
         }
     }
 }

@@ -72,9 +72,7 @@ namespace Assets.Source.Framework.Components.Factory.DragAndDropComponent
         /// <returns>A DragAndDrop component.</returns>
         public virtual IDragAndDropComponent Create(List<IDragAndDropTargetData> targets, List<IDragAndDropOptionData> options, string skillName, IDragAndDropComponentData dragAndDropComponentData)
         {
-            var component = new Implementation.DragAndDropComponent.DragAndDropComponent(_gameObject, _mediaSet, _audioManager, _audioFactory, _randomFactory, _rectangleFactory, _buttonFactory, _dragAndDropItemFactory, _activityTimerFactory, targets, options, skillName, dragAndDropComponentData);
-
-            return component;
+            return new Implementation.DragAndDropComponent.DragAndDropComponent(_gameObject, _mediaSet, _audioManager, _audioFactory, _randomFactory, _rectangleFactory, _buttonFactory, _dragAndDropItemFactory, _activityTimerFactory, targets, options, skillName, dragAndDropComponentData);
         }
     }
 }

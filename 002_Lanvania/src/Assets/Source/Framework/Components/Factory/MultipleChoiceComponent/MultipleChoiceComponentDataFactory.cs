@@ -66,7 +66,7 @@ namespace Assets.Source.Framework.Components.Factory.MultipleChoiceComponent
         {
             AssessmentItemQuestionPOCO assessmentItemQuestionPoco = _dynamicDataProvider.GetFromJson<AssessmentItemQuestionPOCO>(json);
 
-            IQuestionData questionData = new QuestionItemData
+            return new QuestionItemData
             {
                 ID = assessmentItemQuestionPoco.ID,
                 AdditionalText = assessmentItemQuestionPoco.AdditionalText,
@@ -87,8 +87,6 @@ namespace Assets.Source.Framework.Components.Factory.MultipleChoiceComponent
                 CenterInBackgroundSprite = assessmentItemQuestionPoco.CenterInBackgroundSprite,
                 LayoutBufferSize = assessmentItemQuestionPoco.LayoutBufferSize
             };
-
-            return questionData;
         }
 
         /// <summary>

@@ -52,9 +52,7 @@ namespace Assets.Source.Framework.Components.Factory.SentenceBuilderComponent
             // instances as the component data, so a change to one is seen by both.
             var sentenceData = new SentenceBuilderSentenceData {Text = ".", AdditionalTextFormattingData = additionalTextFormattingData, TextFormattingData = textFormattingData};
             
-            var sentenceBuilderComponentData = new SentenceBuilderComponentData {TextFormattingData = textFormattingData, AdditionalTextFormattingData = additionalTextFormattingData, ComponentOptionsData = optionsData, SentenceBuilderSentenceData = sentenceData, Location = point, Size = size};
-
-            return sentenceBuilderComponentData;
+            return new SentenceBuilderComponentData {TextFormattingData = textFormattingData, AdditionalTextFormattingData = additionalTextFormattingData, ComponentOptionsData = optionsData, SentenceBuilderSentenceData = sentenceData, Location = point, Size = size};
         }
 
         /// <summary>

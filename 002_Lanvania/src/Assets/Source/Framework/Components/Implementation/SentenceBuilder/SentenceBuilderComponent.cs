@@ -531,8 +531,7 @@ namespace Assets.Source.Framework.Components.Implementation.SentenceBuilder
         {
             // Calculate the position for the option.  The y value must be adjusted to make the option baseline match the blanks left most edge bottom.
             var commaAdjustment = option.Text != null ? (int) option.Text.Y : 0;
-            var optionPosition = blank.BlankPosition.SubtractY(commaAdjustment).AddX(4);
-            return optionPosition;
+            return blank.BlankPosition.SubtractY(commaAdjustment).AddX(4);
         }
 
         /// <summary>
