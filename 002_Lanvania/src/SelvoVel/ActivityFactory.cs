@@ -181,11 +181,11 @@ namespace SelvoVel
 
                 // A session variable "ActivityDataFile" takes precedence over the bundled file
                 // named in the metadata.
-                if (((Dictionary<string, object>)Persistent.SessionVariables).ContainsKey("ActivityDataFile"))
+                if (Persistent.SessionVariables.ContainsKey("ActivityDataFile"))
                 {
                     var retriever = _container.Resolve<IDataFileRetriever>();
 
-                    string fileName = ((Dictionary<string, object>)Persistent.SessionVariables)["ActivityDataFile"].ToString();
+                    string fileName = Persistent.SessionVariables["ActivityDataFile"].ToString();
 
                     _logger.Debug("Retrieving activity data from file: " + fileName);
 
@@ -231,11 +231,11 @@ namespace SelvoVel
             {
                 // Same precedence as for activity data: a "DatasetDataFile" session variable
                 // replaces the bundled dataset file.
-                if (((Dictionary<string, object>)Persistent.SessionVariables).ContainsKey("DatasetDataFile"))
+                if (Persistent.SessionVariables.ContainsKey("DatasetDataFile"))
                 {
                     var retriever = _container.Resolve<IDataFileRetriever>();
 
-                    string fileName = ((Dictionary<string, object>)Persistent.SessionVariables)["DatasetDataFile"].ToString();
+                    string fileName = Persistent.SessionVariables["DatasetDataFile"].ToString();
 
                     _logger.Debug("Retrieving dataset data from file: " + fileName);
 
@@ -275,13 +275,13 @@ namespace SelvoVel
         private void EnsureActivityDataExists(IDynamicDataProvider dataProvider, string activityFilename)
         {
             // A null dictionary and an empty one both count as missing data and throw.
-            if ((Dictionary<string, object>)dataProvider.TemplatedActivityParsedObjects == null || ((Dictionary<string, object>)dataProvider.TemplatedActivityParsedObjects).Count == 0)
+            if (dataProvider.TemplatedActivityParsedObjects == null || dataProvider.TemplatedActivityParsedObjects.Count == 0)
                 throw new ArgumentException(string.Format("Templated activity: [{0}] is missing the data from its activity json file.", activityFilename));
         }
 
         private void EnsureDatasetDataExists(IDynamicDataProvider dataProvider, string activityFilename)
         {
-            if ((Dictionary<string, object>)dataProvider.ParsedObjects == null || ((Dictionary<string, object>)dataProvider.ParsedObjects).Count == 0)
+            if (dataProvider.ParsedObjects == null || dataProvider.ParsedObjects.Count == 0)
                 throw new ArgumentException(string.Format("Templated activity: [{0}] is missing the data from its dataset json file.", activityFilename));
         }
 
@@ -353,7 +353,7 @@ namespace SelvoVel
                 activityMediaSet,
                 navBar,
                 utilBar,
-                (Dictionary<string, object>)Persistent.SessionVariables,
+                Persistent.SessionVariables,
                 Persistent.ActivitySpecific,
                 dataProvider,
                 _factory,

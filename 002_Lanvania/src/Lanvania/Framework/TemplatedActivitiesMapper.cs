@@ -82,7 +82,7 @@ using SelvoVel;
                     _dynamicDataProvider.LoadJson(ActivityTemplateJson);
                 }
 
-                var json = ((Dictionary<string, object>)_dynamicDataProvider.ParsedObjects)["Activities"].ToString();
+                var json = _dynamicDataProvider.ParsedObjects["Activities"].ToString();
 
                 var activities = JsonConvert.DeserializeObject(json);
                 var activitylist = _dynamicDataProvider.ToArrayOfDictionaries(activities);

@@ -139,10 +139,10 @@ namespace Assets.Source.Framework.ServerCommunication
         private void ProcessSettings(SettingsRequestResult settingsRequestResult)
         {
             // Renaming happens before the checks, so the Override flags below use the _sync names.
-            settingsRequestResult.Settings = AddSyncToSpecialCaseSettings((Dictionary<string, object>)settingsRequestResult.Settings);
+            settingsRequestResult.Settings = AddSyncToSpecialCaseSettings(settingsRequestResult.Settings);
             if (settingsRequestResult.Success && settingsRequestResult.Settings != null && settingsRequestResult.Settings.Any())
             {
-                foreach (var keyValuePair in (Dictionary<string, object>)settingsRequestResult.Settings)
+                foreach (var keyValuePair in settingsRequestResult.Settings)
                 {
                     // If we got a settings back for 'SettingName', we create/update the preferences 'SettingNameOverride'.
                     _preferences.SetBoolean(keyValuePair.Key + "Override", true);

@@ -366,7 +366,7 @@ namespace Assets.Source.Framework.Components.Implementation
 
             var choices = ignoreCase
                 ? Text.GetChoices().Select(choice => choice.ToLowerInvariant())
-                : (IEnumerable<string>)Text.GetChoices();
+                : Text.GetChoices();
             // A phrase that is already a choice counts as success without being added again.
             if (choices.Contains(phrase))
             {
