@@ -298,14 +298,14 @@ namespace SelvoVel
                     _scrollPane.AddItem(item);
 
                     var sequencer =_factory.NetworkMonitorFactory.Create(new Uri(_cloud.SequencerApi + "/info"),_prefs,ServiceType.Logging,_logger);
-                    var item2 = new LatencyItem(_factory, new Point(10, 10 + count), sequencer, _latencyWindow, _scrollPane);
-                    _items.Add(item2);
-                    _scrollPane.AddItem(item2);
+                    var sequencerItem = new LatencyItem(_factory, new Point(10, 10 + count), sequencer, _latencyWindow, _scrollPane);
+                    _items.Add(sequencerItem);
+                    _scrollPane.AddItem(sequencerItem);
 
                     var manager = _factory.NetworkMonitorFactory.Create(new Uri(_cloud.ManagerApi + "/info"), _prefs,ServiceType.Logging,_logger);
-                    var item3 = new LatencyItem(_factory, new Point(10, 10 + count), manager, _latencyWindow, _scrollPane);
-                    _items.Add(item3);
-                    _scrollPane.AddItem(item3);
+                    var managerItem = new LatencyItem(_factory, new Point(10, 10 + count), manager, _latencyWindow, _scrollPane);
+                    _items.Add(managerItem);
+                    _scrollPane.AddItem(managerItem);
                 }
                 //default media
                 var media = _factory.NetworkMonitorFactory.Create(new Uri("https://media.example/media/connectivitycheck.txt"), _prefs, ServiceType.MediaServer,_logger);

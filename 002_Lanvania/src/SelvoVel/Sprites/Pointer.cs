@@ -122,7 +122,7 @@ namespace SelvoVel.Sprites
         {
             // Clones are shifted by the parent's location at the time of this call. Sequences are
             // appended to any already stored and never replace them.
-            var tempList = new List<PathInfo>();
+            var pendingRun = new List<PathInfo>();
 
             foreach (var p in pathsInfo)
             {
@@ -140,10 +140,10 @@ namespace SelvoVel.Sprites
                 // [1,1], [-1], [2] and [1].
                 if (newPath.Group == -1)
                 {
-                    if (tempList.Count > 0)
+                    if (pendingRun.Count > 0)
                     {
-                        _pathSequence.Add(tempList.ToArray());
-                        tempList.Clear();
+                        _pathSequence.Add(pendingRun.ToArray());
+                        pendingRun.Clear();
                     }
 
                     _pathSequence.Add(new PathInfo[] { newPath });
@@ -152,24 +152,24 @@ namespace SelvoVel.Sprites
 
                 // A change of group closes the pending run before the new path starts the next
                 // one.
-                if (tempList.Count > 0 &&
-                    tempList[0].Group != newPath.Group)
+                if (pendingRun.Count > 0 &&
+                    pendingRun[0].Group != newPath.Group)
                 {
-                    _pathSequence.Add(tempList.ToArray());
-                    tempList.Clear();
+                    _pathSequence.Add(pendingRun.ToArray());
+                    pendingRun.Clear();
 
-                    tempList.Add(newPath);
+                    pendingRun.Add(newPath);
                 }
                 else
                 {
-                    tempList.Add(newPath);
+                    pendingRun.Add(newPath);
                 }
             }
 
             // Closes the last run, which no later group change would otherwise close.
-            if (tempList.Count > 0)
+            if (pendingRun.Count > 0)
             {
-                _pathSequence.Add(tempList.ToArray());
+                _pathSequence.Add(pendingRun.ToArray());
             }
         }
 

@@ -575,12 +575,12 @@ namespace Assets.Source.Framework.Components.Implementation
                         {
                             var text = textBox.GetText().MediaName.ToLower();
 
-                            var success2 = textBox.BoldPhrase(glossaryWordAndWordCount.Item1, 1, true);
+                            var bolded = textBox.BoldPhrase(glossaryWordAndWordCount.Item1, 1, true);
 
                             // The warning fires only when the lowered text contains the word as a
                             // whole word and bolding it failed. Boxes without the word stay
                             // silent.
-                            if (Regex.IsMatch(text, string.Format("\\b{0}\\b", Regex.Escape(glossaryWordAndWordCount.Item1))) && !success2)
+                            if (Regex.IsMatch(text, string.Format("\\b{0}\\b", Regex.Escape(glossaryWordAndWordCount.Item1))) && !bolded)
                             {
                                 _logger.WarnFormat("CreateGlossaryWordsOnPage: Couldn't bold [{0}]", glossaryWordAndWordCount.Item1);
                             }
