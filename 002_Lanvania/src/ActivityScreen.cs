@@ -106,10 +106,9 @@ public class ActivityScreen : MonoBehaviour
         _activityButtons.Add(subActivityButton);
 
         // Each button's handler selects the activity from its own call.
-        var temp = activity;
         subActivityButton.Button.onClick.AddListener(() =>
         {
-            SelectActivity(temp);
+            SelectActivity(activity);
         });
     }
 

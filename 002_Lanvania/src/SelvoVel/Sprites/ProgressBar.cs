@@ -165,10 +165,9 @@ namespace SelvoVel.Sprites
             {
                 if (_orientation == Orientation.LANDSCAPE)
                 {
-                    var rect1 = _barBackground;
                     // In landscape the background keeps a negative height, and UpdateStatus adds
                     // each growth step to it.
-                    rect1.Height *= -1;
+                    _barBackground.Height *= -1;
                 }
             }
         }
@@ -229,8 +228,7 @@ namespace SelvoVel.Sprites
 
                 if (_useBackgroundBar)
                 {
-                    var rect1 = _barBackground;
-                    rect1.Height += heightDiff;
+                    _barBackground.Height += heightDiff;
                 }
             }
         }
