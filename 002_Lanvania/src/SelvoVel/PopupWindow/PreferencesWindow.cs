@@ -431,28 +431,28 @@ namespace SelvoVel.PopupWindow
         /// </summary>
         public static List<Tuple<object, string>> GetLanguageOptions(Product product)
         {
-            List<string> tmp;
+            List<string> languageNames;
             switch (product)
             {
                 case Product.English:
                 default:
                     // The list is built from enum names, so the parse below cannot fail and its
                     // result is ignored.
-                    tmp = System.Enum.GetNames(typeof(Language)).ToList();
+                    languageNames = System.Enum.GetNames(typeof(Language)).ToList();
                     break;
                 case Product.Spanish:
-                    tmp = new List<string> {Language.English.ToString(), Language.Spanish.ToString()};
+                    languageNames = new List<string> {Language.English.ToString(), Language.Spanish.ToString()};
                     break;
             }
 
             // sort the languages by string value
-            tmp.Sort();
+            languageNames.Sort();
             
             // After sorting, the position in this list is alphabetical and no longer matches the
             // Language value. Callers must search for an entry instead of casting.
             var languageOptions = new List<Tuple<object, string>>();
 
-            foreach (var l in tmp)    
+            foreach (var l in languageNames)    
             {
                 Language language;
                 l.ToEnum(out language);

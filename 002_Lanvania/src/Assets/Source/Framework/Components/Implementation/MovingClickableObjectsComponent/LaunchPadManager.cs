@@ -162,12 +162,12 @@ namespace Assets.Source.Framework.Components.Implementation.MovingClickableObjec
         #endregion
         #region private methods
         private List<int> GetRandomOrder(int numberOfItems) {
-            var lst = new List<int>();
+            var order = new List<int>();
             for (var i = 0; i < numberOfItems; i++) {
-                lst.Add(i);
+                order.Add(i);
             }
-            lst.Shuffle(_randomFactory);
-            return lst;
+            order.Shuffle(_randomFactory);
+            return order;
         }
         #endregion
         #region IMonoBehaviourEvents methods

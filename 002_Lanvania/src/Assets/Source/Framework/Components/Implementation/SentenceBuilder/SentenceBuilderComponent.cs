@@ -488,10 +488,10 @@ namespace Assets.Source.Framework.Components.Implementation.SentenceBuilder
             for (var i = boxIndex + 1; i < _currentSegmentItem.OptionsBoxes.Count; i++)
             {
                 var adjBox = _currentSegmentItem.OptionsBoxes[i];
-                foreach (var blnk in adjBox.SentenceBlanks)
+                foreach (var sentenceBlank in adjBox.SentenceBlanks)
                 {
                     if(!adjBox.BoxContainer.IsDisposed)
-                        adjBox.BoxContainer.Location = new Point(blnk.BlankPosition.X, adjBox.BoxContainer.Location.Y);
+                        adjBox.BoxContainer.Location = new Point(sentenceBlank.BlankPosition.X, adjBox.BoxContainer.Location.Y);
                 }
             }
         }
