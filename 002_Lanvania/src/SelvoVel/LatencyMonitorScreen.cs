@@ -214,18 +214,18 @@ namespace SelvoVel
         void BuildList()
         {
             _items = new List<LatencyItem>();
-            var count = 0;
+            var yOffset = 0;
             var anyItems = false;
             //first we need to add the business servers,ej:Google, CNN
             foreach (var network in _latencyMonitor.Networks)
             {
-                LatencyItem latencyItem = new LatencyItem(_factory,new Point(20,2+count), network,_latencyWindow,_scrollPane);
+                LatencyItem latencyItem = new LatencyItem(_factory,new Point(20,2+yOffset), network,_latencyWindow,_scrollPane);
                 // Called once so the row shows "N ms" or "---" straight away. The constructor
                 // writes the bare number without the unit, and rows that skip this call keep it
                 // until the monitor's first time event.
                 latencyItem.Monitor_TimeChangedDelegate(network.ReplyTimeInMilliseconds);
                 _items.Add(latencyItem);
-                count += 50;
+                yOffset += 50;
                 _scrollPane.AddItem(latencyItem);
 
             }
@@ -248,19 +248,19 @@ namespace SelvoVel
                 _apple = _networkMonitorFactory.Create(_latencyMonitor.IsHTTPs
                     ? CaptivePortalDetectionMethod.AppleHTTPS
                     : CaptivePortalDetectionMethod.Apple, _prefs, ServiceType.BusinessLogic,_logger);
-                var apple = new LatencyItem(_factory, new Point(10, 10 + count), _apple, _latencyWindow,_scrollPane, true);
+                var apple = new LatencyItem(_factory, new Point(10, 10 + yOffset), _apple, _latencyWindow,_scrollPane, true);
                 apple.Monitor_TimeChangedDelegate(_apple.ReplyTimeInMilliseconds);
                 _items.Add(apple);
-                count += 50;
+                yOffset += 50;
                 _scrollPane.AddItem(apple);
 
                 if (!_latencyMonitor.IsHTTPs)
                 {
                     _microsoft = _networkMonitorFactory.Create(CaptivePortalDetectionMethod.Microsoft, _prefs, ServiceType.BusinessLogic,_logger);
-                    var microsoft = new LatencyItem(_factory, new Point(10, 10 + count), _microsoft, _latencyWindow, _scrollPane, true);
+                    var microsoft = new LatencyItem(_factory, new Point(10, 10 + yOffset), _microsoft, _latencyWindow, _scrollPane, true);
                     microsoft.Monitor_TimeChangedDelegate(_microsoft.ReplyTimeInMilliseconds);
                     _items.Add(microsoft);
-                    count += 50;
+                    yOffset += 50;
                     _scrollPane.AddItem(microsoft);
                 }
 
@@ -271,7 +271,7 @@ namespace SelvoVel
                         _latencyMonitor.IsHTTPs
                             ? CaptivePortalDetectionMethod.MicrosoftHTTPS
                             : CaptivePortalDetectionMethod.Google, _prefs, ServiceType.BusinessLogic,_logger);
-                var google = new LatencyItem(_factory, new Point(10, 10 + count), _google, _latencyWindow, _scrollPane, true);
+                var google = new LatencyItem(_factory, new Point(10, 10 + yOffset), _google, _latencyWindow, _scrollPane, true);
                 google.Monitor_TimeChangedDelegate(_google.ReplyTimeInMilliseconds);
                 _items.Add(google);
                 _scrollPane.AddItem(google);
@@ -283,7 +283,7 @@ namespace SelvoVel
                 {
                     var item = _prefs.GetString("EngineAddress_sync");
                     var syncNetwork = _factory.NetworkMonitorFactory.Create(new Uri("http://" + item + "/version"), _prefs, ServiceType.Syncronization,_logger);
-                    var syncItem = new LatencyItem(_factory, new Point(10, 10 + count), syncNetwork, _latencyWindow,_scrollPane);
+                    var syncItem = new LatencyItem(_factory, new Point(10, 10 + yOffset), syncNetwork, _latencyWindow,_scrollPane);
                     _items.Add(syncItem);
                     _scrollPane.AddItem(syncItem);
                 }
@@ -293,23 +293,23 @@ namespace SelvoVel
                     // The site code only gates these three rows; their URLs come from the cloud
                     // provider with "/info" appended. All three are tagged Logging.
                     var log = _factory.NetworkMonitorFactory.Create(new Uri(_cloud.LogApi + "/info"),_prefs,ServiceType.Logging,_logger);
-                    var item = new LatencyItem(_factory, new Point(10, 10 + count), log, _latencyWindow, _scrollPane);
+                    var item = new LatencyItem(_factory, new Point(10, 10 + yOffset), log, _latencyWindow, _scrollPane);
                     _items.Add(item);
                     _scrollPane.AddItem(item);
 
                     var sequencer =_factory.NetworkMonitorFactory.Create(new Uri(_cloud.SequencerApi + "/info"),_prefs,ServiceType.Logging,_logger);
-                    var sequencerItem = new LatencyItem(_factory, new Point(10, 10 + count), sequencer, _latencyWindow, _scrollPane);
+                    var sequencerItem = new LatencyItem(_factory, new Point(10, 10 + yOffset), sequencer, _latencyWindow, _scrollPane);
                     _items.Add(sequencerItem);
                     _scrollPane.AddItem(sequencerItem);
 
                     var manager = _factory.NetworkMonitorFactory.Create(new Uri(_cloud.ManagerApi + "/info"), _prefs,ServiceType.Logging,_logger);
-                    var managerItem = new LatencyItem(_factory, new Point(10, 10 + count), manager, _latencyWindow, _scrollPane);
+                    var managerItem = new LatencyItem(_factory, new Point(10, 10 + yOffset), manager, _latencyWindow, _scrollPane);
                     _items.Add(managerItem);
                     _scrollPane.AddItem(managerItem);
                 }
                 //default media
                 var media = _factory.NetworkMonitorFactory.Create(new Uri("https://media.example/media/connectivitycheck.txt"), _prefs, ServiceType.MediaServer,_logger);
-                var mediaItem = new LatencyItem(_factory, new Point(10, 10 + count), media, _latencyWindow, _scrollPane);
+                var mediaItem = new LatencyItem(_factory, new Point(10, 10 + yOffset), media, _latencyWindow, _scrollPane);
                 _items.Add(mediaItem);
                 _scrollPane.AddItem(mediaItem);
                 //is other media server in list
@@ -318,7 +318,7 @@ namespace SelvoVel
                     // Added only when the best server is set and is not the fixed host monitored
                     // just above. This avoids two rows for one host.
                     var media2 = _factory.NetworkMonitorFactory.Create(new Uri(_sessionData.MediaServerInfo.BestMediaServer + "/connectivitycheck.txt"), _prefs, ServiceType.MediaServer,_logger);
-                    var mediaItem2 = new LatencyItem(_factory, new Point(10, 10 + count), media2, _latencyWindow, _scrollPane);
+                    var mediaItem2 = new LatencyItem(_factory, new Point(10, 10 + yOffset), media2, _latencyWindow, _scrollPane);
                     _items.Add(mediaItem2);
                     _scrollPane.AddItem(mediaItem2);
                 }
@@ -340,7 +340,7 @@ namespace SelvoVel
                 if(!ContainsUri(new Uri(mediaServer.Url)))
                 {
                     var media2 = _networkMonitorFactory.Create(new Uri(mediaServer.Url + "/connectivitycheck.txt"), _prefs, ServiceType.MediaServer,_logger);
-                    var mediaItem2 = new LatencyItem(_factory, new Point(10, 10 + count), media2, _latencyWindow,_scrollPane);
+                    var mediaItem2 = new LatencyItem(_factory, new Point(10, 10 + yOffset), media2, _latencyWindow,_scrollPane);
                     _items.Add(mediaItem2);
                     _scrollPane.AddItem(mediaItem2);
                 }
