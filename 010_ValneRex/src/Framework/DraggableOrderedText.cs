@@ -408,8 +408,7 @@ namespace ValneRex.Framework
         public static double Angle(Point start, Point end)
         {
             double rad2Deg = 180 / Math.PI;
-            double angle = Math.Atan2(start.Y - end.Y, end.X - start.X) * rad2Deg;
-            return angle;
+            return Math.Atan2(start.Y - end.Y, end.X - start.X) * rad2Deg;
         }
 
         /// <summary>

@@ -69,9 +69,7 @@ namespace Uniject.Impl
 
             rendererComponent.Material = GetNewTransparentSpriteMaterial();
 
-            var filterComponent = _gameObject.Component<IMeshFilter>();
-
-            return filterComponent;
+            return _gameObject.Component<IMeshFilter>();
         }
 
         public void ResizePlane(int width, int height)

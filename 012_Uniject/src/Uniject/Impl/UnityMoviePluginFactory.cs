@@ -19,8 +19,7 @@ namespace Uniject.Impl
         /// </summary>
         public IMoviePlugin Create(GameObjectBase gameObject, IMovieTexture movieTexture, string url, byte[] data)
         {
-            var plugin = new UnityNativeMoviePlugin(gameObject, movieTexture);
-            return plugin;
+            return new UnityNativeMoviePlugin(gameObject, movieTexture);
         }
     }
 }
