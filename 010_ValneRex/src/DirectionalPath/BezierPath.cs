@@ -46,15 +46,15 @@ namespace ValneRex.DirectionalPath
         
         private Vector3 GetCubicBezierPoint(float nextSpot)
         {
-            var currentSpot2 = 1 - nextSpot;
+            var remainingSpot = 1 - nextSpot;
             var nextSpotSquared = nextSpot * nextSpot;
-            var currentSpot2Squared = currentSpot2 * currentSpot2;
-            var currentSpot2Cubed = currentSpot2Squared * currentSpot2;
+            var remainingSpotSquared = remainingSpot * remainingSpot;
+            var remainingSpotCubed = remainingSpotSquared * remainingSpot;
             var nextSpotCubed = nextSpotSquared * nextSpot;
             
-            return currentSpot2Cubed*StartVector +
-                   3*currentSpot2Squared*nextSpot*MidVector1 +
-                   3*currentSpot2*nextSpotSquared*MidVector2 +
+            return remainingSpotCubed*StartVector +
+                   3*remainingSpotSquared*nextSpot*MidVector1 +
+                   3*remainingSpot*nextSpotSquared*MidVector2 +
                    nextSpotCubed*EndVector;
         }
 
@@ -72,10 +72,10 @@ namespace ValneRex.DirectionalPath
             while (spot < 1)
             {
                 var point = GetCubicBezierPoint(spot);
-                var tempDistance = Vector3.Distance(point, currentPosition);
-                if (tempDistance < distance)
+                var sampleDistance = Vector3.Distance(point, currentPosition);
+                if (sampleDistance < distance)
                 {
-                    distance = tempDistance;
+                    distance = sampleDistance;
                 }
                 spot += 0.05f;
             }

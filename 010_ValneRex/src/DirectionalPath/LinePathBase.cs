@@ -27,11 +27,11 @@ namespace ValneRex.DirectionalPath
             XMax = Mathf.Max(startVector.x, endVector.x);
 
             // The x and y steps below are the unit direction components.
-            var inverseHypontuse = Vector3.Distance(StartVector, EndVector);
-            if (inverseHypontuse > 0)
+            var hypotenuse = Vector3.Distance(StartVector, EndVector);
+            if (hypotenuse > 0)
             {
-                _xStepAmount = (EndVector.x - StartVector.x)/inverseHypontuse;
-                _yStepAmount = (EndVector.y - StartVector.y)/inverseHypontuse;
+                _xStepAmount = (EndVector.x - StartVector.x)/hypotenuse;
+                _yStepAmount = (EndVector.y - StartVector.y)/hypotenuse;
             }
             else
             {
