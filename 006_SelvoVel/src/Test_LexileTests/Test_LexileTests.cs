@@ -502,12 +502,12 @@ namespace SelvoVel.Test_LexileTests
         {
             _logger.Info($">>>>>>>>>>>>>>>>>>>>>>>> Set Flow <<<<<<<<<<<<<<<<<<<<<<<<<<", false);
             //Intro
-            _automation.Flow.Add($"{(int)1}.0",false);//splash state
-            _automation.Flow.Add($"{(int)2}.0", false);//first
-            _automation.Flow.Add($"{(int)3}.0", false);//first **blank****
-            _automation.Flow.Add($"{(int)6}.0", false);//instructions
-            _automation.Flow.Add($"{(int)7}.0", false);//question
-            _automation.Flow.Add($"{(int)8}.0", false);//Outro
+            _automation.Flow.Add($"{SPLASH_STATE}.0",false);//splash state
+            _automation.Flow.Add($"{FIRST_TIME_INTRO_STATE}.0", false);//first
+            _automation.Flow.Add($"{FIRST_TIME_FEEDBACK}.0", false);//first **blank****
+            _automation.Flow.Add($"{INSTRUCTIONS_STATE}.0", false);//instructions
+            _automation.Flow.Add($"{QUESTION_STATE}.0", false);//question
+            _automation.Flow.Add($"{OUTRO_STATE}.0", false);//Outro
         }
 
 

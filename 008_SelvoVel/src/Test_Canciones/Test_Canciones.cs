@@ -234,8 +234,8 @@ namespace SelvoVel.Test_Canciones
         /// </summary>
         private void SetFlow()
         {
-            _automation.Flow.Add(string.Format("{0}.{1}", (int)1, 0), false);
-            _automation.Flow.Add(string.Format("{0}.{1}", (int)2, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", PlaySong, 0), false);
+            _automation.Flow.Add(string.Format("{0}.{1}", Review, 0), false);
   
         }
     }
