@@ -620,7 +620,7 @@ namespace SelvoVel.ComponentTester
                     // questions are done, it jumps to DummyInteraction instead.
                     _currentQuestionNumber++;
                     _multipleChoice.Dispose();
-                    StateManager.GoToInteraction(_currentQuestionNumber >= _questionsTotal ? DummyInteraction : (int) Interaction0);
+                    StateManager.GoToInteraction(_currentQuestionNumber >= _questionsTotal ? DummyInteraction : Interaction0);
                     break;
                 }
                 case Interaction19:

@@ -817,7 +817,7 @@ namespace SelvoVel.Test_BrilliantBugs
 			{
 				if(_debug)
 				{
-					if(((TimeSpan)(_dateTime.Now - _startTime)).TotalMilliseconds > 200)
+					if((_dateTime.Now - _startTime).TotalMilliseconds > 200)
 					{
 						_automation.Controller.ReleaseMouseButton(0, true);
 						_runMe = true;

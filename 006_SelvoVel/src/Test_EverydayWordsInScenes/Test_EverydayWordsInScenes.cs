@@ -385,7 +385,7 @@ namespace SelvoVel.Test_EverydayWordsInScenes
                             _logger.Info("**AUTOMATION TEST PASSED** - MyWordBookWindow location (" + _MWBFWindow.Location + ") is correct.");
                         break;
                     case 4:
-                        if (!(bool)_icons[_currentItemIndex].Picture.Visible)
+                        if (!_icons[_currentItemIndex].Picture.Visible)
                         {
                             _automation.Controller.DisableAutomation();
                             _logger.Error("**AUTOMATION TEST FAILED** - icon (" + _iconNames[_currentItemIndex] + ") is NOT visible.");
@@ -393,7 +393,7 @@ namespace SelvoVel.Test_EverydayWordsInScenes
                         }
                         else
                             _logger.Info("**AUTOMATION TEST PASSED** - icon (" + _iconNames[_currentItemIndex] + ") is visible.");
-                        if (!(bool)_myWordBookWords[_currentItemIndex].Visible)
+                        if (!_myWordBookWords[_currentItemIndex].Visible)
                         {
                             _automation.Controller.DisableAutomation();
                             _logger.Error("**AUTOMATION TEST FAILED** - Wordbook word (" + _myWordBookWords[_currentItemIndex].GetText() + ") is NOT visible.");

@@ -287,7 +287,7 @@ namespace SelvoVel.Test_MapItOut {
                 _currentInteraction = base.StateManager.Interaction;
 				// The state is read before base.Router(), so VerifyFlow records the state that was
 				// entered and not the one the base router moves to.
-				currentState = (Int32)base.StateManager.State;
+				currentState = base.StateManager.State;
 
                 // Errors inside the activity are logged separately so the checks below still run.
                 // The outer catch is for errors in the test code itself.

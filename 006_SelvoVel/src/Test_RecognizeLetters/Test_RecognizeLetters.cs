@@ -195,7 +195,7 @@ namespace SelvoVel.Test_RecognizeLetters
                             // A correct letter must stay ungrayed once pressed;
                             // currentClickedLetter is the sprite chosen by the last ClickLeaf
                             // call.
-                            if ((bool)currentClickedLetter.IsGrayed == true)
+                            if (currentClickedLetter.IsGrayed == true)
                             {
                                 _automation.Controller.DisableAutomation();
                                 _logger.Error("**AUTOMATION TEST FAILED** - Correct Letter was set to Gray when pressed.  It was not supposed to be. - Correct Letter(" + currentClickedLetter.Vars["Letter"] + ").");
@@ -265,7 +265,7 @@ namespace SelvoVel.Test_RecognizeLetters
 
                             // A wrong letter is expected to turn gray once pressed; the cast
                             // assumes IsGrayed is set on the clicked letter.
-                            if ((bool)currentClickedLetter.IsGrayed == false)
+                            if (currentClickedLetter.IsGrayed == false)
                             {
                                 _automation.Controller.DisableAutomation();
                                 _logger.Error("**AUTOMATION TEST FAILED** - InCorrect Letter was not set to Gray when pressed. - InCorrect Letter(" + currentClickedLetter.Vars["Letter"] + ").");

@@ -48,7 +48,7 @@ namespace SelvoVel.Test_Canciones
 
         public Test_Canciones(ActivityDependencies dependencies, IAutomation auto) : base(dependencies)
         {
-            _automation = auto as IAutomation;
+            _automation = auto;
             _logger = dependencies.Logger;
             // The framework is set up before SetFlow fills in the expected flow, so the Flow
             // collection is ready when SetFlow adds to it.
