@@ -314,8 +314,7 @@ namespace SelvoVel.Test_Blaster
 
         private int RandomHelper(Random randint, int range)
         {
-            int randomnumber = randint.Next(range);
-            return randomnumber;
+            return randint.Next(range);
         }
 
         private void FindWord()

@@ -893,8 +893,7 @@ namespace SelvoVel.Test_MegaMazels
 		{
 
 			// min is inclusive and max is exclusive, so (2, 0) yields only 0 or 1.
-			int ourOwn = range.Next(min, max);
-			return ourOwn;
+			return range.Next(min, max);
 		}
 
 		/// <summary>

@@ -454,9 +454,7 @@ namespace SelvoVel.Test_PutItInOrderTemplate
                 {
                     string targetIdString = t;
 
-                    IDragAndDropTarget target = GetTargetFromStringId(targetIdString);
-
-                    return target;
+                    return GetTargetFromStringId(targetIdString);
                 }
             }
             else
@@ -478,8 +476,7 @@ namespace SelvoVel.Test_PutItInOrderTemplate
                 if (DragAndDropTargetNames[0] != currentOption.TargetID)
                 {
                    
-                    IDragAndDropTarget target = GetTargetFromStringId(DragAndDropTargetNames[0]);
-                    return target;
+                    return GetTargetFromStringId(DragAndDropTargetNames[0]);
                     
                 }
                 else if (DragAndDropTargetNames[0] == currentOption.TargetID)
@@ -487,8 +484,7 @@ namespace SelvoVel.Test_PutItInOrderTemplate
                     String temp = DragAndDropTargetNames[0];
                     DragAndDropTargetNames.Remove(temp);
                     DragAndDropTargetNames.Add(temp);
-                    IDragAndDropTarget target = GetTargetFromStringId(DragAndDropTargetNames[0]);
-                    return target;
+                    return GetTargetFromStringId(DragAndDropTargetNames[0]);
                 }
             }
             return null;

@@ -325,8 +325,7 @@ namespace Lanvania.Automation
     {
       UnityEngine.Vector3 v = Translator.ToVector(point);
       UnityEngine.Vector3 screenPoint = Cameras.Main.WorldToScreenPoint(v);
-      var p = new Point(screenPoint.x, screenPoint.y);
-      return p;
+      return new Point(screenPoint.x, screenPoint.y);
     }
 
 

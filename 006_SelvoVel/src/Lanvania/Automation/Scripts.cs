@@ -81,8 +81,7 @@ namespace Lanvania.Automation
            {
                throw new Exception("Invalid Point Conversion Exception");
            }
-           var ret = new Point(x, y);
-           return ret;
+           return new Point(x, y);
        }
     }
 }
