@@ -273,7 +273,7 @@ namespace SelvoVel.ComponentTester
                                 var animation = InitializeAnimation(hiddenObjectData.MediaName);
                                 animation.Loop = true;
                                 animation.Location = locationsStack.Pop();
-                                animation.ZIndex = 20;
+                                animation.ZIndex = Z_HOBJ;
 
                                 hiddenObject = _hiddenObjectFactory.CreateHiddenAnimatedObject(animation);
                                 break;
@@ -282,7 +282,7 @@ namespace SelvoVel.ComponentTester
                                 // text keeps its default size.
                                 IText text = _hiddenObjectsActivityData.ObjectFontSize < 0 ? InitializeText(hiddenObjectData.Text) : InitializeText(hiddenObjectData.Text, _hiddenObjectsActivityData.ObjectFontSize);
                                 text.Location = locationsStack.Pop();
-                                text.ZIndex = 20;
+                                text.ZIndex = Z_HOBJ;
                                 text.SetColor(_hiddenObjectsActivityData.ObjectTextColor);
 
                                 hiddenObject = _hiddenObjectFactory.CreateHiddenTextObject(text);
@@ -290,7 +290,7 @@ namespace SelvoVel.ComponentTester
                             case HiddenObjectType.Normal:
                                 var graphic = InitializeGraphic(hiddenObjectData.MediaName);
                                 graphic.Location = locationsStack.Pop();
-                                graphic.ZIndex = 20;
+                                graphic.ZIndex = Z_HOBJ;
 
                                 hiddenObject = _hiddenObjectFactory.CreateHiddenObject(graphic);
                                 break;
@@ -372,7 +372,7 @@ namespace SelvoVel.ComponentTester
             // then raises the second counter by 3 per press until it equals 10, and finally goes
             // to interaction 6. From 0 the second counter steps 3, 6, 9, 12 and never equals 10,
             // so interaction 6 is reached only if that counter starts at a value that lands on 10.
-            if (StateManager.State == 4)
+            if (StateManager.State == SpanishRewardScreenState)
             {
                 if (_spanishRewardNumCorrectPart1 == 10)
                 {
@@ -403,7 +403,7 @@ namespace SelvoVel.ComponentTester
             #endregion
 
             // State 8 only resumes and keeps its current interaction.
-            if (StateManager.State == 8)
+            if (StateManager.State == DragToOrderState)
             {
                 StateManager.Resume();
             }
@@ -434,7 +434,7 @@ namespace SelvoVel.ComponentTester
         {
             // Only a split at character index 3 highlights the separator; any other index removes
             // the highlight.
-            if (args.CharacterSplitIndex == 3)
+            if (args.CharacterSplitIndex == _correctSplitIndex)
                 _wordSplitter.HighlightSeparator();
             else
                 _wordSplitter.UnhighlightSeparator();
