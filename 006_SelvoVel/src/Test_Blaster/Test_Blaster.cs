@@ -312,9 +312,9 @@ namespace SelvoVel.Test_Blaster
                 return true;
         }
 
-        private int RandomHelper(Random randint, int range)
+        private int RandomHelper(Random random, int range)
         {
-            return randint.Next(range);
+            return random.Next(range);
         }
 
         private void FindWord()

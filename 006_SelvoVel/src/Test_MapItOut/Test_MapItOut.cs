@@ -364,11 +364,11 @@ namespace SelvoVel.Test_MapItOut {
 						// nothing is clicked.
 						if ( _pieceToClickIndex < base.test_smallPieces.Length ) {
 							this._logger.Info( "           200.1  ##############  CLICKING STORY PIECE - (" + _pieceToClickIndex + ")  ##############" );
-							Boolean __ret1 = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
+							Boolean clickFinished = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
 							// ClickPic returns false while the press is still pending. The index
 							// advances only after the release, and until then the same piece is
 							// retried on the next call.
-							if ( __ret1 ) {
+							if ( clickFinished ) {
 								_pieceToClickIndex ++;
 							}
 						}
@@ -521,8 +521,8 @@ namespace SelvoVel.Test_MapItOut {
 					case 2:	{		// CLICK A PIECE
 						if ( _pieceToClickIndex < base.test_smallPieces.Length ) {
 							this._logger.Info( "             400.10 ##############  CLICKING STORY PIECE to Fill In - (" + _pieceToClickIndex + ")  ##############" );
-							Boolean __ret1 = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
-							if ( __ret1 ) {
+							Boolean clickFinished = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
+							if ( clickFinished ) {
 								_pieceToClickIndex ++;
 							}
 						}
@@ -1033,8 +1033,8 @@ namespace SelvoVel.Test_MapItOut {
 					case 2:	{		// CLICK A PIECE
 						if ( _pieceToClickIndex < base.test_smallPieces.Length ) {
 							this._logger.Info( "           1800.1  ##############  CLICKING STORY PIECE - (" + _pieceToClickIndex + ")  ##############" );
-							Boolean __ret1 = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
-							if ( __ret1 ) {
+							Boolean clickFinished = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
+							if ( clickFinished ) {
 								_pieceToClickIndex ++;
 							}
 						}
@@ -1183,8 +1183,8 @@ namespace SelvoVel.Test_MapItOut {
 					case 2:	{		// CLICK A PIECE
 						if ( _pieceToClickIndex < base.test_smallPieces.Length ) {
 							this._logger.Info( "             400.10 ##############  CLICKING STORY PIECE to Fill In - (" + _pieceToClickIndex + ")  ##############" );
-							Boolean __ret1 = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
-							if ( __ret1 ) {
+							Boolean clickFinished = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
+							if ( clickFinished ) {
 								_pieceToClickIndex ++;
 							}
 						}
@@ -1669,8 +1669,8 @@ namespace SelvoVel.Test_MapItOut {
 					case 2:	{		// CLICK A PIECE
 						if ( _pieceToClickIndex < base.test_smallPieces.Length ) {
 							this._logger.Info( "           3400.1  ##############  CLICKING STORY PIECE - (" + _pieceToClickIndex + ")  ##############" );
-							Boolean __ret1 = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
-							if ( __ret1 ) {
+							Boolean clickFinished = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
+							if ( clickFinished ) {
 								_pieceToClickIndex ++;
 							}
 						}
@@ -1820,8 +1820,8 @@ namespace SelvoVel.Test_MapItOut {
 					case 2:	{		// CLICK A PIECE
 						if ( _pieceToClickIndex < base.test_smallPieces.Length ) {
 							this._logger.Info( "             3600.10 ##############  CLICKING STORY PIECE to Fill In - (" + _pieceToClickIndex + ")  ##############" );
-							Boolean __ret1 = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
-							if ( __ret1 ) {
+							Boolean clickFinished = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
+							if ( clickFinished ) {
 								_pieceToClickIndex ++;
 							}
 						}
@@ -2301,8 +2301,8 @@ namespace SelvoVel.Test_MapItOut {
 					case 2:	{		// CLICK A PIECE
 						if ( _pieceToClickIndex < base.test_smallPieces.Length ) {
 							this._logger.Info( "           4500.1  ##############  CLICKING STORY PIECE - (" + _pieceToClickIndex + ")  ##############" );
-							Boolean __ret1 = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
-							if ( __ret1 ) {
+							Boolean clickFinished = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
+							if ( clickFinished ) {
 								_pieceToClickIndex ++;
 							}
 						}
@@ -2452,8 +2452,8 @@ namespace SelvoVel.Test_MapItOut {
 					case 2:	{		// CLICK A PIECE
 						if ( _pieceToClickIndex < base.test_smallPieces.Length ) {
 							this._logger.Info( "             4700.10 ##############  CLICKING STORY PIECE to Fill In - (" + _pieceToClickIndex + ")  ##############" );
-							Boolean __ret1 = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
-							if ( __ret1 ) {
+							Boolean clickFinished = ClickPic( base.test_smallPieces[_pieceToClickIndex], true );
+							if ( clickFinished ) {
 								_pieceToClickIndex ++;
 							}
 						}

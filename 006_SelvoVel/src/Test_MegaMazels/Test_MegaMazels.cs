@@ -887,13 +887,13 @@ namespace SelvoVel.Test_MegaMazels
 		/// § 3.9.3.9 Generates a random integer from min (inclusive) to max (exclusive) each time this is called.
 		/// </summary>
 		/// 
-		/// <param name="range">§3.9.3.9.0.0 The random object used to generate the number</param>
+		/// <param name="random">§3.9.3.9.0.0 The random object used to generate the number</param>
 		/// <returns>§3.9.3.9.0.1 A random number to pick the appropriate index</returns>
-		private int RandomHelper(Random range, int max, int min = 0)
+		private int RandomHelper(Random random, int max, int min = 0)
 		{
 
 			// min is inclusive and max is exclusive, so (2, 0) yields only 0 or 1.
-			return range.Next(min, max);
+			return random.Next(min, max);
 		}
 
 		/// <summary>
