@@ -627,8 +627,8 @@ namespace SelvoVel.Test_AnswerOnYourOwn
             // _dateTime clock is used.
             if (_started.AddMinutes(_automation.ActivityTimeout) <= DateTime.Now)
             {
-                var x = (int)(DateTime.Now - _started).TotalMinutes;
-                _logger.Error("Activity has been running for " + x + " minutes.  Timed Out.");
+                var minutesRunning = (int)(DateTime.Now - _started).TotalMinutes;
+                _logger.Error("Activity has been running for " + minutesRunning + " minutes.  Timed Out.");
                 _letsGo = true;
             }
         }

@@ -2116,8 +2116,8 @@ namespace SelvoVel.Test_ComponentTester
 						_PostShuffleLayoutWordOrder.Add(test_dragToOrder.GetText(2));
 						_PostShuffleLayoutWordOrder.Add(test_dragToOrder.GetText(3));
 						_PostShuffleLayoutWordOrder.Add(test_dragToOrder.GetText(4));
-						bool flag = _PreShuffleLayoutWordOrder.SequenceEqual(_PostShuffleLayoutWordOrder);
-						if (flag)
+						bool sameOrder = _PreShuffleLayoutWordOrder.SequenceEqual(_PostShuffleLayoutWordOrder);
+						if (sameOrder)
 						{
 							_logger.Error("Sorted List are equal when they should not be! ");
 						}
@@ -2157,8 +2157,8 @@ namespace SelvoVel.Test_ComponentTester
 					_PostShuffleLayoutWordOrder.Add(test_dragToOrder.GetText(3));
 					_PostShuffleLayoutWordOrder.Add(test_dragToOrder.GetText(4));
 					// After the moves, the five words must read exactly "Hello There How Are You".
-					bool flag = _CorrectWordOrder.SequenceEqual(_PostShuffleLayoutWordOrder);
-					if (!flag)
+					bool wordsInOrder = _CorrectWordOrder.SequenceEqual(_PostShuffleLayoutWordOrder);
+					if (!wordsInOrder)
 					{
 						_logger.Error("List is not in correct order! ");
 						_passed = false;
@@ -2251,8 +2251,8 @@ namespace SelvoVel.Test_ComponentTester
 					_NewWordOrder.Add(test_dragToOrder.GetText(2));
 					_NewWordOrder.Add(test_dragToOrder.GetText(3));
 					_NewWordOrder.Add(test_dragToOrder.GetText(4));
-					bool flag = _LayoutWordOrder.SequenceEqual(_NewWordOrder);
-					if (flag)
+					bool sameOrder = _LayoutWordOrder.SequenceEqual(_NewWordOrder);
+					if (sameOrder)
 					{
 						_logger.Error("Sorted List are equal when they should not be! ");
 					}

@@ -735,9 +735,9 @@ namespace SelvoVel.Test_ListenToAStory
                 var l = s.Split(new char[] { ' ', '—' }).ToList().Select(w => w.Trim().StripBeginningAndEndingPunctuation()).ToList();
                 list.AddRange(l);
             }
-            var l2 = new List<List<string>>();
-            l2.Add(list);
-            return l2;
+            var wordLists = new List<List<string>>();
+            wordLists.Add(list);
+            return wordLists;
         }
 
         private void ClickOnWord(int processState)

@@ -865,15 +865,15 @@ namespace SelvoVel.Test_NoteThis
             if (_automation.State == 0)
             {
               _automation.State += 1;
-              int x;
+              int stickerIndex;
 
               // Maps DataSet onto sticker index 0 to 5, cycling every six sets: 1→0, 6→5, 7→0,
               // 12→5, 13→0. This equals (DataSet - 1) % 6 for DataSet of 1 or more. A DataSet of 0
               // or below gives a negative index.
-              if (DataSet <= 6) x = DataSet - 1;
-              else if (DataSet % 6 == 0) x = 5;
-              else x = (DataSet % 6) - 1;
-              _automation.Controller.ClickOnSprite(test_stickers[x], true, 0, xOffSet, 0);
+              if (DataSet <= 6) stickerIndex = DataSet - 1;
+              else if (DataSet % 6 == 0) stickerIndex = 5;
+              else stickerIndex = (DataSet % 6) - 1;
+              _automation.Controller.ClickOnSprite(test_stickers[stickerIndex], true, 0, xOffSet, 0);
             }
             else if (_automation.State == 1)
             {

@@ -184,7 +184,7 @@ namespace SelvoVel.Test_SpellBallShowdown
                                 {
                                     // The ball's "index" var indexes _used, so it must stay within
                                     // 0..7 for the eight slots.
-                                    int tmp = (int)ball.Vars["index"];
+                                    int ballIndex = (int)ball.Vars["index"];
                                     string letter = (string)ball.Vars["letter"];
                                     
                                     if (_correctSpelling)
@@ -193,13 +193,13 @@ namespace SelvoVel.Test_SpellBallShowdown
                                         // Balls may carry upper-case letters, so both the exact
                                         // letter and the upper-cased ball letter are compared
                                         // against the word's letter.
-                                        if (!_used[tmp] && (letter == _currentLetter.ToString() || letter.ToUpper() == _currentLetter.ToString()))
+                                        if (!_used[ballIndex] && (letter == _currentLetter.ToString() || letter.ToUpper() == _currentLetter.ToString()))
                                         {
                                             _spell = "correct";
                                             // The ball is marked used before the hit test, so a
                                             // ball that fails the hit test is skipped from then on
                                             // and _letterindex does not advance for it.
-                                            _used[tmp] = true;
+                                            _used[ballIndex] = true;
                                             _automation.Controller.SetMousePosition(_automation.Controller.GetCenterPoint(ball));
                                             if (ball.HitTest(_automation.Controller.GetCenterPoint(ball)))
                                             {
@@ -219,7 +219,7 @@ namespace SelvoVel.Test_SpellBallShowdown
                                         // board order, ignoring the word's letters; the word comes
                                         // out misspelled unless the balls happen to lie in word
                                         // order, which state 3 reports as a failure.
-                                        if (!_used[tmp])
+                                        if (!_used[ballIndex])
                                         {
                                             // Times-spelled is only added to the expected flow
                                             // when test_timesSpelled is 1, so AllCorrect runs do
@@ -227,7 +227,7 @@ namespace SelvoVel.Test_SpellBallShowdown
                                             if (!_automation.Flow.ContainsKey(string.Format("{0}.0", 5)) && test_timesSpelled == 1 )
                                                 _automation.Flow.Add(string.Format("{0}.0", 5), false);
                                             _spell = "incorrect";
-                                            _used[tmp] = true;
+                                            _used[ballIndex] = true;
                                             _automation.Controller.SetMousePosition(_automation.Controller.GetCenterPoint(ball));
                                             if (ball.HitTest(_automation.Controller.GetCenterPoint(ball)))
                                             {

@@ -371,10 +371,10 @@ namespace SelvoVel.Test_WordWarehouse
                                             }
                                             else
                                             {
-                                                string tmp = word[_letterIndex].ToLanvaniaKeyCode().ToString();
+                                                string keyCodeText = word[_letterIndex].ToLanvaniaKeyCode().ToString();
                                                 // SendKey is given the lower-case first character of
                                                 // the key code text.
-                                                char letter = tmp.ToLower()[0];
+                                                char letter = keyCodeText.ToLower()[0];
                                                 _logger.Info("              @@@@@@@@@@   SendKey - (" + letter + ")  @@@@@@@@");
                                                 _automation.Controller.SendKey(letter, KeyboardEvent.Changed);
                                             }

@@ -92,8 +92,8 @@ namespace SelvoVel.Test_LasLetrasYSusSonidosII
                         case 0:
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
                             //For Automation Testing purposes do not have the UtilBar visible after initialization
-                            var flag = UtilBar.IsShowing;
-                            if (flag != null && flag.Value)
+                            var utilBarShowing = UtilBar.IsShowing;
+                            if (utilBarShowing != null && utilBarShowing.Value)
                             {
                                 _logger.Info("**** DEBUG **** -- Disable the UtilBar!");
                                 UtilBar.Disable();
