@@ -238,7 +238,7 @@ namespace SelvoVel
             }
 
             //now we add the apple, google, and Microsoft servers
-            //only if we are not dealing with the browser (AIR-1141)
+            //only if we are not dealing with the browser
 
             if (!_latencyMonitor.IsBrowser)
             {

@@ -38,84 +38,84 @@ namespace SelvoVel.Test_MegaMazels
 		#region Data Members
 
 		/// <summary>
-		/// §3.9.1.1. Used to automate the Megamazels Activity
+		/// Used to automate the Megamazels Activity
 		/// </summary>
 		private readonly IAutomation _automation;
 
 		/// <summary>
-		/// §3.9.2.2 Used to check whether the automation runs in GUI mode
+		/// Used to check whether the automation runs in GUI mode
 		/// </summary>
 		private readonly IAutomationDetector _automationDetector;
 
 		/// <summary>
-		/// §4.ez.1.2. Record logging data
+		/// Record logging data
 		/// </summary>
 		private readonly ILogger _logger;
 
 		/// <summary>
-		/// §3.9.9.1. The script of the current automation run
+		/// The script of the current automation run
 		/// </summary>
 		private Dictionary<string, object> listScriptString = null;
 
 		/// <summary>
-		/// §>The time of the last tap or walk, used to pace the next action
+		/// The time of the last tap or walk, used to pace the next action
 		/// </summary>
 		private DateTime _startTime;
 
 		private readonly IDateTime _dateTime;
 
 		/// <summary>
-		/// §3.9.4.4. Used to mark the "from" point where the mazel is being moved.
+		/// Used to mark the "from" point where the mazel is being moved.
 		/// </summary>
 		private Point fromPoint;
 
 		/// <summary>
-		/// §3.9.5.4. Used to mark the "to" point where the mazel is moved to
+		/// Used to mark the "to" point where the mazel is moved to
 		/// </summary>
 		private Point toPoint;
 
 		/// <summary>
-		///  §3.9.5.3. Helps to flag the walking of the target mazel
+		///  Helps to flag the walking of the target mazel
 		/// </summary>
 		private bool _mousePressed = false;
 
 		/// <summary>
-		///  §3.9.5.2. Flags whether the mazel walk was done successfully or not
+		///  Flags whether the mazel walk was done successfully or not
 		/// </summary>
 		private bool _mouseWalkDone = false;
 
 		/// <summary>
-		///  §3.9.8.0.2. Counter for the number of times through each state that is "safe" for a passthrough
+		///  Counter for the number of times through each state that is "safe" for a passthrough
 		/// </summary> 
 		private int _timesThrough_setResult;
 
 		/// <summary>
-		/// §3.9.3.5. Helps in achieving a 2nd incorrect for the "two incorrect" mode of the test run
+		/// Helps in achieving a 2nd incorrect for the "two incorrect" mode of the test run
 		/// </summary>
 		private int _resultIndex;
 
 		/// <summary>
-		///  §3.9.6.2. Number of walks made for the current word
+		///  Number of walks made for the current word
 		/// </summary>
 		private int _numberOfTries;
 
 		/// <summary>
-		///  §3.9.0.1. Index of the next mazel to tap, so that the mazels are tapped in order before one is walked.
+		///  Index of the next mazel to tap, so that the mazels are tapped in order before one is walked.
 		/// </summary>
 		private int _clickMazelsIndex = 0;		
 
 		/// <summary>
-		///  §3.9.7.2. Used to set the current interaction for the machine
+		///  Used to set the current interaction for the machine
 		/// </summary>
 		private int _currentInteraction = -1;
 
 		/// <summary>
-		/// §3.9.2.3. Whether the audio of a tapped mazel is playing
+		/// Whether the audio of a tapped mazel is playing
 		/// </summary>
 		private bool _audioPlaying = false;
 
 		/// <summary>
-		///  §3.9.2.1. Used to mark if the answer has been set or not
+		///  Used to mark if the answer has been set or not
 		/// </summary> 
 		private bool answerSet = false;
 		
@@ -129,12 +129,12 @@ namespace SelvoVel.Test_MegaMazels
 		private bool _passed = true;
 
 		/// <summary>
-		/// §3.9.7.1. Whether the final result has been posted
+		/// Whether the final result has been posted
 		/// </summary>
 		private bool _posted = false;
 
 		/// <summary>
-		///  §3.9.3.7. Used to generate different result indexes (which set of answers to click on  correct/incorrect, first/second incorrect <see cref="SetResult(ref int)"/>)
+		///  Used to generate different result indexes (which set of answers to click on  correct/incorrect, first/second incorrect <see cref="SetResult(ref int)"/>)
 		/// </summary> 
 		private readonly Random _randomInt = new Random();
 
@@ -167,7 +167,7 @@ namespace SelvoVel.Test_MegaMazels
 		#region STATES
 		
 		/// <summary>
-		/// §3.9.9.2. Welcome State
+		/// Welcome State
 		/// </summary>
 		[State(1)]
 		public void State1()
@@ -233,7 +233,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// §3.9.9.2. Blending State
+		/// Blending State
 		/// </summary>
 		[State(2)]
 		public void State2()
@@ -244,7 +244,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// §3.9.9.2. Choosing the correct/incorrect Mazel State
+		/// Choosing the correct/incorrect Mazel State
 		/// </summary>
 		[State(3)]
 		public void State3()
@@ -300,7 +300,7 @@ namespace SelvoVel.Test_MegaMazels
 										SetResult(ref _resultIndex);
 									}								
 											
-									/// §3.9.3.8 Helps in finding out whether the mode is random flip
+									/// Helps in finding out whether the mode is random flip
 									if (_automation.TestMode == TestModes.RandomFlip)
 									{
 										// Get First Answer.
@@ -325,7 +325,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
         /// <summary>
-        /// §3.9.9.2. Tutorial State
+        /// Tutorial State
         /// </summary>
         [State(30)]
 		public void State30()
@@ -367,7 +367,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// §3.9.9.2. Tutorial State
+		/// Tutorial State
 		/// </summary>
 		[State(31)]
 		public void State31()
@@ -376,7 +376,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// §4.1.1.(IND/APPS)_3.2.5.907 State - Every Correct Answer State (has: logic/answer set resets/second incorrect/passthrough)
+		/// State - Every Correct Answer State (has: logic/answer set resets/second incorrect/passthrough)
 		/// </summary>
 		[State(4)]
 		public void State4()
@@ -428,7 +428,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// §4.1.0.(IND/APPS)_3.1.5.713 State - Wrap Up Question State
+		/// State - Wrap Up Question State
 		/// </summary>
 		[State(5)]
 		public new void State5_WrapUpQuestion()
@@ -437,7 +437,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// §4.1.0.(IND/APPS)_3.1.5.712 State - First Incorrect State
+		/// State - First Incorrect State
 		/// </summary>
 		[State(6)]
 		public void State6()
@@ -490,7 +490,7 @@ namespace SelvoVel.Test_MegaMazels
 								SetResult(ref _resultIndex);
 							}
 
-							/// §3.9.3.8 Helps in finding out whether the mode is random flip
+							/// Helps in finding out whether the mode is random flip
 							if (_automation.TestMode == TestModes.RandomFlip)
 							{
 								// Get First Answer.
@@ -512,7 +512,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// §4.1.0.(IND/APPS)_3.1.5.712 State - Second Incorrect State
+		/// State - Second Incorrect State
 		/// </summary>
 		[State(7)]
 		public void State7()
@@ -557,7 +557,7 @@ namespace SelvoVel.Test_MegaMazels
 							break;
 						case 4:
 
-							/// §3.9.3.8 Helps in finding out whether the mode is random flip
+							/// Helps in finding out whether the mode is random flip
 							if (_automation.TestMode == TestModes.RandomFlip)
 							{
 								// Get First Answer.
@@ -584,7 +584,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-        /// §Type:3.1.5.514 State - Review Words State
+        /// State - Review Words State
 		/// </summary>
 		[State(8)]
 		public void State8()
@@ -593,7 +593,7 @@ namespace SelvoVel.Test_MegaMazels
 		}	
 
 		/// <summary>
-		/// $Type:3.1.5.501 State - Translation State
+		/// State - Translation State
 		/// </summary>
 		[State(9)]
 		public void State9()
@@ -603,7 +603,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// $Type:3.1.5.516 State - Mazel Shelf State
+		/// State - Mazel Shelf State
 		/// </summary>
 		[State(10)]
 		public void State10()
@@ -631,7 +631,7 @@ namespace SelvoVel.Test_MegaMazels
 							_automation.VerifyFlow(this.StateManager.State, _currentInteraction);
 							break;
 						case 3:
-							/// §3.9.3.2 Test for the "two incorrect" mode		 	
+							/// Test for the "two incorrect" mode		 	
 							if ((Test_overallIncorrectCount < 2) &&
 								(_automation.TestMode == TestModes.TwoIncorrect))
 							{
@@ -650,7 +650,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// $Type:3.1.5.517 State - New Mazel Animation
+		/// State - New Mazel Animation
 		/// </summary>
 		[State(11)]
 		public void State11()
@@ -660,7 +660,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// $Type:3.1.5.513 State - Level Up State
+		/// State - Level Up State
 		/// </summary>
 		[State(12)]
 		public void State12()
@@ -684,7 +684,7 @@ namespace SelvoVel.Test_MegaMazels
 
 					switch (_currentInteraction)
 					{
-						case 0: /// §3.9.5.9 If the number of mazels earned is greater than or equal to 22 and the mega mazels are less than 7, the level up is expected in the flow.
+						case 0: /// If the number of mazels earned is greater than or equal to 22 and the mega mazels are less than 7, the level up is expected in the flow.
 							// Level up is expected only with at least 22 mazels earned and fewer
 							// than 7 mega mazels. Its key is added before VerifyFlow so this state
 							// is part of the expected flow when it is checked.
@@ -708,7 +708,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// §4.1.0.(IND/APPS)_3.1.5.508 State - Populate Mazels & Let's Go!
+		/// State - Populate Mazels & Let's Go!
 		/// </summary>
 		[State(13)]
 		public void State13()
@@ -735,7 +735,7 @@ namespace SelvoVel.Test_MegaMazels
 						case 0:
 							_automation.VerifyFlow(this.StateManager.State, _currentInteraction);
 
-							/// §3.9.5.0 Outside GUI mode, initialize the graphics that are not used yet.
+							/// Outside GUI mode, initialize the graphics that are not used yet.
 							if (!_automationDetector.IsGUIMode)
 							{
 								// Account for Special Audio Files that are not being used, yet
@@ -768,7 +768,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// $Type:3.1.9.9 State - End Of Activity & Mazel Reward Screen
+		/// State - End Of Activity & Mazel Reward Screen
 		/// </summary>
 		[State(-9999)]
 		public new void RewardScreenState()
@@ -827,7 +827,7 @@ namespace SelvoVel.Test_MegaMazels
 				switch (_automation.TestMode)
 				{
 					case TestModes.AllCorrect:
-					/// §3.9.3.9.1. Marks the mazel in the bottom center position to be the correct answer/ target
+					/// Marks the mazel in the bottom center position to be the correct answer/ target
 						{
 						    index = 0; //only one that really matters at this point
 						    break;
@@ -884,11 +884,11 @@ namespace SelvoVel.Test_MegaMazels
 		/// Random number generator with a parameter of random object for it to generate
 		/// </para>
 		/// 
-		/// § 3.9.3.9 Generates a random integer from min (inclusive) to max (exclusive) each time this is called.
+		/// Generates a random integer from min (inclusive) to max (exclusive) each time this is called.
 		/// </summary>
 		/// 
-		/// <param name="random">§3.9.3.9.0.0 The random object used to generate the number</param>
-		/// <returns>§3.9.3.9.0.1 A random number to pick the appropriate index</returns>
+		/// <param name="random">The random object used to generate the number</param>
+		/// <returns>A random number to pick the appropriate index</returns>
 		private int RandomHelper(Random random, int max, int min = 0)
 		{
 
@@ -897,7 +897,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// § 3.9.1.1 Initilizing the required basic flag for the activity to run Megamazels
+		/// Initilizing the required basic flag for the activity to run Megamazels
 		/// </summary>
 		private void setFlow()
 		{
@@ -913,7 +913,7 @@ namespace SelvoVel.Test_MegaMazels
 			_automation.Flow.Add(string.Format("{0}.0", 10), false);
 			_automation.Flow.Add(string.Format("{0}.0", 13), false);
 
-			///§3.9.0.0 For the tutorial part
+			///For the tutorial part
 			//     - First time activity.  Should start at the full tutorial.
 			if (DataSet == 1)
 			{
@@ -925,7 +925,7 @@ namespace SelvoVel.Test_MegaMazels
 				_automation.Flow.Add(string.Format("{0}.0", 31), false);
 			}
 
-			///§3.9.3.1 For the "All Correct" mode of the test run
+			///For the "All Correct" mode of the test run
 			if (_automation.TestMode == TestModes.AllCorrect)
 			{
 				// This adds state 11 only for data sets 2 and above, so it never adds the same key
@@ -937,7 +937,7 @@ namespace SelvoVel.Test_MegaMazels
 
 			}
 
-			///§3.9.3.3 For the "all incorrect" mode of the test run
+			///For the "all incorrect" mode of the test run
 			if (_automation.TestMode == TestModes.AllIncorrect)
 			{
 				// In "all incorrect" and random flip modes, both incorrect states are expected
@@ -946,7 +946,7 @@ namespace SelvoVel.Test_MegaMazels
 				_automation.Flow.Add(string.Format("{0}.0", 7), false);
 			}
 
-			///§3.9.3.10 For the random flip mode of the test run
+			///For the random flip mode of the test run
 			if (_automation.TestMode == TestModes.RandomFlip)
 			{
 				_automation.Flow.Add(string.Format("{0}.0", 6), false);
@@ -956,17 +956,17 @@ namespace SelvoVel.Test_MegaMazels
 
 		
 		/// <summary>
-		///  § 3.9.2.3.0  Marks the audio of the tapped mazel as stopped
+		///  Marks the audio of the tapped mazel as stopped
 		/// </summary>
-		/// <param name="sender">§ 3.9.2.3.0.0</param>
-		/// <param name="e">§ 3.9.2.3.0.1</param>
+		/// <param name="sender"></param>
+		/// <param name="e"></param>
 		void Audio_Stopped(object sender, AudioEventArgs e)
 		{
 			_audioPlaying = false;
 		}
 		
 		/// <summary>
-		///  § 3.9.2.3.1  Marks the audio of the tapped mazel as playing
+		///  Marks the audio of the tapped mazel as playing
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
@@ -976,17 +976,17 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		///  § 3.9.2.1 Taps the mazels in order, as required before a mazel is walked
+		///  Taps the mazels in order, as required before a mazel is walked
 		/// </summary>
-		/// <param name="mazel"> § 3.9.2.1.0.0 Mazel to be tapped on</param>
-		/// <param name="index"> § 3.9.2.1.0.1 Index of the mazel being tapped, moved on once the tap is released</param>
+		/// <param name="mazel"> Mazel to be tapped on</param>
+		/// <param name="index"> Index of the mazel being tapped, moved on once the tap is released</param>
 		private void TapMazel(Mazel mazel, ref int index)
 		{
-			///  § 3.9.2.1.0  Setting the flags  instead of waiting for response from the ambient audios
+			///  Setting the flags  instead of waiting for response from the ambient audios
 			mazel.Audio.Stopped += new AudioEventHandler(Audio_Stopped);
 			mazel.Audio.Started += new AudioEventHandler(Audio_Started);
 
-			/// § 3.9.2.1.5 Proceeds only while the mazel audio is not playing
+			/// Proceeds only while the mazel audio is not playing
 			if (!_audioPlaying)
 			{
 				// The first call presses on the mazel. The next call, seeing the click still being
@@ -1001,24 +1001,24 @@ namespace SelvoVel.Test_MegaMazels
 					index++;
 					_startTime = _dateTime.Now;
 
-					/// §3.9.2.1.7 Release the click to move forward into the activity
+					/// Release the click to move forward into the activity
 					_automation.Controller.ReleaseMouseButton();
 				}
 			}
 		}
 
 		/// <summary>
-		/// § 3.9.4.4 Walks the Target Mazel to its eligible position once selected from the mazel rack.
+		/// Walks the Target Mazel to its eligible position once selected from the mazel rack.
 		/// </summary>
-		/// <param name="mazel">§3.9.4.4.0.0 Mazel to be walked to its default position</param>
-		/// <param name="dropZone">§3.9.4.4.0.1 The drop zone where the mazel is to walked to</param>
-		/// <param name="index">§3.9.4.4.0.2 Using the index to find out which mazel to be walked to</param>
-		/// <param name="numberOfTries">§3.9.4.4.0.3 Increments the counter being used</param>
-		/// <param name="mousePressed">§3.9.4.4.0.4 Helps to verify if the mouse has been pressed</param>
-		/// <param name="mouseWalkDone">§3.9.4.4.0.5 Helps to verify if the Mazel has walked</param>
+		/// <param name="mazel">Mazel to be walked to its default position</param>
+		/// <param name="dropZone">The drop zone where the mazel is to walked to</param>
+		/// <param name="index">Using the index to find out which mazel to be walked to</param>
+		/// <param name="numberOfTries">Increments the counter being used</param>
+		/// <param name="mousePressed">Helps to verify if the mouse has been pressed</param>
+		/// <param name="mouseWalkDone">Helps to verify if the Mazel has walked</param>
 		private void WalkMazel(Mazel mazel, ISprite dropZone, ref int index, ref int numberOfTries, ref bool mousePressed, ref bool mouseWalkDone)
 		{
-			/// §3.9.3.5 Helps us to see whether the selected mazel is the first inorrect answer
+			/// Helps us to see whether the selected mazel is the first inorrect answer
 			if (index == 1 &&
 				_automation.TestMode == TestModes.TwoIncorrect)
 			{
@@ -1026,7 +1026,7 @@ namespace SelvoVel.Test_MegaMazels
 					_automation.Flow.Add(string.Format("{0}.0", 6), false);
 			}
 
-			/// §3.9.3.6 Helps us to see whether the selected mazel is the second inorrect answer
+			/// Helps us to see whether the selected mazel is the second inorrect answer
 			if (index == 2 &&
 				_automation.TestMode == TestModes.TwoIncorrect)
 			{
@@ -1035,11 +1035,11 @@ namespace SelvoVel.Test_MegaMazels
 			}
 
 
- 			/// §3.9.2.1.6 Fake click and drag of the mazel to the drop zone
+ 			/// Fake click and drag of the mazel to the drop zone
 			if (!mousePressed &&
 				!mouseWalkDone)
 			{
-				/// §3.9.2.1.6 Release a pending click first
+				/// Release a pending click first
 				/// <seealso cref="TapMazel"/>
 				if (_automation.Controller.IsProcessingClick)
 					_automation.Controller.ReleaseMouseButton(0, false);
@@ -1051,7 +1051,7 @@ namespace SelvoVel.Test_MegaMazels
 				mousePressed = true;
 			}
 			else
-				/// §3.9.2.1.6 Waits for the Mazel to be dropped into the appropriate drop zone
+				/// Waits for the Mazel to be dropped into the appropriate drop zone
 				if (mousePressed &&
 					!mouseWalkDone)
 				{
@@ -1062,7 +1062,7 @@ namespace SelvoVel.Test_MegaMazels
 						mouseWalkDone = true;
 						_startTime = _dateTime.Now;
 
-						/// §3.9.2.1.7 Release the click, dropping the Mazel at the appropriate spot
+						/// Release the click, dropping the Mazel at the appropriate spot
 						_automation.Controller.ReleaseMouseButton();
 
 						// Each completed drop counts as one try. Passthrough_Test compares the
@@ -1076,7 +1076,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// § 3.9.2.1.6 Resets the mouse pressing and mouse release flags so as to record the flags of the next move
+		/// Resets the mouse pressing and mouse release flags so as to record the flags of the next move
 		/// </summary>
 		/// <param name="mousePressed">Helps to verify if the mouse has been pressed</param>
 		/// <param name="mouseWalkDone">Helps to verify whether the selected mazel is walked or not</param>
@@ -1087,7 +1087,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// § 3.9.3.9.1 Clears the answer set flag so as allow new answer to be set at the new state
+		/// Clears the answer set flag so as allow new answer to be set at the new state
 		/// </summary>
 		private void ResetAnswerSet()
 		{
@@ -1095,12 +1095,12 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// § 3.9.8.0 Checks the state reached against the test mode
+		/// Checks the state reached against the test mode
 		/// </summary>
-		/// <param name="currentState">§3.9.3.1.2 The state at which the answer is at, whether all correct, 1st incorrect, or second incorrect</param>
-		/// <param name="mode">§3.9.3.1.3 Helps to mark in which mode the Megamazels activity is rolling (All Correct, 2 Incorrect, All Incorrect)</param>
-		/// <param name="passed">§3.9.3.1.4 Records if the pass thru has been successful or not</param>
-		/// <param name="attemptNumber">§3.9.6.1.5 Number of attempts to click the right Mazel, this will lead to fail if it go beyond desired range</param>
+		/// <param name="currentState">The state at which the answer is at, whether all correct, 1st incorrect, or second incorrect</param>
+		/// <param name="mode">Helps to mark in which mode the Megamazels activity is rolling (All Correct, 2 Incorrect, All Incorrect)</param>
+		/// <param name="passed">Records if the pass thru has been successful or not</param>
+		/// <param name="attemptNumber">Number of attempts to click the right Mazel, this will lead to fail if it go beyond desired range</param>
 		private void Passthrough_Test(int currentState, TestModes mode, ref bool passed, int attemptNumber)
 		{
 			if (mode == TestModes.AllCorrect)
@@ -1127,11 +1127,11 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		///  § 3.9.2.2.0 Checks that the state reached matches the intended answer, setting the pass to false otherwise
+		///  Checks that the state reached matches the intended answer, setting the pass to false otherwise
 		/// </summary>
-		/// <param name="currentState">§3.9.2.2.0.0 The state at which the answer is at, whether all correct, 1st incorrect, or second incorrect</param>
-		/// <param name="index">§3.9.2.2.0.1 The index of the walked mazel, "0" being the correct one</param>
-		/// <param name="passed">§3.9.2.2.0.2 Records if the pass thru has been successful or not</param>
+		/// <param name="currentState">The state at which the answer is at, whether all correct, 1st incorrect, or second incorrect</param>
+		/// <param name="index">The index of the walked mazel, "0" being the correct one</param>
+		/// <param name="passed">Records if the pass thru has been successful or not</param>
 		private void Result_Test(int currentState, int index, ref bool passed)
 		{
 			if (currentState == (int)StateEnum.Correct)
@@ -1155,7 +1155,7 @@ namespace SelvoVel.Test_MegaMazels
 		}
 
 		/// <summary>
-		/// § 3.9.0.1 Account for Special Audio Files that are not being used, yet.
+		/// Account for Special Audio Files that are not being used, yet.
 		/// </summary>
 		private void AccountForSpecialAudioFilesThatAreNotUsedYet()
 		{

@@ -847,8 +847,6 @@ namespace SelvoVel.Test_YakkityYak
 
       /// <summary>
       /// This state handles the special screens after 'virtual levels' and 'actual levels'.  
-      ///
-      /// This was added for AW-321
       /// </summary>
       [StateAttribute(-9999)]
       public void RewardScreenState()

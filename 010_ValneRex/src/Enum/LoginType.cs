@@ -15,7 +15,7 @@ namespace ValneRex.Enum
         /// </summary>
         Unknown = 0,
         Student = 1 << 0,
-        Teacher = 1 << 1, // REMAX-1783 - Teacher report login
+        Teacher = 1 << 1, // Teacher report login
         None = 0,
         // A login by the name typed at the login screen: the server tells a student from a teacher.
         Name = Student | Teacher,
