@@ -399,7 +399,7 @@ namespace SelvoVel.MapItOut
                     break;
 
                 default:
-                    StateManager.GoToState(400);
+                    StateManager.GoToState(ISMQ_CHOOSE_PIECE_TO_ANSWER);
                     break;
             }
         }

@@ -17,7 +17,7 @@ namespace SelvoVel.MapItOut
         #region State Methods
 
         #region ISMQ
-        [State(4600)]
+        [State(ISMQ4_READ_STORY)]
         public void ReadStory4()
         {
             switch (StateManager.Interaction)
@@ -109,7 +109,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(4700)]
+        [State(ISMQ4_CHOOSE_PIECE_TO_ANSWER)]
         public void ChoosePieceToAnswer4()
         {
             switch (StateManager.Interaction)
@@ -129,7 +129,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(4800)]
+        [State(ISMQ4_WAIT_FOR_ANSWER_PIECE)]
         public void WaitForAnswerPiece4()
         {
             switch (StateManager.Interaction)
@@ -147,7 +147,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(4900)]
+        [State(ISMQ4_INCORRECT_PIECE)]
         public void IncorrectPiece4()
         {
             switch (StateManager.Interaction)
@@ -164,7 +164,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(5000)]
+        [State(ISMQ4_FORCE_CORRECT_PIECE)]
         public void ForceCorrectPiece4()
         {
             switch (StateManager.Interaction)
@@ -213,7 +213,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(5100)]
+        [State(ISMQ4_CORRECT_PIECE)]
         public void CorrectPiece4()
         {
             switch (StateManager.Interaction)
@@ -263,7 +263,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(5200)]
+        [State(ISMQ4_ANOTHER_TYPE_OF_QUESTION)]
         public void AnotherTypeOfQuestion4()
         {
             switch (StateManager.Interaction)
@@ -320,7 +320,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(5230)]
+        [State(ISMQ4_WAIT_FOR_ANSWER_ANOTHER)]
         public void WaitForAnswerAnother4()
         {
             switch (StateManager.Interaction)
@@ -337,7 +337,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(5300)]
+        [State(ISMQ4_INCORRECT_ANOTHER)]
         public void IncorrectAnother4()
         {
             switch (StateManager.Interaction)
@@ -392,7 +392,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(5400)]
+        [State(ISMQ4_CORRECT_ANOTHER)]
         public void CorrectAnother4()
         {
             switch (StateManager.Interaction)
@@ -428,7 +428,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(5600)]
+        [State(LETS_GO4)]
         public void LetsGoState4()
         {
             switch (StateManager.Interaction)
@@ -676,7 +676,7 @@ namespace SelvoVel.MapItOut
                 case 1:
                 default:
                     // State 400 is entered directly here for data set 1 and any unlisted set.
-                    StateManager.GoToState(400);
+                    StateManager.GoToState(ISMQ_CHOOSE_PIECE_TO_ANSWER);
                     break;
                 case 3:
                     StateManager.GoToState(ISMQ2_CHOOSE_PIECE_TO_ANSWER);

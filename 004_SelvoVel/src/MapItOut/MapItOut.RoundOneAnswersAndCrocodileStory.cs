@@ -18,7 +18,7 @@ namespace SelvoVel.MapItOut
         /// piece answer. Every state here advances one case per interaction, and any interaction
         /// past the last case calls RepeatInteraction.
         /// </summary>
-        [State(600)]
+        [State(ISMQ_INCORRECT_PIECE)]
         public void IncorrectPiece()
         {
             switch (StateManager.Interaction)
@@ -35,7 +35,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(700)]
+        [State(ISMQ_FORCE_CORRECT_PIECE)]
         public void ForceCorrectPiece()
         {
             // The child keeps picking the wrong answer for the selected piece. This state narrows
@@ -78,7 +78,7 @@ namespace SelvoVel.MapItOut
         /// Correct answer for the selected piece. The piece is marked answered in case 0, so
         /// AllAnswered in cases 4 and 5 already counts it.
         /// </summary>
-        [State(800)]
+        [State(ISMQ_CORRECT_PIECE)]
         public void CorrectPiece()
         {
             switch (StateManager.Interaction)
@@ -118,7 +118,7 @@ namespace SelvoVel.MapItOut
                     if (AllAnswered())
                         StateManager.GoToState(ISMQ_ANOTHER_TYPE_OF_QUESTION);
                     else
-                        StateManager.GoToState(400);
+                        StateManager.GoToState(ISMQ_CHOOSE_PIECE_TO_ANSWER);
                     break;
                 default:
                     StateManager.RepeatInteraction();
@@ -130,7 +130,7 @@ namespace SelvoVel.MapItOut
         /// Introduces the second question type. The question bubble and then each answer bubble is
         /// placed and read aloud in turn.
         /// </summary>
-        [State(900)]
+        [State(ISMQ_ANOTHER_TYPE_OF_QUESTION)]
         public void AnotherTypeOfQuestion()
         {
             switch (StateManager.Interaction)
@@ -187,7 +187,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(930)]
+        [State(ISMQ_WAIT_FOR_ANSWER_ANOTHER)]
         public void WaitForAnswerAnother()
         {
             switch (StateManager.Interaction)
@@ -204,7 +204,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(1000)]
+        [State(ISMQ_INCORRECT_ANOTHER)]
         public void IncorrectAnother()
         {
             switch (StateManager.Interaction)
@@ -251,7 +251,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(1100)]
+        [State(ISMQ_CORRECT_ANOTHER)]
         public void CorrectAnother()
         {
             switch (StateManager.Interaction)
@@ -284,7 +284,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(1600)]
+        [State(LETS_GO)]
         public void LetsGoState()
         {
             switch (StateManager.Interaction)
@@ -323,7 +323,7 @@ namespace SelvoVel.MapItOut
         /// illustrator, and narrates pages 0 to 5 one per interaction. It then reads out the
         /// question and the three answers.
         /// </summary>
-        [State(1200)]
+        [State(TTC_INTRO)]
         public void TTCIntro()
         {
             switch (StateManager.Interaction)
@@ -429,7 +429,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(1300)]
+        [State(TTC_FIRST_INCORRECT)]
         public void TTCFirstIncorrect()
         {
             switch (StateManager.Interaction)
@@ -486,7 +486,7 @@ namespace SelvoVel.MapItOut
         /// Second wrong answer in TTC. The story page that holds the answer is read again, and then
         /// the correct answer flashes.
         /// </summary>
-        [State(1400)]
+        [State(TTC_SECOND_INCORRECT)]
         public void TTCSecondIncorrect()
         {
             // Every branch below assigns this before it is used. For example, set 4 gives page 2,
@@ -567,7 +567,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(1500)]
+        [State(TTC_CORRECT)]
         public void TTCCorrect()
         {
             switch (StateManager.Interaction)
@@ -605,7 +605,7 @@ namespace SelvoVel.MapItOut
         /// Opening of the ISMQ section. It plays the intro video, then the Alex1 video, then places
         /// the pieces and moves to choosing a piece.
         /// </summary>
-        [State(1700)]
+        [State(ISMQ2_INTRO)]
         public void State1_2()
         {
             switch (StateManager.Interaction)
@@ -655,7 +655,7 @@ namespace SelvoVel.MapItOut
             }
         }
 	
-        [State(1800)]
+        [State(ISMQ2_CHOOSE_PIECE_TO_EXPLAIN)]
         public void ClickAPiece2()
         {
             switch (StateManager.Interaction)

@@ -14,7 +14,7 @@ namespace SelvoVel.MapItOut
 	{
 		#region ISMQ3 States
 
-		[StateAttribute(3500)]
+		[StateAttribute(ISMQ3_READ_STORY)]
 		public void ReadStory3()
 		{
 			switch (StateManager.Interaction)
@@ -109,7 +109,7 @@ namespace SelvoVel.MapItOut
 			}
 		}
 
-		[StateAttribute(3600)]
+		[StateAttribute(ISMQ3_CHOOSE_PIECE_TO_ANSWER)]
 		public void ChoosePieceToAnswer3()
 		{
 			switch (StateManager.Interaction)
@@ -129,7 +129,7 @@ namespace SelvoVel.MapItOut
 			}
 		}
 
-		[StateAttribute(3700)]
+		[StateAttribute(ISMQ3_WAIT_FOR_ANSWER_PIECE)]
 		public void WaitForAnswerPiece3()
 		{
 			switch (StateManager.Interaction)
@@ -149,7 +149,7 @@ namespace SelvoVel.MapItOut
 			}
 		}
 
-		[StateAttribute(3800)]
+		[StateAttribute(ISMQ3_INCORRECT_PIECE)]
 		public void IncorrectPiece3()
 		{
 			switch (StateManager.Interaction)
@@ -168,7 +168,7 @@ namespace SelvoVel.MapItOut
 			}
 		}
 
-		[StateAttribute(3900)]
+		[StateAttribute(ISMQ3_FORCE_CORRECT_PIECE)]
 		public void ForceCorrectPiece3()
 		{
 			switch (StateManager.Interaction)
@@ -219,7 +219,7 @@ namespace SelvoVel.MapItOut
 			}
 		}
 
-		[StateAttribute(4000)]
+		[StateAttribute(ISMQ3_CORRECT_PIECE)]
 		public void CorrectPiece3()
 		{
 			switch (StateManager.Interaction)
@@ -271,7 +271,7 @@ namespace SelvoVel.MapItOut
 			}
 		}
 
-		[StateAttribute(4100)]
+		[StateAttribute(ISMQ3_ANOTHER_TYPE_OF_QUESTION)]
 		public void AnotherTypeOfQuestion3()
 		{
 			switch (StateManager.Interaction)
@@ -327,7 +327,7 @@ namespace SelvoVel.MapItOut
 			}
 		}
 
-		[StateAttribute(4130)]
+		[StateAttribute(ISMQ3_WAIT_FOR_ANSWER_ANOTHER)]
 		public void WaitForAnswerAnother3()
 		{
 			switch (StateManager.Interaction)
@@ -344,7 +344,7 @@ namespace SelvoVel.MapItOut
 			}
 		}
 
-		[StateAttribute(4200)]
+		[StateAttribute(ISMQ3_INCORRECT_ANOTHER)]
 		public void IncorrectAnother3()
 		{
 			switch (StateManager.Interaction)
@@ -399,7 +399,7 @@ namespace SelvoVel.MapItOut
 			}
 		}
 
-		[StateAttribute(4300)]
+		[StateAttribute(ISMQ3_CORRECT_ANOTHER)]
 		public void CorrectAnother3()
 		{
 			switch (StateManager.Interaction)
@@ -435,7 +435,7 @@ namespace SelvoVel.MapItOut
 
 		#endregion
 
-		[StateAttribute(5500)]
+		[StateAttribute(LETS_GO3)]
 		public void LetsGoState3()
 		{
 			switch (StateManager.Interaction)
@@ -467,7 +467,7 @@ namespace SelvoVel.MapItOut
 
 		#region ISMQ4 States
 
-		[StateAttribute(4400)]
+		[StateAttribute(ISMQ4_INTRO)]
 		public void State1_4()
 		{
 			switch (StateManager.Interaction)
@@ -513,7 +513,7 @@ namespace SelvoVel.MapItOut
 			}
 		}
 
-		[StateAttribute(4500)]
+		[StateAttribute(ISMQ4_CHOOSE_PIECE_TO_EXPLAIN)]
 		public void ClickAPiece4()
 		{
 			switch (StateManager.Interaction)
@@ -536,7 +536,7 @@ namespace SelvoVel.MapItOut
 			}
 		}
 
-		[StateAttribute(4510)]
+		[StateAttribute(ISMQ4_EXPLAIN_PIECE)]
 		public void ExplainPiece4()
 		{
 			switch (StateManager.Interaction)
@@ -579,7 +579,7 @@ namespace SelvoVel.MapItOut
 			}
 		}
 
-		[StateAttribute(4520)]
+		[StateAttribute(ISMQ4_EXPLORE_MORE)]
 		public void ExploreMore4()
 		{
 			switch (StateManager.Interaction)
@@ -609,7 +609,7 @@ namespace SelvoVel.MapItOut
 			}
 		}
 
-		[StateAttribute(4530)]
+		[StateAttribute(ISMQ4_EXPLANATION_RECAP)]
 		public void ExplanationRecap4()
 		{
 			switch (StateManager.Interaction)

@@ -17,7 +17,7 @@ namespace SelvoVel.MapItOut
         /// interaction without waiting. The default case reruns the last interaction, so the state
         /// idles there until user input or a timer moves it to another state.
         /// </summary>
-        [State(ISMQ2_CHOOSE_PIECE_TO_EXPLAIN + 10)]
+        [State(ISMQ2_EXPLAIN_PIECE)]
         public void ExplainPiece2()
         {
             switch (StateManager.Interaction)
@@ -118,7 +118,7 @@ namespace SelvoVel.MapItOut
         /// The recap video plays over the explain screen, then the lesson moves on to reading the
         /// story.
         /// </summary>
-        [State(1830)]
+        [State(ISMQ2_EXPLANATION_RECAP)]
         public void ExplanationRecap2()
         {
             switch (StateManager.Interaction)
@@ -292,7 +292,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(2200)]
+        [State(ISMQ2_INCORRECT_PIECE)]
         public void IncorrectPiece2()
         {
             switch (StateManager.Interaction)
@@ -317,7 +317,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(2300)]
+        [State(ISMQ2_FORCE_CORRECT_PIECE)]
         public void ForceCorrectPiece2()
         {
             switch (StateManager.Interaction)
@@ -375,7 +375,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(2400)]
+        [State(ISMQ2_CORRECT_PIECE)]
         public void CorrectPiece2()
         {
             switch (StateManager.Interaction)
@@ -534,7 +534,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(2600)]
+        [State(ISMQ2_INCORRECT_ANOTHER)]
         public void IncorrectAnother2()
         {
             switch (StateManager.Interaction)
@@ -594,7 +594,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(2700)]
+        [State(ISMQ2_CORRECT_ANOTHER)]
         public void CorrectAnother2()
         {
             switch (StateManager.Interaction)
@@ -683,7 +683,7 @@ namespace SelvoVel.MapItOut
         /// This is the entry point of the third sequence. It loads and configures the media, plays
         /// the intro and the Alex1 video, and then places the pieces.
         /// </summary>
-        [State(3300)]
+        [State(ISMQ3_INTRO)]
         public void State1_3()
         {
             switch (StateManager.Interaction)
@@ -768,7 +768,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(ISMQ3_CHOOSE_PIECE_TO_EXPLAIN + 10)]
+        [State(ISMQ3_EXPLAIN_PIECE)]
         public void ExplainPiece3()
         {
             switch (StateManager.Interaction)
@@ -846,7 +846,7 @@ namespace SelvoVel.MapItOut
             }
         }
 
-        [State(3430)]
+        [State(ISMQ3_EXPLANATION_RECAP)]
         public void ExplanationRecap3()
         {
             switch (StateManager.Interaction)
