@@ -16,7 +16,7 @@ namespace SelvoVel.SpecialEffects {
 
 		#region Intro/Tutorial - Soccer
 
-		[State(301)]
+		[State(INTRO_1_STATE_3)]
 		// ReSharper disable once InconsistentNaming
 		public void Intro1State_3() {
 			switch (StateManager.Interaction) {

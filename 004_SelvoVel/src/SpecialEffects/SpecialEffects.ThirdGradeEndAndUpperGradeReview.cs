@@ -153,7 +153,7 @@ namespace SelvoVel.SpecialEffects {
         /// <summary>
         /// Transition between "what causes X?" and "what signals X?" rounds
         /// </summary>
-        [State(319)]
+        [State(QUESTION_SIGNAL_STATE_3)]
         public void QuestionSignalState_3() {
             switch (StateManager.Interaction) {
                 case 0:
@@ -289,7 +289,7 @@ namespace SelvoVel.SpecialEffects {
         /// <summary>
         /// Outro for third cause/effect round
         /// </summary>
-        [State(320)]
+        [State(OUTRO_STATE_3)]
         public void OutroState_3() {
             switch (StateManager.Interaction) {
                 case 0:
@@ -336,7 +336,7 @@ namespace SelvoVel.SpecialEffects {
         /// <summary>
         /// Watch reminder video
         /// </summary>
-        [State(401)]
+        [State(CAUSE_EFFECT_REVIEW_1_STATE_4)]
         public void CauseEffectReview1State_4() {
             switch (StateManager.Interaction) {
                 case 0:
@@ -377,7 +377,7 @@ namespace SelvoVel.SpecialEffects {
         /// <summary>
         /// Examine first cause example
         /// </summary>
-        [State(402)]
+        [State(CAUSE_EFFECT_REVIEW_2_STATE_4)]
         public void CauseEffectReview2State_4() {
             switch (StateManager.Interaction) {
                 case 0:
@@ -454,7 +454,7 @@ namespace SelvoVel.SpecialEffects {
         /// <summary>
         /// Examine first effect example
         /// </summary>
-        [State(403)]
+        [State(CAUSE_EFFECT_REVIEW_3_STATE_4)]
         public void CauseEffectReview3State_4() {
             switch (StateManager.Interaction) {
                 case 0:
@@ -515,7 +515,7 @@ namespace SelvoVel.SpecialEffects {
         /// <summary>
         /// This state cleans up the area from the cause / effect review
         /// </summary>
-        [State(404)]
+        [State(CAUSE_EFFECT_REVIEW_CLEAN_STATE_4)]
         public void CauseEffectReviewCleanState_4() {
             switch (StateManager.Interaction) {
                 case 0:
@@ -552,7 +552,7 @@ namespace SelvoVel.SpecialEffects {
         /// Similar to the signal round.
         /// - This state teaches about signal words
         /// </summary>
-        [State(405)]
+        [State(SIGNAL_SETUP_STATE_4)]
         public void SignalSetupState_4() {
             switch (StateManager.Interaction) {
                 case 0:

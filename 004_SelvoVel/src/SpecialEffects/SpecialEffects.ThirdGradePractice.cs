@@ -18,7 +18,7 @@ namespace SelvoVel.SpecialEffects
 		#region Practice 1: Car window & backpack 
 
 		#region Practice 1: Car window -> Backpack (Effect)
-		[State (309)]
+		[State (PRACTICE_1_EFFECT_STATE_3)]
 		public void Practice1EffectState_3 ()
 		{
 			switch (StateManager.Interaction)
@@ -167,7 +167,7 @@ namespace SelvoVel.SpecialEffects
 		#endregion
 
 		#region Practice 1: Car window -> Backpack (Cause)
-		[State (310)]
+		[State (PRACTICE_1_CAUSE_STATE_3)]
 		public void Practice1CauseState_3 ()
 		{
 			switch (StateManager.Interaction)
@@ -261,7 +261,7 @@ namespace SelvoVel.SpecialEffects
 		#endregion
 
 		#region Practice 1: Car window -> Backpack (Signal)
-		[State (311)]
+		[State (PRACTICE_1_SIGNAL_STATE_3)]
 		public void Practice1SignalState_3 ()
 		{
 			switch (StateManager.Interaction)
@@ -352,7 +352,7 @@ namespace SelvoVel.SpecialEffects
 		#endregion
 
 		#region Practice 1: Car window -> Backpack (Clean)
-		[State (312)]
+		[State (PRACTICE_1_CLEAN_STATE_3)]
 		public void Practice1CleanState_3 ()
 		{
 			switch (StateManager.Interaction)
@@ -390,7 +390,7 @@ namespace SelvoVel.SpecialEffects
 		#region Practice 1: Combined Sentences
 
 		#region Swap 1 State (Setup)
-		[State (313)]
+		[State (SWAP_1_STATE_3)]
 		public void Swap1State_3 ()
 		{
 			switch (StateManager.Interaction)
@@ -478,7 +478,7 @@ namespace SelvoVel.SpecialEffects
 		#endregion
 
 		#region Swap 2 State (Swap)
-		[State (314)]
+		[State (SWAP_2_STATE_3)]
 		public void Swap2State_3 ()
 		{
 			switch (StateManager.Interaction)

@@ -22,7 +22,7 @@ namespace SelvoVel.SpecialEffects
     {
         #region Swap Functions
 
-        [State(315)]
+        [State(SWAP_3_STATE_3)]
         public void Swap3State_3()
         {
             switch (StateManager.Interaction)

@@ -173,7 +173,7 @@ namespace SelvoVel.SpecialEffects
 
 		#region Question 2 - Signal
 
-		[State(410)]
+		[State(QUESTION_SIGNAL_STATE_4)]
 		public void QuestionSignalState_4()
 		{
 			switch (StateManager.Interaction)
