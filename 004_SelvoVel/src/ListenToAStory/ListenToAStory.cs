@@ -850,7 +850,7 @@ namespace SelvoVel.ListenToAStory
             // start reading.
             if (_timesBookPlayed > 0 && (IsComprehensionDataSet(_bookNumber) || IsAnimationDataSet(_bookNumber)))
             {
-                StateManager.GoToState(4);
+                StateManager.GoToState(LookForWordsState);
             }
             else
             {
