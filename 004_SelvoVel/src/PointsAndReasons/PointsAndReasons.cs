@@ -135,7 +135,7 @@ namespace SelvoVel.PointsAndReasons
 
         #region Intro
 
-        [State(1)]
+        [State(IntroductionState)]
         public void Introduction_State1()
         {
             switch (StateManager.Interaction)
@@ -256,7 +256,7 @@ namespace SelvoVel.PointsAndReasons
             }
         }
 
-        [State(2)]
+        [State(TutorialState)]
         public void Tutorial_State2()
         {
             switch (StateManager.Interaction)
@@ -351,7 +351,7 @@ namespace SelvoVel.PointsAndReasons
         #region NonGuidedPlay
 
         //the NonGuidedPlay state
-        [State(3)]
+        [State(NonGuidedPlayState)]
         public void NonGuidedPlay_State3()
         {
             switch (StateManager.Interaction)
@@ -462,7 +462,7 @@ namespace SelvoVel.PointsAndReasons
 
         #region Correct
 
-        [State(4)]
+        [State(CorrectAnswerState)]
         public void Correct_State4() {
             switch (StateManager.Interaction)
             {
@@ -631,7 +631,7 @@ namespace SelvoVel.PointsAndReasons
 
         #region Incorrect
 
-        [State(5)]
+        [State(IncorrectAnswerState)]
         public void Incorrect_State5()
         {
             switch (StateManager.Interaction)
@@ -719,7 +719,7 @@ namespace SelvoVel.PointsAndReasons
 
         #region Fin
 
-        [State(6)]
+        [State(FinState)]
         public void Fin_State6()
         {
             //the last state
@@ -771,7 +771,7 @@ namespace SelvoVel.PointsAndReasons
         #endregion
 
         #region SansIntroductionState
-        [State(7)]
+        [State(SansIntroductionState)]
         public void SansIntro_State7()
         {
             switch (StateManager.Interaction)
