@@ -867,7 +867,7 @@ namespace SelvoVel.RecognizeEverydayWords
 
         #region State10, Bean Bag Tutorial
 
-        [State(10)]
+        [State(BeanBagGameState)]
         public void State10()
         {
             switch (StateManager.Interaction)
@@ -1077,7 +1077,7 @@ namespace SelvoVel.RecognizeEverydayWords
 
         #region State20, Crane Tutorial
 
-        [State(20)]
+        [State(CraneGameState)]
         public void State20()
         {
             switch (StateManager.Interaction)
@@ -1385,7 +1385,7 @@ namespace SelvoVel.RecognizeEverydayWords
 
         #region State30, Darts Tutorial
 
-        [State(30)]
+        [State(DartGameState)]
         public void State30()
         {
             switch (StateManager.Interaction)
@@ -1833,7 +1833,7 @@ namespace SelvoVel.RecognizeEverydayWords
 
         #region State40, Milk Bottle Tutorial
 
-        [State(40)]
+        [State(MilkBottleGameState)]
         public void State40()
         {
             switch (StateManager.Interaction)
@@ -2051,7 +2051,7 @@ namespace SelvoVel.RecognizeEverydayWords
 
         #region State50, Power Hammer Tutorial
 
-        [State(50)]
+        [State(PowerHammerGameState)]
         public void State50()
         {
             switch (StateManager.Interaction)
