@@ -131,7 +131,7 @@ namespace SelvoVel.RockNTalk
 					_introVideoStill.PressEnded += (s, e) => { _background.Unhighlight(); };
 					_introVideoStill.Pressed += (s, e) =>
 					{
-						StateManager.GoToState(2);
+						StateManager.GoToState(Intro);
 						_introVideoStill.Disable();
 					};
 					_introVideoStill.Enable();
@@ -179,7 +179,7 @@ namespace SelvoVel.RockNTalk
 					_phraseVidStill.PressEnded += (s, e) => { _background.Unhighlight(); };
 					_phraseVidStill.Pressed += (s, e) =>
 					{
-						StateManager.GoToState(3);
+						StateManager.GoToState(Phrases);
 						_phraseVidStill.Disable();
 					};
 					_phraseVidStill.Enable();
@@ -284,11 +284,11 @@ namespace SelvoVel.RockNTalk
 						if (_currentPhrase + 1 < _rockData.PhraseDatas.Count)
 						{
 							_currentPhrase++;
-							StateManager.GoToState(3);
+							StateManager.GoToState(Phrases);
 						}
 						else
 						{
-							StateManager.GoToState(4);
+							StateManager.GoToState(Final);
 						}
 						_phraseVidStill.Disable();
 					};
