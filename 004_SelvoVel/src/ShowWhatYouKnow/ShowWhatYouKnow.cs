@@ -320,7 +320,7 @@ namespace SelvoVel.ShowWhatYouKnow
         //! [state1]
 
         //! [wrong]
-        [State(2)]
+        [State(WrongState)]
         public void Wrong()
         {
             IText text;
@@ -399,7 +399,7 @@ namespace SelvoVel.ShowWhatYouKnow
         //! [wrong]
 
         //! [correct]
-        [State(3)]
+        [State(CorrectState)]
         public void Correct()
         {
 	        int i;
@@ -471,7 +471,7 @@ namespace SelvoVel.ShowWhatYouKnow
                     }
                     else
                     {
-                        StateManager.GoToState(4);
+                        StateManager.GoToState(EndState);
                     }
                     break;
                 default: // Repeat interaction.
