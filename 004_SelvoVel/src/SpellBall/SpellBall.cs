@@ -1090,10 +1090,10 @@ namespace SelvoVel.SpellBall
          // Two limits end the game: the last word, or the scoreboard being full. There are 14
          // scoreboard slots, so AddWord indexes past the list if more than 14 words finish.
          if (_currentWordIndex == (_datas.Length - 1))
-            StateManager.GoToState(9);
+            StateManager.GoToState(GameOverState);
 			
 			else if (_currentWordIndex >= _correctWordPoints.Count - 1)
-				StateManager.GoToState(9);
+				StateManager.GoToState(GameOverState);
       }
 
       private void CorrectlySpellWord()
