@@ -122,7 +122,7 @@ namespace SelvoVel.TimeToRead
             }
         }
 
-        [State( 2 )]
+        [State( STATE_INFORMATIONAL_TEXT_1 )]
         public void State2()
         {
             switch ( StateManager.Interaction )
@@ -171,7 +171,7 @@ namespace SelvoVel.TimeToRead
         /// <summary>
         /// Same as state 2 without the title audio step; the step numbers shift down by one.
         /// </summary>
-        [State( 3 )]
+        [State( STATE_INFORMATIONAL_TEXT_2_6 )]
         public void State3()
         {
             switch ( StateManager.Interaction )
@@ -208,7 +208,7 @@ namespace SelvoVel.TimeToRead
         /// <summary>
         /// The compare/contrast version plays instruct30 where states 2 and 3 play instruct29.
         /// </summary>
-        [State( 4 )]
+        [State( STATE_COMPARE_CONTRAST )]
         public void State4()
         {
             switch ( StateManager.Interaction )
