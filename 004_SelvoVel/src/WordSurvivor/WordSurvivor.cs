@@ -372,7 +372,7 @@ namespace SelvoVel.WordSurvivor
                     {
                         // Go to the third instruction straight away if it isn't the kids
                         // first time.
-                        StateManager.GoToState(3);
+                        StateManager.GoToState(INTRO_PART2_STATE);
                     }
                     break;
                 case 3:
