@@ -215,7 +215,7 @@ namespace SelvoVel.WordWarehouse
 
         #endregion
 
-        [State(1)]
+        [State(IntroVideoStateIndex)]
         public void IntroVideo()
         {
             switch (StateManager.Interaction)
@@ -237,7 +237,7 @@ namespace SelvoVel.WordWarehouse
             }
         }
 
-        [State(2)]
+        [State(MoveCratesStateIndex)]
         public void MoveCrates()
         {
             switch (StateManager.Interaction)
@@ -378,7 +378,7 @@ namespace SelvoVel.WordWarehouse
                 // Separate interaction so the interrupt and unregister in case 3 finish before
                 // leaving the state.
                 case 4:
-                    StateManager.GoToState(3);
+                    StateManager.GoToState(StartActivityStateIndex);
                     break;
 
                 // coming from the top of the state, after one crate has already been finished
@@ -386,7 +386,7 @@ namespace SelvoVel.WordWarehouse
                     StateManager.UnRegisterAction(rollerpinRotateDelegate);
                     _crate1.Location = _crate1Pos;
                     _crate2.Location = _crate2Pos;
-                    StateManager.GoToState(3);
+                    StateManager.GoToState(StartActivityStateIndex);
                     break;
 
                 default:
@@ -395,7 +395,7 @@ namespace SelvoVel.WordWarehouse
             }
         }
 
-        [State(3)]
+        [State(StartActivityStateIndex)]
         public void StartActivity()
         {
             switch (StateManager.Interaction)
@@ -442,7 +442,7 @@ namespace SelvoVel.WordWarehouse
             }
         }
 
-        [State(4)]
+        [State(UnlockTheCrateSetupStateIndex)]
         public void UnlockTheCrateSetup()
         {
             switch (StateManager.Interaction)
@@ -575,7 +575,7 @@ namespace SelvoVel.WordWarehouse
             }
         }
 
-        [State(5)]
+        [State(UnlockTheCrateStateIndex)]
         public void UnlockTheCrate()
         {
             switch (StateManager.Interaction)
@@ -598,7 +598,7 @@ namespace SelvoVel.WordWarehouse
             }
         }
 
-        [State(6)]
+        [State(CorrectLetterStateIndex)]
         public void CorrectLetterSelected()
         {
             switch (StateManager.Interaction)
@@ -624,7 +624,7 @@ namespace SelvoVel.WordWarehouse
             }
         }
 
-        [State(7)]
+        [State(IncorrectLetterStateIndex)]
         public void IncorrectLetterSelected()
         {
             switch (StateManager.Interaction)
@@ -659,7 +659,7 @@ namespace SelvoVel.WordWarehouse
             }
         }
 
-        [State(8)]
+        [State(OpenTheCrateStateIndex)]
         public void OpenTheCrate()
         {
             switch (StateManager.Interaction)
@@ -773,7 +773,7 @@ namespace SelvoVel.WordWarehouse
             }
         }
 
-        [State(9)]
+        [State(PlayVideoStateIndex)]
         public void State8()
         {
             switch (StateManager.Interaction)
@@ -853,7 +853,7 @@ namespace SelvoVel.WordWarehouse
             }
         }
 
-        [State(10)]
+        [State(SelectDefinitionStateIndex)]
         public void SelectDefinition()
         {
             switch (StateManager.Interaction)
@@ -1017,7 +1017,7 @@ namespace SelvoVel.WordWarehouse
             }
         }
 
-        [State(11)]
+        [State(CorrectDefinitionStateIndex)]
         public void CorrectDefinitionSelected()
         {
             switch (StateManager.Interaction)
@@ -1111,7 +1111,7 @@ namespace SelvoVel.WordWarehouse
             _checkmark.Disable();
         }
 
-        [State(12)]
+        [State(IncorrectDefinitionStateIndex)]
         public void IncorrectDefinitionSelected()
         {
             switch (StateManager.Interaction)
@@ -1155,7 +1155,7 @@ namespace SelvoVel.WordWarehouse
             }
         }
 
-        [State(13)]
+        [State(FinishStateIndex)]
         public void FinishActivity()
         {
             switch (StateManager.Interaction)
