@@ -159,7 +159,7 @@ namespace SelvoVel.YourTurnToTalk
 
         #region StateMachine
 
-        [State(1)]
+        [State(Intro_State)]
         public void Introduction()
         {
 			switch (StateManager.Interaction)
