@@ -126,7 +126,7 @@ namespace SelvoVel.Canciones
             }
         }
 
-        [State (2)]
+        [State (Review)]
         public void Review_State ()
         {
             switch (StateManager.Interaction)
