@@ -650,7 +650,7 @@ namespace SelvoVel.CuentaSilabas
 		            {
 		                // State 3 is CorrectState. _tries is above zero on this path, so the dot
 		                // is marked as a second try and no point is scored.
-		                StateManager.GoToState(3);
+		                StateManager.GoToState(CorrectState);
 		            }
 		            break;
 
