@@ -909,7 +909,7 @@ namespace SelvoVel.Grabasilabas
                 }
                 _startRecordingButton.Unhighlight();
                 // 7 is RecordingBState, which starts a new recording for the current word.
-                StateManager.GoToState(7);
+                StateManager.GoToState(RecordingBState);
             }
             else if(_playRecordingButton.Visible)
             {
