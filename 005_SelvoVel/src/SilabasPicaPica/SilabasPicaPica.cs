@@ -176,7 +176,7 @@ namespace SelvoVel.SilabasPicaPica
 
         #region State Methods
 
-        [State(1)]
+        [State(IntroductionState)]
         public void Introduction_State()
         {
             switch (StateManager.Interaction)
@@ -252,7 +252,7 @@ namespace SelvoVel.SilabasPicaPica
             return !s.Contains(DataSet.ToString());
         }
 
-        [State(2)]
+        [State(DisplayVowelState)]
         public void DisplayVowel_State()
         {
             switch (StateManager.Interaction)
@@ -445,7 +445,7 @@ namespace SelvoVel.SilabasPicaPica
             answer.MoveTo((Point)answer.Vars["location"], 500f);
         }
 
-        [State(3)]
+        [State(CorrectSyllableState)]
         public void CorrectSyllable_State()
         {
             switch (StateManager.Interaction)
@@ -586,7 +586,7 @@ namespace SelvoVel.SilabasPicaPica
             }
         }
 
-        [State(4)]
+        [State(FirstIncorrectSyllableState)]
         public void FirstIncorrectSyllable_State()
         {
             switch (StateManager.Interaction)
@@ -641,7 +641,7 @@ namespace SelvoVel.SilabasPicaPica
             }
         }
 
-        [State(5)]
+        [State(SecondIncorrectSyllableState)]
         public void SecondIncorrectSyllable_State()
         {
             switch (StateManager.Interaction)
@@ -715,7 +715,7 @@ namespace SelvoVel.SilabasPicaPica
             get { return RandomFactory.Next(1000, 5000); }
         }
 
-        [State(6)]
+        [State(AssessmentIntroState)]
         public void AssessmentIntro_State()
         {
             switch (StateManager.Interaction)
@@ -794,7 +794,7 @@ namespace SelvoVel.SilabasPicaPica
             _iguana.PlayBlinkAnimation();
         }
 
-        [State(7)]
+        [State(AssessmentPracticeState)]
         public void AssessmentPractice_State()
         {
             switch (StateManager.Interaction)
@@ -1006,7 +1006,7 @@ namespace SelvoVel.SilabasPicaPica
             }
         }
 
-        [State(8)]
+        [State(AssessmentCorrectLetterState)]
         public void AssessmentCorrectLetter_State()
         {
             switch (StateManager.Interaction)
@@ -1051,7 +1051,7 @@ namespace SelvoVel.SilabasPicaPica
             }
         }
 
-        [State(9)]
+        [State(AssessmentFirstIncorrectState)]
         public void AssessmentFirstIncorrect_State()
         {
             switch (StateManager.Interaction)
@@ -1085,7 +1085,7 @@ namespace SelvoVel.SilabasPicaPica
             }
         }
 
-        [State(10)]
+        [State(AssessmentSecondIncorrectState)]
         public void AssessmentSecondIncorrect_State()
         {
             switch (StateManager.Interaction)
@@ -1134,7 +1134,7 @@ namespace SelvoVel.SilabasPicaPica
             }
         }
 
-        [State(11)]
+        [State(AssessmentThirdIncorrectState)]
         public void AssessmentThirdIncorrect_State()
         {
             switch (StateManager.Interaction)
@@ -1268,7 +1268,7 @@ namespace SelvoVel.SilabasPicaPica
             }
         }
 
-        [State(12)]
+        [State(AssessmentForcedCorrectState)]
         public void AssessmentForcedCorrect_State()
         {
             switch (StateManager.Interaction)
@@ -1305,7 +1305,7 @@ namespace SelvoVel.SilabasPicaPica
             }
         }
 
-        [State(13)]
+        [State(AssessmentCompletedWordState)]
         public void AssessmentCompletedWord_State()
         {
             switch (StateManager.Interaction)
@@ -1379,7 +1379,7 @@ namespace SelvoVel.SilabasPicaPica
             }
         }
 
-        [State(14)]
+        [State(RewardState)]
         public void Reward_State()
         {
             switch (StateManager.Interaction)
