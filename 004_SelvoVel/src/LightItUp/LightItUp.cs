@@ -581,7 +581,7 @@ namespace SelvoVel.LightItUp
                 {
                     AttemptNumber = (short)attmpNum,
                     QuestionNumber = (short)qNum,
-                    Response = (short)((int)((Dictionary<string, object>)responseList[response].TheCard.Vars)["Index"] + 1)
+                    Response = (short)((int)responseList[response].TheCard.Vars["Index"] + 1)
                 });
                 if (responseList[response].Correct)
                 {
@@ -797,7 +797,7 @@ namespace SelvoVel.LightItUp
                 _selectedCard = _reasonCard;
             }
             else
-                _selectedCard = _thePointCards[(int)((Dictionary<string, object>)theCard.Vars)["Index"]];
+                _selectedCard = _thePointCards[(int)theCard.Vars["Index"]];
             AudioManager.Play(_selectedCard.TheAudio);
             _justPressed = false;
         }
