@@ -2025,7 +2025,7 @@ namespace SelvoVel.ListenUp
         /// </summary>
         private bool ScoreIsNotProficient()
         {
-            return (_numCorrect/_percentageData.NumPossible < (double) 0.75);
+            return (_numCorrect/_percentageData.NumPossible < 0.75);
         }
         private void DisposeIcons()
         {
