@@ -415,8 +415,8 @@ namespace SelvoVel.MovingClickableObjectTemplate
                 }
 
                 // Counts are narrowed to short; totals above short range would wrap.
-                activityPercentageDataArray[question.Skill.SkillName].NumPossible += (short)question.AskedCount;
-                activityPercentageDataArray[question.Skill.SkillName].NumCorrect += (short)question.CorrectCount;
+                activityPercentageDataArray[question.Skill.SkillName].NumPossible += question.AskedCount;
+                activityPercentageDataArray[question.Skill.SkillName].NumCorrect += question.CorrectCount;
             }
 
             SetPercentageScoresData(activityPercentageDataArray);
