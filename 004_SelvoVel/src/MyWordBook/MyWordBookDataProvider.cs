@@ -60,7 +60,7 @@ namespace SelvoVel.MyWordBook
       {
         // The root of ParsedObjects must be a JSON object, or the cast throws; categories come
         // from the whole loaded JSON, not from one data set, so they are shared across data sets.
-        var dictionaries = _dynamicDataProvider.ToArrayOfDictionaries(((Dictionary<string, object>)_dynamicDataProvider.ParsedObjects)["Categories"]);
+        var dictionaries = _dynamicDataProvider.ToArrayOfDictionaries(_dynamicDataProvider.ParsedObjects["Categories"]);
         var myWordBookCategories = new List<MyWordBookCategory>();
 
         foreach (var dictionary in dictionaries)
