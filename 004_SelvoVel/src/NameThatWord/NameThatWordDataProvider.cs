@@ -25,7 +25,7 @@ namespace SelvoVel.NameThatWord {
             // The set is keyed by its number as an invariant-culture string, so culture settings
             // never change the key; a missing set or "Words" entry throws.
             var dataSet = _dynamicDataProvider.Get<Dictionary<string, object>>(dataSetNum.ToString(CultureInfo.InvariantCulture));
-            return ((Dictionary<string, object>[])_dynamicDataProvider.ToArrayOfDictionaries(dataSet["Words"])).Select(
+            return _dynamicDataProvider.ToArrayOfDictionaries(dataSet["Words"]).Select(
                 x => new NameThatWordData {
                     Target = (string)x["Target"],
                     Distractor1 = (string)x["Distractor1"],
