@@ -500,7 +500,7 @@ namespace SelvoVel.PreAndPlacementTest
         {
             // Every option must carry a bool under "Correct" in Vars, and exactly one must be
             // true, or Single throws.
-            get { return Options.Single(x => (bool) ((Dictionary<string, object>) x.Vars)["Correct"]); }
+            get { return Options.Single(x => (bool) x.Vars["Correct"]); }
         }
     }
 }

@@ -153,7 +153,7 @@ namespace SelvoVel.PreAndPlacementTest
 
                 _circlesGraphics[index].ZIndex = 2;
 
-                ((IGraphic)_circlesGraphics[index]).Disable();
+                _circlesGraphics[index].Disable();
 
                 ops.Add(_circlesGraphics[index]);
 
