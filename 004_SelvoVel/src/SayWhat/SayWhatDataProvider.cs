@@ -40,7 +40,7 @@ namespace SelvoVel.SayWhat
 
             // Each key read here must be present; a missing key throws KeyNotFoundException, and a
             // wrong value type fails the cast rather than being skipped.
-            var phrases = ((System.Collections.Generic.Dictionary<string, object>[])_dynamicDataProvider.ToArrayOfDictionaries(datasetData["Phrases"])).ToList(); 
+            var phrases = _dynamicDataProvider.ToArrayOfDictionaries(datasetData["Phrases"]).ToList(); 
             
             foreach (var phrase in phrases)
             {
@@ -54,7 +54,7 @@ namespace SelvoVel.SayWhat
                 // yields usable empty lists instead of null.
                 phraseData.CorrectPhrase = new System.Collections.Generic.List<SayWhatPhrase>();
 
-                var correctPhrases = ((System.Collections.Generic.Dictionary<string, object>[])_dynamicDataProvider.ToArrayOfDictionaries(phrase["CorrectPhrase"])).ToList();
+                var correctPhrases = _dynamicDataProvider.ToArrayOfDictionaries(phrase["CorrectPhrase"]).ToList();
 
                 foreach (var correctPhrase in correctPhrases)
                 {
@@ -70,7 +70,7 @@ namespace SelvoVel.SayWhat
 
                 phraseData.DistracterPhrases = new System.Collections.Generic.List<SayWhatPhrase>(); 
 
-                var distracterPhrases = ((System.Collections.Generic.Dictionary<string, object>[])_dynamicDataProvider.ToArrayOfDictionaries(phrase["DistracterPhrases"])).ToList();
+                var distracterPhrases = _dynamicDataProvider.ToArrayOfDictionaries(phrase["DistracterPhrases"]).ToList();
                 
                 foreach (var distracterPhrase in distracterPhrases)
                 {
