@@ -42,7 +42,7 @@ namespace SelvoVel.ShowWhatYouKnow
 
             // Every word entry must carry all four string fields. A missing key throws, and a
             // non-string value fails the cast.
-            return ((Dictionary<string, object>[])_dynamicDataProvider.ToArrayOfDictionaries(parsed["Words"]))
+            return _dynamicDataProvider.ToArrayOfDictionaries(parsed["Words"])
                 .Select(x => new ShowWhatYouKnowData
                     {
                         TargetWord = (string)x["TargetWord"],
