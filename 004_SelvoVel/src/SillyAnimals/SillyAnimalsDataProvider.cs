@@ -35,7 +35,7 @@ namespace SelvoVel.SillyAnimals
                    {
                        Dataset = Convert.ToInt32(datasetJson["Dataset"]),
                        Questions =
-                           (from question in (Dictionary<string, object>[])_dynamicDataProvider.ToArrayOfDictionaries(datasetJson["Questions"])
+                           (from question in _dynamicDataProvider.ToArrayOfDictionaries(datasetJson["Questions"])
                             select
                                 new SillyAnimalsQuestion
                                 {
