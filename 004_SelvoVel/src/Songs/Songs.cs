@@ -191,7 +191,7 @@ namespace SelvoVel.Songs
                     _instruct3 = InitializeAudioSequence(InitializeAudio("Instruct3" + _instructionAppendix, AudioType.Instructions), InitializeAudio("letsgo", AudioType.Instructions));
                     _instruct5 = InitializeAudioSequence("Instruct5", AudioType.Instructions);
                     // Vars must already hold "charLetter", which is set in PlaceSprite.
-                    _letterSelectedAudio = InitializeAudio(_soundTypePrefix + ((Dictionary<string, object>)_letterSelected.Vars)["charLetter"], AudioType.LetterSounds);
+                    _letterSelectedAudio = InitializeAudio(_soundTypePrefix + _letterSelected.Vars["charLetter"], AudioType.LetterSounds);
                     // The letter's sound plays on both sides of the Instruct6 clip.
                     _instruct6 = InitializeAudioSequence(_letterSelectedAudio, InitializeAudio("Instruct6", AudioType.Instructions), _letterSelectedAudio);
                     break;
@@ -244,8 +244,8 @@ namespace SelvoVel.Songs
                     _instruct5 = InitializeAudioSequence("Instruct5", AudioType.Instructions);
                     // Unlike LetterSelected, this Instruct6 sequence plays the clip first and then
                     // the letter sound once, with no prefix.
-                    _instruct6 = InitializeAudioSequence(InitializeAudio("Instruct6", AudioType.Instructions), InitializeAudio((string)((Dictionary<string, object>)_letterSelected.Vars)["charLetter"], AudioType.LetterSounds));
-                    _sLetterAnimation = InitializeAnimation((string)((Dictionary<string, object>)_letterSelected.Vars)["charLetter"], null, true);
+                    _instruct6 = InitializeAudioSequence(InitializeAudio("Instruct6", AudioType.Instructions), InitializeAudio((string)_letterSelected.Vars["charLetter"], AudioType.LetterSounds));
+                    _sLetterAnimation = InitializeAnimation((string)_letterSelected.Vars["charLetter"], null, true);
                     break;
                 case 1:
                     var letterLocation = new Point(0, 0);
@@ -286,7 +286,7 @@ namespace SelvoVel.Songs
                     // The graphic is hidden while its animation plays, then shown again and greyed
                     // out after.
                     _letterSelected.Visible = false;
-                    StateManager.WaitFor(AudioManager.Play((string)((Dictionary<string, object>)_letterSelected.Vars)["charLetter"], AudioType.LetterSounds));
+                    StateManager.WaitFor(AudioManager.Play((string)_letterSelected.Vars["charLetter"], AudioType.LetterSounds));
                     break;
                 case 2:
                     StateManager.WaitFor(_sLetterAnimation.Play(true));
@@ -580,7 +580,7 @@ namespace SelvoVel.Songs
         private void PlaceSprite(char charLetter, int x, int y)
         {
             ISprite letter = _letters[charLetter];
-            ((Dictionary<string, object>)letter.Vars)["charLetter"] = (DataSet == 6) ? "num_" + Convert.ToInt32(charLetter) : charLetter.ToString();
+            letter.Vars["charLetter"] = (DataSet == 6) ? "num_" + Convert.ToInt32(charLetter) : charLetter.ToString();
             letter.Location = new Point(x, y);
             letter.Enable();
             // Input and the timeout are stopped first so that a second tap cannot count or jump
