@@ -850,7 +850,7 @@ namespace SelvoVel.SpellBall
 
 						// The handlers find their Basketball through the "index" entry in Vars,
 						// which is expected to match the position in _bballs.
-						int index = (int) ((Dictionary<string, object>) bball.Vars)["index"];
+						int index = (int) bball.Vars["index"];
 						bball.StopFlashing();
 
 						foreach (Basketball b in _bballs)
@@ -867,7 +867,7 @@ namespace SelvoVel.SpellBall
 						IGraphic bball = sender as IGraphic;
 						if (bball == null)
 							return;
-						int index = (int) ((Dictionary<string, object>) bball.Vars)["index"];
+						int index = (int) bball.Vars["index"];
 
 						// A press counts as a drag only after moving more than 10 units; a smaller
 						// movement is handled as a tap.
@@ -881,7 +881,7 @@ namespace SelvoVel.SpellBall
 						if (bball == null)
 							return;
 
-						int index = (int) ((Dictionary<string, object>) bball.Vars)["index"];
+						int index = (int) bball.Vars["index"];
 
 						// reset all basketball z-indexes
 						foreach (Basketball b in _bballs)
@@ -952,7 +952,7 @@ namespace SelvoVel.SpellBall
       }
 
 		private void UpdateSpelledWord(IGraphic basketball, int position) {
-			int i = (int) ((Dictionary<string, object>) basketball.Vars)["index"];
+			int i = (int) basketball.Vars["index"];
 
 			// First, remove the character in the word wherever this ball was.
 			int removePosition = _bballs[i].DashPosition;
@@ -995,7 +995,7 @@ namespace SelvoVel.SpellBall
 			Point newLocation = _ballOnDashPoints[x];
 
 			((ISprite) basketball).SlideTo(newLocation, 200, 0);
-         _bballs[(int) ((Dictionary<string, object>) ((ISprite) basketball).Vars)["index"]].IsOnRack = false;
+         _bballs[(int) ((ISprite) basketball).Vars["index"]].IsOnRack = false;
 
 			UpdateSpelledWord(basketball, x);
 
@@ -1018,18 +1018,18 @@ namespace SelvoVel.SpellBall
 
       private void PlaceBasketballOnRack(IGraphic basketball)
       {
-			Point newLocation = _bballs[(int) ((Dictionary<string, object>) ((ISprite) basketball).Vars)["index"]].OriginalRackLocation;
+			Point newLocation = _bballs[(int) ((ISprite) basketball).Vars["index"]].OriginalRackLocation;
 
 			((ISprite) basketball).SlideTo(newLocation, 200, 0);
          UpdateSpelledWord(basketball, -1);
-         _bballs[(int) ((Dictionary<string, object>) ((ISprite) basketball).Vars)["index"]].IsOnRack = true;
+         _bballs[(int) ((ISprite) basketball).Vars["index"]].IsOnRack = true;
 			
 			// if we're on our 3rd try, logic is: highlight the ball we picked up
 			if (_incorrectCount < 2)
 				return;
 
 			//if the letter exists in the word, keep it highlighted!
-			string letter = _bballs[(int) ((Dictionary<string, object>) ((ISprite) basketball).Vars)["index"]].Letter;
+			string letter = _bballs[(int) ((ISprite) basketball).Vars["index"]].Letter;
 			// Picking a ball up removes its highlight, so one that still carries a letter of the
 			// word is highlighted again.
 			if (_currentWord.Contains(letter))
