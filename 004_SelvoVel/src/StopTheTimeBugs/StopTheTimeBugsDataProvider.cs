@@ -44,7 +44,7 @@ namespace SelvoVel.StopTheTimeBugs
 
 			// Questions are appended in array order. Their QuestionNum values are copied as given,
 			// with no sorting or duplicate check.
-			AddQuestionsToList(datasetData.Questions, (System.Collections.Generic.Dictionary<string, object> [])_dynamicDataProvider.ToArrayOfDictionaries (datasetJson ["Questions"]))
+			AddQuestionsToList(datasetData.Questions, _dynamicDataProvider.ToArrayOfDictionaries (datasetJson ["Questions"]))
 				;
 			return datasetData;
 		}
