@@ -367,7 +367,7 @@ namespace SelvoVel.TextExpert
           {
             var visibleText = s as IText;
             visibleText.Unhighlight();
-            _book.ToC.GetPageNumberBySectionHeadingText(visibleText as IText).Unhighlight();
+            _book.ToC.GetPageNumberBySectionHeadingText(visibleText).Unhighlight();
           };
           _book.ToC.SectionHeadingPressed += (s, e) =>
           {
