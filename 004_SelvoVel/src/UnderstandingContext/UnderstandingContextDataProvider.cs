@@ -16,7 +16,7 @@ namespace SelvoVel.UnderstandingContext
         {
             // The dataset JSON must be a string-keyed dictionary holding a "QuestionData" entry; a
             // different shape fails the cast here and a missing key throws KeyNotFoundException.
-            var questionDataObject = _dynamicDataProvider.ToArrayOfDictionaries(((Dictionary<string, object>)_dynamicDataProvider.GetDatasetJson(dataset))["QuestionData"]);
+            var questionDataObject = _dynamicDataProvider.ToArrayOfDictionaries(_dynamicDataProvider.GetDatasetJson(dataset)["QuestionData"]);
             var questions = new List<UnderstandingContextData.UnderstandingContextQuestion>();
             foreach (var question in questionDataObject)
             {
