@@ -908,7 +908,7 @@ namespace SelvoVel.WhatsYourEvidence
                 t.Width = 225;
                 // The clue text is a child of the notepad, so its location is relative to the
                 // notepad.
-                _notepadText.Add(t as IText);
+                _notepadText.Add(t);
                 _notepadTextLocations.RemoveAt(0);
                 // The next clue goes 15 units below this one's bottom edge; with the 225 width, a
                 // clue that wraps to 3 lines of height 60 starting at Y 55 moves the next slot to
@@ -944,7 +944,7 @@ namespace SelvoVel.WhatsYourEvidence
                 IText t = InitializeText("- There is a handprint small enough to be Margo's, and it's covered in cookie icing.", _notepad);
                 t.Location = _notepadTextLocations[0];
                 t.Width = 225;
-                _notepadText.Add(t as IText);
+                _notepadText.Add(t);
                 _notepadTextLocations.RemoveAt(0);
                 _notepadTextLocations.Add(t.Location.AddY((int)t.Height + 15));
                 
@@ -974,7 +974,7 @@ namespace SelvoVel.WhatsYourEvidence
                 IText t = InitializeText("- Mom said, \"I saw Margo eating them.\"", _notepad);
                 t.Location = _notepadTextLocations[0];
                 t.Width = 225;
-                _notepadText.Add(t as IText);
+                _notepadText.Add(t);
                 _notepadTextLocations.RemoveAt(0);
                 _notepadTextLocations.Add(t.Location.AddY((int)t.Height + 15));
                
