@@ -29,7 +29,7 @@ namespace SelvoVel.WordAlert
             // Each entry must carry Word, PartOfSpeech and Definition; a missing key throws
             // KeyNotFoundException and a non-string value throws InvalidCastException. A data set
             // without "Words" also throws.
-            WordAlertData[] wordDataArray = ((Dictionary<string, object>[])_dynamicDataProvider.ToArrayOfDictionaries(dataObject["Words"]))
+            WordAlertData[] wordDataArray = _dynamicDataProvider.ToArrayOfDictionaries(dataObject["Words"])
                 .Select(x => new WordAlertData
                 {
                     Word = (string)x["Word"],
