@@ -236,7 +236,7 @@ namespace SelvoVel.WordSurvivor
         /// <summary>
         /// Initializes the activity
         /// </summary>
-        [State((int) WordSurvivor.INITIALIZE_STATE)]
+        [State(WordSurvivor.INITIALIZE_STATE)]
         public void State1()
         {
             switch (StateManager.Interaction)        
@@ -322,7 +322,7 @@ namespace SelvoVel.WordSurvivor
             }
         }
 
-        [State((int)WordSurvivor.INTRO_PART1_STATE)]
+        [State(WordSurvivor.INTRO_PART1_STATE)]
         public void State2()
         {
             switch (StateManager.Interaction)    
@@ -391,7 +391,7 @@ namespace SelvoVel.WordSurvivor
         /// <summary>
         /// Continues after the instruction screen, allows the user to select a response.
         /// </summary>
-        [State((int) WordSurvivor.INTRO_PART2_STATE)]
+        [State(WordSurvivor.INTRO_PART2_STATE)]
         public void State3()
         {
             switch (StateManager.Interaction)    
@@ -433,7 +433,7 @@ namespace SelvoVel.WordSurvivor
         /// <summary>
         /// Waits for the user to select an item.
         /// </summary>
-        [State((int)WordSurvivor.PICK_STATE)]
+        [State(WordSurvivor.PICK_STATE)]
         public void State4()
         {
             switch (StateManager.Interaction)    
@@ -476,7 +476,7 @@ namespace SelvoVel.WordSurvivor
         /// <summary>
         /// Handles the user selecting an incorrect answer
         /// </summary>
-        [State((int) WordSurvivor.INCORRECT_STATE)]
+        [State(WordSurvivor.INCORRECT_STATE)]
         public void State5()
         {
             switch (StateManager.Interaction)    
@@ -544,7 +544,7 @@ namespace SelvoVel.WordSurvivor
             }
         }
 
-        [State((int)WordSurvivor.CORRECT_STATE)]
+        [State(WordSurvivor.CORRECT_STATE)]
         public void State6()
         {
             switch (StateManager.Interaction)    
@@ -591,7 +591,7 @@ namespace SelvoVel.WordSurvivor
             }
         }
 
-        [State((int) WordSurvivor.CORRECT_PART2_STATE)]
+        [State(WordSurvivor.CORRECT_PART2_STATE)]
         public void State7()
         {
             switch (StateManager.Interaction)    
@@ -637,7 +637,7 @@ namespace SelvoVel.WordSurvivor
             }
         }
 
-        [State((int) WordSurvivor.LAST_WORD_STATE)]
+        [State(WordSurvivor.LAST_WORD_STATE)]
         public void State8()
         {
             switch (StateManager.Interaction)    
@@ -690,7 +690,7 @@ namespace SelvoVel.WordSurvivor
             }
         }
 
-        [State((int) WordSurvivor.NO_REWARD_STATE)]
+        [State(WordSurvivor.NO_REWARD_STATE)]
         public void State9()
         {
             switch (StateManager.Interaction)    
@@ -712,7 +712,7 @@ namespace SelvoVel.WordSurvivor
         }
             
         
-        [State((int) WordSurvivor.REWARD_STATE)]
+        [State(WordSurvivor.REWARD_STATE)]
         public void State10()
         {
             switch (StateManager.Interaction)    
@@ -760,7 +760,7 @@ namespace SelvoVel.WordSurvivor
             }
         }
 
-        [State((int) WordSurvivor.ACTIVITY_COMPLETE_STATE)]
+        [State(WordSurvivor.ACTIVITY_COMPLETE_STATE)]
         public void ActivityComplete()
         {
             switch (StateManager.Interaction)    
@@ -777,7 +777,7 @@ namespace SelvoVel.WordSurvivor
             }
         }
 
-        [State((int) WordSurvivor.GOOD_JOB_STATE)]
+        [State(WordSurvivor.GOOD_JOB_STATE)]
         public void State12()
         {
             switch (StateManager.Interaction)    
