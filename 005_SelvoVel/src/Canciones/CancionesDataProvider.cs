@@ -41,7 +41,7 @@ namespace SelvoVel.Canciones
 
             // The converted value is cast to a Dictionary array, so each option entry must be a
             // JSON object with string OptionText and OptionAudio values.
-            var options = ((Dictionary<string, object>[])_dynamicDataProvider.ToArrayOfDictionaries(json["Options"])).ToList();
+            var options = _dynamicDataProvider.ToArrayOfDictionaries(json["Options"]).ToList();
             foreach (Dictionary<string, object> optionJson in options)
             {
                 var optionData = new CancionesOptionData()
