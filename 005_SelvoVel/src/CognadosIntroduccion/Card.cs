@@ -181,7 +181,7 @@ namespace SelvoVel.CognadosIntroduccion
                         _cardGraphic.Location = offset + _graphicLoc + new Point(0d, _cardGraphic.NaturalHeight / 2d);
 
                 events.Add(_cardBack.ResizeTo(_cardBack.Width, 0.0, TileFlipTime));
-                events.Add(_cardBack.MoveTo(pos, 200) as WaitEvent);
+                events.Add(_cardBack.MoveTo(pos, 200));
  
                 events.Add(_cardFront.ResizeTo(_cardFront.Width, _cardFront.NaturalHeight, TileFlipTime, EaseType.Normal, offsetInMs: TileFlipTime));
                 if (round == 1)
