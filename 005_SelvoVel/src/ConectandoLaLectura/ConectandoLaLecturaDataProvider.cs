@@ -42,7 +42,7 @@ namespace SelvoVel.ConectandoLaLectura
 
             // The cast to Dictionary<string, object>[] throws InvalidCastException if the provider
             // returns any other array type; an empty array gives a set with no questions.
-            var questions = ((Dictionary<string, object>[]) _dynamicDataProvider.ToArrayOfDictionaries(datasetData["Questions"])).ToList();
+            var questions = _dynamicDataProvider.ToArrayOfDictionaries(datasetData["Questions"]).ToList();
 
             foreach (var question in questions)
             {
@@ -55,7 +55,7 @@ namespace SelvoVel.ConectandoLaLectura
                 };
 
                 var options =
-                    ((Dictionary<string, object>[]) _dynamicDataProvider.ToArrayOfDictionaries(question["Options"])).ToList
+                    _dynamicDataProvider.ToArrayOfDictionaries(question["Options"]).ToList
                         ();
 
                 foreach (var option in options)
