@@ -25,7 +25,7 @@ namespace SelvoVel.CuentaSilabas
       {
          // The cast assumes the provider returns a Dictionary<string, object>[]; any other shape
          // throws InvalidCastException.
-         var datasetObjects = (Dictionary<string, object>[]) _dynamicDataProvider.GetDatasetObjects();
+         var datasetObjects = _dynamicDataProvider.GetDatasetObjects();
          // Dataset numbers are 1-based: dataset 1 reads element 0. Zero, negative or past-the-end
          // numbers throw IndexOutOfRangeException.
          var datasetObject = datasetObjects[dataset - 1];
@@ -37,7 +37,7 @@ namespace SelvoVel.CuentaSilabas
          };
 
          List<Dictionary<string, object>> wordDictionaries =
-            ((Dictionary<string, object>[]) _dynamicDataProvider.ToArrayOfDictionaries(datasetObject["Words"])).ToList();
+            _dynamicDataProvider.ToArrayOfDictionaries(datasetObject["Words"]).ToList();
 
          foreach (var i in wordDictionaries)
          {
