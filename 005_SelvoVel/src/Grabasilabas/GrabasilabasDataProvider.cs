@@ -26,7 +26,7 @@ namespace SelvoVel.Grabasilabas
         {
             // Datasets are numbered from 1 in the call, so dataset 1 reads index 0; 0 or a number
             // past the count throws.
-            var datasets = (Dictionary<string, object>[])_dynamicDataProvider.GetDatasetObjects();
+            var datasets = _dynamicDataProvider.GetDatasetObjects();
             var datasetData = datasets[dataset - 1];
 
             var retVal = new GrabasilabasDatasetData
@@ -37,7 +37,7 @@ namespace SelvoVel.Grabasilabas
                 WordsToRecord = new List<GrabasilabasWordsToRecordData>(),
             };
 
-            var assessmentWords = ((Dictionary<string,object>[])_dynamicDataProvider.ToArrayOfDictionaries(datasetData["Words"])).ToList();
+            var assessmentWords = _dynamicDataProvider.ToArrayOfDictionaries(datasetData["Words"]).ToList();
 
             foreach(var element in assessmentWords)
             {
@@ -51,7 +51,7 @@ namespace SelvoVel.Grabasilabas
                 retVal.Words.Add(word);
             }
 
-            var wordsToRecord = ((Dictionary<string,object>[])_dynamicDataProvider.ToArrayOfDictionaries(datasetData["WordsToRecord"])).ToList();
+            var wordsToRecord = _dynamicDataProvider.ToArrayOfDictionaries(datasetData["WordsToRecord"]).ToList();
 
             foreach(var element in wordsToRecord)
             {
