@@ -32,7 +32,7 @@ namespace SelvoVel.JuegoDePalabras
 
             // The Words entry must convert to an array of string-keyed dictionaries, or the cast
             // throws.
-            var wordsDictionaryList = ((Dictionary<string, object>[]) _dynamicDataProvider.ToArrayOfDictionaries(dict["Words"])).ToList();
+            var wordsDictionaryList = _dynamicDataProvider.ToArrayOfDictionaries(dict["Words"]).ToList();
 
             foreach (var wordDictionary in wordsDictionaryList)
             {
