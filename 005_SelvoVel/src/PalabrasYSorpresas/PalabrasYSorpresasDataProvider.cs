@@ -33,7 +33,7 @@ namespace SelvoVel.PalabrasYSorpresas
         {
             // Dataset numbers are 1-based here: dataset 1 reads element 0, and 0 or a number past
             // the end throws.
-            var datasetData = ((Dictionary<string, object>[]) _dynamicDataProvider.GetDatasetObjects())[dataset - 1];
+            var datasetData = _dynamicDataProvider.GetDatasetObjects()[dataset - 1];
             var data = new PalabrasYSorpresasDatasetData
             {
                 DatasetNum = Convert.ToInt32(datasetData["DatasetNum"]),
@@ -44,7 +44,7 @@ namespace SelvoVel.PalabrasYSorpresas
 
             // Every key read below must be present in each word entry, or the indexer throws; a
             // direct string cast also throws if the value is not a string.
-            var wordData = ((Dictionary<string, object>[])_dynamicDataProvider.ToArrayOfDictionaries(datasetData["Words"])).ToList();
+            var wordData = _dynamicDataProvider.ToArrayOfDictionaries(datasetData["Words"]).ToList();
             foreach (var w in wordData)
             {
                 PalabrasYSorpresasWordData wd = new PalabrasYSorpresasWordData
