@@ -44,7 +44,7 @@ namespace SelvoVel.SilabasPractica
 
             // The cast requires ToDictionary to return a Dictionary<string, object>; any other
             // type throws InvalidCastException.
-            foreach (var kvp in (Dictionary<string, object>)_dynamicDataProvider.ToDictionary(rawData))
+            foreach (var kvp in _dynamicDataProvider.ToDictionary(rawData))
             {
                 targetAndDistractorData.Add(Convert.ToString(kvp.Key),
                     _dynamicDataProvider.ToStringArray(kvp.Value).ToList());
