@@ -147,7 +147,7 @@ namespace SelvoVel.SpanishActivityMenu
 				};
 
 				//Add child items recursively.
-				Dictionary<string, object>[] children = item.ContainsKey("Children") ? (Dictionary<string, object>[])_dynamicDataProvider.ToArrayOfDictionaries(item["Children"]) : null;
+				Dictionary<string, object>[] children = item.ContainsKey("Children") ? _dynamicDataProvider.ToArrayOfDictionaries(item["Children"]) : null;
 				if (children != null)
 				{
 					foreach (Dictionary<string, object> child in children)
