@@ -789,11 +789,11 @@ namespace SelvoVel.MakingMusic
                         speaker.StopFlashing();
                     }
                     _chooseCorrectSound.StartFlashing();
-                    AudioSequence ai13axai10 = InitializeAudioSequence();
-                    ai13axai10.Audios.Add(_data.CurrentEntry.TargetLetterToDisplay == "X" ?
+                    AudioSequence chooseSoundInstruction = InitializeAudioSequence();
+                    chooseSoundInstruction.Audios.Add(_data.CurrentEntry.TargetLetterToDisplay == "X" ?
                         _lilyInstructionAudios.Instruction14 : _lilyInstructionAudios.Instruction13);
-                    ai13axai10.Audios.Add(_currentScene.LetterSound);
-                    StateManager.WaitFor(AudioManager.PlayInstruction(ai13axai10));
+                    chooseSoundInstruction.Audios.Add(_currentScene.LetterSound);
+                    StateManager.WaitFor(AudioManager.PlayInstruction(chooseSoundInstruction));
                     break;
 
                 case 12:
