@@ -580,13 +580,13 @@ namespace SelvoVel.MyWordBook
                 yIconStartRow2 = 284;
             }
 
-            var toco = _selectedTab.Icons.Count;
+            var iconsLeft = _selectedTab.Icons.Count;
             int currentlyAdded = 0;
             // Splits icons into rows of at most five; every row after the second goes into the
             // third list. Example: 12 icons give rows of 5, 5 and 2.
-            while (toco > 0)
+            while (iconsLeft > 0)
             {
-                var max = toco < 5 ? toco : 5;
+                var max = iconsLeft < 5 ? iconsLeft : 5;
                 for (int j = currentlyAdded; j < currentlyAdded + max; j++)
                 {
                     if (firstRow)
@@ -612,7 +612,7 @@ namespace SelvoVel.MyWordBook
                 {
                     inRow2 = false;
                 }
-                toco -= max;
+                iconsLeft -= max;
             }
 
             // With a third row, spacing and start move to 60 px and captions shrink to 16 pt so
