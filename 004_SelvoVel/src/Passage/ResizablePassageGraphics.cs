@@ -23,7 +23,7 @@ namespace SelvoVel.Passage
         public IGraphic RightCurl;
         public IGraphic LeftCurl;
 
-        IMediaElementLoader eii;
+        IMediaElementLoader mediaElementLoader;
 
         readonly string firstPageMediaName = "endpage";
         readonly string twoPageMediaName = "book";        
@@ -114,9 +114,9 @@ namespace SelvoVel.Passage
 
         public IMediaElementLoader MediaElementLoader
         {
-            get { return eii; }
+            get { return mediaElementLoader; }
 
-            private set { eii = value; }
+            private set { mediaElementLoader = value; }
         }
     }
 }
