@@ -874,9 +874,9 @@ namespace SelvoVel.ReadyToSpell
                 }
             }
 
-            foreach (StickyNote substical in _stickyNotes)
+            foreach (StickyNote stickyNote in _stickyNotes)
             {
-                StickyNote sticky = substical;
+                StickyNote sticky = stickyNote;
                 sticky.Unhighlight();
                 sticky.ClearLetter();
                 sticky.Location = sticky.OrigLocation;
