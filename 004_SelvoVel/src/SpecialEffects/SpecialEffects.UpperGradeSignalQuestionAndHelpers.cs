@@ -457,12 +457,12 @@ namespace SelvoVel.SpecialEffects
 			// Boxes are stacked around y = 265 with a 5-pixel gap. For example, four boxes of
 			// height 40 give half = 2 and start at 265 - (2*45 - 2) = 177; three give 265 - (45 +
 			// 20) = 200, centring the middle box.
-			int especiallyMagicalNumber = (boxes.Count / 2);
+			int half = (boxes.Count / 2);
 
 			if (boxes.Count % 2 == 0)
 			{
 				// add half the gap to the special number because it has two halves on either side of it. 
-				int y = 265 - (((especiallyMagicalNumber) * (height + 5)) - 2);
+				int y = 265 - (((half) * (height + 5)) - 2);
 
 				foreach (Box box in boxes)
 				{
@@ -472,7 +472,7 @@ namespace SelvoVel.SpecialEffects
 			}
 			else
 			{
-				int y = 265 - (((especiallyMagicalNumber) * (height + 5)) + (height/2));
+				int y = 265 - (((half) * (height + 5)) + (height/2));
 
 				foreach (Box box in boxes)
 				{
