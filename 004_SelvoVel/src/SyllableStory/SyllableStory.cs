@@ -302,8 +302,8 @@ namespace SelvoVel.SyllableStory
                 case 1:
                     break;
                 case 2:
-                    var satarbTask = _dataProvider.GetDatasetData(1);
-                    _pageTextBuilder.Append(satarbTask.Entries[0].TargetSentence).Append(" ");
+                    var datasetOneTask = _dataProvider.GetDatasetData(1);
+                    _pageTextBuilder.Append(datasetOneTask.Entries[0].TargetSentence).Append(" ");
                     break;
                 case 3:
                     var a1Task = _dataProvider.GetDatasetData(1);
