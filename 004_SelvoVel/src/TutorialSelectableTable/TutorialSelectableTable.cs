@@ -685,29 +685,29 @@ namespace SelvoVel.TutorialSelectableTable
 					// the second on, the correct answers are forced in.
 					if (_attempts < 2)
 					{
-						List<IAudio> instnx = new List<IAudio>();
+						List<IAudio> instructions = new List<IAudio>();
 
 						// Each hint is played at most once over the whole activity, across both
 						// questions, because the flags are never reset.
 						if (!_haveExplainedMark)
 						{
-							instnx.Add(_explainMarksAudio);
+							instructions.Add(_explainMarksAudio);
 							_haveExplainedMark = true;
 						}
 
 						if (!_haveExplainedScrolling && _questionsScrollPane.IsScrollbarVisible)
 						{
-							instnx.Add(_explainScrollAudio);
+							instructions.Add(_explainScrollAudio);
 							_haveExplainedScrolling = true;
 						}
 
 						if (!_haveExplainedNotEnoughCorrects && _question.HasOnlyButNotEnoughCorrect())
 						{
-							instnx.Add(_explainChooseAllCorrectAudio);
+							instructions.Add(_explainChooseAllCorrectAudio);
 							_haveExplainedNotEnoughCorrects = true;
 						}
 						
-						WaitForAudio(instnx.ToArray());
+						WaitForAudio(instructions.ToArray());
 						EnableUserInput();
 					}
 					else
