@@ -51,7 +51,7 @@ namespace SelvoVel.RimasPractica
             {
                 foreach (Dictionary<string, object> questionInfo in questionInfos)
                 {
-                    var dcpd = new RimasPracticaData();
+                    var rhymeData = new RimasPracticaData();
 
                     // A question info without question items adds nothing, so the item count can
                     // be lower than the question count.
@@ -68,37 +68,37 @@ namespace SelvoVel.RimasPractica
                                 case "Rhyme":
                                     // The "as string" cast leaves the field null when Text is not
                                     // a string.
-                                    dcpd.Rhyme = questionitem["Text"] as string;
+                                    rhymeData.Rhyme = questionitem["Text"] as string;
                                     break;
                                 case "Rhyme (English)":
-                                    dcpd.RhymeEng = questionitem["Text"] as string;
+                                    rhymeData.RhymeEng = questionitem["Text"] as string;
                                     break;
                                 case "Match":
-                                    dcpd.Match = questionitem["Text"] as string;
+                                    rhymeData.Match = questionitem["Text"] as string;
                                     break;
                                 case "Match (English)":
-                                    dcpd.MatchEng = questionitem["Text"] as string;
+                                    rhymeData.MatchEng = questionitem["Text"] as string;
                                     break;
                                 case "Distractor 1":
-                                    dcpd.Distractor1 = questionitem["Text"] as string;
+                                    rhymeData.Distractor1 = questionitem["Text"] as string;
                                     break;
                                 case "Distractor 1 (English)":
-                                    dcpd.Distractor1Eng = questionitem["Text"] as string;
+                                    rhymeData.Distractor1Eng = questionitem["Text"] as string;
                                     break;
                                 case "Distractor 2":
-                                    dcpd.Distractor2 = questionitem["Text"] as string;
+                                    rhymeData.Distractor2 = questionitem["Text"] as string;
                                     break;
                                 case "Distractor 2 (English)":
-                                    dcpd.Distractor2Eng = questionitem["Text"] as string;
+                                    rhymeData.Distractor2Eng = questionitem["Text"] as string;
                                     break;
                                 case "Skill Name":
-                                    dcpd.SkillName = questionitem["Text"] as string;
+                                    rhymeData.SkillName = questionitem["Text"] as string;
                                     break;
                             }
                         }
                         // Added after all items are read, so a repeated label keeps the last Text
                         // seen.
-                        datasetData.Data.Add(dcpd);
+                        datasetData.Data.Add(rhymeData);
                     }
                 }
             }
