@@ -40,9 +40,9 @@ public class MainGameController : MonoBehaviour
 		ResetCrates[] allObjects = GameObject.FindObjectsOfType(typeof(ResetCrates)) as ResetCrates[];
 			
 		if (allObjects != null)
-		foreach (ResetCrates rebox in allObjects)
+		foreach (ResetCrates crate in allObjects)
 		{
-			rebox.ResetPositionAndRotation();
+			crate.ResetPositionAndRotation();
 		}
 	}
 
@@ -52,9 +52,9 @@ public class MainGameController : MonoBehaviour
 		ResetCrates[] allObjects = GameObject.FindObjectsOfType(typeof(ResetCrates)) as ResetCrates[];
 			
 		if (allObjects != null)
-		foreach (ResetCrates rebox in allObjects)
+		foreach (ResetCrates crate in allObjects)
 		{
-			rebox.SetKinematic(active);
+			crate.SetKinematic(active);
 		}
 	}
 
@@ -64,9 +64,9 @@ public class MainGameController : MonoBehaviour
 		ResetCrates[] allObjects = GameObject.FindObjectsOfType(typeof(ResetCrates)) as ResetCrates[];
 			
 		if (allObjects != null)
-		foreach (ResetCrates rebox in allObjects)
+		foreach (ResetCrates crate in allObjects)
 		{
-			rebox.FadeBoxesIn(seconds);
+			crate.FadeBoxesIn(seconds);
 		}
 	}
 
@@ -76,9 +76,9 @@ public class MainGameController : MonoBehaviour
 		ResetCrates[] allObjects = GameObject.FindObjectsOfType(typeof(ResetCrates)) as ResetCrates[];
 		
 		if (allObjects != null)
-		foreach (ResetCrates rebox in allObjects)
+		foreach (ResetCrates crate in allObjects)
 		{
-			rebox.FadeBoxesOut(seconds);
+			crate.FadeBoxesOut(seconds);
 		}
 	}
 	/// <summary>
