@@ -159,11 +159,11 @@ public class MoveCenterPiece : MonoBehaviour
 		// Throws if no object named TrajectoryLine exists, even when the TrajectoryLine field is
 		// set.
 		GameObject gob = GameObject.Find ("TrajectoryLine");
-		Renderer[] rents  = gob.GetComponentsInChildren<Renderer> ();
+		Renderer[] renderers  = gob.GetComponentsInChildren<Renderer> ();
 		
-		foreach (Renderer rent in rents) 
+		foreach (Renderer childRenderer in renderers) 
 		{
-			rent.enabled = active;
+			childRenderer.enabled = active;
 		}
 	}
 
