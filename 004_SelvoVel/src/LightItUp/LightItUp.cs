@@ -566,8 +566,7 @@ namespace SelvoVel.LightItUp
                 int lesSize = firstThought.Length;
                 firstThought = firstThought.Remove(lesSize - 1);
             }
-            var finalThought = firstThought + " " + secondThought;
-            return finalThought;
+            return firstThought + " " + secondThought;
         }
         private List<ActivityQuestionInfo> SetResponses(List<PointCard> responseList)
         {
