@@ -465,8 +465,7 @@ namespace SelvoVel.ListenToAStory
         private WaitEvent GetDelayForPhrase(string phrase)
         {
             var wordCount = phrase.Split().Length;
-            var delay = Delay(1000 + wordCount * 500);
-            return delay;
+            return Delay(1000 + wordCount * 500);
         }
 
         [State(LookForWordsState)]
