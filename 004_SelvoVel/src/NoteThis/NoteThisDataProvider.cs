@@ -94,8 +94,7 @@ namespace SelvoVel.NoteThis
 			string sentence = this.GetQuestionNumber(wordNum).QuestionItems.Single(qi => qi.QuestionItemType == QuestionItemType.Stem).Text;
             // Every underscore in the stem is replaced, so a stem with two underscores gets the
             // word twice.
-            var newSentence = sentence.Replace("_", textCopy);
-            return newSentence;
+            return sentence.Replace("_", textCopy);
         }
 
         public string GetWordBlank(string target)
