@@ -56,9 +56,7 @@ namespace SelvoVel.PreAndPlacementTest
             var testTypeJsonStr = _datasetJson["TestType"].ToString();
             // Throws if the stored name is not a TestType member; numeric strings parse to the
             // matching value.
-            var testType = (TestType)Enum.Parse(typeof(TestType), testTypeJsonStr);
-
-            return testType;
+            return (TestType)Enum.Parse(typeof(TestType), testTypeJsonStr);
         }
 
         public double GetMinimumPortion()

@@ -178,8 +178,7 @@ namespace SelvoVel.PreAndPlacementTest
         /// <returns>The string that imbues _scoreText for this section</returns>
         private string SetScoreText()
         {
-            var score = _numCorrect + " of " + _numPossible + " correct";
-            return score;
+            return _numCorrect + " of " + _numPossible + " correct";
         }
 
         /// <summary>
@@ -188,8 +187,7 @@ namespace SelvoVel.PreAndPlacementTest
         /// <returns>The string that imbues _sectionText for this section</returns>
         private string SetSectionText()
         {
-            var section = _sectionName.Replace(".", ",");
-            return section;
+            return _sectionName.Replace(".", ",");
         }
 
         /// <summary>
@@ -199,8 +197,7 @@ namespace SelvoVel.PreAndPlacementTest
         private string SetTitleText()
         {
             // _testType is always "Post", so the title reads, for example, "Unit 3 Post Test".
-            var title = "Unit " + _unitNumber + " " + _testType + " Test";
-            return title;
+            return "Unit " + _unitNumber + " " + _testType + " Test";
         }
 
         /// <summary>
