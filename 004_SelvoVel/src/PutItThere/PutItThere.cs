@@ -1176,8 +1176,7 @@ namespace SelvoVel.PutItThere {
         private int getSceneType() {
             // The scene type cycles every 4 datasets: 0 park, 1 desert, 2 farm, 3 snow; e.g.
             // DataSet 6 gives 2, the farm.
-            int typeOfScene = DataSet % 4;
-            return typeOfScene;
+            return DataSet % 4;
         }
 
         private void initActivity() {
