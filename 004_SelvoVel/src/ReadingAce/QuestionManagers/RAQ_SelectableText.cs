@@ -84,8 +84,7 @@ namespace SelvoVel.ReadingAce.QuestionManagers {
                 List<WordOccurrence> selected = _subComponent.GetSelectedChoicesWithOccurrences().ToList();
                 // Indices are positions in the component's own choice list, so grading relies on
                 // that list having the same order as selectables.
-                List<int> responses = selected.Select(x => allChoices.IndexOf(x)).ToList();
-                return responses;
+                return selected.Select(x => allChoices.IndexOf(x)).ToList();
             }
         }
 
