@@ -274,8 +274,7 @@ namespace SelvoVel.SlingshotTemplate
                 {
                     string[] split = s.Split(new char[] { ',' });
 
-                    Point point = new Point(double.Parse(split[0]), double.Parse(split[1]));
-                    return point;
+                    return new Point(double.Parse(split[0]), double.Parse(split[1]));
                 }
                 catch
                 {
@@ -302,9 +301,7 @@ namespace SelvoVel.SlingshotTemplate
                     objArray[i] = PointParser.ConvertStringToPoint(objArray[i].ToString());
                 }
 
-                Point[] pArray = objArray.Cast<Point>().ToArray();
-
-                return pArray;
+                return objArray.Cast<Point>().ToArray();
             }
         }
 
@@ -318,8 +315,7 @@ namespace SelvoVel.SlingshotTemplate
                     // less gives default(Rect).
                     string[] split = s.Split(new char[] { ',' });
 
-                    Rect rect = new Rect(double.Parse(split[0]), double.Parse(split[1]), double.Parse(split[2]), double.Parse(split[3]));
-                    return rect;
+                    return new Rect(double.Parse(split[0]), double.Parse(split[1]), double.Parse(split[2]), double.Parse(split[3]));
                 }
                 catch
                 {
