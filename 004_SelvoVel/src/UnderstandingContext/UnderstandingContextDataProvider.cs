@@ -34,8 +34,7 @@ namespace SelvoVel.UnderstandingContext
                 var q = new UnderstandingContextData.UnderstandingContextQuestion(sentence, context, cluesArray, words);
                 questions.Add(q);
             }
-            var d = new UnderstandingContextData(questions.ToArray());
-            return d;
+            return new UnderstandingContextData(questions.ToArray());
         }
     }
 
