@@ -780,8 +780,7 @@ namespace SelvoVel.ALeer
                 offset += array.Length;
             }
 
-            byte[] retval = removeBytes;
-            return retval;
+            return removeBytes;
         }
 
         /// <summary>
