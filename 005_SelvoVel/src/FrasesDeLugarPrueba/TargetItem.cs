@@ -56,11 +56,9 @@ namespace SelvoVel.FrasesDeLugarPrueba
 
 		public WaitEvent ReturnItemToInitialLoc()
 		{
-			WaitEvent wevt;
 			// Moves back linearly with a duration value of 500. The caller waits on the returned
 			// event.
-			wevt = TargetGraphic.MoveTo(_initialLocation, 500f, EaseType.Linear);
-			return wevt;
+			return TargetGraphic.MoveTo(_initialLocation, 500f, EaseType.Linear);
 		}
 
 		/// <summary>
