@@ -299,8 +299,7 @@ namespace SelvoVel.PalabrasFrecuentesIntroduccion
 
         protected override AudioSequence GetLastInstForIncorrectFind()
         {
-            var last_inst_audio = new AudioSequence(_findWordAudio, _wordAudios[_currentWordIndex]);
-            return last_inst_audio;
+            return new AudioSequence(_findWordAudio, _wordAudios[_currentWordIndex]);
         }
 
         protected override void InitializeActivity()
