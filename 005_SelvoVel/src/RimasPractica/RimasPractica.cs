@@ -769,8 +769,7 @@ namespace SelvoVel.RimasPractica
                 tempRM          = stillAvailableOpts.BoxAudio;
                 tempStillAvailOp= _matchAudio;
             }
-            IAudio[] returnList = new IAudio[] { tempRM, tempStillAvailOp };
-            return returnList;
+            return new IAudio[] { tempRM, tempStillAvailOp };
         }
 
 
