@@ -1988,10 +1988,10 @@ namespace SelvoVel.NoteThis
             }
             // Any saved list that is not exactly six entries, or is all placed, is replaced with
             // six unplaced flags, so _savedPlacedStickers always has StickerCount entries.
-            if (placedList.Count != 6 || placedList.TrueForAll(p => p))
+            if (placedList.Count != StickerCount || placedList.TrueForAll(p => p))
             {
                 placedList.Clear();
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < StickerCount; i++)
                     placedList.Add(false);
             }
             return placedList;
