@@ -1185,7 +1185,7 @@ namespace SelvoVel.ReadyToSpell
 
             // Wires all eight notes; a press disables the others, a drag counts as a move only
             // after going more than 10 units from where it began.
-            for (var i = 0; i < 8; i++)
+            for (var i = 0; i < NUM_STICKYNOTES; i++)
             {
                 var stickyNote = _stickyNotes[i];
                 Point startLoc = new Point(0, 0);
