@@ -212,7 +212,7 @@ namespace SelvoVel.SpellBallShowdown
                     ShowUnderscores();
                     break;
                 case 3:
-                    for (int i = 0; i < 8; i++)
+                    for (int i = 0; i < NUM_BASKETBALLS; i++)
                     {
                         _basketballs[i].Enable();
                     }
@@ -248,7 +248,7 @@ namespace SelvoVel.SpellBallShowdown
                     // shown and hidden.
                     _numLetters = _currentWord.Length;
                     HideHoop();
-                    for (int i=0; i < 8; i++)
+                    for (int i=0; i < NUM_BASKETBALLS; i++)
                     {
                         _basketballs[i].Visible = false;
                         _letters[i].Visible = false;
@@ -292,7 +292,7 @@ namespace SelvoVel.SpellBallShowdown
                 case 2:
                     UserInput.Disable();
                     HideHoop();
-                    for (int i = 0; i < 8; i++)
+                    for (int i = 0; i < NUM_BASKETBALLS; i++)
                     {
                         _basketballs[i].Visible = false;
                         _letters[i].Visible = false;
@@ -334,7 +334,7 @@ namespace SelvoVel.SpellBallShowdown
                 case 1:
                     UserInput.Disable();
                     HideHoop();
-                    for (int i = 0; i < 8; i++)
+                    for (int i = 0; i < NUM_BASKETBALLS; i++)
                     {
                         _basketballs[i].Visible = false;
                         _letters[i].Visible = false;
@@ -389,7 +389,7 @@ namespace SelvoVel.SpellBallShowdown
                     SendScore();                                                            // Send mastery score to system.
                     AudioManager.PlaySfx(_endGameBuzzer, 0.5f, false, false);               // Play buzzer sound effect.
                     UserInput.Disable();
-                    for (int i = 0; i < 8; i++)
+                    for (int i = 0; i < NUM_BASKETBALLS; i++)
                     {
                         _basketballs[i].Disable();
                         _basketballs[i].Visible = false;
@@ -525,7 +525,7 @@ namespace SelvoVel.SpellBallShowdown
             }
             if (_letters != null)
             {
-                for (int i = 0; i < 8; i++)
+                for (int i = 0; i < NUM_BASKETBALLS; i++)
                 {
                     _letters[i].Vars["isInWord"] = false;
                 }
@@ -582,7 +582,7 @@ namespace SelvoVel.SpellBallShowdown
             // letter set.
             if (_letters != null)
             {
-                for (int i = 0; i < 8; i++)
+                for (int i = 0; i < NUM_BASKETBALLS; i++)
                 {
                     _letters[i].Dispose();
                 }
@@ -616,7 +616,7 @@ namespace SelvoVel.SpellBallShowdown
         /// </summary>
         private void ResetSpelledWord()
         {
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < NUM_BASKETBALLS; i++)
             {
                 _letters[i].Vars["isInWord"] = false;
             }
@@ -728,7 +728,7 @@ namespace SelvoVel.SpellBallShowdown
         /// </summary>
         private void State2_InitializeEventListeners()
         {
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < NUM_BASKETBALLS; i++)
             {
                 Point startLoc = new Point(0, 0);
                 bool isMoved = false;
@@ -781,7 +781,7 @@ namespace SelvoVel.SpellBallShowdown
         /// </summary>
         private void WordSpelled()
         {
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < NUM_BASKETBALLS; i++)
             {
                 _basketballs[i].Disable();
                 _basketballs[i].FadeOut(200, 0);
@@ -876,13 +876,13 @@ namespace SelvoVel.SpellBallShowdown
             // that attempt records a mastery score.
             _timesSpelled++;
 
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < NUM_BASKETBALLS; i++)
             {
                 _basketballs[i].FadeOut(200, 0);
                 _basketballs[i].Disable();
             }
 
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < NUM_BASKETBALLS; i++)
             {
                 if (!(bool)_letters[i].Vars["isInWord"])
                 {
