@@ -683,7 +683,7 @@ namespace SelvoVel.TutorialSelectableTable
 				{
 					// With MAX_ATTEMPTS at 2, the first wrong answer gives hints and a retry; from
 					// the second on, the correct answers are forced in.
-					if (_attempts < 2)
+					if (_attempts < MAX_ATTEMPTS)
 					{
 						List<IAudio> instructions = new List<IAudio>();
 
@@ -724,7 +724,7 @@ namespace SelvoVel.TutorialSelectableTable
 				// On later attempts, let the user review the answers and press ready
 				case 3:
 				{
-					if (_attempts < 2)
+					if (_attempts < MAX_ATTEMPTS)
 					{
 						WaitForInstruction(_clickMoveOnTryAgainAudio);
 						ShowMoveOn();
