@@ -355,7 +355,7 @@ namespace SelvoVel.WordSurvivor
                     _kids.Visible = true;
                     _word.Visible = true;
 
-                    for (int i = 0; i < 3; ++i)
+                    for (int i = 0; i < NUM_BUTTONS; ++i)
                     {
                         _buttons[i].Visible = true;
 
@@ -501,7 +501,7 @@ namespace SelvoVel.WordSurvivor
                     DisableUserInput(true);
 
                     // Gray out incorrect answers
-                    for (int i = 0; i < 3; i++)
+                    for (int i = 0; i < NUM_BUTTONS; i++)
                     {
                         if ((bool) _buttons[i].Vars["correct"] == false)
                         {
@@ -534,7 +534,7 @@ namespace SelvoVel.WordSurvivor
         /// </summary>
         private void Instruct3Started(object sender, AudioEventArgs audioEventArgs)
         {
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < NUM_BUTTONS; i++)
             {
                 if ((bool) _buttons[i].Vars["correct"])
                 {
@@ -660,7 +660,7 @@ namespace SelvoVel.WordSurvivor
                     break;
                 case 1:
                     // Disable the buttons.
-                    for (int i = 0; i < 3; i++)
+                    for (int i = 0; i < NUM_BUTTONS; i++)
                     {
                         _buttons[i].Disable();
                         _buttons[i].Visible = false;
