@@ -81,7 +81,7 @@ namespace SelvoVel.BuildAMonster
 
         private static List<BuildAMonsterData> _dataSets; 
 
-        private static bool _something = false;
+        private static bool _isFirstAssessment = false;
 
 
         public List<string> BodyPartOrder = new List<string>()
@@ -158,13 +158,13 @@ namespace SelvoVel.BuildAMonster
         /// </summary>
         public static BuildAMonsterData SetUpLetters(SuperLaboratorioDeLetrasDatasetData superData)
         {
-            _something = true;
+            _isFirstAssessment = true;
             _dataSets = new List<BuildAMonsterData>();
             _assessmentNum = 0;
             _audios = new Dictionary<BuildAMonsterData, List<string>>();
             foreach (var assessment in superData.Assessment)
             {
-                var issues = new BuildAMonsterData
+                var assessmentData = new BuildAMonsterData
                 {
                     Letters = new List<string>
                     {
@@ -177,29 +177,29 @@ namespace SelvoVel.BuildAMonster
 
                 foreach (var letter in assessment.Distractors)
                 {
-                    issues.Letters.Add(letter.Letter);
+                    assessmentData.Letters.Add(letter.Letter);
                     audios.Add(letter.Audio);
                 }
 
 
 
-                issues.CorrectLetter = issues.Letters[0];
+                assessmentData.CorrectLetter = assessmentData.Letters[0];
                 for (int x = 0; x < assessment.NumTimesAssessed; x++)
                 {
                     // Only the first assessment is inserted as a plain block of repeats. Every
                     // later one goes through InsertData, which spreads its copies among the
                     // earlier entries.
-                    if (_something)
-                        _dataSets.Insert(x,issues);
+                    if (_isFirstAssessment)
+                        _dataSets.Insert(x,assessmentData);
                     else
-                        InsertData(issues);
+                        InsertData(assessmentData);
 
                 }
-                _something = false;
+                _isFirstAssessment = false;
                 // The audio list keeps the same order as Letters, target first and then
                 // distractors. Reusing the same instance as the key lets GetAudios find it from
                 // whichever repeat is current.
-                _audios.Add(issues, audios);
+                _audios.Add(assessmentData, audios);
             }
           
             _data = NextAssessment();
