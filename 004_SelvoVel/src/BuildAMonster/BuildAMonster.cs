@@ -503,7 +503,7 @@ namespace SelvoVel.BuildAMonster
     {
       // The letter audio is Required, but the voice parts around it are Optional, so the prompt
       // can fall back to the letter alone.
-      this._instruct5 = this.InitializeAudioSequence((IAudio) this.InitializeAudio("Instruct5", AudioType.Voice, AudioRequirement.Optional, true), (IAudio) this.InitializeAudio(this._data.LetterPrefix + this._data.CorrectLetter, AudioType.Letter, AudioRequirement.Required, true), (IAudio) this.InitializeAudio("Instruct5b", AudioType.Voice, AudioRequirement.Optional, true));
+      this._instruct5 = this.InitializeAudioSequence(this.InitializeAudio("Instruct5", AudioType.Voice, AudioRequirement.Optional, true), this.InitializeAudio(this._data.LetterPrefix + this._data.CorrectLetter, AudioType.Letter, AudioRequirement.Required, true), this.InitializeAudio("Instruct5b", AudioType.Voice, AudioRequirement.Optional, true));
       this._instruct7 = this.InitializeAudio("Instruct7", AudioType.Voice, AudioRequirement.Required, true);
       this._lettersAudio = new List<IAudio>();
       foreach (string letter in this._data.Letters)
@@ -514,7 +514,7 @@ namespace SelvoVel.BuildAMonster
     {
       // Built from _clickedLetter, which the letter press handler sets before it switches to state
       // 3 or 4.
-      this._instruct6 = this.InitializeAudioSequence((IAudio) this.InitializeAudio("Instruct6", AudioType.Voice, AudioRequirement.Required, true), (IAudio) this.InitializeAudio(this._data.LetterPrefix + this._clickedLetter, AudioType.Letter, AudioRequirement.Required, true));
+      this._instruct6 = this.InitializeAudioSequence(this.InitializeAudio("Instruct6", AudioType.Voice, AudioRequirement.Required, true), this.InitializeAudio(this._data.LetterPrefix + this._clickedLetter, AudioType.Letter, AudioRequirement.Required, true));
     }
 
     protected virtual void InitializeState5Audios()
@@ -533,11 +533,11 @@ namespace SelvoVel.BuildAMonster
       // get a shorter Instruct5 + letsgo sequence.
       if (this._playThrough < 2)
       {
-        this._instruct11 = this.InitializeAudioSequence((IAudio) this.InitializeAudio("Instruct11", AudioType.Voice, AudioRequirement.Optional, true), (IAudio) this.InitializeAudio("letsgo", AudioType.Letter, AudioRequirement.Required, true), (IAudio) this.InitializeAudio("Instruct11b", AudioType.Voice, AudioRequirement.Optional, true));
+        this._instruct11 = this.InitializeAudioSequence(this.InitializeAudio("Instruct11", AudioType.Voice, AudioRequirement.Optional, true), this.InitializeAudio("letsgo", AudioType.Letter, AudioRequirement.Required, true), this.InitializeAudio("Instruct11b", AudioType.Voice, AudioRequirement.Optional, true));
         this.NavBar.EnableButton(NavBarButton.Info, false);
       }
       else
-        this._instruct11 = this.InitializeAudioSequence((IAudio) this.InitializeAudio("Instruct5", AudioType.Letter, AudioRequirement.Required, true), (IAudio) this.InitializeAudio("letsgo", AudioType.Letter, AudioRequirement.Required, true));
+        this._instruct11 = this.InitializeAudioSequence(this.InitializeAudio("Instruct5", AudioType.Letter, AudioRequirement.Required, true), this.InitializeAudio("letsgo", AudioType.Letter, AudioRequirement.Required, true));
       this.NavBar.EnableButton(NavBarButton.LetsGo, false);
     }
 

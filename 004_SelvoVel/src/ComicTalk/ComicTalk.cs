@@ -124,14 +124,14 @@ namespace SelvoVel.ComicTalk
 
 			// The phrase text is the line spoken by the static character, so it is filled from
 			// SecondText when the left side is changeable and from FirstText otherwise.
-			_phrase = (IText)InitializeText("");
+			_phrase = InitializeText("");
 			_phrase.FontSize = 22;
 			_phrase.ZIndex = 1;
 			
 			var characterFactory = new CharacterFactory();
 						
 			_recordingTargetAudio = InitializeAudio(_dataset.TargetAudio, AudioType.EXEMPLAR);
-			_recordedText = (IText)InitializeText("");
+			_recordedText = InitializeText("");
 			_recordedText.WordWrap = true;
 			_recordedText.Width = 250;
 			// The recorded text shows the target phrase in the student's own bubble, on the side

@@ -647,12 +647,12 @@ namespace SelvoVel.GoForTheGold
                     // Instruction keys reuse state numbers as ids: Death holds VG2_15,
                     // MapTransition holds VG2_17 and GameLoop holds VG2_13. Dictionary.Add throws
                     // on a repeated key, so these adds may run only once per instance.
-                    _instructions.Add((int)Death, InitializeAudio("VG2_15", AudioType.Activity, AudioRequirement.Optional));
+                    _instructions.Add(Death, InitializeAudio("VG2_15", AudioType.Activity, AudioRequirement.Optional));
                     _letsGo = InitializeAudio("letsgo", AudioType.Activity, AudioRequirement.Optional);
 
                     break;
                 case 1:
-                    StateManager.WaitFor(AudioManager.PlayInstruction(_instructions[(int)Death]));
+                    StateManager.WaitFor(AudioManager.PlayInstruction(_instructions[Death]));
                     _gameTimeRemainingTimer.Stop();
 
                     break;
@@ -675,13 +675,13 @@ namespace SelvoVel.GoForTheGold
                     }
 
                     _bgMusicChannel.Pause();
-                    _instructions.Add((int)MapTransition, InitializeAudio("VG2_17", AudioType.Activity, AudioRequirement.Optional));
+                    _instructions.Add(MapTransition, InitializeAudio("VG2_17", AudioType.Activity, AudioRequirement.Optional));
                     break;
                 case 3:
                     // With questions still unanswered, VG2_15 plays again and the flow returns to
                     // Questions (state 3) instead of the gold pile.
                     if (_numQuestionsAnswered < _wordSets.Count)
-                        StateManager.WaitFor(AudioManager.PlayInstruction(_instructions[(int)Death]));
+                        StateManager.WaitFor(AudioManager.PlayInstruction(_instructions[Death]));
                     break;
                 case 4:
                     if (_numQuestionsAnswered < _wordSets.Count)
@@ -698,7 +698,7 @@ namespace SelvoVel.GoForTheGold
                         _sparkles.Add(animation);
                     }
 
-                    _instructions.Add((int)GameLoop, InitializeAudio("VG2_13", AudioType.Activity, AudioRequirement.Optional));
+                    _instructions.Add(GameLoop, InitializeAudio("VG2_13", AudioType.Activity, AudioRequirement.Optional));
                     _rewardAudio = InitializeAudio("reward_" + RandomFactory.Next(1, 8), AudioType.Activity, AudioRequirement.Optional);
                     break;
                 case 6:
@@ -725,7 +725,7 @@ namespace SelvoVel.GoForTheGold
                     _scoreCounter.Number = 0;
                     _scoreCounter.Visible = true;
 
-                    StateManager.WaitFor(AudioManager.Play(_instructions[(int)GameLoop]));
+                    StateManager.WaitFor(AudioManager.Play(_instructions[GameLoop]));
 
                     StartRandomSparkles();
 
@@ -1144,7 +1144,7 @@ namespace SelvoVel.GoForTheGold
         {
             // Instructions
             _instructions = new Dictionary<int, IAudio>();
-            _instructions.Add((int)IntroVideo, InitializeAudio("VG2_1", AudioType.Activity, AudioRequirement.Optional));
+            _instructions.Add(IntroVideo, InitializeAudio("VG2_1", AudioType.Activity, AudioRequirement.Optional));
             _instructions.Add(3, InitializeAudio("VG2_3", AudioType.Activity, AudioRequirement.Optional));
             _instructions.Add(4, InitializeAudio("VG2_4", AudioType.Activity, AudioRequirement.Optional));
 
@@ -1344,11 +1344,11 @@ namespace SelvoVel.GoForTheGold
                     _instructions.Add(9, InitializeAudio("VG2_9", AudioType.Activity, AudioRequirement.Optional));
                     _instructions.Add(10, InitializeAudio("VG2_10", AudioType.Activity, AudioRequirement.Optional));
                     _instructions.Add(11, InitializeAudio("VG2_11", AudioType.Activity, AudioRequirement.Optional));
-                    _instructions.Add((int)FinishActivity, InitializeAudio("VG2_18", AudioType.Activity, AudioRequirement.Optional));
-                    _instructions.Add((int)20, InitializeAudio("VG2_20", AudioType.Activity, AudioRequirement.Optional));
-                    _instructions.Add((int)21, InitializeAudio("VG2_21", AudioType.Activity, AudioRequirement.Optional));
-                    _instructions.Add((int)23, InitializeAudio("VG2_23", AudioType.Activity, AudioRequirement.Optional));
-                    _instructions.Add((int)24, InitializeAudio("VG2_24", AudioType.Activity, AudioRequirement.Optional));
+                    _instructions.Add(FinishActivity, InitializeAudio("VG2_18", AudioType.Activity, AudioRequirement.Optional));
+                    _instructions.Add(20, InitializeAudio("VG2_20", AudioType.Activity, AudioRequirement.Optional));
+                    _instructions.Add(21, InitializeAudio("VG2_21", AudioType.Activity, AudioRequirement.Optional));
+                    _instructions.Add(23, InitializeAudio("VG2_23", AudioType.Activity, AudioRequirement.Optional));
+                    _instructions.Add(24, InitializeAudio("VG2_24", AudioType.Activity, AudioRequirement.Optional));
                     _background = InitializeGraphic("goldQuestBG");
                     _wordButtons = new List<GFGVideoButton>
                     {
@@ -1442,7 +1442,7 @@ namespace SelvoVel.GoForTheGold
                     {
                         // FinishActivity is 18, so this plays VG2_18. It is only heard on the very
                         // first question ever.
-                        StateManager.WaitFor(AudioManager.PlayInstruction(_instructions[(int)FinishActivity], false));
+                        StateManager.WaitFor(AudioManager.PlayInstruction(_instructions[FinishActivity], false));
                     }
                     break;
                 case 5:
@@ -1471,7 +1471,7 @@ namespace SelvoVel.GoForTheGold
 
                 // Prompts the child to select a word
                 case 10:
-                    AudioManager.PlayInstruction(_instructions[(int)24]);
+                    AudioManager.PlayInstruction(_instructions[24]);
                     break;
                 // Plays audio and then enables user input and waits 15 seconds before repeating
                 case 11:
@@ -1559,7 +1559,7 @@ namespace SelvoVel.GoForTheGold
                     break;
                 case 2:
                     // SelectCharacter is 10, so this plays VG2_10.
-                    StateManager.WaitFor(AudioManager.PlayInstruction(_instructions[(int)SelectCharacter]));
+                    StateManager.WaitFor(AudioManager.PlayInstruction(_instructions[SelectCharacter]));
                     break;
                 case 3:
                     EnableUserInput(15000);
@@ -1672,7 +1672,7 @@ namespace SelvoVel.GoForTheGold
                     break;
                 case 10:
                     _timerBox.StartFlashing();
-                    StateManager.WaitFor(AudioManager.PlayInstruction(_instructions[(int)20]));
+                    StateManager.WaitFor(AudioManager.PlayInstruction(_instructions[20]));
                     break;
                 case 11:
                     _timerBox.StopFlashing();

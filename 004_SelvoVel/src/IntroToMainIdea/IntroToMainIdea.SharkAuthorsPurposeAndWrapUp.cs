@@ -23,7 +23,7 @@ namespace SelvoVel.IntroToMainIdea
             {
                 case 0:
                     DisableUserInput();
-                    _imiqAnim12 = (IAudio)InitializeAudio("IMIQ_anim12", AudioType.Audio, AudioRequirement.Required);
+                    _imiqAnim12 = InitializeAudio("IMIQ_anim12", AudioType.Audio, AudioRequirement.Required);
                     _authorsPurpose = InitializeGraphic("blankWhiteButton");
                     _authorsPurposeText = InitializeGraphic("authorspurpose");
                     IGraphic authorsPurposeHighlight = InitializeGraphic("authorspurpose_hi", _authorsPurpose);
@@ -91,7 +91,7 @@ namespace SelvoVel.IntroToMainIdea
 
                     // The animation is loaded while the narration plays, so it is ready when the
                     // next step puts it on screen.
-                    _imiqAnim13 = (IAnimation)InitializeAnimation("IMIQ_anim13");
+                    _imiqAnim13 = InitializeAnimation("IMIQ_anim13");
                     StateManager.WaitFor(AudioManager.Play(_imiq65));
                     break;
 
@@ -158,9 +158,9 @@ namespace SelvoVel.IntroToMainIdea
             {
                 case 0:
                     DisableUserInput();
-                    _imiqAnim14 = (IAudio)InitializeAudio("IMIQ_anim14", AudioType.Audio, AudioRequirement.Required);
-                    _bloopbloopbloopbloop = (IAudio)InitializeAudio("Bloopbloopbloopbloop", AudioType.SoundEffect, AudioRequirement.Required);
-                    _imiqAnim15 = (IAnimation)InitializeAnimation("IMIQ_anim15");
+                    _imiqAnim14 = InitializeAudio("IMIQ_anim14", AudioType.Audio, AudioRequirement.Required);
+                    _bloopbloopbloopbloop = InitializeAudio("Bloopbloopbloopbloop", AudioType.SoundEffect, AudioRequirement.Required);
+                    _imiqAnim15 = InitializeAnimation("IMIQ_anim15");
                     break;
 
                 case 1:
@@ -231,7 +231,7 @@ namespace SelvoVel.IntroToMainIdea
                     StateManager.WaitFor(AudioManager.Play(_imiq68));
                     // The closing video is loaded after the narration has been started and is
                     // played in the next step.
-                    _imiqAnim1 = (IVideo)InitializeVideo("IMIQ_anim1");
+                    _imiqAnim1 = InitializeVideo("IMIQ_anim1");
                     break;
 
                 case 5:
