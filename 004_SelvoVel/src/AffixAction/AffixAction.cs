@@ -553,25 +553,25 @@ namespace SelvoVel.AffixAction
 
         private void SetupWordList()
         {
-            int num = -1;
+            int longestRootLength = -1;
             if (_affixData.RootOptions != null)
             {
                 for (int i = 0; i < _affixData.RootOptions.Length; i++)
                 {
                     int length = _affixData.RootOptions[i].Length;
-                    if (length > num)
+                    if (length > longestRootLength)
                     {
-                        num = length;
+                        longestRootLength = length;
                     }
                 }
             }
             // Root lists with any entry longer than 8 characters use 26-point text, and shorter
             // ones use 30, to fit the column width.
-            _wordPartFontSize = ((num > 8) ? WordPartFontsize - 2 : WordPartFontsize + 2);
+            _wordPartFontSize = ((longestRootLength > 8) ? WordPartFontsize - 2 : WordPartFontsize + 2);
             // Root rows are spaced evenly down the column minus 70 pixels of margin. With 4 roots:
             // (410 - 70) / 5 = 68 pixels per row. The same spacing is used for all three columns.
-            double num2 = _baseColumn.ColumnGraphic.Height - 70.0;
-            _nextY = num2 / (double)(_affixData.RootOptions.Length + 1);
+            double usableHeight = _baseColumn.ColumnGraphic.Height - 70.0;
+            _nextY = usableHeight / (double)(_affixData.RootOptions.Length + 1);
             _textXInset = 14.0;
             if (_affixData.PrefixOptions != null)
             {
@@ -614,26 +614,26 @@ namespace SelvoVel.AffixAction
         private void AddTextSprites(Column column)
         {
             WordPart wordPart;
-            double num;
+            double columnWidth;
             // The column type is read from its graphic's media name, so renaming those assets
             // changes which option list is used.
             switch (column.ColumnGraphic.MediaName)
             {
                 case "prefixcol":
                     wordPart = WordPart.Prefix;
-                    num = 137.0;
+                    columnWidth = 137.0;
                     break;
                 case "basecol":
                     wordPart = WordPart.Root;
-                    num = 176.0;
+                    columnWidth = 176.0;
                     break;
                 case "suffixcol":
                     wordPart = WordPart.Suffix;
-                    num = 111.0;
+                    columnWidth = 111.0;
                     break;
                 default:
                     wordPart = WordPart.Prefix;
-                    num = 0.0;
+                    columnWidth = 0.0;
                     break;
             }
             column.AffixList = new List<ColumnEntry>();
@@ -666,7 +666,7 @@ namespace SelvoVel.AffixAction
                 columnEntry.Affix.FontSize = _wordPartFontSize;
                 // Text width is the column's inner width minus the inset, for example 137 - 14 =
                 // 123 for the prefix column.
-                columnEntry.Affix.Width = num - _textXInset;
+                columnEntry.Affix.Width = columnWidth - _textXInset;
                 // The first row sits 56 pixels down, then each row is _nextY lower. With 68-pixel
                 // spacing the rows start at 56, 124, 192 and so on.
                 columnEntry.Affix.Location = new Point(_textXInset, 56.0 + i * _nextY);
@@ -1120,16 +1120,16 @@ namespace SelvoVel.AffixAction
             // The action number comes from the digits after the last '_' in the media name, so
             // "action_icon_3" gives 3. The "display_wrong" graphic maps to 0, which marks a word
             // that needed correction.
-            int num = (mediaName == "display_wrong") ? 0 : Convert.ToInt32(mediaName.Substring(mediaName.LastIndexOf('_') + 1));
-            if (num == 0)
+            int actionNumber = (mediaName == "display_wrong") ? 0 : Convert.ToInt32(mediaName.Substring(mediaName.LastIndexOf('_') + 1));
+            if (actionNumber == 0)
             {
                 _miniIcons[_wordCount] = InitializeGraphic("mini_wrong", _newWordBox);
                 _actionIcons[_wordCount] = InitializeGraphic("display_wrong", _beltMask);
             }
             else
             {
-                _miniIcons[_wordCount] = InitializeGraphic("mini_icon_" + num, _newWordBox);
-                _actionIcons[_wordCount] = InitializeGraphic("display_icon_" + num, _beltMask);
+                _miniIcons[_wordCount] = InitializeGraphic("mini_icon_" + actionNumber, _newWordBox);
+                _actionIcons[_wordCount] = InitializeGraphic("display_icon_" + actionNumber, _beltMask);
             }
             _miniIcons[_wordCount].Location = _affixPoints.MiniActionIconPoints[_wordCount];
             _miniIcons[_wordCount].Visible = true;
@@ -1137,7 +1137,7 @@ namespace SelvoVel.AffixAction
             _actionIcons[_wordCount].Visible = true;
             // One number is added per solved word, in word order. Reward_State reads them back by
             // position, so this list and _wordCount must stay in step.
-            _chosenActionNumbers.Add(num);
+            _chosenActionNumbers.Add(actionNumber);
         }
 
         [State(7)]
@@ -1187,8 +1187,8 @@ namespace SelvoVel.AffixAction
                             spellingMarks.IndexOf("|", StringComparison.Ordinal), 
                             spellingMarks.LastIndexOf("|", StringComparison.Ordinal)
                         };
-                        int num = 0;
-                        int num2 = 0;
+                        int occurrence = 0;
+                        int marksPassed = 0;
                         // SpellingMarks holds the target word with two '|' marks around the
                         // letters that change. For "hop|p|ing" the range is {3, 5} and this
                         // extracts "p".
@@ -1203,13 +1203,13 @@ namespace SelvoVel.AffixAction
                             {
                                 break;
                             }
-                            if (spellingMarks.Substring(i, text.Length) == text && num2 < 2)
+                            if (spellingMarks.Substring(i, text.Length) == text && marksPassed < 2)
                             {
-                                num++;
+                                occurrence++;
                             }
                             if (spellingMarks.Substring(i, 1) == "|")
                             {
-                                num2++;
+                                marksPassed++;
                             }
                         }
                         _createWordText.SetText(spellingMarks.Replace("|", ""));
@@ -1218,7 +1218,7 @@ namespace SelvoVel.AffixAction
                         // unmarked word: "hopping" from 3, for a length of 5-3-1 = 1. The
                         // occurrence count passes along which of the identical substrings is the
                         // marked one.
-                        _createWordText.HighlightText(spellingMarks.Replace("|", "").Substring(_wordClickRange[0], _wordClickRange[1] - _wordClickRange[0] - 1), num);
+                        _createWordText.HighlightText(spellingMarks.Replace("|", "").Substring(_wordClickRange[0], _wordClickRange[1] - _wordClickRange[0] - 1), occurrence);
                         _createWordText.Enable();
                         _createWordText.Pressed -= CreateWordTextPressed;
                         _createWordText.Pressed += CreateWordTextPressed;
@@ -1242,11 +1242,11 @@ namespace SelvoVel.AffixAction
             if (sender == null)
                 return;
             Point point = new Point(args.Point.X - (sender as IText).ScreenX, args.Point.Y - (sender as IText).ScreenY);
-            int num = (sender as IText).ConvertLocationToCharacterPosition(point);
+            int charPosition = (sender as IText).ConvertLocationToCharacterPosition(point);
             // A click counts only when the character position falls from the first '|' index up
             // to, but not including, the last '|' index. Both indices are taken from the marked
             // string, not from the displayed one.
-            if (num >= _wordClickRange[0] && num < _wordClickRange[1])
+            if (charPosition >= _wordClickRange[0] && charPosition < _wordClickRange[1])
             {
                 // The spelled target word replaces the marked display before the reward steps.
                 _createWordText.Pressed -= CreateWordTextPressed;

@@ -896,26 +896,26 @@ namespace SelvoVel.BuildAMonster
     /// </summary>
     private void UpdateScale(ISprite icon, Point point)
     {
-      double num1 = (double) icon.Vars["origScale"];
-      double num2;
-      double num3;
+      double origScale = (double) icon.Vars["origScale"];
+      double minX;
+      double maxX;
       if (this._gameType == BuildAMonster.GameType.Monster)
       {
-        num2 = 225.0;
-        num3 = 350.0;
+        minX = 225.0;
+        maxX = 350.0;
       }
       else
       {
-        num2 = 125.0;
-        num3 = 225.0;
+        minX = 125.0;
+        maxX = 225.0;
       }
-      double num4 = point.X;
-      if (num4 < num2)
-        icon.Resize(num1, true);
-      else if (num4 > num3)
+      double x = point.X;
+      if (x < minX)
+        icon.Resize(origScale, true);
+      else if (x > maxX)
         icon.Resize(1.0, true);
       else
-        icon.Resize((num4 - num2) / (num3 - num2) * (1.0 - num1) + num1, true);
+        icon.Resize((x - minX) / (maxX - minX) * (1.0 - origScale) + origScale, true);
     }
 
     private void PlaceBodyParts()

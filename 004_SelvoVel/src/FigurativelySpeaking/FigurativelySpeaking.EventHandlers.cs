@@ -488,10 +488,10 @@ namespace SelvoVel.FigurativelySpeaking
 			_blankText[blankPosition] = ((IText)_currentWordSprite).GetText();
 			_currentWordSprite.Dispose();
 			_slotsFull[blankPosition] = true;
-			var string1 = (_dataSet == 1) ? "Mirrors " : "Clowns ";
+			var sentenceStart = (_dataSet == 1) ? "Mirrors " : "Clowns ";
 			// Example for data set 1 with blanks "shine", "reflect", "glow": "Mirrors shine,
 			// reflect, and glow." Empty blanks leave gaps between the commas.
-			_dragDropText.SetText(string1 + _blankText[0] + ", " + _blankText[1] + ", and " + _blankText[2] + ".");
+			_dragDropText.SetText(sentenceStart + _blankText[0] + ", " + _blankText[1] + ", and " + _blankText[2] + ".");
 			// The scene advances only when every slot has been filled.
 			if (_slotsFull.All(c => c))
 			{

@@ -35,9 +35,9 @@ namespace SelvoVel.IntroToMainIdea
 					_anotherTitleText = InitializeGraphic("anothertitle");
 					// The highlight is created as a child of _anotherTitle, so the point (0, 0) is
 					// relative to the button and the highlight covers it exactly.
-					var _mostlyAboutHi = InitializeGraphic("anothertitle_hi", _anotherTitle);
-					_mostlyAboutHi.Location = new Point(0, 0);
-					_anotherTitle.HighlightSprite = _mostlyAboutHi;
+					var anotherTitleHi = InitializeGraphic("anothertitle_hi", _anotherTitle);
+					anotherTitleHi.Location = new Point(0, 0);
+					_anotherTitle.HighlightSprite = anotherTitleHi;
 					break;
 				case 1:
 					_animTextBox.Location = new Point(53, 138);

@@ -164,9 +164,9 @@ namespace SelvoVel.IntroToMainIdea
                     _imiqAnim10 = InitializeAudio("IMIQ_anim10");
                     _summary = InitializeGraphic("blankWhiteButton");
                     _summaryText = InitializeGraphic("summary");
-                    IGraphic p3HiCover = InitializeGraphic("summary_hi", parent: _summary);
-                    p3HiCover.Location = new Point(0, 0);
-                    _summary.HighlightSprite = p3HiCover;
+                    IGraphic summaryHiCover = InitializeGraphic("summary_hi", parent: _summary);
+                    summaryHiCover.Location = new Point(0, 0);
+                    _summary.HighlightSprite = summaryHiCover;
 
                     break;
                 case 1:
@@ -270,9 +270,9 @@ namespace SelvoVel.IntroToMainIdea
                     // sits at (0, 0) relative to the button, so it covers the button exactly.
                     _authorsPurpose = InitializeGraphic("blankWhiteButton");
                     _authorsPurposeText = InitializeGraphic("authorspurpose");
-                    IGraphic p4HiCover = InitializeGraphic("authorspurpose_hi", parent: _authorsPurpose);
-                    p4HiCover.Location = new Point(0, 0);
-                    _authorsPurpose.HighlightSprite = p4HiCover;
+                    IGraphic authorsPurposeHiCover = InitializeGraphic("authorspurpose_hi", parent: _authorsPurpose);
+                    authorsPurposeHiCover.Location = new Point(0, 0);
+                    _authorsPurpose.HighlightSprite = authorsPurposeHiCover;
                     break;
                 case 1:
                     _animTextBox.Visible = true;

@@ -583,7 +583,7 @@ namespace SelvoVel.IntroToMainIdea
 			_sorry1Box2.Unhighlight();
 		}
 
-		private void imi8_3_m_sorry1Box3_Started(object sender, AudioEventArgs e)
+		private void _sorry1Box3_Started(object sender, AudioEventArgs e)
 		{
 			_sorry1Box3.Resize(.9);
 			_sorry1Box3.Location = new Point(377, 380);

@@ -229,7 +229,7 @@ namespace SelvoVel.IntroToMainIdea
                 _imiq8.Stopped += _imiq53_Stopped;
                 _imiq9.Started += _sorry1Box2_Started;
                 _imiq9.Stopped += _sorry1Box2_Stopped;
-                _imiq10.Started += imi8_3_m_sorry1Box3_Started;
+                _imiq10.Started += _sorry1Box3_Started;
                 _imiq10.Stopped += _sorry1Box3_Stopped;
                 // The sequence plays the instructions first, then the three option prompts in box
                 // order, then the closing instruction.
