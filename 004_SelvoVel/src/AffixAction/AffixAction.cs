@@ -1830,8 +1830,7 @@ namespace SelvoVel.AffixAction
         {
             // Every four data sets share one belt. DataSet 1–4 gives (0..3)/4 = 0, White; 5–8
             // gives Yellow; 9 gives (9-1)/4 = 2, Orange; 21–24 gives 5, Black.
-            int num = (DataSet - 1) / 4;
-            return (Belt)num;
+            return (Belt)((DataSet - 1) / 4);
         }
 
         /// <summary>

@@ -424,8 +424,7 @@ namespace SelvoVel.AlphabetBlackout
                 flipTilesAndTarget.Add(tileFront.MoveTo(tileLoc, TileFlipTime, EaseType.Linear, TileFlipTime));
             }
 
-            var flipEvents = flipTilesAndTarget.ToArray();
-            return flipEvents;
+            return flipTilesAndTarget.ToArray();
         }
 
         public WaitEvent[] FlipTilesShowTargets(string target, Dictionary<string, List<string>> targetsAndDistractors)
@@ -477,8 +476,7 @@ namespace SelvoVel.AlphabetBlackout
                 flipTilesAndTargets.Add(tileFront.MoveTo(tileLoc, TileFlipTime, EaseType.Linear, TileFlipTime));
             }
 
-            var flipEvents = flipTilesAndTargets.ToArray();
-            return flipEvents;
+            return flipTilesAndTargets.ToArray();
         }
 
         public WaitEvent[] FlipTilesCoverTargets()
@@ -504,8 +502,7 @@ namespace SelvoVel.AlphabetBlackout
                 flipTilesAndCoverTarget.Add(Tiles[currentlyUsingIndex].TileNormal.MoveTo(tileLoc, TileFlipTime, EaseType.Linear, TileFlipTime));
             }
 
-            var flipEvents = flipTilesAndCoverTarget.ToArray();
-            return flipEvents;
+            return flipTilesAndCoverTarget.ToArray();
         }
 
         #endregion Targets and Distractors

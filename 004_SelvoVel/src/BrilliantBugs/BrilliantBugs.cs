@@ -1031,14 +1031,12 @@ namespace SelvoVel.BrilliantBugs
 		
 		protected virtual AudioSequence GetAudioSequenceForIncorrectFind()
 		{
-			AudioSequence audio = new AudioSequence (_nopeAudio, _findWordAudio, _wordAudios [_currentWordIndex]);
-			return audio;
+			return new AudioSequence (_nopeAudio, _findWordAudio, _wordAudios [_currentWordIndex]);
 		}
 
 		protected virtual AudioSequence GetLastInstForIncorrectFind()
 		{
-			AudioSequence audio = new AudioSequence (_findWordAudio,_wordAudios[_currentWordIndex]);
-			return audio;
+			return new AudioSequence (_findWordAudio,_wordAudios[_currentWordIndex]);
 		}
 
 		protected virtual WaitEvent PlayAudioToFindWordInSentence()
@@ -1147,8 +1145,7 @@ namespace SelvoVel.BrilliantBugs
 		{
 			// This gives a Y from 0 up to the height that keeps the whole bug on screen. Example:
 			// a bug 200 high gives 0 to 399.
-			int val = _random.Next(ACTIVITY_HEIGHT - (int) _bugs[_currentWordIndex].Height);
-			return val;
+			return _random.Next(ACTIVITY_HEIGHT - (int) _bugs[_currentWordIndex].Height);
 		}
 
 		private void RotateBug(object sender, ActivityTimerEventArgs e)

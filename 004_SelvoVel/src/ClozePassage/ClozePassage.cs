@@ -552,8 +552,7 @@ namespace SelvoVel.ClozePassage
         private short GetQuestionNumberForTarget(string itemsInOrder, string target)
         {
             var items = itemsInOrder.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
-            var qn = items.IndexOf(target) + 1;
-            return (short)qn;
+            return (short)(items.IndexOf(target) + 1);
         }
 
         //Show unfilled spots

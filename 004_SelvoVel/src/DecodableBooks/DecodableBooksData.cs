@@ -119,8 +119,7 @@ namespace SelvoVel.DecodableBooks
 				newData = point.X + ", " + point.Y;
 			}
 
-			var propertyXML = "<" + property + ">" + newData + "</" + property + ">";
-			return propertyXML;
+			return "<" + property + ">" + newData + "</" + property + ">";
 		}
 
 		string ConvertLineDataToXML(PageData page)
