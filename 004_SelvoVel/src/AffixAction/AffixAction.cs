@@ -952,7 +952,7 @@ namespace SelvoVel.AffixAction
             AudioManager.PlayInstruction(_instruct16);
         }
 
-        [State(3)]
+        [State(CheckAnswerState)]
         public void CheckAnswer_State()
         {
             switch (StateManager.Interaction)
@@ -1140,7 +1140,7 @@ namespace SelvoVel.AffixAction
             _chosenActionNumbers.Add(actionNumber);
         }
 
-        [State(7)]
+        [State(PickActionState)]
         public void PickAction_State()
         {
             switch (StateManager.Interaction)
@@ -1256,7 +1256,7 @@ namespace SelvoVel.AffixAction
             }
         }
 
-        [State(5)]
+        [State(FirstIncorrectState)]
         public void FirstIncorrect_State()
         {
             switch (StateManager.Interaction)
@@ -1508,7 +1508,7 @@ namespace SelvoVel.AffixAction
                     }
                     else
                     {
-                        StateManager.GoToState(3);
+                        StateManager.GoToState(CheckAnswerState);
                     }
                     return;
                 // Any interaction past 0 repeats, so the learner stays here until the flashing

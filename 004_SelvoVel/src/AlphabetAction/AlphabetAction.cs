@@ -652,8 +652,8 @@ namespace SelvoVel.AlphabetAction
             // Stays in find-letter while wordnum is below Count-2, so the last two target words
             // are left for tracing; with 5 target words, words 1 to 3 are found and words 4 and 5
             // are traced.
-            if (wordnum < _data.TargetWords.Count-2) StateManager.GoToState(5);
-            else StateManager.GoToState(6);
+            if (wordnum < _data.TargetWords.Count-2) StateManager.GoToState(STATE_FINDLETTERS);
+            else StateManager.GoToState(STATE_TRACELETTER);
         }
 
         /// <summary>

@@ -467,7 +467,7 @@ namespace SelvoVel.AlphabetBlackout {
           }
           else
           {
-            StateManager.GoToState(7);
+            StateManager.GoToState(ActivityCompleteState);
           }
           break;
         case 4:

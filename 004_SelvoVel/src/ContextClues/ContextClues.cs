@@ -167,7 +167,7 @@ namespace SelvoVel.ContextClues {
                     // Returning players skip the intro video and the shark and strategy examples.
                     // Case 4 left _video as the disposed title video, so nothing is played here.
                     if(!_isFirsttime) {
-                        StateManager.GoToState(4);
+                        StateManager.GoToState(STATE_TRANSITION);
                     }
                     else {
                         _video.Location = Point.Origin;

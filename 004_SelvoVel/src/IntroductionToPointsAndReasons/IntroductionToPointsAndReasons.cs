@@ -144,7 +144,7 @@ namespace SelvoVel.IntroductionToPointsAndReasons
 					// still true, it hands off to non-guided play; Correct_State3 clears the flag
 					// and resumes here at interaction 5 to run the second video and the prompt to
 					// move on.
-					if (_duringVideo) { StateManager.GoToState(2); }
+					if (_duringVideo) { StateManager.GoToState(NonGuidedPlayState); }
 					else
 					{
 						DisableUserInput();
