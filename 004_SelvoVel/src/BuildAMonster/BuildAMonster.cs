@@ -349,16 +349,16 @@ namespace SelvoVel.BuildAMonster
     /// <summary>
     /// Reached on the second and every later wrong pick. After the prompts, the correct letter is
     /// highlighted as a hint. This relies on exactly one holder carrying CorrectLetter; otherwise
-    /// holder1 stays null.
+    /// correctHolder stays null.
     /// </summary>
     [State(4)]
     public virtual void State4()
     {
-      IText holder1 = (IText) null;
-      foreach (IText holder2 in this._letterHolders)
+      IText correctHolder = (IText) null;
+      foreach (IText holder in this._letterHolders)
       {
-        if ((string) holder2.Vars["Letter"] == this._data.CorrectLetter)
-          holder1 = holder2;
+        if ((string) holder.Vars["Letter"] == this._data.CorrectLetter)
+          correctHolder = holder;
       }
       switch (this.StateManager.Interaction)
       {
@@ -375,11 +375,11 @@ namespace SelvoVel.BuildAMonster
           this.StateManager.WaitFor(this.AudioManager.PlayInstruction(this._instruct5, false));
           break;
         case 4:
-          holder1.Highlight();
+          correctHolder.Highlight();
           this.StateManager.WaitFor(this.AudioManager.PlayInstruction(this._instruct7, false));
           break;
         case 5:
-          holder1.Unhighlight();
+          correctHolder.Unhighlight();
           UserInput.Enable();
           break;
         default:

@@ -35,12 +35,12 @@ namespace SelvoVel.InformationalText
             Title = Activity.InitializeText("Index", textWidth, 32,
                 new Point(20,7), Background, TITLE_FONT_SIZE, autoResize:true);
             Title.TextAlignment = TextAlignment.Left;
-            double height2 = 41;
+            double nextLineY = 41;
             IndexLines = new List<IText>();
             foreach (var line in lines)
             {
                 // lines[i] is the same value as line because i advances once per loop.
-                IndexLines.Add(Activity.InitializeText(lines[i], textWidth, 28.666666666666664,  new Point(20, height2),
+                IndexLines.Add(Activity.InitializeText(lines[i], textWidth, 28.666666666666664,  new Point(20, nextLineY),
                     Background, WORD_FONT_SIZE, autoResize:true));
                 IndexLines[i].TextAlignment = TextAlignment.Left;
                 IndexLines[i].FontFamily = FontFamily.Arial;
@@ -49,11 +49,11 @@ namespace SelvoVel.InformationalText
                 if (line.Length == 1)
                 {
                     IndexLines[i].Location = new Point(IndexLines[i].Location.X, IndexLines[i].Location.Y + 10);
-                    height2 += 10;
+                    nextLineY += 10;
                 }
                 // Lines are packed with no gap, each starting where the previous one's height
                 // ends.
-                height2 += IndexLines[i].Height;
+                nextLineY += IndexLines[i].Height;
                 i++;
             }
         }
