@@ -1159,7 +1159,7 @@ namespace SelvoVel.AffixAction
                     _popUpBox.Visible = false;
                     _wordCount++;
                     // 9 is RewardState and 2 is PracticeState.
-                    StateManager.GoToState((_wordCount == _affixData.Words.Count) ? 9 : 2);
+                    StateManager.GoToState((_wordCount == _affixData.Words.Count) ? RewardState : PracticeState);
                     break;
                 default:
                     StateManager.RepeatInteraction();

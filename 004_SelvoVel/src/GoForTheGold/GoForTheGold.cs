@@ -685,7 +685,7 @@ namespace SelvoVel.GoForTheGold
                     break;
                 case 4:
                     if (_numQuestionsAnswered < _wordSets.Count)
-                        StateManager.GoToState(3);
+                        StateManager.GoToState(Questions);
                     break;
                 case 5:
                     _gameOverBackground = InitializeGraphic("EndOfGame");

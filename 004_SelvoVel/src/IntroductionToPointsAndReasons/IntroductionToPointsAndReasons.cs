@@ -286,7 +286,7 @@ namespace SelvoVel.IntroductionToPointsAndReasons
 					_duringVideo = false;
 					// Returns to the introduction state at interaction 5 instead of restarting it,
 					// so setup and the first video are not repeated.
-					StateManager.GoToState(1, 5); // go to activity back again
+					StateManager.GoToState(IntroductionState, 5); // go to activity back again
 					break;
 				default: 
 					StateManager.RepeatInteraction();
