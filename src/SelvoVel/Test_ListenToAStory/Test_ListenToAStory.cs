@@ -73,7 +73,6 @@ namespace SelvoVel.Test_ListenToAStory
         private int wordIndex = 0;
         private int groupIndex = 0;
         Dictionary<string, int> playedWordList = new Dictionary<string, int>();
-        private int wordCount = 0;
         public override bool IsPrintingEnabled { get { return true; } }
         private int previous_automationState = 0;
         private int hotspotIndex = 0;
@@ -593,17 +592,14 @@ namespace SelvoVel.Test_ListenToAStory
                     _automation.State = -1;
                     break;
                 case (int)AutomationState.PerformInteraction: // walk the words and highlight clickables
-                    wordCount = 0;
                     groupIndex = 0;
                     playedWordList.Clear();
-                    // Every group seeds the per-word occurrence counters, and wordCount is the
-                    // first group's size. ClickOnWord uses the size of the current group when it
-                    // advances groupIndex.
+                    // Every group seeds the per-word occurrence counters. ClickOnWord uses the size
+                    // of the current group when it advances groupIndex.
                     foreach(var word in wordList.SelectMany(g => g))
                     {
                         if (!playedWordList.ContainsKey(word.ToLower())) playedWordList.Add(word.ToLower(), 0);
                     }
-                    wordCount = wordList.Count > 0 ? wordList[groupIndex].Count : 0;
                     _automation.State += 1;
                     break;
                 case (int)AutomationState.ProcessInput: // includes gettting the page and reading from it!
