@@ -85,11 +85,19 @@ namespace SelvoVel.Tests
         /// </summary>
         public void Click(Point point)
         {
-            PlayerLoop.SetMousePosition(new Vector3((float)(point.X * Screen.width / 800), (float)(Screen.height - point.Y * Screen.height / 600), 0));
+            MoveMouse(point);
             PlayerLoop.SetMouseButton(0, true);
             Frames(1);
             PlayerLoop.SetMouseButton(0, false);
             Frames(1);
+        }
+
+        /// <summary>
+        /// Moves the stand-in's mouse to a stage point (800 by 600 from the top left).
+        /// </summary>
+        public void MoveMouse(Point point)
+        {
+            PlayerLoop.SetMousePosition(new Vector3((float)(point.X * Screen.width / 800), (float)(Screen.height - point.Y * Screen.height / 600), 0));
         }
 
         /// <summary>

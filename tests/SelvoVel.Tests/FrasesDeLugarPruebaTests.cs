@@ -48,21 +48,16 @@ namespace SelvoVel.Tests
 
         private void Drag(Point from, Point to)
         {
-            MoveMouse(from);
+            _host.MoveMouse(from);
             PlayerLoop.SetMouseButton(0, true);
             _host.Frames(1);
             for (int i = 1; i <= 10; i++)
             {
-                MoveMouse(new Point(from.X + (to.X - from.X) * i / 10, from.Y + (to.Y - from.Y) * i / 10));
+                _host.MoveMouse(new Point(from.X + (to.X - from.X) * i / 10, from.Y + (to.Y - from.Y) * i / 10));
                 _host.Frames(1);
             }
             PlayerLoop.SetMouseButton(0, false);
             _host.Frames(1);
-        }
-
-        private static void MoveMouse(Point point)
-        {
-            PlayerLoop.SetMousePosition(new UnityEngine.Vector3((float)(point.X * UnityEngine.Screen.width / 800), (float)(UnityEngine.Screen.height - point.Y * UnityEngine.Screen.height / 600), 0));
         }
 
         private static T Property<T>(Activity activity, string name)

@@ -35,13 +35,13 @@ namespace SelvoVel.Tests
                 _host.Frames(2);
 
                 activity.DisableUserInput();
-                MoveMouse(new Point(105, 105));
+                _host.MoveMouse(new Point(105, 105));
                 PlayerLoop.SetMouseButton(0, true);
                 _host.Frames(1);
                 activity.EnableUserInput();
-                MoveMouse(new Point(107, 107));
+                _host.MoveMouse(new Point(107, 107));
                 _host.Frames(1);
-                MoveMouse(new Point(157, 127));
+                _host.MoveMouse(new Point(157, 127));
                 _host.Frames(1);
                 PlayerLoop.SetMouseButton(0, false);
                 _host.Frames(1);
@@ -50,11 +50,6 @@ namespace SelvoVel.Tests
                 Assert.Equal(1, ended);
                 Assert.True(word.HitTest(new Point(157, 127)));
             }
-        }
-
-        private static void MoveMouse(Point point)
-        {
-            PlayerLoop.SetMousePosition(new UnityEngine.Vector3((float)(point.X * UnityEngine.Screen.width / 800), (float)(UnityEngine.Screen.height - point.Y * UnityEngine.Screen.height / 600), 0));
         }
     }
 }

@@ -53,12 +53,12 @@ namespace SelvoVel.Tests
                 activity.EnableUserInput();
                 _host.Frames(2);
 
-                MoveMouse(new Point(105, 105));
+                _host.MoveMouse(new Point(105, 105));
                 PlayerLoop.SetMouseButton(0, true);
                 _host.Frames(1);
-                MoveMouse(new Point(155, 125));
+                _host.MoveMouse(new Point(155, 125));
                 _host.Frames(1);
-                MoveMouse(new Point(205, 145));
+                _host.MoveMouse(new Point(205, 145));
                 PlayerLoop.SetMouseButton(0, false);
                 _host.Frames(1);
 
@@ -85,10 +85,10 @@ namespace SelvoVel.Tests
                 ball.PressMoved += (sender, args) => moves++;
                 _host.Frames(2);
 
-                MoveMouse(new Point(101, 101));
+                _host.MoveMouse(new Point(101, 101));
                 PlayerLoop.SetMouseButton(0, true);
                 _host.Frames(1);
-                MoveMouse(new Point(110, 110));
+                _host.MoveMouse(new Point(110, 110));
                 PlayerLoop.SetMouseButton(0, false);
                 _host.Frames(1);
 
@@ -115,25 +115,20 @@ namespace SelvoVel.Tests
                 activity.EnableUserInput();
                 _host.Frames(2);
 
-                MoveMouse(new Point(380, 552));
+                _host.MoveMouse(new Point(380, 552));
                 PlayerLoop.SetMouseButton(0, true);
                 _host.Frames(1);
-                MoveMouse(new Point(540, 426));
+                _host.MoveMouse(new Point(540, 426));
                 _host.Frames(1);
-                MoveMouse(new Point(700, 300));
+                _host.MoveMouse(new Point(700, 300));
                 _host.Frames(1);
                 Assert.Equal(new Point(445, 547), slider.Location);
-                MoveMouse(new Point(420, 552));
+                _host.MoveMouse(new Point(420, 552));
                 PlayerLoop.SetMouseButton(0, false);
                 _host.Frames(1);
 
                 Assert.Equal(new Point(415, 547), slider.Location);
             }
-        }
-
-        private static void MoveMouse(Point point)
-        {
-            PlayerLoop.SetMousePosition(new UnityEngine.Vector3((float)(point.X * UnityEngine.Screen.width / 800), (float)(UnityEngine.Screen.height - point.Y * UnityEngine.Screen.height / 600), 0));
         }
     }
 }
