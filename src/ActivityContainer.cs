@@ -164,25 +164,30 @@ public class ActivityContainer : MonoBehaviour, IActivityLoader
         Persistent.TimesThrough = timesThrough ?? 0;
 
         _logger.InfoFormat("ActivityContainer: Starting activity {0}, data set {1}", activityName, dataSet);
-        _activity = _activityFactory.Create(activityName, dataSet);
-        _spritesBeforeActivity = new HashSet<ISprite>(_layoutManager.Sprites);
+        // The activity is made once its data has loaded: at once from the bundled files, later
+        // from preview files that are fetched.
+        _activityFactory.Create(activityName, dataSet).ContinueWith(createActivityTask =>
+        {
+            _activity = createActivityTask.Result;
+            _spritesBeforeActivity = new HashSet<ISprite>(_layoutManager.Sprites);
 
-        // The orchestrator gets the activity from a container of its own and the rest from the scene's.
-        // A logged-in student's activity is reported to the server, which chooses the next one (by
-        // units with the UseUnitBasedSequence preference); otherwise the program is in menu mode.
-        var orchestratorContainer = new DiContainer { FallbackProvider = new DiContainerProvider(_container) };
-        orchestratorContainer.Bind<IActivity>().ToInstance(_activity);
-        if (!_authenticationInfo.IsStudentLoggedIn)
-        {
-            _orchestrator = orchestratorContainer.Resolve<MenuOrchestrator>();
-        }
-        else if (_preferences.GetBoolean("UseUnitBasedSequence"))
-        {
-            _orchestrator = orchestratorContainer.Resolve<UnitSequenceOrchestrator>();
-        }
-        else
-        {
-            _orchestrator = orchestratorContainer.Resolve<SequencedOrchestrator>();
-        }
+            // The orchestrator gets the activity from a container of its own and the rest from the scene's.
+            // A logged-in student's activity is reported to the server, which chooses the next one (by
+            // units with the UseUnitBasedSequence preference); otherwise the program is in menu mode.
+            var orchestratorContainer = new DiContainer { FallbackProvider = new DiContainerProvider(_container) };
+            orchestratorContainer.Bind<IActivity>().ToInstance(_activity);
+            if (!_authenticationInfo.IsStudentLoggedIn)
+            {
+                _orchestrator = orchestratorContainer.Resolve<MenuOrchestrator>();
+            }
+            else if (_preferences.GetBoolean("UseUnitBasedSequence"))
+            {
+                _orchestrator = orchestratorContainer.Resolve<UnitSequenceOrchestrator>();
+            }
+            else
+            {
+                _orchestrator = orchestratorContainer.Resolve<SequencedOrchestrator>();
+            }
+        }, TaskContinuationOptions.ExecuteSynchronously);
     }
 }

@@ -69,19 +69,12 @@ namespace SelvoVel
         }
 
         /// <summary>
-        /// The value returned is whatever the continuation has stored before the return below. If
-        /// creation finishes later, the assignment comes too late to be returned.
+        /// The task is complete on return when the activity's data is bundled; data the session
+        /// names as preview files is fetched first, so the task completes later.
         /// </summary>
-        public Activity Create(string activityName, int dataset)
+        public Task<Activity> Create(string activityName, int dataset)
         {
-            Activity returnActivity = null;
-
-            CreateActivityTask(activityName).ContinueWith(createActivityTask =>
-            {
-                returnActivity = createActivityTask.Result;
-            }, TaskContinuationOptions.ExecuteSynchronously);
-
-            return returnActivity;
+            return CreateActivityTask(activityName);
         }
 
         public Task<Activity> CreateActivityForPreviewer(string activityName, int dataset)

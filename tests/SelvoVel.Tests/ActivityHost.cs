@@ -40,7 +40,7 @@ namespace SelvoVel.Tests
         {
             Persistent.NextActivity = activityName;
             Persistent.DataSet = dataSet;
-            var activity = _activityFactory.Create(activityName, dataSet);
+            var activity = _activityFactory.Create(activityName, dataSet).Result;
             activity.StartActivityProcessing();
             return activity;
         }
@@ -51,7 +51,7 @@ namespace SelvoVel.Tests
         public T Start<T>(Func<ActivityDependencies, T> create) where T : Activity
         {
             Persistent.NextActivity = "EndOfProduct";
-            var made = _activityFactory.Create("EndOfProduct", 0);
+            var made = _activityFactory.Create("EndOfProduct", 0).Result;
             var dependencies = (ActivityDependencies)typeof(Activity).GetField("_dependencies", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(made);
             var activity = create(dependencies);
             activity.StartActivityProcessing();

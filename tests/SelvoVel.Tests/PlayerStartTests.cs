@@ -1,11 +1,13 @@
 using System;
 using System.Globalization;
 using System.IO;
+using QuaviTix.Tasks;
 using SelvoVel;
 using UnityEngine;
 using UnityPlayer;
 using ValneRex.Enum;
 using ValneRex.Factory;
+using ValneRex.Framework;
 using ValneRex.Manager;
 using ValneRex.Static;
 using Xunit;
@@ -103,6 +105,32 @@ namespace SelvoVel.Tests
         }
 
         /// <summary>
+        /// A templated activity whose data the launch URL names as a preview file starts once the
+        /// file has come, a frame or more after it was asked for.
+        /// </summary>
+        [Fact]
+        public void ATemplatedActivityStartsOnceItsPreviewDataHasCome()
+        {
+            var container = Program.LoadScene("http://localhost/?activity=SortCourt&dataset=0&activitydata=SortCourt.json").GetComponent<CompositionRoot>().Container;
+            var stateManager = container.Resolve<IStateManager>();
+            var retriever = new PreviewDataRetriever();
+            container.Rebind<IDataFileRetriever>().ToInstance(retriever);
+            try
+            {
+                RunUntil(() => retriever.Asked);
+                Program.RunFrame();
+                retriever.Data.SetResult(Resources.Load<TextAsset>("ActivityData/SortCourt").text);
+
+                // SortCourt runs as its template.
+                RunUntil(() => IsRunning(stateManager, "AssessmentTemplate") && stateManager.State == 1);
+            }
+            finally
+            {
+                Persistent.SessionVariables.Remove("ActivityDataFile");
+            }
+        }
+
+        /// <summary>
         /// Destroys every root object the program made.
         /// </summary>
         public void Dispose()
@@ -119,6 +147,22 @@ namespace SelvoVel.Tests
         private static bool IsRunning(IStateManager stateManager, string activityName)
         {
             return stateManager.Activity != null && stateManager.Activity.ActivityName == activityName;
+        }
+
+        /// <summary>
+        /// Gives the preview file when the test completes it, as the media server's answer comes.
+        /// </summary>
+        private class PreviewDataRetriever : IDataFileRetriever
+        {
+            public readonly TaskCompletionSource<string> Data = new TaskCompletionSource<string>();
+
+            public bool Asked { get; private set; }
+
+            public Task<string> RetrievePreviewData(string filenameWithExtension)
+            {
+                Asked = true;
+                return Data.Task;
+            }
         }
 
         /// <summary>
