@@ -140,7 +140,7 @@ namespace Lanvania.Framework.Components.Implementation
         public double Width { get; set; }
 
         /// <summary>
-        /// Height of the <c>DragToOrder</c>. If the <c>DragToOrder</c> is not laid out, this will be 0.
+        /// Height of the <c>DragToOrder</c>, set each time the texts are put in their slots.
         /// </summary>
         public double Height { get; private set; }
 
@@ -542,8 +542,8 @@ namespace Lanvania.Framework.Components.Implementation
                     throw new ArgumentException("Two strings cannot have the same correct index");
                 }
 
-                // Every text starts stacked at the widget's Location. The slot positions come
-                // later from Layout or Shuffle.
+                // Every text starts at the widget's Location and is put in its slot once all are
+                // made. Layout or Shuffle place them again later.
                 var draggableOrderedText = new DraggableOrderedText(_rectangleFactory, _textFactory, _mediaSet, _graphicFactory, pair.Text, pair.CorrectIndex, Width, _correctMarkName, _incorrectMarkName, FontSize, Font)
                 {
                     Location = new Point(Location.X, Location.Y)
@@ -569,6 +569,8 @@ namespace Lanvania.Framework.Components.Implementation
                     throw new ArgumentException("And index cannot be greater than or equal to the number of items in the list");
                 }
             }
+            // This sets Height, which SetDragRect reads.
+            MoveTextToPositions(0);
             SetDragRect();
         }
 
