@@ -91,5 +91,15 @@ namespace SelvoVel.Tests
 
             Assert.Equal(expected, local.PropertyValues.Single(p => p.PropertyName == "Name").Value);
         }
+
+        [Fact]
+        public void ACopiedListValueKeepsItsListType()
+        {
+            var type = new ListType { TypeName = "List", Classification = TypeClassification.List, StoredType = new SimpleType { TypeName = typeof(int).FullName } };
+
+            var copy = (SimpleValue)type.CreateValueInstance().Copy();
+
+            Assert.Equal(typeof(int).FullName, Assert.IsType<ListType>(copy.Type).StoredType.TypeName);
+        }
     }
 }

@@ -41,7 +41,7 @@ namespace QuaviTix.Settings.Data
             return new SimpleValue()
             {
                 Value = this.Value,
-                Type = this.Type.CopySimpleType()
+                Type = (SimpleType)this.Type.Copy()
             };
         }
     }
