@@ -53,10 +53,6 @@ namespace SelvoVel
 
         public void SetOverlayScreen(OverlayScreenType screenType)
         {
-            // The UI camera is turned off for every type, even one matching no case below; only
-            // Hide turns it back on.
-            _cameras.CameraUI.Enabled = false;
-
             switch (screenType)
             {
                 case OverlayScreenType.LoadingScreen:
@@ -69,6 +65,10 @@ namespace SelvoVel
                     ShowLanvaniaMuseumLoadingScreen();
                     break;
             }
+
+            // The UI camera is turned off for every type, even one matching no case above, after
+            // the Hide of a switch from another type; only Hide turns it back on.
+            _cameras.CameraUI.Enabled = false;
         }
 
         private void ShowLoadingScreen()

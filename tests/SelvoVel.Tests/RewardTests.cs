@@ -1,9 +1,12 @@
 using System;
 using System.Globalization;
 using SelvoVel.Framework;
+using Uniject.Impl;
 using UnityEngine;
 using UnityPlayer;
+using ValneRex;
 using ValneRex.Enum;
+using ValneRex.Framework;
 using ValneRex.Manager;
 using ValneRex.Primitives;
 using Xunit;
@@ -99,6 +102,22 @@ namespace SelvoVel.Tests
             VisitTheFirstExhibit();
         }
 
+        /// <summary>
+        /// An overlay made while a reward visit is due switches from its loading screen to the
+        /// museum's; the UI camera stays off under it.
+        /// </summary>
+        [Fact]
+        public void TheMuseumLoadingScreenKeepsTheUICameraOff()
+        {
+            Load("EndOfProduct");
+            var cameras = _container.Resolve<ICameras>();
+
+            new OverlayScreen(_container.Resolve<IOverlayScreenController>(), _container.Resolve<ProductConfigurator>(), new RewardsDue(),
+                _container.Resolve<ILoadingScreen>(), _container.Resolve<IProgress>(), cameras);
+
+            Assert.False(cameras.CameraUI.Enabled);
+        }
+
         public void Dispose()
         {
             if (_container != null)
@@ -128,6 +147,28 @@ namespace SelvoVel.Tests
             Program.Click("30 210");
 
             RunUntil(() => IsRunning("AvatarCustomization"));
+        }
+
+        /// <summary>
+        /// A reward interceptor with a visit due, to the shake exhibit.
+        /// </summary>
+        private class RewardsDue : IRewardInterceptor
+        {
+            public bool DidStudentChooseRewards => true;
+
+            public void StudentChoseToVisitRewards(RewardSelection selection)
+            {
+            }
+
+            public bool TimeForRewards() => true;
+
+            public bool RewardsActiveForThisUser() => true;
+
+            public int LevelRequirement(RewardSelection selection) => 0;
+
+            public bool IsRewardActivity(string activityName) => false;
+
+            public RewardSelection SelectedReward() => RewardSelection.Shake;
         }
 
         private void Load(string activity)
