@@ -49,10 +49,6 @@ namespace SelvoVel
 
         public void Pause()
         {
-            // Raised before the state check, so it fires even when this call toggles back to
-            // resumed, and Resumed then follows from Resume.
-            Paused.RaiseEvent(this, EventArgs.Empty);
-
             if (_isPaused)
             {
                 _logger.Info("PauseManager: Resuming (Pause Toggle)");
@@ -68,6 +64,9 @@ namespace SelvoVel
                 {
                     pausable.Pause();
                 }
+
+                // Raised only for a pause, once _isPaused is true; a toggle back raises Resumed.
+                Paused.RaiseEvent(this, EventArgs.Empty);
             }
         }
 
