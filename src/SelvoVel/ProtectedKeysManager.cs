@@ -103,7 +103,7 @@ namespace SelvoVel
                         Interrupted.RaiseEvent(this, new EventArgs());
                         break;
                     case ProtectedKeyAction.Replay:
-                        ActivitySkipped.RaiseEvent(this, protectedKeysEventArgs);
+                        ReplayActivity.RaiseEvent(this, protectedKeysEventArgs);
                         break;
                     case ProtectedKeyAction.Warp:
                         _popupWindowManager.ShowWarpDialog();
@@ -122,7 +122,7 @@ namespace SelvoVel
                         _preferences.SetBoolean("LogOnScreen", !_preferences.GetBoolean("LogOnScreen"));
                         break;
                     case ProtectedKeyAction.ActivitySkip:
-                        ReplayActivity.RaiseEvent(this, protectedKeysEventArgs);
+                        ActivitySkipped.RaiseEvent(this, protectedKeysEventArgs);
                         break;
                     default:
                         break;
