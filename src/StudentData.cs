@@ -254,7 +254,9 @@ public class StudentData : IStudentData {
         // stored record.
         if (SuccessfullyDownloaded) {
             _studentDataProvider.OnGetValueCompleted -= GetValueCompleted;
-            // Later read completions merge and save instead of re-initializing the local values.
+            // Later read completions merge and save instead of re-initializing the local values,
+            // once each: removing first keeps a single subscription over repeated saves.
+            _studentDataProvider.OnGetValueCompleted -= MergeDatabaseChangesAndSave;
             _studentDataProvider.OnGetValueCompleted += MergeDatabaseChangesAndSave;
             // The stored record is read again first, so teacher bits assigned since loading are
             // kept rather than overwritten.

@@ -118,6 +118,23 @@ namespace SelvoVel.Tests
             Assert.False(cameras.CameraUI.Enabled);
         }
 
+        /// <summary>
+        /// Each SaveChanges reads the stored record once and saves once.
+        /// </summary>
+        [Fact]
+        public void EachSaveOfTheStudentDataSavesItOnce()
+        {
+            Load("EndOfProduct");
+            var saves = 0;
+            _container.Resolve<IStudentDataProvider>().OnSetValueCompleted += (s, e) => saves++;
+            var studentData = _container.Resolve<IStudentData>();
+
+            studentData.SaveChanges();
+            studentData.SaveChanges();
+
+            Assert.Equal(2, saves);
+        }
+
         public void Dispose()
         {
             if (_container != null)
