@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using QuaviTix.Settings;
@@ -36,6 +37,8 @@ namespace SelvoVel.Tests
 
             public Level Level { get; set; }
 
+            public double Pace { get; set; }
+
             public List<int> Datasets { get; set; }
 
             public SoundSetting Sound { get; set; }
@@ -43,7 +46,7 @@ namespace SelvoVel.Tests
 
         private static PlayerSetting NewSetting(string name)
         {
-            return new PlayerSetting { Name = name, Volume = 7, Level = Level.High, Datasets = new List<int> { 3, 1 }, Sound = new SoundSetting { Enabled = true } };
+            return new PlayerSetting { Name = name, Volume = 7, Level = Level.High, Pace = 1.5, Datasets = new List<int> { 3, 1 }, Sound = new SoundSetting { Enabled = true } };
         }
 
         [Fact]
@@ -90,6 +93,26 @@ namespace SelvoVel.Tests
             local.Merge(remote, onlyMergeReplaceLocal);
 
             Assert.Equal(expected, local.PropertyValues.Single(p => p.PropertyName == "Name").Value);
+        }
+
+        [Theory]
+        [InlineData("de-DE", "en-US")]
+        [InlineData("en-US", "de-DE")]
+        public void AFractionalSettingReadsBackInAnotherCulture(string savedIn, string readIn)
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo(savedIn);
+                var xml = SettingXmlSerializer.Serialize(SerializerWithLog.Serialize(NewSetting("Ana")));
+                CultureInfo.CurrentCulture = new CultureInfo(readIn);
+
+                Assert.Equal(1.5, SerializerWithLog.Deserialize<PlayerSetting>(SettingXmlSerializer.Deserialize(xml)).Pace);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Reflection;
 using QuaviTix.Settings.Data;
 
@@ -18,9 +19,10 @@ namespace QuaviTix.Settings
             var type = Type.GetType(typeInformation.Type.TypeName);
             if(type.IsPrimitive || type == typeof(TimeSpan))
             {
-                // Picks the static Parse(string) overload, which for numeric types reads the
-                // current culture.
-                return type.InvokeMember("Parse", BindingFlags.Public | BindingFlags.Static | BindingFlags.InvokeMethod, null, null, new object[] {value});
+                // Picks the static Parse(string, IFormatProvider) overload where the type has one,
+                // so numbers are read in the invariant culture they are written in; else Parse(string).
+                var arguments = type.GetMethod("Parse", new[] {typeof(string), typeof(IFormatProvider)}) == null ? new object[] {value} : new object[] {value, CultureInfo.InvariantCulture};
+                return type.InvokeMember("Parse", BindingFlags.Public | BindingFlags.Static | BindingFlags.InvokeMethod, null, null, arguments);
             }
             throw new ArgumentException("Value provided was not a simple type");
         }

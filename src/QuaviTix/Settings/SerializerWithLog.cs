@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using QuaviTix.Logging;
@@ -72,8 +73,9 @@ namespace QuaviTix.Settings
 			{
 				var value = GetValue(objectToSerialize);
 				// A null value is written as an empty string, so on reading it comes back as an
-				// empty string, or goes to the parser for non-string types.
-				return value == null ? String.Empty : value.ToString();
+				// empty string, or goes to the parser for non-string types. Numbers are written in
+				// the invariant culture, as the parser reads them.
+				return value == null ? String.Empty : Convert.ToString(value, CultureInfo.InvariantCulture);
 			}
 
 			public string GetDescription()
@@ -363,12 +365,12 @@ namespace QuaviTix.Settings
 				case TypeClassification.Simple:
 					foreach (var itemToSerialize in collection)
 					{
-						// Simple items are stored with ToString, so each item is read back through
-						// GetSimpleValue using the list's shared element type.
+						// Simple items are stored with ToString in the invariant culture, so each item
+						// is read back through GetSimpleValue using the list's shared element type.
 						result.Values.Add(new SimpleValue
 						{
 							Type = listType.StoredType as SimpleType,
-							Value = itemToSerialize.ToString()
+							Value = Convert.ToString(itemToSerialize, CultureInfo.InvariantCulture)
 						});
 					}
 					break;
