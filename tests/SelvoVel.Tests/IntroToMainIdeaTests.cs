@@ -1,7 +1,9 @@
 using System;
 using System.Reflection;
 using QuaviTix;
+using UnityEngine.StandIn;
 using ValneRex.Sprites;
+using ValneRex.Static;
 using Xunit;
 
 namespace SelvoVel.Tests
@@ -36,6 +38,39 @@ namespace SelvoVel.Tests
                 RunUntil(() => stateManager.State != 2);
 
                 Assert.Equal(4, stateManager.State);
+            }
+        }
+
+        /// <summary>
+        /// A learner whose L1 and L2 differ sees the topic circled; the circle is released when the
+        /// question starts (interaction 12), and a press on the topic bubble leaves it alone.
+        /// </summary>
+        [Fact]
+        public void PressingTheTopicBubbleLeavesTheReleasedCircleAlone()
+        {
+            Student.L1 = Language.Spanish;
+            try
+            {
+                using (var activity = _host.Start("IntroToMainIdea", 1))
+                {
+                    var stateManager = activity.StateManager;
+                    RunUntil(() => stateManager.State == 1 && stateManager.Interaction > 5);
+                    _host.Click(MiddleOf(Sprite(activity, "_textMainIdea")));
+                    RunUntil(() => stateManager.State == 2 && stateManager.Interaction > 10);
+                    var circle = Sprite(activity, "_circleTopic");
+                    RunUntil(() => stateManager.State == 2 && stateManager.Interaction > 13);
+
+                    _host.MoveMouse(MiddleOf(Sprite(activity, "_topicBubble1")));
+                    PlayerLoop.SetMouseButton(0, true);
+                    _host.Frames(1);
+                    PlayerLoop.SetMouseButton(0, false);
+
+                    Assert.True(circle.Visible);
+                }
+            }
+            finally
+            {
+                Student.L1 = Language.English;
             }
         }
 

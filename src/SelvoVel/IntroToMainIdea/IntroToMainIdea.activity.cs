@@ -185,10 +185,11 @@ namespace SelvoVel.IntroToMainIdea
 				break;
 
 				case 12:
-				// The circle graphic is disposed before the handlers below test it for null. Those
-				// tests only guard the case where it was never created, when L1 equals L2, so a
-				// disposed graphic can still have Visible set on it.
+				// The circle graphic is disposed and let go before the handlers below test it for
+				// null, so those tests skip it both when it was released here and when it was never
+				// created, when L1 equals L2.
 				if (_circleTopic != null) _circleTopic.Dispose();
+				_circleTopic = null;
                 _topicBubble1.PressBegan += delegate { _topicBubble1.Unhighlight(); if (_circleTopic != null) _circleTopic.Visible = false; };
                 _topicBubble1.PressEnded += delegate { _topicBubble1.Unhighlight(); if (_circleTopic != null) _circleTopic.Visible = true; };
                 _topicBubble1.Enable();
