@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using QuaviTix;
+using ValneRex.Enum;
+using ValneRex.Media;
 using ValneRex.Sprites;
 using Xunit;
 
@@ -49,6 +52,25 @@ namespace SelvoVel.Tests
 
                 Assert.Equal(500, activity.StateManager.State);
                 Assert.True(((IGraphic)testingBackground.GetValue(activity)).Visible);
+            }
+        }
+
+        /// <summary>
+        /// A timeline clip that has a Spanish version as well as its English one is loaded as
+        /// narration.
+        /// </summary>
+        [Fact]
+        public void AMiscClipWithASpanishVersionLoadsAsNarration()
+        {
+            var ismqAudios = typeof(MapItOut.MapItOut).GetField("_ismqAudios", BindingFlags.Instance | BindingFlags.NonPublic);
+            var loadMiscAudio = typeof(MapItOut.MapItOut).GetMethod("LoadMiscAudio", BindingFlags.Instance | BindingFlags.NonPublic);
+            using (var activity = _host.Start("MapItOut", 1))
+            {
+                var audios = activity.MediaSet.Audios;
+                audios[new AudioLookup("ISMQ_35", Language.Spanish)] = audios[new AudioLookup("ISMQ_35", Language.English)];
+                loadMiscAudio.Invoke(activity, new object[] { new[] { 35 } });
+
+                Assert.Equal(AudioType.NARRATION, ((Dictionary<int, IAudio>)ismqAudios.GetValue(activity))[35].AudioType);
             }
         }
 

@@ -575,9 +575,8 @@ namespace SelvoVel.MapItOut
 				audioName = "ISMQ_" + audioIndex;
 
 				hasEnglish = MediaSet.Audios.ContainsKey(new AudioLookup(audioName, Language.English));
-				// The Spanish lookup key repeats the index, for example index 51 is looked up as
-				// "ISMQ_5151", while the English key is "ISMQ_51".
-				hasSpanish = MediaSet.Audios.ContainsKey(new AudioLookup(audioName + audioIndex, Language.Spanish));
+				// The Spanish lookup takes the same name as the English one, for example "ISMQ_51".
+				hasSpanish = MediaSet.Audios.ContainsKey(new AudioLookup(audioName, Language.Spanish));
 
 				// Numbers with no English clip leave their key unset, so a later _ismqAudios[key]
 				// read for that number has nothing to find.
