@@ -89,6 +89,39 @@ namespace SelvoVel.Tests
         }
 
         /// <summary>
+        /// A turn asked for while the last one still flips finishes the last one first, on its own
+        /// pages: page 1 to 2 turned, then 2 back to 1, and page 1 is the one left shown.
+        /// </summary>
+        [Fact]
+        public void ATurnDuringAFlipFinishesTheLastTurnOnItsOwnPages()
+        {
+            Persistent.ActivitySpecific = new Dictionary<string, string> { { "Mode", "FindWord" } };
+            try
+            {
+                using (var activity = _host.Start("DecodableBooks", 1))
+                {
+                    _host.RunUntil(() => activity.StateManager.State == DecodableBooks.DecodableBooks.DECODABLE_FTW_STATE_PROMPT);
+                    var book = (IBook)typeof(DecodableBooks.DecodableBooks).GetField("Book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
+                    _host.RunUntil(() => book.IsDownloaded && book.Pages.ContainsKey(2));
+                    var turns = new List<string>();
+                    book.PageTurned += (s, e) => turns.Add(e.CurrentPage + ">" + e.SelectedPage);
+
+                    book.TurnToPage(2);
+                    book.TurnToPage(1);
+                    _host.RunUntil(() => turns.Count == 2, 5);
+
+                    Assert.Equal(new[] { "1>2", "2>1" }, turns);
+                    Assert.True(book.Pages[1].Visible);
+                    Assert.False(book.Pages[2].Visible);
+                }
+            }
+            finally
+            {
+                Persistent.ActivitySpecific = null;
+            }
+        }
+
+        /// <summary>
         /// HowToReadAStory's book has no cover and asks for no first page: it opens on page 1, and
         /// page 1 is loaded with it, the page the tutorial works on.
         /// </summary>

@@ -103,7 +103,7 @@ namespace Assets.Source.Framework.Components.Implementation
 
         /// <summary>
         /// Only Forward and Back are accepted; any other direction throws ArgumentException.
-        /// PageTurning is raised after the pages are stored and before anything changes on screen.
+        /// PageTurning is raised after the pages are stored and before this flip changes anything on screen.
         /// </summary>
         public void TurnPage(PageTurnDirection turnDirection, IPage currentPage, IPage nextPage, bool interruptPageAudio)
         {
@@ -111,6 +111,13 @@ namespace Assets.Source.Framework.Components.Implementation
             {
                 throw new ArgumentException(string.Format("This turn direction is not supported. [{0}]", turnDirection));
             }
+            // If the last turn has not finished, FinishTurn runs first, on the last turn's pages, so
+            // its PageTurned fires before this flip's pages are stored.
+            if (!_finishedTurning)
+            {
+                FinishTurn();    
+            }
+
             _turnDirection = turnDirection;
             _currentPage = currentPage;
             _nextPage = nextPage;
@@ -118,13 +125,6 @@ namespace Assets.Source.Framework.Components.Implementation
             if (_turning != null)
             {
                 _turning.RaiseEvent(this, new PageTurnedEventArgs(currentPage.PageNumber, nextPage.PageNumber));
-            }
-
-            // If the last turn has not finished, FinishTurn runs first, so PageTurned fires before
-            // this flip is set up.
-            if (!_finishedTurning)
-            {
-                FinishTurn();    
             }
 
             PrepareFlip();
