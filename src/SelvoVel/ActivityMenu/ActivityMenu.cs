@@ -1486,9 +1486,8 @@ namespace SelvoVel.ActivityMenu
                     {
                         if (item != null)
                         {
-                            // History is pushed before the lookup, so a key that is not found
-                            // still leaves the item on the back stack.
-                            _displayItemHistory.Push(_currentDisplayItem);
+                            // History is pushed only once the key is found, so a key that is
+                            // not found leaves the back stack as it was.
                             ActivityMenu_DisplayItem nextDirectory = null;
                             foreach (var tempDirectory in _currentDisplayItem.Children)
                             {
@@ -1516,6 +1515,7 @@ namespace SelvoVel.ActivityMenu
                             {
                                 _currentSection = nextDirectory.Title;
                             }
+                            _displayItemHistory.Push(_currentDisplayItem);
                             _currentDisplayItem = nextDirectory;
                         }
                     }
