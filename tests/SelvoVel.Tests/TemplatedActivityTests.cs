@@ -1,6 +1,9 @@
 using System.Linq;
 using System.Reflection;
+using System.Collections.Generic;
 using QuaviTix.DynamicDataPOCOs;
+using ValneRex.Factory;
+using ValneRex.Framework;
 using ValneRex.Media;
 using Xunit;
 
@@ -48,6 +51,34 @@ namespace SelvoVel.Tests
                 var prompt = (AudioSequence)type.GetField("_preQuestionAudioSequence", flags).GetValue(activity);
                 Assert.NotEmpty(question.Distractors);
                 Assert.Equal(question.Targets[0].AudioName, prompt.Audios.Last().AudioName);
+            }
+        }
+
+        /// <summary>
+        /// A met criteria instruction skips the instruction after it, an unmet one runs it: each
+        /// condition compares the percentage correct with the value as its name says.
+        /// </summary>
+        [Theory]
+        [InlineData(CommonTemplateActivityData.Conditions.EqualTo, 80, 2)]
+        [InlineData(CommonTemplateActivityData.Conditions.EqualTo, 70, 1)]
+        [InlineData(CommonTemplateActivityData.Conditions.LessThan, 80, 1)]
+        [InlineData(CommonTemplateActivityData.Conditions.LessThanOrEqualTo, 80, 2)]
+        public void ACriteriaInstructionComparesThePercentageAsItsConditionSays(CommonTemplateActivityData.Conditions condition, int percentCorrect, int nextIndex)
+        {
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var type = typeof(MovingClickableObjectTemplate.MovingClickableObjectTemplate);
+            using (var activity = _host.Start("SoundTrain", 0))
+            {
+                var criteria = new MeetsCriteria { TargetID = "Percentage", TestCondition = condition, TestValue = 80 };
+                var instructionSet = new InstructionSet { InstructionActions = new List<InstructionAction> { criteria, new Delay(), new Delay() } };
+                var factory = (ICommonTemplateItemsFactory)type.GetField("_commonTemplateItemsFactory", flags).GetValue(activity);
+                var component = (ActivityTemplates.InstructionComponent)factory.CreateInstructionComponent(activity.MediaSet, instructionSet, percentCorrect);
+                var componentType = typeof(ActivityTemplates.InstructionComponent);
+                componentType.GetField("_currentInstruction", flags).SetValue(component, criteria);
+
+                component.MeetsCriteria();
+
+                Assert.Equal(nextIndex, componentType.GetField("_currentInstructionIndex", flags).GetValue(component));
             }
         }
     }

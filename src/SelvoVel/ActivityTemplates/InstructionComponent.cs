@@ -1157,13 +1157,13 @@ namespace SelvoVel.ActivityTemplates
 					switch (meetsCriteria.TestCondition)
 					{
 						case CommonTemplateActivityData.Conditions.EqualTo:
-							criteriaMet = PercentCorrect != meetsCriteria.TestValue;
+							criteriaMet = PercentCorrect == meetsCriteria.TestValue;
 							break;
 						case CommonTemplateActivityData.Conditions.LessThan:
-							criteriaMet = PercentCorrect <= meetsCriteria.TestValue;
+							criteriaMet = PercentCorrect < meetsCriteria.TestValue;
 							break;
 						case CommonTemplateActivityData.Conditions.LessThanOrEqualTo:
-							criteriaMet = PercentCorrect < meetsCriteria.TestValue;
+							criteriaMet = PercentCorrect <= meetsCriteria.TestValue;
 							break;
 						case CommonTemplateActivityData.Conditions.GreaterThanOrEqualTo:
 							criteriaMet = PercentCorrect >= meetsCriteria.TestValue;
