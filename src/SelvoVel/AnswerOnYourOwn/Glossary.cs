@@ -1,5 +1,6 @@
 using QuaviTix;
 using ValneRex;
+using ValneRex.Enum;
 using ValneRex.Sprites;
 using ValneRex.Manager;
 
@@ -134,24 +135,29 @@ namespace SelvoVel.AnswerOnYourOwn
 		}
 		
 		/// <summary>
-		/// The file name arguments are not read here. Handlers go on the audio fields already set,
-		/// so _wordAudio and _definitionAudio must be non-null before this call. The other three
-		/// clips are optional and are skipped when null.
+		/// Each clip is loaded from its file name in the activity's media set, and handlers go on
+		/// it. The word and definition clips are required. The other three clips are optional and
+		/// are skipped when their file name is null.
 		/// </summary>
 		public void SetUpAudio(string wordAudioFile,string defAudioFile, string partAudioFile, string extraAudioFile, string extraDetailAudioFile) {
+			_wordAudio = _activity.InitializeAudio(wordAudioFile, AudioType.Narration);
 			_wordAudio.Started += (sender, args) => _wordText.Highlight();
 			_wordAudio.Stopped += (sender, args) => _wordText.Unhighlight();
-			if (_partOfSpeechAudio != null) {
+			if (partAudioFile != null) {
+				_partOfSpeechAudio = _activity.InitializeAudio(partAudioFile, AudioType.Narration);
 				_partOfSpeechAudio.Started += (sender, args) => _partOfSpeechText.Highlight();
 				_partOfSpeechAudio.Stopped += (sender, args) => _partOfSpeechText.Unhighlight();
 			}
+			_definitionAudio = _activity.InitializeAudio(defAudioFile, AudioType.Narration);
 			_definitionAudio.Started += (sender, args) => _definitionText.Highlight();
 			_definitionAudio.Stopped += (sender, args) => _definitionText.Unhighlight();
-			if (_extraAudio != null) {
+			if (extraAudioFile != null) {
+				_extraAudio = _activity.InitializeAudio(extraAudioFile, AudioType.Narration);
 				_extraAudio.Started += (sender, args) => _extraText.Highlight();
 				_extraAudio.Stopped += (sender, args) => _extraText.Unhighlight();
 			}
-			if (_extraDetailAudio != null) {
+			if (extraDetailAudioFile != null) {
+				_extraDetailAudio = _activity.InitializeAudio(extraDetailAudioFile, AudioType.Narration);
 				_extraDetailAudio.Started += (sender, args) => _extraDetailText.Highlight();
 				_extraDetailAudio.Stopped += (sender, args) => _extraDetailText.Unhighlight();
 			}
