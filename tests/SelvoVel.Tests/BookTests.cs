@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using ValneRex.Components;
+using ValneRex.Framework;
 using ValneRex.Manager;
 using ValneRex.Media;
 using SelvoVel.DecodableBooks;
@@ -84,6 +85,33 @@ namespace SelvoVel.Tests
             }
             finally
             {
+                Persistent.ActivitySpecific = null;
+            }
+        }
+
+        /// <summary>
+        /// In record mode a book whose pages were recorded up to page 2 in an earlier session goes
+        /// on at page 3, the first page not yet recorded.
+        /// </summary>
+        [Fact]
+        public void ARecordedBookResumesAfterItsLastRecordedPage()
+        {
+            Persistent.ActivitySpecific = new Dictionary<string, string> { { "Mode", "Record" } };
+            var previous = new StaticPreviousActivityData();
+            previous.PreviousRecordings = new[] { new RecordingInfo(null, "Sam and the Cat[2]", null) };
+            try
+            {
+                using (var activity = _host.Start("DecodableBooks", 1))
+                {
+                    _host.RunUntil(() => activity.StateManager.State == DecodableBooks.DecodableBooks.REC_STATE_DISPLAY_PAGE);
+
+                    var book = (IBook)typeof(DecodableBooks.DecodableBooks).GetField("Book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
+                    Assert.Equal(3, book.CurrentPage);
+                }
+            }
+            finally
+            {
+                previous.PreviousRecordings = null;
                 Persistent.ActivitySpecific = null;
             }
         }

@@ -1133,10 +1133,6 @@ namespace SelvoVel.DecodableBooks
                     break;
             }
 
-            // This must run before the book is created, because it sets _highestReadPage, which
-            // chooses the page the book opens on.
-            SetUpMidBookResumeIfNeeded();
-
             Book = _bookFactory.Create(
                 _bookNumber, bookOperations, pageVisibilityOptions, _bookSegment,
                 true, "Books/DecodableBooks", null, _bookScale, firstPage: _highestReadPage > 0? _highestReadPage + 1 : 0);
@@ -1178,6 +1174,9 @@ namespace SelvoVel.DecodableBooks
             // number makes int.Parse throw.
             _currentPage = int.Parse(GetActivitySpecific("StartPage", string.Format("{0}", _currentPage)));
             _endPage = int.Parse(GetActivitySpecific("EndPage", string.Format("{0}", _endPage)));
+
+            // This runs once _endPage is set, because a resume is limited to it.
+            SetUpMidBookResumeIfNeeded();
         }
 
         [State(DB_STATE_INIT)]
