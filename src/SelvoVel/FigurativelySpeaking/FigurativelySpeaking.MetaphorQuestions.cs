@@ -65,10 +65,10 @@ namespace SelvoVel.FigurativelySpeaking
                     // marked while it is named, not before.
                     this._whatWordPaulaComparedToAudio.Started += (a, b) =>
                         {
-                            // Index 10 of "Paula is a clown." starts "clown", and 5 characters
+                            // Index 11 of "Paula is a clown." starts "clown", and 5 characters
                             // cover exactly that word, so the highlight matches the word learners
                             // are asked to pick.
-                            this._selectWhatWordText.TextObject.HighlightSubstring(10, 5);
+                            this._selectWhatWordText.TextObject.HighlightSubstring(11, 5);
                         };
                     AudioSequence toThePlace = InitializeAudioSequence(
                         readThis, paulaIsAClown, this._whatWordPaulaComparedToAudio);
