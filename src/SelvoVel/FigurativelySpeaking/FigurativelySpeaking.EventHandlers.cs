@@ -200,9 +200,8 @@ namespace SelvoVel.FigurativelySpeaking
 				if (_attempts == 0)
 				{
 					_attempts = 1;
-					// Selections are cleared before the loop, so the loop's selection test sees
-					// what GetSelectedChoices reports after clearing.
-					_readPassageText.ClearSelections();
+					// Selections are cleared after the loop, so the loop's selection test sees
+					// the learner's wrong picks.
 					foreach (var s in new[] { _data["PassageIncorrect1"], _data["PassageIncorrect2"], _data["PassageIncorrect3"] })
 					{
 						if (_readPassageText.GetSelectedChoices().Contains(s))
@@ -212,6 +211,7 @@ namespace SelvoVel.FigurativelySpeaking
 							_readPassageText.TextObject.GrayText(s, 1);
 						}
 					}
+					_readPassageText.ClearSelections();
 					StateManager.GoToState(SimileMetaphorActivityIncorrect1State);
 				}
 				else
