@@ -64,6 +64,23 @@ namespace SelvoVel.Tests
         }
 
         /// <summary>
+        /// A question whose second distractor the data gives as a number is built with that
+        /// number as its word, as the first distractor's would be.
+        /// </summary>
+        [Fact]
+        public void ASecondDistractorGivenAsANumberIsTheQuestionsWord()
+        {
+            var json = "{\"Datasets\":[{\"Dataset\":0,\"WordPart\":\"ight\",\"FirstDemoQuestions\":[],\"SecondDemoQuestions\":[]," +
+                       "\"Questions\":[{\"Target\":\"night\",\"Distractor1\":\"nest\",\"Distractor2\":7}]}]}";
+            using (var activity = _host.Start("EndOfProduct"))
+            {
+                var data = new FireBallData(0, new FireBallDataProvider(json, new DynamicDataProvider(null, null)), activity.Factory.AudioFactory, activity.Factory.TextFactory, activity.MediaSet);
+
+                Assert.Equal(new[] { "nest", "7" }, data.GetQuestions()[0].DistractorWords.Select(word => word.GetText()));
+            }
+        }
+
+        /// <summary>
         /// Plays until the condition holds: the demo cards and every word right, but the first
         /// word, first missed with its first distractor and in the redo pass with its second.
         /// Returns the missed word.

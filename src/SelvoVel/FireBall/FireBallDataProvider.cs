@@ -56,8 +56,8 @@ namespace SelvoVel.FireBall
         }
 
         /// <summary>
-        /// Appends to the given list in JSON order. Target and Distractor1 throw if their value is
-        /// null, but Distractor2 becomes null when its value is not a string.
+        /// Appends to the given list in JSON order. Target and both distractors throw if their
+        /// value is null.
         /// </summary>
         private void AddQuestionsToList(List<FireBallQuestionData> questionList, Dictionary<string, object>[] jsonObjects)
         {
@@ -67,7 +67,7 @@ namespace SelvoVel.FireBall
                 {
                     Target = jsonObject["Target"].ToString(),
                     Distractor1 = jsonObject["Distractor1"].ToString(),
-                    Distractor2 = jsonObject["Distractor2"] as string
+                    Distractor2 = jsonObject["Distractor2"].ToString()
                 });
             }
         }
