@@ -82,6 +82,31 @@ namespace SelvoVel.Tests
         }
 
         /// <summary>
+        /// A button module given a timeout connection but no timeout interval (0, as made) has no
+        /// timeout: the envelope waits for its press and does not go on by the timeout.
+        /// </summary>
+        [Fact]
+        public void AButtonWithNoTimeoutIntervalWaitsForItsPress()
+        {
+            var layoutManager = Container.Resolve<ILayoutManager>();
+            var spritesBefore = new HashSet<ISprite>(layoutManager.Sprites);
+            using (var activity = _host.Start("FluentReader", 1))
+            {
+                IAutomationActivityModule module = null;
+                _host.RunUntil(() => (module = (IAutomationActivityModule)CurrentModule.GetValue(activity)) != null && module.ModuleID == "m_PressEnvelopeBtn");
+                module.GetType().GetProperty("ButtonTimeoutInterval").SetValue(module, 0);
+                module.Connections["OnButtonTimeout"] = module.Connections["OnButtonPressed"];
+                _host.RunUntil(() => module.Done, 5);
+
+                Assert.False(module.Done);
+            }
+            foreach (var sprite in layoutManager.Sprites.Where(sprite => sprite.ParentSprite == null && !spritesBefore.Contains(sprite)).ToList())
+            {
+                sprite.Dispose();
+            }
+        }
+
+        /// <summary>
         /// A press that no sprite took, let go of and made again within one frame by the
         /// automation (Test_FluentReader's first click falls before the envelope is shown, and it
         /// lets go and clicks the envelope in one step), begins anew on the sprite under it.

@@ -54,9 +54,9 @@ namespace SelvoVel.FluentReader
         {
             get
             {
-                // Zero counts as a timeout, so a negative interval is the only way to turn the
+                // Zero, the interval a module is made with, or a negative interval turns the
                 // timeout off.
-                return ButtonTimeoutInterval >= 0;
+                return ButtonTimeoutInterval > 0;
             }
         }
         #endregion
