@@ -38,9 +38,7 @@ namespace SelvoVel.Tests
         [Fact]
         public void TheModuleChainRunsFromTheSplashToTheEnd()
         {
-            var layoutManager = Container.Resolve<ILayoutManager>();
-            var spritesBefore = new HashSet<ISprite>(layoutManager.Sprites);
-            using (var activity = _host.Start("FluentReader", 1))
+            WithFluentReader(activity =>
             {
                 var seen = new List<string>();
                 var ended = 0;
@@ -73,12 +71,7 @@ namespace SelvoVel.Tests
 
                 Assert.Equal(new[] { "m_SplashScreen", "m_DisplayPassage", "m_PressEnvelopeBtn", "m_PlayVideo", "m_PressRecordBtn", "m_RecordReading", "m_PlayRecording", "m_ShowLetsGoBtn", "m_ActivityEnd" }, seen);
                 Assert.Equal(1, ended);
-            }
-            // As ActivityContainer does at an activity's end: the sprites the modules made go.
-            foreach (var sprite in layoutManager.Sprites.Where(sprite => sprite.ParentSprite == null && !spritesBefore.Contains(sprite)).ToList())
-            {
-                sprite.Dispose();
-            }
+            });
         }
 
         /// <summary>
@@ -88,9 +81,7 @@ namespace SelvoVel.Tests
         [Fact]
         public void AButtonWithNoTimeoutIntervalWaitsForItsPress()
         {
-            var layoutManager = Container.Resolve<ILayoutManager>();
-            var spritesBefore = new HashSet<ISprite>(layoutManager.Sprites);
-            using (var activity = _host.Start("FluentReader", 1))
+            WithFluentReader(activity =>
             {
                 IAutomationActivityModule module = null;
                 _host.RunUntil(() => (module = (IAutomationActivityModule)CurrentModule.GetValue(activity)) != null && module.ModuleID == "m_PressEnvelopeBtn");
@@ -99,6 +90,20 @@ namespace SelvoVel.Tests
                 _host.RunUntil(() => module.Done, 5);
 
                 Assert.False(module.Done);
+            });
+        }
+
+        /// <summary>
+        /// Runs the test on FluentReader's data set 1; then, as ActivityContainer does at an
+        /// activity's end, the sprites the modules made go.
+        /// </summary>
+        private void WithFluentReader(Action<Activity> test)
+        {
+            var layoutManager = Container.Resolve<ILayoutManager>();
+            var spritesBefore = new HashSet<ISprite>(layoutManager.Sprites);
+            using (var activity = _host.Start("FluentReader", 1))
+            {
+                test(activity);
             }
             foreach (var sprite in layoutManager.Sprites.Where(sprite => sprite.ParentSprite == null && !spritesBefore.Contains(sprite)).ToList())
             {
