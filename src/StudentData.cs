@@ -268,15 +268,16 @@ public class StudentData : IStudentData {
 
     private void MergeDatabaseChangesAndSave(object sender, StudentDataProviderEventArgs e) {
 
-        // If this read fails or returns nothing, the local state is saved unchanged.
+        // If this read returns nothing, the local state is saved unchanged. If it fails, nothing is
+        // saved, as after a failed download, so teacher bits it could not read are not overwritten.
         if (e.Success) {
             var dbData = e.GetValue<StudentDataSerializable>();
             if (dbData != null) {
                 BitsAssignedFromTeacher = MergeTeacherBits(dbData.TeacherAssigned, BitsAssignedFromTeacher);
             }
+            _studentDataProvider.SetValueAsync(StudentDataKey.StudentData.ToString(), Serializable());
         }
 
-        _studentDataProvider.SetValueAsync(StudentDataKey.StudentData.ToString(), Serializable());
         // Serializable() has already captured the array. The next save takes teacher bits from the
         // stored record again.
         BitsAssignedFromTeacher = null;

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using Lanvania.Framework.ServerCommunication;
 using SelvoVel.Framework;
 using Uniject.Impl;
 using UnityEngine;
@@ -135,6 +136,23 @@ namespace SelvoVel.Tests
             Assert.Equal(2, saves);
         }
 
+        /// <summary>
+        /// A save whose read of the stored record fails leaves the teacher's assigned bits stored.
+        /// </summary>
+        [Fact]
+        public void ASaveWhoseReadFailsKeepsTheStoredTeacherBits()
+        {
+            var assigned = new[] { new TeacherAssignedBoosterBits { activity = "Sandbox", amount = 50 } };
+            var stored = new StoredRecord { Record = new StudentDataSerializable { XP = 2500, TeacherAssigned = assigned } };
+            var studentData = LoggedInStudentData(stored);
+            studentData.SaveChanges();
+
+            stored.ReadFails = true;
+            studentData.SaveChanges();
+
+            Assert.Equal(assigned, stored.Record.TeacherAssigned);
+        }
+
         public void Dispose()
         {
             if (_container != null)
@@ -186,6 +204,57 @@ namespace SelvoVel.Tests
             public bool IsRewardActivity(string activityName) => false;
 
             public RewardSelection SelectedReward() => RewardSelection.Shake;
+        }
+
+        /// <summary>
+        /// The student data of a logged-in student, read from the record given.
+        /// </summary>
+        private StudentData LoggedInStudentData(StoredRecord stored)
+        {
+            Load("EndOfProduct");
+            return new StudentData(stored, _container.Resolve<ILogger>(), new LoggedIn(), _container.Resolve<AuthenticationManager>(), _container.Resolve<ITeacherSessionData>());
+        }
+
+        private class LoggedIn : IAuthenticationInfo
+        {
+            public bool IsStudentLoggedIn => true;
+
+            public string LoggedInUser => "student";
+        }
+
+        /// <summary>
+        /// A stored student record, whose reads answer at once and fail while ReadFails is set.
+        /// </summary>
+        private class StoredRecord : IStudentDataProvider
+        {
+            public StudentDataSerializable Record;
+            public bool ReadFails;
+
+            public event EventHandler<StudentDataProviderEventArgs> OnGetValueCompleted;
+            public event EventHandler<StudentDataProviderEventArgs> OnSetValueCompleted;
+
+            public void GetValueAsync(string key)
+            {
+                OnGetValueCompleted?.Invoke(this, new Answer(key, !ReadFails, Record));
+            }
+
+            public void SetValueAsync<T>(string key, T value)
+            {
+                Record = value as StudentDataSerializable;
+                OnSetValueCompleted?.Invoke(this, new Answer(key, true, value));
+            }
+
+            private class Answer : StudentDataProviderEventArgs
+            {
+                private readonly object _value;
+
+                public Answer(string key, bool success, object value) : base(key, success)
+                {
+                    _value = value;
+                }
+
+                public override T GetValue<T>() => (T)_value;
+            }
         }
 
         private void Load(string activity)
