@@ -56,14 +56,11 @@ public class StudentData : IStudentData {
                 BoosterBits = 106000,
                 XP = 106000,
                 BananasLoaded = 0,
-                TimeForRewards = false,
+                TimeForRewards = true,
                 JungleHabitatTutorialFinished = false,
                 RewardsTutorialFinished = true
             };
 
-            // Initialize never reads TimeForRewards, so the visit flag has to be set here
-            // directly.
-            _earnedRewardVisit = true;
             Initialize(data);
 
             _success = true;
@@ -239,6 +236,7 @@ public class StudentData : IStudentData {
         XP = data.XP;
         BitsAssignedFromTeacher = data.TeacherAssigned;
         _bananasLoaded = data.BananasLoaded;
+        _earnedRewardVisit = data.TimeForRewards;
         JungleHabitatTutorialFinished = data.JungleHabitatTutorialFinished;
         RewardSystemTutorialFinished = data.RewardsTutorialFinished;
 

@@ -137,6 +137,17 @@ namespace SelvoVel.Tests
         }
 
         /// <summary>
+        /// A logged-in student whose stored record has a reward visit earned keeps it once loaded.
+        /// </summary>
+        [Fact]
+        public void AStoredRewardVisitIsStillEarnedOnceTheStudentDataIsLoaded()
+        {
+            var stored = new StoredRecord { Record = new StudentDataSerializable { XP = 2500, TimeForRewards = true } };
+
+            Assert.True(LoggedInStudentData(stored).EarnedRewardVisit);
+        }
+
+        /// <summary>
         /// A save whose read of the stored record fails leaves the teacher's assigned bits stored.
         /// </summary>
         [Fact]
