@@ -177,6 +177,8 @@ public class StudentData : IStudentData {
 
     public void ArrivedAtRewards() {
         _earnedRewardVisit = false;
+        // The next visit is earned at the next multiple of 1000 above the XP now.
+        _oldXPSubLevel = _newXPSubLevel;
         SaveChanges();
     }
 

@@ -148,6 +148,21 @@ namespace SelvoVel.Tests
         }
 
         /// <summary>
+        /// Bits earned after arriving at the rewards earn the next visit only at the next thousand.
+        /// </summary>
+        [Fact]
+        public void BitsEarnedAfterArrivingAtTheRewardsEarnNoVisitBeforeTheNextThousand()
+        {
+            var studentData = LoggedInStudentData(new StoredRecord { Record = new StudentDataSerializable { XP = 2500 } });
+            studentData.AddNewBoosterBits(600);
+            studentData.ArrivedAtRewards();
+
+            studentData.AddNewBoosterBits(10);
+
+            Assert.False(studentData.EarnedRewardVisit);
+        }
+
+        /// <summary>
         /// A save whose read of the stored record fails leaves the teacher's assigned bits stored.
         /// </summary>
         [Fact]
