@@ -4,7 +4,9 @@ using System.Collections.Generic;
 using QuaviTix.DynamicDataPOCOs;
 using ValneRex.Factory;
 using ValneRex.Framework;
+using ValneRex.Manager;
 using ValneRex.Media;
+using ValneRex.Sprites;
 using Xunit;
 
 namespace SelvoVel.Tests
@@ -79,6 +81,35 @@ namespace SelvoVel.Tests
                 component.MeetsCriteria();
 
                 Assert.Equal(nextIndex, componentType.GetField("_currentInstructionIndex", flags).GetValue(component));
+            }
+        }
+
+        /// <summary>
+        /// A button still waiting when the time-out actions run out keeps its one hitbox: its
+        /// press moves on to the next instruction once, and a second press does nothing.
+        /// </summary>
+        [Fact]
+        public void AButtonWaitingWhenTheTimeoutActionsRunOutMovesOnOnce()
+        {
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var type = typeof(MovingClickableObjectTemplate.MovingClickableObjectTemplate);
+            using (var activity = _host.Start("SoundTrain", 0))
+            {
+                var instructionSet = new InstructionSet { InstructionActions = new List<InstructionAction> { new EnableButton { TargetID = "start" }, new Delay() } };
+                var factory = (ICommonTemplateItemsFactory)type.GetField("_commonTemplateItemsFactory", flags).GetValue(activity);
+                var component = (ActivityTemplates.InstructionComponent)factory.CreateInstructionComponent(activity.MediaSet, instructionSet, 0);
+                var componentType = typeof(ActivityTemplates.InstructionComponent);
+                var graphics = (Dictionary<string, IGraphic>)componentType.GetField("_graphics", flags).GetValue(component);
+                graphics["start"] = activity.InitializeGraphic("perro");
+                component.HasAllMediaFinishedPlaying();
+                var hitbox = (IRectangleSprite)componentType.GetField("Hitbox", flags).GetValue(component);
+
+                component.InstructionSetSegment = InstructionSetSegment.Timeout;
+                component.HasAllMediaFinishedPlaying();
+                hitbox.FirePressed(hitbox, new PressEventArgs());
+                hitbox.FirePressed(hitbox, new PressEventArgs());
+
+                Assert.Equal(1, componentType.GetField("_currentInstructionIndex", flags).GetValue(component));
             }
         }
     }

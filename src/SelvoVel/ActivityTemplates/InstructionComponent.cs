@@ -437,6 +437,13 @@ namespace SelvoVel.ActivityTemplates
 				return true;
 			}
 
+			// A button still waiting when the timeout actions run out goes on waiting for its
+			// press. The main index still points at it, so it must not run again.
+			if (_currentButtonInstruction != null && !_isTimeoutMode)
+			{
+				return false;
+			}
+
 			var currentActions = _isTimeoutMode ? _instructionSet.TimeoutInstructionActions : _instructionSet.CurrentInstructionActions;
 
 			_currentInstruction = currentActions[_isTimeoutMode ? _currentTimeoutInstructionIndex : _currentInstructionIndex];
