@@ -76,9 +76,9 @@ namespace Assets.Source.Framework.Components.Implementation.MovingClickableObjec
          if (_sequentialActions.OnObject != null)
          {
             ExecuteOnObject(action);
-            // An action with GoToNextAction must not be the last in the queue, because Dequeue on
-            // an empty Queue throws InvalidOperationException.
-            if (action.GoToNextAction)
+            // An action with GoToNextAction starts the next one at once. After the last action,
+            // CompletedAllActions waits for its OnCompleted.
+            if (action.GoToNextAction && _actions.Count > 0)
             {
                ExecuteAction();
             }
