@@ -57,6 +57,16 @@ namespace SelvoVel.Tests
             }
         }
 
+        [Fact]
+        public void ASplitWithNoDestinationFolderWritesNothing()
+        {
+            WriteCommonMedia(CompressionType.PNG);
+
+            _splitter.SplitIMLFiles(_source, null, Platform.PC);
+
+            Assert.Empty(Directory.GetFiles(_destination));
+        }
+
         private void WriteCommonMedia(params CompressionType[] types)
         {
             using (var writer = new BinaryWriter(File.Create(Path.Combine(_source, "CommonMedia.iml"))))

@@ -60,7 +60,7 @@ namespace Lanvania.BuildTools
             foreach (var file in _directory.GetFiles(sourceFolder, "*.iml").Select(Path.GetFileName))
             {
                 var sourceFile = sourceFolder + "/" + file;
-                // With no destination folder the name is null, and SplitFile then writes nothing.
+                // With no destination folder the name is null, and nothing is then written.
                 var destinationFile = destinationFolder == null ? null : destinationFolder + "/" + file + ".bytes";
 
                 if (file == "CommonMedia.iml")
@@ -154,6 +154,12 @@ namespace Lanvania.BuildTools
 
         protected void SplitCommonMediaFile(string srcFileName, string destFileName, HashSet<CompressionType> types)
         {
+            // As in SplitFile, no destination file means nothing is written.
+            if (destFileName == null)
+            {
+                return;
+            }
+
             // This uses System.IO.File directly, not the injected IFile.
             using (var binaryReader = new BinaryReader(File.OpenRead(srcFileName)))
             using (var binaryWriter = new BinaryWriter(File.Create(destFileName)))
