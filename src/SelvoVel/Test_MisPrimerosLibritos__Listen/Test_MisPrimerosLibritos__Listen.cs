@@ -581,10 +581,9 @@ namespace SelvoVel.Test_MisPrimerosLibritos__Listen
             // Image Name: Test_MisPrimerosLibritos__Listen_CoverPage
             //             or Test_MisPrimerosLibritos__Listen_Page-#
             //             # is the page number
-            string sTestType = BookMode == BookMode.Record ? "Listen" : "Record";
-            // sTestType is "Listen" when the mode is Record and "Record" otherwise, so the
-            // baseline name carries the opposite mode word; a name like
-            // "Test_MisPrimerosLibritos__Record_Page-3" is what a Listen run compares against.
+            string sTestType = BookMode == BookMode.Record ? "Record" : "Listen";
+            // sTestType is "Record" when the mode is Record and "Listen" otherwise, so a Listen
+            // run compares against a name like "Test_MisPrimerosLibritos__Listen_Page-3".
             List<string> listImageNamesOldStyle = new List<string>() { "Test_MisPrimerosLibritos__" + sTestType + "_" + _imageName };
             _imageBeingCompared = DataSet + "-" + _imageName + ".png";
             _automation.CompareImage(image, listImageNamesOldStyle, "MisPrimerosLibritos", DataSet, ImageCompareDone);
