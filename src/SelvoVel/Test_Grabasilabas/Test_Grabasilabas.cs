@@ -366,10 +366,11 @@ namespace SelvoVel.Test_Grabasilabas
 
                                     if (_automation.GetAnswer(index.ToString()))
                                     {
-                                        _correctAnswerExpected = true;
+                                        // A correct second letter keeps the first blank's
+                                        // expectation: the word is correct only if both are.
                                         CurrentLetter = test_correctSecondLetter;
 
-                                        if (!_automation.Flow.ContainsKey("3.0"))
+                                        if (_correctAnswerExpected && !_automation.Flow.ContainsKey("3.0"))
                                         {
                                             _automation.Flow.Add("3.0", false);
                                         }

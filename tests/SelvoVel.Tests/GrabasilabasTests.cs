@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Lanvania.Automation;
+using Lanvania.Automation.Interface;
+using ValneRex.Attributes;
+using ValneRex.Primitives;
+using ValneRex.Static;
+using Xunit;
+
+namespace SelvoVel.Tests
+{
+    [Collection("ActivityHost")]
+    public class GrabasilabasTests
+    {
+        private readonly ActivityHost _host;
+
+        public GrabasilabasTests(ActivityHost host)
+        {
+            _host = host;
+        }
+
+        /// <summary>
+        /// In Mode14, a script that gives a wrong first letter ("0" = false) and the correct
+        /// second one still expects the word to be wrong, so the activity's incorrect state is no
+        /// failure of the test.
+        /// </summary>
+        [Fact]
+        public void AWrongFirstLetterAndACorrectSecondOneInMode14AreExpectedWrong()
+        {
+            var test = typeof(Test_Grabasilabas.Test_Grabasilabas);
+            var automation = DispatchProxy.Create<IAutomation, ScriptedAutomation>();
+            using (var activity = _host.Start(d =>
+            {
+                d.DynamicDataProvider.LoadJsonFile("DynamicData/Grabasilabas.json");
+                Persistent.DataSet = 1;
+                return new Test_Grabasilabas.Test_Grabasilabas(d, automation, null, new SystemDateTime());
+            }))
+            {
+                // The first letter is dragged at interaction 4 of the placement (state 2).
+                _host.RunUntil(() => activity.StateManager.State == 2 && activity.StateManager.Interaction == 4);
+                _host.Frames(1);
+                Assert.False((bool)test.GetField("_correctAnswerExpected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity));
+
+                // Its drag done, the second blank gets the correct letter.
+                test.GetField("_selectLetterState", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(activity, 1);
+                _host.Frames(1);
+
+                Assert.False((bool)test.GetField("_correctAnswerExpected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity));
+            }
+        }
+
+        /// <summary>
+        /// An automation (and its controller) in Mode14 whose script answers question "0" wrong
+        /// and every other right; it keeps a flow of its own and does nothing else.
+        /// </summary>
+        public class ScriptedAutomation : DispatchProxy
+        {
+            private readonly Dictionary<string, bool> _flow = new Dictionary<string, bool>();
+            private IAutomationControl _controller;
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                switch (method.Name)
+                {
+                    case "get_TestMode":
+                        return TestModes.Mode14;
+                    case "GetAnswer":
+                        return (string)args[0] != "0";
+                    case "get_Flow":
+                        return _flow;
+                    case "get_Controller":
+                        return _controller ?? (_controller = Create<IAutomationControl, ScriptedAutomation>());
+                }
+                return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+            }
+        }
+    }
+}
