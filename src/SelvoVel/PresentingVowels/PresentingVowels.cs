@@ -98,12 +98,12 @@ namespace SelvoVel.PresentingVowels
                 case 0: // if this is reset, it will reset the splashscreen animation.
                     // Only datasets 1 and 2 load background text, so only they place it here. The
                     // splash screen is disposed at this point once the background takes over.
+                    _splashScreen.Dispose();
                     if ( DataSet < 3)
                     {
-                        _splashScreen.Dispose();
                         _backgroundText.Location = Point.Origin;
-                        _background.Location = Point.Origin;
                     }
+                    _background.Location = Point.Origin;
 
                     //Set banner to top.
                     _vowelBanner.Location = new Point(400 - _vowelBanner.Width / 2,
