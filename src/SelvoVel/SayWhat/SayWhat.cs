@@ -177,6 +177,14 @@ namespace SelvoVel.SayWhat
                     _checkMark = InitializeButtonSprite("checkmark",
                         "checkmark_hi", "checkmark");
                     _checkMark.Visible = false;
+                    // The check mark serves every phrase set, so its handler is attached once.
+                    _checkMark.Pressed += (sender, args) =>
+                    {
+                        _checkMark.StopFlashing();
+                        // The answer is judged by whether the correct button (index 0) is the
+                        // highlighted one when the check mark is pressed.
+                        StateManager.GoToState(_phraseButtons[0].IsHighlighted ? CorrectStateNum : IncorrectStateNum);
+                    };
 
                     // Computed once from the first phrase set and reused for every later round, so
                     // each set is expected to have the same number of choices. The Pressed handler
@@ -373,14 +381,6 @@ namespace SelvoVel.SayWhat
                     break;
 
                 case 3:
-                    _checkMark.Pressed += (sender, args) =>
-                    {
-                        _checkMark.StopFlashing();
-                        // The answer is judged by whether the correct button (index 0) is the
-                        // highlighted one when the check mark is pressed.
-                        StateManager.GoToState(_phraseButtons[0].IsHighlighted ? CorrectStateNum : IncorrectStateNum);
-                    };
-
                     foreach (IButtonSprite button in _phraseButtons)
                     {
                         button.Enable();
