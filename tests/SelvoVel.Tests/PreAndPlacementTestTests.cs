@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using QuaviTix;
 using SelvoVel.PreAndPlacementTest;
@@ -57,6 +59,32 @@ namespace SelvoVel.Tests
 
             Assert.Equal(4, progress["NumOfSeparators"]);
             Assert.Equal(2, progress["NumOfAnsweredQuestions"]);
+        }
+
+        /// <summary>
+        /// The finale's island walk, its frames a frame's time apart as a learner's, walks the
+        /// footprints, fades in the new marker and reports the walk answered, so the finale screen
+        /// follows (the walk's timer went on ticking after the last footprint and began the
+        /// marker's one-second fade again every half second, so the fade never ended).
+        /// </summary>
+        [Fact]
+        public void TheIslandWalkEndsOnceItsFootprintsAreWalked()
+        {
+            var currentQuestion = typeof(PreAndPlacementTest.PreAndPlacementTest).GetField("_currentQuestionNum", BindingFlags.Instance | BindingFlags.NonPublic);
+            using (var activity = _host.Start("PreAndPlacementTest", 30000))
+            {
+                // As the reward screen between activities does, so no audio an earlier test left
+                // playing holds the walk back.
+                activity.AudioManager.InterruptAllAudio();
+                var end = DateTime.Now.AddSeconds(20);
+                while ((int)currentQuestion.GetValue(activity) == 0 && DateTime.Now < end)
+                {
+                    _host.Frames(1);
+                    Thread.Sleep((int)(ActivityHost.FrameSeconds * 1000));
+                }
+
+                Assert.Equal(1, (int)currentQuestion.GetValue(activity));
+            }
         }
     }
 }

@@ -194,6 +194,7 @@ namespace SelvoVel.PreAndPlacementTest
             else
             {
                 // Reveal new map marker
+                _walkTimer.Stop();
                 _toGraphic.FadeIn(1000);
             }
         }
