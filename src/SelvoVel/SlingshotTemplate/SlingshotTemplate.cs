@@ -107,6 +107,7 @@ namespace SelvoVel.SlingshotTemplate
             var myData = new SlingshotDataProvider(DynamicDataProvider) { Logger = LoggingManager };
             _activityData = myData.GetActivityData();
             _datasetData = myData.GetDatasetData(DataSet);
+            _progress = progressFactory.CreateProgressComponent(_datasetData.QuestionData.Count, _activityData.CommonTemplateActivityData.ProgressOptions);
 
             //Initialize optional objects
             _decorationGraphics = new List<IGraphic>();
