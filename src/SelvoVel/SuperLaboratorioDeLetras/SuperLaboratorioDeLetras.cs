@@ -233,7 +233,7 @@ namespace SelvoVel.SuperLaboratorioDeLetras
         {
             if (_playThrough < 1)
             {
-                var playAnotherRound = InitializeAudio("ESL_7_esp");
+                var playAnotherRound = InitializeAudio("ESL_8_esp");
                 _instruct11 = InitializeAudioSequence(new[] {playAnotherRound});
                 _instruct11.Started += FlashPlayAgain;
                 _instruct11.Stopped += StopFlashingPlayAgain;
