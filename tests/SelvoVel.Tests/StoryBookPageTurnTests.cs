@@ -35,5 +35,38 @@ namespace SelvoVel.Tests
                 book.Dispose();
             }
         }
+
+        /// <summary>
+        /// Move On from a page in the middle of the story's second reading (here CuentameUnCuento's,
+        /// whose Move On after a reading reads it again) turns the book back to its cover and reads
+        /// it from there; the page's own turn handler does not also answer that turn.
+        /// </summary>
+        [Fact]
+        public void MoveOnInTheMiddleOfTheSecondReadingReadsTheBookAgainFromTheCover()
+        {
+            using (var activity = _host.Start("CuentameUnCuento"))
+            {
+                _host.RunUntil(() => activity.StateManager.State == 300 && activity.StateManager.Interaction >= 6);
+                var book = (IBook)typeof(SelvoVel.ListenToAStory.ListenToAStory)
+                    .GetField("_book", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
+                while (book.CurrentPage < book.PageCount)
+                {
+                    var page = book.CurrentPage + 1;
+                    book.TurnToPage(page);
+                    _host.RunUntil(() => activity.StateManager.State == 303 && book.CurrentPage == page && activity.StateManager.Interaction >= 2);
+                }
+                activity.OnMoveOnButton();
+                _host.RunUntil(() => activity.StateManager.State == 300 && activity.StateManager.Interaction >= 6);
+                book.TurnToPage(1);
+                _host.RunUntil(() => activity.StateManager.State == 303 && activity.StateManager.Interaction >= 2);
+
+                activity.OnMoveOnButton();
+                _host.RunUntil(() => activity.StateManager.State == 300 && activity.StateManager.Interaction >= 6, 10);
+
+                Assert.Equal(300, activity.StateManager.State);
+                Assert.Equal(0, book.CurrentPage);
+                book.Dispose();
+            }
+        }
     }
 }

@@ -972,7 +972,10 @@ namespace SelvoVel.ListenToAStory
                     StateManager.GoToState(SetupBookState);
                     break;
 
+                // Move On leaves the page being read, so the page's turn handler goes with it and
+                // a turn back to the cover is answered only by the handler Move On sets.
                 case ReadPageState:
+                    _book.PageTurned -= _book_PageTurned;
                     MoveOnForBookState301();
                     break;
 
