@@ -304,9 +304,11 @@ namespace SelvoVel.Test_ReadingAce
                     {
                         case 0:
                             _automation.VerifyFlow(StateManager.State, _currentInteraction);
-                            // A fresh question round always starts in normal mode; only
-                            // TooManyIncorrect turns forced-correct answering back on.
+                            // A fresh question round always starts in normal mode, with no
+                            // rejected choice to skip; only TooManyIncorrect turns forced-correct
+                            // answering back on.
                             _forcedToAnswerCorrects = false;
+                            _secondIncorrectAttempt = false;
 
                             break;
 
