@@ -134,8 +134,8 @@ namespace SelvoVel.Test_ReadingAce
         /// </summary>
         private int _selectAnswerTimesThrough = 0;
         /// <summary>
-        /// Step of the Ordering drag machine. 0 finds the item, 1 computes the points, 2 scrolls to
-        /// the bottom, 3 presses, walks and releases.
+        /// Step of the Ordering drag machine. 0 finds the item, 2 scrolls to the bottom, 1 then
+        /// computes the points, 3 presses, walks and releases.
         /// </summary>
         private int _switchDragToOrder = 0;
         private int _dragToOrderNumberCorrect = 0;
@@ -1215,7 +1215,7 @@ namespace SelvoVel.Test_ReadingAce
                             _logger.Debug(string.Format("@@@@ DEBUG @@@@ _dragToOrderIncorrectIndexLocation {0}", _dragToOrderIncorrectAnswerCurrentIndexLocation));
                         }
 
-                        _switchDragToOrder = 1;
+                        _switchDragToOrder = 2;
                     }
                     else
                     {
@@ -1231,7 +1231,7 @@ namespace SelvoVel.Test_ReadingAce
 
                 case 1:
                     _logger.Info(string.Format("@@@@ Automation INFO @@@@ CASE 1 of Ordering()"));
-                    // Cleared so that case 2 scrolls again for this drag.
+                    // Cleared so that case 2 scrolls again for the next drag.
                     _scrollToBottomOfQuestionDone = false;
                     if (_automation.TestMode == TestModes.AllCorrect || _forcedToAnswerCorrects == true)
                     {
@@ -1271,7 +1271,7 @@ namespace SelvoVel.Test_ReadingAce
 
                     }
 
-                    _switchDragToOrder = 2;
+                    _switchDragToOrder = 3;
 
                     if (_debug)
                     {
@@ -1283,8 +1283,8 @@ namespace SelvoVel.Test_ReadingAce
 
                 case 2:
                     // When the pane can scroll down, it is scrolled to the bottom of the question
-                    // first so both ends of the drag are on screen. The points were taken in case
-                    // 1, before this scroll.
+                    // first so both ends of the drag are on screen. The points are taken in case
+                    // 1, after this scroll.
                     if (test_questionsScrollPane.DownButton.Visible)
                     {
                         if (!_scrollToBottomOfQuestionDone)
@@ -1293,12 +1293,12 @@ namespace SelvoVel.Test_ReadingAce
                         }
                         else
                         {
-                            _switchDragToOrder = 3;
+                            _switchDragToOrder = 1;
                         }
                     }
                     else
                     {
-                        _switchDragToOrder = 3;
+                        _switchDragToOrder = 1;
                     }
                     break;
 
