@@ -922,6 +922,12 @@ namespace SelvoVel.Test_ReadyToSpell
                             _letterIndex++;
                         }
                     }
+                    // A search that found no tile clicks nothing, so no release follows: the
+                    // letter is skipped here.
+                    if (_letterIndex == test_currentLetters.Length)
+                    {
+                        _wordIndex++;
+                    }
                 }
                 else
                 {
@@ -931,8 +937,7 @@ namespace SelvoVel.Test_ReadyToSpell
             }
             else
             {
-                // _wordIndex advances only on the release call. A search that found no tile still
-                // goes through here on the next call, which skips that letter.
+                // _wordIndex advances only on the release call after a click.
                 _wordIndex++;
                 clickingPushPin = false;
                 _automation.Controller.ReleaseMouseButton(0, false);
