@@ -106,7 +106,8 @@ namespace SelvoVel.Test_ReadingAce
         private bool _clickedOnHintButton = false;
         /// <summary>
         /// True only on the TooManyIncorrect path, where the lesson must be finished with correct
-        /// answers even in AllIncorrect mode. It is cleared on every new Question state.
+        /// answers even in AllIncorrect or DataDriven mode. It is cleared on every new Question
+        /// state.
         /// </summary>
         private bool _forcedToAnswerCorrects = false;
         /// <summary>
@@ -573,7 +574,7 @@ namespace SelvoVel.Test_ReadingAce
                         case 4:
                             // Interaction 4 of TooManyIncorrect requires the lesson to be finished
                             // correctly. The flag switches setAnswersLists and case 4 to correct
-                            // answers even in AllIncorrect mode.
+                            // answers even in AllIncorrect or DataDriven mode.
                             _forcedToAnswerCorrects = true;
                             AnswerQuestions();
                             break;
@@ -943,7 +944,7 @@ namespace SelvoVel.Test_ReadingAce
                     {
                         // One pick from the front of a list that starts with the wrong answers
                         // gives a wrong answer. Picking every correct answer gives a correct one.
-                        if (_automation.GetAnswer(_dataDrivenCurrentQuestion.ToString()) == true)
+                        if (_automation.GetAnswer(_dataDrivenCurrentQuestion.ToString()) == true || _forcedToAnswerCorrects == true)
                         {
                             _numberOfTimesToPickChoice = _correctAnswerIndex.Count;
                         }
@@ -1254,7 +1255,7 @@ namespace SelvoVel.Test_ReadingAce
                     }
                     if (_automation.TestMode == TestModes.DataDriven)
                     {
-                        if (_automation.GetAnswer(_dataDrivenCurrentQuestion.ToString()) == true)
+                        if (_automation.GetAnswer(_dataDrivenCurrentQuestion.ToString()) == true || _forcedToAnswerCorrects == true)
                         {
                             _beginPoint = new Point(test_questions[questionNumber].AllAnswers[_dragToOrderCorrectAnswerCurrentIndexLocation].ScreenRect.X + test_questions[questionNumber].AllAnswers[_dragToOrderCorrectAnswerCurrentIndexLocation].ScreenRect.Width / 2,
                                         test_questions[questionNumber].AllAnswers[_dragToOrderCorrectAnswerCurrentIndexLocation].ScreenLocation.Y + test_questions[questionNumber].AllAnswers[_dragToOrderCorrectAnswerCurrentIndexLocation].ScreenRect.Height / 2);
@@ -1636,7 +1637,7 @@ namespace SelvoVel.Test_ReadingAce
             }
             if (_automation.TestMode == TestModes.DataDriven)
             {
-                if (_automation.GetAnswer(_dataDrivenCurrentQuestion.ToString()) == true)
+                if (_automation.GetAnswer(_dataDrivenCurrentQuestion.ToString()) == true || _forcedToAnswerCorrects == true)
                 {
                     for (int i = 0; i < _correctAnswerIndex.Count; i++)
                     {
