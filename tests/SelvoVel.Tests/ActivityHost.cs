@@ -21,6 +21,7 @@ namespace SelvoVel.Tests
         public const float FrameSeconds = 0.05f;
 
         private ActivityFactory _activityFactory;
+        private IAudioManager _audioManager;
 
         public ActivityHost()
         {
@@ -31,6 +32,7 @@ namespace SelvoVel.Tests
             // so it is resolved once that media has loaded.
             container.Resolve<GlobalMediaContainer>().DownloadGlobalMediaAndPrepareStubs()
                 .ContinueWith(task => _activityFactory = container.Resolve<ActivityFactory>());
+            _audioManager = container.Resolve<IAudioManager>();
         }
 
         /// <summary>
@@ -38,6 +40,7 @@ namespace SelvoVel.Tests
         /// </summary>
         public Activity Start(string activityName, int dataSet = 0)
         {
+            StopAudioLeftPlaying();
             Persistent.NextActivity = activityName;
             Persistent.DataSet = dataSet;
             var activity = _activityFactory.Create(activityName, dataSet).Result;
@@ -50,12 +53,22 @@ namespace SelvoVel.Tests
         /// </summary>
         public T Start<T>(Func<ActivityDependencies, T> create) where T : Activity
         {
+            StopAudioLeftPlaying();
             Persistent.NextActivity = "EndOfProduct";
             var made = _activityFactory.Create("EndOfProduct", 0).Result;
             var dependencies = (ActivityDependencies)typeof(Activity).GetField("_dependencies", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(made);
             var activity = create(dependencies);
             activity.StartActivityProcessing();
             return activity;
+        }
+
+        /// <summary>
+        /// As the reward screen does between activities: an instruction an earlier test's activity
+        /// left playing would hold the next activity's steps and input back.
+        /// </summary>
+        private void StopAudioLeftPlaying()
+        {
+            _audioManager.InterruptAllAudio();
         }
 
         public void Frames(int count)

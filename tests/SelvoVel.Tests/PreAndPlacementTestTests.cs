@@ -73,9 +73,6 @@ namespace SelvoVel.Tests
             var currentQuestion = typeof(PreAndPlacementTest.PreAndPlacementTest).GetField("_currentQuestionNum", BindingFlags.Instance | BindingFlags.NonPublic);
             using (var activity = _host.Start("PreAndPlacementTest", 30000))
             {
-                // As the reward screen between activities does, so no audio an earlier test left
-                // playing holds the walk back.
-                activity.AudioManager.InterruptAllAudio();
                 var end = DateTime.Now.AddSeconds(20);
                 while ((int)currentQuestion.GetValue(activity) == 0 && DateTime.Now < end)
                 {

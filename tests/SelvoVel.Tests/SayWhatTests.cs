@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using SelvoVel.Sprites;
 using ValneRex.Manager;
@@ -51,9 +50,7 @@ namespace SelvoVel.Tests
                     Console.SetOut(output);
                 }
 
-                // The right phrase's audio is still playing, and the next activity would wait for it.
-                activity.AudioManager.InterruptAllAudio();
-                Assert.Single(log.ToString().Split('\n').Where(line => line.Contains("(Correct)")));
+                Assert.Single(log.ToString().Split('\n'), line => line.Contains("(Correct)"));
             }
         }
 

@@ -1,5 +1,6 @@
 using System.Reflection;
 using QuaviTix;
+using ValneRex.Enum;
 using ValneRex.Media;
 using ValneRex.Sprites;
 using Xunit;
@@ -37,6 +38,11 @@ namespace SelvoVel.Tests
                     .GetMethod("InitializeState8Audios", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(activity, null);
                 var correction = (IAudio)type.GetField("_instruct7", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
                 var playAgain = (AudioSequence)type.GetField("_instruct11", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity);
+
+                // The call enabled the shared nav bar's Info and Let's Go buttons, which the next
+                // activity would find enabled.
+                activity.NavBar.DisableButton(NavBarButton.Info);
+                activity.NavBar.DisableButton(NavBarButton.LetsGo);
 
                 Assert.NotEqual(correction.AudioName, playAgain.Audios[0].AudioName);
             }
