@@ -94,7 +94,7 @@ namespace SelvoVel.ReadingAce.QuestionManagers
 				var box = _subComponent.Answers()[i];
 				var text = _subComponent.GetAnswerText(i);
 				box.Location = new Point(0, y);
-				text.Location = new Point(box.Width + 10, y);
+				text.Location = new Point(box.Width + 10, 0);
 				text.Width = 315 - box.Width - 10;
 				var rowHeight = System.Math.Max(box.Height, text.Height);
 				_fakeHighlights[i].Location = new Point(0, _subComponent.Location.Y + y);
