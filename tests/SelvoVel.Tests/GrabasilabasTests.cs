@@ -5,6 +5,7 @@ using Lanvania.Automation;
 using Lanvania.Automation.Interface;
 using ValneRex.Attributes;
 using ValneRex.Primitives;
+using ValneRex.Sprites;
 using ValneRex.Static;
 using Xunit;
 
@@ -47,6 +48,59 @@ namespace SelvoVel.Tests
                 _host.Frames(1);
 
                 Assert.False((bool)test.GetField("_correctAnswerExpected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity));
+            }
+        }
+
+        /// <summary>
+        /// Mode1, which answers correctly, drags the target letter's own tile, which takes
+        /// presses, so the drag can start.
+        /// </summary>
+        [Fact]
+        public void TheCorrectFirstLetterIsDraggedFromATileThatTakesPresses()
+        {
+            var automation = DispatchProxy.Create<IAutomation, CorrectAutomation>();
+            using (var activity = _host.Start(d =>
+            {
+                d.DynamicDataProvider.LoadJsonFile("DynamicData/Grabasilabas.json");
+                Persistent.DataSet = 1;
+                return new Test_Grabasilabas.Test_Grabasilabas(d, automation, null, new SystemDateTime());
+            }))
+            {
+                _host.RunUntil(() => activity.StateManager.State == 2 && activity.StateManager.Interaction == 4);
+                _host.Frames(1);
+
+                var clicked = ((CorrectAutomation)(object)automation.Controller).Clicked;
+                Assert.Equal("m", clicked.GetText());
+                Assert.True(clicked.IsClickable);
+            }
+        }
+
+        /// <summary>
+        /// An automation (and its controller) in Mode1 that keeps a flow of its own and notes the
+        /// text its controller clicks; it does nothing else.
+        /// </summary>
+        public class CorrectAutomation : DispatchProxy
+        {
+            private readonly Dictionary<string, bool> _flow = new Dictionary<string, bool>();
+            private IAutomationControl _controller;
+
+            public IText Clicked { get; private set; }
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                switch (method.Name)
+                {
+                    case "get_TestMode":
+                        return TestModes.Mode1;
+                    case "get_Flow":
+                        return _flow;
+                    case "get_Controller":
+                        return _controller ?? (_controller = Create<IAutomationControl, CorrectAutomation>());
+                    case "ClickOnSprite":
+                        Clicked = args[0] as IText;
+                        break;
+                }
+                return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
             }
         }
 

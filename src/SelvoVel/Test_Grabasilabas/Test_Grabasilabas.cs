@@ -282,7 +282,9 @@ namespace SelvoVel.Test_Grabasilabas
                                     )
                                 {
                                     _correctAnswerExpected = true;
-                                    CurrentLetter = test_correctFirstLetter;
+                                    // The target letter's own tile, first in the list; the
+                                    // product's copy of it takes no presses.
+                                    CurrentLetter = test_letterList[0];
                                 }
                                 else if (_automation.TestMode == TestModes.Mode2 || 
                                          _automation.TestMode == TestModes.Mode8)
@@ -295,7 +297,7 @@ namespace SelvoVel.Test_Grabasilabas
                                     if (_automation.GetAnswer("0") && !_firstLetterSelected)
                                     {
                                         _correctAnswerExpected = true;
-                                        CurrentLetter = test_correctFirstLetter;
+                                        CurrentLetter = test_letterList[0];
 
                                         if (!_automation.Flow.ContainsKey("3.0"))
                                         {
@@ -350,7 +352,7 @@ namespace SelvoVel.Test_Grabasilabas
                                     )
                                 {
                                     _correctAnswerExpected = true;
-                                    CurrentLetter = test_correctSecondLetter;
+                                    CurrentLetter = test_letterList[FindIndexOfSecondCorrectAnswer()];
                                 }
                                 else if (_automation.TestMode == TestModes.Mode2 ||
                                     _automation.TestMode == TestModes.Mode8)
@@ -368,7 +370,7 @@ namespace SelvoVel.Test_Grabasilabas
                                     {
                                         // A correct second letter keeps the first blank's
                                         // expectation: the word is correct only if both are.
-                                        CurrentLetter = test_correctSecondLetter;
+                                        CurrentLetter = test_letterList[index];
 
                                         if (_correctAnswerExpected && !_automation.Flow.ContainsKey("3.0"))
                                         {
@@ -1000,8 +1002,8 @@ namespace SelvoVel.Test_Grabasilabas
 
 		/// <summary>
 		/// Searches from index 1 for the letter whose text matches the correct second letter; falls
-		/// back to 1 when none matches. The result is used as the key passed to GetAnswer in
-		/// Mode14.
+		/// back to 1 when none matches. The result picks the tile dragged into the second blank,
+		/// and is the key passed to GetAnswer in Mode14.
 		/// </summary>
 		private int FindIndexOfSecondCorrectAnswer()
 		{
