@@ -30,17 +30,8 @@ namespace SelvoVel.Tests
         public void AWrongFirstLetterAndACorrectSecondOneInMode14AreExpectedWrong()
         {
             var test = typeof(Test_Grabasilabas.Test_Grabasilabas);
-            var automation = DispatchProxy.Create<IAutomation, ScriptedAutomation>();
-            using (var activity = _host.Start(d =>
+            using (var activity = StartToTheFirstLetter(ScriptedAutomation.In(TestModes.Mode14)))
             {
-                d.DynamicDataProvider.LoadJsonFile("DynamicData/Grabasilabas.json");
-                Persistent.DataSet = 1;
-                return new Test_Grabasilabas.Test_Grabasilabas(d, automation, null, new SystemDateTime());
-            }))
-            {
-                // The first letter is dragged at interaction 4 of the placement (state 2).
-                _host.RunUntil(() => activity.StateManager.State == 2 && activity.StateManager.Interaction == 4);
-                _host.Frames(1);
                 Assert.False((bool)test.GetField("_correctAnswerExpected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(activity));
 
                 // Its drag done, the second blank gets the correct letter.
@@ -58,73 +49,68 @@ namespace SelvoVel.Tests
         [Fact]
         public void TheCorrectFirstLetterIsDraggedFromATileThatTakesPresses()
         {
-            var automation = DispatchProxy.Create<IAutomation, CorrectAutomation>();
-            using (var activity = _host.Start(d =>
+            var automation = ScriptedAutomation.In(TestModes.Mode1);
+            using (StartToTheFirstLetter(automation))
             {
-                d.DynamicDataProvider.LoadJsonFile("DynamicData/Grabasilabas.json");
-                Persistent.DataSet = 1;
-                return new Test_Grabasilabas.Test_Grabasilabas(d, automation, null, new SystemDateTime());
-            }))
-            {
-                _host.RunUntil(() => activity.StateManager.State == 2 && activity.StateManager.Interaction == 4);
-                _host.Frames(1);
-
-                var clicked = ((CorrectAutomation)(object)automation.Controller).Clicked;
+                var clicked = ((ScriptedAutomation)(object)automation.Controller).Clicked;
                 Assert.Equal("m", clicked.GetText());
                 Assert.True(clicked.IsClickable);
             }
         }
 
         /// <summary>
-        /// An automation (and its controller) in Mode1 that keeps a flow of its own and notes the
-        /// text its controller clicks; it does nothing else.
+        /// Starts the test on data set 1 with the automation and runs it to the first letter's
+        /// drag, at interaction 4 of the placement (state 2).
         /// </summary>
-        public class CorrectAutomation : DispatchProxy
+        private Test_Grabasilabas.Test_Grabasilabas StartToTheFirstLetter(IAutomation automation)
         {
-            private readonly Dictionary<string, bool> _flow = new Dictionary<string, bool>();
-            private IAutomationControl _controller;
-
-            public IText Clicked { get; private set; }
-
-            protected override object Invoke(MethodInfo method, object[] args)
+            var activity = _host.Start(d =>
             {
-                switch (method.Name)
-                {
-                    case "get_TestMode":
-                        return TestModes.Mode1;
-                    case "get_Flow":
-                        return _flow;
-                    case "get_Controller":
-                        return _controller ?? (_controller = Create<IAutomationControl, CorrectAutomation>());
-                    case "ClickOnSprite":
-                        Clicked = args[0] as IText;
-                        break;
-                }
-                return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-            }
+                d.DynamicDataProvider.LoadJsonFile("DynamicData/Grabasilabas.json");
+                Persistent.DataSet = 1;
+                return new Test_Grabasilabas.Test_Grabasilabas(d, automation, null, new SystemDateTime());
+            });
+            _host.RunUntil(() => activity.StateManager.State == 2 && activity.StateManager.Interaction == 4);
+            _host.Frames(1);
+            return activity;
         }
 
         /// <summary>
-        /// An automation (and its controller) in Mode14 whose script answers question "0" wrong
-        /// and every other right; it keeps a flow of its own and does nothing else.
+        /// An automation (and its controller) in the mode it is given, whose script answers
+        /// question "0" wrong and every other right; it keeps a flow of its own, notes the text its
+        /// controller clicks and does nothing else.
         /// </summary>
         public class ScriptedAutomation : DispatchProxy
         {
             private readonly Dictionary<string, bool> _flow = new Dictionary<string, bool>();
             private IAutomationControl _controller;
 
+            private TestModes _mode;
+
+            public IText Clicked { get; private set; }
+
+            public static IAutomation In(TestModes mode)
+            {
+                var automation = Create<IAutomation, ScriptedAutomation>();
+                ((ScriptedAutomation)(object)automation)._mode = mode;
+                return automation;
+            }
+
             protected override object Invoke(MethodInfo method, object[] args)
             {
                 switch (method.Name)
                 {
                     case "get_TestMode":
-                        return TestModes.Mode14;
+                        return _mode;
                     case "GetAnswer":
                         return (string)args[0] != "0";
                     case "get_Flow":
                         return _flow;
                     case "get_Controller":
                         return _controller ?? (_controller = Create<IAutomationControl, ScriptedAutomation>());
+                    case "ClickOnSprite":
+                        Clicked = args[0] as IText;
+                        break;
                 }
                 return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
             }
