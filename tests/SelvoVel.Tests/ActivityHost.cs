@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using QuaviTix;
 using UnityEngine;
 using UnityEngine.StandIn;
+using ValneRex.Manager;
+using ValneRex.Sprites;
 using ValneRex.Static;
 using Zenject;
 
@@ -22,6 +26,7 @@ namespace SelvoVel.Tests
 
         private ActivityFactory _activityFactory;
         private IAudioManager _audioManager;
+        private DiContainer _container;
 
         public ActivityHost()
         {
@@ -33,6 +38,7 @@ namespace SelvoVel.Tests
             container.Resolve<GlobalMediaContainer>().DownloadGlobalMediaAndPrepareStubs()
                 .ContinueWith(task => _activityFactory = container.Resolve<ActivityFactory>());
             _audioManager = container.Resolve<IAudioManager>();
+            _container = container;
         }
 
         /// <summary>
@@ -46,6 +52,24 @@ namespace SelvoVel.Tests
             var activity = _activityFactory.Create(activityName, dataSet).Result;
             activity.StartActivityProcessing();
             return activity;
+        }
+
+        /// <summary>
+        /// Runs the test on the activity; then, as ActivityContainer does at an activity's end, the
+        /// activity is disposed and the sprites made while it ran go with it.
+        /// </summary>
+        public void Run(string activityName, int dataSet, Action<Activity> test)
+        {
+            var layoutManager = _container.Resolve<ILayoutManager>();
+            var spritesBefore = new HashSet<ISprite>(layoutManager.Sprites);
+            using (var activity = Start(activityName, dataSet))
+            {
+                test(activity);
+            }
+            foreach (var sprite in layoutManager.Sprites.Where(sprite => sprite.ParentSprite == null && !spritesBefore.Contains(sprite)).ToList())
+            {
+                sprite.Dispose();
+            }
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace SelvoVel.Tests
         [Fact]
         public void TheModuleChainRunsFromTheSplashToTheEnd()
         {
-            WithFluentReader(activity =>
+            _host.Run("FluentReader", 1, activity =>
             {
                 var seen = new List<string>();
                 var ended = 0;
@@ -81,7 +81,7 @@ namespace SelvoVel.Tests
         [Fact]
         public void AButtonWithNoTimeoutIntervalWaitsForItsPress()
         {
-            WithFluentReader(activity =>
+            _host.Run("FluentReader", 1, activity =>
             {
                 IAutomationActivityModule module = null;
                 _host.RunUntil(() => (module = (IAutomationActivityModule)CurrentModule.GetValue(activity)) != null && module.ModuleID == "m_PressEnvelopeBtn");
@@ -91,24 +91,6 @@ namespace SelvoVel.Tests
 
                 Assert.False(module.Done);
             });
-        }
-
-        /// <summary>
-        /// Runs the test on FluentReader's data set 1; then, as ActivityContainer does at an
-        /// activity's end, the sprites the modules made go.
-        /// </summary>
-        private void WithFluentReader(Action<Activity> test)
-        {
-            var layoutManager = Container.Resolve<ILayoutManager>();
-            var spritesBefore = new HashSet<ISprite>(layoutManager.Sprites);
-            using (var activity = _host.Start("FluentReader", 1))
-            {
-                test(activity);
-            }
-            foreach (var sprite in layoutManager.Sprites.Where(sprite => sprite.ParentSprite == null && !spritesBefore.Contains(sprite)).ToList())
-            {
-                sprite.Dispose();
-            }
         }
 
         /// <summary>

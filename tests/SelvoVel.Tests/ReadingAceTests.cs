@@ -24,7 +24,8 @@ namespace SelvoVel.Tests
         public void EachAnswerTextSitsOnItsBoxsRow()
         {
             var flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-            using (var activity = _host.Start("ReadingAce"))
+            // Its pages, left on the stage by the activity, go at its end as the program's do.
+            _host.Run("ReadingAce", 0, activity =>
             {
                 var stateManager = (IStateManager)typeof(Activity).GetProperty("StateManager", flags).GetValue(activity);
                 // Interaction 1 of the question state lays the questions out.
@@ -40,7 +41,7 @@ namespace SelvoVel.Tests
                         Assert.Equal(component.Answers()[i].ScreenY, component.GetAnswerText(i).ScreenY);
                     }
                 }
-            }
+            });
         }
     }
 }
