@@ -25,7 +25,6 @@ namespace SelvoVel.Tests
         public const float FrameSeconds = 0.05f;
 
         private ActivityFactory _activityFactory;
-        private IAudioManager _audioManager;
         private DiContainer _container;
 
         public ActivityHost()
@@ -37,7 +36,6 @@ namespace SelvoVel.Tests
             // so it is resolved once that media has loaded.
             container.Resolve<GlobalMediaContainer>().DownloadGlobalMediaAndPrepareStubs()
                 .ContinueWith(task => _activityFactory = container.Resolve<ActivityFactory>());
-            _audioManager = container.Resolve<IAudioManager>();
             _container = container;
         }
 
@@ -92,7 +90,7 @@ namespace SelvoVel.Tests
         /// </summary>
         private void StopAudioLeftPlaying()
         {
-            _audioManager.InterruptAllAudio();
+            _container.Resolve<IAudioManager>().InterruptAllAudio();
         }
 
         public void Frames(int count)

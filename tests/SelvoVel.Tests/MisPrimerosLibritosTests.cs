@@ -1,7 +1,5 @@
-using System;
-using System.Collections.Generic;
 using System.Reflection;
-using Lanvania.Automation;
+using ValneRex.Attributes;
 using ValneRex.Components;
 using ValneRex.Enum;
 using Xunit;
@@ -74,40 +72,14 @@ namespace SelvoVel.Tests
         [Fact]
         public void TheListenTestComparesAPageScreenshotWithTheListenBaselineOfThePage()
         {
-            var automation = DispatchProxy.Create<IAutomation, ImageCompareRecorder>();
+            var automation = ScriptedAutomation.In(TestModes.Normal);
             using (var activity = _host.Start(d => new Test_MisPrimerosLibritos__Listen.Test_MisPrimerosLibritos__Listen(d, automation, null, null)))
             {
                 typeof(Test_MisPrimerosLibritos__Listen.Test_MisPrimerosLibritos__Listen).GetField("_imageName", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(activity, "CoverPage");
 
                 typeof(Test_MisPrimerosLibritos__Listen.Test_MisPrimerosLibritos__Listen).GetMethod("ScreenshotDone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(activity, new object[] { new byte[0] });
 
-                Assert.Equal(new[] { "Test_MisPrimerosLibritos__Listen_CoverPage" }, ((ImageCompareRecorder)(object)automation).Expected);
-            }
-        }
-
-        /// <summary>
-        /// An automation (and its controller) that keeps the expected names CompareImage is given,
-        /// a flow of its own, and does nothing else.
-        /// </summary>
-        public class ImageCompareRecorder : DispatchProxy
-        {
-            public readonly List<string> Expected = new List<string>();
-            private readonly Dictionary<string, bool> _flow = new Dictionary<string, bool>();
-            private IAutomationControl _controller;
-
-            protected override object Invoke(MethodInfo method, object[] args)
-            {
-                switch (method.Name)
-                {
-                    case "CompareImage":
-                        Expected.AddRange((List<string>)args[1]);
-                        return null;
-                    case "get_Flow":
-                        return _flow;
-                    case "get_Controller":
-                        return _controller ?? (_controller = Create<IAutomationControl, ImageCompareRecorder>());
-                }
-                return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+                Assert.Equal(new[] { "Test_MisPrimerosLibritos__Listen_CoverPage" }, ((ScriptedAutomation)(object)automation).Expected);
             }
         }
     }
