@@ -288,7 +288,7 @@ public class StudentData : IStudentData {
     /// held entry once bits were awarded.
     /// </summary>
     private TeacherAssignedBoosterBits[] MergeTeacherBits(TeacherAssignedBoosterBits[] newer, TeacherAssignedBoosterBits[] older) {
-        if (older == null || !TeacherBitsHaveBeenAwarded) {
+        if (newer == null || older == null || !TeacherBitsHaveBeenAwarded) {
             return newer;
         }
 

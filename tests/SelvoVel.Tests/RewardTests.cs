@@ -179,6 +179,26 @@ namespace SelvoVel.Tests
             Assert.Equal(assigned, stored.Record.TeacherAssigned);
         }
 
+        /// <summary>
+        /// Once the teacher's bits are awarded, a save is made though the stored record has no
+        /// teacher assignments left.
+        /// </summary>
+        [Fact]
+        public void ASaveAfterTeacherBitsAreAwardedIsMadeWhenNoneAreStoredAnyMore()
+        {
+            var assigned = new[] { new TeacherAssignedBoosterBits { activity = "Sandbox", amount = 50 } };
+            var stored = new StoredRecord { Record = new StudentDataSerializable { XP = 2500, TeacherAssigned = assigned } };
+            var studentData = LoggedInStudentData(stored);
+            studentData.AddNewBoosterBits(50);
+            studentData.TeacherBitsAwarded();
+            stored.Record.TeacherAssigned = null;
+
+            studentData.SaveChanges();
+
+            Assert.Equal(2550, stored.Record.XP);
+            Assert.Null(stored.Record.TeacherAssigned);
+        }
+
         public void Dispose()
         {
             if (_container != null)

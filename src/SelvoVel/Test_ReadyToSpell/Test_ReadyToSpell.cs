@@ -1096,7 +1096,7 @@ namespace SelvoVel.Test_ReadyToSpell
             // Data set 1 also expects the tutorial states (2 to 8). This agrees with the
             // first-time flag only if data set 1 starts as a first-time user on its own. States 10
             // and 11 are added later, only when a wrong answer is given.
-            if (DataSet % 5 == 0 || DataSet == 1)
+            if ((DataSet % 5 == 0 && !_automation.IsSequenceMode) || DataSet == 1)
             {
                 _automation.Flow.Add(string.Format("{0}.0", 1), false);
                 _automation.Flow.Add(string.Format("{0}.0", 2), false);
