@@ -112,5 +112,32 @@ namespace SelvoVel.Tests
                 Assert.Equal(1, componentType.GetField("_currentInstructionIndex", flags).GetValue(component));
             }
         }
+
+        /// <summary>
+        /// A press runs the later instructions marked to complete on interrupt without moving on
+        /// past them: it moves on only past its button.
+        /// </summary>
+        [Fact]
+        public void APressCompletingLaterInstructionsMovesOnOnlyPastItsButton()
+        {
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var type = typeof(MovingClickableObjectTemplate.MovingClickableObjectTemplate);
+            using (var activity = _host.Start("SoundTrain", 0))
+            {
+                var instructionSet = new InstructionSet { InstructionActions = new List<InstructionAction> { new EnableButton { TargetID = "start" }, new Delay(), new Delay { CompleteOnInterrupt = true } } };
+                var factory = (ICommonTemplateItemsFactory)type.GetField("_commonTemplateItemsFactory", flags).GetValue(activity);
+                var component = (ActivityTemplates.InstructionComponent)factory.CreateInstructionComponent(activity.MediaSet, instructionSet, 0);
+                var componentType = typeof(ActivityTemplates.InstructionComponent);
+                var graphics = (Dictionary<string, IGraphic>)componentType.GetField("_graphics", flags).GetValue(component);
+                graphics["start"] = activity.InitializeGraphic("perro");
+                component.HasAllMediaFinishedPlaying();
+                var hitbox = (IRectangleSprite)componentType.GetField("Hitbox", flags).GetValue(component);
+                typeof(ActivityTemplates.CommonTemplateItem).GetField("_actionState", flags).SetValue(component, ActivityTemplates.CommonTemplateItem.ActionStates.Playing);
+
+                hitbox.FirePressed(hitbox, new PressEventArgs());
+
+                Assert.Equal(1, componentType.GetField("_currentInstructionIndex", flags).GetValue(component));
+            }
+        }
     }
 }

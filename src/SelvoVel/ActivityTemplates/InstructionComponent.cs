@@ -62,7 +62,7 @@ namespace SelvoVel.ActivityTemplates
 		/// <summary>
 		/// Runs every remaining instruction flagged CompleteOnInterrupt, from the current index to
 		/// the end of the active list, so their end state is applied even though playback is cut
-		/// short. The indexes are not advanced here.
+		/// short. The indexes are not advanced here, and the pending wait is kept for Interrupt.
 		/// </summary>
 		void CompleteRequiredActions()
 		{
@@ -70,6 +70,7 @@ namespace SelvoVel.ActivityTemplates
 			var collectionIndex = _isTimeoutMode ? _currentTimeoutInstructionIndex : _currentInstructionIndex;
 			// Collect all the instructions so we can iterate over them
 			var instructionsSlice = workingCollection.GetRange(collectionIndex, workingCollection.Count - collectionIndex);
+			var waitEvent = _waitEvent;
 
 			foreach (var instruction in instructionsSlice
 				.Where(i => i.CompleteOnInterrupt))
@@ -83,6 +84,13 @@ namespace SelvoVel.ActivityTemplates
 					instructionMethod.Invoke(this, null);
 				}
 			}
+
+			// The invoked actions advance the index and may replace the wait, so both are put back.
+			if (_isTimeoutMode)
+				_currentTimeoutInstructionIndex = collectionIndex;
+			else
+				_currentInstructionIndex = collectionIndex;
+			_waitEvent = waitEvent;
 		}
 
 		protected readonly InstructionSet _instructionSet;
