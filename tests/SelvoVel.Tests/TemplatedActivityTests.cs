@@ -1,7 +1,11 @@
 using System.Linq;
 using System.Reflection;
 using System.Collections.Generic;
+using Assets.Source.Framework.Components.Factory;
 using QuaviTix.DynamicDataPOCOs;
+using UnityEngine.StandIn;
+using ValneRex.Components;
+using ValneRex.Components.DragAndDropComponent;
 using ValneRex.Factory;
 using ValneRex.Framework;
 using ValneRex.Manager;
@@ -137,6 +141,43 @@ namespace SelvoVel.Tests
                 hitbox.FirePressed(hitbox, new PressEventArgs());
 
                 Assert.Equal(1, componentType.GetField("_currentInstructionIndex", flags).GetValue(component));
+            }
+        }
+
+        /// <summary>
+        /// PutItInOrder (AssessmentTemplate), given a review of the correct answers: the four
+        /// cards put in order and checked are the items its review shows.
+        /// </summary>
+        [Fact]
+        public void AnAssessmentsReviewShowsTheItemsAnsweredCorrectly()
+        {
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var type = typeof(AssessmentTemplate.AssessmentTemplate);
+            using (var activity = _host.Start("PutItInOrder", 0))
+            {
+                var data = (ActivityTemplates.AssessmentTemplate.AssessmentActivityData)type.GetField("_activityData", flags).GetValue(activity);
+                data.ReviewComponentData = new ReviewComponentData { GeneralReviewBlockData = new ReviewBlockData(), ReviewBlocks = new List<IReviewBlockData>() };
+                data.DisplayReviewType = DisplayReviewType.Correct;
+                var inputEnabled = false;
+                ((AssessmentTemplate.AssessmentTemplate)activity).UserInputEnabled += (sender, args) => inputEnabled = true;
+                _host.RunUntil(() => inputEnabled);
+                var component = (IDragAndDropComponent)type.GetField("_assessmentComponent", flags).GetValue(activity);
+                foreach (var option in component.TestOptions)
+                {
+                    var target = component.TestTargets.First(t => t.ID == option.TargetID).Container.ScreenRect;
+                    _host.MoveMouse(option.Container.ScreenRect.Center);
+                    PlayerLoop.SetMouseButton(0, true);
+                    _host.Frames(2);
+                    _host.MoveMouse(target.Center);
+                    _host.Frames(2);
+                    PlayerLoop.SetMouseButton(0, false);
+                    _host.Frames(2);
+                }
+                _host.Click(((ISprite)component.GetType().GetProperty("CheckMarkButtonSprite", flags).GetValue(component)).ScreenRect.Center);
+                _host.RunUntil(() => type.GetField("_reviewComponent", flags).GetValue(activity) != null);
+
+                var review = (IReviewComponent)type.GetField("_reviewComponent", flags).GetValue(activity);
+                Assert.Equal(4, review.ReviewBlocks.Single().AssessmentItems.Count);
             }
         }
     }

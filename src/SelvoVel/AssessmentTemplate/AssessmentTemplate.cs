@@ -465,11 +465,15 @@ namespace SelvoVel.AssessmentTemplate
         }
 
         /// <summary>
-        /// Compiles this activity's scores and adjusts the counter for correct answers.
+        /// Compiles this activity's scores and adjusts the counter for correct answers. The
+        /// submitted items are kept for the review, each item once per list.
         /// </summary>
         /// <param name="args"></param>
         private void ScoreActivity(AssessmentAnswerSubmittedEventArgs args, bool adjustScoreData, bool awardBoosterBits)
         {
+            _correctReviewItems.AddRange((args.CorrectItems ?? Enumerable.Empty<IAssessmentItem>()).Except(_correctReviewItems));
+            _incorrectReviewItems.AddRange((args.IncorrectItems ?? Enumerable.Empty<IAssessmentItem>()).Except(_incorrectReviewItems));
+
             // For compatibility reasons, DynamicActivityTemplate replaces null scoring options with something functionally identical to an empty ScoringOptions object.
             if (this._activityData.CommonTemplateActivityData.ScoringOptions == null || !this._activityData.CommonTemplateActivityData.ScoringOptions.Scores)
             {
