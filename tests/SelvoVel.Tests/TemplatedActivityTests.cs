@@ -96,17 +96,11 @@ namespace SelvoVel.Tests
         public void AButtonWaitingWhenTheTimeoutActionsRunOutMovesOnOnce()
         {
             var flags = BindingFlags.Instance | BindingFlags.NonPublic;
-            var type = typeof(MovingClickableObjectTemplate.MovingClickableObjectTemplate);
             using (var activity = _host.Start("SoundTrain", 0))
             {
-                var instructionSet = new InstructionSet { InstructionActions = new List<InstructionAction> { new EnableButton { TargetID = "start" }, new Delay() } };
-                var factory = (ICommonTemplateItemsFactory)type.GetField("_commonTemplateItemsFactory", flags).GetValue(activity);
-                var component = (ActivityTemplates.InstructionComponent)factory.CreateInstructionComponent(activity.MediaSet, instructionSet, 0);
+                IRectangleSprite hitbox;
+                var component = ButtonInstructionComponent(activity, new List<InstructionAction> { new EnableButton { TargetID = "start" }, new Delay() }, out hitbox);
                 var componentType = typeof(ActivityTemplates.InstructionComponent);
-                var graphics = (Dictionary<string, IGraphic>)componentType.GetField("_graphics", flags).GetValue(component);
-                graphics["start"] = activity.InitializeGraphic("perro");
-                component.HasAllMediaFinishedPlaying();
-                var hitbox = (IRectangleSprite)componentType.GetField("Hitbox", flags).GetValue(component);
 
                 component.InstructionSetSegment = InstructionSetSegment.Timeout;
                 component.HasAllMediaFinishedPlaying();
@@ -125,17 +119,11 @@ namespace SelvoVel.Tests
         public void APressCompletingLaterInstructionsMovesOnOnlyPastItsButton()
         {
             var flags = BindingFlags.Instance | BindingFlags.NonPublic;
-            var type = typeof(MovingClickableObjectTemplate.MovingClickableObjectTemplate);
             using (var activity = _host.Start("SoundTrain", 0))
             {
-                var instructionSet = new InstructionSet { InstructionActions = new List<InstructionAction> { new EnableButton { TargetID = "start" }, new Delay(), new Delay { CompleteOnInterrupt = true } } };
-                var factory = (ICommonTemplateItemsFactory)type.GetField("_commonTemplateItemsFactory", flags).GetValue(activity);
-                var component = (ActivityTemplates.InstructionComponent)factory.CreateInstructionComponent(activity.MediaSet, instructionSet, 0);
+                IRectangleSprite hitbox;
+                var component = ButtonInstructionComponent(activity, new List<InstructionAction> { new EnableButton { TargetID = "start" }, new Delay(), new Delay { CompleteOnInterrupt = true } }, out hitbox);
                 var componentType = typeof(ActivityTemplates.InstructionComponent);
-                var graphics = (Dictionary<string, IGraphic>)componentType.GetField("_graphics", flags).GetValue(component);
-                graphics["start"] = activity.InitializeGraphic("perro");
-                component.HasAllMediaFinishedPlaying();
-                var hitbox = (IRectangleSprite)componentType.GetField("Hitbox", flags).GetValue(component);
                 typeof(ActivityTemplates.CommonTemplateItem).GetField("_actionState", flags).SetValue(component, ActivityTemplates.CommonTemplateItem.ActionStates.Playing);
 
                 hitbox.FirePressed(hitbox, new PressEventArgs());
@@ -179,6 +167,24 @@ namespace SelvoVel.Tests
                 var review = (IReviewComponent)type.GetField("_reviewComponent", flags).GetValue(activity);
                 Assert.Equal(4, review.ReviewBlocks.Single().AssessmentItems.Count);
             }
+        }
+
+        /// <summary>
+        /// SoundTrain's factory makes an instruction component of the given actions, whose first
+        /// enables a button on the "start" graphic; the component has started and shows that button.
+        /// </summary>
+        private static ActivityTemplates.InstructionComponent ButtonInstructionComponent(Activity activity, List<InstructionAction> actions, out IRectangleSprite hitbox)
+        {
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var type = typeof(MovingClickableObjectTemplate.MovingClickableObjectTemplate);
+            var factory = (ICommonTemplateItemsFactory)type.GetField("_commonTemplateItemsFactory", flags).GetValue(activity);
+            var component = (ActivityTemplates.InstructionComponent)factory.CreateInstructionComponent(activity.MediaSet, new InstructionSet { InstructionActions = actions }, 0);
+            var componentType = typeof(ActivityTemplates.InstructionComponent);
+            var graphics = (Dictionary<string, IGraphic>)componentType.GetField("_graphics", flags).GetValue(component);
+            graphics["start"] = activity.InitializeGraphic("perro");
+            component.HasAllMediaFinishedPlaying();
+            hitbox = (IRectangleSprite)componentType.GetField("Hitbox", flags).GetValue(component);
+            return component;
         }
     }
 }
